@@ -1,0 +1,15 @@
+using NorbeVex.AuthServer.Core.Models;
+using NorbeVex.AuthServer.Core.Models.Metadata;
+
+namespace NorbeVex.AuthServer.Core.DAL
+{
+    public interface IFederationMetadataDAL
+    {
+        string Save(FedMetaData metaData);
+        FedMetaData Get(FedMetadataSearchCondition searchCondition);
+        /// <summary>
+        /// Returns the number of records removed.
+        /// </summary>
+        int Delete(string Id);
+    }
+}

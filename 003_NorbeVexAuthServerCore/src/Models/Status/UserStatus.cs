@@ -1,0 +1,24 @@
+using NorbeVex.AuthServer.Core.Models.User;
+
+namespace NorbeVex.AuthServer.Core.Models.Status
+{
+    public enum UserStatus
+    {
+        /// <summary>
+        /// The members are numbered implicitly from 0, so insert new ones only at the end to keep
+        /// existing values stable.
+        /// </summary>
+        None = 0, //Master User/General Error
+        InvalidCompanyCode, //Tenant doesnt exist
+        AccountDeactivated, //AD Check
+        InvalidTenantLicense, //Tenant license doesnt exist
+        WaitingApproval, //No Roles - Manual Login
+        LicenseExpired,//License Expired
+        PasswordChangeForced, //Control with Configuration
+        ForgotPassword, //Control with Configuration
+        FirstTimeUser, //Control with Configuration
+        NoUserRoles, //View User -No access at all
+        SessionActive, //Already logged in
+        RequiresRegistration, //Global user with no tenant access leads to self-sign up
+    }
+}

@@ -1,0 +1,28 @@
+namespace NorbeVex.AuthServer.Extensions.Models
+{
+    /// <summary>
+    /// Represents the Application Type.
+    /// </summary>
+    public enum ApplicationTypes
+    {
+        /// <summary>
+        /// Internal Web Application
+        /// </summary>
+        InternalWeb=0,
+
+        /// <summary>
+        /// Internal App for Mobile Access
+        /// </summary>
+        InternalMobile,
+
+        /// <summary>
+        /// External Tenant App (ie) Can be used only by user assigned tenant.
+        /// </summary>
+        ExternalTenant,
+
+        /// <summary>
+        /// Multi Tenancy Access.
+        /// </summary>
+        MultiTenantAccess
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Configuration;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+using NorbeVex.Library;
+using NorbeVex.Library.DataAccessLayer;
+
+namespace NorbeVex.DAL
+{
+    /// <summary>
+    /// 	    DeleteQuery class extends Transactional class to manage the Delete command. It provides the helper function to assist
+    /// 	    in creation of DeleteQuery and directly get the command object filled with query parameters. The class also enables
+    /// 	    creation of query by direct constructing a well formated query 
+    ///   
+    ///       Class_Diagram#DeleteQuery
+    ///   
+    /// 	<seealso cref="Query"/>,
+    /// 	<seealso cref="FetchQuery"/>,
+    /// 	<seealso cref="UpdateQuery"/>,
+    /// 	<seealso cref="InsertQuery"/>,
+    /// 
+    /// 	<example>
+    ///         <code title="Example">
+    ///     DeleteQuery query;
+    /// 
+    ///     public int DeleteEmployees(string serviceProvider,int empID)
+    ///     {
+    ///         query = new DeleteQuery((serviceProvider == null) ? ConfigurationReader.PrimaryConnectionStringName : serviceProvider);
+    ///         query.TenantColumn = "TenantId";
+    ///         query.PrimaryTableName = "EmployeeInfo";
+    ///         query.Query = new StringBuilder("Delete from EmployeeInfo ");
+    ///         query.Condition = new StringBuilder("empId = @empId");
+    ///         query.AddParameter("empId", empID);
+    ///         int recordCount = new Database(serviceProvider).ExecuteNonQuery(query.GetCommand(UserIdentity.TenantID));
+    ///    }
+    ///         </code>
+    /// 	</example>
+    /// </summary>
+    public class DeleteQuery : TransactionalQuery
+    {
+        /// <summary>
+        /// Initializes a new instance of the DeleteQuery class.
+        /// </summary>
+        /// <param name="connectionString">Connection String name.</param>
+        public DeleteQuery(string connectionString)
+            : base(connectionString)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the DeleteQuery class.
+        /// </summary>
+        /// <param name="connectionStringSettings">ConnectionStringSettings which is to be used.</param>
+        public DeleteQuery(ConnectionStringSettings connectionStringSettings)
+            : base(connectionStringSettings)
+        {
+
+        }
+
+        #region Public Members
+        public StringBuilder Condition { get; set; }
+
+        public StringBuilder Query { get; set; }
+
+        [Obsolete("Please use Query and Condition separately")]
+        public StringBuilder QueryWithCondition { get; set; }
+        #endregion Public Members
+
+        #region methods
+
+        /// <summary>
+        /// Returns the DbCommand object of the Query
+        /// </summary>
+        /// <returns></returns>
+        public override DbCommand GetCommand()
+        {
+            DbCommand command = base.GetCommand();
+            command.CommandText = this.ToString();
+
+            return command;
+        }
+
+        public override DbCommand GetCommand(string tenantId)
+        {
+            DbCommand command = base.GetCommand(tenantId);
+            command.CommandText = this.ToString(tenantId);
+
+            return command;
+        }
+
+
+        /// <summary>
+        /// Joins as "&lt;Query&gt; Where &lt;Condition&gt;" with no tenant restriction. Condition
+        /// alone decides which rows are deleted.
+        /// </summary>
+        public override string ToString()
+        {
+            if (Query != null && Condition != null)
+            {
+                return Query + " Where " + Condition;
+            }
+            else
+            {
+                return QueryWithCondition.ToString();
+            }
+        }
+
+        public string ToString(string tenantId)
+        {
+            if (Query != null && Condition != null)
+            {
+                // A substring match on TenantColumn. Any Condition that mentions that text throws
+                // before anything is changed.
+                if (Condition.ToString().Contains(TenantColumn))
+                {
+                    throw new DBAccessException(string.Format("TenantId is already there in query."));
+                }
+
+                // When Condition contains ")", the clause goes before the last ")" and so lands
+                // inside that group.
+                if (Condition.ToString().Contains(")"))
+                {
+                    Condition.Insert(Condition.ToString().LastIndexOf(")"), " and TenantId = @tenantId");
+                }
+                else if (Condition.ToString().Contains(";"))
+                {
+                    Condition.Insert(Condition.ToString().LastIndexOf(";"), " and TenantId = @tenantId");
+                }
+                else
+                {
+                    Condition.Append(" and TenantId = @tenantId");
+                }
+
+                return Query + " where " + Condition;
+            }
+            else if (QueryWithCondition != null)
+            {
+                if (QueryWithCondition.ToString().Contains(TenantColumn))
+                {
+                    throw new DBAccessException(string.Format("TenantId is already there in query."));
+                }
+
+                // The legacy combined form is passed to QueryParser, which adds the tenant
+                // condition.
+                return QueryParser.AddTenantConditionToQuery(QueryWithCondition);
+            }
+            else
+            {
+                return QueryWithCondition.ToString();
+            }
+        }
+
+
+        #endregion methods
+
+    }    
+}

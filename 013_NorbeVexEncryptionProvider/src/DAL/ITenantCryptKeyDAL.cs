@@ -1,0 +1,11 @@
+using NorbeVex.Library.Encryption;
+
+namespace NorbeVex.EncryptionProvider.DAL
+{
+    public interface ITenantCryptKeyDAL
+    {
+        string InsertTenantCryptKey(string tenantId, TenantCryptKey tenantCryptKey);
+        
+        TenantCryptKey GetTenantCryptKey(string tenantId);
+    }
+}

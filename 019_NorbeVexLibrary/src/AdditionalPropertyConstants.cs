@@ -1,0 +1,7 @@
+namespace NorbeVex.Library
+{
+    public static class AdditionalPropertyConstants
+    {
+        public const string TenantsToConsolidate = "TenantsToConsolidate";
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorbeVex.Library
+{
+    public static class LibraryCacheKeyConstants
+    {
+        public const string TableMetaDataCacheKey = "TableMetaData";
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Text;
+
+namespace NorbeVex.Library.Utilities
+{
+    /// <summary>
+    /// Simple XOR cryptography 
+    /// </summary>
+    public static class XOREncryption
+    {
+        /// <summary>
+        /// XOR Crypto Key.
+        /// </summary>
+        private const char XORKey = '$';
+
+        /// <summary>
+        /// Encrypt user string value with xor encryption.
+        /// </summary>
+        /// <param name="value">user string value.</param>
+        /// <returns>Encrypted value for the user value.</returns>
+        public static string Encrypt(string value)
+        {
+            StringBuilder str = new StringBuilder();
+            for (int n = 0; n < value.Length; n++)
+                str.Append((char)(value[n] ^ XORKey));
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(str.ToString()));
+        }
+
+        /// <summary>
+        /// Decrypt xor encrypted value to actual string.
+        /// </summary>
+        /// <param name="value">user encrypted value.</param>
+        /// <returns>Decrypted string from user encrypted value.</returns>
+        public static string Decrypt(string value)
+        {
+            string decodedValue = Encoding.UTF8.GetString(Convert.FromBase64String(value));
+            StringBuilder str = new StringBuilder();
+            for (int n = 0; n < decodedValue.Length; n++)
+                str.Append((char)(decodedValue[n] ^ XORKey));
+            return str.ToString();
+        }
+    }
+}

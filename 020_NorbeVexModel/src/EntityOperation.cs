@@ -1,0 +1,36 @@
+using System;
+using System.Runtime.Serialization;
+namespace NorbeVex.Model
+{
+    /// <summary>
+    /// Enum for Entity Operation.
+    /// </summary>
+    [DataContract]
+    [Serializable]
+    public enum EntityOperation
+    {
+        /// <summary>
+        /// Create entity
+        /// </summary>
+        [EnumMember]
+        Create,
+
+        /// <summary>
+        /// Read entity
+        /// </summary>
+        [EnumMember]
+        Read,
+
+        /// <summary>
+        /// Update entity
+        /// </summary>
+        [EnumMember]
+        Update,
+
+        /// <summary>
+        /// Delete entity
+        /// </summary>
+        [EnumMember]
+        Delete
+    }
+}

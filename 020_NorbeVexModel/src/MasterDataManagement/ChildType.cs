@@ -1,0 +1,23 @@
+using System.Runtime.Serialization;
+
+namespace NorbeVex.Model.MasterDataManagement
+{
+    /// <summary>
+    /// Different Child Types exists in the system 
+    /// </summary>
+    [DataContract]
+    public enum ChildType
+    {
+        /// <summary>
+        /// PickUpList Child Type
+        /// </summary>
+        [EnumMember]
+        PickupList,
+
+        /// <summary>
+        /// DropDownList Child Type
+        /// </summary>
+        [EnumMember]
+        DropDownList
+    }
+}

@@ -1,0 +1,16 @@
+using NorbeVex.Notification.Model.Email;
+using System.ServiceModel;
+
+namespace NorbeVex.Notification.ServiceContracts
+{
+    /// <summary>
+    /// Defines the contract for Email Dispatch related Objects.
+    /// </summary>
+    public interface IEmailDispatchService
+    {
+        /// <summary>
+        /// Returns an EmailDetails object, which callers use to read the result of the dispatch.
+        /// </summary>
+        EmailDetails Dispatch(EmailDetails entity);
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using NorbeVex.Model;
+using NorbeVex.QueryBuilderLibrary.Model.AppConstants;
+using System.Runtime.Serialization;
+
+namespace NorbeVex.QueryBuilderLibrary.Model
+{
+    /// <summary>
+    /// Extends SearchCondition with a total count, which defaults to 0.
+    /// </summary>
+    [DataContract,Serializable]
+    public class QuerySearchCondition : SearchCondition
+    {
+        [DataMember]
+        public int  TotalCount { get; set; }
+    }
+}

@@ -1,0 +1,93 @@
+using NorbeVex.RestApiSDK;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using NorbeVex.RestApiSDK.DomainModels;
+
+namespace NorbeVex.RestApiSDK
+{
+    /// <summary>
+    /// Client for invoice, statistics and revenue endpoints under the billing base address.
+    /// </summary>
+    public class BillingClient : CelloHttpClient
+    {
+        public BillingClient(string baseAddress = @"https://localhost/api/billing/", string username = "", string api_key = "") : 
+            base(baseAddress, username, api_key) { }
+
+        public InvoiceSearchResultDTO SearchInvoices(InvoiceSearchConditionDTO condition)
+        {
+
+            string uri = "search_invoice";
+
+            var response = Client.PostAsJsonAsync<InvoiceSearchConditionDTO>(uri, condition).Result;
+
+            if (response.IsSuccessStatusCode)
+            {
+                return response.Content.ReadAsAsync<InvoiceSearchResultDTO>().Result;
+            }
+            else
+            {
+                throw new Exception(response.Content.ReadAsStringAsync().Result);
+            }
+        }
+
+        public InvoiceDTO GetInvoiceById(Guid id, Guid tenantId)
+        {
+            string uri = "get_invoice_byId?id=" + id;
+
+            uri += "&tenantId=" + tenantId;
+
+            var response = Client.GetAsync(uri).Result;
+
+            if (response.IsSuccessStatusCode)
+                return response.Content.ReadAsAsync<InvoiceDTO>().Result;
+            else
+                throw new Exception(response.Content.ReadAsStringAsync().Result);
+        }
+
+        public Dictionary<Guid, BillStatisticsDTO> GetBillStatistics(BillStatisticsSearchConditionDTO condition)
+        {
+
+            string uri = "get_bill_statistics";
+
+            var response = Client.PostAsJsonAsync<BillStatisticsSearchConditionDTO>(uri, condition).Result;
+
+            if (response.IsSuccessStatusCode)
+            {
+                return response.Content.ReadAsAsync<Dictionary<Guid, BillStatisticsDTO>>().Result;
+            }
+            else
+            {
+                throw new Exception(response.Content.ReadAsStringAsync().Result);
+            }
+        }
+
+        /// <summary>
+        /// Each revenue entry is keyed by date and carries one int and three doubles, in the order
+        /// the server sends them.
+        /// </summary>
+        public Dictionary<DateTime, Tuple<int, double, double, double>> GetRevenues(DateTime? fromDate, DateTime? toDate, string childTenantId)
+        {
+
+            // A null date concatenates as an empty string, giving "fromDate=&toDate=..."; non-null
+            // dates are formatted with the current culture and not URL-encoded.
+            string uri = "get_revenues?fromDate=" + fromDate;
+
+            uri += "&toDate=" + toDate;
+
+            // The child tenant id is a string appended unencoded; null yields an empty parameter.
+            uri += "&childTenantId=" + childTenantId;
+
+            var response = Client.GetAsync(uri).Result;
+
+            if (response.IsSuccessStatusCode)
+                return response.Content.ReadAsAsync<Dictionary<DateTime, Tuple<int, double, double, double>>>().Result;
+            else
+                throw new Exception(response.Content.ReadAsStringAsync().Result);
+        }
+
+
+    }//class
+
+}//namespace

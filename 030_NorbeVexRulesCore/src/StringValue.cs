@@ -1,0 +1,40 @@
+using NorbeVex.Rules.Utils;
+
+namespace NorbeVex.Rules.Core
+{
+    public class StringValue : RuleValueBase
+    {
+        public string Value = string.Empty;
+
+        public override string ToString()
+        {
+            return string.Format("{0}", Value);
+        }
+
+        /// <summary>
+        /// Wraps the value in double quotes for the rule text. Embedded quotes are not escaped.
+        /// </summary>
+        public override string ToRuleString()
+        {
+            return string.Format("\"{0}\"", Value);
+        }
+
+        /// <summary>
+        /// An empty or invalid string is rejected and the old Value is kept.
+        /// </summary>
+        public override bool FromString(string str)
+        {
+            if (str.IsInValid())
+            {
+                return false;
+            }
+            Value = str;
+            return true;
+        }
+
+        public static implicit operator StringValue(string s)
+        {
+            return new StringValue { Value = s };
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NorbeVex.Rules.Execution
+{
+    public interface IRuleConfigurator
+    {
+        /// <summary>
+        /// Applies the given RuleConfig.
+        /// </summary>
+        void Configure(RuleConfig configObj);
+    }
+}

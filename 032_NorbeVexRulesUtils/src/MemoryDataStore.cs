@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace NorbeVex.Rules.Utils
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class MemoryDataStore
+    {
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using Microsoft.Practices.ObjectBuilder2;
+using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
+using Microsoft.Practices.EnterpriseLibrary.Common.Configuration.ObjectBuilder;
+using Microsoft.Practices.EnterpriseLibrary.PolicyInjection;
+using Microsoft.Practices.EnterpriseLibrary.PolicyInjection.Configuration;
+using NorbeVex.Security.Metering;
+
+namespace NorbeVex.Services
+{
+    /// <summary>
+    /// Declares the Attribute used to configuring the Metering Call Handler.
+    /// </summary>
+    [AssemblerAttribute(typeof(MeteringCallHandlerAssembler))]
+    public class MeteringCallHandlerData : CallHandlerData
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MeteringCallHandlerData"/> class.
+        /// </summary>
+        public MeteringCallHandlerData() { }
+
+    }
+
+    /// <summary>
+    /// This is the Metering Call Handler Assembler class.
+    /// </summary>
+    public class MeteringCallHandlerAssembler : IAssembler<ICallHandler, CallHandlerData>
+    {
+
+        /// <summary>
+        /// Assembles Metering Call Handler.
+        /// </summary>
+        /// <param name="context">The context.</param>
+        /// <param name="objectConfiguration">The container configuration object.</param>
+        /// <param name="configurationSource">The configuration source.</param>
+        /// <param name="reflectionCache">The reflection cache.</param>
+        /// <returns>Metering Call Handler</returns>
+        public ICallHandler Assemble(IBuilderContext context, CallHandlerData objectConfiguration, IConfigurationSource configurationSource, ConfigurationReflectionCache reflectionCache)
+        {
+            // The cast throws InvalidCastException if the configuration element is not
+            // MeteringCallHandlerData; the result is never read, so the cast only checks the type.
+            // The handler takes no settings from configuration, so every assembled instance is a
+            // fresh, identical MeteringCallHandler.
+            MeteringCallHandlerData callHandlerData = (MeteringCallHandlerData)objectConfiguration;
+            return new MeteringCallHandler();
+        }
+    }
+
+}

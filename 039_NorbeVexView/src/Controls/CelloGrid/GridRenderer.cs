@@ -1,0 +1,8 @@
+namespace NorbeVex.View.Controls.CelloGrid
+{
+	public enum GridRenderer
+	{
+		Contrib,
+		Kendo
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace NorbeVex.View
+{
+	public interface ICelloExtensionField
+	{
+		void Init(string name, object value, Dictionary<string, object> htmlAttributes);
+		string Render();
+	}
+}

@@ -1,0 +1,7 @@
+namespace NorbeVex.View 
+{ 
+    public class TopMenu
+    {
+
+    }
+}

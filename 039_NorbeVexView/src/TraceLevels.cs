@@ -1,0 +1,8 @@
+namespace NorbeVex.View
+{
+	public enum TraceLevels
+	{
+		UrlTrace,
+		Verbose
+	}
+}
