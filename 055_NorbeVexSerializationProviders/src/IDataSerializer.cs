@@ -11,7 +11,7 @@ namespace NorbeVex.Serialization.Providers
         T DeserializeFromString<T>(string serializedContent);
 
         /// <summary>
-        /// Byte-array members are declared here but not implemented in the shown class part.
+        /// Serializes to and from a byte array.
         /// </summary>
         byte[] SerializetoStream<T>(T obj);
 
