@@ -1,0 +1,701 @@
+// Stand-in for SQL Server: runs T-SQL batches on SQLite (Mono.Data.Sqlite). The control flow
+// (IF/ELSE, BEGIN/END, WHILE, TRY/CATCH, DECLARE, SET, SELECT @v = ..., transactions) runs here;
+// each query or data statement is rewritten by TSql and executed by SQLite, and its rows, row
+// counts and errors go back to the client as SQL Server would send them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace SqlServer
+{
+    public interface IResultSink
+    {
+        void Result(ResultSet set);
+
+        void Done(byte command, long count, bool hasCount);
+
+        void EnvChange(byte type, byte[] newValue, byte[] oldValue);
+    }
+
+    public sealed class ResultSet
+    {
+        public string[] Names;
+        public string[] DeclaredTypes;
+        public List<object[]> Rows = new List<object[]>();
+    }
+
+    /// <summary>An error the client receives as a SQL Server error with this number.</summary>
+    public sealed class SqlFault : Exception
+    {
+        public SqlFault(int number, string message) : base(message)
+        {
+            this.Number = number;
+        }
+
+        public int Number { get; private set; }
+    }
+
+    public sealed class SqlEngine : IDisposable
+    {
+        private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "DECLARE", "IF", "BEGIN", "COMMIT", "ROLLBACK", "SAVE", "RETURN", "PRINT", "EXEC", "EXECUTE",
+            "WHILE", "MERGE", "CREATE", "DROP", "ALTER", "TRUNCATE", "RAISERROR", "THROW", "BREAK", "CONTINUE", "USE",
+        };
+
+        private readonly SqliteConnection connection;
+        private readonly int spid;
+        private readonly List<string> savepoints = new List<string>();
+        private Dictionary<string, object> variables = new Dictionary<string, object>();
+        private IResultSink sink;
+        private bool noCount;
+        private int tranCount;
+        private long rowCount;
+        private long transactionId;
+        private SqlFault lastError;
+
+        static SqlEngine()
+        {
+            SqlFunctions.Register();
+        }
+
+        public SqlEngine(string databaseFile, int spid)
+        {
+            this.spid = spid;
+            this.connection = new SqliteConnection("Data Source=" + databaseFile + ";Version=3;");
+            this.connection.Open();
+            this.Raw("PRAGMA foreign_keys = ON");
+            this.Raw("PRAGMA busy_timeout = 30000");
+        }
+
+        /// <summary>Creates a fresh database file and runs the T-SQL files of a folder in it (batches split at GO).</summary>
+        public static void CreateDatabase(string databaseFile, string schemaFolder)
+        {
+            foreach (var suffix in new[] { string.Empty, "-wal", "-shm", "-journal" })
+            {
+                File.Delete(databaseFile + suffix);
+            }
+
+            using (var engine = new SqlEngine(databaseFile, 1))
+            {
+                engine.Raw("PRAGMA journal_mode = WAL");
+                if (schemaFolder == null || !Directory.Exists(schemaFolder))
+                {
+                    return;
+                }
+
+                foreach (var file in Directory.GetFiles(schemaFolder, "*.sql").OrderBy(f => f, StringComparer.Ordinal))
+                {
+                    foreach (var batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    {
+                        try
+                        {
+                            engine.Execute(batch, new Dictionary<string, object>(), new NullSink());
+                        }
+                        catch (SqlFault fault)
+                        {
+                            throw new InvalidOperationException(Path.GetFileName(file) + ": " + fault.Message, fault);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>Runs a batch; returns the variables as they stand at its end (for output parameters).</summary>
+        public Dictionary<string, object> Execute(string sql, Dictionary<string, object> parameters, IResultSink resultSink)
+        {
+            this.sink = resultSink;
+            this.variables = new Dictionary<string, object>();
+            foreach (var p in parameters)
+            {
+                this.variables[(p.Key.StartsWith("@", StringComparison.Ordinal) ? p.Key : "@" + p.Key).ToLowerInvariant()] = ToSqlite(p.Value);
+            }
+
+            var tokens = TSql.Tokenize(sql);
+            int position = 0;
+            var statements = new List<Statement>();
+            while (true)
+            {
+                var statement = this.Parse(tokens, ref position);
+                if (statement == null) break;
+                statements.Add(statement);
+            }
+
+            try
+            {
+                foreach (var statement in statements)
+                {
+                    this.Run(statement);
+                }
+            }
+            catch (Signal signal)
+            {
+                if (signal.Kind != "RETURN") throw new SqlFault(50000, signal.Kind + " outside a loop.");
+            }
+
+            return this.variables;
+        }
+
+        public void BeginTransaction(IResultSink resultSink)
+        {
+            if (this.tranCount++ == 0)
+            {
+                this.Raw("BEGIN");
+                this.transactionId++;
+                resultSink.EnvChange(8, BitConverter.GetBytes(this.transactionId + ((long)this.spid << 32)), new byte[0]);
+            }
+        }
+
+        public void CommitTransaction(IResultSink resultSink)
+        {
+            if (this.tranCount == 0)
+            {
+                throw new SqlFault(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+            }
+
+            if (--this.tranCount == 0)
+            {
+                this.savepoints.Clear();
+                this.Raw("COMMIT");
+                resultSink.EnvChange(9, new byte[0], BitConverter.GetBytes(this.transactionId + ((long)this.spid << 32)));
+            }
+        }
+
+        public void RollbackTransaction(string name, IResultSink resultSink)
+        {
+            if (!string.IsNullOrEmpty(name) && this.savepoints.Contains(name, StringComparer.OrdinalIgnoreCase))
+            {
+                this.Raw("ROLLBACK TO \"" + name.Replace("\"", "\"\"") + "\"");
+                return;
+            }
+
+            if (this.tranCount == 0)
+            {
+                throw new SqlFault(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+            }
+
+            this.tranCount = 0;
+            this.savepoints.Clear();
+            this.Raw("ROLLBACK");
+            resultSink.EnvChange(10, new byte[0], BitConverter.GetBytes(this.transactionId + ((long)this.spid << 32)));
+        }
+
+        public void SaveTransaction(string name)
+        {
+            this.Raw("SAVEPOINT \"" + name.Replace("\"", "\"\"") + "\"");
+            this.savepoints.Add(name);
+        }
+
+        /// <summary>A pooled connection handed to a new user: an open transaction is rolled back.</summary>
+        public void ResetSession()
+        {
+            if (this.tranCount > 0)
+            {
+                this.tranCount = 0;
+                this.savepoints.Clear();
+                this.Raw("ROLLBACK");
+            }
+
+            this.noCount = false;
+        }
+
+        public void Dispose()
+        {
+            this.connection.Dispose();
+        }
+
+        private void Raw(string sql)
+        {
+            using (var command = new SqliteCommand(sql, this.connection))
+            {
+                try
+                {
+                    command.ExecuteNonQuery();
+                }
+                catch (SqliteException ex)
+                {
+                    throw Map(ex, sql);
+                }
+            }
+        }
+
+        #region Parsing
+
+        private abstract class Statement
+        {
+        }
+
+        private sealed class Simple : Statement
+        {
+            public List<Token> Tokens;
+        }
+
+        private sealed class Block : Statement
+        {
+            public List<Statement> Body = new List<Statement>();
+        }
+
+        private sealed class Conditional : Statement
+        {
+            public bool Loop;
+            public List<Token> Condition;
+            public Statement Then;
+            public Statement Else;
+        }
+
+        private sealed class TryCatch : Statement
+        {
+            public Block Try;
+            public Block Catch;
+        }
+
+        private sealed class Signal : Exception
+        {
+            public string Kind;
+        }
+
+        private Statement Parse(List<Token> t, ref int i)
+        {
+            while (i < t.Count && t[i].IsOp(";")) i++;
+            if (i >= t.Count) return null;
+            if (t[i].Is("BEGIN") && i + 1 < t.Count && t[i + 1].Is("TRY"))
+            {
+                i += 2;
+                var result = new TryCatch { Try = this.ParseBlock(t, ref i) };
+                if (i + 1 < t.Count && t[i].Is("BEGIN") && t[i + 1].Is("CATCH"))
+                {
+                    i += 2;
+                    result.Catch = this.ParseBlock(t, ref i);
+                }
+
+                return result;
+            }
+
+            if (t[i].Is("BEGIN") && !(i + 1 < t.Count && (t[i + 1].Is("TRAN") || t[i + 1].Is("TRANSACTION") || t[i + 1].Is("DISTRIBUTED"))))
+            {
+                i++;
+                return this.ParseBlock(t, ref i);
+            }
+
+            if (t[i].Is("IF") || t[i].Is("WHILE"))
+            {
+                var result = new Conditional { Loop = t[i].Is("WHILE") };
+                int start = ++i;
+                for (int depth = 0; i < t.Count; i++)
+                {
+                    if (t[i].IsOp("(")) depth++;
+                    if (t[i].IsOp(")")) depth--;
+                    if (depth == 0 && i > start && t[i].Kind == TokenKind.Word && Starters.Contains(t[i].Text)) break;
+                }
+
+                result.Condition = t.GetRange(start, i - start);
+                result.Then = this.Parse(t, ref i);
+                while (i < t.Count && t[i].IsOp(";")) i++;
+                if (!result.Loop && i < t.Count && t[i].Is("ELSE"))
+                {
+                    i++;
+                    result.Else = this.Parse(t, ref i);
+                }
+
+                return result;
+            }
+
+            return new Simple { Tokens = ReadSimple(t, ref i) };
+        }
+
+        private Block ParseBlock(List<Token> t, ref int i)
+        {
+            var block = new Block();
+            while (true)
+            {
+                while (i < t.Count && t[i].IsOp(";")) i++;
+                if (i >= t.Count) return block;
+                if (t[i].Is("END"))
+                {
+                    i++;
+                    if (i < t.Count && (t[i].Is("TRY") || t[i].Is("CATCH"))) i++;
+                    return block;
+                }
+
+                block.Body.Add(this.Parse(t, ref i));
+            }
+        }
+
+        private static List<Token> ReadSimple(List<Token> t, ref int i)
+        {
+            int start = i;
+            string head = t[i].Upper ?? string.Empty;
+            i++;
+            if (head == "BEGIN" || head == "COMMIT" || head == "ROLLBACK" || head == "SAVE")
+            {
+                if (i < t.Count && (t[i].Is("DISTRIBUTED"))) i++;
+                if (i < t.Count && (t[i].Is("TRAN") || t[i].Is("TRANSACTION") || t[i].Is("WORK"))) i++;
+                if (i < t.Count && (t[i].Kind == TokenKind.Quoted || t[i].Kind == TokenKind.Variable || (t[i].Kind == TokenKind.Word && !Starters.Contains(t[i].Text) && !t[i].Is("END") && !t[i].Is("ELSE")))) i++;
+                return t.GetRange(start, i - start);
+            }
+
+            bool main = head != "WITH", inserted = false, set = false;
+            int depth = 0, cases = 0;
+            for (; i < t.Count; i++)
+            {
+                var x = t[i];
+                if (x.IsOp("(")) depth++;
+                if (x.IsOp(")")) depth--;
+                if (depth > 0) continue;
+                if (x.IsOp(";")) break;
+                if (x.Is("CASE")) cases++;
+                if (x.Is("END")) { if (cases == 0) break; cases--; }
+                if (cases > 0) continue;
+                if (x.Is("ELSE")) break;
+                var previous = t[i - 1];
+                if (previous.Is("ON") || previous.Is("FOR") || head == "MERGE" || x.Kind != TokenKind.Word) continue;
+                if (x.Is("WITH") && i + 2 < t.Count && t[i + 1].IsName && !t[i + 1].Is("TIES") && (t[i + 2].Is("AS") || t[i + 2].IsOp("("))) break;
+                if (!Starters.Contains(x.Text)) continue;
+                string u = x.Upper;
+                if (u == "SELECT" && (previous.Is("UNION") || previous.Is("ALL") || previous.Is("EXCEPT") || previous.Is("INTERSECT"))) continue;
+                if (u == "SELECT" && head == "INSERT" && !inserted && !t.GetRange(start, i - start).Any(y => y.Is("VALUES"))) { inserted = true; continue; }
+                if ((u == "SELECT" || u == "INSERT" || u == "UPDATE" || u == "DELETE") && !main) { main = true; head = u; continue; }
+                if (u == "SET" && head == "UPDATE" && !set) { set = true; continue; }
+                if (u == "SET" && head == "ALTER") continue;
+                break;
+            }
+
+            return t.GetRange(start, i - start);
+        }
+
+        #endregion
+
+        #region Running
+
+        private void Run(Statement statement)
+        {
+            var block = statement as Block;
+            if (block != null)
+            {
+                foreach (var s in block.Body) this.Run(s);
+                return;
+            }
+
+            var conditional = statement as Conditional;
+            if (conditional != null)
+            {
+                if (!conditional.Loop)
+                {
+                    if (this.IsTrue(conditional.Condition)) this.Run(conditional.Then);
+                    else if (conditional.Else != null) this.Run(conditional.Else);
+                    return;
+                }
+
+                for (int guard = 0; this.IsTrue(conditional.Condition) && guard < 1000000; guard++)
+                {
+                    try
+                    {
+                        this.Run(conditional.Then);
+                    }
+                    catch (Signal signal)
+                    {
+                        if (signal.Kind == "BREAK") break;
+                        if (signal.Kind != "CONTINUE") throw;
+                    }
+                }
+
+                return;
+            }
+
+            var tryCatch = statement as TryCatch;
+            if (tryCatch != null)
+            {
+                try
+                {
+                    this.Run(tryCatch.Try);
+                }
+                catch (SqlFault fault)
+                {
+                    this.lastError = fault;
+                    if (tryCatch.Catch != null) this.Run(tryCatch.Catch);
+                }
+
+                return;
+            }
+
+            this.RunSimple(((Simple)statement).Tokens);
+        }
+
+        private void RunSimple(List<Token> t)
+        {
+            if (t.Count == 0) return;
+            switch (t[0].Upper)
+            {
+                case "DECLARE":
+                    foreach (var item in TSql.SplitCommas(t, 1, t.Count))
+                    {
+                        if (item.Count > 1 && item[1].Is("TABLE")) throw new SqlFault(50000, "Table variables are not supported by the SQL Server stand-in.");
+                        int equals = item.FindIndex(x => x.IsOp("="));
+                        this.variables[item[0].Text] = equals < 0 ? null : this.Scalar(item.Skip(equals + 1).ToList());
+                    }
+
+                    return;
+                case "SET":
+                    if (t.Count > 2 && t[1].Kind == TokenKind.Variable)
+                    {
+                        var expression = t.Skip(3).ToList();
+                        if (t[2].Text.Length == 2)
+                        {
+                            expression.Insert(0, new Token(TokenKind.Op, "("));
+                            expression.Insert(0, new Token(TokenKind.Op, t[2].Text.Substring(0, 1)));
+                            expression.Insert(0, t[1]);
+                            expression.Add(new Token(TokenKind.Op, ")"));
+                        }
+
+                        this.variables[t[1].Text] = this.Scalar(expression);
+                    }
+                    else if (t.Count > 2 && t[1].Is("NOCOUNT"))
+                    {
+                        this.noCount = t[2].Is("ON");
+                    }
+
+                    return;
+                case "BEGIN": this.BeginTransaction(this.sink); return;
+                case "COMMIT": this.CommitTransaction(this.sink); return;
+                case "ROLLBACK": this.RollbackTransaction(t.Count > 1 && !t[t.Count - 1].Is("TRAN") && !t[t.Count - 1].Is("TRANSACTION") && !t[t.Count - 1].Is("WORK") ? t[t.Count - 1].Text : null, this.sink); return;
+                case "SAVE": this.SaveTransaction(t[t.Count - 1].Text); return;
+                case "PRINT": case "USE": case "GO": return;
+                case "RETURN": case "BREAK": case "CONTINUE": throw new Signal { Kind = t[0].Upper };
+                case "RAISERROR":
+                    var args = TSql.SplitCommas(t, 2, TSql.Close(t, 1));
+                    throw new SqlFault(50000, Convert.ToString(this.Scalar(args[0]), CultureInfo.InvariantCulture));
+                case "THROW":
+                    if (t.Count == 1 && this.lastError != null) throw this.lastError;
+                    var parts = TSql.SplitCommas(t, 1, t.Count);
+                    throw new SqlFault(Convert.ToInt32(this.Scalar(parts[0]), CultureInfo.InvariantCulture), Convert.ToString(this.Scalar(parts[1]), CultureInfo.InvariantCulture));
+                case "EXEC": case "EXECUTE":
+                    throw new SqlFault(2812, "Could not find stored procedure '" + (t.Count > 1 ? t[1].Text : string.Empty) + "'.");
+                case "ALTER":
+                    int add = t.FindIndex(x => x.Is("ADD"));
+                    if (add < 0 || t[add + 1].Is("CONSTRAINT") || t[add + 1].Is("PRIMARY") || t[add + 1].Is("FOREIGN")) return;
+                    t = new List<Token>(t);
+                    t.Insert(add + 1, new Token(TokenKind.Word, "COLUMN"));
+                    break;
+                case "SELECT":
+                    int first = 1;
+                    if (t[first].Is("TOP")) first += t[first + 1].IsOp("(") ? TSql.Close(t, first + 1) - first + 1 : 2;
+                    if (first + 1 < t.Count && t[first].Kind == TokenKind.Variable && t[first + 1].IsOp("="))
+                    {
+                        this.AssigningSelect(t, first);
+                        return;
+                    }
+
+                    break;
+            }
+
+            this.Query(t, this.sink);
+        }
+
+        private void AssigningSelect(List<Token> t, int first)
+        {
+            int from = first;
+            for (int depth = 0; from < t.Count; from++)
+            {
+                if (t[from].IsOp("(")) depth++;
+                if (t[from].IsOp(")")) depth--;
+                if (depth == 0 && (t[from].Is("FROM") || t[from].Is("WHERE") || t[from].Is("ORDER") || t[from].Is("GROUP"))) break;
+            }
+
+            var targets = new List<string>();
+            var query = t.Take(first).ToList();
+            foreach (var item in TSql.SplitCommas(t, first, from))
+            {
+                if (targets.Count > 0) query.Add(new Token(TokenKind.Op, ","));
+                targets.Add(item[0].Text);
+                query.AddRange(item.Skip(2));
+            }
+
+            query.AddRange(t.Skip(from));
+            var collector = new NullSink();
+            this.Query(query, collector);
+            if (collector.Last != null && collector.Last.Rows.Count > 0)
+            {
+                var row = collector.Last.Rows[collector.Last.Rows.Count - 1];
+                for (int c = 0; c < targets.Count; c++) this.variables[targets[c]] = ToSqlite(row[c]);
+            }
+        }
+
+        private bool IsTrue(List<Token> condition)
+        {
+            var expression = new List<Token> { new Token(TokenKind.Word, "CASE WHEN") };
+            expression.AddRange(condition);
+            expression.Add(new Token(TokenKind.Word, "THEN 1 ELSE 0 END"));
+            return Convert.ToInt64(this.Scalar(expression), CultureInfo.InvariantCulture) == 1;
+        }
+
+        private object Scalar(List<Token> expression)
+        {
+            var query = new List<Token> { new Token(TokenKind.Word, "SELECT") };
+            query.AddRange(expression);
+            var collector = new NullSink();
+            this.Query(query, collector);
+            return collector.Last == null || collector.Last.Rows.Count == 0 ? null : ToSqlite(collector.Last.Rows[0][0]);
+        }
+
+        private object Lookup(string name)
+        {
+            switch (name)
+            {
+                case "@@rowcount": return this.rowCount;
+                case "@@trancount": return (long)this.tranCount;
+                case "@@identity": using (var c = new SqliteCommand("SELECT last_insert_rowid()", this.connection)) return c.ExecuteScalar();
+                case "@@error": return 0L;
+                case "@@spid": return (long)this.spid;
+                case "@@version": return "Microsoft SQL Server stand-in (SQLite)";
+                case "@@servername": return "127.0.0.1";
+            }
+
+            object value;
+            if (!this.variables.TryGetValue(name, out value)) throw new SqlFault(137, "Must declare the scalar variable \"" + name + "\".");
+            return value;
+        }
+
+        private void Query(List<Token> statement, IResultSink target)
+        {
+            string head = statement[0].Upper;
+            if (head == "WITH")
+            {
+                int depth = 0;
+                foreach (var x in statement)
+                {
+                    if (x.IsOp("(")) depth++;
+                    if (x.IsOp(")")) depth--;
+                    if (depth == 0 && (x.Is("SELECT") || x.Is("INSERT") || x.Is("UPDATE") || x.Is("DELETE"))) { head = x.Upper; break; }
+                }
+            }
+
+            var rewritten = TSql.Rewrite(statement, n => this.variables.ContainsKey(n) ? this.variables[n] : null);
+            string sql = TSql.Join(rewritten);
+            using (var command = new SqliteCommand(sql, this.connection))
+            {
+                foreach (var name in rewritten.Where(x => x.Kind == TokenKind.Variable).Select(x => x.Text).Distinct())
+                {
+                    command.Parameters.Add(new SqliteParameter(new Token(TokenKind.Variable, name).ToString(), this.Lookup(name) ?? DBNull.Value));
+                }
+
+                long count;
+                bool rows;
+                try
+                {
+                    using (var reader = command.ExecuteReader())
+                    {
+                        rows = reader.FieldCount > 0;
+                        count = 0;
+                        if (rows)
+                        {
+                            var set = new ResultSet { Names = new string[reader.FieldCount], DeclaredTypes = new string[reader.FieldCount] };
+                            for (int c = 0; c < reader.FieldCount; c++)
+                            {
+                                set.Names[c] = reader.GetName(c);
+                                string declared = reader.GetDataTypeName(c) ?? string.Empty;
+                                set.DeclaredTypes[c] = Regex.IsMatch(declared, "^(INTEGER|TEXT|REAL|BLOB|NULL|NUMERIC)?$", RegexOptions.IgnoreCase) ? string.Empty : declared;
+                            }
+
+                            while (reader.Read())
+                            {
+                                var values = new object[reader.FieldCount];
+                                for (int c = 0; c < values.Length; c++) values[c] = Read(reader, c, set.DeclaredTypes[c]);
+                                set.Rows.Add(values);
+                            }
+
+                            count = set.Rows.Count;
+                            target.Result(set);
+                        }
+
+                        reader.Close();
+                        if (!rows) count = Math.Max(0, reader.RecordsAffected);
+                    }
+                }
+                catch (SqliteException ex)
+                {
+                    throw Map(ex, sql);
+                }
+
+                bool data = head == "SELECT" || head == "INSERT" || head == "UPDATE" || head == "DELETE";
+                if (data) this.rowCount = count;
+                if (data || rows)
+                {
+                    byte command2 = head == "INSERT" ? (byte)0xC3 : head == "DELETE" ? (byte)0xC4 : head == "UPDATE" ? (byte)0xC5 : (byte)0xC1;
+                    target.Done(command2, count, !this.noCount);
+                }
+            }
+        }
+
+        private static object Read(SqliteDataReader reader, int column, string declared)
+        {
+            if (reader.IsDBNull(column)) return null;
+            try
+            {
+                var value = reader.GetValue(column);
+                if (value is string && declared.Length == 0 && Regex.IsMatch((string)value, @"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}(\.\d+)?$"))
+                {
+                    return DateTime.Parse((string)value, CultureInfo.InvariantCulture);
+                }
+
+                return value;
+            }
+            catch (Exception)
+            {
+                try { return reader.GetString(column); }
+                catch (Exception) { return null; }
+            }
+        }
+
+        private static object ToSqlite(object value)
+        {
+            if (value == null || value is DBNull) return null;
+            if (value is bool) return (bool)value ? 1L : 0L;
+            if (value is byte || value is short || value is int || value is long || value is ushort || value is uint || value is sbyte) return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            if (value is float || value is double || value is decimal) return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            if (value is Guid || value is TimeSpan) return value.ToString();
+            return value;
+        }
+
+        private static SqlFault Map(SqliteException ex, string sql)
+        {
+            string m = ex.Message.Replace("\r", " ").Replace("\n", " ");
+            string detail = " [SQLite: " + m + " | " + sql + "]";
+            Match match;
+            if ((match = Regex.Match(m, @"UNIQUE constraint failed: (\w+)\.")).Success)
+                return new SqlFault(2627, "Violation of UNIQUE KEY constraint. Cannot insert duplicate key in object 'dbo." + match.Groups[1].Value + "'." + detail);
+            if (m.Contains("FOREIGN KEY constraint failed") || m.Contains("CHECK constraint failed"))
+                return new SqlFault(547, "The statement conflicted with a FOREIGN KEY or CHECK constraint." + detail);
+            if ((match = Regex.Match(m, @"NOT NULL constraint failed: (\w+)\.(\w+)")).Success)
+                return new SqlFault(515, "Cannot insert the value NULL into column '" + match.Groups[2].Value + "', table 'dbo." + match.Groups[1].Value + "'; column does not allow nulls." + detail);
+            if ((match = Regex.Match(m, @"no such table: (\S+)")).Success)
+                return new SqlFault(208, "Invalid object name '" + match.Groups[1].Value + "'." + detail);
+            if ((match = Regex.Match(m, @"no such column: (\S+)")).Success)
+                return new SqlFault(207, "Invalid column name '" + match.Groups[1].Value + "'." + detail);
+            if ((match = Regex.Match(m, @"no such function: (\S+)")).Success)
+                return new SqlFault(195, "'" + match.Groups[1].Value + "' is not a recognized built-in function name." + detail);
+            if (m.Contains("locked") || m.Contains("busy"))
+                return new SqlFault(1205, "Transaction was deadlocked on lock resources with another process." + detail);
+            if (m.Contains("syntax error") || m.Contains("near"))
+                return new SqlFault(102, "Incorrect syntax." + detail);
+            return new SqlFault(50000, m + detail);
+        }
+
+        #endregion
+
+        private sealed class NullSink : IResultSink
+        {
+            public ResultSet Last;
+
+            public void Result(ResultSet set) { this.Last = set; }
+
+            public void Done(byte command, long count, bool hasCount) { }
+
+            public void EnvChange(byte type, byte[] newValue, byte[] oldValue) { }
+        }
+    }
+}

@@ -1,0 +1,494 @@
+// Stand-in for SQL Server: reads T-SQL into tokens and rewrites a statement into the SQLite
+// dialect (bracketed names, dbo. prefixes, table hints, TOP and OFFSET/FETCH, INSERT without
+// INTO, OUTPUT INSERTED/DELETED, CONVERT/CAST, ISNULL, DATEADD/DATEDIFF parts, + on strings,
+// IDENTITY columns and the collation SQL Server compares text with).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace SqlServer
+{
+    internal enum TokenKind { Word, Quoted, String, Number, Variable, Op }
+
+    internal sealed class Token
+    {
+        public TokenKind Kind;
+        public string Text;
+
+        public Token(TokenKind kind, string text)
+        {
+            this.Kind = kind;
+            this.Text = text;
+        }
+
+        public string Upper { get { return this.Kind == TokenKind.Word ? this.Text.ToUpperInvariant() : null; } }
+
+        public bool Is(string word) { return this.Kind == TokenKind.Word && string.Equals(this.Text, word, StringComparison.OrdinalIgnoreCase); }
+
+        public bool IsOp(string op) { return this.Kind == TokenKind.Op && this.Text == op; }
+
+        public bool IsName { get { return this.Kind == TokenKind.Word || this.Kind == TokenKind.Quoted; } }
+
+        public override string ToString()
+        {
+            switch (this.Kind)
+            {
+                case TokenKind.Quoted: return "\"" + this.Text.Replace("\"", "\"\"") + "\"";
+                case TokenKind.String: return "'" + this.Text.Replace("'", "''") + "'";
+                case TokenKind.Variable: return this.Text.StartsWith("@@", StringComparison.Ordinal) ? "@__" + this.Text.Substring(2) : this.Text;
+                default: return this.Text;
+            }
+        }
+    }
+
+    internal static class TSql
+    {
+        private static readonly HashSet<string> TableHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "NOLOCK", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "READPAST", "XLOCK", "PAGLOCK", "TABLOCK", "TABLOCKX", "READUNCOMMITTED", "READCOMMITTED", "REPEATABLEREAD", "SERIALIZABLE", "NOWAIT",
+        };
+
+        private static readonly HashSet<string> TextTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "char", "nchar", "varchar", "nvarchar", "text", "ntext", "uniqueidentifier", "sysname", "xml",
+        };
+
+        private static readonly HashSet<string> StringFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "LTRIM", "RTRIM", "UPPER", "LOWER", "REPLACE", "SUBSTRING", "SUBSTR", "NVX_LEFT", "NVX_RIGHT", "LEFT", "RIGHT", "NEWID", "REPLICATE", "SPACE",
+        };
+
+        private static readonly Dictionary<string, string> Renamed = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "ISNULL", "IFNULL" }, { "LEFT", "NVX_LEFT" }, { "RIGHT", "NVX_RIGHT" }, { "SUBSTRING", "SUBSTR" }, { "NEWSEQUENTIALID", "NEWID" },
+            { "SCOPE_IDENTITY", "last_insert_rowid" }, { "CEILING", "NVX_CEILING" }, { "FLOOR", "NVX_FLOOR" }, { "STRING_AGG", "group_concat" },
+        };
+
+        public static List<Token> Tokenize(string sql)
+        {
+            var tokens = new List<Token>();
+            int i = 0, n = sql.Length;
+            while (i < n)
+            {
+                char c = sql[i];
+                if (char.IsWhiteSpace(c)) { i++; continue; }
+                if (c == '-' && i + 1 < n && sql[i + 1] == '-') { while (i < n && sql[i] != '\n') i++; continue; }
+                if (c == '/' && i + 1 < n && sql[i + 1] == '*')
+                {
+                    int depth = 0;
+                    do
+                    {
+                        if (sql[i] == '/' && i + 1 < n && sql[i + 1] == '*') { depth++; i += 2; }
+                        else if (sql[i] == '*' && i + 1 < n && sql[i + 1] == '/') { depth--; i += 2; }
+                        else i++;
+                    }
+                    while (i < n && depth > 0);
+                    continue;
+                }
+
+                if ((c == 'N' || c == 'n') && i + 1 < n && sql[i + 1] == '\'') { i++; c = '\''; }
+                if (c == '\'' || c == '[' || c == '"')
+                {
+                    char close = c == '[' ? ']' : c;
+                    var text = new StringBuilder();
+                    i++;
+                    while (i < n)
+                    {
+                        if (sql[i] == close)
+                        {
+                            if (i + 1 < n && sql[i + 1] == close) { text.Append(close); i += 2; continue; }
+                            break;
+                        }
+
+                        text.Append(sql[i++]);
+                    }
+
+                    i++;
+                    tokens.Add(new Token(c == '\'' ? TokenKind.String : TokenKind.Quoted, text.ToString()));
+                    continue;
+                }
+
+                int start = i;
+                if (c == '0' && i + 1 < n && (sql[i + 1] == 'x' || sql[i + 1] == 'X'))
+                {
+                    i += 2;
+                    while (i < n && Uri.IsHexDigit(sql[i])) i++;
+                    string hex = sql.Substring(start + 2, i - start - 2);
+                    tokens.Add(new Token(TokenKind.Number, "X'" + (hex.Length % 2 == 1 ? "0" : string.Empty) + hex + "'"));
+                    continue;
+                }
+
+                if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(sql[i + 1])))
+                {
+                    while (i < n && (char.IsDigit(sql[i]) || sql[i] == '.')) i++;
+                    if (i < n && (sql[i] == 'e' || sql[i] == 'E') && i + 1 < n && (char.IsDigit(sql[i + 1]) || ((sql[i + 1] == '-' || sql[i + 1] == '+') && i + 2 < n && char.IsDigit(sql[i + 2]))))
+                    {
+                        i += 2;
+                        while (i < n && char.IsDigit(sql[i])) i++;
+                    }
+
+                    tokens.Add(new Token(TokenKind.Number, sql.Substring(start, i - start)));
+                    continue;
+                }
+
+                if (c == '@' || c == '#' || c == '_' || char.IsLetter(c))
+                {
+                    i++;
+                    while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_' || sql[i] == '@' || sql[i] == '#' || sql[i] == '$')) i++;
+                    string word = sql.Substring(start, i - start);
+                    tokens.Add(c == '@' ? new Token(TokenKind.Variable, word.ToLowerInvariant()) : new Token(TokenKind.Word, word));
+                    continue;
+                }
+
+                string two = i + 1 < n ? sql.Substring(i, 2) : null;
+                if (two == "<=" || two == ">=" || two == "<>" || two == "!=" || two == "!<" || two == "!>" || two == "||" || two == "+=" || two == "-=" || two == "*=" || two == "/=")
+                {
+                    tokens.Add(new Token(TokenKind.Op, two));
+                    i += 2;
+                    continue;
+                }
+
+                tokens.Add(new Token(TokenKind.Op, c.ToString()));
+                i++;
+            }
+
+            return tokens;
+        }
+
+        public static string Join(IEnumerable<Token> tokens)
+        {
+            return string.Join(" ", tokens.Select(t => t.ToString()));
+        }
+
+        /// <summary>Index of the parenthesis closing the one at <paramref name="open"/>.</summary>
+        public static int Close(List<Token> t, int open)
+        {
+            int depth = 0;
+            for (int i = open; i < t.Count; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                else if (t[i].IsOp(")") && --depth == 0) return i;
+            }
+
+            return t.Count - 1;
+        }
+
+        /// <summary>Splits t[from..to) at the commas of depth 0.</summary>
+        public static List<List<Token>> SplitCommas(List<Token> t, int from, int to)
+        {
+            var parts = new List<List<Token>> { new List<Token>() };
+            int depth = 0;
+            for (int i = from; i < to; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                if (t[i].IsOp(")")) depth--;
+                if (depth == 0 && t[i].IsOp(",")) { parts.Add(new List<Token>()); continue; }
+                parts[parts.Count - 1].Add(t[i]);
+            }
+
+            return parts;
+        }
+
+        /// <summary>Rewrites one T-SQL statement into SQLite's dialect.</summary>
+        public static List<Token> Rewrite(List<Token> input, Func<string, object> variable)
+        {
+            var t = new List<Token>(input);
+            RemoveSchemaPrefixes(t);
+            RemoveTableHints(t);
+            string first = t.Count > 0 ? t[0].Upper : null;
+            if (first == "CREATE") RewriteCreate(t);
+            if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
+            if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
+            MoveOutputClause(t);
+            RewriteFunctions(t);
+            RewriteLimits(t);
+            RewriteConcatenation(t, variable);
+            return t;
+        }
+
+        private static void RemoveSchemaPrefixes(List<Token> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if (t[i].IsName && t[i].Text.Equals("dbo", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && (i == 0 || !t[i - 1].IsOp(".")))
+                {
+                    t.RemoveRange(i, 2);
+                    if (i >= 2 && t[i - 1].IsOp(".") && t[i - 2].IsName) { t.RemoveRange(i - 2, 2); i -= 2; }
+                }
+                else if (t[i].IsName && t[i + 1].IsOp(".") && i + 2 < t.Count && t[i + 2].IsOp("."))
+                {
+                    t.RemoveRange(i, 3);
+                }
+            }
+        }
+
+        private static void RemoveTableHints(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                int open = t[i].Is("WITH") && i + 1 < t.Count && t[i + 1].IsOp("(") ? i + 1 : t[i].IsOp("(") && i > 0 && t[i - 1].IsName ? i : -1;
+                if (open < 0) continue;
+                int close = Close(t, open);
+                var inner = t.Skip(open + 1).Take(close - open - 1).ToList();
+                if (inner.Count > 0 && inner.All(x => x.IsOp(",") || (x.Kind == TokenKind.Word && TableHints.Contains(x.Text))))
+                {
+                    t.RemoveRange(i, close - i + 1);
+                    i--;
+                }
+            }
+        }
+
+        private static void RewriteCreate(List<Token> t)
+        {
+            t.RemoveAll(x => x.Is("CLUSTERED") || x.Is("NONCLUSTERED"));
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Is("IDENTITY") && i + 1 < t.Count && t[i + 1].IsOp("("))
+                {
+                    // "Id INT IDENTITY(1,1) NOT NULL PRIMARY KEY" becomes SQLite's row id column.
+                    int close = Close(t, i + 1);
+                    t.RemoveRange(i, close - i + 1);
+                    t[i - 1] = new Token(TokenKind.Word, "INTEGER PRIMARY KEY AUTOINCREMENT");
+                    for (int j = i; j + 1 < t.Count && !t[j].IsOp(",") && !t[j].IsOp(")"); j++)
+                    {
+                        if (t[j].Is("PRIMARY") && t[j + 1].Is("KEY")) { t.RemoveRange(j, 2); break; }
+                    }
+                }
+                else if (t[i].Kind == TokenKind.Word && TextTypes.Contains(t[i].Text) && i > 0 && t[i - 1].IsName)
+                {
+                    int end = i;
+                    if (i + 1 < t.Count && t[i + 1].IsOp("("))
+                    {
+                        end = Close(t, i + 1);
+                        if (t[i + 2].Is("MAX")) { t.RemoveRange(i + 1, end - i); end = i; }
+                    }
+
+                    if (end + 1 >= t.Count || !t[end + 1].Is("COLLATE")) t.Insert(end + 1, new Token(TokenKind.Word, "COLLATE NOCASE"));
+                }
+                else if (t[i].Is("COLLATE") && i + 1 < t.Count && !t[i + 1].Is("NOCASE"))
+                {
+                    t[i + 1] = new Token(TokenKind.Word, "NOCASE");
+                }
+                else if (t[i].Is("INCLUDE") && i + 1 < t.Count && t[i + 1].IsOp("("))
+                {
+                    t.RemoveRange(i, Close(t, i + 1) - i + 1);
+                }
+            }
+        }
+
+        private static void MoveOutputClause(List<Token> t)
+        {
+            int depth = 0;
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                if (t[i].IsOp(")")) depth--;
+                if (depth != 0 || !t[i].Is("OUTPUT")) continue;
+                int end = i + 1;
+                for (int d = 0; end < t.Count; end++)
+                {
+                    if (t[end].IsOp("(")) d++;
+                    if (t[end].IsOp(")")) d--;
+                    if (d == 0 && (t[end].Is("VALUES") || t[end].Is("SELECT") || t[end].Is("FROM") || t[end].Is("WHERE") || t[end].Is("DEFAULT") || t[end].IsOp(";"))) break;
+                }
+
+                var items = t.Skip(i + 1).Take(end - i - 1).ToList();
+                t.RemoveRange(i, end - i);
+                for (int k = 0; k + 1 < items.Count; k++)
+                {
+                    if ((items[k].Is("INSERTED") || items[k].Is("DELETED")) && items[k + 1].IsOp(".")) items.RemoveRange(k, 2);
+                }
+
+                int at = t.Count > 0 && t[t.Count - 1].IsOp(";") ? t.Count - 1 : t.Count;
+                t.Insert(at, new Token(TokenKind.Word, "RETURNING"));
+                t.InsertRange(at + 1, items);
+                return;
+            }
+        }
+
+        private static void RewriteFunctions(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != TokenKind.Word || i + 1 >= t.Count || !t[i + 1].IsOp("(")) continue;
+                string name = t[i].Upper;
+                string renamed;
+                if (Renamed.TryGetValue(name, out renamed))
+                {
+                    t[i] = new Token(TokenKind.Word, renamed);
+                }
+
+                if ((name == "DATEADD" || name == "DATEDIFF" || name == "DATEPART" || name == "DATENAME") && t[i + 2].Kind == TokenKind.Word)
+                {
+                    t[i + 2] = new Token(TokenKind.String, t[i + 2].Text.ToLowerInvariant());
+                }
+                else if (name == "CONVERT" || name == "TRY_CONVERT" || name == "CAST" || name == "TRY_CAST")
+                {
+                    int close = Close(t, i + 1);
+                    List<Token> type, expr;
+                    if (name.EndsWith("CAST", StringComparison.Ordinal))
+                    {
+                        int depth = 0, at = -1;
+                        for (int k = i + 2; k < close; k++)
+                        {
+                            if (t[k].IsOp("(")) depth++;
+                            if (t[k].IsOp(")")) depth--;
+                            if (depth == 0 && t[k].Is("AS")) at = k;
+                        }
+
+                        if (at < 0) continue;
+                        expr = t.Skip(i + 2).Take(at - i - 2).ToList();
+                        type = t.Skip(at + 1).Take(close - at - 1).ToList();
+                    }
+                    else
+                    {
+                        var args = SplitCommas(t, i + 2, close);
+                        type = args[0];
+                        expr = args.Count > 1 ? args[1] : new List<Token>();
+                    }
+
+                    var replacement = CastTo(type.Count > 0 ? type[0].Text : "nvarchar", expr);
+                    t.RemoveRange(i, close - i + 1);
+                    t.InsertRange(i, replacement);
+                    i--;
+                }
+            }
+        }
+
+        private static List<Token> CastTo(string type, List<Token> expr)
+        {
+            string target;
+            switch (type.ToLowerInvariant())
+            {
+                case "int": case "bigint": case "smallint": case "tinyint": case "bit": target = "INTEGER"; break;
+                case "decimal": case "numeric": case "money": case "smallmoney": case "float": case "real": target = "REAL"; break;
+                case "date": target = "date"; break;
+                case "datetime": case "datetime2": case "smalldatetime": case "uniqueidentifier": target = null; break;
+                case "varbinary": case "binary": target = "BLOB"; break;
+                default: target = "TEXT"; break;
+            }
+
+            var result = new List<Token>();
+            if (target == "date")
+            {
+                result.Add(new Token(TokenKind.Word, "date"));
+                result.Add(new Token(TokenKind.Op, "("));
+                result.AddRange(expr);
+                result.Add(new Token(TokenKind.Op, ")"));
+                return result;
+            }
+
+            result.Add(new Token(TokenKind.Word, target == null ? string.Empty : "CAST"));
+            result.Add(new Token(TokenKind.Op, "("));
+            result.AddRange(expr);
+            if (target != null)
+            {
+                result.Add(new Token(TokenKind.Word, "AS " + target));
+            }
+
+            result.Add(new Token(TokenKind.Op, ")"));
+            return result;
+        }
+
+        private static void RewriteLimits(List<Token> t)
+        {
+            // TOP n moves to a LIMIT at the end of its query (the enclosing parenthesis or the statement).
+            var limits = new Dictionary<int, List<Token>>();
+            int depth = 0;
+            for (int i = 0; i <= t.Count; i++)
+            {
+                if (i == t.Count || t[i].IsOp(")") || t[i].IsOp(";"))
+                {
+                    List<Token> limit;
+                    if (limits.TryGetValue(depth, out limit))
+                    {
+                        limits.Remove(depth);
+                        t.Insert(i, new Token(TokenKind.Word, "LIMIT"));
+                        t.InsertRange(i + 1, limit);
+                        i += limit.Count + 1;
+                    }
+
+                    if (i < t.Count && t[i].IsOp(")")) depth--;
+                    continue;
+                }
+
+                if (t[i].IsOp("(")) { depth++; continue; }
+                if (t[i].Is("TOP") && i > 0 && (t[i - 1].Is("SELECT") || t[i - 1].Is("DISTINCT") || t[i - 1].Is("UPDATE") || t[i - 1].Is("DELETE") || t[i - 1].Is("ALL")))
+                {
+                    int end = t[i + 1].IsOp("(") ? Close(t, i + 1) : i + 1;
+                    var limit = t.Skip(i + 1).Take(end - i).ToList();
+                    t.RemoveRange(i, end - i + 1);
+                    bool percent = i < t.Count && t[i].Is("PERCENT");
+                    if (percent) t.RemoveAt(i);
+                    if (i + 1 < t.Count && t[i].Is("WITH") && t[i + 1].Is("TIES")) t.RemoveRange(i, 2);
+                    if (!percent && t[i - 1].Is("SELECT") | t[i - 1].Is("DISTINCT") | t[i - 1].Is("ALL")) limits[depth] = limit;
+                    i--;
+                    continue;
+                }
+
+                if (t[i].Is("OFFSET") && depth >= 0)
+                {
+                    int rows = t.FindIndex(i, x => x.Is("ROWS") || x.Is("ROW"));
+                    if (rows < 0) continue;
+                    var offset = t.Skip(i + 1).Take(rows - i - 1).ToList();
+                    var limit = new List<Token> { new Token(TokenKind.Number, "-1") };
+                    int end = rows;
+                    if (rows + 1 < t.Count && t[rows + 1].Is("FETCH"))
+                    {
+                        int only = t.FindIndex(rows, x => x.Is("ONLY"));
+                        limit = t.Skip(rows + 3).Take(only - rows - 4).ToList();
+                        end = only;
+                    }
+
+                    t.RemoveRange(i, end - i + 1);
+                    var replacement = new List<Token> { new Token(TokenKind.Word, "LIMIT") };
+                    replacement.AddRange(limit);
+                    replacement.Add(new Token(TokenKind.Word, "OFFSET"));
+                    replacement.AddRange(offset);
+                    t.InsertRange(i, replacement);
+                    i += replacement.Count - 1;
+                }
+            }
+        }
+
+        private static void RewriteConcatenation(List<Token> t, Func<string, object> variable)
+        {
+            for (int i = 1; i + 1 < t.Count; i++)
+            {
+                if (!t[i].IsOp("+")) continue;
+                if (IsText(t, i - 1, -1, variable) || IsText(t, i + 1, 1, variable)) t[i] = new Token(TokenKind.Op, "||");
+            }
+        }
+
+        private static bool IsText(List<Token> t, int i, int direction, Func<string, object> variable)
+        {
+            var x = t[i];
+            if (x.Kind == TokenKind.String) return true;
+            if (x.Kind == TokenKind.Variable) return variable(x.Text) is string;
+            if (x.IsOp("||")) return true;
+            if (direction < 0 && x.IsOp(")"))
+            {
+                int depth = 0;
+                for (int k = i; k >= 0; k--)
+                {
+                    if (t[k].IsOp(")")) depth++;
+                    if (t[k].IsOp("(") && --depth == 0)
+                    {
+                        if (k > 0 && t[k - 1].Kind == TokenKind.Word && StringFunctions.Contains(t[k - 1].Text)) return true;
+                        return t.Skip(k).Take(i - k).Any(y => y.Text == "AS TEXT") && t[k - 1].Is("CAST");
+                    }
+                }
+            }
+
+            if (direction > 0 && x.Kind == TokenKind.Word && i + 1 < t.Count && t[i + 1].IsOp("("))
+            {
+                if (StringFunctions.Contains(x.Text)) return true;
+                if (x.Is("CAST")) { int close = Close(t, i + 1); return t[close - 1].Text == "AS TEXT"; }
+            }
+
+            return false;
+        }
+    }
+}
