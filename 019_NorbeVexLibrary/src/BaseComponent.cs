@@ -3,21 +3,11 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.Configuration;
-using NorbeVex.Library.DataSetConverter;
 using System.ServiceModel;
 using System.Diagnostics;
-using NorbeVex.Caching;
 using System.Transactions;
-using NorbeVex.Serialization.Xml;
-using NorbeVex.Library.Serialization;
-using NorbeVex.Linq.Dynamic;
-using NorbeVex.Core;
 using NorbeVex.EL.Common;
-using NorbeVex.ServiceContracts.ConfigurationManagement;
-using NorbeVex.Library.CelloMarkUp;
 using NorbeVex.Library.Exceptions;
-using NorbeVex.Caching.Service;
-using NorbeVex.Serialization;
 using Microsoft.Practices.Unity;
 
 namespace NorbeVex.Library

@@ -11,7 +11,7 @@ namespace NorbeVex.Library
     /// </summary>
     public static class ExceptionService
     {
-        static ICelloExceptionService _exceptionService;
+        static Exceptions.ICelloExceptionService _exceptionService;
 
         /// <summary>
         /// The service is resolved once, in the type initializer. If resolution throws, the type
@@ -20,7 +20,7 @@ namespace NorbeVex.Library
         /// </summary>
         static ExceptionService()
         {
-            _exceptionService = ServiceLocator.Resolve<ICelloExceptionService>();
+            _exceptionService = ServiceLocator.Resolve<Exceptions.ICelloExceptionService>();
         }
 
         public static Func<Exception, string> ExceptionFormatter

@@ -11,7 +11,7 @@ namespace NorbeVex.Library
     /// </summary>
     public static class LogService
     {
-        static readonly ICelloLogService _logService;
+        static readonly Logging.ICelloLogService _logService;
 
         public static bool LogTenantContext
         {
@@ -25,7 +25,7 @@ namespace NorbeVex.Library
         /// </summary>
         static LogService()
         {
-            _logService = ServiceLocator.Resolve<ICelloLogService>();
+            _logService = ServiceLocator.Resolve<Logging.ICelloLogService>();
         }
 
         /// <summary>

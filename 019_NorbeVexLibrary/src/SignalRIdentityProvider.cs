@@ -266,6 +266,15 @@ namespace NorbeVex.Library
             }
         }
 
+        /// <summary>
+        /// The SignalR principal carries no tenant code: reads give an empty string and writes are
+        /// discarded.
+        /// </summary>
+        public string TenantCodeString
+        {
+            get { return string.Empty; }
+            set { }
+        }
     }
 
 

@@ -27,6 +27,29 @@ namespace NorbeVex.Library
         {
         }
 
+        /// <summary>
+        /// Application and request context values are not kept in this provider either.
+        /// </summary>
+        public object GetAppContextValue(string key)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetAppContextValue(string key, object value)
+        {
+            throw new NotSupportedException();
+        }
+
+        public object GetRequestContextValue(string key)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void SetRequestConetxtValue(string key, object value)
+        {
+            throw new NotSupportedException();
+        }
+
         #endregion
 
         #region ICelloContextProvider Members

@@ -131,7 +131,7 @@ namespace NorbeVex.Library.Containers
         /// <param name="interfaceType"></param>
         /// <param name="implementation"></param>
         public void RegisterType<TFrom, TTo>(TFrom interfaceType, TTo implementation)
-            where TTo : TFrom
+            where TTo : Type, TFrom
             where TFrom : Type
         {
             string containerName = string.Empty;

@@ -29,6 +29,12 @@ namespace NorbeVex.Library.Exceptions
 
         #region Public
 
+        public Action<Exception> PreHandleException { get; set; }
+
+        public Action<Exception> PostHandleException { get; set; }
+
+        public Func<Exception, string> ExceptionFormatter { get; set; }
+
         /// <summary>
         /// Handles the exception, using the default policy
         /// </summary>

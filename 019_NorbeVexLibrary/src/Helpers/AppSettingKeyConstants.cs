@@ -108,7 +108,7 @@ namespace NorbeVex.Library.Helpers
 
         public const string EnableEntityCURDBusinessRule = "EnableEntityCURDBusinessRule";
 
-        public const string OnlineUserActiveMinutes = " OnlineUserActiveMinutes";
+        public const string OnlineUserActiveMinutes = "OnlineUserActiveMinutes";
 
         public const string DefaultCulture = "DefaultCulture";
 

@@ -41,7 +41,7 @@ namespace NorbeVex.Library.Tracking
             }
 
             // Only the provider named DefaultProvider is used.
-            Provider provider = providerConfiguration.Provider.Get("DefaultProvider");
+            Configuration.Provider provider = providerConfiguration.Provider.Get("DefaultProvider");
             if (provider == null)
             {
                 return null;

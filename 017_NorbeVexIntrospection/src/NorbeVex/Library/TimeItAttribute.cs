@@ -1,4 +1,3 @@
-using NorbeVex.Introspection.Dispatchers;
 
 using System;
 using System.Web.Mvc;
@@ -15,7 +14,7 @@ namespace NorbeVex.Library
         /// <summary>
         /// One dispatcher instance is shared by every use of this attribute.
         /// </summary>
-        private static PerformanceDispatcher _dispatcher = PerformanceDispatcher.Instance;
+        private static PerformanceDispatcher _dispatcher = Introspection.Dispatchers.PerformanceDispatcher;
         /// <summary>
         /// Holds the context between executing and executed; MVC may reuse one filter instance
         /// across requests, so this field is not per request.

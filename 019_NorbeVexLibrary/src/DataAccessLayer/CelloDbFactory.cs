@@ -1,0 +1,44 @@
+using System.Configuration;
+using System.Data.Common;
+
+namespace NorbeVex.Library.DataAccessLayer
+{
+    /// <summary>
+    /// Creates the <see cref="Database"/> of a named connection string, through the provider
+    /// factory its providerName names (SQL Server when it names none).
+    /// </summary>
+    public static class CelloDbFactory
+    {
+        /// <summary>
+        /// Creates the database of the named connection string.
+        /// </summary>
+        public static Database CreateDataBase(string connectionStringName)
+        {
+            return CreateDataBase(DbMetaData.GetConnectionString(connectionStringName));
+        }
+
+        /// <summary>
+        /// Creates the database of the named connection string for a tenant.
+        /// </summary>
+        public static Database CreateDataBase(string connectionStringName, string tenantId)
+        {
+            return CreateDataBase(DbMetaData.GetConnectionString(connectionStringName, tenantId));
+        }
+
+        /// <summary>
+        /// Creates the database of the given connection string settings.
+        /// </summary>
+        public static Database CreateDataBase(ConnectionStringSettings connectionStringSettings)
+        {
+            if (connectionStringSettings == null || string.IsNullOrEmpty(connectionStringSettings.ConnectionString))
+            {
+                throw new ConfigurationErrorsException("The connection string is not configured.");
+            }
+
+            string providerName = string.IsNullOrEmpty(connectionStringSettings.ProviderName)
+                ? DAL.Constants.SqlProvider
+                : connectionStringSettings.ProviderName;
+            return new Database(connectionStringSettings.ConnectionString, DbProviderFactories.GetFactory(providerName));
+        }
+    }
+}
