@@ -11,7 +11,7 @@ namespace NorbeVex.Diagnostics.ExceptionHandling.Services
     /// Routes every handled exception to the error log; pre and post hooks and the formatter are
     /// shared by all overloads.
     /// </summary>
-    public class CelloExceptionHandlingService : ICelloExceptionService
+    public class CelloExceptionHandlingService : NorbeVex.Library.Exceptions.ICelloExceptionService
     {
         private readonly string DefaultPolicy = "General";
 
@@ -93,6 +93,14 @@ namespace NorbeVex.Diagnostics.ExceptionHandling.Services
             if (PostHandleException != null) { PostHandleException(exception); }
 
             return true;
+        }
+
+        /// <summary>
+        /// No exception catalogue is kept; as the other services, this returns null.
+        /// </summary>
+        public Dictionary<Type, ExceptionDetails[]> GetExceptions(string policyName)
+        {
+            return null;
         }
 
         /// <summary>
