@@ -1,5 +1,6 @@
 using NorbeVex.Library;
 using log4net;
+using GlobalContext = log4net.GlobalContext;
 using log4net.Util;
 using Newtonsoft.Json;
 using System;
