@@ -1,0 +1,77 @@
+#region Namespace
+
+using System;
+using System.Runtime.Serialization;
+
+#endregion Namespace
+
+namespace NorbeVex.Model.AccessControlManagement
+{
+    /// <summary>
+    /// A privilege that roles are granted
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    public class Privilege
+    {
+        /// <summary>
+        /// Gets or sets the id.
+        /// </summary>
+        [DataMember]
+        public string Id { get; set; }
+
+        /// <summary>
+        /// Gets or sets the name.
+        /// </summary>
+        [DataMember]
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Gets or sets the description.
+        /// </summary>
+        [DataMember]
+        public string Description { get; set; }
+
+        /// <summary>
+        /// Gets or sets the base privilege.
+        /// </summary>
+        [DataMember]
+        public string BasePrivilege { get; set; }
+
+        /// <summary>
+        /// Gets or sets the tenant id.
+        /// </summary>
+        [DataMember]
+        public string TenantId { get; set; }
+
+        /// <summary>
+        /// Gets or sets the created by.
+        /// </summary>
+        [DataMember]
+        public string CreatedBy { get; set; }
+
+        /// <summary>
+        /// Gets or sets the created on.
+        /// </summary>
+        [DataMember]
+        public DateTime CreatedOn { get; set; }
+
+        /// <summary>
+        /// Gets or sets the updated by.
+        /// </summary>
+        [DataMember]
+        public string UpdatedBy { get; set; }
+
+        /// <summary>
+        /// Gets or sets the updated on.
+        /// </summary>
+        [DataMember]
+        public DateTime? UpdatedOn { get; set; }
+
+        /// <summary>
+        /// Gets or sets the status.
+        /// </summary>
+        [DataMember]
+        public bool Status { get; set; }
+    }
+}
