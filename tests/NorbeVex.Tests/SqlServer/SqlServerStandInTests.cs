@@ -1,0 +1,132 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Xunit;
+
+namespace NorbeVex.Tests.SqlServer
+{
+    public class SqlServerStandInTests
+    {
+        private static SqlConnection Open()
+        {
+            var connection = new SqlConnection(SqlServerStandIn.ConnectionString);
+            connection.Open();
+            return connection;
+        }
+
+        private static SqlCommand Command(SqlConnection connection, string text, params object[] nameValues)
+        {
+            var command = new SqlCommand(text, connection);
+            for (int i = 0; i < nameValues.Length; i += 2)
+            {
+                command.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1] ?? DBNull.Value);
+            }
+
+            return command;
+        }
+
+        [Fact]
+        public void ParameterizedInsertReturnsTheGeneratedKeyAndSelectReadsTheTypedValuesBack()
+        {
+            var created = new DateTime(2026, 3, 4, 5, 6, 7);
+            using (var connection = Open())
+            {
+                var insert = Command(connection, "INSERT INTO [dbo].[TenantDetails] WITH (ROWLOCK) (Tenant_CodeString, Tenant_Name, Tenant_IsProductAdmin, Tenant_ParentTenantId, Tenant_CreatedOn, Tenant_Status) OUTPUT Inserted.Tenant_Code VALUES (@code, @name, @admin, @parent, @created, @status)",
+                    "@code", "roundtrip", "@name", "Round Trip Ltd", "@admin", false, "@parent", new Guid("b590cd25-3093-df11-8deb-001ec9dab123"), "@created", created, "@status", true);
+                var tenantCode = (Guid)insert.ExecuteScalar();
+
+                var select = Command(connection, "SELECT TOP (1) Tenant_Name, Tenant_IsProductAdmin, Tenant_ParentTenantId, Tenant_CreatedOn, ISNULL(Tenant_Description, 'none') AS Description FROM TenantDetails WHERE Tenant_Code = @tenantCode AND Tenant_CodeString = @code",
+                    "@tenantCode", tenantCode, "@code", "ROUNDTRIP");
+                using (var reader = select.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("Round Trip Ltd", reader.GetString(0));
+                    Assert.False(reader.GetBoolean(1));
+                    Assert.Equal(new Guid("b590cd25-3093-df11-8deb-001ec9dab123"), reader.GetGuid(2));
+                    Assert.Equal(created, reader.GetDateTime(3));
+                    Assert.Equal("none", reader.GetString(4));
+                    Assert.False(reader.Read());
+                }
+            }
+        }
+
+        [Fact]
+        public void RolledBackTransactionLeavesNoRowAndCommittedOneStays()
+        {
+            using (var connection = Open())
+            {
+                using (var transaction = connection.BeginTransaction())
+                {
+                    var insert = Command(connection, "INSERT INTO Roles (Role_ID, Role_Name, Role_Status) VALUES (@id, @name, 1)", "@id", "TR$RolledBack", "@name", "Rolled back");
+                    insert.Transaction = transaction;
+                    Assert.Equal(1, insert.ExecuteNonQuery());
+                    transaction.Rollback();
+                }
+
+                using (var transaction = connection.BeginTransaction())
+                {
+                    var insert = Command(connection, "INSERT INTO Roles (Role_ID, Role_Name, Role_Status) VALUES (@id, @name, 1)", "@id", "TR$Committed", "@name", "Committed");
+                    insert.Transaction = transaction;
+                    insert.ExecuteNonQuery();
+                    transaction.Commit();
+                }
+
+                using (var other = Open())
+                {
+                    Assert.Equal(0, Convert.ToInt32(Command(other, "SELECT COUNT(*) FROM Roles WHERE Role_ID = @id", "@id", "TR$RolledBack").ExecuteScalar()));
+                    Assert.Equal(1, Convert.ToInt32(Command(other, "SELECT COUNT(*) FROM Roles WHERE Role_ID = @id", "@id", "TR$Committed").ExecuteScalar()));
+                }
+            }
+        }
+
+        [Fact]
+        public void ConstraintViolationsReachTheClientAsSqlExceptionsWithTheirNumbers()
+        {
+            using (var connection = Open())
+            {
+                var duplicate = Assert.Throws<SqlException>(() => Command(connection, "INSERT INTO Roles (Role_ID, Role_Name) VALUES (@id, @name)", "@id", "GR$Tenant_Admin", "@name", "Again").ExecuteNonQuery());
+                Assert.Equal(2627, duplicate.Number);
+
+                var missing = Assert.Throws<SqlException>(() => Command(connection, "INSERT INTO Roles (Role_ID) VALUES (@id)", "@id", "TR$NoName").ExecuteNonQuery());
+                Assert.Equal(515, missing.Number);
+
+                var unknown = Assert.Throws<SqlException>(() => Command(connection, "SELECT * FROM NoSuchTable").ExecuteScalar());
+                Assert.Equal(208, unknown.Number);
+
+                // The connection stays usable after the errors.
+                Assert.Equal(1, Convert.ToInt32(Command(connection, "SELECT 1").ExecuteScalar()));
+            }
+        }
+
+        [Fact]
+        public void TSqlBatchFormsTheDalsSendRunWithVariablesBranchesAndOutputParameters()
+        {
+            using (var connection = Open())
+            {
+                var batch = Command(connection, @"DECLARE @count INT
+                    SELECT @count = COUNT(Role_ID) FROM [dbo].[Roles] WITH (NOLOCK) WHERE Role_TenantCode IS NULL
+                    IF EXISTS (SELECT 1 FROM Roles WHERE Role_ID = @role)
+                    BEGIN
+                        SET @found = 'yes:' + @role
+                    END
+                    ELSE
+                        SET @found = 'no'
+                    SELECT TOP 2 Role_ID, DATEDIFF(day, Role_CreatedOn, DATEADD(day, 3, GETDATE())) AS Days, @count AS Total FROM Roles WHERE Role_TenantCode IS NULL ORDER BY Role_ID",
+                    "@role", "GR$Product_Admin");
+                var found = batch.Parameters.Add("@found", SqlDbType.NVarChar, 100);
+                found.Direction = ParameterDirection.Output;
+                using (var reader = batch.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("GR$Product_Admin", reader.GetString(0));
+                    Assert.Equal(3, reader.GetInt32(1));
+                    Assert.True(reader.GetInt32(2) >= 3);
+                    Assert.True(reader.Read());
+                    Assert.False(reader.Read());
+                }
+
+                Assert.Equal("yes:GR$Product_Admin", found.Value);
+            }
+        }
+    }
+}
