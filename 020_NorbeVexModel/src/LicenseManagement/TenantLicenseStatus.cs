@@ -15,6 +15,14 @@ namespace NorbeVex.Model.LicenseManagement
         [EnumMember]
         Deactivated,
         [EnumMember]
-        Trial
+        Trial,
+        [EnumMember]
+        Expired,
+        [EnumMember]
+        TrialExpire,
+        [EnumMember]
+        Valid,
+        [EnumMember]
+        Invalid
     }
 }

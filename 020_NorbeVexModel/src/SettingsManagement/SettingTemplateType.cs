@@ -19,6 +19,30 @@ namespace NorbeVex.Model.SettingsManagement
         /// Customized
         /// </summary>
         [EnumMember]
-        Customized
+        Customized,
+
+        /// <summary>
+        /// Global settings
+        /// </summary>
+        [EnumMember]
+        GlobalSettings,
+
+        /// <summary>
+        /// Site settings
+        /// </summary>
+        [EnumMember]
+        Site,
+
+        /// <summary>
+        /// System settings
+        /// </summary>
+        [EnumMember]
+        System,
+
+        /// <summary>
+        /// Table settings
+        /// </summary>
+        [EnumMember]
+        TableSettings
     }
 }

@@ -17,6 +17,18 @@ namespace NorbeVex.Model.UserManagement
         [EnumMember]
         Approved,
         [EnumMember]
-        Rejected
+        Rejected,
+        [EnumMember]
+        Requested,
+        [EnumMember]
+        Accepted,
+        [EnumMember]
+        Denied,
+        [EnumMember]
+        Cancelled,
+        [EnumMember]
+        UnLinked,
+        [EnumMember]
+        All
     }
 }
