@@ -115,6 +115,11 @@ namespace Microsoft.Owin.Host.SystemWeb
             {
                 headers[key] = request.Headers.GetValues(key);
             }
+            if (request.Url != null)
+            {
+                // Mono's FastCGI server drops the port from Host; the request URL keeps it
+                headers["Host"] = new[] { request.Url.Authority };
+            }
             return headers;
         }
 
