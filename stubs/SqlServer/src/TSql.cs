@@ -36,6 +36,7 @@ namespace SqlServer
             switch (this.Kind)
             {
                 case TokenKind.Quoted: return "\"" + this.Text.Replace("\"", "\"\"") + "\"";
+                case TokenKind.Word: return this.Text.StartsWith("#", StringComparison.Ordinal) ? "\"" + this.Text + "\"" : this.Text;
                 case TokenKind.String: return "'" + this.Text.Replace("'", "''") + "'";
                 case TokenKind.Variable: return this.Text.StartsWith("@@", StringComparison.Ordinal) ? "@__" + this.Text.Substring(2) : this.Text;
                 default: return this.Text;
@@ -199,6 +200,8 @@ namespace SqlServer
             RemoveTableHints(t);
             string first = t.Count > 0 ? t[0].Upper : null;
             if (first == "CREATE") RewriteCreate(t);
+            if (first == "CREATE" && t.Count > 2 && t[1].Is("TABLE") && t[2].Text.StartsWith("#", StringComparison.Ordinal)) t[1] = new Token(TokenKind.Word, "TEMP TABLE");
+            if (first == "UPDATE") RewriteUpdateFrom(t);
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
             if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
             MoveOutputClause(t);
@@ -276,6 +279,63 @@ namespace SqlServer
                     t.RemoveRange(i, Close(t, i + 1) - i + 1);
                 }
             }
+        }
+
+        /// <summary>
+        /// UPDATE a SET ... FROM T [AS] a [INNER JOIN X ON c] ... WHERE w: SQLite names the target table
+        /// after UPDATE and keeps it out of FROM, so it becomes UPDATE T AS a SET ... [FROM X] WHERE c AND w.
+        /// </summary>
+        private static void RewriteUpdateFrom(List<Token> t)
+        {
+            int from = -1, where = t.Count;
+            for (int i = 1, depth = 0; i < t.Count; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                if (t[i].IsOp(")")) depth--;
+                if (depth == 0 && t[i].Is("FROM") && from < 0) from = i;
+                if (depth == 0 && t[i].Is("WHERE") && from >= 0) { where = i; break; }
+            }
+
+            if (from < 0 || from + 1 >= t.Count) return;
+            string target = t[1].Text;
+            int next = from + 2;
+            string alias = null;
+            if (next < where && t[next].Is("AS")) next++;
+            if (next < where && t[next].IsName && !t[next].Is("INNER") && !t[next].Is("JOIN") && !t[next].Is("LEFT")) alias = t[next++].Text;
+            if (!string.Equals(t[from + 1].Text, target, StringComparison.OrdinalIgnoreCase) && !string.Equals(alias, target, StringComparison.OrdinalIgnoreCase)) return;
+            var table = t[from + 1];
+            List<Token> condition = null;
+            var rest = t.GetRange(next, where - next);
+            if (rest.Count > 0)
+            {
+                int on = rest.FindIndex(x => x.Is("ON"));
+                int joinEnd = rest.FindIndex(on + 1, x => x.Is("JOIN") || x.Is("INNER") || x.Is("LEFT"));
+                if (on < 0 || !(rest[0].Is("JOIN") || rest[0].Is("INNER"))) return;
+                if (joinEnd < 0) joinEnd = rest.Count;
+                condition = rest.GetRange(on + 1, joinEnd - on - 1);
+                rest = rest.Take(on).Where(x => !x.Is("INNER") && !x.Is("JOIN")).Concat(rest.Skip(joinEnd)).ToList();
+            }
+
+            var tail = t.Skip(where).ToList();
+            if (condition != null)
+            {
+                var whereTokens = new List<Token> { new Token(TokenKind.Word, "WHERE"), new Token(TokenKind.Op, "(") };
+                whereTokens.AddRange(condition);
+                whereTokens.Add(new Token(TokenKind.Op, ")"));
+                if (tail.Count > 0)
+                {
+                    whereTokens.Add(new Token(TokenKind.Word, "AND ("));
+                    whereTokens.AddRange(tail.Skip(1));
+                    whereTokens.Add(new Token(TokenKind.Op, ")"));
+                }
+                tail = whereTokens;
+            }
+
+            t.RemoveRange(from, t.Count - from);
+            if (rest.Count > 0) { t.Add(new Token(TokenKind.Word, "FROM")); t.AddRange(rest); }
+            t.AddRange(tail);
+            t[1] = table;
+            if (alias != null) t.InsertRange(2, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Quoted, alias) });
         }
 
         private static void MoveOutputClause(List<Token> t)
