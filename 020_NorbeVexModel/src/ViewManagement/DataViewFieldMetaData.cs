@@ -18,7 +18,7 @@ namespace NorbeVex.Model.ViewManagement
     public class DataViewFieldMetaData
     {
         /// <summary>
-        /// Gets or sets the id of the data view that holds the field.
+        /// Gets or sets the id.
         /// </summary>
         [DataMember]
         public int ID { get; set; }
