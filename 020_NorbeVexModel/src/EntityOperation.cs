@@ -31,6 +31,11 @@ namespace NorbeVex.Model
         /// Delete entity
         /// </summary>
         [EnumMember]
-        Delete
+        Delete,
+
+        // Names the permission checks use for Create, Read and Update.
+        Add = Create,
+        View = Read,
+        Edit = Update
     }
 }
