@@ -47,6 +47,9 @@ namespace SqlServer
             "WHILE", "MERGE", "CREATE", "DROP", "ALTER", "TRUNCATE", "RAISERROR", "THROW", "BREAK", "CONTINUE", "USE",
         };
 
+        /// <summary>Set by the environment variable SQLSERVER_TRACE: every batch is written to stderr.</summary>
+        private static readonly bool Trace = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SQLSERVER_TRACE"));
+
         private readonly SqliteConnection connection;
         private readonly int spid;
         private readonly List<string> savepoints = new List<string>();
@@ -57,6 +60,9 @@ namespace SqlServer
         private long rowCount;
         private long transactionId;
         private SqlFault lastError;
+        private bool formatOnly;
+        private string bulkTable;
+        private List<string> bulkColumns;
 
         static SqlEngine()
         {
@@ -109,6 +115,11 @@ namespace SqlServer
         public Dictionary<string, object> Execute(string sql, Dictionary<string, object> parameters, IResultSink resultSink)
         {
             this.sink = resultSink;
+            if (Trace && this.spid > 1)
+            {
+                Console.Error.WriteLine("[" + this.spid + "] " + sql + (parameters.Count > 0 ? " -- " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) : string.Empty));
+            }
+
             this.variables = new Dictionary<string, object>();
             foreach (var p in parameters)
             {
@@ -138,6 +149,25 @@ namespace SqlServer
             }
 
             return this.variables;
+        }
+
+        /// <summary>Inserts the rows of a bulk load into the table and columns of the INSERT BULK before it.</summary>
+        public long BulkInsert(List<object[]> rows)
+        {
+            if (this.bulkTable == null) throw new SqlFault(4804, "A bulk load arrived without an INSERT BULK statement.");
+            var sql = "INSERT INTO \"" + this.bulkTable + "\" (" + string.Join(", ", this.bulkColumns.Select(c => "\"" + c + "\"")) + ") VALUES (" + string.Join(", ", this.bulkColumns.Select((c, i) => "@p" + i)) + ")";
+            this.bulkTable = null;
+            foreach (var row in rows)
+            {
+                using (var command = new SqliteCommand(sql, this.connection))
+                {
+                    for (int i = 0; i < row.Length; i++) command.Parameters.Add(new SqliteParameter("@p" + i, ToSqlite(row[i]) ?? DBNull.Value));
+                    try { command.ExecuteNonQuery(); }
+                    catch (SqliteException ex) { throw Map(ex, sql); }
+                }
+            }
+
+            return rows.Count;
         }
 
         public void BeginTransaction(IResultSink resultSink)
@@ -352,7 +382,8 @@ namespace SqlServer
                 if (cases > 0) continue;
                 if (x.Is("ELSE")) break;
                 var previous = t[i - 1];
-                if (previous.Is("ON") || previous.Is("FOR") || head == "MERGE" || x.Kind != TokenKind.Word) continue;
+                if (head == "MERGE" || x.Kind != TokenKind.Word) continue;
+                if ((previous.Is("ON") || previous.Is("FOR")) && (x.Is("DELETE") || x.Is("UPDATE") || x.Is("INSERT"))) continue;
                 if (x.Is("WITH") && i + 2 < t.Count && t[i + 1].IsName && !t[i + 1].Is("TIES") && (t[i + 2].Is("AS") || t[i + 2].IsOp("("))) break;
                 if (!Starters.Contains(x.Text)) continue;
                 string u = x.Upper;
@@ -457,6 +488,10 @@ namespace SqlServer
                     {
                         this.noCount = t[2].Is("ON");
                     }
+                    else if (t.Count > 2 && t[1].Is("FMTONLY"))
+                    {
+                        this.formatOnly = t[2].Is("ON");
+                    }
 
                     return;
                 case "BEGIN": this.BeginTransaction(this.sink); return;
@@ -472,7 +507,28 @@ namespace SqlServer
                     if (t.Count == 1 && this.lastError != null) throw this.lastError;
                     var parts = TSql.SplitCommas(t, 1, t.Count);
                     throw new SqlFault(Convert.ToInt32(this.Scalar(parts[0]), CultureInfo.InvariantCulture), Convert.ToString(this.Scalar(parts[1]), CultureInfo.InvariantCulture));
+                case "INSERT":
+                    if (t.Count > 2 && t[1].Is("BULK"))
+                    {
+                        // SqlBulkCopy: INSERT BULK [dbo].[T] ([col] type, ...) WITH (...); the rows follow as a bulk load.
+                        int open = t.FindIndex(x => x.IsOp("("));
+                        this.bulkTable = t[open - 1].Text;
+                        this.bulkColumns = TSql.SplitCommas(t, open + 1, TSql.Close(t, open)).Select(c => c[0].Text).ToList();
+                        return;
+                    }
+
+                    break;
                 case "EXEC": case "EXECUTE":
+                    var collations = t.FirstOrDefault(x => x.Text.EndsWith("sp_tablecollations_100", StringComparison.OrdinalIgnoreCase) || x.Text.EndsWith("sp_tablecollations_90", StringComparison.OrdinalIgnoreCase));
+                    if (collations != null)
+                    {
+                        // The column collations SqlBulkCopy asks for: one row per column of the table, in order.
+                        string table = TSql.Tokenize(t[t.Count - 1].Text).Last(x => x.IsName).Text;
+                        this.variables["@__table"] = table;
+                        this.Query(TSql.Tokenize("SELECT cid + 1 AS colid, name, 0x0904D00034 AS tds_collation_100, 'SQL_Latin1_General_CP1_CI_AS' AS collation_name FROM pragma_table_info(@@table) ORDER BY cid"), this.sink);
+                        return;
+                    }
+
                     throw new SqlFault(2812, "Could not find stored procedure '" + (t.Count > 1 ? t[1].Text : string.Empty) + "'.");
                 case "ALTER":
                     int add = t.FindIndex(x => x.Is("ADD"));
@@ -552,6 +608,7 @@ namespace SqlServer
                 case "@@spid": return (long)this.spid;
                 case "@@version": return "Microsoft SQL Server stand-in (SQLite)";
                 case "@@servername": return "127.0.0.1";
+                case "@@table": return this.variables["@__table"];
             }
 
             object value;
@@ -600,7 +657,7 @@ namespace SqlServer
                                 set.DeclaredTypes[c] = Regex.IsMatch(declared, "^(INTEGER|TEXT|REAL|BLOB|NULL|NUMERIC)?$", RegexOptions.IgnoreCase) ? string.Empty : declared;
                             }
 
-                            while (reader.Read())
+                            while (!this.formatOnly && reader.Read())
                             {
                                 var values = new object[reader.FieldCount];
                                 for (int c = 0; c < values.Length; c++) values[c] = Read(reader, c, set.DeclaredTypes[c]);

@@ -55,7 +55,7 @@ namespace SqlServer
     /// <summary>One client connection: reads TDS messages and answers them.</summary>
     internal sealed class TdsSession : IResultSink
     {
-        private const byte PreLogin = 0x12, Login7 = 0x10, SqlBatch = 0x01, Rpc = 0x03, Attention = 0x06, TransactionManager = 0x0E;
+        private const byte PreLogin = 0x12, Login7 = 0x10, SqlBatch = 0x01, Rpc = 0x03, Attention = 0x06, BulkLoad = 0x07, TransactionManager = 0x0E;
         private static readonly string[] ProcNames = { null, "sp_cursor", "sp_cursoropen", "sp_cursorprepare", "sp_cursorexecute", "sp_cursorprepexec", "sp_cursorunprepare", "sp_cursorfetch", "sp_cursoroption", "sp_cursorclose", "sp_executesql", "sp_prepare", "sp_execute", "sp_prepexec", "sp_prepexecrpc", "sp_unprepare" };
 
         private readonly TcpClient client;
@@ -96,6 +96,7 @@ namespace SqlServer
                         case SqlBatch: this.HandleBatch(message); break;
                         case Rpc: this.HandleRpc(message); break;
                         case TransactionManager: this.HandleTransaction(message); break;
+                        case BulkLoad: this.HandleBulkLoad(message); break;
                         case Attention: this.tokens.Done(0xFD, 0x0020, 0, 0); break;
                         default: this.Fail(new SqlFault(50000, "TDS message type " + type + " is not supported by the SQL Server stand-in.")); break;
                     }
@@ -333,6 +334,56 @@ namespace SqlServer
             }
         }
 
+        /// <summary>The rows SqlBulkCopy sends after its INSERT BULK statement: COLMETADATA, ROW tokens, DONE.</summary>
+        private void HandleBulkLoad(byte[] message)
+        {
+            var reader = new TdsReader(message, 0);
+            var types = new List<TdsType>();
+            var rows = new List<object[]>();
+            this.inProc = false;
+            try
+            {
+                while (reader.Position < message.Length)
+                {
+                    byte token = reader.Byte();
+                    if (token == 0x81)
+                    {
+                        int count = reader.UInt16();
+                        for (int i = 0; i < count && count != 0xFFFF; i++)
+                        {
+                            reader.Int32();
+                            reader.UInt16();
+                            var type = reader.TypeInfo();
+                            if (type.Type == 0x63 || type.Type == 0x23 || type.Type == 0x22)
+                            {
+                                for (int parts = reader.Byte(); parts > 0; parts--) reader.Chars(reader.UInt16());
+                            }
+
+                            reader.Chars(reader.Byte());
+                            types.Add(type);
+                        }
+                    }
+                    else if (token == 0xD1)
+                    {
+                        var row = new object[types.Count];
+                        for (int i = 0; i < row.Length; i++) row[i] = reader.Value(types[i]);
+                        rows.Add(row);
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+
+                long inserted = this.engine.BulkInsert(rows);
+                this.tokens.Done(0xFD, 0x0010, 0xC3, inserted);
+            }
+            catch (SqlFault fault)
+            {
+                this.Fail(fault);
+            }
+        }
+
         private static string ProcName(int id)
         {
             return id < ProcNames.Length ? ProcNames[id] : "procedure " + id;
@@ -397,7 +448,14 @@ namespace SqlServer
         public object Value;
     }
 
-    /// <summary>Reads the little-endian values of an RPC request.</summary>
+    internal sealed class TdsType
+    {
+        public byte Type;
+        public int Length;
+        public byte Scale;
+    }
+
+    /// <summary>Reads the little-endian values of an RPC request or a bulk load.</summary>
     internal sealed class TdsReader
     {
         private static readonly DateTime Epoch1900 = new DateTime(1900, 1, 1);
@@ -431,40 +489,62 @@ namespace SqlServer
         {
             var p = new RpcParameter { Name = this.Chars(this.Byte()) };
             p.Output = (this.Byte() & 0x01) != 0;
-            p.TdsType = this.Byte();
-            p.Value = this.Value(p.TdsType);
+            var type = this.TypeInfo();
+            p.TdsType = type.Type;
+            p.Value = this.Value(type);
             return p;
         }
 
-        private object Value(byte type)
+        /// <summary>TYPE_INFO: the type byte and the length, scale and collation that follow it.</summary>
+        public TdsType TypeInfo()
         {
-            switch (type)
+            var t = new TdsType { Type = this.Byte() };
+            switch (t.Type)
+            {
+                case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24: t.Length = this.Byte(); break;
+                case 0x6A: case 0x6C: t.Length = this.Byte(); this.Byte(); t.Scale = this.Byte(); break;
+                case 0x29: case 0x2A: case 0x2B: t.Scale = this.Byte(); break;
+                case 0x28: break;
+                case 0xE7: case 0xA7: case 0xEF: case 0xAF: t.Length = this.UInt16(); this.Bytes(5); break;
+                case 0xA5: case 0xAD: t.Length = this.UInt16(); break;
+                case 0x63: case 0x23: t.Length = this.Int32(); this.Bytes(5); break;
+                case 0x22: t.Length = this.Int32(); break;
+                case 0xF1: if (this.Byte() != 0) throw new SqlFault(50000, "Typed XML is not supported."); t.Length = 0xFFFF; break;
+                default: throw new SqlFault(50000, "TDS type 0x" + t.Type.ToString("X2") + " is not supported by the SQL Server stand-in.");
+            }
+
+            return t;
+        }
+
+        /// <summary>A value of the given type, as it follows in an RPC parameter or a bulk load row.</summary>
+        public object Value(TdsType type)
+        {
+            switch (type.Type)
             {
                 case 0x26: // INTN
-                    { this.Byte(); int n = this.Byte(); return n == 0 ? null : (object)ToLong(this.Bytes(n)); }
+                    { int n = this.Byte(); return n == 0 ? null : (object)ToLong(this.Bytes(n)); }
                 case 0x68: // BITN
-                    { this.Byte(); int n = this.Byte(); return n == 0 ? null : (object)(this.Byte() != 0); }
+                    { int n = this.Byte(); return n == 0 ? null : (object)(this.Byte() != 0); }
                 case 0x6D: // FLTN
-                    { this.Byte(); int n = this.Byte(); if (n == 0) return null; var b = this.Bytes(n); return n == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0); }
+                    { int n = this.Byte(); if (n == 0) return null; var b = this.Bytes(n); return n == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0); }
                 case 0x6E: // MONEYN
                     {
-                        this.Byte(); int n = this.Byte(); if (n == 0) return null;
+                        int n = this.Byte(); if (n == 0) return null;
                         if (n == 4) return this.Int32() / 10000m;
                         long hi = this.Int32(); long lo = (uint)this.Int32();
                         return ((hi << 32) | lo) / 10000m;
                     }
                 case 0x6A: case 0x6C: // DECIMALN, NUMERICN
                     {
-                        this.Byte(); this.Byte(); byte scale = this.Byte();
                         int n = this.Byte(); if (n == 0) return null;
                         bool positive = this.Byte() == 1;
                         var m = new byte[16];
                         Buffer.BlockCopy(this.Bytes(n - 1), 0, m, 0, n - 1);
-                        return new decimal(BitConverter.ToInt32(m, 0), BitConverter.ToInt32(m, 4), BitConverter.ToInt32(m, 8), !positive, scale);
+                        return new decimal(BitConverter.ToInt32(m, 0), BitConverter.ToInt32(m, 4), BitConverter.ToInt32(m, 8), !positive, type.Scale);
                     }
                 case 0x6F: // DATETIMN
                     {
-                        this.Byte(); int n = this.Byte(); if (n == 0) return null;
+                        int n = this.Byte(); if (n == 0) return null;
                         if (n == 4) { int days = this.UInt16(); return Epoch1900.AddDays(days).AddMinutes(this.UInt16()); }
                         int d = this.Int32(); uint ticks = (uint)this.Int32();
                         return Epoch1900.AddDays(d).AddMilliseconds(Math.Round(ticks * 10 / 3.0));
@@ -473,38 +553,33 @@ namespace SqlServer
                     { int n = this.Byte(); return n == 0 ? null : (object)DateTime.MinValue.AddDays(ToLong(this.Bytes(3))); }
                 case 0x29: case 0x2A: case 0x2B: // TIMEN, DATETIME2N, DATETIMEOFFSETN
                     {
-                        byte scale = this.Byte(); int n = this.Byte(); if (n == 0) return null;
-                        int timeLength = scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
+                        int n = this.Byte(); if (n == 0) return null;
+                        int timeLength = type.Scale <= 2 ? 3 : type.Scale <= 4 ? 4 : 5;
                         long time = ToLong(this.Bytes(timeLength));
-                        for (int i = scale; i < 7; i++) time *= 10;
-                        if (type == 0x29) return new TimeSpan(time);
+                        for (int i = type.Scale; i < 7; i++) time *= 10;
+                        if (type.Type == 0x29) return new TimeSpan(time);
                         var value = DateTime.MinValue.AddDays(ToLong(this.Bytes(3))).AddTicks(time);
-                        if (type == 0x2B) { short offset = (short)this.UInt16(); return new DateTimeOffset(value.AddMinutes(offset).Ticks, TimeSpan.FromMinutes(offset)).LocalDateTime; }
+                        if (type.Type == 0x2B) { short offset = (short)this.UInt16(); return new DateTimeOffset(value.AddMinutes(offset).Ticks, TimeSpan.FromMinutes(offset)).LocalDateTime; }
                         return value;
                     }
                 case 0x24: // GUID
-                    { this.Byte(); int n = this.Byte(); return n == 0 ? null : (object)new Guid(this.Bytes(16)); }
+                    { int n = this.Byte(); return n == 0 ? null : (object)new Guid(this.Bytes(16)); }
                 case 0xE7: case 0xA7: case 0xEF: case 0xAF: // NVARCHAR, VARCHAR, NCHAR, CHAR
                     {
-                        int max = this.UInt16(); this.Bytes(5);
-                        byte[] b = max == 0xFFFF ? this.Plp() : this.ShortBytes();
+                        byte[] b = type.Length == 0xFFFF ? this.Plp() : this.ShortBytes();
                         if (b == null) return null;
-                        return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(b) : Encoding.Default.GetString(b);
+                        return type.Type == 0xE7 || type.Type == 0xEF ? Encoding.Unicode.GetString(b) : Encoding.Default.GetString(b);
                     }
                 case 0xA5: case 0xAD: // VARBINARY, BINARY
-                    { int max = this.UInt16(); return max == 0xFFFF ? this.Plp() : this.ShortBytes(); }
+                    return type.Length == 0xFFFF ? this.Plp() : this.ShortBytes();
                 case 0x63: case 0x23: case 0x22: // NTEXT, TEXT, IMAGE
                     {
-                        this.Int32();
-                        if (type != 0x22) this.Bytes(5);
                         int n = this.Int32(); if (n == -1) return null;
                         var b = this.Bytes(n);
-                        return type == 0x63 ? Encoding.Unicode.GetString(b) : type == 0x23 ? (object)Encoding.Default.GetString(b) : b;
+                        return type.Type == 0x63 ? Encoding.Unicode.GetString(b) : type.Type == 0x23 ? (object)Encoding.Default.GetString(b) : b;
                     }
-                case 0xF1: // XML
-                    { if (this.Byte() != 0) throw new SqlFault(50000, "Typed XML parameters are not supported."); var b = this.Plp(); return b == null ? null : Encoding.Unicode.GetString(b); }
-                default:
-                    throw new SqlFault(50000, "Parameter type 0x" + type.ToString("X2") + " is not supported by the SQL Server stand-in.");
+                default: // XML
+                    { var b = this.Plp(); return b == null ? null : Encoding.Unicode.GetString(b); }
             }
         }
 

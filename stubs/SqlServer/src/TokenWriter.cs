@@ -109,7 +109,7 @@ namespace SqlServer
             for (int c = 0; c < count; c++)
             {
                 this.w.Write(0);
-                this.w.Write((ushort)0x0001);
+                this.w.Write((ushort)0x0005);
                 this.TypeInfo(types[c]);
                 this.BVarChar(set.Names[c]);
             }
@@ -136,11 +136,11 @@ namespace SqlServer
             switch (type.TdsType)
             {
                 case 0xE7:
-                    this.w.Write((ushort)(type.Max ? 0xFFFF : 8000));
+                    this.w.Write((ushort)(type.Max ? 0xFFFF : type.Size));
                     this.w.Write(Collation);
                     break;
                 case 0xA5:
-                    this.w.Write((ushort)(type.Max ? 0xFFFF : 8000));
+                    this.w.Write((ushort)(type.Max ? 0xFFFF : type.Size));
                     break;
                 case 0x6A:
                     this.w.Write((byte)17);
@@ -244,6 +244,7 @@ namespace SqlServer
         public byte Length;
         public byte Scale;
         public bool Max;
+        public int Size = 8000;
 
         public static ColumnType For(string declared, System.Collections.Generic.IEnumerable<object> values)
         {
@@ -274,7 +275,12 @@ namespace SqlServer
                 type.Length = 8;
             }
 
-            if (type.TdsType == 0x6A)
+            var declaredScale = System.Text.RegularExpressions.Regex.Match(declared ?? string.Empty, @",\s*(\d+)\s*\)");
+            if (type.TdsType == 0x6A && declaredScale.Success)
+            {
+                type.Scale = byte.Parse(declaredScale.Groups[1].Value, CultureInfo.InvariantCulture);
+            }
+            else if (type.TdsType == 0x6A)
             {
                 type.Scale = (byte)list.Select(v => type.Convert(v)).OfType<decimal>().Select(v => (decimal.GetBits(v)[3] >> 16) & 0xFF).DefaultIfEmpty(2).Max();
             }
@@ -289,13 +295,16 @@ namespace SqlServer
                 }
             }
 
-            if (type.TdsType == 0xE7)
+            if (type.TdsType == 0xE7 || type.TdsType == 0xA5)
             {
-                type.Max = list.Any(v => { var s = type.Convert(v) as string; return s != null && s.Length > 4000; });
-            }
-            else if (type.TdsType == 0xA5)
-            {
-                type.Max = list.Any(v => { var b = type.Convert(v) as byte[]; return b != null && b.Length > 8000; });
+                // The declared length (characters or bytes), MAX where none is declared, widened to fit the values.
+                int unit = type.TdsType == 0xE7 ? 2 : 1;
+                var length = System.Text.RegularExpressions.Regex.Match(declared ?? string.Empty, @"\(\s*(\d+)\s*\)");
+                type.Size = length.Success ? Math.Min(8000, int.Parse(length.Groups[1].Value, CultureInfo.InvariantCulture) * unit) : 8000;
+                type.Max = !length.Success && name.Length > 0;
+                int longest = list.Select(v => type.Convert(v)).Select(v => v is string ? ((string)v).Length * 2 : v is byte[] ? ((byte[])v).Length : 0).DefaultIfEmpty(0).Max();
+                if (longest > type.Size) type.Size = 8000;
+                if (longest > 8000) type.Max = true;
             }
 
             return type;

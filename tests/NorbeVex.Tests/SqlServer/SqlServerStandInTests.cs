@@ -128,5 +128,39 @@ namespace NorbeVex.Tests.SqlServer
                 Assert.Equal("yes:GR$Product_Admin", found.Value);
             }
         }
+
+        [Fact]
+        public void BulkCopiedRowsAreStoredWithTheirTypesAndLongValues()
+        {
+            var template = Guid.NewGuid();
+            var table = new DataTable();
+            table.Columns.Add("SettingTemplateValue_SettingTemplateId", typeof(Guid));
+            table.Columns.Add("SettingTemplateValue_AttributeId", typeof(string));
+            table.Columns.Add("SettingTemplateValue_AttributeValue", typeof(string));
+            table.Columns.Add("SettingTemplateValue_Status", typeof(bool));
+            table.Rows.Add(template, "Theme", "blue", true);
+            table.Rows.Add(template, "Logo", new string('x', 5000), false);
+            using (var bulkCopy = new SqlBulkCopy(SqlServerStandIn.ConnectionString) { DestinationTableName = "SettingTemplateValue" })
+            {
+                foreach (DataColumn column in table.Columns)
+                {
+                    bulkCopy.ColumnMappings.Add(column.ColumnName, column.ColumnName);
+                }
+
+                bulkCopy.WriteToServer(table);
+            }
+
+            using (var connection = Open())
+            using (var reader = Command(connection, "SELECT SettingTemplateValue_AttributeId, SettingTemplateValue_AttributeValue, SettingTemplateValue_Status FROM SettingTemplateValue WHERE SettingTemplateValue_SettingTemplateId = @template ORDER BY SettingTemplateValue_AttributeId", "@template", template).ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("Logo", reader.GetString(0));
+                Assert.Equal(5000, reader.GetString(1).Length);
+                Assert.False(reader.GetBoolean(2));
+                Assert.True(reader.Read());
+                Assert.Equal("blue", reader.GetString(1));
+                Assert.False(reader.Read());
+            }
+        }
     }
 }
