@@ -5,6 +5,7 @@ using System.ServiceModel.Web;
 using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Library;
 using System.Reflection;
+using Module = NorbeVex.Model.LicenseManagement.Module;
 
 namespace NorbeVex.ServiceContracts.LicenseManagement
 {

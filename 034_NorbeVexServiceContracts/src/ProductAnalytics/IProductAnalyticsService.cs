@@ -8,6 +8,8 @@ using NorbeVex.Model.ProductAnalytics;
 
 namespace NorbeVex.ServiceContracts.ProductAnalytics
 {
+    using ProductAnalytics = NorbeVex.Model.ProductAnalytics.ProductAnalytics;
+
     /// <summary>
     /// Provide service contract to ProductAnalytics Services
     /// </summary>
