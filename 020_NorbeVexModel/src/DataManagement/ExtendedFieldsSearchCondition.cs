@@ -13,6 +13,10 @@ namespace NorbeVex.Model.DataManagement
     /// </summary>
     [Serializable]
     [DataContract]
+    [KnownType(typeof(Condition))]
+    [KnownType(typeof(BracketCondition))]
+    [KnownType(typeof(FieldCondition))]
+    [KnownType(typeof(ValueCondition))]
     public class ExtendedFieldsSearchCondition : ISearchCondition
     {
         /// <summary>
