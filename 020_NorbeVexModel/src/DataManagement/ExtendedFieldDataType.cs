@@ -38,6 +38,15 @@ namespace NorbeVex.Model.DataManagement
         /// Represents Date
         /// </summary>
         [EnumMember]
-        Date
+        Date,
+
+        // Other names the DALs use for the same types.
+        String = Varchar,
+        VARCHAR = Varchar,
+        NVARCHAR = Varchar,
+        Integer = Int,
+        Numeric = Float,
+        DateTime = Date,
+        DATE = Date
     }
 }

@@ -18,6 +18,13 @@ namespace NorbeVex.Model.MasterDataManagement
         /// DropDownList Child Type
         /// </summary>
         [EnumMember]
-        DropDownList
+        DropDownList,
+
+        // The child types the master data service and DAL set.
+        [EnumMember]
+        Dropdown,
+
+        [EnumMember]
+        DBQuery
     }
 }
