@@ -4,7 +4,7 @@ namespace NorbeVex.Model.Configuration
 {
     using System.Runtime.Serialization;
     /// <summary>
-    /// Parent or child side of a configuration relation; implicit values 0 and 1.
+    /// Parent or child side of a configuration relation; implicit values 0, 1 and 2.
     /// </summary>
     [DataContract]
     [Serializable]
@@ -13,6 +13,8 @@ namespace NorbeVex.Model.Configuration
         [EnumMember]
         Parent,
         [EnumMember]
-        Child
+        Child,
+        [EnumMember]
+        ParentChild
     }
 }

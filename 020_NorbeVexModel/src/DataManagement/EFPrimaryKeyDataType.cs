@@ -15,6 +15,10 @@ namespace NorbeVex.Model.DataManagement
         INT,
 
         [EnumMember]
-        STRING
+        STRING,
+
+        // Other names the DALs use for the same types.
+        UniqueIdentifier = GUID,
+        Integer = INT
     }
 }

@@ -72,7 +72,12 @@ namespace NorbeVex.Model.DataManagement
         /// Represents Between operation
         /// </summary>
         [EnumMember]
-        Between
+        Between,
+
+        // Other names the DALs use for the same operations.
+        NotEqual = NotEquals,
+        Contains = Like,
+        BetweenInclusive = Between
     }
 
     /// <summary>
