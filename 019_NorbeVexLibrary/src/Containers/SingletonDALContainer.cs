@@ -112,10 +112,9 @@ namespace NorbeVex.Library.Containers
             }
             else
             {
-                // Only containers found in config for the computed name are cached. The dictionary
-                // is not synchronized, so concurrent first calls can race on Add and one of them
-                // throws on the duplicate key.
-                containers.Add(containerName, container);
+                // Only containers found in config are cached. Concurrent first calls for the same
+                // name may each build one; the last is kept.
+                lock (containers) { containers[containerName] = container; }
             }
 
             return container;

@@ -114,9 +114,8 @@ namespace NorbeVex.Library.Containers
             }
             else
             {
-                // The dictionary is not synchronized, so concurrent first calls for the same name
-                // can throw on Add.
-                containers.Add(containerName, container);
+                // Concurrent first calls for the same name may each build one; the last is kept.
+                lock (containers) { containers[containerName] = container; }
             }
 
             return container;

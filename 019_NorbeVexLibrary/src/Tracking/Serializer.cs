@@ -648,6 +648,8 @@ namespace NorbeVex.Library.Tracking
 
                             if (IsSimpleType(propertyType))
                             {
+                                // A simple value was written escaped; its text is the value.
+                                propertyValue = node.InnerText;
                                 if ((isNullable && string.IsNullOrEmpty(propertyValue)) || (!isNullable && string.IsNullOrEmpty(propertyValue)))
                                 {
                                     continue;

@@ -106,7 +106,7 @@ namespace NorbeVex.Runtime.Caching.CacheManagers
 
         public void AddToCacheWithAutoRefresh(string key, object value, string region)
         {
-            Add(key, value, _regionName);
+            Add(key, value, region);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace NorbeVex.Runtime.Caching.CacheManagers
         /// <param name="region">Region</param>
         public void AddToCacheWithAutoRefresh<T>(string key, T value, string region)
         {
-            Add(key, value, _regionName);
+            Add(key, value, region);
         }
 
         /// <summary>

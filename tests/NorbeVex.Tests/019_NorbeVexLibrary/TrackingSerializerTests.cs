@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using NorbeVex.Library.Tracking;
+using Xunit;
+
+namespace NorbeVex.Tests.Library
+{
+    public class TrackedAddress
+    {
+        public string City { get; set; }
+        public int Floor { get; set; }
+    }
+
+    public class TrackedCustomer
+    {
+        public string Name { get; set; }
+        public int Age { get; set; }
+        public bool Active { get; set; }
+        public int? Rank { get; set; }
+        public TrackedAddress Address { get; set; }
+        public List<string> Tags { get; set; }
+    }
+
+    /// <summary>The history of a tracked entity: a snapshot written to XML and read back as the same object.</summary>
+    public class TrackingSerializerTests
+    {
+        [Fact]
+        public void SnapshotRoundTripsThroughHistoryXml()
+        {
+            var customer = new TrackedCustomer
+            {
+                Name = "Ann <& co>",
+                Age = 41,
+                Active = true,
+                Rank = null,
+                Address = new TrackedAddress { City = "Oslo", Floor = 3 },
+                Tags = new List<string> { "gold", "new" }
+            };
+
+            History history = new Serializer().Serialize(new Changes { Current = customer });
+            Assert.Contains("Oslo", history.SnapShot);
+
+            var read = (TrackedCustomer)new Serializer().Deserialize(history).Current;
+
+            Assert.Equal("Ann <& co>", read.Name);
+            Assert.Equal(41, read.Age);
+            Assert.True(read.Active);
+            Assert.Null(read.Rank);
+            Assert.Equal("Oslo", read.Address.City);
+            Assert.Equal(3, read.Address.Floor);
+            Assert.Equal(new[] { "gold", "new" }, read.Tags);
+        }
+
+        [Fact]
+        public void NoChangesCannotBeSerialized()
+        {
+            Assert.Throws<System.ArgumentException>(() => new Serializer().Serialize(null));
+        }
+    }
+}
