@@ -61,6 +61,7 @@ namespace SqlServer
         private long transactionId;
         private SqlFault lastError;
         private bool formatOnly;
+        private readonly HashSet<string> tableVariables = new HashSet<string>();
         private string bulkTable;
         private List<string> bulkColumns;
 
@@ -89,6 +90,8 @@ namespace SqlServer
             using (var engine = new SqlEngine(databaseFile, 1))
             {
                 engine.Raw("PRAGMA journal_mode = WAL");
+                engine.Raw("CREATE VIEW INFORMATION_SCHEMA_TABLES AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE 'INFORMATION_SCHEMA%'");
+                engine.Raw("CREATE VIEW INFORMATION_SCHEMA_COLUMNS AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, p.dflt_value AS COLUMN_DEFAULT, CASE p.\"notnull\" WHEN 1 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, lower(CASE WHEN instr(p.type, '(') > 0 THEN substr(p.type, 1, instr(p.type, '(') - 1) ELSE p.type END) AS DATA_TYPE FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'");
                 if (schemaFolder == null || !Directory.Exists(schemaFolder))
                 {
                     return;
@@ -126,6 +129,12 @@ namespace SqlServer
                 this.variables[(p.Key.StartsWith("@", StringComparison.Ordinal) ? p.Key : "@" + p.Key).ToLowerInvariant()] = ToSqlite(p.Value);
             }
 
+            foreach (var name in this.tableVariables)
+            {
+                this.Raw("DROP TABLE IF EXISTS temp.\"" + name + "\"");
+            }
+
+            this.tableVariables.Clear();
             var tokens = TSql.Tokenize(sql);
             int position = 0;
             var statements = new List<Statement>();
@@ -464,7 +473,17 @@ namespace SqlServer
                 case "DECLARE":
                     foreach (var item in TSql.SplitCommas(t, 1, t.Count))
                     {
-                        if (item.Count > 1 && item[1].Is("TABLE")) throw new SqlFault(50000, "Table variables are not supported by the SQL Server stand-in.");
+                        if (item.Count > 1 && item[1].Is("TABLE"))
+                        {
+                            // A table variable lives as a temporary table for the rest of the batch.
+                            this.tableVariables.Add(item[0].Text);
+                            this.Raw("DROP TABLE IF EXISTS temp.\"" + item[0].Text + "\"");
+                            var create = new List<Token> { new Token(TokenKind.Word, "CREATE"), new Token(TokenKind.Word, "TEMP"), new Token(TokenKind.Word, "TABLE"), new Token(TokenKind.Quoted, item[0].Text) };
+                            create.AddRange(item.Skip(2));
+                            this.Query(create, new NullSink());
+                            continue;
+                        }
+
                         int equals = item.FindIndex(x => x.IsOp("="));
                         this.variables[item[0].Text] = equals < 0 ? null : this.Scalar(item.Skip(equals + 1).ToList());
                     }
@@ -630,7 +649,37 @@ namespace SqlServer
                 }
             }
 
-            var rewritten = TSql.Rewrite(statement, n => this.variables.ContainsKey(n) ? this.variables[n] : null);
+            statement = statement.Select(x => x.Kind == TokenKind.Variable && this.tableVariables.Contains(x.Text) ? new Token(TokenKind.Quoted, x.Text) : x).ToList();
+            List<Token> outputInto;
+            var rewritten = TSql.Rewrite(statement, n => this.variables.ContainsKey(n) ? this.variables[n] : null, out outputInto);
+            if (outputInto != null)
+            {
+                // OUTPUT ... INTO target: the returned rows go into the target instead of to the client.
+                var collector = new NullSink();
+                this.Query(rewritten, collector);
+                foreach (var row in collector.Last == null ? new List<object[]>() : collector.Last.Rows)
+                {
+                    var insert = new List<Token> { new Token(TokenKind.Word, "INSERT INTO") };
+                    insert.AddRange(outputInto.Select(x => x.Kind == TokenKind.Variable && this.tableVariables.Contains(x.Text) ? new Token(TokenKind.Quoted, x.Text) : x));
+                    insert.Add(new Token(TokenKind.Word, "VALUES ("));
+                    for (int c = 0; c < row.Length; c++)
+                    {
+                        string name = "@__output" + c;
+                        this.variables[name] = ToSqlite(row[c]);
+                        if (c > 0) insert.Add(new Token(TokenKind.Op, ","));
+                        insert.Add(new Token(TokenKind.Variable, name));
+                    }
+
+                    insert.Add(new Token(TokenKind.Op, ")"));
+                    this.Query(insert, new NullSink());
+                }
+
+                long affected = collector.Last == null ? 0 : collector.Last.Rows.Count;
+                this.rowCount = affected;
+                target.Done(head == "INSERT" ? (byte)0xC3 : head == "DELETE" ? (byte)0xC4 : (byte)0xC5, affected, !this.noCount);
+                return;
+            }
+
             string sql = TSql.Join(rewritten);
             using (var command = new SqliteCommand(sql, this.connection))
             {
@@ -655,6 +704,12 @@ namespace SqlServer
                                 set.Names[c] = reader.GetName(c);
                                 string declared = reader.GetDataTypeName(c) ?? string.Empty;
                                 set.DeclaredTypes[c] = Regex.IsMatch(declared, "^(INTEGER|TEXT|REAL|BLOB|NULL|NUMERIC)?$", RegexOptions.IgnoreCase) ? string.Empty : declared;
+                            }
+
+                            var hints = CastHints(statement);
+                            for (int c = 0; hints != null && hints.Count == set.Names.Length && c < hints.Count; c++)
+                            {
+                                if (set.DeclaredTypes[c].Length == 0 && hints[c] != null) set.DeclaredTypes[c] = hints[c];
                             }
 
                             while (!this.formatOnly && reader.Read())
@@ -685,6 +740,45 @@ namespace SqlServer
                     target.Done(command2, count, !this.noCount);
                 }
             }
+        }
+
+        /// <summary>
+        /// The SQL Server type of each select list item that is a CAST or CONVERT (also inside CASE or
+        /// ISNULL), which SQLite's result loses: CASE WHEN ... THEN CAST(1 AS bit) ... END reads as bit.
+        /// </summary>
+        private static List<string> CastHints(List<Token> statement)
+        {
+            int select = statement.FindIndex(x => x.Is("SELECT"));
+            if (select < 0 || statement.Take(select).Any(x => x.IsOp("("))) return null;
+            int from = select + 1;
+            for (int depth = 0; from < statement.Count; from++)
+            {
+                if (statement[from].IsOp("(")) depth++;
+                if (statement[from].IsOp(")")) depth--;
+                if (depth == 0 && (statement[from].Is("FROM") || statement[from].Is("WHERE") || statement[from].Is("UNION") || statement[from].Is("ORDER"))) break;
+            }
+
+            var hints = new List<string>();
+            foreach (var item in TSql.SplitCommas(statement, select + 1, from))
+            {
+                if (item.Count == 1 && item[0].IsOp("*") || item.Count > 2 && item[item.Count - 1].IsOp("*")) return null;
+                string hint = null;
+                if (item.Count > 0 && (item[0].Is("CAST") || item[0].Is("CONVERT") || item[0].Is("CASE") || item[0].Is("ISNULL") || item[0].Is("COALESCE")))
+                {
+                    int cast = item.FindIndex(x => x.Is("CAST") || x.Is("CONVERT"));
+                    if (cast >= 0 && item[cast].Is("CONVERT") && cast + 2 < item.Count) hint = item[cast + 2].Text;
+                    if (cast >= 0 && item[cast].Is("CAST"))
+                    {
+                        int close = TSql.Close(item, cast + 1);
+                        int at = item.FindLastIndex(close, close - cast, x => x.Is("AS"));
+                        if (at > 0 && at + 1 < item.Count) hint = item[at + 1].Text;
+                    }
+                }
+
+                hints.Add(hint != null && Regex.IsMatch(hint, "^(bit|int|bigint|smallint|tinyint|uniqueidentifier|datetime|datetime2|date|decimal|numeric|money|float)$", RegexOptions.IgnoreCase) ? hint : null);
+            }
+
+            return hints;
         }
 
         private static object Read(SqliteDataReader reader, int column, string declared)

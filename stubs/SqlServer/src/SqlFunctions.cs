@@ -213,6 +213,34 @@ namespace SqlServer
             }
         }
 
+        [SqliteFunction(Name = "SERVERPROPERTY", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private sealed class ServerProperty : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                switch (Convert.ToString(args[0], CultureInfo.InvariantCulture).ToLowerInvariant())
+                {
+                    case "engineedition": return 3L;
+                    case "productversion": return "13.0.4250.0";
+                    case "edition": return "Developer Edition (64-bit)";
+                    case "servername": case "machinename": return "127.0.0.1";
+                    default: return null;
+                }
+            }
+        }
+
+        [SqliteFunction(Name = "DB_ID", Arguments = -1, FuncType = FunctionType.Scalar)]
+        private sealed class DbId : SqliteFunction
+        {
+            public override object Invoke(object[] args) { return 5L; }
+        }
+
+        [SqliteFunction(Name = "DB_NAME", Arguments = -1, FuncType = FunctionType.Scalar)]
+        private sealed class DbName : SqliteFunction
+        {
+            public override object Invoke(object[] args) { return "NorbeVex"; }
+        }
+
         [SqliteFunction(Name = "YEAR", Arguments = 1, FuncType = FunctionType.Scalar)]
         private sealed class Year : SqliteFunction
         {

@@ -195,6 +195,13 @@ namespace SqlServer
         /// <summary>Rewrites one T-SQL statement into SQLite's dialect.</summary>
         public static List<Token> Rewrite(List<Token> input, Func<string, object> variable)
         {
+            List<Token> outputInto;
+            return Rewrite(input, variable, out outputInto);
+        }
+
+        /// <summary>As Rewrite; <paramref name="outputInto"/> is the target of OUTPUT ... INTO, whose rows the caller inserts.</summary>
+        public static List<Token> Rewrite(List<Token> input, Func<string, object> variable, out List<Token> outputInto)
+        {
             var t = new List<Token>(input);
             RemoveSchemaPrefixes(t);
             RemoveTableHints(t);
@@ -204,7 +211,7 @@ namespace SqlServer
             if (first == "UPDATE") RewriteUpdateFrom(t);
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
             if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
-            MoveOutputClause(t);
+            outputInto = MoveOutputClause(t);
             RewriteFunctions(t);
             RewriteLimits(t);
             RewriteConcatenation(t, variable);
@@ -215,7 +222,12 @@ namespace SqlServer
         {
             for (int i = 0; i + 1 < t.Count; i++)
             {
-                if (t[i].IsName && t[i].Text.Equals("dbo", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && (i == 0 || !t[i - 1].IsOp(".")))
+                if (t[i].IsName && t[i].Text.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count)
+                {
+                    t[i] = new Token(TokenKind.Word, "INFORMATION_SCHEMA_" + t[i + 2].Text.ToUpperInvariant());
+                    t.RemoveRange(i + 1, 2);
+                }
+                else if (t[i].IsName && t[i].Text.Equals("dbo", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && (i == 0 || !t[i - 1].IsOp(".")))
                 {
                     t.RemoveRange(i, 2);
                     if (i >= 2 && t[i - 1].IsOp(".") && t[i - 2].IsName) { t.RemoveRange(i - 2, 2); i -= 2; }
@@ -338,7 +350,7 @@ namespace SqlServer
             if (alias != null) t.InsertRange(2, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Quoted, alias) });
         }
 
-        private static void MoveOutputClause(List<Token> t)
+        private static List<Token> MoveOutputClause(List<Token> t)
         {
             int depth = 0;
             for (int i = 0; i < t.Count; i++)
@@ -356,6 +368,14 @@ namespace SqlServer
 
                 var items = t.Skip(i + 1).Take(end - i - 1).ToList();
                 t.RemoveRange(i, end - i);
+                int into = items.FindIndex(x => x.Is("INTO"));
+                List<Token> target = null;
+                if (into >= 0)
+                {
+                    target = items.Skip(into + 1).ToList();
+                    items.RemoveRange(into, items.Count - into);
+                }
+
                 for (int k = 0; k + 1 < items.Count; k++)
                 {
                     if ((items[k].Is("INSERTED") || items[k].Is("DELETED")) && items[k + 1].IsOp(".")) items.RemoveRange(k, 2);
@@ -364,8 +384,10 @@ namespace SqlServer
                 int at = t.Count > 0 && t[t.Count - 1].IsOp(";") ? t.Count - 1 : t.Count;
                 t.Insert(at, new Token(TokenKind.Word, "RETURNING"));
                 t.InsertRange(at + 1, items);
-                return;
+                return target;
             }
+
+            return null;
         }
 
         private static void RewriteFunctions(List<Token> t)
