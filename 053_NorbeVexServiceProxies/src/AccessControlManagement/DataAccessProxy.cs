@@ -5,7 +5,6 @@ using NorbeVex.Library;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.Model;
 using NorbeVex.Model.AccessControlManagement;
-using NorbeVex.Model.EntityManagement;
 
 namespace NorbeVex.ServiceProxies.AccessControlManagement
 {
@@ -35,7 +34,7 @@ namespace NorbeVex.ServiceProxies.AccessControlManagement
         /// Gets all view privileges.
         /// </summary>
         /// <returns></returns>
-        public static Dictionary<string,string> GetViewPrivilegesForAllEntities()
+        public static IDictionary<string, string> GetViewPrivilegesForAllEntities()
         {
             IDataAccessService dataAccessService = (IDataAccessService)ServiceLocator.GetServiceImplementation(typeof(IDataAccessService));
 

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System;
 namespace NorbeVex.ServiceProxies.ProductAnalytics
 {
+    using ProductAnalytics = NorbeVex.Model.ProductAnalytics.ProductAnalytics;
+
     /// <summary>
     /// Static gateway over IProductAnalyticsService using the generic Resolve, which avoids the
     /// explicit cast the settings proxies need.
