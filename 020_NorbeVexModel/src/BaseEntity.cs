@@ -2,6 +2,7 @@
 
 using System;
 using System.Runtime.Serialization;
+using NorbeVex.Library.Tracking;
 using NorbeVex.Model.DataManagement;
 
 #endregion Namespace
@@ -9,16 +10,23 @@ using NorbeVex.Model.DataManagement;
 namespace NorbeVex.Model
 {
     /// <summary>
-    /// Base class of the entities that the DALs, services and views handle.
+    /// Base class of the entities that the DALs, services and views handle. Changes are tracked
+    /// through the adapter of the configured tracking provider; without one, tracking stays off.
     /// </summary>
     [Serializable]
     [DataContract]
-    public class BaseEntity
+    public class BaseEntity : ITrackable
     {
         /// <summary>
         /// Stores the entity identifier once it is set
         /// </summary>
         private string entityIdentifier;
+
+        /// <summary>
+        /// The tracking adapter, made on first use; a copy of the entity does not take it along
+        /// </summary>
+        [NonSerialized]
+        private ITrackingAdapter trackingAdapter;
 
         /// <summary>
         /// Gets or sets the identifier (the primary key value) of the record.
@@ -62,5 +70,82 @@ namespace NorbeVex.Model
         /// </summary>
         [DataMember]
         public ExtendedEntityRow ExtendedRow { get; set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the changes of the entity are tracked.
+        /// </summary>
+        public bool IsTrackingOn
+        {
+            get
+            {
+                return this.trackingAdapter != null && this.trackingAdapter.IsTrackingOn;
+            }
+
+            set
+            {
+                // Switching off needs no adapter, so none is made for it.
+                if (value ? this.TrackingAdapter != null : this.trackingAdapter != null)
+                {
+                    this.trackingAdapter.IsTrackingOn = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the tracking adapter, made by the tracking provider on first use; null when no
+        /// provider is configured.
+        /// </summary>
+        private ITrackingAdapter TrackingAdapter
+        {
+            get
+            {
+                if (this.trackingAdapter == null)
+                {
+                    this.trackingAdapter = TrackingAdapterFactory.GetTrackingAdapter();
+                }
+
+                return this.trackingAdapter;
+            }
+        }
+
+        /// <summary>
+        /// Starts tracking: the present state of the entity becomes the baseline.
+        /// </summary>
+        public void TrackChanges()
+        {
+            if (this.TrackingAdapter != null)
+            {
+                this.trackingAdapter.TrackChanges(this);
+            }
+        }
+
+        /// <summary>
+        /// Gets the changes from the baseline to the present state.
+        /// </summary>
+        /// <returns>The changes, or null when tracking is off.</returns>
+        public Changes GetChanges()
+        {
+            return this.trackingAdapter == null ? null : this.trackingAdapter.GetChanges(this);
+        }
+
+        /// <summary>
+        /// Gets the changes of deleting the entity: from the baseline to no state.
+        /// </summary>
+        /// <returns>The changes, or null when tracking is off.</returns>
+        public Changes GetDeletedChanges()
+        {
+            return this.trackingAdapter == null ? null : this.trackingAdapter.GetChanges(null);
+        }
+
+        /// <summary>
+        /// Accepts the changes and stops tracking.
+        /// </summary>
+        public void ApplyChanges()
+        {
+            if (this.trackingAdapter != null)
+            {
+                this.trackingAdapter.ApplyChanges();
+            }
+        }
     }
 }

@@ -14,7 +14,8 @@ namespace NorbeVex.Model.AccessControlManagement
     /// </summary>
     [Serializable]
     [DataContract]
-    public class Role
+    [EntityIdentifier(Name = "Role")]
+    public class Role : BaseEntity
     {
         /// <summary>
         /// Gets or sets the role id.
