@@ -8,7 +8,6 @@ using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Library.Tracking;
 using NorbeVex.Model;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Entity;
 namespace NorbeVex.DAL
 {
     /// <summary>

@@ -1169,7 +1169,7 @@ namespace NorbeVex.DAL
         {
             // Looked up by PrimaryTableName, which the callers have already required to be
             // non-empty.
-            TenantTableMetaData primTableMetaData = TableMetaDataManager.GetTableMetaData(query.PrimaryTableName);
+            TableMetaData primTableMetaData = TableMetaDataManager.GetTableMetaData(query.PrimaryTableName);
             if (primTableMetaData.IsTenatSpecific)
             {
                 if (transaction == null)
@@ -1193,7 +1193,7 @@ namespace NorbeVex.DAL
         /// </summary>
         private IDataReader CheckTenantSpecificAndExecuteReader(TransactionalQuery query, DbTransaction transaction)
         {
-            TenantTableMetaData primTableMetaData = TableMetaDataManager.GetTableMetaData(query.PrimaryTableName);
+            TableMetaData primTableMetaData = TableMetaDataManager.GetTableMetaData(query.PrimaryTableName);
             if (primTableMetaData.IsTenatSpecific)
             {
 

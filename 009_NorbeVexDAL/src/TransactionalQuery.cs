@@ -44,7 +44,7 @@ namespace NorbeVex.DAL
         /// </summary>
         /// <param name="connectionString">Connection String name.</param>
         public TransactionalQuery(string connectionString)
-            : base(connectionString, null, null)
+            : base(connectionString, (DataScope)null, null)
         {
         }
 

@@ -1,6 +1,7 @@
 using NorbeVex.Library;
 using System;
 using System.Collections.Generic;
+using NorbeVex.Model;
 using NorbeVex.Model.AccessControlManagement;
 
 namespace NorbeVex.DAL.AccessControlManagement

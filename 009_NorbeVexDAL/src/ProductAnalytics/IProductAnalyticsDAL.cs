@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 namespace NorbeVex.DAL.ProductAnalytics
 {
+    using ProductAnalytics = NorbeVex.Model.ProductAnalytics.ProductAnalytics;
     /// <summary>
     /// Product Analytics
     /// </summary>

@@ -60,10 +60,12 @@ namespace NorbeVex.Configuration
                 Register<DataTrackingEventHandler>();
             }
 
+#if RULES_EXECUTION
             if (ConfigHelper.EnableEntityCURDBusinessRule)
             {
                 Register<EntityRuleEventHandler>();
             }
+#endif
         }
         /// <summary>
         /// Gets the handlers.
