@@ -45,9 +45,9 @@ namespace NorbeVex.Model.AccessControlManagement
         public string DataScopeId { get; set; }
 
         /// <summary>
-        /// Gets or sets the status.
+        /// Gets or sets the status; unset means active.
         /// </summary>
         [DataMember]
-        public bool Status { get; set; }
+        public bool? Status { get; set; }
     }
 }
