@@ -12,6 +12,8 @@ using NorbeVex.Model.Reporting;
 
 namespace NorbeVex.ExpressionBuilder.Helpers
 {
+    using Functions = NorbeVex.ExpressionBuilder.ViewModels.Functions;
+
     public class ExpressionManager
     {
         private List<Functions> AllFunctions

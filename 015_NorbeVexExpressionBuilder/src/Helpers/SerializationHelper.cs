@@ -214,6 +214,24 @@ namespace NorbeVex.ExpressionBuilder.Helpers
         }
 
         /// <summary>
+        /// Translates an argument's nested expression into an Expression element holding its inputs
+        /// as arguments, in order.
+        /// </summary>
+        private XmlElement TranslateExpression(XmlElement parent, Expression expression)
+        {
+            XmlElement element = CreateElement(ExpressionElementConstants.Expression);
+            if (expression.Inputs != null)
+            {
+                foreach (var input in expression.Inputs)
+                {
+                    element.AppendChild(TranslateArgument(input.Value));
+                }
+            }
+
+            return element;
+        }
+
+        /// <summary>
         /// Creates the element.
         /// </summary>
         /// <param name="elementName">Name of the element.</param>
