@@ -76,7 +76,7 @@ namespace SqlServer
             this.connection = new SqliteConnection("Data Source=" + databaseFile + ";Version=3;");
             this.connection.Open();
             this.Raw("PRAGMA foreign_keys = ON");
-            this.Raw("PRAGMA busy_timeout = 30000");
+            this.Raw("PRAGMA busy_timeout = 10000");
         }
 
         /// <summary>Creates a fresh database file and runs the T-SQL files of a folder in it (batches split at GO).</summary>
@@ -183,7 +183,7 @@ namespace SqlServer
         {
             if (this.tranCount++ == 0)
             {
-                this.Raw("BEGIN");
+                this.Raw("BEGIN IMMEDIATE");
                 this.transactionId++;
                 resultSink.EnvChange(8, BitConverter.GetBytes(this.transactionId + ((long)this.spid << 32)), new byte[0]);
             }

@@ -394,6 +394,11 @@ namespace SqlServer
             var reader = new TdsReader(message, SkipAllHeaders(message));
             int request = reader.UInt16();
             this.inProc = false;
+            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SQLSERVER_TRACE")))
+            {
+                Console.Error.WriteLine("[" + this.spid + "] transaction manager request " + request);
+            }
+
             try
             {
                 switch (request)
