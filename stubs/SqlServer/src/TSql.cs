@@ -212,6 +212,7 @@ namespace SqlServer
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
             if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
             outputInto = MoveOutputClause(t);
+            RemoveForXmlPath(t);
             RewriteFunctions(t);
             RewriteLimits(t);
             RewriteConcatenation(t, variable);
@@ -348,6 +349,22 @@ namespace SqlServer
             t.AddRange(tail);
             t[1] = table;
             if (alias != null) t.InsertRange(2, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Quoted, alias) });
+        }
+
+        /// <summary>
+        /// (SELECT TOP 1 col ... FOR XML PATH(''), TYPE).value('.', 'type') is a scalar subquery of one
+        /// row and column; the XML wrapping and .value() are dropped.
+        /// </summary>
+        private static void RemoveForXmlPath(List<Token> t)
+        {
+            for (int i = 0; i + 3 < t.Count; i++)
+            {
+                if (!t[i].Is("FOR") || !t[i + 1].Is("XML") || !t[i + 2].Is("PATH")) continue;
+                int end = Close(t, i + 3) + 1;
+                if (end + 1 < t.Count && t[end].IsOp(",") && t[end + 1].Is("TYPE")) end += 2;
+                t.RemoveRange(i, end - i);
+                if (i + 2 < t.Count && t[i].IsOp(")") && t[i + 1].IsOp(".") && t[i + 2].Is("value")) t.RemoveRange(i + 1, Close(t, i + 3) - i);
+            }
         }
 
         private static List<Token> MoveOutputClause(List<Token> t)
