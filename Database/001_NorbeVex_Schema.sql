@@ -55,7 +55,7 @@ CREATE TABLE [dbo].[TenantCryptKey] (
 CREATE TABLE [dbo].[TenantTypes] (
     TenantType_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
     TenantType_Name NVARCHAR(255) NULL,
-    TenantType_AccessLevel NVARCHAR(50) NULL,
+    TenantType_AccessLevel SMALLINT NULL,
     TenantType_CreatedBy UNIQUEIDENTIFIER NULL,
     TenantType_CreatedOn DATETIME NULL,
     TenantType_UpdatedBy UNIQUEIDENTIFIER NULL,

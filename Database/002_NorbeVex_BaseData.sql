@@ -12,6 +12,17 @@ VALUES ('7c1e2b53-5d0f-4a43-9a61-0d3c4f1a2b01', NULL, N'uLpDxNC4B16NU7YQ8OYm7D2T
 INSERT INTO TenantDetails (Tenant_Code, Tenant_CodeString, Tenant_Name, Tenant_Description, Tenant_BillOther, Tenant_ApprovalStatus, Tenant_IsProductAdmin, Tenant_EnableAutoDebit, Tenant_IsSelfRegistered, Tenant_CreatedBy, Tenant_CreatedOn, Tenant_Status)
 VALUES ('b590cd25-3093-df11-8deb-001ec9dab123', N'productadmin', N'Product Admin', N'The product administrator tenant', 0, N'APPROVED', 1, 0, 0, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1);
 
+-- The tenant types the code names (TenantTypeConstants); the product admin tenant is the ISV.
+INSERT INTO TenantTypes (TenantType_ID, TenantType_Name, TenantType_AccessLevel, TenantType_CreatedBy, TenantType_CreatedOn, TenantType_Status) VALUES
+    ('634d5275-b5c5-49eb-b92c-726cde403e15', N'ISV', 1, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1),
+    ('af4d738c-6b7c-49b3-afa8-f7840568ba9d', N'Reseller', 2, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1),
+    ('88144449-0a44-4da7-950c-d18c937dcf44', N'Enterprise', 3, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1),
+    ('1056db3b-a45d-414b-8dff-4c9833a9988e', N'SMB', 4, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1),
+    ('a459db23-d2bd-4b7a-a761-deb236499c1a', N'OrgUnit', 5, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1);
+
+INSERT INTO TenantDetailsTenantType (TenantDetailsTenantType_Tenant_Code, TenantDetailsTenantType_TenantType_ID, TenantDetailsTenantType_Priority, TenantDetailsTenantType_CreatedBy, TenantDetailsTenantType_CreatedOn, TenantDetailsTenantType_Status)
+VALUES ('b590cd25-3093-df11-8deb-001ec9dab123', '634d5275-b5c5-49eb-b92c-726cde403e15', 1, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1);
+
 INSERT INTO Membership (Membership_ID, Membership_TenantID, Membership_UserName, Membership_EmailID, Membership_Password, Membership_IsApproved, Membership_CreationDate, Membership_LastPasswordChangedDate, Membership_LastActivityDate, Membership_IsLockedOut, Membership_FailedPasswordAttemptCount, Membership_FailedPasswordAnswerAttemptCount, Membership_Status, Membership_IsFirstTimeUser, Membership_IsUserPasswordChangeForced)
 VALUES ('5f0b8c7e-2a4d-4e3b-8c1a-6d2e9f3a4b02', 'b590cd25-3093-df11-8deb-001ec9dab123', N'admin', N'admin@norbevex.local', N'/ccgcT/18pbvHU5c2sHIcA==', 1, GETDATE(), GETDATE(), GETDATE(), 0, 0, 0, 1, 0, 0);
 
