@@ -42,7 +42,7 @@ namespace NorbeVex.Model.AccessControlManagement
         public string TenantId { get; set; }
 
         /// <summary>
-        /// Gets or sets the is global.
+        /// Gets or sets a value indicating whether the role is global (it has no tenant).
         /// </summary>
         [DataMember]
         public bool IsGlobal { get; set; }
