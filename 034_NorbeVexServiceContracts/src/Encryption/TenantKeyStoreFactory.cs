@@ -22,10 +22,10 @@ namespace NorbeVex.ServiceContracts.Encryption
             }
             string[] configParts = configValue.Split(',');
             // Requires at least one comma, otherwise an IndexOutOfRangeException is thrown.
-            string assemblyName = configParts[1];
-            // Passes the whole config value as the type name to the named assembly and unwraps the
+            string assemblyName = configParts[1].Trim();
+            // Creates the type named before the comma from the named assembly and unwraps the
             // object handle into the instance.
-            ITenantKeyStore keyStore = (ITenantKeyStore)Activator.CreateInstance(assemblyName, configValue).Unwrap();
+            ITenantKeyStore keyStore = (ITenantKeyStore)Activator.CreateInstance(assemblyName, configParts[0].Trim()).Unwrap();
             return keyStore;
         }
     }
