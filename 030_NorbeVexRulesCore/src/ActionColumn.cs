@@ -18,11 +18,11 @@ namespace NorbeVex.Rules.Core
         public override void Initialise()
         {
             base.Initialise();
-            if (ActionMode != ActionMode.NoAction)
+            if (ActionMode != ActionMode.UseActionGiven)
             {
                 this.Action = getPredefinedAction(ActionMode);
             }
-            if (ValueDumpActionMode != ActionMode.NoAction)
+            if (ValueDumpActionMode != ActionMode.UseActionGiven)
             {
                 this.ValueDumpModeAction = getPredefinedAction(ValueDumpActionMode);
             }

@@ -1,4 +1,4 @@
-using NorbeVex.Rules.Core.Constants;
+using NorbeVex.Rules.Constants;
 
 namespace NorbeVex.Rules.Core
 {

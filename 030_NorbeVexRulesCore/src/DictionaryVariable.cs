@@ -1,4 +1,4 @@
-using NorbeVex.Rules.Core.Lookup;
+using NorbeVex.Rules.Utils;
 using NorbeVex.Rules.Utils;
 
 namespace NorbeVex.Rules.Core

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using NorbeVex.Rules.Core.Lookup;
-using NorbeVex.Rules.Core.Constants;
+using NorbeVex.Rules.Utils;
+using NorbeVex.Rules.Constants;
 
 namespace NorbeVex.Rules.Core
 {

@@ -5,7 +5,7 @@ namespace NorbeVex.Rules.Core
 	/// <summary>
 	/// Interface for all named rules (rules which have a name - they will be activity or entity rules currently)
 	/// </summary>
-	public interface INamedRule : IExecutionRule
+	public interface INamedRule : IExecutionRule, IRule
 	{
 		/// <summary>
 		/// Gets the name of the rule
