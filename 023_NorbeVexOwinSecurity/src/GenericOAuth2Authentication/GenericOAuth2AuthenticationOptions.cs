@@ -10,7 +10,7 @@ using Owin;
 
 namespace NorbeVex.Owin.Security.GenericOAuth2Authentication
 {
-	public class GenericOAuth2AuthenticationOptions : AuthenticationOptions
+	public partial class GenericOAuth2AuthenticationOptions : AuthenticationOptions
 	{
 		/// <summary>
 		/// The authentication type also becomes the caption, so the two stay equal unless Caption

@@ -11,7 +11,7 @@ namespace NorbeVex.Owin.Security.GenericOAuth2Authentication.Provider
     /// <summary>
     /// Adds sign-in lifecycle hooks to the endpoint interception hooks.
     /// </summary>
-    public interface IGenericOAuth2AuthenticationProvider : IEndpointInterceptor
+    public partial interface IGenericOAuth2AuthenticationProvider : IEndpointInterceptor
     {
         Task Authenticated(GenericOAuth2AuthenticatedContext context);
         Task ReturnEndpoint(GenericOAuth2ReturnEndpointContext context);
@@ -30,7 +30,7 @@ namespace NorbeVex.Owin.Security.GenericOAuth2Authentication.Provider
     /// Each interface method forwards to a settable delegate, so behaviour can be changed by
     /// assigning delegates rather than by subclassing.
     /// </summary>
-    public class GenericOAuth2AuthenticationProvider : IGenericOAuth2AuthenticationProvider
+    public partial class GenericOAuth2AuthenticationProvider : IGenericOAuth2AuthenticationProvider
     {
         public GenericOAuth2AuthenticationProvider()
         {

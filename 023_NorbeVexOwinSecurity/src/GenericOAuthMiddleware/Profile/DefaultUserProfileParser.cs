@@ -53,24 +53,24 @@ namespace NorbeVex.Owin.Security.GenericOAuthMiddleware.Profile
                 var userNode = JObject.Parse(profileContent);
                 profile = new UserProfile
                 {
-                    // Personal information:
-                    Id = userNode.GetPropertyValue("id"),
-                    DisplayName = userNode.GetPropertyValue("displayName"),
-                    Name = userNode.GetPropertyValue("displayName"),
-                    FirstName = userNode.GetPropertyValue("givenName"),
-                    LastName = userNode.GetPropertyValue("familyName"),
+                    // Personal information (the authorization server's user info names after ??):
+                    Id = userNode.GetPropertyValue("id") ?? userNode.GetPropertyValue("user_id"),
+                    DisplayName = userNode.GetPropertyValue("displayName") ?? userNode.GetPropertyValue("user_name"),
+                    Name = userNode.GetPropertyValue("displayName") ?? userNode.GetPropertyValue("user_name"),
+                    FirstName = userNode.GetPropertyValue("givenName") ?? userNode.GetPropertyValue("given_name"),
+                    LastName = userNode.GetPropertyValue("familyName") ?? userNode.GetPropertyValue("family_name"),
                     ProfileUrl = userNode.GetPropertyValue("url"),
 
                     // Contact information:
-                    Email = userNode.GetPropertyValue("email"),
+                    Email = userNode.GetPropertyValue("email") ?? userNode.GetPropertyValue("user_email"),
 
                     // Tenancy
                     TenantId = userNode.GetPropertyValue("tenantId"),
                     ClientId = userNode.GetPropertyValue("client_id"),
 
                     // Roles
-                    Role = userNode.GetPropertyValue("rights"),
-                    Scope = userNode.GetPropertyValue("scope"),
+                    Role = userNode.GetPropertyValue("rights") ?? userNode.GetPropertyValue("user_roles"),
+                    Scope = userNode.GetPropertyValue("scope") ?? userNode.GetPropertyValue("scopes"),
                 };
             }
             catch (Exception ex)

@@ -12,7 +12,12 @@ namespace NorbeVex.Owin.Security.GenericOAuthMiddleware.Provider
     {
         AuthorizeEndpointUri,
         TokenEndpointUri,
-        UserInfoEndpointUri
+        UserInfoEndpointUri,
+
+        // The names the endpoint resolvers and the authorization server's start use.
+        Authorization = AuthorizeEndpointUri, AuthorizationEndpoint = AuthorizeEndpointUri,
+        AccessToken = TokenEndpointUri, TokenEndpoint = TokenEndpointUri,
+        UserInfo = UserInfoEndpointUri, UserInfoEndpoint = UserInfoEndpointUri
     }
 
     /// <summary>
