@@ -28,6 +28,13 @@ namespace SqlServer
         public List<object[]> Rows = new List<object[]>();
     }
 
+    /// <summary>The rows of a table-valued parameter and the name of its table type.</summary>
+    public sealed class TableValue
+    {
+        public string TypeName;
+        public List<object[]> Rows = new List<object[]>();
+    }
+
     /// <summary>An error the client receives as a SQL Server error with this number.</summary>
     public sealed class SqlFault : Exception
     {
@@ -61,6 +68,7 @@ namespace SqlServer
         private long transactionId;
         private SqlFault lastError;
         private bool formatOnly;
+        private string batch;
         private readonly HashSet<string> tableVariables = new HashSet<string>();
         private string bulkTable;
         private List<string> bulkColumns;
@@ -90,7 +98,9 @@ namespace SqlServer
             using (var engine = new SqlEngine(databaseFile, 1))
             {
                 engine.Raw("PRAGMA journal_mode = WAL");
-                engine.Raw("CREATE VIEW INFORMATION_SCHEMA_TABLES AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE 'INFORMATION_SCHEMA%'");
+                engine.Raw("CREATE TABLE __procedures (name TEXT COLLATE NOCASE PRIMARY KEY, parameters TEXT, body TEXT)");
+                engine.Raw("CREATE TABLE __types (name TEXT COLLATE NOCASE PRIMARY KEY, columns TEXT)");
+                engine.Raw("CREATE VIEW INFORMATION_SCHEMA_TABLES AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE 'INFORMATION_SCHEMA%' AND name NOT LIKE '!_!_%' ESCAPE '!'");
                 engine.Raw("CREATE VIEW INFORMATION_SCHEMA_COLUMNS AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, p.dflt_value AS COLUMN_DEFAULT, CASE p.\"notnull\" WHEN 1 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, lower(CASE WHEN instr(p.type, '(') > 0 THEN substr(p.type, 1, instr(p.type, '(') - 1) ELSE p.type END) AS DATA_TYPE FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'");
                 if (schemaFolder == null || !Directory.Exists(schemaFolder))
                 {
@@ -135,6 +145,13 @@ namespace SqlServer
             }
 
             this.tableVariables.Clear();
+            this.batch = sql;
+            foreach (var table in parameters.Where(p => p.Value is TableValue).ToList())
+            {
+                this.variables.Remove(table.Key.ToLowerInvariant());
+                this.CreateTableParameter(table.Key.ToLowerInvariant(), (TableValue)table.Value);
+            }
+
             var tokens = TSql.Tokenize(sql);
             int position = 0;
             var statements = new List<Statement>();
@@ -177,6 +194,67 @@ namespace SqlServer
             }
 
             return rows.Count;
+        }
+
+        /// <summary>Runs a procedure created by CREATE PROCEDURE with the arguments given by name; the defaults fill the rest.</summary>
+        public Dictionary<string, object> ExecuteProcedure(string name, Dictionary<string, object> arguments, IResultSink resultSink)
+        {
+            string parameters = null, body = null;
+            using (var command = new SqliteCommand("SELECT parameters, body FROM __procedures WHERE name = @name", this.connection))
+            {
+                command.Parameters.Add(new SqliteParameter("@name", TSql.Tokenize(name).Last(x => x.IsName).Text));
+                using (var reader = command.ExecuteReader())
+                {
+                    if (reader.Read())
+                    {
+                        parameters = reader.GetString(0);
+                        body = reader.GetString(1);
+                    }
+                }
+            }
+
+            if (body == null) throw new SqlFault(2812, "Could not find stored procedure '" + name + "'.");
+            var values = new Dictionary<string, object>(arguments, StringComparer.OrdinalIgnoreCase);
+            var declared = TSql.Tokenize(parameters);
+            if (declared.Count > 0 && declared[0].IsOp("(")) declared = declared.Skip(1).Take(declared.Count - 2).ToList();
+            foreach (var item in TSql.SplitCommas(declared, 0, declared.Count).Where(i => i.Count > 0))
+            {
+                int equals = item.FindIndex(x => x.IsOp("="));
+                if (!values.ContainsKey(item[0].Text))
+                {
+                    var expression = equals < 0 ? new List<Token> { new Token(TokenKind.Word, "NULL") } : item.Skip(equals + 1).TakeWhile(x => !x.Is("OUTPUT") && !x.Is("OUT") && !x.Is("READONLY")).ToList();
+                    this.sink = resultSink;
+                    values[item[0].Text] = this.Scalar(expression);
+                }
+            }
+
+            return this.Execute(body, values, resultSink);
+        }
+
+        private void CreateTableParameter(string name, TableValue table)
+        {
+            string columns = null;
+            using (var command = new SqliteCommand("SELECT columns FROM __types WHERE name = @name", this.connection))
+            {
+                command.Parameters.Add(new SqliteParameter("@name", table.TypeName));
+                columns = command.ExecuteScalar() as string;
+            }
+
+            if (columns == null) throw new SqlFault(2715, "Column, parameter, or variable: cannot find data type " + table.TypeName + ".");
+            this.tableVariables.Add(name);
+            this.Raw("DROP TABLE IF EXISTS temp.\"" + name + "\"");
+            var create = TSql.Tokenize("CREATE TEMP TABLE x " + columns);
+            create[3] = new Token(TokenKind.Quoted, name);
+            this.Query(create, new NullSink());
+            int count = TSql.SplitCommas(create, 5, create.Count - 1).Count;
+            foreach (var row in table.Rows)
+            {
+                using (var command = new SqliteCommand("INSERT INTO temp.\"" + name + "\" VALUES (" + string.Join(", ", Enumerable.Range(0, count).Select(i => "@p" + i)) + ")", this.connection))
+                {
+                    for (int i = 0; i < count; i++) command.Parameters.Add(new SqliteParameter("@p" + i, i < row.Length ? ToSqlite(row[i]) ?? DBNull.Value : DBNull.Value));
+                    command.ExecuteNonQuery();
+                }
+            }
         }
 
         public void BeginTransaction(IResultSink resultSink)
@@ -377,6 +455,12 @@ namespace SqlServer
                 return t.GetRange(start, i - start);
             }
 
+            if ((head == "CREATE" || head == "ALTER") && i < t.Count && (t[i].Is("PROC") || t[i].Is("PROCEDURE")))
+            {
+                i = t.Count;
+                return t.GetRange(start, i - start);
+            }
+
             bool main = head != "WITH", inserted = false, set = false;
             int depth = 0, cases = 0;
             for (; i < t.Count; i++)
@@ -549,6 +633,30 @@ namespace SqlServer
                     }
 
                     throw new SqlFault(2812, "Could not find stored procedure '" + (t.Count > 1 ? t[1].Text : string.Empty) + "'.");
+                case "CREATE":
+                    if (t.Count > 3 && (t[1].Is("PROC") || t[1].Is("PROCEDURE")))
+                    {
+                        int asAt = 2;
+                        for (int depth = 0; asAt < t.Count && !(depth == 0 && t[asAt].Is("AS")); asAt++)
+                        {
+                            if (t[asAt].IsOp("(")) depth++;
+                            if (t[asAt].IsOp(")")) depth--;
+                        }
+
+                        int nameEnd = 2;
+                        while (nameEnd + 1 < asAt && t[nameEnd + 1].IsOp(".")) nameEnd += 2;
+                        this.Store("__procedures", "parameters, body", t[nameEnd].Text, nameEnd + 1 < asAt ? this.batch.Substring(t[nameEnd + 1].Start, t[asAt].Start - t[nameEnd + 1].Start) : string.Empty, this.batch.Substring(t[asAt + 1].Start));
+                        return;
+                    }
+
+                    if (t.Count > 4 && t[1].Is("TYPE"))
+                    {
+                        int open = t.FindIndex(x => x.IsOp("("));
+                        this.Store("__types", "columns", t[open - 3].Text, this.batch.Substring(t[open].Start, t[TSql.Close(t, open)].Start + 1 - t[open].Start));
+                        return;
+                    }
+
+                    break;
                 case "ALTER":
                     int add = t.FindIndex(x => x.Is("ADD"));
                     if (add < 0 || t[add + 1].Is("CONSTRAINT") || t[add + 1].Is("PRIMARY") || t[add + 1].Is("FOREIGN")) return;
@@ -568,6 +676,16 @@ namespace SqlServer
             }
 
             this.Query(t, this.sink);
+        }
+
+        private void Store(string table, string columns, string name, params string[] values)
+        {
+            using (var command = new SqliteCommand("INSERT OR REPLACE INTO " + table + " (name, " + columns + ") VALUES (@name" + string.Concat(values.Select((v, i) => ", @v" + i)) + ")", this.connection))
+            {
+                command.Parameters.Add(new SqliteParameter("@name", name));
+                for (int i = 0; i < values.Length; i++) command.Parameters.Add(new SqliteParameter("@v" + i, values[i]));
+                command.ExecuteNonQuery();
+            }
         }
 
         private void AssigningSelect(List<Token> t, int first)

@@ -16,6 +16,7 @@ namespace SqlServer
     {
         public TokenKind Kind;
         public string Text;
+        public int Start;
 
         public Token(TokenKind kind, string text)
         {
@@ -89,6 +90,7 @@ namespace SqlServer
                     continue;
                 }
 
+                int begin = i;
                 if ((c == 'N' || c == 'n') && i + 1 < n && sql[i + 1] == '\'') { i++; c = '\''; }
                 if (c == '\'' || c == '[' || c == '"')
                 {
@@ -107,7 +109,7 @@ namespace SqlServer
                     }
 
                     i++;
-                    tokens.Add(new Token(c == '\'' ? TokenKind.String : TokenKind.Quoted, text.ToString()));
+                    Add(tokens, begin, new Token(c == '\'' ? TokenKind.String : TokenKind.Quoted, text.ToString()));
                     continue;
                 }
 
@@ -117,7 +119,7 @@ namespace SqlServer
                     i += 2;
                     while (i < n && Uri.IsHexDigit(sql[i])) i++;
                     string hex = sql.Substring(start + 2, i - start - 2);
-                    tokens.Add(new Token(TokenKind.Number, "X'" + (hex.Length % 2 == 1 ? "0" : string.Empty) + hex + "'"));
+                    Add(tokens, begin, new Token(TokenKind.Number, "X'" + (hex.Length % 2 == 1 ? "0" : string.Empty) + hex + "'"));
                     continue;
                 }
 
@@ -130,7 +132,7 @@ namespace SqlServer
                         while (i < n && char.IsDigit(sql[i])) i++;
                     }
 
-                    tokens.Add(new Token(TokenKind.Number, sql.Substring(start, i - start)));
+                    Add(tokens, begin, new Token(TokenKind.Number, sql.Substring(start, i - start)));
                     continue;
                 }
 
@@ -139,23 +141,29 @@ namespace SqlServer
                     i++;
                     while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_' || sql[i] == '@' || sql[i] == '#' || sql[i] == '$')) i++;
                     string word = sql.Substring(start, i - start);
-                    tokens.Add(c == '@' ? new Token(TokenKind.Variable, word.ToLowerInvariant()) : new Token(TokenKind.Word, word));
+                    Add(tokens, begin, c == '@' ? new Token(TokenKind.Variable, word.ToLowerInvariant()) : new Token(TokenKind.Word, word));
                     continue;
                 }
 
                 string two = i + 1 < n ? sql.Substring(i, 2) : null;
                 if (two == "<=" || two == ">=" || two == "<>" || two == "!=" || two == "!<" || two == "!>" || two == "||" || two == "+=" || two == "-=" || two == "*=" || two == "/=")
                 {
-                    tokens.Add(new Token(TokenKind.Op, two));
+                    Add(tokens, begin, new Token(TokenKind.Op, two));
                     i += 2;
                     continue;
                 }
 
-                tokens.Add(new Token(TokenKind.Op, c.ToString()));
+                Add(tokens, begin, new Token(TokenKind.Op, c.ToString()));
                 i++;
             }
 
             return tokens;
+        }
+
+        private static void Add(List<Token> tokens, int start, Token token)
+        {
+            token.Start = start;
+            tokens.Add(token);
         }
 
         public static string Join(IEnumerable<Token> tokens)

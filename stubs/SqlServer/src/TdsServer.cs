@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -303,20 +304,19 @@ namespace SqlServer
             this.inProc = true;
             try
             {
-                if (!string.Equals(procName, "sp_executesql", StringComparison.OrdinalIgnoreCase) || parameters.Count == 0)
-                {
-                    throw new SqlFault(2812, "Could not find stored procedure '" + procName + "'.");
-                }
-
+                bool executeSql = string.Equals(procName, "sp_executesql", StringComparison.OrdinalIgnoreCase);
+                int first = executeSql ? 2 : 0;
                 var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-                for (int i = 2; i < parameters.Count; i++)
+                for (int i = first; i < parameters.Count; i++)
                 {
                     values[parameters[i].Name] = parameters[i].Value;
                 }
 
-                var variables = this.engine.Execute(Convert.ToString(parameters[0].Value), values, this);
+                var variables = executeSql && parameters.Count > 0
+                    ? this.engine.Execute(Convert.ToString(parameters[0].Value), values, this)
+                    : this.engine.ExecuteProcedure(procName, values, this);
                 this.tokens.ReturnStatus(0);
-                for (int i = 2; i < parameters.Count; i++)
+                for (int i = first; i < parameters.Count; i++)
                 {
                     if (parameters[i].Output)
                     {
@@ -458,6 +458,7 @@ namespace SqlServer
         public byte Type;
         public int Length;
         public byte Scale;
+        public string TypeName;
     }
 
     /// <summary>Reads the little-endian values of an RPC request or a bulk load.</summary>
@@ -515,6 +516,7 @@ namespace SqlServer
                 case 0x63: case 0x23: t.Length = this.Int32(); this.Bytes(5); break;
                 case 0x22: t.Length = this.Int32(); break;
                 case 0xF1: if (this.Byte() != 0) throw new SqlFault(50000, "Typed XML is not supported."); t.Length = 0xFFFF; break;
+                case 0xF3: this.Chars(this.Byte()); this.Chars(this.Byte()); t.TypeName = this.Chars(this.Byte()); break;
                 default: throw new SqlFault(50000, "TDS type 0x" + t.Type.ToString("X2") + " is not supported by the SQL Server stand-in.");
             }
 
@@ -582,6 +584,32 @@ namespace SqlServer
                         int n = this.Int32(); if (n == -1) return null;
                         var b = this.Bytes(n);
                         return type.Type == 0x63 ? Encoding.Unicode.GetString(b) : type.Type == 0x23 ? (object)Encoding.Default.GetString(b) : b;
+                    }
+                case 0xF3: // table-valued parameter: column metadata, optional order tokens, rows
+                    {
+                        var table = new TableValue { TypeName = type.TypeName };
+                        var columns = new List<TdsType>();
+                        int count = this.UInt16();
+                        for (int i = 0; i < count && count != 0xFFFF; i++)
+                        {
+                            this.Int32();
+                            this.UInt16();
+                            columns.Add(this.TypeInfo());
+                            this.Chars(this.Byte());
+                        }
+
+                        for (byte token = this.Byte(); token != 0; token = this.Byte())
+                        {
+                            int entries = this.UInt16();
+                            this.Bytes(entries * (token == 0x10 ? 3 : 2));
+                        }
+
+                        while (this.Byte() == 0x01)
+                        {
+                            table.Rows.Add(columns.Select(c => this.Value(c)).ToArray());
+                        }
+
+                        return table;
                     }
                 default: // XML
                     { var b = this.Plp(); return b == null ? null : Encoding.Unicode.GetString(b); }
