@@ -51,6 +51,30 @@ namespace NorbeVex.Tests.Library
         }
 
         [Fact]
+        public void TrackedChangesNameAndSerializeOnlyWhatChanged()
+        {
+            var customer = new TrackedCustomer { Name = "Ann", Age = 41, Address = new TrackedAddress { City = "Oslo", Floor = 3 }, Tags = new List<string> { "gold" } };
+            var adapter = new TrackingAdapter();
+            adapter.TrackChanges(customer);
+            customer.Address.City = "Bergen";
+            customer.Tags.Add("new");
+
+            Changes changes = adapter.GetChanges(customer);
+            string root = typeof(TrackedCustomer).FullName;
+
+            Assert.Equal(ChangeStatus.Changed, changes.ChangeSet[root]);
+            Assert.Equal(ChangeStatus.Changed, changes.ChangeSet[root + ".Address.City"]);
+            Assert.Equal(ChangeStatus.Inserted, changes.ChangeSet[root + ".Tags~1"]);
+            Assert.False(changes.ChangeSet.ContainsKey(root + ".Name"));
+            string delta = new Serializer().Serialize(changes).Changes;
+            Assert.Contains("Bergen", delta);
+            Assert.DoesNotContain("Ann", delta);
+
+            adapter.ApplyChanges();
+            Assert.Null(adapter.GetChanges(customer));
+        }
+
+        [Fact]
         public void NoChangesCannotBeSerialized()
         {
             Assert.Throws<System.ArgumentException>(() => new Serializer().Serialize(null));
