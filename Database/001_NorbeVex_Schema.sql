@@ -570,3 +570,116 @@ CREATE TABLE [dbo].[TenantServiceMapping] (
     TenantServiceMapping_UpdatedOn DATETIME NULL,
     TenantServiceMapping_Status BIT NULL
 );
+
+CREATE TABLE [dbo].[DataScope] (
+    DataScope_ID NVARCHAR(255) NOT NULL PRIMARY KEY,
+    DataScope_Name NVARCHAR(255) NULL,
+    DataScope_Condition NVARCHAR(MAX) NULL,
+    DataScope_SelectQuery NVARCHAR(MAX) NULL,
+    DataScope_FilteredSubject NVARCHAR(255) NULL,
+    DataScope_AccessLevel NVARCHAR(50) NULL,
+    DataScope_IsDynamic BIT NULL,
+    DataScope_CreatedBy UNIQUEIDENTIFIER NULL,
+    DataScope_CreatedOn DATETIME NULL,
+    DataScope_UpdatedBy UNIQUEIDENTIFIER NULL,
+    DataScope_UpdatedOn DATETIME NULL,
+    DataScope_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[DynamicVariable] (
+    DynamicVariable_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    DynamicVariable_DataScopeId NVARCHAR(255) NULL,
+    DynamicVariable_Name NVARCHAR(255) NULL,
+    DynamicVariable_VariableName NVARCHAR(255) NULL,
+    DynamicVariable_DataTypeId NVARCHAR(255) NULL,
+    DynamicVariable_FieldTypeId NVARCHAR(255) NULL,
+    DynamicVariable_DynamicValueQuery NVARCHAR(MAX) NULL,
+    DynamicVariable_CreatedBy UNIQUEIDENTIFIER NULL,
+    DynamicVariable_CreatedOn DATETIME NULL,
+    DynamicVariable_UpdatedBy UNIQUEIDENTIFIER NULL,
+    DynamicVariable_UpdatedOn DATETIME NULL,
+    DynamicVariable_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[DynamicDataScopeValue] (
+    DynamicDataScopeValue_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    DynamicDataScopeValue_RolePrivilegeId UNIQUEIDENTIFIER NOT NULL,
+    DynamicDataScopeValue_DynamicVariableId UNIQUEIDENTIFIER NOT NULL,
+    DynamicDataScopeValue_Value NVARCHAR(MAX) NULL,
+    DynamicDataScopeValue_CreatedBy UNIQUEIDENTIFIER NULL,
+    DynamicDataScopeValue_CreatedOn DATETIME NULL,
+    DynamicDataScopeValue_UpdatedBy UNIQUEIDENTIFIER NULL,
+    DynamicDataScopeValue_UpdatedOn DATETIME NULL,
+    DynamicDataScopeValue_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[RoleAssignablePrivilege] (
+    RoleAssignablePrivilege_RoleId NVARCHAR(255) NOT NULL,
+    RoleAssignablePrivilege_PrivilegeId NVARCHAR(255) NOT NULL,
+    RoleAssignablePrivilege_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[DefaultRoles] (
+    DefaultRole_ID NVARCHAR(255) NOT NULL PRIMARY KEY,
+    DefaultRole_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[RoleTenant] (
+    RoleTenant_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    RoleTenant_RoleId NVARCHAR(255) NOT NULL,
+    RoleTenant_TenantCode UNIQUEIDENTIFIER NOT NULL,
+    RoleTenant_CreatedBy UNIQUEIDENTIFIER NULL,
+    RoleTenant_CreatedOn DATETIME NULL,
+    RoleTenant_Status BIT NULL
+);
+
+-- Tables of other parts that a tenant's deletion and search reach (only the columns they use).
+CREATE TABLE [dbo].[DataViewFields] (
+    DataViewField_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    DataViewField_FieldID NVARCHAR(255) NULL,
+    DataViewField_DataViewID NVARCHAR(255) NULL,
+    DataViewField_TypeID NVARCHAR(255) NULL,
+    DataViewField_ExtendedTenantCode UNIQUEIDENTIFIER NULL,
+    DataViewField_GlobalId NVARCHAR(255) NULL,
+    DataViewField_IsGlobalField BIT NULL,
+    DataViewField_IsFixed BIT NULL
+);
+
+CREATE TABLE [dbo].[Schedules] (
+    Schedule_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Schedule_Name NVARCHAR(255) NULL,
+    Schedule_Description NVARCHAR(MAX) NULL,
+    Schedule_TenantId UNIQUEIDENTIFIER NULL,
+    Schedule_CreatedBy UNIQUEIDENTIFIER NULL,
+    Schedule_CreatedOn DATETIME NULL,
+    Schedule_UpdatedBy UNIQUEIDENTIFIER NULL,
+    Schedule_UpdatedOn DATETIME NULL,
+    Schedule_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[ScheduleJobs] (
+    ScheduleJobs_ScheduleId UNIQUEIDENTIFIER NOT NULL,
+    ScheduleJobs_JobId UNIQUEIDENTIFIER NOT NULL
+);
+
+CREATE TABLE [dbo].[UserDetailExtn] (
+    UserDetailExtn_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    UserDetailExtn_TenantId UNIQUEIDENTIFIER NULL
+);
+
+CREATE TABLE [dbo].[AddressExtn] (
+    AddressExtn_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    AddressExtn_TenantId UNIQUEIDENTIFIER NULL
+);
+
+CREATE TABLE [dbo].[UserPasswordExpiration] (
+    Expiration_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Expiration_Membership_Id UNIQUEIDENTIFIER NOT NULL
+);
+
+CREATE TABLE [dbo].[PaymentAccountSettings] (
+    Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    TenantId UNIQUEIDENTIFIER NOT NULL,
+    StoreKey NVARCHAR(255) NULL,
+    Status BIT NULL
+);
