@@ -237,7 +237,7 @@ namespace NorbeVex.Configuration
             // Expects the path DataViewConfiguration/DataViews/DataView beneath the root that
             // LoadXml returns. If nothing matches, no views are added, but the feature step below
             // still runs.
-            XmlElement root = CelloConfigurationHelper.LoadXml(xmlContent);
+            XmlDocument root = CelloConfigurationHelper.LoadXml(xmlContent);
             XmlNodeList dataViewNodeList = root.SelectNodes("DataViewConfiguration/DataViews/DataView");
 
             if (dataViewNodeList != null && dataViewNodeList.Count > 0)

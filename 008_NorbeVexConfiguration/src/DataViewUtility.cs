@@ -1,4 +1,5 @@
 using System;
+using FieldTypeEnum = NorbeVex.Model.ViewManagement.FieldType;
 
 namespace NorbeVex.Configuration
 {
@@ -23,7 +24,7 @@ namespace NorbeVex.Configuration
                ||
                dataType == typeof(Boolean?)
                )
-                return (int)FieldTypeEnum.Bool;
+                return (int)FieldTypeEnum.Boolean;
 
             // TimeSpan is grouped with DateTime, so time spans are stored as date/time fields.
             if (
