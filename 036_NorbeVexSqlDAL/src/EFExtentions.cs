@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Data.Objects;
 using System.Globalization;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Text;
 namespace NorbeVex.SqlDAL
 {

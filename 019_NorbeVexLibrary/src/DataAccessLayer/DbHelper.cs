@@ -35,7 +35,7 @@ namespace NorbeVex.Library.DataAccessLayer
         /// Adds a string parameter whose null value, and when <paramref name="emptyAsNull"/> is set
         /// its empty value, is sent as a database null.
         /// </summary>
-        public static void AddNullableStringParameter(string parameterName, string value, Database database, DbCommand command, bool emptyAsNull)
+        public static void AddNullableStringParameter(string parameterName, string value, Database database, DbCommand command, bool emptyAsNull = false)
         {
             object parameterValue = value == null || (emptyAsNull && value.Length == 0) ? (object)DBNull.Value : value;
             AddParameter(parameterName, parameterValue, database, command);
@@ -53,55 +53,61 @@ namespace NorbeVex.Library.DataAccessLayer
             }
         }
 
-        public static string ToNullableString(IDataRecord reader, string columnName)
+        public static string ToNullableString(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        public static bool ToBool(IDataRecord reader, string columnName)
+        public static bool ToBool(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value != DBNull.Value && Convert.ToBoolean(value, CultureInfo.InvariantCulture);
         }
 
-        public static int ToInt(IDataRecord reader, string columnName)
+        public static short ToShort(this IDataRecord reader, string columnName)
+        {
+            object value = reader[columnName];
+            return value == DBNull.Value ? (short)0 : Convert.ToInt16(value, CultureInfo.InvariantCulture);
+        }
+
+        public static int ToInt(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
-        public static int? ToNullableInt(IDataRecord reader, string columnName)
+        public static int? ToNullableInt(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? (int?)null : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
-        public static long ToLong(IDataRecord reader, string columnName)
+        public static long ToLong(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? 0L : Convert.ToInt64(value, CultureInfo.InvariantCulture);
         }
 
-        public static double ToDouble(IDataRecord reader, string columnName)
+        public static double ToDouble(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? 0d : Convert.ToDouble(value, CultureInfo.InvariantCulture);
         }
 
-        public static DateTime ToDateTime(IDataRecord reader, string columnName)
+        public static DateTime ToDateTime(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
         }
 
-        public static DateTime? ToNullableDateTime(IDataRecord reader, string columnName)
+        public static DateTime? ToNullableDateTime(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
         }
 
-        public static Guid ToGuid(IDataRecord reader, string columnName)
+        public static Guid ToGuid(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             if (value == DBNull.Value)
@@ -112,7 +118,7 @@ namespace NorbeVex.Library.DataAccessLayer
             return value is Guid ? (Guid)value : new Guid(Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
-        public static object ToObject(IDataRecord reader, string columnName)
+        public static object ToObject(this IDataRecord reader, string columnName)
         {
             object value = reader[columnName];
             return value == DBNull.Value ? null : value;
@@ -121,7 +127,7 @@ namespace NorbeVex.Library.DataAccessLayer
         /// <summary>
         /// Reads an enum stored by name or by number; a database null gives the enum's default.
         /// </summary>
-        public static T ToEnum<T>(IDataRecord reader, string columnName) where T : struct
+        public static T ToEnum<T>(this IDataRecord reader, string columnName) where T : struct
         {
             object value = reader[columnName];
             if (value == DBNull.Value)

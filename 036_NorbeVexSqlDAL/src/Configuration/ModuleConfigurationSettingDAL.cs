@@ -158,6 +158,23 @@ namespace NorbeVex.SqlDAL.Configuration
         }
 
         /// <summary>
+        /// Gets the values of the given configuration ids that the tenant has; ids without a value are left out.
+        /// </summary>
+        public Dictionary<string, string> GetModuleConfigurationSettingIdValuePair(string tenantId, string[] configurationIds)
+        {
+            Dictionary<string, string> tenantValues = GetModuleConfigurationSettingValue(tenantId);
+            Dictionary<string, string> retValue = new Dictionary<string, string>();
+            foreach (string configurationId in configurationIds)
+            {
+                if (tenantValues.ContainsKey(configurationId))
+                {
+                    retValue[configurationId] = tenantValues[configurationId];
+                }
+            }
+            return retValue;
+        }
+
+        /// <summary>
         /// get all rows of ModuleConfiguration
         /// </summary>
         public Dictionary<string, ModuleConfiguration> GetAllModuleConfiguration()

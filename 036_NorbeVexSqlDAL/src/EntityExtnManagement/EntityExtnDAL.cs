@@ -7,7 +7,6 @@ using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Library.Helpers;
 using NorbeVex.DAL.EntityExtnManagement;
-using NorbeVex.Model.EntityManagement;
 using NorbeVex.Model.EntityExtnManagement;
 using System.Globalization;
 

@@ -188,7 +188,7 @@ namespace NorbeVex.SqlDAL.LicenseManagement
                     case TenantLicenseStatus.Expired:
                         whereClauseForLicenseInterval.Append(" AND (TL.TenantLicense_ValidityEnd IS NOT NULL AND TL.TenantLicense_ValidityEnd < @date)");
                         break;
-                    case TenantLicenseStatus.Trail:
+                    case TenantLicenseStatus.Trial:
                         // Trial means the trial end date is today or later. The validity dates are
                         // not checked here, so a trial license can also match as expired.
                         whereClauseForLicenseInterval.Append(" AND (TL.TenantLicense_TrialEndDate IS NOT NULL AND TL.TenantLicense_TrialEndDate >= @date)");

@@ -9,6 +9,7 @@ namespace NorbeVex.SqlDAL.MasterData
     using NorbeVex.DAL;
     using NorbeVex.DAL.MasterData;
     using NorbeVex.Library;
+    using NorbeVex.Library.DataAccessLayer;
     using NorbeVex.Library.Helpers;
     using NorbeVex.Model.TenantManagement;
 

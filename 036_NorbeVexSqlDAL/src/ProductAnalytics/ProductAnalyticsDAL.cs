@@ -13,7 +13,6 @@ using NorbeVex.Model.ProductAnalytics;
 
 using NorbeVex.Library.Helpers;
 using NorbeVex.Library.DataAccessLayer;
-using Transaction = NorbeVex.Library.DataAccessLayer.Transaction;
 
 namespace NorbeVex.SqlDAL.ProductAnalytics
 {

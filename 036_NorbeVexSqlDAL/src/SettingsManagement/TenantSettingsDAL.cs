@@ -11,7 +11,6 @@ using NorbeVex.DAL.SettingsManagement;
 using NorbeVex.Model.SettingsManagement;
 using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
-using NorbeVex.Library.Resource;
 using NorbeVex.Library.DataAccessLayer;
 
 namespace NorbeVex.SqlDAL.SettingsManagement

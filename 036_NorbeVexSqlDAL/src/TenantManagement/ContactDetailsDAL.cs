@@ -9,9 +9,9 @@ using System.Transactions;
 using NorbeVex.DAL;
 using NorbeVex.DAL.TenantManagement;
 using NorbeVex.DAL.ViewManagement;
+using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Library.Helpers;
 using NorbeVex.Model.TenantManagement;
-using NorbeVex.Model.Rendering;
 using NorbeVex.Library;
 
 namespace NorbeVex.SqlDAL.TenantManagement

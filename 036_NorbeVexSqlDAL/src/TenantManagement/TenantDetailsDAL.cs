@@ -245,8 +245,8 @@ namespace NorbeVex.SqlDAL.TenantManagement
             {
                 // Each id becomes its own parameter, and the names here must match those added by
                 // AddInParameters with the same prefix.
-                query.AppendFormat(CultureInfo.InvariantCulture, " AND Tenant_Code IN ({0})", GetInParameterNames("@tenantIdItem", tenantdetailsearchCondition.TenantIds));
-                AddInParameters("@tenantIdItem", tenantdetailsearchCondition.TenantIds, db, cmd);
+                query.AppendFormat(CultureInfo.InvariantCulture, " AND Tenant_Code IN ({0})", GetInParameterNames("@tenantIdItem", tenantdetailsearchCondition.TenantIds.Select(id => id.ToString()).ToArray()));
+                AddInParameters("@tenantIdItem", tenantdetailsearchCondition.TenantIds.Select(id => id.ToString()).ToArray(), db, cmd);
             }
             if (!string.IsNullOrEmpty(tenantdetailsearchCondition.Url))
             {

@@ -12,7 +12,6 @@ using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
 using System.Linq.Expressions;
-using NorbeVex.Library.LinqExtensions;
 using System.Data.Common;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.UserManagement;

@@ -1057,6 +1057,12 @@ namespace NorbeVex.SqlDAL.VirtualEntityManagement
             }
         }
 
+        protected override void DoDelete(DataDeleteRequest dataDeleteRequest)
+        {
+            // Virtual entity records are only soft deleted.
+            throw new NotSupportedException();
+        }
+
         protected override void DoSoftDelete(DataDeleteRequest dataDeleteRequest)
         {
             VirtualEntity virtualEntity = dataDeleteRequest.Entity as VirtualEntity;
