@@ -20,7 +20,7 @@ namespace NorbeVex.Integration
 
         public MessageBuffer ResponseMessage { get; private set; }
 
-        public DynamicWebServiceClient(Uri endpointUri, string soapAction, string inputXml, MessageHeaders headers)
+        public DynamicWebServiceClient(Uri endpointUri, string soapAction, string inputXml, MessageHeaders headers = null)
         {
             this.EndpointUri = endpointUri;
 

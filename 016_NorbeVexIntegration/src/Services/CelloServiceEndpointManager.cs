@@ -15,6 +15,7 @@ using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
+using NorbeVex.Model.TenantManagement;
 using NorbeVex.ServiceContracts.UserManagement;
 using Security = System.Security.Cryptography;
 
@@ -208,7 +209,7 @@ namespace NorbeVex.Integration.Services
             ITenantService tenantService = ServiceLocator.Resolve<ITenantService>();
 
             //We're fetching tenants details in Cello context.
-            TenantData tenant = tenantService.GetTenantDetailsByTenantId(tenantId, null);
+            Tenant tenant = tenantService.GetTenantDetailsByTenantId(tenantId, null);
 
             return tenant.TenantDetails.TenantCodeString;
         }
