@@ -19,6 +19,7 @@ namespace NorbeVex.SqlDAL
     using NorbeVex.Model.DataManagement;
     using NorbeVex.Model.EntityExtnManagement;
     using NorbeVex.Productivity.Tools.Util;
+    using Util = NorbeVex.Productivity.Tools.Util.Util;
 
     /// <summary>
     /// Database operations for Schema
