@@ -9,6 +9,7 @@ namespace NorbeVex.Rules.Core
     /// <summary>
     /// To hold the RuleActivity details(usefull to show in  UI).
     /// </summary>
+    [Serializable]
     [DataContract]
     public class RuleActivityDefinition
     {

@@ -41,5 +41,10 @@ namespace NorbeVex.Rules.Core
             }
             return lstVariables;
         }
+
+        public string ToXML()
+        {
+            return XmlRepresentation.ToXML<RuleVariableList>(this);
+        }
     }
 }

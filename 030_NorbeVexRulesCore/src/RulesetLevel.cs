@@ -18,6 +18,15 @@ namespace NorbeVex.Rules.Core
 		PlanLevel,
 
 		[EnumMember]
-		PlanTypeLevel
+		PlanTypeLevel,
+
+		[EnumMember]
+		TenantLevel,
+
+		[EnumMember]
+		ParentLevel,
+
+		[EnumMember]
+		Internal
 	}
 }

@@ -18,6 +18,18 @@ namespace NorbeVex.Rules.Core
 		/// Represents the Condition action screen.
 		/// </summary>
 		[EnumMember]
-        ConditionAction
+        ConditionAction,
+
+		[EnumMember]
+		Activity,
+
+		[EnumMember]
+		ResultOnly,
+
+		[EnumMember]
+		Validation,
+
+		[EnumMember]
+		PreProcessor
     }
 }

@@ -45,6 +45,14 @@ namespace NorbeVex.Rules.Core
 		/// <summary>
 		/// LookupList Type - List of Values
 		/// </summary>
-		LOV
+		LOV,
+
+		DateTime,
+
+		Object,
+
+		Dictionary,
+
+		DataList
 	}
 }

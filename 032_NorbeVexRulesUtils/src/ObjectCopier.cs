@@ -11,7 +11,7 @@ namespace NorbeVex.Rules.Utils
         /// Deep copy through a binary serialisation round trip; every object in the graph must be
         /// serializable.
         /// </summary>
-        public static T Clone<T>(T source)
+        public static T Clone<T>(this T source)
         {
             // The check runs on the static type T, before the null test, so a null of a
             // non-serializable type still throws.

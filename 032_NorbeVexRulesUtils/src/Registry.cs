@@ -61,6 +61,12 @@ namespace NorbeVex.Rules.Utils
 
         List<TValue> GetAll(Func<TKey, bool> filter);
 
+        List<TValue> GetAllValues();
+
+        List<TKey> GetAllKeys(Func<TKey, bool> filter);
+
+        TValue this[TKey key] { get; }
+
         void DeleteAll(Func<TKey, bool> filter);
     }
 
@@ -95,6 +101,24 @@ namespace NorbeVex.Rules.Utils
         public List<TValue> GetAll(Func<TKey, bool> filter)
         {
             return Dict.Where(p => filter(p.Key)).Select(p => p.Value).ToList();
+        }
+
+        public List<TValue> GetAllValues()
+        {
+            return Dict.Values.ToList();
+        }
+
+        public List<TKey> GetAllKeys(Func<TKey, bool> filter)
+        {
+            return Dict.Keys.Where(filter).ToList();
+        }
+
+        /// <summary>
+        /// The entry under the key, or the default when there is none.
+        /// </summary>
+        public TValue this[TKey key]
+        {
+            get { return Get(key); }
         }
 
         public void DeleteAll(Func<TKey, bool> filter)
