@@ -30,7 +30,7 @@ namespace NorbeVex.Rules.Execution
                 }
                 else
                 {
-                    ActionMode = ActionMode.Simple;
+                    ActionMode = ActionMode.UseActionGiven;
                 }
 
             }
@@ -64,7 +64,7 @@ namespace NorbeVex.Rules.Execution
             // Action may be empty only when the mode is not Simple. Otherwise an empty Action is
             // logged and left as "". In the else branch the raw value is stored even if it is not
             // valid.
-            if (node["Action"].IsInValid() && ActionMode == ActionMode.Simple)
+            if (node["Action"].IsInValid() && ActionMode == ActionMode.UseActionGiven)
             {
                 RuleAudit.GlobalLog.Exception("[{0}]: Action is empty in '{1}'", 
                     this.ColumnCode,

@@ -5,7 +5,7 @@ namespace NorbeVex.Rules.Execution {
 	using System.Linq;
 	using Core;
 	using Utils;
-	using ServiceContracts.DataManagement;
+	using NorbeVex.ServiceContracts.DataManagement;
 	using Library;
 	using Model.DataManagement;
 

@@ -51,7 +51,7 @@ namespace NorbeVex.Rules.Execution
             {
                 string ruleId = RuleSetMetadataHelper.GetPreProcessorRuleCode(entity.EntityIdentifier);
                 XmlInputRule rule = new XmlInputRule(Rules.GetSandbox(UserIdentity.TenantID),
-                       ruleId, null, null, entity);
+                       ruleId, null, null, new object[] { entity });
 
                 rule.Execute();
                 rule.FillResult(entity);
@@ -76,7 +76,7 @@ namespace NorbeVex.Rules.Execution
             {
                 string ruleId = RuleSetMetadataHelper.GetValidationRuleCode(entity.EntityIdentifier);
                 XmlInputRule rule = new XmlInputRule(Rules.GetSandbox(UserIdentity.TenantID),
-                    ruleId, null, null, entity);
+                    ruleId, null, null, new object[] { entity });
                 rule.Execute();
                 object bValidate = rule.vars["ValidationResult"];
 

@@ -1,5 +1,4 @@
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Functions;
 using NorbeVex.Rules.Utils;
 namespace NorbeVex.Rules.Execution
 {

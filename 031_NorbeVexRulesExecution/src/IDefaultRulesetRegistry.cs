@@ -1,6 +1,5 @@
 using NorbeVex.Rules.Utils;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Core.DContract;
 
 namespace NorbeVex.Rules.Execution
 {

@@ -9,7 +9,6 @@ using NorbeVex.Rules.Utils;
 using NorbeVex.ServiceContracts;
 using NorbeVex.ServiceContracts.Configuration;
 using NorbeVex.ServiceContracts.DataManagement;
-using NorbeVex.Rules.Core.ServiceInvocation;
 using System.Reflection;
 using NorbeVex.Model;
 using NorbeVex.Rules.Core.Model;
@@ -216,7 +215,7 @@ namespace NorbeVex.Rules.Execution
         /// <returns></returns>
         public RuleActivityMapper WithActivity<T>() where T : ActivityBase, new()
         {
-            AddActivity(typeof(T), ActivityType.CodingActivity, null, null);
+            AddActivity(typeof(T), ActivityType.OpenRuleActivity, null, null);
             return this;
         }
 
@@ -241,7 +240,7 @@ namespace NorbeVex.Rules.Execution
             {
                 throw new ArgumentException("The given type should inherit from NorbeVex.Model.BaseEntity.");
             }
-            AddActivity(entityType, ActivityType.EntityActivity, null, null);
+            AddActivity(entityType, ActivityType.EntityRuleActivity, null, null);
             return this;
         }
 
@@ -252,13 +251,13 @@ namespace NorbeVex.Rules.Execution
         /// <returns></returns>
         public RuleActivityMapper WithServiceCallActivity(string serviceEndpointId)
         {
-            AddActivity(null, ActivityType.ServiceActivity, null, serviceEndpointId);
+            AddActivity(null, ActivityType.ServiceCallRuleActivity, null, serviceEndpointId);
             return this;
         }
 
         public RuleActivityMapper WithXmlInputActivity(string xmlString)
         {
-            AddActivity(null, ActivityType.XmlInputActivity, xmlString, null);
+            AddActivity(null, ActivityType.XMLRuleActivity, xmlString, null);
             return this;
         }
 

@@ -3,7 +3,7 @@ using NorbeVex.Model;
 using NorbeVex.Rules.Core;
 using NorbeVex.Rules.Core.Model;
 using NorbeVex.Rules.Core.SqlDAL;
-using NorbeVex.ServiceContracts.TenancyManagement;
+using NorbeVex.ServiceContracts.TenantManagement;
 using System;
 using System.Activities;
 using System.Collections.Generic;
@@ -266,7 +266,7 @@ namespace NorbeVex.Rules.Execution
         {
             switch (activityDefinition.ActivityType)
             {
-                case ActivityType.Atomic:
+                case ActivityType.EntityRuleActivity:
                     {
                         if (string.IsNullOrEmpty(activityDefinition.AssemblyType))
                         {
@@ -302,7 +302,7 @@ namespace NorbeVex.Rules.Execution
 
                     }
 
-                case ActivityType.Custom:
+                case ActivityType.OpenRuleActivity:
                     {
                         if (string.IsNullOrEmpty(activityDefinition.AssemblyType))
                         {
@@ -334,7 +334,7 @@ namespace NorbeVex.Rules.Execution
                         break;
                     }
 
-                case ActivityType.Service:
+                case ActivityType.ServiceCallRuleActivity:
                     {
                         if (!string.IsNullOrEmpty(activityDefinition.ServiceEndpointId))
                         {
@@ -343,7 +343,7 @@ namespace NorbeVex.Rules.Execution
                         break;
                     }
 
-                case ActivityType.XmlInput:
+                case ActivityType.XMLRuleActivity:
                     {
                         if (!string.IsNullOrEmpty(activityDefinition.ServiceOutputXML))
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Workflow.Activities.Rules;
 using System.Reflection;
+using NorbeVex.Rules.Core;
 using NorbeVex.Rules.Utils;
 using System.Workflow.ComponentModel.Compiler;
 using System.Globalization;

@@ -4,7 +4,6 @@ using System.CodeDom.Compiler;
 using System.CodeDom;
 using NorbeVex.Rules.Utils;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Functions;
 namespace NorbeVex.Rules.Execution
 {
     /// <summary>

@@ -1,4 +1,5 @@
 using NorbeVex.Rules.Core;
+using NorbeVex.Rules.Utils;
 
 namespace NorbeVex.Rules.Execution
 {

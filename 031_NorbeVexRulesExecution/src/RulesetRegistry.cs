@@ -47,7 +47,7 @@ namespace NorbeVex.Rules.Execution
             // Only the code is compared to exclude the current ruleset, so a same-tenant ruleset
             // with that code and another group code is also excluded.
             IList<Ruleset> pbRules = this.GetAll(rid => rid.Code.IsNotEqualTo(ruleContext.RulesetCode) &&
-                rid.RulesetLevel == RulesetLevel.PlanBehavior && rid.TenantId.IsEqualTo(ruleContext.TenantId));
+                rid.RulesetLevel == RulesetLevel.PlanLevel && rid.TenantId.IsEqualTo(ruleContext.TenantId));
 
             foreach (Ruleset rule in pbRules)
             {
@@ -74,7 +74,7 @@ namespace NorbeVex.Rules.Execution
             bool isUsedPTRule = false;
 
             IList<Ruleset> ptRules = this.GetAll(rid => rid.Code.IsNotEqualTo(ruleContext.RulesetCode) &&
-                rid.RulesetLevel == RulesetLevel.PlanType && rid.TenantId.IsEqualTo(ruleContext.TenantId));
+                rid.RulesetLevel == RulesetLevel.PlanTypeLevel && rid.TenantId.IsEqualTo(ruleContext.TenantId));
 
             foreach (Ruleset rule in ptRules)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Functions;
 using NorbeVex.Rules.Utils;
 using System.Globalization;
 using System.Threading;

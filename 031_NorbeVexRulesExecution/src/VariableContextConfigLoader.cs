@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Functions;
 using NorbeVex.Rules.Utils;
 namespace NorbeVex.Rules.Execution
 {

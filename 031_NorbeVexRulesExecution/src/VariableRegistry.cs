@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NorbeVex.Rules.Utils;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Core.DContract;
 using NorbeVex.Library;
 
 namespace NorbeVex.Rules.Execution

@@ -3,6 +3,7 @@ using NorbeVex.Rules.Utils;
 using System.Activities;
 using System.Activities.Statements;
 using NorbeVex.Rules.Core;
+using Variable = System.Activities.Variable;
 
 namespace NorbeVex.Rules.Execution
 {

@@ -4,7 +4,6 @@ using System.Workflow.Activities.Rules;
 using System.Workflow.ComponentModel;
 using RE = System.Workflow.Activities.Rules;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Functions;
 using NorbeVex.Rules.Utils;
 using NorbeVex.Library;
 
@@ -25,13 +24,13 @@ namespace NorbeVex.Rules.Execution
         {
             foreach (RuleFlowItem ruleFlowItem in RuleFlow.Items)
             {
-                string RuleSetCode = ruleFlowItem.Ruleset.Identifier.Code;
+                string RuleSetCode = ((Ruleset)ruleFlowItem.Ruleset).Identifier.Code;
 
                 RuleSet wfRuleSet = GetRuleSetFromCache(context.Sandbox.TenantId, RuleSetCode);
                 if (wfRuleSet == null)
                 {
                     WFRuleConverterService converter = new WFRuleConverterService(context.Log);
-                    wfRuleSet = converter.GetExecutionModel(context, ruleFlowItem.Ruleset);
+                    wfRuleSet = converter.GetExecutionModel(context, (RulesetBase)ruleFlowItem.Ruleset);
                     // Empty conversions are not cached, so a ruleset with no rules is converted
                     // again on every run.
                     if (wfRuleSet != null && wfRuleSet.Rules.Count > 0)
@@ -80,7 +79,7 @@ namespace NorbeVex.Rules.Execution
             }
         }
 
-        private static RuleSet GetWFRuleSet(ExecutionContext context, RulesetBase rsBase)
+        private static RuleSet GetWFRuleSet(ExecutionContext context, Ruleset rsBase)
         {
             RuleSet rs = GetRuleSetFromCache(context.Sandbox.TenantId, rsBase.Identifier.Code);
             if (rs == null)

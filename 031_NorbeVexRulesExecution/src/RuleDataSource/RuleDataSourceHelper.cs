@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using NorbeVex.Rules.Core.Facts;
+using NorbeVex.Rules.Utils;
 using NorbeVex.Library;
 
 namespace NorbeVex.Rules.Execution.RuleDataSource

@@ -123,7 +123,7 @@ namespace NorbeVex.Rules.Services
         /// </summary>
         private static void ValidateRuleActivityDefinition(RuleActivityDefinition activityDefinition)
         {
-            if (activityDefinition.ActivityType == ActivityType.Execution || activityDefinition.ActivityType == ActivityType.Activity)
+            if (activityDefinition.ActivityType == ActivityType.EntityRuleActivity || activityDefinition.ActivityType == ActivityType.OpenRuleActivity)
             {
                 if (string.IsNullOrEmpty(activityDefinition.AssemblyType))
                 {
@@ -134,14 +134,14 @@ namespace NorbeVex.Rules.Services
                     throw new ArgumentException("Assembly Type Name is invalid!");
                 }
             }
-            else if (activityDefinition.ActivityType == ActivityType.Service)
+            else if (activityDefinition.ActivityType == ActivityType.ServiceCallRuleActivity)
             {
                 if (string.IsNullOrEmpty(activityDefinition.ServiceEndpointId))
                 {
                     throw new ArgumentException("Service Endpoint cannot be empty!");
                 }
             }
-            else if (activityDefinition.ActivityType == ActivityType.Writer &&
+            else if (activityDefinition.ActivityType == ActivityType.XMLRuleActivity &&
                 string.IsNullOrEmpty(activityDefinition.ServiceOutputXML))
             {
                 throw new ArgumentException("Service Output XML cannot be empty!");
@@ -324,11 +324,11 @@ namespace NorbeVex.Rules.Services
                     bool hasRule = false;
                     switch (ruleType)
                     {
-                        case EntityRuleType.ValidationRule:
+                        case EntityRuleType.Validation:
                             hasRule = NorbeVex.Rules.Execution.RuleConfiguration.HasEntityValidationRule(entity);
                             break;
 
-                        case EntityRuleType.PreProcessRule:
+                        case EntityRuleType.Preprocessor:
                             hasRule = NorbeVex.Rules.Execution.RuleConfiguration.HasEntityPreProcessRule(entity);
                             break;
                     }
