@@ -162,5 +162,61 @@ namespace NorbeVex.Tests.SqlServer
                 Assert.False(reader.Read());
             }
         }
+
+        [Fact]
+        public void SettingsUpdateFromItsOwnTableAndPagedTenantSearchRunAsTheDalsWriteThem()
+        {
+            using (var connection = Open())
+            {
+                Command(connection, "INSERT INTO TenantSetting (TenantSetting_TenantID, TenantSetting_AttributeID, TenantSetting_AttributeValue) VALUES (@tenant, @attribute, 'red')",
+                    "@tenant", new Guid("b590cd25-3093-df11-8deb-001ec9dab123"), "@attribute", "PagingTheme").ExecuteNonQuery();
+                var update = Command(connection, "UPDATE TenantSetting SET TenantSetting_AttributeValue = @attributeValue, TenantSetting_UpdatedOn = @updatedOn FROM TenantSetting  WHERE TenantSetting_AttributeID = @attributeID AND TenantSetting_TenantID = @tenantId",
+                    "@attributeValue", "blue", "@updatedOn", DateTime.Now, "@attributeID", "PagingTheme", "@tenantId", "B590CD25-3093-DF11-8DEB-001EC9DAB123");
+                Assert.Equal(1, update.ExecuteNonQuery());
+                Assert.Equal("blue", Command(connection, "SELECT TenantSetting_AttributeValue FROM TenantSetting WHERE TenantSetting_AttributeID = 'PagingTheme'").ExecuteScalar());
+
+                var parent = Guid.NewGuid();
+                for (int i = 0; i < 3; i++)
+                {
+                    Command(connection, "INSERT INTO TenantDetails (Tenant_CodeString, Tenant_Name, Tenant_ParentTenantId, Tenant_CreatedOn) VALUES (@code, @name, @parent, @created)",
+                        "@code", "child" + i, "@name", "Child " + i, "@parent", parent, "@created", new DateTime(2026, 1, 1).AddDays(i)).ExecuteNonQuery();
+                }
+
+                var page = Command(connection, "WITH Tenants AS (SELECT TOP(@pageNo * @pageSize) ROW_NUMBER() OVER (ORDER BY Tenant_CreatedOn DESC) AS rowNum, td.* FROM TenantDetails AS td  WITH (NOLOCK) WHERE Tenant_Code != @parentTenantId AND Tenant_ParentTenantId = @parentTenantId) SELECT * FROM Tenants WHERE rowNum > (@pageNo - 1) * @pageSize",
+                    "@pageNo", 2, "@pageSize", 2, "@parentTenantId", parent);
+                using (var reader = page.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("Child 0", reader["Tenant_Name"]);
+                    Assert.Equal(3L, Convert.ToInt64(reader["rowNum"]));
+                    Assert.False(reader.Read());
+                }
+            }
+        }
+
+        [Fact]
+        public void StoredProcedureWithATableValuedParameterReturnsTheMatchingMemberships()
+        {
+            using (var connection = Open())
+            {
+                var names = new DataTable();
+                names.Columns.Add("Membership_UserName");
+                names.Rows.Add("admin");
+                names.Rows.Add("nobody");
+                var command = new SqlCommand("sp_GetMembershipIds", connection) { CommandType = CommandType.StoredProcedure };
+                command.Parameters.Add(new SqlParameter { ParameterName = "@dtUserName", TypeName = "StringTable", Value = names });
+                command.Parameters.AddWithValue("@tenantId", "b590cd25-3093-df11-8deb-001ec9dab123");
+                using (var reader = command.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("admin", reader["Membership_UserName"]);
+                    Assert.Equal(new Guid("5f0b8c7e-2a4d-4e3b-8c1a-6d2e9f3a4b02"), reader["Membership_ID"]);
+                    Assert.False(reader.Read());
+                }
+
+                var missing = Assert.Throws<SqlException>(() => new SqlCommand("sp_NoSuchProcedure", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery());
+                Assert.Equal(2812, missing.Number);
+            }
+        }
     }
 }
