@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using NorbeVex.DAL;
+using NorbeVex.Model.AccessControlManagement;
+using Xunit;
+
+namespace NorbeVex.Tests.DAL
+{
+    /// <summary>The tenant context that QueryParser writes into insert and select texts.</summary>
+    public class QueryParserTests
+    {
+        [Fact]
+        public void InsertGetsTheTenantColumnAndParameter()
+        {
+            Assert.Equal("INSERT INTO ROLE(ROLE_ID,ROLE_NAME ,TenantId)VALUES(@ID,@NAME ,@tenantId)",
+                QueryParser.InsertQueryWithTenantContext("insert into Role (Role_Id,Role_Name) values (@id,@name)"));
+        }
+
+        [Fact]
+        public void InsertWithOutputGetsTheTenantColumnBeforeOutput()
+        {
+            Assert.Equal("INSERT INTO ROLE(ROLE_NAME ,TenantId)OUTPUT INSERTED.ROLE_ID VALUES(@NAME ,@tenantId)",
+                QueryParser.InsertQueryWithTenantContext("insert into Role (Role_Name) output inserted.Role_Id values (@name)"));
+        }
+
+        [Fact]
+        public void InsertWithoutValuesIsRefused()
+        {
+            Assert.Throws<DBAccessException>(() => QueryParser.InsertQueryWithTenantContext("insert into Role select * from OtherRole"));
+            Assert.Throws<ArgumentException>(() => QueryParser.InsertQueryWithTenantContext(string.Empty));
+        }
+
+        [Fact]
+        public void TenantConditionJoinsAnExistingWhereBeforeTheLastSemicolon()
+        {
+            Assert.Equal("select * from Role where Role_Status = 1 and TenantId = @tenantId;",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("select * from Role where Role_Status = 1;")));
+            Assert.Equal("select * from Role where TenantId = @tenantId",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("select * from Role")));
+        }
+    }
+
+    /// <summary>The select text FetchQuery builds from data scopes, tenant scopes and the caller's filter.</summary>
+    public class FetchQueryTests
+    {
+        private static FetchQuery NewQuery(DataScope dataScope, EntityBasedDataScope entityBasedDataScope)
+        {
+            var query = new FetchQuery("LibraryTestDb", dataScope, entityBasedDataScope);
+            query.SelectCondition = new StringBuilder("select * from Orders");
+            query.FilterCondition = new StringBuilder("Orders_Status = 1");
+            return query;
+        }
+
+        [Fact]
+        public void DataScopeWrapsItsSelectListAndConditionBehindTheBridge()
+        {
+            var dataScope = new DataScope
+            {
+                Filter = new Filter { SelectList = "select Region_Id from Region", Condition = "Region_Manager = @manager" },
+                DynamicVariables = new Dictionary<string, DynamicVariable>
+                {
+                    { "manager", new DynamicVariable { VariableName = "@manager", DynamicDatascopeValue = new DynamicDatascopeValue { Value = "o'neil" } } }
+                }
+            };
+            var bridge = new EntityBasedDataScope { BridgeFilter = new Filter { Condition = "Orders_RegionId IN " } };
+
+            string text = NewQuery(dataScope, bridge).GetCommand().CommandText;
+
+            Assert.Equal("select * from Orders where Orders_RegionId IN (select Region_Id from Region Where Region_Manager = 'o''neil')  and Orders_Status = 1", text);
+        }
+
+        [Fact]
+        public void SelectiveTenantScopeLimitsTheRowsToItsTenants()
+        {
+            var query = NewQuery(null, null);
+            query.TenantColumn = "Orders_TenantId";
+            query.EntityTenantScope = new EntityTenantScope
+            {
+                EntityId = "Orders",
+                ViewTenantScope = new TenantScope { Id = "98654139-dc8f-e111-95b3-000c29c8e241" },
+                ViewSelectiveTenant = "'t1','t2'"
+            };
+
+            Assert.Equal("select * from Orders where ( Orders_TenantId IN ('t1','t2') ) and Orders_Status = 1", query.ToString());
+        }
+
+        [Fact]
+        public void WithoutScopesOrFilterTheSelectStaysAsItIs()
+        {
+            var query = NewQuery(null, null);
+            query.FilterCondition = null;
+            Assert.Equal("select * from Orders", query.ToString());
+        }
+    }
+}
