@@ -217,6 +217,7 @@ namespace SqlServer
             if (first == "CREATE") RewriteCreate(t);
             if (first == "CREATE" && t.Count > 2 && t[1].Is("TABLE") && t[2].Text.StartsWith("#", StringComparison.Ordinal)) t[1] = new Token(TokenKind.Word, "TEMP TABLE");
             if (first == "UPDATE") RewriteUpdateFrom(t);
+            if (first == "DELETE") RewriteDelete(t);
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
             if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
             outputInto = MoveOutputClause(t);
@@ -373,6 +374,44 @@ namespace SqlServer
                 t.RemoveRange(i, end - i);
                 if (i + 2 < t.Count && t[i].IsOp(")") && t[i + 1].IsOp(".") && t[i + 2].Is("value")) t.RemoveRange(i + 1, Close(t, i + 3) - i);
             }
+        }
+
+        /// <summary>
+        /// DELETE T WHERE ... gets its FROM; DELETE a FROM T a [JOIN ...] WHERE ... deletes the rows of T
+        /// that the joined query finds.
+        /// </summary>
+        private static void RewriteDelete(List<Token> t)
+        {
+            int next = t.Count > 1 && t[1].Is("TOP") ? 2 : 1;
+            if (next >= t.Count || t[next].Is("FROM") || !t[next].IsName) return;
+            int from = t.FindIndex(next, x => x.Is("FROM"));
+            int where = t.FindIndex(next, x => x.Is("WHERE"));
+            if (from < 0 || (where >= 0 && where < from))
+            {
+                t.Insert(next, new Token(TokenKind.Word, "FROM"));
+                return;
+            }
+
+            string target = t[next].Text, tableName = target;
+            var source = t.Skip(from + 1).ToList();
+            for (int i = 0; i + 1 < source.Count; i++)
+            {
+                int aliasAt = source[i + 1].Is("AS") ? i + 2 : i + 1;
+                if (source[i].IsName && !source[i].Is("AS") && aliasAt < source.Count && string.Equals(source[aliasAt].Text, target, StringComparison.OrdinalIgnoreCase))
+                {
+                    tableName = source[i].Text;
+                    break;
+                }
+            }
+
+            var query = new List<Token> { new Token(TokenKind.Word, "SELECT"), new Token(TokenKind.Quoted, target), new Token(TokenKind.Op, "."), new Token(TokenKind.Word, "rowid"), new Token(TokenKind.Word, "FROM") };
+            query.AddRange(source);
+            t.RemoveRange(1, t.Count - 1);
+            t.Add(new Token(TokenKind.Word, "FROM"));
+            t.Add(new Token(TokenKind.Quoted, tableName));
+            t.Add(new Token(TokenKind.Word, "WHERE rowid IN ("));
+            t.AddRange(query);
+            t.Add(new Token(TokenKind.Op, ")"));
         }
 
         private static List<Token> MoveOutputClause(List<Token> t)
