@@ -22,7 +22,7 @@ namespace NorbeVex.Template.Helpers
         {
             // The sandbox is fetched before inputs are built, but a null sandbox still only yields
             // an empty string at the end.
-            var sandbox = Rules.GetSandbox(tenantId);
+            var sandbox = NorbeVex.Rules.Execution.Rules.GetSandbox(tenantId);
 
             var inputBuilder = new StringBuilder();
             var filteredInputObjects = new List<object>();

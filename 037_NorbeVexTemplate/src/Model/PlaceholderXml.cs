@@ -92,7 +92,7 @@ namespace NorbeVex.Template.Model
         /// <returns>Rule execution result</returns>
         public string Rule(string ruleSetCode, string tenantId)
         {
-            var sandbox = Rules.GetSandbox(tenantId);
+            var sandbox = NorbeVex.Rules.Execution.Rules.GetSandbox(tenantId);
             // With no sandbox for the tenant, the rule is skipped and an empty string returned.
             return sandbox == null ? string.Empty : new XmlInputRule(sandbox, ruleSetCode, Xml, null, null).Execute();
         }
