@@ -75,6 +75,16 @@ namespace NorbeVex.Library
             }
         }
 
+        public static void NullOrEmptyEnumerable<T>(string name, System.Collections.Generic.IEnumerable<T> value)
+        {
+            NullOrEmptyEnumerable(name, (IEnumerable)value, false);
+        }
+
+        public static void NullOrEmptyEnumerable<T>(string name, System.Collections.Generic.IEnumerable<T> value, bool isProperty)
+        {
+            NullOrEmptyEnumerable(name, (IEnumerable)value, isProperty);
+        }
+
         public static void NullOrEmtpyDictionary(string name, IDictionary value, bool isProperty)
         {
             if (value == null || value.Count == 0)
