@@ -18,6 +18,11 @@ namespace NorbeVex.DataBackup.Model
         /// Full Backup
         /// </summary>
         [EnumMember]
-        Full=1
+        Full=1,
+        /// <summary>
+        /// Only the tables that hold a tenant column, with the rows of the request's tenants
+        /// </summary>
+        [EnumMember]
+        TenantSpecific=2
     }
 }

@@ -65,10 +65,10 @@ namespace NorbeVex.DataBackup.Services
                 // false instead of throwing.
                 BackupRequest requestDetails = this.GetBackupRequestDetails(requestId);
 
-                // Only a request still in the Inqueue state can be cancelled; one that is running,
+                // Only a request still in the New state can be cancelled; one that is running,
                 // finished or already cancelled returns false.
                 if (requestDetails == null ||
-                    requestDetails.BackupStatus != BackupStatus.Inqueue)
+                    requestDetails.BackupStatus != BackupStatus.New)
                 {
                     return false;
                 }
