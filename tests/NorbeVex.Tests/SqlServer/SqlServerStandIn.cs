@@ -1,12 +1,15 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace NorbeVex.Tests.SqlServer
 {
     /// <summary>
     /// One SQL Server stand-in (stubs/SqlServer) for the test run: a fresh database with the
-    /// repository's Database/ scripts, listening on a free port of 127.0.0.1.
+    /// repository's Database/ scripts, listening on 127.0.0.1 at the port of the config's
+    /// NorbeVexConnectionString (the one the DALs use), else on a free port.
     /// </summary>
     public static class SqlServerStandIn
     {
@@ -21,9 +24,11 @@ namespace NorbeVex.Tests.SqlServer
         {
             string file = Path.Combine(Path.GetTempPath(), "norbevex-tests-" + Process.GetCurrentProcess().Id + ".db");
             global::SqlServer.SqlEngine.CreateDatabase(file, global::SqlServer.Program.FindSchemaFolder(AppDomain.CurrentDomain.BaseDirectory));
-            var server = new global::SqlServer.TdsServer(0, file);
+            var configured = ConfigurationManager.ConnectionStrings["NorbeVexConnectionString"];
+            var port = configured == null ? null : Regex.Match(configured.ConnectionString, @"127\.0\.0\.1,(\d+)");
+            var server = new global::SqlServer.TdsServer(port != null && port.Success ? int.Parse(port.Groups[1].Value) : 0, file);
             server.Start();
-            return "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=NorbeVex;User ID=sa;Password=x";
+            return port != null && port.Success ? configured.ConnectionString : "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=NorbeVex;User ID=sa;Password=x";
         }
     }
 }
