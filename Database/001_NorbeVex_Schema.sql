@@ -674,7 +674,13 @@ CREATE TABLE [dbo].[AddressExtn] (
 
 CREATE TABLE [dbo].[UserPasswordExpiration] (
     Expiration_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
-    Expiration_Membership_Id UNIQUEIDENTIFIER NOT NULL
+    Expiration_Membership_Id UNIQUEIDENTIFIER NOT NULL,
+    Expiration_PasswordChangedDate DATETIME NULL,
+    Expiration_ExpirationDate DATETIME NULL,
+    Expiration_IsExpired BIT NULL,
+    Expiration_Status BIT NULL,
+    Expiration_CreatedBy UNIQUEIDENTIFIER NULL,
+    Expiration_CreatedOn DATETIME NULL
 );
 
 CREATE TABLE [dbo].[PaymentAccountSettings] (

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using NorbeVex.DAL;
+using NorbeVex.DAL.UserManagement;
+using NorbeVex.Library.DataAccessLayer;
+using NorbeVex.Model.UserManagement;
+
+namespace NorbeVex.SqlDAL.UserManagement
+{
+    /// <summary>
+    /// The password expiration record of each membership (UserPasswordExpiration), kept beside the
+    /// Membership rows. Only the members the tenant password expiry setup calls are supported.
+    /// </summary>
+    public class UserPasswordExpiryDAL : IUserPasswordExpiryDAL
+    {
+        private static string GetConnectionStringName()
+        {
+            return "NorbeVexConnectionString";
+        }
+
+        /// <summary>
+        /// Moves the expiration date of every active record of the tenant's memberships to the
+        /// password change date plus the new days, and marks the ones that date has passed.
+        /// </summary>
+        public void UpdatePasswordExpiryPerTenant(string tenantId, int newExpiryDays)
+        {
+            Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+            DbCommand cmd = db.DbProviderFactory.CreateCommand();
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandText = "UPDATE UserPasswordExpiration SET Expiration_ExpirationDate = DATEADD(day, @days, Expiration_PasswordChangedDate), "
+                + "Expiration_IsExpired = CASE WHEN DATEADD(day, @days, Expiration_PasswordChangedDate) <= GETDATE() THEN 1 ELSE 0 END "
+                + "WHERE Expiration_Status = 1 AND Expiration_Membership_Id IN (SELECT Membership_ID FROM Membership WHERE Membership_TenantID = @tenantId)";
+            DbHelper.AddParameter("@days", newExpiryDays, db, cmd);
+            DbHelper.AddParameter("@tenantId", tenantId, db, cmd);
+            db.ExecuteNonQuery(cmd);
+        }
+
+        /// <summary>
+        /// Gets the user ids of the tenant's active memberships that have no active expiration record.
+        /// </summary>
+        public List<string> GetNotEnlistedUsers(string tenantId)
+        {
+            Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+            DbCommand cmd = db.DbProviderFactory.CreateCommand();
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandText = "SELECT U.User_UserID FROM UserDetails U INNER JOIN Membership M ON M.Membership_ID = U.User_MembershipID "
+                + "WHERE M.Membership_TenantID = @tenantId AND M.Membership_Status = 1 AND NOT EXISTS "
+                + "(SELECT E.Expiration_Id FROM UserPasswordExpiration E WHERE E.Expiration_Membership_Id = M.Membership_ID AND E.Expiration_Status = 1)";
+            DbHelper.AddParameter("@tenantId", tenantId, db, cmd);
+            List<string> userIds = new List<string>();
+            using (IDataReader reader = db.ExecuteReader(cmd))
+            {
+                while (reader.Read())
+                {
+                    userIds.Add(reader["User_UserID"].ToString());
+                }
+            }
+            return userIds;
+        }
+
+        /// <summary>
+        /// Writes the expiration record of the membership: the existing record takes the new dates,
+        /// else a record is added.
+        /// </summary>
+        public bool UpdateUserPasswordExpiration(DataCreateRequest dataCreateRequest)
+        {
+            UserPasswordExpiry expiry = (UserPasswordExpiry)dataCreateRequest.Entity;
+            Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+            DbCommand cmd = db.DbProviderFactory.CreateCommand();
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandText = "IF EXISTS (SELECT Expiration_Id FROM UserPasswordExpiration WHERE Expiration_Membership_Id = @membershipId) "
+                + "BEGIN UPDATE UserPasswordExpiration SET Expiration_PasswordChangedDate = @changedDate, Expiration_ExpirationDate = @expirationDate, "
+                + "Expiration_IsExpired = @isExpired, Expiration_Status = @status WHERE Expiration_Membership_Id = @membershipId; END "
+                + "ELSE BEGIN INSERT INTO UserPasswordExpiration (Expiration_Id, Expiration_Membership_Id, Expiration_PasswordChangedDate, Expiration_ExpirationDate, "
+                + "Expiration_IsExpired, Expiration_Status, Expiration_CreatedBy, Expiration_CreatedOn) "
+                + "VALUES (@id, @membershipId, @changedDate, @expirationDate, @isExpired, @status, @createdBy, GETDATE()); END";
+            DbHelper.AddParameter("@id", string.IsNullOrEmpty(expiry.ExpirationId) ? Guid.NewGuid().ToString() : expiry.ExpirationId, db, cmd);
+            DbHelper.AddParameter("@membershipId", expiry.MembershipId, db, cmd);
+            DbHelper.AddParameter("@changedDate", expiry.PasswordChangedDate, db, cmd);
+            DbHelper.AddParameter("@expirationDate", expiry.ExpirationDate, db, cmd);
+            DbHelper.AddParameter("@isExpired", expiry.IsExpired, db, cmd);
+            DbHelper.AddParameter("@status", expiry.Status, db, cmd);
+            DbHelper.AddNullableStringParameter("@createdBy", expiry.CreatedBy, db, cmd, true);
+            db.ExecuteNonQuery(cmd);
+            return true;
+        }
+
+        public bool GetExpiryStatus(DataSearchRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Dictionary<string, UserDetails> GetExpiredMembershipIds(DataFetchRequest dataFetchRequest)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Dictionary<string, MembershipDetails> UpdatePasswordExpirationStatus()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IList<string> GetUserMembershipIDs(string[] userIds)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
