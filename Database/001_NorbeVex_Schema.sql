@@ -689,3 +689,141 @@ CREATE TABLE [dbo].[PaymentAccountSettings] (
     StoreKey NVARCHAR(255) NULL,
     Status BIT NULL
 );
+
+-- Pickup lists: a list's values stand in PickupListValue, or in the list's own table (PickupList_TableName).
+CREATE TABLE [dbo].[PickupList] (
+    PickupList_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    PickupList_Name NVARCHAR(255) NOT NULL,
+    PickupList_TableName NVARCHAR(255) NULL,
+    PickupList_TenantCode UNIQUEIDENTIFIER NULL,
+    PickupList_CreatedBy UNIQUEIDENTIFIER NULL,
+    PickupList_CreatedOn DATETIME NULL,
+    PickupList_UpdatedBy UNIQUEIDENTIFIER NULL,
+    PickupList_UpdatedOn DATETIME NULL,
+    PickupList_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[PickupListValue] (
+    PickupListValue_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    PickupListValue_PickupListID UNIQUEIDENTIFIER NOT NULL,
+    PickupListValue_ItemID NVARCHAR(255) NULL,
+    PickupListValue_ItemName NVARCHAR(255) NULL,
+    PickupListValue_Description NVARCHAR(MAX) NULL,
+    PickupListValue_TenantCode UNIQUEIDENTIFIER NULL,
+    PickupListValue_CreatedBy UNIQUEIDENTIFIER NULL,
+    PickupListValue_CreatedOn DATETIME NULL,
+    PickupListValue_UpdatedBy UNIQUEIDENTIFIER NULL,
+    PickupListValue_UpdatedOn DATETIME NULL,
+    PickupListValue_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[PickupList_Country] (
+    PickupListValue_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    PickupListValue_PickupListID UNIQUEIDENTIFIER NOT NULL,
+    PickupListValue_ItemID NVARCHAR(255) NULL,
+    PickupListValue_ItemName NVARCHAR(255) NULL,
+    PickupListValue_Description NVARCHAR(MAX) NULL,
+    PickupListValue_TenantCode UNIQUEIDENTIFIER NULL,
+    PickupListValue_CreatedBy UNIQUEIDENTIFIER NULL,
+    PickupListValue_CreatedOn DATETIME NULL,
+    PickupListValue_UpdatedBy UNIQUEIDENTIFIER NULL,
+    PickupListValue_UpdatedOn DATETIME NULL,
+    PickupListValue_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[RelationshipMetaData] (
+    RelationshipMetaData_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    RelationshipMetaData_SourceID NVARCHAR(255) NULL,
+    RelationshipMetaData_TargetID NVARCHAR(255) NULL,
+    RelationshipMetaData_TargetKeyName NVARCHAR(255) NULL,
+    RelationshipMetaData_TargetDisplayName NVARCHAR(255) NULL,
+    RelationshipMetaData_RelationType NVARCHAR(255) NULL,
+    RelationshipMetaData_TargetType NVARCHAR(255) NULL,
+    RelationshipMetaData_TenantID UNIQUEIDENTIFIER NULL,
+    RelationshipMetaData_CreatedBy UNIQUEIDENTIFIER NULL,
+    RelationshipMetaData_CreatedOn DATETIME NULL,
+    RelationshipMetaData_UpdatedBy UNIQUEIDENTIFIER NULL,
+    RelationshipMetaData_UpdatedOn DATETIME NULL,
+    RelationshipMetaData_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[PickupListValueMapping] (
+    PickupListValueMapping_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    PickupListValueMapping_SourceValueID UNIQUEIDENTIFIER NOT NULL,
+    PickupListValueMapping_TargetValueID UNIQUEIDENTIFIER NOT NULL,
+    PickupListValueMapping_RelationshipMetaDataID UNIQUEIDENTIFIER NOT NULL,
+    PickupListValueMapping_TenantID UNIQUEIDENTIFIER NULL,
+    PickupListValueMapping_CreatedBy UNIQUEIDENTIFIER NULL,
+    PickupListValueMapping_CreatedOn DATETIME NULL,
+    PickupListValueMapping_UpdatedBy UNIQUEIDENTIFIER NULL,
+    PickupListValueMapping_UpdatedOn DATETIME NULL,
+    PickupListValueMapping_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[Metering] (
+    Metering_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Metering_TenantID UNIQUEIDENTIFIER NOT NULL,
+    Metering_UsageCode NVARCHAR(255) NOT NULL,
+    Metering_UsageAmount DECIMAL(18,2) NULL,
+    Metering_CreatedBy UNIQUEIDENTIFIER NULL,
+    Metering_CreatedOn DATETIME NULL,
+    Metering_UpdatedBy UNIQUEIDENTIFIER NULL,
+    Metering_UpdatedOn DATETIME NULL,
+    Metering_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[MeteringLog] (
+    MeteringLog_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    MeteringLog_TenantID UNIQUEIDENTIFIER NOT NULL,
+    MeteringLog_UsageCode NVARCHAR(255) NOT NULL,
+    MeteringLog_Amount DECIMAL(18,2) NULL,
+    MeteringLog_LoggedBy UNIQUEIDENTIFIER NULL,
+    MeteringLog_LoggedDate DATETIME NULL
+);
+
+CREATE TABLE [dbo].[EntityFields] (
+    EntityFields_Id NVARCHAR(255) NOT NULL PRIMARY KEY,
+    EntityFields_TenantId UNIQUEIDENTIFIER NULL,
+    EntityFields_EntityId NVARCHAR(255) NULL,
+    EntityFields_DataFieldTypeId NVARCHAR(255) NULL,
+    EntityFields_Name NVARCHAR(255) NULL,
+    EntityFields_IsUnique BIT NULL,
+    EntityFields_AvailableInMainSchema BIT NULL,
+    EntityFields_PickUpListId NVARCHAR(255) NULL,
+    EntityFields_Length INT NULL,
+    EntityFields_ValidationRegEx NVARCHAR(MAX) NULL,
+    EntityFields_MappedColumnName NVARCHAR(255) NULL,
+    EntityFields_ExtnColumnDetailsId NVARCHAR(255) NULL,
+    EntityFields_ReferenceEntityId NVARCHAR(255) NULL,
+    EntityFields_ActivatedDate DATETIME NULL,
+    EntityFields_DeactivatedDate DATETIME NULL,
+    EntityFields_CreatedBy UNIQUEIDENTIFIER NULL,
+    EntityFields_CreatedOn DATETIME NULL,
+    EntityFields_UpdatedBy UNIQUEIDENTIFIER NULL,
+    EntityFields_UpdatedOn DATETIME NULL,
+    EntityFields_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[DataViewFieldProperties] (
+    FieldProperties_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    FieldProperties_FieldID NVARCHAR(255) NULL,
+    FieldProperties_TenantID UNIQUEIDENTIFIER NULL,
+    FieldProperties_FieldName NVARCHAR(255) NULL,
+    FieldProperties_Ordinal INT NULL,
+    FieldProperties_Description NVARCHAR(MAX) NULL,
+    FieldProperties_IsEditable BIT NULL,
+    FieldProperties_IsMandatory BIT NULL,
+    FieldProperties_IsVisible BIT NULL,
+    FieldProperties_IsHidden BIT NULL,
+    FieldProperties_IsMultiLine BIT NULL,
+    FieldProperties_MaxLength INT NULL,
+    FieldProperties_RegExpression NVARCHAR(MAX) NULL,
+    FieldProperties_ControlFieldID NVARCHAR(255) NULL,
+    FieldProperties_PickupListID NVARCHAR(255) NULL,
+    FieldProperties_ViewDataName NVARCHAR(255) NULL,
+    FieldProperties_DefaultValue NVARCHAR(MAX) NULL,
+    FieldProperties_CreatedBy UNIQUEIDENTIFIER NULL,
+    FieldProperties_CreatedOn DATETIME NULL,
+    FieldProperties_UpdatedBy UNIQUEIDENTIFIER NULL,
+    FieldProperties_UpdatedOn DATETIME NULL
+);
