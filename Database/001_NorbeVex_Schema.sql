@@ -323,7 +323,8 @@ CREATE TABLE [dbo].[UserService] (
 
 CREATE TABLE [dbo].[AttributeSet] (
     AttributeSet_ID NVARCHAR(255) NOT NULL PRIMARY KEY,
-    AttributeSet_Name NVARCHAR(255) NULL
+    AttributeSet_Name NVARCHAR(255) NULL,
+    AttributeSet_Status BIT NULL
 );
 
 CREATE TABLE [dbo].[SettingsAttribute] (
