@@ -60,12 +60,10 @@ namespace NorbeVex.Configuration
                 Register<DataTrackingEventHandler>();
             }
 
-#if RULES_EXECUTION
             if (ConfigHelper.EnableEntityCURDBusinessRule)
             {
                 Register<EntityRuleEventHandler>();
             }
-#endif
         }
         /// <summary>
         /// Gets the handlers.
