@@ -26,8 +26,23 @@ namespace NorbeVex.Tests.SqlServer
             global::SqlServer.SqlEngine.CreateDatabase(file, global::SqlServer.Program.FindSchemaFolder(AppDomain.CurrentDomain.BaseDirectory));
             var configured = ConfigurationManager.ConnectionStrings["NorbeVexConnectionString"];
             var port = configured == null ? null : Regex.Match(configured.ConnectionString, @"127\.0\.0\.1,(\d+)");
-            var server = new global::SqlServer.TdsServer(port != null && port.Success ? int.Parse(port.Groups[1].Value) : 0, file);
-            server.Start();
+            global::SqlServer.TdsServer server;
+            for (int attempt = 0; ; attempt++)
+            {
+                server = new global::SqlServer.TdsServer(port != null && port.Success ? int.Parse(port.Groups[1].Value) : 0, file);
+                try
+                {
+                    server.Start();
+                    break;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    // Another test run on this machine holds the configured port for its duration.
+                    if (attempt == 120) throw;
+                    System.Threading.Thread.Sleep(500);
+                }
+            }
+
             return port != null && port.Success ? configured.ConnectionString : "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=NorbeVex;User ID=sa;Password=x";
         }
     }
