@@ -521,6 +521,14 @@ namespace NorbeVex.Library
         }
 
         /// <summary>
+        /// To find the implementation for the service.
+        /// </summary>
+        public static T GetServiceImplementation<T>() where T : class
+        {
+            return DefaultServiceContainer.Resolve<T>();
+        }
+
+        /// <summary>
         /// Registers a class(type t) with an object
         /// </summary>
         /// <param name="t"></param>

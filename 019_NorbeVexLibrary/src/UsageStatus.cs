@@ -15,6 +15,12 @@ namespace NorbeVex.Library
         CrossedLimit = 1,
 
         [EnumMember]
-        OverUsageAllowed = 2
+        OverUsageAllowed = 2,
+
+        [EnumMember]
+        Ok = 3,
+
+        [EnumMember]
+        Fail = 4
     }
 }

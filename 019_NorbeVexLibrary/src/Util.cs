@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 
 namespace NorbeVex.Library
 {
@@ -15,6 +17,30 @@ namespace NorbeVex.Library
             Uri uri;
             return Uri.TryCreate(url, UriKind.Absolute, out uri)
                 && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+        }
+
+        /// <summary>
+        /// True when the text is an identifier: letters, digits and underscores only.
+        /// </summary>
+        public static bool ValidateIdentifier(string value)
+        {
+            return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, "^[A-Za-z0-9_]+$");
+        }
+
+        /// <summary>
+        /// Copies the folder with its files and subfolders into the target folder.
+        /// </summary>
+        public static void CopyDirectory(string sourcePath, string targetPath)
+        {
+            Directory.CreateDirectory(targetPath);
+            foreach (string file in Directory.GetFiles(sourcePath))
+            {
+                File.Copy(file, Path.Combine(targetPath, Path.GetFileName(file)), true);
+            }
+            foreach (string folder in Directory.GetDirectories(sourcePath))
+            {
+                CopyDirectory(folder, Path.Combine(targetPath, Path.GetFileName(folder)));
+            }
         }
     }
 }

@@ -35,7 +35,8 @@ namespace NorbeVex.Library.Configuration
         Radio = 2,
         AsItIs = 3,
         Date = 4,
-        PickupList = 5
+        PickupList = 5,
+        ChildRelation = 6
     }
 
     /// <summary>
@@ -46,6 +47,9 @@ namespace NorbeVex.Library.Configuration
         String,
         Numeric,
         Bool,
-        PlaceHolder
+        PlaceHolder,
+        Number,
+        Dictionary,
+        Date
     }
 }
