@@ -1,6 +1,4 @@
 using NorbeVex.Library;
-using NorbeVex.Model.DataConfiguration;
-using NorbeVex.Model.RoleManagement;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.Model.UserManagement;
 using NorbeVex.Model.ViewManagement;

@@ -5,8 +5,6 @@ using Microsoft.Practices.EnterpriseLibrary.Common.Configuration.ObjectBuilder;
 using Microsoft.Practices.EnterpriseLibrary.PolicyInjection;
 using Microsoft.Practices.EnterpriseLibrary.PolicyInjection.Configuration;
 using Microsoft.Practices.Unity.InterceptionExtension;
-using NorbeVex.Security.Service;
-using NorbeVex.Util;
 
 namespace NorbeVex.Services
 {

@@ -10,7 +10,6 @@ using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 
 using NorbeVex.ServiceContracts.LicenseManagement;
-using NorbeVex.ServiceContracts.Tenancy;
 using NorbeVex.Model.LicenseManagement;
 using System.ServiceModel.Activation;
 
@@ -383,7 +382,7 @@ namespace NorbeVex.Services.AccessControlManagement
                     }
                 }
             }
-            catch (LicenseManagement.LicenseException licenseException)
+            catch (LicenseException licenseException)
             {
                 throw new FeatureException(string.Format(CultureInfo.InvariantCulture, "Exception while adding role privilege details for tenant Identifier : {0} and role Identifier : {1}", tenantId, roleId), licenseException);
             }

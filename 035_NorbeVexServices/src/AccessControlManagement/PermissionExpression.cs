@@ -2,7 +2,6 @@ using System.Security.Principal;
 using NorbeVex.Library;
 using NorbeVex.Library.Expressions;
 using NorbeVex.Library.Helpers;
-using NorbeVex.Library.Serialization;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 
 namespace NorbeVex.Services.AccessControlManagement

@@ -374,7 +374,7 @@ namespace NorbeVex.Services.AccessControlManagement
                 using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, txOpt))
                 {
                     IPreProcessorProvider preProc = ProcessorProviderFactory.GetPreProcessorProvider(_preProcessorName);
-                    if (preProc != null && !preProc.PreProcessorPermanentDelete(roleIdentifier))
+                    if (preProc != null && !preProc.PreProcessorPermanentDelete(roleIdentifier, null))
                         throw new RoleException("Pre processor permanent deleted not successfully.");
 
                     DALImplementationFactory.Resolve<IRoleDAL>().PermanentDeleteRole(tenantCode, roleIdentifier);
@@ -383,7 +383,7 @@ namespace NorbeVex.Services.AccessControlManagement
                                 UpdateRoleServices(roleIdentifier, null);
 
                     IPostProcessorProvider postProc = ProcessorProviderFactory.GetPostProcessorProvider(_postProcessorName);
-                    if (postProc != null && !postProc.PostProcessorPermanentDelete(roleIdentifier))
+                    if (postProc != null && !postProc.PostProcessorPermanentDelete(roleIdentifier, null))
                         throw new RoleException("Post Processor permanent deleted not successfully.");
 
                     ts.Complete();
@@ -414,14 +414,14 @@ namespace NorbeVex.Services.AccessControlManagement
                 using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, txOpt))
                 {
                     IPreProcessorProvider preProc = ProcessorProviderFactory.GetPreProcessorProvider(_preProcessorName);
-                    if (preProc != null && !preProc.PreProcessorDelete(roleIdentifier))
+                    if (preProc != null && !preProc.PreProcessorDelete(roleIdentifier, null))
                         throw new RoleException("Pre processor deleted not successfully.");
 
                     DALImplementationFactory.Resolve<IRoleDAL>().DeleteRole(tenantCode, roleIdentifier);
                     RolesCacheService.DeleteRoleFromCache(tenantCode, roleIdentifier);
 
                     IPostProcessorProvider postProc = ProcessorProviderFactory.GetPostProcessorProvider(_postProcessorName);
-                    if (postProc != null && !postProc.PostProcessorDelete(roleIdentifier))
+                    if (postProc != null && !postProc.PostProcessorDelete(roleIdentifier, null))
                         throw new RoleException("Post Processor deleted not successfully.");
 
                     ts.Complete();

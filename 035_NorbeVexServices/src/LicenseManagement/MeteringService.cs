@@ -50,7 +50,7 @@ namespace NorbeVex.Services.LicenseManagement
                 // The limit check runs before the pre-process hook and before any write, so an
                 // increment that would pass the licensed limit throws and leaves the meter and log
                 // unchanged.
-                if (ServiceLocator.Resolve<ILicenseService>().ValidateUsageLicense(null, usageCode, amount, tenantId) == UsageStatus.UsageWillExceed.ToString())
+                if (ServiceLocator.Resolve<ILicenseService>().ValidateUsageLicense(null, usageCode, amount, tenantId) == UsageStatus.Fail.ToString())
                     throw new LicenseLimitException(String.Format(CultureInfo.InvariantCulture, "Usage will be exceeded. UsageCode: {0}, Amount: {1}, TenantId: {2}", usageCode, amount, tenantId));
                 //callback method which check whether the incrementing of usage is allowed.
                 if (!MeteringPreAndPostProcessConfiguration.ExecutePreProcess(tenantId, usageCode, amount))

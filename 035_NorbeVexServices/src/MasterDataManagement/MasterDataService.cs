@@ -5,7 +5,6 @@ using NorbeVex.DAL.MasterDataManagement;
 using NorbeVex.Library;
 using NorbeVex.Library.Configuration;
 using NorbeVex.Library.DataAccessLayer;
-using NorbeVex.Library.ServiceAccessLayer;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.MasterDataManagement;
 using NorbeVex.ServiceContracts.Configuration;

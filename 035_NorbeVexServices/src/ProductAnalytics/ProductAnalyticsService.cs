@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using System.ServiceModel.Activation;
 using System.Threading.Tasks;
-using NorbeVex.DAL.DependencyInjection;
 using NorbeVex.DAL.ProductAnalytics;
 using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
@@ -19,6 +18,8 @@ using NorbeVex.ServiceContracts.UserManagement;
 
 namespace NorbeVex.Services.ProductAnalytics
 {
+    using ProductAnalytics = NorbeVex.Model.ProductAnalytics.ProductAnalytics;
+
     /// <summary>
     /// Referred IProductAnalyticsService interface
     /// <seealso cref="NorbeVex.ServiceContracts.ProductAnalytics.IProductAnalyticsService"/>

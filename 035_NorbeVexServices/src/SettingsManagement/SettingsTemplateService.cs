@@ -18,7 +18,7 @@ namespace NorbeVex.Services.SettingsManagement
     using NorbeVex.ServiceContracts.AccessControlManagement;
     using NorbeVex.ServiceContracts.SettingsManagement;
 
-    using SettingsTemplateDAL = NorbeVex.DAL.SettingsManagement.SettingsTemplateDAL;
+    using SettingsTemplateDAL = NorbeVex.SqlDAL.SettingsManagement.SettingsTemplateDAL;
 
     #endregion NameSpaces
 

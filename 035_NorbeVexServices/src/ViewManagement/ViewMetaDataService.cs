@@ -82,7 +82,7 @@ namespace NorbeVex.Services.ViewManagement
                         {
                             // SaveDataViewFeature is given the DataView returned here rather than
                             // the input object, so the order of these two calls cannot be swapped.
-                            DataView dataView = tenantAdminDAl.SaveDataView(metaData);
+                            string dataView = tenantAdminDAl.SaveDataView(metaData);
                             tenantAdminDAl.SaveDataViewFeature(dataView, featureCode);
                             txScope.Complete();
                         }
