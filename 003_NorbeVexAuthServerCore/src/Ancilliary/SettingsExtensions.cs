@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using NorbeVex.AuthServer.Core.SettingsManagement.Models;
 using NorbeVex.Model.SettingsManagement;
+using UserSettings = NorbeVex.AuthServer.Core.SettingsManagement.Models.UserSettings;
 
 namespace NorbeVex.AuthServer.Core.Ancilliary
 {

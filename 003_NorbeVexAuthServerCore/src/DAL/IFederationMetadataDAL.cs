@@ -1,5 +1,6 @@
 using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Metadata;
+using System.Collections.Generic;
 
 namespace NorbeVex.AuthServer.Core.DAL
 {
@@ -11,5 +12,6 @@ namespace NorbeVex.AuthServer.Core.DAL
         /// Returns the number of records removed.
         /// </summary>
         int Delete(string Id);
+        List<FedMetaData> GetRefreshable();
     }
 }

@@ -1,4 +1,3 @@
-using NorbeVex.AuthServer.Core.Models.Tenant;
 using NorbeVex.AuthServer.Core.Models.User;
 using System.Collections.Generic;
 using System.Threading.Tasks;

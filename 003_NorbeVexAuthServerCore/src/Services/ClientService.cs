@@ -14,6 +14,7 @@ using NorbeVex.AuthServer.Core.Models.Enumerations;
 using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.Services.Clients;
 using NorbeVex.Library;
+using ApplicationTypes = NorbeVex.AuthServer.Core.Models.ApplicationTypes;
 using NorbeVex.Library.Encryption;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using Microsoft.Practices.Unity;

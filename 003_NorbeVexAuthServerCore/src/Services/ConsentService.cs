@@ -15,7 +15,6 @@ using NorbeVex.AuthServer.Core.Helpers.ExceptionHelpers;
 using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Enumerations;
 using NorbeVex.AuthServer.Core.Models.Clients;
-using NorbeVex.AuthServer.Core.Models.Constants;
 using NorbeVex.AuthServer.Core.Services.CacheServices;
 using NorbeVex.Library;
 #endregion
@@ -254,7 +253,7 @@ namespace NorbeVex.AuthServer.Core.Services
                 ExceptionHandler = SubjectsExceptionsHandler
             };
 
-            var result = await subjectInvoker.InvokeAsync(this._dal.GetSubjectByProviderAsync, entityAction: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
+            var result = await subjectInvoker.InvokeAsync(this._dal.GetSubjectByProviderAsync, operationType: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
 
             return result;
         }
@@ -302,7 +301,7 @@ namespace NorbeVex.AuthServer.Core.Services
         {
             Guard.Null("searchCondition", searchCondition);
             // The tenant id may be blank here, but it may not be null.
-            Guard.NullOrEmpty("searchCondition.TenantId", searchCondition.TenantId, allowBlanks: true);
+            Guard.NullOrEmpty("searchCondition.TenantId", searchCondition.TenantId, true);
 
             var subjectInvoker = new StoreApiInvoker<SubjectDetailSearchCondition, SubjectDetail>()
             {
@@ -310,7 +309,7 @@ namespace NorbeVex.AuthServer.Core.Services
                 ExceptionHandler = SubjectsExceptionsHandler
             };
 
-            var result = await subjectInvoker.InvokeAsync(this._dal.SearchAsync, entityAction: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
+            var result = await subjectInvoker.InvokeAsync(this._dal.SearchAsync, operationType: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
 
             return result;
         }
@@ -355,7 +354,7 @@ namespace NorbeVex.AuthServer.Core.Services
                     ExceptionHandler = SubjectsExceptionsHandler
                 };
 
-                result = await typeInvoker.InvokeAsync(this._dal.GetAuthenticationProviders, entityAction: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
+                result = await typeInvoker.InvokeAsync(this._dal.GetAuthenticationProviders, operationType: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
 
                 if (result.IsNullOrEmpty())
                 {
@@ -387,7 +386,7 @@ namespace NorbeVex.AuthServer.Core.Services
                     ExceptionHandler = SubjectsExceptionsHandler
                 };
 
-                result = await typeInvoker.InvokeAsync(this._dal.GetAuthenticationTypesAsync, entityAction: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
+                result = await typeInvoker.InvokeAsync(this._dal.GetAuthenticationTypesAsync, operationType: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
 
                 // An empty result throws before anything is cached.
                 if (result.IsNullOrEmpty())
@@ -420,10 +419,10 @@ namespace NorbeVex.AuthServer.Core.Services
             // Only the condition object itself must be non-null. Each field may be blank, so the
             // search can be made with any subset of them.
             Guard.Null("consentSearchCondition", consentSearchCondition);
-            Guard.NullGuid("consentSearchCondition.ClientId", consentSearchCondition.ClientId, allowBlanks: true);
-            Guard.NullGuid("consentSearchCondition.TenantId", consentSearchCondition.TenantId, allowBlanks: true);
-            Guard.NullGuid("consentSearchCondition.UserId", consentSearchCondition.UserId, allowBlanks: true);
-            Guard.Null("consentSearchCondition.ProviderId", consentSearchCondition.ProviderId, allowBlanks: true);
+            Guard.NullGuid("consentSearchCondition.ClientId", consentSearchCondition.ClientId, true);
+            Guard.NullGuid("consentSearchCondition.TenantId", consentSearchCondition.TenantId, true);
+            Guard.NullGuid("consentSearchCondition.UserId", consentSearchCondition.UserId, true);
+            Guard.Null("consentSearchCondition.ProviderId", consentSearchCondition.ProviderId, true);
 
             var consentInvoker = new StoreApiInvoker<ConsentSearchCondition, bool>()
             {
@@ -518,7 +517,7 @@ namespace NorbeVex.AuthServer.Core.Services
 
             // The store may return null when no consent exists. Callers treat null as "no consent"
             // rather than as an error.
-            return await consentInvoker.InvokeAsync(this._dal.GetAsync, entityAction: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
+            return await consentInvoker.InvokeAsync(this._dal.GetAsync, operationType: EntityAction.Read).ConfigureAwait(continueOnCapturedContext: false);
         }
         #endregion
     }

@@ -19,7 +19,7 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
     /// Stores and reads tenant federation metadata rows; the signing certificates are kept as a
     /// JSON list in the Value column.
     /// </summary>
-    public class FederationMetadataDAL : IFederationMetadataDAL
+    public partial class FederationMetadataDAL : IFederationMetadataDAL
     {
         #region private fields
         /// <summary>

@@ -1,4 +1,3 @@
-using NorbeVex.Model.AccessControlManagement.DomainEntities;
 using NorbeVex.Owin.Security.GenericOAuth2Authentication;
 using NorbeVex.Owin.Security.GenericOAuthMiddleware.Provider;
 using System;

@@ -1,6 +1,4 @@
 using NorbeVex.AuthServer.Core.Models.Clients;
-using NorbeVex.AuthServer.Core.Models.Certificates;
-using NorbeVex.AuthServer.Core.Models.Scopes;
 using System.Threading.Tasks;
 
 namespace NorbeVex.AuthServer.Core.ServiceContracts.Validators

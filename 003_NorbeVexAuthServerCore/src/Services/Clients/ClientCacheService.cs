@@ -15,7 +15,7 @@ namespace NorbeVex.AuthServer.Core.Services.Clients
         private const string _celloCacheManagerName = "NorbeVex";
         public static void Flush()
         {
-            NorbeVex.Library.CacheManager.RemoveFromCache(_clientCacheKey, true);
+            NorbeVex.Library.CacheManager.Flush(_celloCacheManagerName);
         }
 
         private static object objLock = new object();
@@ -39,7 +39,7 @@ namespace NorbeVex.AuthServer.Core.Services.Clients
                 return false;
             }
 
-            NorbeVex.Library.CacheManager.AddToCache(_celloCacheManagerName, _clientCacheKey + clientDetail.Id.ToString(), clientDetail, true);
+            NorbeVex.Library.CacheManager.AddToCache(_celloCacheManagerName, _clientCacheKey + clientDetail.Id.ToString(), clientDetail);
 
             return true;            
         }
@@ -56,8 +56,8 @@ namespace NorbeVex.AuthServer.Core.Services.Clients
             // interleave. Get, Add and Remove do not take this lock.
             lock (objLock)
             {
-                NorbeVex.Library.CacheManager.RemoveFromCache(_celloCacheManagerName, _clientCacheKey + clientDetail.Id.ToString(), true);
-                NorbeVex.Library.CacheManager.AddToCache(_celloCacheManagerName, _clientCacheKey + clientDetail.Id.ToString(), clientDetail, true);
+                NorbeVex.Library.CacheManager.RemoveFromCache(_celloCacheManagerName, _clientCacheKey + clientDetail.Id.ToString());
+                NorbeVex.Library.CacheManager.AddToCache(_celloCacheManagerName, _clientCacheKey + clientDetail.Id.ToString(), clientDetail);
                 return true;
             }
         }
@@ -70,7 +70,7 @@ namespace NorbeVex.AuthServer.Core.Services.Clients
                 return true;
             }
 
-            NorbeVex.Library.CacheManager.RemoveFromCache(_celloCacheManagerName, _clientCacheKey + clientId, true);
+            NorbeVex.Library.CacheManager.RemoveFromCache(_celloCacheManagerName, _clientCacheKey + clientId);
             
             return true;
         }

@@ -21,7 +21,7 @@ namespace NorbeVex.AuthServer.Core.Services.Metadata
     /// Stores and refreshes each tenant's federation signing keys. Loaded certificates must all be
     /// currently valid, or an exception is thrown.
     /// </summary>
-    public class FederationMetadataService : IFederationMetadataService
+    public partial class FederationMetadataService : IFederationMetadataService
     {
         readonly IFederationMetadataDAL dal;
         readonly IFedMetadataRetreiver retreiver;

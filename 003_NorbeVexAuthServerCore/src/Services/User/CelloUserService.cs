@@ -14,7 +14,7 @@ namespace NorbeVex.AuthServer.Core.Services.User
     /// <summary>
     /// Resolves users and their tenant code, using the user cache for tenant lookups.
     /// </summary>
-    internal class CelloUserService : ICelloUserService
+    internal partial class CelloUserService : ICelloUserService
     {
         private IUserDAL _dal;
 

@@ -6,7 +6,6 @@ using System.Transactions;
 using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.AuthServer.Core.Ancilliary.ResourceManagement;
 using NorbeVex.AuthServer.Core.Models.Clients;
-using NorbeVex.AuthServer.Core.Repository;
 using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.ServiceContracts.Validators;
 using NorbeVex.Library;

@@ -7,7 +7,6 @@ using System.Security.Authentication;
 using NorbeVex.AuthServer.Core.Models.Status;
 using NorbeVex.ServiceContracts.UserManagement;
 using NorbeVex.Library;
-using NorbeVex.AuthServer.Core.ServiceContracts.PasswordManagement;
 
 namespace NorbeVex.AuthServer.Core.Services.Validators
 {

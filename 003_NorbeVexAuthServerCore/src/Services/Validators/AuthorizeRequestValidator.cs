@@ -7,6 +7,7 @@ using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.ServiceContracts.Validators;
 using NorbeVex.AuthServer.Core.Validators;
 using NorbeVex.Library;
+using ApplicationTypes = NorbeVex.AuthServer.Core.Models.ApplicationTypes;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
 using System;

@@ -11,7 +11,6 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
     using NorbeVex.AuthServer.Core.Factories;
     using NorbeVex.AuthServer.Core.Models;
     using NorbeVex.AuthServer.Core.Models.Clients;
-    using NorbeVex.AuthServer.Core.Repository;
     using NorbeVex.AuthServer.Core.SettingsManagement.Contracts;
     using NorbeVex.AuthServer.Core.SettingsManagement.Models;
     using NorbeVex.Library;

@@ -2,7 +2,6 @@ using NorbeVex.AuthServer.Core.DAL;
 using NorbeVex.AuthServer.Core.Helpers.ExceptionHelpers;
 using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Enumerations;
-using NorbeVex.AuthServer.Core.Models.StoreResponseModels;
 using NorbeVex.AuthServer.Core.SettingsManagement.Contracts;
 using NorbeVex.AuthServer.Core.SettingsManagement.DAL;
 using System;

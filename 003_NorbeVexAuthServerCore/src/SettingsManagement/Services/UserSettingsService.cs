@@ -1,7 +1,6 @@
 using NorbeVex.AuthServer.Core.Helpers.ExceptionHelpers;
 using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Enumerations;
-using NorbeVex.AuthServer.Core.Models.StoreResponseModels;
 using NorbeVex.AuthServer.Core.SettingsManagement.Contracts;
 using NorbeVex.AuthServer.Core.SettingsManagement.DAL;
 using System.Linq;
