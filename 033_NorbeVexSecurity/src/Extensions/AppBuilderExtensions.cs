@@ -22,7 +22,7 @@ namespace NorbeVex.Security.Extensions
                 throw new ArgumentNullException("options cannot be null");
             }
 
-            return builder.Use(typeof(CelloBearerAuthenticationMiddleware), builder, options);
+            return builder.Use(typeof(Middlewares.BearerAuthentication.CelloBearerAuthenticationMiddleware), builder, options);
         }
 
         public static IAppBuilder UseCelloBasicAuthentication(this IAppBuilder builder, CelloBasicAuthenticationOptions options)

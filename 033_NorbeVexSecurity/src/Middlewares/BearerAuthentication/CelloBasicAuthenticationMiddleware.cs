@@ -1,6 +1,7 @@
 using NorbeVex.Library;
 using NorbeVex.Library.Encryption;
 using NorbeVex.Library.Helpers;
+using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Model.SettingsManagement;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.Model.UserManagement;
@@ -415,7 +416,7 @@ namespace NorbeVex.Security.Middlewares.BearerAuthentication
             {
                 /* NorbeVex Model */
                 //Get Tenant License
-                TenantLicenseList list = ServiceLocator.Resolve<ILicenseService>()
+                TenantLicense list = ServiceLocator.Resolve<ILicenseService>()
                     .GetTenantLicense(tenantId);
 
                 // A null license list rejects the caller. The list's contents are not checked, so
