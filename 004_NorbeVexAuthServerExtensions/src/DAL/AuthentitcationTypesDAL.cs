@@ -1,3 +1,5 @@
+using AuthenticationProvider = NorbeVex.AuthServer.Core.Models.Consents.AuthenticationProvider;
+using AuthenticationType = NorbeVex.AuthServer.Core.Models.Consents.AuthenticationType;
 using NorbeVex.AuthServer.Extensions.Models;
 using NorbeVex.DAL;
 using NorbeVex.ServiceContracts.AccessControlManagement;

@@ -1,7 +1,11 @@
+using ApplicationTypes = NorbeVex.AuthServer.Core.Models.ApplicationTypes;
+using ClientDetail = NorbeVex.AuthServer.Core.Models.Clients.ClientDetail;
+using ClientSearchCondition = NorbeVex.AuthServer.Core.Models.Clients.ClientSearchCondition;
 using NorbeVex.AuthServer.Extensions.Localization;
 using NorbeVex.AuthServer.Extensions.Models;
 using NorbeVex.AuthServer.Extensions.SqlDAL;
 using NorbeVex.Library;
+using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.Library.Encryption;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using Newtonsoft.Json;

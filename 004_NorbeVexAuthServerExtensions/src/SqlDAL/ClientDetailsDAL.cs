@@ -1,5 +1,8 @@
+using ClientDetail = NorbeVex.AuthServer.Core.Models.Clients.ClientDetail;
+using ClientSearchCondition = NorbeVex.AuthServer.Core.Models.Clients.ClientSearchCondition;
 using NorbeVex.AuthServer.Extensions.Models;
 using NorbeVex.DAL;
+using ProductAdminConstants = NorbeVex.Library.ProductAdminConstants;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using System;
 using System.Collections.Generic;
