@@ -7,8 +7,6 @@ namespace NorbeVex.Services.Providers
     using NorbeVex.Model.TenantManagement;
     using NorbeVex.PartitionManagement.Model;
     using NorbeVex.PartitionManagement.ServiceProxies;
-    using NorbeVex.PartitionManagement.ServiceProxies.DataPartitionService;
-    using NorbeVex.ServiceContracts.PartitionManagement;
     using NorbeVex.ServiceContracts.TenantManagement;
 
     /// <summary>
