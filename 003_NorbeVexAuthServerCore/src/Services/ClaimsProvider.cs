@@ -11,10 +11,8 @@ using NorbeVex.Model.TenantManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
 using NorbeVex.Library;
 using NorbeVex.Services.TenantManagement;
-using NorbeVex.AuthServer.Core.Stores;
 using NorbeVex.AuthServer.Core.Services.User;
 using NorbeVex.AuthServer.Core.Factories;
-using System.IdentityModel.Tokens.Jwt;
 
 namespace NorbeVex.AuthServer.Core.Services
 {
