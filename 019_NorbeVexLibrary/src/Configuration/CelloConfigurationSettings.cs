@@ -36,7 +36,11 @@ namespace NorbeVex.Library.Configuration
         AsItIs = 3,
         Date = 4,
         PickupList = 5,
-        ChildRelation = 6
+        ChildRelation = 6,
+        TextBox = 7,
+        DatePicker = 8,
+        Select = 9,
+        MultiSelect = 10
     }
 
     /// <summary>
