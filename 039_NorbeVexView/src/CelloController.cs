@@ -9,7 +9,6 @@ using System.Web.SessionState;
 using System.Web.Routing;
 using NorbeVex.View;
 using NorbeVex.Library.Helpers;
-using NorbeVex.Library.EL;
 
 namespace NorbeVex.View
 {

@@ -17,13 +17,10 @@ using NorbeVex.ServiceContracts.ViewManagement;
 using NorbeVex.ServiceProxies.Configuration;
 using NorbeVex.Model.Configuration;
 using NorbeVex.Model.ViewManagement;
-using NorbeVex.Model.FilterManagement;
 using NorbeVex.View.Controls.CelloGrid;
 using NorbeVex.Model.LicenseManagement;
 using NorbeVex.ServiceProxies.LicenseManagement;
 using NorbeVex.ServiceProxies.VirtualEntityManagement;
-using NorbeVex.View.NavigationMenus;
-using NorbeVex.ServiceContracts.ConfigurationManagement;
 
 using System.IO;
 
@@ -476,7 +473,7 @@ namespace NorbeVex.View
         /// <param name="value">Value of the calendar</param>
         /// <param name="htmlAttributes"></param>
         /// <returns>Html markup for the Cello calendar control</returns>
-        public static string CelloCalendar(this HtmlHelper htmlHelper, string name, string value, Dictionary<string, object> htmlAttributes)
+        public static string CelloCalendar(this HtmlHelper htmlHelper, string name, string value, Dictionary<string, object> htmlAttributes = null)
         {
             return new CelloCalendarControl(htmlHelper, name, value, htmlAttributes).Render();
         }

@@ -1,7 +1,6 @@
 namespace NorbeVex.View
 {
     using NorbeVex.Model.DataManagement;
-    using NorbeVex.Model.Security;
     using NorbeVex.Library;
     using NorbeVex.ServiceProxies.DataManagement;
     using System;

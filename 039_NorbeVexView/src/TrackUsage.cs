@@ -8,10 +8,8 @@ namespace NorbeVex.View
     using NorbeVex.ServiceContracts.Tracking;
     using NorbeVex.Library;
     using NorbeVex.Library.Helpers;
-    using NorbeVex.Model.TrackManagement;
     using System.Web.Routing;
     using NorbeVex.Model;
-    using NorbeVex.Library.Utility;
 
     /// <summary>
     /// A custom Action filter provided to trace the function stack.

@@ -34,6 +34,8 @@ namespace NorbeVex.View.Controls
         /// <param name="value">The value.</param>
         /// <param name="isChecked">if set to <c>true</c> [is checked].</param>
         /// <param name="htmlAttributes">The HTML attributes.</param>
+        public CelloRadioButtonControl(HtmlHelper htmlHelper, string name, object value, bool isChecked) : this(htmlHelper, name, value, isChecked, new Dictionary<string, object>()) { }
+
         public CelloRadioButtonControl(HtmlHelper htmlHelper, string name, object value, bool isChecked, Dictionary<string, object> htmlAttributes)
         {
             this.HtmlHelper = htmlHelper;

@@ -44,6 +44,8 @@ namespace NorbeVex.View.Controls
         /// <param name="name">The name.</param>
         /// <param name="value">The value.</param>
         /// <param name="htmlAttributes">The HTML attributes.</param>
+        public CelloTextAreaControl(HtmlHelper htmlHelper, string name, object value) : this(htmlHelper, name, value, null) { }
+
         public CelloTextAreaControl(HtmlHelper htmlHelper, string name, object value, Dictionary<string, object> htmlAttributes)
         {
             this.HtmlHelper = htmlHelper;

@@ -15,7 +15,6 @@ using NorbeVex.Library.Helpers;
 using NorbeVex.View;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.Tracking;
-using NorbeVex.Model.TrackManagement;
 using System.Globalization;
 using System.Collections.Generic;
 using NorbeVex.ServiceContracts.UserManagement;
