@@ -23,7 +23,7 @@ namespace NorbeVex.ExpressionBuilder.Helpers
         /// <returns>ReportConfigFile</returns>
         private static string ReportConfigFile
         {
-            get { return @"\Config\ExpressionBuilder.config"; }
+            get { return @"\Config\ExpressionBuilder.config".Replace('\\', System.IO.Path.DirectorySeparatorChar); }
         }
 
         /// <summary>

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using NorbeVex.Template.Helpers;
+using Xunit;
+
+namespace NorbeVex.Tests.Template
+{
+    /// <summary>
+    /// Templates filled from their placeholders: fields, the template's own methods, and if blocks
+    /// whose conditions are evaluated against the fields.
+    /// </summary>
+    public class TemplateTests
+    {
+        private static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
+        {
+            { "Name", "Ada" }, { "Amount", "20" }, { "Empty", "" }
+        };
+
+        private static string Fill(string text)
+        {
+            return TemplateHelper.ProcessTemplate(text, Fields, null, null, "tenant");
+        }
+
+        [Fact]
+        public void PlaceholdersAreFilledFromTheFields()
+        {
+            Assert.Equal("Dear Ada, you owe 20.", Fill("Dear {{Name}}, you owe {{Amount}}."));
+        }
+
+        [Fact]
+        public void IfBlockKeepsItsBodyOnlyWhenTheConditionHolds()
+        {
+            Assert.Equal("Hello Ada!", Fill("Hello{{if(Name == \"Ada\")}} Ada{{endif}}!"));
+            Assert.Equal("Hello!", Fill("Hello{{if(Convert.ToInt32(Amount) > 50)}} big spender{{endif}}!"));
+        }
+
+        [Fact]
+        public void TemplateMethodsCompareAndTestTheirArguments()
+        {
+            Assert.Equal("True", Fill("{{EQUALS(a, a)}}"));
+            Assert.Equal("False", Fill("{{Equals(a, b)}}"));
+            Assert.Equal("True", Fill("{{ISNULLOREMPTY('')}}"));
+            Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), Fill("{{TODAY(yyyy-MM-dd)}}"));
+        }
+
+        [Fact]
+        public void EmptyTemplateGivesAnEmptyText()
+        {
+            Assert.Equal(string.Empty, Fill(null));
+        }
+    }
+}
