@@ -16,13 +16,13 @@ namespace NorbeVex.Services.AccessControlManagement
         /// <param name="wordExpression">The word expression.</param>
         public BooleanExpression GetExpressionProvider(TokenType tokenType, WordExpression wordExpression)
         {
-            // Only word tokens get a provider; every other token type throws instead of returning
-            // null.
+            // Only permission tokens (P:) get a provider; every other token type throws instead of
+            // returning null.
             switch (tokenType)
             {
-                case TokenType.Word:
-                    // Each word token becomes a permission check evaluated against the current
-                    // principal.
+                case TokenType.Permission:
+                    // Each permission token becomes a permission check evaluated against the
+                    // current principal.
                     return new PermissionExpression(wordExpression);
                 default:
                     throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Provider not available for the token {0}", tokenType.ToString()));

@@ -24,7 +24,7 @@ namespace NorbeVex.Services.GlobalVariableManagement
         /// <summary>
         /// Initializes static members of the <see cref="GlobalVariableManager"/> class.
         /// </summary>        
-        internal GlobalVariableManager()
+        static GlobalVariableManager()
         {
             if (globalVariableConfiguration == null)
             {

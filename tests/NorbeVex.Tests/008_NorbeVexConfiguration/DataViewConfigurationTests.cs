@@ -1,0 +1,39 @@
+using System.Xml.Linq;
+using NorbeVex.Configuration;
+using Xunit;
+
+namespace NorbeVex.Tests.Configuration
+{
+    public class DataViewConfigurationTests
+    {
+        private const string DataViews =
+            "<DataViewConfiguration><DataViews>" +
+            "<DataView ID='7' Name='OrderList' MainEntity='Order' Description='Orders'>" +
+            "<Features><Feature>Orders</Feature></Features>" +
+            "<Fields>" +
+            "<Field FieldId='Number' EntityFieldIdentifier='Order_Number' FieldType='Text' DisplayName='Number' IsVisible='True' Ordinal='3' />" +
+            "<Field FieldId='Status' EntityFieldIdentifier='Order_Status' FieldType='PickupList' DisplayName='Status' PickupListId='OrderStatus' />" +
+            "</Fields></DataView>" +
+            "</DataViews></DataViewConfiguration>";
+
+        [Fact]
+        public void ADataViewReadFromXmlIsWrittenBackWithItsOptionalAttributesOnlyWhenSet()
+        {
+            // Absent flags and numbers read as false and 0, and are left out again when written.
+            XElement view = XElement.Parse(new DataViewConfigExpression().ReadFromXml(DataViews).GenerateConfigXml()).Element("DataViews").Element("DataView");
+            Assert.Equal("7", (string)view.Attribute("ID"));
+            Assert.Equal("Orders", (string)view.Attribute("Description"));
+            Assert.Equal("Orders", (string)view.Element("Features").Element("Feature"));
+
+            XElement number = view.Element("Fields").Element("Field");
+            Assert.Equal("True", (string)number.Attribute("IsVisible"));
+            Assert.Equal("3", (string)number.Attribute("Ordinal"));
+            Assert.Null(number.Attribute("IsEditable"));
+            Assert.Null(number.Attribute("MaxLength"));
+
+            XElement status = (XElement)number.NextNode;
+            Assert.Equal("OrderStatus", (string)status.Attribute("PickupListId"));
+            Assert.Null(status.Attribute("IsVisible"));
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using NorbeVex.Library;
+using NorbeVex.Model.GlobalVariables;
+using NorbeVex.Services.AccessControlManagement;
+using NorbeVex.ServiceContracts.GlobalVariableManagement;
+using Xunit;
+
+namespace NorbeVex.Tests.Services
+{
+    /// <summary>The service the tests' EntityPermission section gives a rule and metering.</summary>
+    public interface IOrderService
+    {
+        void Approve();
+    }
+
+    public class CustomerNameVariable : IGlobalVariableProvider
+    {
+        public object GetGlobalVariableValue() { return "O'Neil"; }
+    }
+
+    public class OrderLimitVariable : IGlobalVariableProvider
+    {
+        public object GetGlobalVariableValue() { return "500"; }
+    }
+
+    public class EmptyVariable : IGlobalVariableProvider
+    {
+        public object GetGlobalVariableValue() { return string.Empty; }
+    }
+
+    public class ServiceRuleTests
+    {
+        private static void SignIn(params string[] privileges)
+        {
+            Thread.CurrentPrincipal = new SignalRPrincipal(new SignalRIdentity("tenant-1", "user-1", "anna"), new string[0], privileges, null, new Dictionary<string, string>());
+        }
+
+        [Fact]
+        public void AnOperationsRuleIsCheckedAgainstTheUsersPrivileges()
+        {
+            // P: words reach the services' permission expression through the unity registration.
+            SignIn("Approve_Order");
+            Assert.True(BLSecurityManager.IsConfigured("NorbeVex.Tests.Services.IOrderService", "Approve"));
+            Assert.True(BLSecurityManager.CheckPermission("NorbeVex.Tests.Services.IOrderService", "Approve"));
+
+            SignIn("View_Order");
+            Assert.False(BLSecurityManager.CheckPermission("NorbeVex.Tests.Services.IOrderService", "Approve"));
+            // An operation with no rule is open.
+            Assert.True(BLSecurityManager.CheckPermission("NorbeVex.Tests.Services.IOrderService", "Cancel"));
+            Assert.False(BLSecurityManager.IsConfigured("NorbeVex.Tests.Services.IOrderService", "Cancel"));
+        }
+
+        [Fact]
+        public void AnOperationsMeteringComesWithItsUsageMode()
+        {
+            MeteringDetail approve = BLMeteringManager.GetMeteringDetails("NorbeVex.Tests.Services.IOrderService", "Approve");
+            Assert.Equal("Approvals", approve.UsageCode);
+            Assert.Equal(UsageMode.Increment, approve.UsageMode);
+            Assert.Equal(UsageMode.Decrement, BLMeteringManager.GetMeteringDetails("NorbeVex.Tests.Services.IOrderService", "Cancel").UsageMode);
+            Assert.Null(BLMeteringManager.GetMeteringDetails("NorbeVex.Tests.Services.IOrderService", "Ship"));
+        }
+
+        [Fact]
+        public void GlobalVariablesResolveThroughTheirConfiguredProviders()
+        {
+            IGlobalVariableService service = ServiceLocator.Resolve<IGlobalVariableService>();
+            Assert.Equal("O'Neil", service.GetGlobalVariableByName("customername").VariableValue);
+            Assert.Null(service.GetGlobalVariableByName("Unknown"));
+            // A provider without a value is an error when asked by name, and left out of the set.
+            Assert.Throws<GlobalVariablesException>(() => service.GetGlobalVariableByName("Region"));
+            Assert.False(service.GetAllGlobalVariableValues().ContainsKey("Region"));
+        }
+
+        [Fact]
+        public void AQuerysQuotedVariablesTakeTheirValues()
+        {
+            string query = GlobalVariablesHelper.TransformGlobalVariables("SELECT * FROM Orders WHERE Customer = 'CustomerName' AND Amount < 'OrderLimit' AND Region = 'Region'");
+            Assert.Equal("SELECT * FROM Orders WHERE Customer = 'O''Neil' AND Amount < 500 AND Region = 'Region'", query);
+            Assert.Null(GlobalVariablesHelper.TransformGlobalVariables(string.Empty));
+        }
+    }
+}
