@@ -48,8 +48,8 @@ CREATE PROCEDURE [dbo].[Sp_UpdateDbAnalyticsSummaryDetails]
 AS
 BEGIN
     SET NOCOUNT ON;
-    UPDATE S SET S.Week1 = T.Week1
-    FROM DbAnalyticsSummary AS S
-    INNER JOIN @dbAnalyticsTable AS T ON T.ProgramName = S.ProgramName AND T.ServerName = S.ServerName AND T.DbName = S.DbName
+    UPDATE DbAnalyticsSummary SET Week1 = T.Week1
+    FROM @dbAnalyticsTable AS T
+    WHERE T.ProgramName = DbAnalyticsSummary.ProgramName AND T.ServerName = DbAnalyticsSummary.ServerName AND T.DbName = DbAnalyticsSummary.DbName
 END
 GO
