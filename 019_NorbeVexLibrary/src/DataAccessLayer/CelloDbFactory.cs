@@ -14,7 +14,15 @@ namespace NorbeVex.Library.DataAccessLayer
         /// </summary>
         public static Database CreateDataBase(string connectionStringName)
         {
-            return CreateDataBase(DbMetaData.GetConnectionString(connectionStringName));
+            // Some DALs hand the connection text itself (the notification DALs read it from the
+            // config); a text that names no configured connection string is taken as SQL Server's.
+            ConnectionStringSettings settings = DbMetaData.GetConnectionString(connectionStringName);
+            if (settings == null && connectionStringName.Contains("="))
+            {
+                settings = new ConnectionStringSettings(string.Empty, connectionStringName);
+            }
+
+            return CreateDataBase(settings);
         }
 
         /// <summary>
