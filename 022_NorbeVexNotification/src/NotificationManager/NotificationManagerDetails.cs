@@ -79,7 +79,7 @@ namespace NorbeVex.Notification.NotificationManager
             // ProcessContent is not called first.
             bool result = NotificationDispatchManager.DispatchNotification(notificationContent, notificationDestination, notificationAudit.Id);
 
-            NotificationStatus notificationStatus = result ? NotificationStatus.Success : NotificationStatus.Failed;
+            NotificationStatus notificationStatus = result ? NotificationStatus.Success : NotificationStatus.Failure;
             // The post-send audit is written for both outcomes, and before the failure is thrown,
             // so a failed dispatch is still recorded.
             NotificationAuditManager.LogPostNotification(notificationAudit.Id, notificationContent, notificationDestination, notificationStatus);
@@ -205,7 +205,7 @@ namespace NorbeVex.Notification.NotificationManager
 
             bool result = NotificationDispatchManager.DispatchNotification(notificationContent, notificationDestination, notificationAudit.Id);
 
-            NotificationStatus notificationStatus = result ? NotificationStatus.Success : NotificationStatus.Failed;
+            NotificationStatus notificationStatus = result ? NotificationStatus.Success : NotificationStatus.Failure;
             NotificationAuditManager.LogPostNotification(notificationAudit.Id, notificationContent, notificationDestination, notificationStatus);
 
             HandleNotificationResult(result);
@@ -611,7 +611,7 @@ namespace NorbeVex.Notification.NotificationManager
 
             bool result = NotificationDispatchManager.DispatchNotification(notificationDetails.NotificationContent, notificationDestination, notificationAudit.Id);
 
-            NotificationStatus notificationStatus = result ? NotificationStatus.Success : NotificationStatus.Failed;
+            NotificationStatus notificationStatus = result ? NotificationStatus.Success : NotificationStatus.Failure;
             NotificationAuditManager.LogPostNotification(notificationAudit.Id, notificationDetails.NotificationContent, notificationDestination, notificationStatus);
             HandleNotificationResult(result);
         }

@@ -157,9 +157,9 @@ namespace NorbeVex.Notification.SqlDAL
             // string is returned instead of null.
             if (!string.IsNullOrEmpty(notificationContentDetailsId))
             {
-                // Email and Text content both resolve through EmailContentDetails; every other
-                // content type resolves through FileContentDetails.
-                if (contentType == NotificationContentType.Email || contentType == NotificationContentType.Text)
+                // Text content resolves through EmailContentDetails; every other content type
+                // resolves through FileContentDetails.
+                if (contentType == NotificationContentType.Text)
                 {
                     templateId = GetEmailTemplateId(notificationContentDetailsId);
                 }

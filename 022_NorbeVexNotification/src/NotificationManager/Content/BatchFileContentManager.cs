@@ -1,12 +1,7 @@
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.Notification.Model.Content;
-using NorbeVex.Notification.Model.NotificationLogService;
-using NorbeVex.Notification.Model.NotificationLogService.adapter;
-using NorbeVex.Notification.NotificationLogService.Adapter;
-using NorbeVex.Templates;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
-using NorbeVex.TextTransformer;
 
 namespace NorbeVex.Notification.NotificationManager.Content
 {

@@ -2,7 +2,6 @@ namespace NorbeVex.Notification.NotificationManager.Content
 {
     using NorbeVex.Notification.Helpers;
     using NorbeVex.Notification.Model.Content;
-    using NorbeVex.Notification.Model.Resource;
     
     /// <summary>
     /// Batch text content manager class provides services to process content details.

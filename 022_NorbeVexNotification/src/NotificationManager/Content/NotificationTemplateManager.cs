@@ -1,4 +1,5 @@
 using NorbeVex.Library;
+using DataAccessLayer = NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Notification.Model;
 using NorbeVex.Template.Helpers;
 using System.Collections.Generic;

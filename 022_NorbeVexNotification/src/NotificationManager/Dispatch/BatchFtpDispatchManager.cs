@@ -130,7 +130,7 @@ namespace NorbeVex.Notification.NotificationManager.Dispatch
             // file was transferred.
             try
             {
-                BatchFTPManager.AddToFtpBatch(batchFtp);
+                BatchFtpManager.AddToFtpBatch(batchFtp);
                 return true;
             }
             catch (BatchService.BatchManagerException exception)

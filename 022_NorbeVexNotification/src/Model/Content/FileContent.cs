@@ -1,0 +1,19 @@
+namespace NorbeVex.Notification.Model.Content
+{
+    /// <summary>
+    /// A file to be sent to an FTP destination.
+    /// </summary>
+    public class FileContent : NotificationContentBase
+    {
+        public override NotificationContentType ContentType
+        {
+            get { return NotificationContentType.File; }
+        }
+
+        public string FilePath { get; set; }
+
+        public string FileName { get; set; }
+
+        public string FileType { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NorbeVex.Notification.Model.Content
+{
+    /// <summary>
+    /// Template of file contents.
+    /// </summary>
+    public class FileNotificationTemplate : NotificationTemplateBase
+    {
+    }
+}

@@ -1,0 +1,19 @@
+namespace NorbeVex.Notification.Model.Content
+{
+    using System.Text;
+
+    /// <summary>
+    /// Content of a system notification, stored for the application to show.
+    /// </summary>
+    public class SystemNotificationContent : NotificationContentBase
+    {
+        public override NotificationContentType ContentType
+        {
+            get { return NotificationContentType.SystemNotification; }
+        }
+
+        public StringBuilder Content { get; set; }
+
+        public string ProcessedContent { get; set; }
+    }
+}

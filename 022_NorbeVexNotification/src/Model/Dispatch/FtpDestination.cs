@@ -1,0 +1,21 @@
+namespace NorbeVex.Notification.Model.Dispatch
+{
+    /// <summary>
+    /// The FTP (or, when secured, FTPS) server a file is sent to.
+    /// </summary>
+    public class FtpDestination : NotificationDestinationBase
+    {
+        public override NotificationDestinationType NotificationDestinationType
+        {
+            get { return this.IsSecured ? NotificationDestinationType.Sftp : NotificationDestinationType.Ftp; }
+        }
+
+        public string FtpAddress { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
+
+        public bool IsSecured { get; set; }
+    }
+}

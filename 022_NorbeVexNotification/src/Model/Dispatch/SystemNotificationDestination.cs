@@ -1,0 +1,15 @@
+namespace NorbeVex.Notification.Model.Dispatch
+{
+    /// <summary>
+    /// The map (user, role or other receiver id) a system notification is stored for.
+    /// </summary>
+    public class SystemNotificationDestination : NotificationDestinationBase
+    {
+        public override NotificationDestinationType NotificationDestinationType
+        {
+            get { return NotificationDestinationType.SystemNotification; }
+        }
+
+        public string MapId { get; set; }
+    }
+}
