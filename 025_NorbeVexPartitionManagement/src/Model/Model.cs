@@ -617,7 +617,9 @@ namespace NorbeVex.PartitionManagement.Model
             ConnectionStringSettings connSettings = DbMetaData.GetConnectionString("NorbeVexConnectionString");
 
             EntityConnectionStringBuilder entityConnectionStringBuilder = new EntityConnectionStringBuilder();
-            entityConnectionStringBuilder.Metadata = " res://*/Model.PartitionManagementModel.csdl|res://*/Model.PartitionManagementModel.ssdl|res://*/Model.PartitionManagementModel.msl";
+            // The model is named in this assembly: a res://*/ search makes EF ask System.Web whether
+            // it is hosted, which under Mono swaps a non-web process's configuration for the web one.
+            entityConnectionStringBuilder.Metadata = " res://NorbeVex.PartitionManagement/Model.PartitionManagementModel.csdl|res://NorbeVex.PartitionManagement/Model.PartitionManagementModel.ssdl|res://NorbeVex.PartitionManagement/Model.PartitionManagementModel.msl";
             // This is the ADO.NET provider invariant name from the configuration entry. Entity
             // Framework uses it to pick the store provider, so the entry must declare it.
             entityConnectionStringBuilder.Provider = connSettings.ProviderName;
