@@ -18,18 +18,13 @@ namespace NorbeVex.View
         private const string WebApiRequest = "WebApi";
 
         /// <summary>
-        /// True for a request the modules handle: a routed page or a web form, not a static file
-        /// such as a script, a style sheet or an image.
+        /// True for a request the modules handle: a page, not a static file of the configured
+        /// extensions, a bundle, a Web API call or the federation result (the analytics helper's rule).
         /// </summary>
         public static bool ValidateUrl()
         {
-            if (HttpContext.Current == null)
-            {
-                return false;
-            }
-
-            string extension = VirtualPathUtility.GetExtension(HttpContext.Current.Request.Path);
-            return string.IsNullOrEmpty(extension) || extension.Equals(".aspx", StringComparison.OrdinalIgnoreCase);
+            return HttpContext.Current != null
+                && NorbeVex.Owin.Core.Analytics.Middlewares.Helpers.ValidateUrl(new Uri(HttpContext.Current.Request.Path, UriKind.Relative));
         }
 
         /// <summary>
