@@ -31,6 +31,25 @@ namespace Microsoft.Practices.Unity.Configuration
         {
             reader.MoveToContent();
             var root = (XElement)XNode.ReadFrom(reader);
+            // A section kept in its own file (<unity configSource="Config\unity.config" />): the
+            // runtime reads that file and hands its root to DeserializeElement below.
+            var source = (string)root.Attribute("configSource");
+            if (source != null)
+            {
+                SectionInformation.ConfigSource = source;
+                return;
+            }
+            Read(root);
+        }
+
+        protected override void DeserializeElement(XmlReader reader, bool serializeCollectionKey)
+        {
+            reader.MoveToContent();
+            Read((XElement)XNode.ReadFrom(reader));
+        }
+
+        private void Read(XElement root)
+        {
             var types = new TypeResolver(root);
             foreach (var element in root.Elements())
             {
