@@ -54,6 +54,8 @@ namespace NorbeVex.Library.Configuration
         PlaceHolder,
         Number,
         Dictionary,
-        Date
+        Date,
+        Integer,
+        Decimal
     }
 }
