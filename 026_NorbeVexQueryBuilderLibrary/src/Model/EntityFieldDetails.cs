@@ -6,13 +6,8 @@ using NorbeVex.Library.Helpers;
 using NorbeVex.DAL;
 using NorbeVex.Model;
 using NorbeVex.Model.DataManagement;
-using NorbeVex.Model.ErrorManagement;
-using NorbeVex.Model.EntityManagement;
-using NorbeVex.QueryBuilderLibrary.Model.AppConstants;
 using NorbeVex.Model.TenantManagement;
-using NorbeVex.ServiceContracts.EntityConfigurationManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
-using NorbeVex.ServiceContracts.QueryBuilder;
 using NorbeVex.ServiceContracts.DataManagement;
 using System.Runtime.Serialization;
 

@@ -4,7 +4,6 @@ using NorbeVex.ExpressionBuilder.ViewModels;
 using NorbeVex.Library;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.Reporting;
-using NorbeVex.QueryBuilderLibrary.Model.AppConstants;
 using NorbeVex.Model;
 using System.Runtime.Serialization;
 

@@ -1,6 +1,5 @@
 using System;
 using NorbeVex.Model;
-using NorbeVex.QueryBuilderLibrary.Model.AppConstants;
 using System.Runtime.Serialization;
 
 namespace NorbeVex.QueryBuilderLibrary.Model

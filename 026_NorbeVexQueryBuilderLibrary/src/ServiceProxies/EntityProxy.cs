@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using NorbeVex.Library;
-using NorbeVex.Library.Logger;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.LicenseManagement;
 using NorbeVex.QueryBuilderLibrary.ServiceContracts;

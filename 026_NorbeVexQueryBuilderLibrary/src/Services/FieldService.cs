@@ -517,9 +517,9 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         /// <returns>
         /// Dictionary with the variableName as key and the global variable object as value.
         /// </returns>
-        public Dictionary<string, GlobalVariables> GetAllGlobalVariables(QueryTypes queryType)
+        public Dictionary<string, NorbeVex.Model.GlobalVariableManagement.GlobalVariables> GetAllGlobalVariables(QueryTypes queryType)
         {
-            Dictionary<string, GlobalVariables> dictGlobalVariables = ServiceLocator.Resolve<IGlobalVariableService>().GetAllGlobalVariables();
+            Dictionary<string, NorbeVex.Model.GlobalVariableManagement.GlobalVariables> dictGlobalVariables = ServiceLocator.Resolve<IGlobalVariableService>().GetAllGlobalVariables();
             if (dictGlobalVariables != null && dictGlobalVariables.Count > 0)
             {
                 //filter
@@ -659,6 +659,24 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 finalList[primaryKey.Key] = fieldInfo;
             }
             return finalList;
+        }
+
+        /// <summary>
+        /// The entity's primary fields as the given query names them: the query's primary entity
+        /// goes by the query's alias for it.
+        /// </summary>
+        public Dictionary<string, EntityFieldInfo> GetPrimaryFieldsForEntity(string queryId, string entityId, string tenantId)
+        {
+            Guard.NullOrEmpty("queryId", queryId);
+            Dictionary<string, EntityFieldInfo> fields = GetPrimaryFieldsForEntity(entityId, tenantId);
+            QueryDetails query = ServiceLocator.Resolve<IQueryDetailsService>().GetQueryDetailsByQueryId(queryId);
+            if (fields == null || query == null || query.QueryInfo == null || string.IsNullOrEmpty(query.QueryInfo.PrimaryEntityAlias)
+                || !entityId.Equals(query.QueryInfo.PrimaryEntityIdentifier, StringComparison.OrdinalIgnoreCase))
+                return fields;
+
+            foreach (EntityFieldInfo field in fields.Values)
+                field.EntityName = query.QueryInfo.PrimaryEntityAlias;
+            return fields;
         }
 
         #region Private methods

@@ -777,19 +777,19 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         {
             try
             {
-                GlobalVariables globalVariable = ServiceLocator.Resolve<IGlobalVariableService>().GetGlobalVariableByName(field.ValueLabel);
+                NorbeVex.Model.GlobalVariableManagement.GlobalVariables globalVariable = ServiceLocator.Resolve<IGlobalVariableService>().GetGlobalVariableByName(field.ValueLabel);
 
                 if (globalVariable == null || String.IsNullOrEmpty(globalVariable.VariableValue))
                     return;
 
                 switch (globalVariable.DataType)
                 {
-                    case GlobalVariableDataTypes.Text:
+                    case GlobalVariableDataTypes.String:
                         field.Value = string.Format("'{0}'", globalVariable.VariableValue.Replace("'", "''"));
                         break;
-                    case GlobalVariableDataTypes.Int:
-                    case GlobalVariableDataTypes.DateTime:
-                    case GlobalVariableDataTypes.DateTimeOffset:
+                    case GlobalVariableDataTypes.Integer:
+                    case GlobalVariableDataTypes.Date:
+                    case GlobalVariableDataTypes.Number:
                         field.Value = globalVariable.VariableValue;
                         break;
                     default:
