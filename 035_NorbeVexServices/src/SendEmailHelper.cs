@@ -13,6 +13,7 @@ using NorbeVex.Model.UserManagement;
 using NorbeVex.Notification.Model.Content;
 using NorbeVex.Notification.Model.Dispatch;
 using NorbeVex.Notification.NotificationManager;
+using NotificationManager = NorbeVex.Notification.NotificationManager;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
 using NorbeVex.ServiceContracts.UserManagement;
