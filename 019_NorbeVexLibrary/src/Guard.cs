@@ -93,6 +93,14 @@ namespace NorbeVex.Library
             }
         }
 
+        public static void NullOrEmtpyDictionary<TKey, TValue>(string name, System.Collections.Generic.IDictionary<TKey, TValue> value)
+        {
+            if (value == null || value.Count == 0)
+            {
+                Throw(name, false);
+            }
+        }
+
         private static void Throw(string name, bool isProperty)
         {
             if (isProperty)
