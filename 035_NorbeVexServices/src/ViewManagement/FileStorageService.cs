@@ -35,7 +35,7 @@ namespace NorbeVex.Services.ViewManagement
                     throw new ArgumentOutOfRangeException("index", errmsg);
                 }
                 HttpPostedFileBase hpf = req.Files.Get(index);
-                location = location.EndsWith("\\", StringComparison.OrdinalIgnoreCase) ? location : location + "\\";
+                location = location.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) ? location : location + Path.DirectorySeparatorChar;
 
                 // A null posted file at a valid index is skipped silently, so nothing is saved and
                 // no error is raised.
@@ -65,7 +65,7 @@ namespace NorbeVex.Services.ViewManagement
             Guard.NullOrEmpty("fileName", fileName);
             try
             {
-                location = location.EndsWith("\\", StringComparison.OrdinalIgnoreCase) ? location : location + "\\";
+                location = location.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase) ? location : location + Path.DirectorySeparatorChar;
                 // FileMode.Create overwrites an existing file of the same name.
                 using (FileStream objfilestream = new FileStream(GetPathInFolder(location, fileName), FileMode.Create))
                 {
