@@ -21,7 +21,7 @@ namespace NorbeVex.Runtime.Caching.CacheManagers
         /// <summary>
         /// Memory caches by region name
         /// </summary>
-        private static Dictionary<string, MemoryCache> _cacheStore = new Dictionary<string, MemoryCache>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<string, MemoryCache> _cacheStore = new System.Collections.Concurrent.ConcurrentDictionary<string, MemoryCache>();
 
         private static MemoryCache cache = null;
         private static string _regionName = null;
@@ -41,7 +41,7 @@ namespace NorbeVex.Runtime.Caching.CacheManagers
         private static void Initialize(string name)
         {
             if (!_cacheStore.ContainsKey(name))
-                _cacheStore.Add(name, new MemoryCache(name));
+                _cacheStore.TryAdd(name, new MemoryCache(name));
         }
 
         /// <summary>
