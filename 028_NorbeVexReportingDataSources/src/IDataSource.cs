@@ -14,7 +14,7 @@ namespace NorbeVex.Reporting.DataSources
         /// existingSourceId excludes the source being edited, so renaming a source to its own name
         /// does not count as a duplicate.
         /// </summary>
-        bool CheckDuplicateSourceName(string sourceName, string tenantId, string existingSourceId);
+        bool CheckDuplicateSourceName(string sourceName, string tenantId, string existingSourceId = null);
         IObjectSource GetSource(string sourceId, string tenantId);
         /// <summary>
         /// Sources not found are simply not in the returned dictionary, which is keyed by source

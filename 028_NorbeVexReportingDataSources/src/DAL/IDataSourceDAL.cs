@@ -19,11 +19,11 @@ namespace NorbeVex.Reporting.DataSources.DAL
         /// <summary>
         /// recordStart and recordEnd bound the rows returned; null means no bound on that side.
         /// </summary>
-        System.Data.DataTable ExecuteSource(string sourceId, string tenantId, int? recordStart, int? recordEnd);
+        System.Data.DataTable ExecuteSource(string sourceId, string tenantId, int? recordStart = 0, int? recordEnd = 0);
         /// <summary>
         /// dynamicVariables supplies runtime values for the source, keyed by variable name.
         /// </summary>
         System.Data.DataTable ExecuteSource(string sourceId, string tenantId,
-            Dictionary<string, string> dynamicVariables, int? recordStart, int? recordEnd);
+            Dictionary<string, string> dynamicVariables, int? recordStart = 0, int? recordEnd = 0);
     }
 }

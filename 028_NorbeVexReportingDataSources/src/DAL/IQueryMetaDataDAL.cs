@@ -29,6 +29,6 @@ namespace NorbeVex.Reporting.DataSources.DAL
         /// Checks whether the content of the given type can run against the named connection using
         /// the supplied parameter values.
         /// </summary>
-        bool ValidateSourceConent(string contentType, string content, Dictionary<string, string> parameters,string connectionStringName);
+        bool ValidateSourceConent(string contentType, string content, Dictionary<string, string> parameters,string connectionStringName = null);
     }
 }

@@ -7,7 +7,7 @@ namespace NorbeVex.Reporting.DataSources.ServiceContracts
     /// <summary>
     /// Contract for data source handling
     /// </summary>
-    public interface IDataSourceService
+    public interface IDataSourceService : IDataSource
     {
         #region DataSource Methods
         /// <summary>

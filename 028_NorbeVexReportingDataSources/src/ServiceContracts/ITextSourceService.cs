@@ -6,7 +6,7 @@ namespace NorbeVex.Reporting.DataSources.ServiceContracts
     /// <summary>
     /// Contract for text source
     /// </summary>
-    public interface ITextSourceService
+    public interface ITextSourceService : IDataSource
     {
         /// <summary>
         /// Gets the source.

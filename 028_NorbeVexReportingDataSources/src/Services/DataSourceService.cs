@@ -198,6 +198,24 @@ namespace NorbeVex.Reporting.DataSources.Services
         }
 
         /// <summary>
+        /// Id and name of each of the tenant's data sources.
+        /// </summary>
+        public Dictionary<string, string> GetShallowSources(string tenantId)
+        {
+            Guard.NullOrEmpty("tenantId", tenantId, false);
+
+            try
+            {
+                IDataSourceDAL dataSourceDAO = (IDataSourceDAL)DALImplementationFactory.GetDALImplementation(typeof(IDataSourceDAL));
+                return dataSourceDAO.GetShallowSources(tenantId);
+            }
+            catch (DbException dbExp)
+            {
+                throw new DataSourceException(String.Format("{0} Exception occured while fetching the DataSources for {1}", dbExp.Message, tenantId), dbExp);
+            }
+        }
+
+        /// <summary>
         /// Adds the source.
         /// </summary>
         /// <param name="newSource">The new source.</param>

@@ -123,7 +123,7 @@ namespace NorbeVex.Reporting.DataSources.Services
                         }
                         else
                         {
-                            if (selectClauseField.AggregateFunction != AggregateFunction.None)
+                            if (selectClauseField.AggregateFunction != AggregateFunction.NONE)
                             {
                                 // For example, Sum over entity Orders and field Total gives
                                 // "Sum(Orders.Total)".

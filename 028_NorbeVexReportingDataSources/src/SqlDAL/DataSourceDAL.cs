@@ -340,6 +340,17 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
         }
 
         /// <summary>
+        /// Id and name of each of the tenant's data sources.
+        /// </summary>
+        public Dictionary<string, string> GetShallowSources(string tenantId)
+        {
+            Dictionary<string, string> sources = new Dictionary<string, string>();
+            foreach (IObjectSource source in GetAllSources(tenantId).Values)
+                sources[source.Id] = source.Name;
+            return sources;
+        }
+
+        /// <summary>
         /// Soft deletes the datasource
         /// </summary>
         /// <param name="dataSourceId">data source id to get datasource</param>

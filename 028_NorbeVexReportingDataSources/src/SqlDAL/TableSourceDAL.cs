@@ -427,6 +427,16 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
         }
 
         /// <summary>
+        /// Replaces the result columns of the given table source: each column is stored under it.
+        /// </summary>
+        public int UpdateTableResultColumns(Dictionary<string, TableResultColumns> tblResultColumns, string tblSrcId, string tenantId)
+        {
+            foreach (TableResultColumns column in tblResultColumns.Values)
+                column.TableSourceId = tblSrcId;
+            return UpdateTableSourceColumns(tblResultColumns, tenantId);
+        }
+
+        /// <summary>
         /// Deletes the Table Sources from the input list of Ids
         /// </summary>
         /// <param name="tblSourceIds">List of Table Source Ids</param>
