@@ -4,7 +4,6 @@ namespace NorbeVex.Notification.DispatchService
     using System.Globalization;
     using System.IO;
     using System.Net;
-    using NorbeVex.Library;
     using NorbeVex.Notification.Model.Ftp;
 
     /// <summary>
@@ -44,7 +43,6 @@ namespace NorbeVex.Notification.DispatchService
             }
             catch (Exception ex)
             {
-                LogService.Write("Notification", Convert.ToString(ex, CultureInfo.InvariantCulture), System.Diagnostics.TraceEventType.Information);
                 ftpDetails.FtpStatus = FtpStatus.Failure;
                 ftpDetails.StatusMessage = Convert.ToString(ex, CultureInfo.InvariantCulture);
             }

@@ -39,6 +39,7 @@ namespace NorbeVex.Notification.Model
 
         public string UpdatedBy { get; set; }
 
-        public bool? Status { get; set; }
+        /// <summary>A new audit is active; the searches read active audits only.</summary>
+        public bool Status { get; set; } = true;
     }
 }

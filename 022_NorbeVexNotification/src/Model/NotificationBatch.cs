@@ -29,6 +29,7 @@ namespace NorbeVex.Notification.Model
 
         public string UpdatedBy { get; set; }
 
-        public bool? Status { get; set; }
+        /// <summary>A new batch is active.</summary>
+        public bool Status { get; set; } = true;
     }
 }

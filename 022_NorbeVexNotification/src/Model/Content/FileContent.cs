@@ -1,8 +1,11 @@
 namespace NorbeVex.Notification.Model.Content
 {
+    using System;
+
     /// <summary>
     /// A file to be sent to an FTP destination.
     /// </summary>
+    [Serializable]
     public class FileContent : NotificationContentBase
     {
         public override NotificationContentType ContentType

@@ -6,6 +6,7 @@ namespace NorbeVex.Notification.Model.Content
     /// <summary>
     /// Members every notification content shares; each content class names its own type.
     /// </summary>
+    [Serializable]
     public abstract class NotificationContentBase : INotificationContent
     {
         public string NotificationContentId { get; set; }
@@ -34,6 +35,7 @@ namespace NorbeVex.Notification.Model.Content
 
         public string UpdatedBy { get; set; }
 
-        public bool? Status { get; set; }
+        /// <summary>A new content is active.</summary>
+        public bool? Status { get; set; } = true;
     }
 }

@@ -1,10 +1,12 @@
 namespace NorbeVex.Notification.Model.Content
 {
+    using System;
     using System.Text;
 
     /// <summary>
     /// Content of a system notification, stored for the application to show.
     /// </summary>
+    [Serializable]
     public class SystemNotificationContent : NotificationContentBase
     {
         public override NotificationContentType ContentType

@@ -1,10 +1,12 @@
 namespace NorbeVex.Notification.Model.Content
 {
+    using System;
     using System.Text;
 
     /// <summary>
     /// Text content of a notification (an email's subject, body and attachments).
     /// </summary>
+    [Serializable]
     public class TextMessageContent : NotificationContentBase
     {
         public override NotificationContentType ContentType

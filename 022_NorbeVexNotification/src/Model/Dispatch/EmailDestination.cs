@@ -1,8 +1,11 @@
 namespace NorbeVex.Notification.Model.Dispatch
 {
+    using System;
+
     /// <summary>
     /// An email's sender, recipients and the SMTP server that sends it.
     /// </summary>
+    [Serializable]
     public class EmailDestination : NotificationDestinationBase
     {
         public override NotificationDestinationType NotificationDestinationType

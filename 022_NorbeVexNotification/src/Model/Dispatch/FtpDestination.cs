@@ -1,8 +1,11 @@
 namespace NorbeVex.Notification.Model.Dispatch
 {
+    using System;
+
     /// <summary>
     /// The FTP (or, when secured, FTPS) server a file is sent to.
     /// </summary>
+    [Serializable]
     public class FtpDestination : NotificationDestinationBase
     {
         public override NotificationDestinationType NotificationDestinationType

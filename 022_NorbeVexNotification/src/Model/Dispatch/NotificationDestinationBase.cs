@@ -5,6 +5,7 @@ namespace NorbeVex.Notification.Model.Dispatch
     /// <summary>
     /// Members every notification destination shares; each destination class names its own type.
     /// </summary>
+    [Serializable]
     public abstract class NotificationDestinationBase : INotificationDestination
     {
         public string NotificationDestinationId { get; set; }
@@ -23,6 +24,7 @@ namespace NorbeVex.Notification.Model.Dispatch
 
         public string UpdatedBy { get; set; }
 
-        public bool? Status { get; set; }
+        /// <summary>A new destination is active.</summary>
+        public bool? Status { get; set; } = true;
     }
 }

@@ -1,8 +1,11 @@
 namespace NorbeVex.Notification.Model.Dispatch
 {
+    using System;
+
     /// <summary>
     /// The map (user, role or other receiver id) a system notification is stored for.
     /// </summary>
+    [Serializable]
     public class SystemNotificationDestination : NotificationDestinationBase
     {
         public override NotificationDestinationType NotificationDestinationType
