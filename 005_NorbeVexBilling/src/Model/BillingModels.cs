@@ -53,6 +53,9 @@ namespace NorbeVex.Billing.Model
 
         [EnumMember]
         Other = 3,
+
+        [EnumMember]
+        Cancelled = 4,
     }
 
     [DataContract]

@@ -641,7 +641,7 @@ namespace NorbeVex.Billing.Services
         {
             audit.Duration = perfTimer.Duration;
             audit.ExceptionDetails = exceptionString;
-            audit.BillingAuditStatus = string.IsNullOrEmpty(exceptionString) ? BillingAuditStatus.Finish : BillingAuditStatus.Error;
+            audit.BillingAuditStatus = string.IsNullOrEmpty(exceptionString) ? BillingAuditStatus.Success : BillingAuditStatus.Failed;
 
             if (invoiceDetails != null)
             {

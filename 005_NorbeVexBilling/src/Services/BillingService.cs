@@ -278,10 +278,10 @@ namespace NorbeVex.Billing.Services
 
             try
             {
-                //If invoice status is not in Future or Other,
-                if (entity.InvoiceStatus != InvoiceStatus.Future && entity.InvoiceStatus != InvoiceStatus.Other)
+                //If invoice status is not in Current or Other,
+                if (entity.InvoiceStatus != InvoiceStatus.Current && entity.InvoiceStatus != InvoiceStatus.Other)
                 {
-                    entity.InvoiceStatus = (Math.Round(entity.PaidAmount, BillingConstants.RoundDecimals) >= Math.Round(entity.Amount, BillingConstants.RoundDecimals) ? InvoiceStatus.Paid : InvoiceStatus.Unpaid);
+                    entity.InvoiceStatus = (Math.Round(entity.PaidAmount, BillingConstants.RoundDecimals) >= Math.Round(entity.Amount, BillingConstants.RoundDecimals) ? InvoiceStatus.Paid : InvoiceStatus.UnPaid);
                 }
 
                 entity.UpdatedBy = UserIdentity.UserId;
@@ -578,7 +578,7 @@ namespace NorbeVex.Billing.Services
                 throw new BillingException("Given invoice details not found!");
             }
 
-            if (invoice.InvoiceStatus != InvoiceStatus.Future)
+            if (invoice.InvoiceStatus != InvoiceStatus.Current)
             {
                 throw new BillingException("Line items can be added to the current invoice only!");
             }

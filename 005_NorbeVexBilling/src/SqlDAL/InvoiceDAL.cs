@@ -2,6 +2,7 @@ namespace NorbeVex.Billing.SqlDAL
 {
     using NorbeVex.Billing.DAL;
     using NorbeVex.Billing.Model;
+    using NorbeVex.Library.DataAccessLayer;
     using NorbeVex.Library.Helpers;
     using System;
     using System.Collections.Generic;
@@ -156,7 +157,7 @@ namespace NorbeVex.Billing.SqlDAL
         {
             using (var ctx = new BillingModelObjectContext(BillingConstants.GetBillingModelConnectionObject()))
             {
-                int regularBill = (int)InvoiceType.RegularBill;
+                int regularBill = (int)InvoiceType.Regular;
                 int invStatus = (int)InvoiceStatus.Cancelled;
                 // TruncateTime compares only the date part, so any StartDate time on that day
                 // matches.
@@ -182,7 +183,7 @@ namespace NorbeVex.Billing.SqlDAL
                 {
                     int paid = (int)InvoiceStatus.Paid;
                     int unpaid = (int)InvoiceStatus.UnPaid;
-                    int regularBill = (int)InvoiceType.RegularBill;
+                    int regularBill = (int)InvoiceType.Regular;
 
                     // Paid and unpaid regular bills only. The newest StartDate is treated as the
                     // previous invoice. Null when the tenant has none.
@@ -201,7 +202,7 @@ namespace NorbeVex.Billing.SqlDAL
             {
                 int paid = (int)InvoiceStatus.Paid;
                 int unpaid = (int)InvoiceStatus.UnPaid;
-                int adjustmentBill = (int)InvoiceType.AdjustmentBill;
+                int adjustmentBill = (int)InvoiceType.Adjustment;
 
                 // Both ends of the StartDate range are inclusive.
                 return ctx.Invoices.Include("LineItems").Include("Payments").Where(x => x.TenantId == tenantId

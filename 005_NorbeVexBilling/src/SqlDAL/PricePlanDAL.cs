@@ -13,7 +13,6 @@ using System.Transactions;
 using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
 using NorbeVex.Library.DataAccessLayer;
-using NorbeVex.Library.DataAccessLayer.SqlHelpers;
 using NorbeVex.Billing.DAL;
 using NorbeVex.Billing.Model;
 

@@ -6,14 +6,12 @@ using System.Data.Entity;
 using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
 using NorbeVex.Library.DataAccessLayer;
-using NorbeVex.Library.DataAccessLayer.SqlHelpers;
-using NorbeVex.ServiceContracts.BillingManagement;
 using NorbeVex.Billing.Model;
 using NorbeVex.Billing.DAL;
 
 namespace NorbeVex.Billing.SqlDAL
 {
-    public class TaxServiceDAL : ITaxServiceDAL
+    public partial class TaxServiceDAL : ITaxServiceDAL
     {
 
         //Tax related SQLDAO changes

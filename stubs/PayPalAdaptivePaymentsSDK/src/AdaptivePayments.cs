@@ -1,0 +1,208 @@
+// Stand-in for the PayPal Adaptive Payments SDK's Pay call and its request and response types.
+// The request is posted as name-value pairs to the "endpoint" property of the configuration
+// (AdaptivePayments/Pay under it) and the name-value answer is read back into a PayResponse.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.Net;
+using System.Text;
+using System.Web;
+using PayPal.AdaptivePayments.Model;
+
+namespace PayPal.AdaptivePayments
+{
+    public class AdaptivePaymentsService
+    {
+        private readonly Dictionary<string, string> config;
+
+        public AdaptivePaymentsService(Dictionary<string, string> config)
+        {
+            this.config = config;
+        }
+
+        public PayResponse Pay(PayRequest payRequest)
+        {
+            string endpoint;
+            if (config == null || !config.TryGetValue("endpoint", out endpoint) || string.IsNullOrEmpty(endpoint))
+            {
+                throw new InvalidOperationException("No PayPal endpoint is configured.");
+            }
+
+            var form = new NameValueCollection();
+            form["requestEnvelope.errorLanguage"] = payRequest.requestEnvelope.errorLanguage;
+            form["actionType"] = payRequest.actionType;
+            form["cancelUrl"] = payRequest.cancelUrl;
+            form["returnUrl"] = payRequest.returnUrl;
+            form["currencyCode"] = payRequest.currencyCode;
+            form["preapprovalKey"] = payRequest.preapprovalKey;
+            form["senderEmail"] = payRequest.senderEmail;
+            form["memo"] = payRequest.memo;
+            form["reverseAllParallelPaymentsOnError"] = payRequest.reverseAllParallelPaymentsOnError.ToString();
+            for (int i = 0; i < payRequest.receiverList.receiver.Count; i++)
+            {
+                Receiver receiver = payRequest.receiverList.receiver[i];
+                string prefix = "receiverList.receiver(" + i.ToString(CultureInfo.InvariantCulture) + ").";
+                form[prefix + "amount"] = Convert.ToString(receiver.amount, CultureInfo.InvariantCulture);
+                form[prefix + "email"] = receiver.email;
+                form[prefix + "primary"] = receiver.primary.ToString();
+                form[prefix + "invoiceId"] = receiver.invoiceId;
+                form[prefix + "paymentType"] = receiver.paymentType;
+            }
+
+            string user, password;
+            config.TryGetValue("account0.apiUsername", out user);
+            config.TryGetValue("account0.apiPassword", out password);
+            using (var client = new WebClient())
+            {
+                client.Headers["X-PAYPAL-SECURITY-USERID"] = user ?? string.Empty;
+                client.Headers["X-PAYPAL-SECURITY-PASSWORD"] = password ?? string.Empty;
+                client.Headers["X-PAYPAL-REQUEST-DATA-FORMAT"] = "NV";
+                client.Headers["X-PAYPAL-RESPONSE-DATA-FORMAT"] = "NV";
+                byte[] answer = client.UploadValues(endpoint.TrimEnd('/') + "/AdaptivePayments/Pay", form);
+                return PayResponse.FromNameValues(HttpUtility.ParseQueryString(Encoding.UTF8.GetString(answer)));
+            }
+        }
+    }
+}
+
+namespace PayPal.AdaptivePayments.Model
+{
+    public enum AckCode
+    {
+        SUCCESS,
+        FAILURE,
+        WARNING,
+        SUCCESSWITHWARNING,
+        FAILUREWITHWARNING,
+        PARTIALSUCCESS
+    }
+
+    public class RequestEnvelope
+    {
+        public RequestEnvelope(string errorLanguage)
+        {
+            this.errorLanguage = errorLanguage;
+        }
+
+        public string errorLanguage { get; set; }
+    }
+
+    public class ResponseEnvelope
+    {
+        public AckCode? ack { get; set; }
+    }
+
+    public class Receiver
+    {
+        public Receiver(decimal? amount)
+        {
+            this.amount = amount;
+        }
+
+        public decimal? amount { get; set; }
+        public string email { get; set; }
+        public bool? primary { get; set; }
+        public string invoiceId { get; set; }
+        public string paymentType { get; set; }
+    }
+
+    public class ReceiverList
+    {
+        public List<Receiver> receiver { get; set; }
+    }
+
+    public class PayRequest
+    {
+        public PayRequest(RequestEnvelope requestEnvelope, string actionType, string cancelUrl, string currencyCode, ReceiverList receiverList, string returnUrl)
+        {
+            this.requestEnvelope = requestEnvelope;
+            this.actionType = actionType;
+            this.cancelUrl = cancelUrl;
+            this.currencyCode = currencyCode;
+            this.receiverList = receiverList;
+            this.returnUrl = returnUrl;
+        }
+
+        public RequestEnvelope requestEnvelope { get; set; }
+        public string actionType { get; set; }
+        public string cancelUrl { get; set; }
+        public string currencyCode { get; set; }
+        public ReceiverList receiverList { get; set; }
+        public string returnUrl { get; set; }
+        public string preapprovalKey { get; set; }
+        public bool? reverseAllParallelPaymentsOnError { get; set; }
+        public string senderEmail { get; set; }
+        public string memo { get; set; }
+    }
+
+    public class ErrorData
+    {
+        public long? errorId { get; set; }
+        public string category { get; set; }
+        public string exceptionId { get; set; }
+        public string message { get; set; }
+        public string severity { get; set; }
+    }
+
+    public class PayError
+    {
+        public ErrorData error { get; set; }
+    }
+
+    public class PayErrorList
+    {
+        public List<PayError> payError { get; set; }
+    }
+
+    public class PayResponse
+    {
+        public ResponseEnvelope responseEnvelope { get; set; }
+        public string payKey { get; set; }
+        public string paymentExecStatus { get; set; }
+        public PayErrorList payErrorList { get; set; }
+        public List<ErrorData> error { get; set; }
+
+        internal static PayResponse FromNameValues(NameValueCollection values)
+        {
+            var response = new PayResponse
+            {
+                responseEnvelope = new ResponseEnvelope(),
+                payKey = values["payKey"],
+                paymentExecStatus = values["paymentExecStatus"],
+                payErrorList = new PayErrorList { payError = new List<PayError>() },
+                error = new List<ErrorData>()
+            };
+            AckCode ack;
+            if (Enum.TryParse(values["responseEnvelope.ack"], true, out ack))
+            {
+                response.responseEnvelope.ack = ack;
+            }
+
+            for (int i = 0; values["error(" + i.ToString(CultureInfo.InvariantCulture) + ").message"] != null; i++)
+            {
+                response.error.Add(ReadError(values, "error(" + i.ToString(CultureInfo.InvariantCulture) + ")."));
+            }
+
+            for (int i = 0; values["payErrorList.payError(" + i.ToString(CultureInfo.InvariantCulture) + ").error.message"] != null; i++)
+            {
+                response.payErrorList.payError.Add(new PayError { error = ReadError(values, "payErrorList.payError(" + i.ToString(CultureInfo.InvariantCulture) + ").error.") });
+            }
+
+            return response;
+        }
+
+        private static ErrorData ReadError(NameValueCollection values, string prefix)
+        {
+            long errorId;
+            return new ErrorData
+            {
+                errorId = long.TryParse(values[prefix + "errorId"], out errorId) ? errorId : (long?)null,
+                category = values[prefix + "category"],
+                exceptionId = values[prefix + "exceptionId"],
+                message = values[prefix + "message"],
+                severity = values[prefix + "severity"]
+            };
+        }
+    }
+}
