@@ -9,6 +9,7 @@ using NorbeVex.ChartBuilder.Model;
 using NorbeVex.DAL;
 using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
+using NorbeVex.Library.DataAccessLayer;
 
 namespace NorbeVex.ChartBuilder.SqlDAL
 {
