@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NorbeVex.Template.Helpers;
+using NorbeVex.Template.Services;
 using Xunit;
 
 namespace NorbeVex.Tests.Template
@@ -25,6 +26,16 @@ namespace NorbeVex.Tests.Template
         public void PlaceholdersAreFilledFromTheFields()
         {
             Assert.Equal("Dear Ada, you owe 20.", Fill("Dear {{Name}}, you owe {{Amount}}."));
+        }
+
+        [Fact]
+        public void DottedPlaceholdersAreReadFromTheInputXml()
+        {
+            string xml = "<Order><Customer>Ada</Customer><Lines><Line>1</Line><Line>2</Line></Lines></Order>";
+
+            string text = new TemplateService().GetProcessedContent("{{Order.Customer}} owes {{Amount}} for line {{Order.Lines.Line}}{{Order.Missing}}.", "tenant", xml, Fields, null, null);
+
+            Assert.Equal("Ada owes 20 for line 1.", text);
         }
 
         [Fact]
