@@ -126,7 +126,7 @@ namespace NorbeVex.View
                                 var invoiceSearch = new InvoiceSearchCondition
                                 {
                                     TenantIds = new[] { Guid.Parse(tenantId) },
-                                    InvoiceStatus = InvoiceStatus.Pending
+                                    InvoiceStatus = InvoiceStatus.UnPaid
                                 };
                                 var invoices = BillingProxy.SearchInvoices(invoiceSearch);
 
