@@ -14,5 +14,16 @@ namespace NorbeVex.Model.UserManagement
     [DataContract]
     public class UserBulkInsertError
     {
+        /// <summary>
+        /// The user name of the user that could not be saved.
+        /// </summary>
+        [DataMember]
+        public string UserName { get; set; }
+
+        /// <summary>
+        /// Why the user could not be saved.
+        /// </summary>
+        [DataMember]
+        public string Message { get; set; }
     }
 }
