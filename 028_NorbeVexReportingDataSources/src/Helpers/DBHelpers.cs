@@ -34,11 +34,12 @@ namespace NorbeVex.Reporting.DataSources.Helpers
 
         /// <summary>
         /// Runs a source's content, SQL text or a stored procedure's name as the source type says,
-        /// with its parameters, and returns the first result set.
+        /// with its parameters, on the application's database (where the query metadata DAL
+        /// checks it), and returns the first result set.
         /// </summary>
         public static DataTable Execute(string content, string sourceTypeId, Dictionary<string, object> parameters)
         {
-            Database database = CelloDbFactory.CreateDataBase(GetNorbeVexConnectionStringName);
+            Database database = CelloDbFactory.CreateDataBase(NorbeVex.Library.DAL.Constants.ApplicationConnectionString);
             using (DbCommand command = database.DbProviderFactory.CreateCommand())
             {
                 command.CommandText = content;
