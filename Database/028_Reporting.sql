@@ -1,0 +1,73 @@
+-- Reporting data sources (028 NorbeVex.Reporting.DataSources): a tenant's data sources
+-- (DataSource, the type DataSourceConstants names, pointing at its SourceContent: a built-in
+-- query's id, or SQL text or a stored procedure with its parameters, serialized), the table
+-- sources shown from them (TableSource) with their result columns per report object
+-- (TableResultColumn), and text sources (TextSource).
+
+CREATE TABLE [dbo].[SourceContent] (
+    SourceContent_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    SourceContent_Content NVARCHAR(MAX) NULL,
+    SourceContent_CreatedBy NVARCHAR(255) NULL,
+    SourceContent_CreatedOn DATETIME NOT NULL,
+    SourceContent_UpdatedBy NVARCHAR(255) NULL,
+    SourceContent_UpdatedOn DATETIME NULL,
+    SourceContent_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[DataSource] (
+    DataSource_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    DataSource_Name NVARCHAR(255) NOT NULL,
+    DataSource_SourceType NVARCHAR(50) NOT NULL,
+    DataSource_ContentId UNIQUEIDENTIFIER NULL,
+    DataSource_TenantId NVARCHAR(50) NOT NULL,
+    DataSource_CreatedBy NVARCHAR(255) NULL,
+    DataSource_CreatedOn DATETIME NOT NULL,
+    DataSource_UpdatedBy NVARCHAR(255) NULL,
+    DataSource_UpdatedOn DATETIME NULL,
+    DataSource_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[TableSource] (
+    TableSource_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    TableSource_Name NVARCHAR(255) NOT NULL,
+    TableSource_Description NVARCHAR(MAX) NULL,
+    TableSource_DataSourceId UNIQUEIDENTIFIER NULL,
+    TableSource_TenantId NVARCHAR(50) NOT NULL,
+    TableSource_CreatedBy NVARCHAR(255) NULL,
+    TableSource_CreatedOn DATETIME NOT NULL,
+    TableSource_UpdatedBy NVARCHAR(255) NULL,
+    TableSource_UpdatedOn DATETIME NULL,
+    TableSource_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[TableResultColumn] (
+    TableResultColumn_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    TableResultColumn_TenantId NVARCHAR(50) NOT NULL,
+    TableResultColumn_TableSourceId NVARCHAR(50) NULL,
+    TableResultColumn_ReportObjectId NVARCHAR(50) NULL,
+    TableResultColumn_Column NVARCHAR(255) NULL,
+    TableResultColumn_DisplayName NVARCHAR(255) NULL,
+    TableResultColumn_Ordinal INT NULL,
+    TableResultColumn_CreatedBy NVARCHAR(255) NULL,
+    TableResultColumn_CreatedOn DATETIME NOT NULL,
+    TableResultColumn_UpdatedBy NVARCHAR(255) NULL,
+    TableResultColumn_UpdatedOn DATETIME NULL,
+    TableResultColumn_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[TextSource] (
+    TextSource_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    TextSource_Name NVARCHAR(255) NOT NULL,
+    TextSource_Content NVARCHAR(MAX) NULL,
+    TextSource_TenantId NVARCHAR(50) NOT NULL,
+    TextSource_CreatedBy NVARCHAR(255) NULL,
+    TextSource_CreatedOn DATETIME NOT NULL,
+    TextSource_UpdatedBy NVARCHAR(255) NULL,
+    TextSource_UpdatedOn DATETIME NULL,
+    TextSource_Status BIT NOT NULL
+)
+GO

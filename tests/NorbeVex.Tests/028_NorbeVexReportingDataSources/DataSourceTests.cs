@@ -1,0 +1,78 @@
+using System;
+using System.Data;
+using NorbeVex.Reporting.DataSources.Helpers;
+using NorbeVex.Reporting.DataSources.Model;
+using NorbeVex.Reporting.DataSources.Model.ViewModel;
+using NorbeVex.Reporting.DataSources.ServiceContracts;
+using NorbeVex.Reporting.DataSources.Services;
+using NorbeVex.Tests.SqlServer;
+using Xunit;
+
+namespace NorbeVex.Tests.ReportingDataSources
+{
+    /// <summary>
+    /// Data sources stored and run through the data source service, against the SQL Server stand-in.
+    /// </summary>
+    public class DataSourceTests
+    {
+        private static DataSource TextQuerySource(string tenantId, string name, string sql, params string[] nameValues)
+        {
+            var content = new SourceContentViewModel { SourceContent = sql };
+            for (int i = 0; i < nameValues.Length; i += 2)
+                content.parameters.Add(new Parameters { ParamName = nameValues[i], ParamValue = nameValues[i + 1] });
+
+            return new DataSource
+            {
+                Name = name,
+                TenantId = tenantId,
+                CreatedBy = "tester",
+                Status = true,
+                SourceTypeId = DataSourceConstants.TextQuerySource,
+                DataSourceContent = new SourceContent { Content = SerializationHelper.SerializeObject(content), CreatedBy = "tester", Status = true }
+            };
+        }
+
+        [Fact]
+        public void ATextQuerySourceIsStoredAndItsRowsComeBackForTheReport()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            var service = new DataSourceService();
+
+            string first = service.AddSource(TextQuerySource(tenantId, "Sources", "SELECT DataSource_Name FROM DataSource WHERE DataSource_TenantId = @TenantId ORDER BY DataSource_Name", "@TenantId", tenantId));
+            service.AddSource(TextQuerySource(tenantId, "Another", "SELECT DataSource_Name FROM DataSource"));
+
+            DataTable rows = service.ExecuteSource(first, tenantId);
+
+            Assert.Equal(2, rows.Rows.Count);
+            Assert.Equal("Another", rows.Rows[0]["DataSource_Name"]);
+            Assert.Equal("Sources", rows.Rows[1]["DataSource_Name"]);
+            Assert.Equal("Sources", service.GetShallowSources(tenantId)[first]);
+        }
+
+        [Fact]
+        public void SourcesAreRefusedForADuplicateNameInjectedSqlOrMissingContent()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            var service = new DataSourceService();
+            service.AddSource(TextQuerySource(tenantId, "Sales", "SELECT DataSource_Name FROM DataSource"));
+
+            Assert.Throws<DuplicateDataSourceNameException>(() => service.AddSource(TextQuerySource(tenantId, "Sales", "SELECT DataSource_Name FROM DataSource")));
+            Assert.Throws<InfectedInputException>(() => service.AddSource(TextQuerySource(tenantId, "Drop", "SELECT DataSource_Name FROM DataSource; DROP TABLE DataSource")));
+            var empty = TextQuerySource(tenantId, "Empty", "SELECT 1");
+            empty.DataSourceContent.Content = null;
+            Assert.Throws<ArgumentException>(() => service.AddSource(empty));
+        }
+
+        [Fact]
+        public void ContentThatChangesDataOrHidesStatementsCountsAsInjected()
+        {
+            Assert.False(Helpers.IsInfected("SELECT CreatedBy, UpdatedOn FROM Orders WHERE Name = @name"));
+            Assert.True(Helpers.IsInfected("SELECT * FROM Orders WHERE 1 = 1 -- comment"));
+            Assert.True(Helpers.IsInfected("delete from Orders"));
+            Assert.True(Helpers.IsInfected("SELECT * FROM Orders /* x */"));
+            Assert.True(Helpers.IsInfected("EXEC xp_cmdshell 'dir'"));
+        }
+    }
+}
