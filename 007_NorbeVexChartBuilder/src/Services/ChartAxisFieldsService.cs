@@ -12,7 +12,7 @@ namespace NorbeVex.ChartBuilder.Services
     /// <summary>
     /// This Class is used to do crud operation of chart axis fields
     /// </summary>
-   public class ChartAxisFieldsService: IChartAxisFieldService
+   public class ChartAxisFieldService: IChartAxisFieldService
     {
         /// <summary>
         /// This method adds an chart axis fields.
