@@ -45,9 +45,9 @@ namespace NorbeVex.AuthServer.Core.Services.Metadata
                 }
                 // Keys marked for encryption are skipped. A key whose KeyInfo holds no raw X509
                 // data clause makes First() throw, failing the whole read.
-                var x509DataClauses = stsd.Keys.Where(key => key.KeyInfo != null && (key.Use == KeyType.Signing || key.Use == KeyType.Unspecified))
-.Select(key => key.KeyInfo.OfType<X509RawDataKeyIdentifierClause>().First());
-                tokens.AddRange(x509DataClauses.Select(token => new X509SecurityToken(new X509Certificate2(token.GetX509RawData()))));
+                foreach (var key in stsd.Keys)
+                    if (key.KeyInfo != null && (key.Use == KeyType.Signing || key.Use == KeyType.Unspecified))
+                        tokens.Add(new X509SecurityToken(new X509Certificate2(key.KeyInfo.OfType<X509RawDataKeyIdentifierClause>().First().GetX509RawData())));
             }
             // Issuer stays empty when the entity ID is blank, and Tokens may be empty when no
             // signing key qualifies.
