@@ -1,12 +1,16 @@
 using System;
 using NorbeVex.Rules.Core;
-using NorbeVex.Rules.Core.SqlDAL;
+using NorbeVex.Library.DataAccessLayer;
+using NorbeVex.Rules.Core.DAL;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
 
 namespace NorbeVex.Tests.RulesCore
 {
-    /// <summary>Rule sets kept by the rules SqlDAL, by type and tenant, on the SQL Server stand-in.</summary>
+    /// <summary>
+    /// Rule sets kept by the rules DAL that the DAL factory gives (the SqlDAL unless configuration
+    /// names another), by type and tenant, on the SQL Server stand-in.
+    /// </summary>
     public class RulesetStoreTests
     {
         public RulesetStoreTests()
@@ -30,7 +34,7 @@ namespace NorbeVex.Tests.RulesCore
         {
             string code = "Discounts" + Guid.NewGuid().ToString("N");
             string tenant = Guid.NewGuid().ToString();
-            var dal = new RulesetDAL();
+            var dal = DALImplementationFactory.Resolve<IRulesetDAL>();
             var ruleset = NewRuleset(code, tenant, "(Age >= 18)");
 
             dal.CreateRuleset(ruleset, "tester");
@@ -49,7 +53,7 @@ namespace NorbeVex.Tests.RulesCore
         {
             string code = "Fees" + Guid.NewGuid().ToString("N");
             string tenant = Guid.NewGuid().ToString();
-            var dal = new RulesetDAL();
+            var dal = DALImplementationFactory.Resolve<IRulesetDAL>();
             dal.CreateRuleset(NewRuleset(code, tenant, "(Amount > 0)"), null);
 
             dal.DeleteRuleset(new RulesetIdentifier { Code = code, TenantId = tenant });
