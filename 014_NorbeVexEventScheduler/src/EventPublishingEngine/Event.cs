@@ -18,7 +18,15 @@ namespace NorbeVex.EventScheduler.EventPublishingEngine
         [DataMember]
         public string EventName { get; set; }
         [DataMember]
+        public string EventDescription { get; set; }
+        [DataMember]
+        public string TransformedDescription { get; set; }
+        [DataMember]
+        public string TemplateId { get; set; }
+        [DataMember]
         public string TenantId { get; set; }
+        [DataMember]
+        public string TenantCode { get; set; }
         [DataMember]
         public string UserId { get; set; }
         [DataMember]
@@ -47,6 +55,8 @@ namespace NorbeVex.EventScheduler.EventPublishingEngine
         public string TargetXmlValue { get; set; }
         [DataMember]
         public string EventParameterXml { get; set; }
+        [DataMember]
+        public IEventParameter NotificationEventParameter { get; set; }
         [DataMember]
         public EventStatus EventStatus { get; set; }
         [DataMember]

@@ -10,7 +10,6 @@ using NorbeVex.EventScheduler.ServiceContracts;
 using NorbeVex.Library;
 using System.Collections.Generic;
 using NorbeVex.Library.DataAccessLayer;
-using NorbeVex.Library.Serialization;
 using NorbeVex.EventScheduler.Services;
 using System.ServiceModel.Activation;
 using System.Globalization;

@@ -12,7 +12,6 @@ using System.Configuration;
 using NorbeVex.DAL;
 using NorbeVex.Library;
 using NorbeVex.Model;
-using NorbeVex.Model.TemplateManagement;
 using NorbeVex.Library.Helpers;
 using NorbeVex.Serialization.Providers;
 using NorbeVex.EventScheduler.DAL;
