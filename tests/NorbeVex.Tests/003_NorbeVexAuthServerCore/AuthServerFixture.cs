@@ -121,10 +121,16 @@ namespace NorbeVex.Tests.AuthServerCore
                     { "ValidateTenantFromCode", a => Task.FromResult((string)a[0] == CompanyCode ? tenant : null) },
                     { "ValidateTenantId", a => Task.FromResult((string)a[0] == TenantId.ToString() ? new Tenant { TenantDetails = tenant } : null) }
                 }));
-                Register(Fake<ITenantService>.With(new Dictionary<string, Func<object[], object>>
+                // The validators resolve the tenant service without calling it here; one registered by
+                // other tests is kept.
+                try
                 {
-                    { "GetTenantIdFromTenantCode", a => (string)a[0] == CompanyCode ? TenantId.ToString() : null }
-                }));
+                    ServiceLocator.Resolve<ITenantService>();
+                }
+                catch (Exception)
+                {
+                    Register(Fake<ITenantService>.With());
+                }
                 Register(Fake<IUserService>.With());
                 _ready = true;
             }
