@@ -2,7 +2,9 @@
 -- (DataSource, the type DataSourceConstants names, pointing at its SourceContent: a built-in
 -- query's id, or SQL text or a stored procedure with its parameters, serialized), the table
 -- sources shown from them (TableSource) with their result columns per report object
--- (TableResultColumn), and text sources (TextSource).
+-- (TableResultColumn), and text sources (TextSource). The query builder's (026) query
+-- definitions (Query, the query info as XML, a NULL tenant for a global query) and the relations
+-- between them (QueryRelations).
 
 CREATE TABLE [dbo].[SourceContent] (
     SourceContent_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
@@ -69,5 +71,35 @@ CREATE TABLE [dbo].[TextSource] (
     TextSource_UpdatedBy NVARCHAR(255) NULL,
     TextSource_UpdatedOn DATETIME NULL,
     TextSource_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[Query] (
+    Query_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Query_Name NVARCHAR(255) NOT NULL,
+    Query_Description NVARCHAR(MAX) NULL,
+    Query_XmlQuery NVARCHAR(MAX) NULL,
+    Query_TenantId NVARCHAR(50) NULL,
+    Query_Type INT NOT NULL,
+    Query_RenderMode NVARCHAR(20) NULL,
+    Query_CreatedBy NVARCHAR(255) NULL,
+    Query_CreatedOn DATETIME NOT NULL,
+    Query_UpdatedBy NVARCHAR(255) NULL,
+    Query_UpdatedOn DATETIME NULL,
+    Query_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[QueryRelations] (
+    Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Name NVARCHAR(255) NOT NULL,
+    Description NVARCHAR(MAX) NULL,
+    TenantId NVARCHAR(50) NOT NULL,
+    ParentQueryId NVARCHAR(50) NOT NULL,
+    RelatedQueryId NVARCHAR(50) NOT NULL,
+    VariableMappings NVARCHAR(MAX) NULL,
+    RelationType NVARCHAR(50) NULL,
+    RenderMode NVARCHAR(20) NULL,
+    RenderArea NVARCHAR(20) NULL
 )
 GO

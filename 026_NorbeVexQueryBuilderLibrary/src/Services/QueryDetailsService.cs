@@ -208,7 +208,8 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         public Dictionary<QuerySegments, string> GetDataScopeQuerySegments(string queryId)
         {
             QueryDetails queryDetails = GetQueryDetailsByQueryId(queryId);
-            if (queryDetails == null)
+            // The DAL answers an unknown id with an empty definition.
+            if (queryDetails == null || string.IsNullOrEmpty(queryDetails.Identifier))
                 throw new QueryBuilderException(string.Format("The query \"{0}\" is not found.", queryId));
 
             string connectionStringName;
@@ -361,7 +362,8 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         private QueryDetails GetQueryForTenant(string queryId, string tenantId)
         {
             QueryDetails queryDetails = GetQueryDetailsByQueryId(queryId);
-            if (queryDetails == null)
+            // The DAL answers an unknown id with an empty definition.
+            if (queryDetails == null || string.IsNullOrEmpty(queryDetails.Identifier))
                 throw new QueryBuilderException(string.Format("The query \"{0}\" is not found.", queryId));
             // A global query runs on the calling tenant's rows.
             if (queryDetails.IsGlobal || string.IsNullOrEmpty(queryDetails.TenantId))

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using NorbeVex.Model.Reporting;
+using NorbeVex.QueryBuilderLibrary.Model;
+using NorbeVex.QueryBuilderLibrary.ServiceContracts;
+using NorbeVex.QueryBuilderLibrary.ServiceProxies;
+using NorbeVex.Tests.SqlServer;
+using Xunit;
+
+namespace NorbeVex.Tests.QueryBuilderLibrary
+{
+    /// <summary>
+    /// Query definitions through the query details proxy and the service the locator finds for it,
+    /// stored in the SQL Server stand-in.
+    /// </summary>
+    public class QueryDetailsTests
+    {
+        private static QueryDetails Definition(string name, string tenantId)
+        {
+            var region = new EntityFieldInfo { EntityName = "Orders", FieldIdentifier = "1", MappedFieldName = "Region", DisplayName = "Region", Type = "nvarchar", IsVisible = true };
+            return new QueryDetails
+            {
+                Name = name,
+                TenantId = tenantId,
+                Status = true,
+                QueryType = QueryTypes.ReportQuery,
+                QueryInfo = new QueryInfo
+                {
+                    PrimaryEntityIdentifier = "Orders",
+                    SelectClauseFields = new List<SelectClauseModel> { new SelectClauseModel { FieldInfo = region, AggregateFunction = AggregateFunction.NONE } },
+                    FilterClauseFields = new List<FilterClauseModel>
+                    {
+                        new FilterClauseModel { FieldInfo = region, Operator = FilterOperator.EQUALS, ValueType = FilterFieldValueType.DynamicVariable, ValueLabel = "region", Value = "North" }
+                    },
+                    FieldPrivileges = new Dictionary<string, List<string>> { { "Orders", new List<string> { "ViewField_1" } } },
+                    WhereCondition = "1"
+                }
+            };
+        }
+
+        [Fact]
+        public void AQueryDefinitionIsSavedAndReadBackWithItsFiltersAndDynamicVariables()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+
+            string queryId = QueryDetailsProxy.SaveQuery(Definition("Orders by region", tenantId));
+            QueryDetails stored = QueryDetailsProxy.GetQueryDetailsByQueryId(queryId);
+
+            Assert.Equal("Orders by region", stored.Name);
+            Assert.Equal("Orders", stored.QueryInfo.PrimaryEntityIdentifier);
+            Assert.Equal(FilterOperator.EQUALS, stored.QueryInfo.FilterClauseFields[0].Operator);
+            Assert.Equal("Region", stored.QueryInfo.SelectClauseFields[0].FieldInfo.MappedFieldName);
+            Assert.Equal(new[] { "ViewField_1" }, stored.QueryInfo.FieldPrivileges["Orders"]);
+            Assert.Equal("North", QueryDetailsProxy.GetDynamicVariables(queryId)["region"]);
+            Assert.Contains(queryId, QueryDetailsProxy.GetShallowQueryDetails(tenantId).Keys);
+        }
+
+        [Fact]
+        public void ADuplicateNameOrAnUnknownQueryIsRefused()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            QueryDetailsProxy.SaveQuery(Definition("Sales", tenantId));
+
+            Assert.Throws<DuplicateQueryDetailsNameException>(() => QueryDetailsProxy.SaveQuery(Definition("Sales", tenantId)));
+            Assert.Throws<QueryBuilderException>(() => QueryDetailsProxy.ExecuteQueryById(Guid.NewGuid().ToString(), tenantId, new QuerySearchCondition()));
+        }
+    }
+}
