@@ -20,6 +20,14 @@ namespace NorbeVex.Library
         }
 
         /// <summary>
+        /// True when the text is an e-mail address of the given pattern (by default, name@domain).
+        /// </summary>
+        public static bool ValidateEmailId(this string emailId, string pattern = @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$")
+        {
+            return !string.IsNullOrEmpty(emailId) && Regex.IsMatch(emailId, pattern);
+        }
+
+        /// <summary>
         /// True when the text is an identifier: letters, digits and underscores only.
         /// </summary>
         public static bool ValidateIdentifier(string value)
