@@ -24,6 +24,12 @@ namespace NorbeVex.EventScheduler.EventPublishingEngine
         /// High priority event
         /// </summary>
         [EnumMember]
-        High = 2
+        High = 2,
+
+        /// <summary>
+        /// Critical priority event
+        /// </summary>
+        [EnumMember]
+        Critical = 3
     }
 }

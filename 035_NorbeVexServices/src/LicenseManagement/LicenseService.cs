@@ -33,6 +33,8 @@ using IsolationLevel = System.Transactions.IsolationLevel;
 
 namespace NorbeVex.Services.LicenseManagement
 {
+    using Configuration = NorbeVex.Configuration;
+
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
     public class LicenseService : ILicenseService
     {

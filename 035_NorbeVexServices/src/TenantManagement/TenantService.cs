@@ -955,7 +955,7 @@ namespace NorbeVex.Services.TenantManagement
                     //// Check the user usage license limits.
                     string parentTenantId = tenant.TenantDetails.ParentTenantId;
                     string usageStatus = licenseService.ValidateUsageLicense(null, "User", 0, parentTenantId);
-                    if (usageStatus == UsageStatus.LimitExceed.ToString())
+                    if (usageStatus == UsageStatus.Fail.ToString())
                     {
                         throw new LicenseLimitException("User usage limit exceed. Tenant cannot be approved!");
                     }
@@ -1896,7 +1896,7 @@ namespace NorbeVex.Services.TenantManagement
                     // Check the user usage license limits.
                     ILicenseService licenceService = ServiceLocator.Resolve<ILicenseService>();
                     string usageStatus = licenceService.ValidateUsageLicense(null, "User", 1, operationalTenantCode);
-                    if (usageStatus == UsageStatus.LimitExceed.ToString())
+                    if (usageStatus == UsageStatus.Fail.ToString())
                     {
                         throw new LicenseLimitException("User usage limit exceed. Cannot create new tenants");
                     }
