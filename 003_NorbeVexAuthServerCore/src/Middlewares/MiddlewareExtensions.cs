@@ -1,6 +1,6 @@
 namespace NorbeVex.AuthServer.Core.Middlewares
 {
-    using Owin;
+    using global::Owin;
 
     public static class MiddlewareExtensions
     {

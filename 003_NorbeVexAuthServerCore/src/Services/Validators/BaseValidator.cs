@@ -8,6 +8,7 @@ using NorbeVex.Billing.ServiceContracts;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
 using NorbeVex.Model.UserManagement;
+using NorbeVex.ServiceContracts.UserManagement;
 using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Library;
