@@ -1,0 +1,84 @@
+-- Events, scheduling and background jobs (014 NorbeVex.EventScheduler, 038 NorbeVex.TimeScheduler):
+-- the events, the jobs and the event schedules that hand an event to its jobs (beside 001's
+-- Schedules and ScheduleJobs), the audit of every event and job run, and the time schedules the
+-- Quartz scheduler runs, with the columns their DALs read and write. Loaded by the SQL Server
+-- stand-in (stubs/SqlServer) at its start; plain T-SQL.
+
+CREATE TABLE [dbo].[Events] (
+    Event_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Event_Name NVARCHAR(255) NOT NULL
+);
+
+CREATE TABLE [dbo].[Jobs] (
+    Job_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Job_Name NVARCHAR(255) NULL,
+    Job_Description NVARCHAR(MAX) NULL,
+    Job_Type NVARCHAR(512) NULL,
+    Job_CreatedBy NVARCHAR(255) NULL,
+    Job_CreatedOn DATETIME NULL,
+    Job_UpdatedBy NVARCHAR(255) NULL,
+    Job_UpdatedOn DATETIME NULL,
+    Job_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[EventSchedules] (
+    EventSchedule_EventId UNIQUEIDENTIFIER NOT NULL,
+    EventSchedule_ScheduleId UNIQUEIDENTIFIER NOT NULL
+);
+
+CREATE TABLE [dbo].[JobAudits] (
+    JobAudit_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    JobAudit_JobId UNIQUEIDENTIFIER NULL,
+    JobAudit_TenantId UNIQUEIDENTIFIER NULL,
+    JobAudit_StartTime DATETIME NULL,
+    JobAudit_EndTime DATETIME NULL,
+    JobAudit_ExecutionStatus BIT NULL,
+    JobAudit_ExceptionDetails NVARCHAR(MAX) NULL,
+    JobAudit_CreatedBy NVARCHAR(255) NULL,
+    JobAudit_CreatedOn DATETIME NULL,
+    JobAudit_UpdatedBy NVARCHAR(255) NULL,
+    JobAudit_UpdatedOn DATETIME NULL,
+    JobAudit_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[EventAudit] (
+    EventAudit_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    EventAudit_EventId NVARCHAR(255) NULL,
+    EventAudit_TenantId UNIQUEIDENTIFIER NULL,
+    EventAudit_UserId NVARCHAR(255) NULL,
+    EventAudit_SubjectId NVARCHAR(255) NULL,
+    EventAudit_SubjectType NVARCHAR(255) NULL,
+    EventAudit_SubjectValue NVARCHAR(MAX) NULL,
+    EventAudit_SubjectXml NVARCHAR(MAX) NULL,
+    EventAudit_TargetId NVARCHAR(255) NULL,
+    EventAudit_TargetType NVARCHAR(255) NULL,
+    EventAudit_TargetValue NVARCHAR(MAX) NULL,
+    EventAudit_TargetXml NVARCHAR(MAX) NULL,
+    EventAudit_ContextId NVARCHAR(255) NULL,
+    EventAudit_ContextType NVARCHAR(255) NULL,
+    EventAudit_ContextValue NVARCHAR(MAX) NULL,
+    EventAudit_ContextXml NVARCHAR(MAX) NULL,
+    EventAudit_EventStatus NVARCHAR(50) NULL,
+    EventAudit_Priority NVARCHAR(50) NULL,
+    EventAudit_EventParameterValue NVARCHAR(MAX) NULL,
+    EventAudit_EventParameterXml NVARCHAR(MAX) NULL,
+    EventAudit_CreatedBy NVARCHAR(255) NULL,
+    EventAudit_CreatedOn DATETIME NULL,
+    EventAudit_UpdatedBy NVARCHAR(255) NULL,
+    EventAudit_UpdatedOn DATETIME NULL,
+    EventAudit_Status BIT NULL
+);
+
+CREATE TABLE [dbo].[TimeSchedules] (
+    TimeSchedule_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    TimeSchedule_ScheduleId NVARCHAR(255) NULL,
+    TimeSchedule_JobId UNIQUEIDENTIFIER NULL,
+    TimeSchedule_JobReferenceName NVARCHAR(255) NULL,
+    TimeSchedule_StartDateTime DATETIME NULL,
+    TimeSchedule_EndDateTime DATETIME NULL,
+    TimeSchedule_CreatedBy NVARCHAR(255) NULL,
+    TimeSchedule_CreatedOn DATETIME NULL,
+    TimeSchedule_UpdatedBy NVARCHAR(255) NULL,
+    TimeSchedule_UpdatedOn DATETIME NULL,
+    TimeSchedule_Status BIT NULL
+);
