@@ -97,9 +97,46 @@ namespace NorbeVex.SqlDAL.UserManagement
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// Marks as expired the active records whose expiration date has come, and returns their
+        /// memberships (tenant, user name, e-mail address) by membership id.
+        /// </summary>
         public Dictionary<string, MembershipDetails> UpdatePasswordExpirationStatus()
         {
-            throw new NotSupportedException();
+            const string Expiring = " FROM UserPasswordExpiration E INNER JOIN Membership M ON M.Membership_ID = E.Expiration_Membership_Id "
+                + "WHERE E.Expiration_Status = 1 AND (E.Expiration_IsExpired IS NULL OR E.Expiration_IsExpired = 0) AND E.Expiration_ExpirationDate <= @now";
+            DateTime now = DateTime.Now;
+            Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+            DbCommand cmd = db.DbProviderFactory.CreateCommand();
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandText = "SELECT M.Membership_ID, M.Membership_TenantID, M.Membership_UserName, M.Membership_EmailID" + Expiring;
+            DbHelper.AddParameter("@now", now, db, cmd);
+            var expired = new Dictionary<string, MembershipDetails>();
+            using (IDataReader reader = db.ExecuteReader(cmd))
+            {
+                while (reader.Read())
+                {
+                    var membership = new MembershipDetails
+                    {
+                        MembershipId = reader["Membership_ID"].ToString(),
+                        TenantCode = reader["Membership_TenantID"].ToString(),
+                        UserName = reader["Membership_UserName"].ToString(),
+                        EmailId = reader["Membership_EmailID"].ToString()
+                    };
+                    expired[membership.MembershipId] = membership;
+                }
+            }
+
+            if (expired.Count > 0)
+            {
+                cmd = db.DbProviderFactory.CreateCommand();
+                cmd.CommandType = CommandType.Text;
+                cmd.CommandText = "UPDATE UserPasswordExpiration SET Expiration_IsExpired = 1 WHERE Expiration_Id IN (SELECT E.Expiration_Id" + Expiring + ")";
+                DbHelper.AddParameter("@now", now, db, cmd);
+                db.ExecuteNonQuery(cmd);
+            }
+
+            return expired;
         }
 
         public IList<string> GetUserMembershipIDs(string[] userIds)
