@@ -4,7 +4,8 @@
 -- sources shown from them (TableSource) with their result columns per report object
 -- (TableResultColumn), and text sources (TextSource). The query builder's (026) query
 -- definitions (Query, the query info as XML, a NULL tenant for a global query) and the relations
--- between them (QueryRelations).
+-- between them (QueryRelations). The chart builder's (007) charts (ChartDetails), each drawn from
+-- a data source.
 
 CREATE TABLE [dbo].[SourceContent] (
     SourceContent_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
@@ -101,5 +102,20 @@ CREATE TABLE [dbo].[QueryRelations] (
     RelationType NVARCHAR(50) NULL,
     RenderMode NVARCHAR(20) NULL,
     RenderArea NVARCHAR(20) NULL
+)
+GO
+
+CREATE TABLE [dbo].[ChartDetails] (
+    ChartDetails_ChartId UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    ChartDetails_DataSourceId NVARCHAR(50) NOT NULL,
+    ChartDetails_TenantId NVARCHAR(50) NOT NULL,
+    ChartDetails_Name NVARCHAR(255) NOT NULL,
+    ChartDetails_Type NVARCHAR(50) NULL,
+    ChartDetails_Options NVARCHAR(MAX) NULL,
+    ChartDetails_AddedBy NVARCHAR(255) NULL,
+    ChartDetails_AddedOn DATETIME NOT NULL,
+    ChartDetails_UpdatedBy NVARCHAR(255) NULL,
+    ChartDetails_UpdatedOn DATETIME NULL,
+    ChartDetails_Status BIT NOT NULL
 )
 GO

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using NorbeVex.ChartBuilder.Model;
+using NorbeVex.ChartBuilder.ServiceContracts;
+using NorbeVex.ChartBuilder.ServiceContracts.Constants;
+using NorbeVex.ChartBuilder.Services;
+using NorbeVex.Library;
+using NorbeVex.QueryBuilderLibrary.Model;
+using NorbeVex.QueryBuilderLibrary.ServiceProxies;
+using NorbeVex.Reporting.DataSources.Model;
+using NorbeVex.Reporting.DataSources.ServiceContracts;
+using NorbeVex.Reporting.DataSources.Services;
+using NorbeVex.Tests.SqlServer;
+using Xunit;
+
+namespace NorbeVex.Tests.ChartBuilder
+{
+    /// <summary>
+    /// A query saved as a chart, against the SQL Server stand-in.
+    /// </summary>
+    public class ChartTests
+    {
+        private static void SignIn(string tenantId, params string[] privileges)
+        {
+            Thread.CurrentPrincipal = new SignalRPrincipal(new SignalRIdentity(tenantId, "user-1", "anna"), new string[0], privileges, null, new Dictionary<string, string>());
+        }
+
+        private static string SaveQuery(string tenantId)
+        {
+            return QueryDetailsProxy.SaveQuery(new QueryDetails
+            {
+                Name = "Orders",
+                TenantId = tenantId,
+                Status = true,
+                QueryInfo = new QueryInfo { PrimaryEntityIdentifier = "Orders", SelectClauseFields = new List<SelectClauseModel>() }
+            });
+        }
+
+        [Fact]
+        public void AQuerySavedAsAChartGetsADataSourceOnTheQueryAndTheTypeItsOptionsName()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            SignIn(tenantId, ChartPrivilegeConstants.AddChart, ChartPrivilegeConstants.ViewChart);
+            string queryId = SaveQuery(tenantId);
+            var charts = new ChartDetailsService();
+
+            charts.SaveQueryAsChart(queryId, "By region", "{\"seriesDefaults\":{\"type\":\"bar\",\"fill\":true},\"title\":\"Regions\"}", tenantId, "user-1");
+
+            IObjectSource source = new DataSourceService().GetAllSources(tenantId).Values.Single();
+            Assert.Equal("Orders_By region", source.Name);
+            Assert.Equal(DataSourceConstants.BuiltInQuerySource, ((DataSource)source).SourceTypeId);
+            Assert.Equal(queryId, ((DataSource)source).SourceContentId, StringComparer.OrdinalIgnoreCase);
+            ChartDetails chart = charts.GetChartsBySourceId(source.Id, tenantId).Values.Single();
+            Assert.Equal("By region", chart.ChartName);
+            Assert.Equal("bar", chart.ChartType);
+        }
+
+        [Fact]
+        public void AChartNeedsAUniqueNameAndOptionsNamingItsType()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            SignIn(tenantId, ChartPrivilegeConstants.AddChart);
+            string queryId = SaveQuery(tenantId);
+            var charts = new ChartDetailsService();
+            charts.SaveQueryAsChart(queryId, "Totals", "{\"seriesDefaults\":{\"type\":\"pie\"}}", tenantId, "user-1");
+
+            Assert.Throws<DuplicateChartNameException>(() => charts.SaveQueryAsChart(queryId, "Totals", "{\"seriesDefaults\":{\"type\":\"pie\"}}", tenantId, "user-1"));
+            Assert.Throws<ChartBuilderException>(() => charts.SaveQueryAsChart(queryId, "Untyped", "{\"title\":\"No type\"}", tenantId, "user-1"));
+            // Neither refusal leaves a data source behind.
+            Assert.Single(new DataSourceService().GetAllSources(tenantId));
+        }
+    }
+}
