@@ -162,7 +162,7 @@ namespace NorbeVex.Tests.AuthServerCore
             return (ClientDetail)c.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, null);
         }
 
-        private static void Register<T>(T instance) where T : class
+        internal static void Register<T>(T instance) where T : class
         {
             ServiceLocator.RegisterInstance(typeof(T), instance, typeof(T).Name);
         }
