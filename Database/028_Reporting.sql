@@ -5,7 +5,8 @@
 -- (TableResultColumn), and text sources (TextSource). The query builder's (026) query
 -- definitions (Query, the query info as XML, a NULL tenant for a global query) and the relations
 -- between them (QueryRelations). The chart builder's (007) charts (ChartDetails), each drawn from
--- a data source.
+-- a data source. The report builder's (027) reports (Report), the objects placed on them
+-- (ReportObject: a table, text, image or chart over a source) and those objects' types.
 
 CREATE TABLE [dbo].[SourceContent] (
     SourceContent_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
@@ -117,5 +118,46 @@ CREATE TABLE [dbo].[ChartDetails] (
     ChartDetails_UpdatedBy NVARCHAR(255) NULL,
     ChartDetails_UpdatedOn DATETIME NULL,
     ChartDetails_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[Report] (
+    Report_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    Report_TenantId NVARCHAR(50) NOT NULL,
+    Report_Name NVARCHAR(255) NOT NULL,
+    Report_Description NVARCHAR(MAX) NULL,
+    Report_CreatedBy NVARCHAR(255) NULL,
+    Report_CreatedOn DATETIME NOT NULL,
+    Report_UpdatedBy NVARCHAR(255) NULL,
+    Report_UpdatedOn DATETIME NULL,
+    Report_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[ReportObjectType] (
+    ReportObjectType_Id NVARCHAR(50) NOT NULL PRIMARY KEY,
+    ReportObjectType_Name NVARCHAR(255) NOT NULL,
+    ReportObjectType_CreatedBy NVARCHAR(255) NULL,
+    ReportObjectType_CreatedOn DATETIME NOT NULL,
+    ReportObjectType_UpdatedBy NVARCHAR(255) NULL,
+    ReportObjectType_UpdatedOn DATETIME NULL,
+    ReportObjectType_Status BIT NOT NULL
+)
+GO
+
+CREATE TABLE [dbo].[ReportObject] (
+    ReportObject_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    ReportObject_ReportId NVARCHAR(50) NOT NULL,
+    ReportObject_TenantId NVARCHAR(50) NOT NULL,
+    ReportObject_TypeId NVARCHAR(50) NULL,
+    ReportObject_SourceId NVARCHAR(50) NULL,
+    ReportObject_Name NVARCHAR(255) NULL,
+    ReportObject_Ordinal INT NULL,
+    ReportObject_RowsPerPage INT NULL,
+    ReportObject_CreatedBy NVARCHAR(255) NULL,
+    ReportObject_CreatedOn DATETIME NOT NULL,
+    ReportObject_UpdatedBy NVARCHAR(255) NULL,
+    ReportObject_UpdatedOn DATETIME NULL,
+    ReportObject_Status BIT NOT NULL
 )
 GO
