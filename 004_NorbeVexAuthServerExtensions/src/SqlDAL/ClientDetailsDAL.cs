@@ -59,8 +59,8 @@ namespace NorbeVex.AuthServer.Extensions.SqlDAL
             // Every parameter is bound whether or not GetQueryFromSearchCondition appended the
             // matching clause, so the names used here and there must stay the same.
             fetchQuery.AddParameter("@id", searchCondition.Id);
-            fetchQuery.AddParameter("@name", "'%" + searchCondition.Name + "%'");
-            fetchQuery.AddParameter("@uri", "'%" + searchCondition.Uri + "%'");
+            fetchQuery.AddParameter("@name", "%" + searchCondition.Name + "%");
+            fetchQuery.AddParameter("@uri", "%" + searchCondition.Uri + "%");
             fetchQuery.AddParameter("@tenantId", searchCondition.TenantId);
             fetchQuery.AddParameter("@clientType", searchCondition.ClientType.Value.ToString("F"));
             fetchQuery.AddParameter("@appType", searchCondition.ApplicationTypes.Value.ToString("F"));
@@ -251,8 +251,8 @@ namespace NorbeVex.AuthServer.Extensions.SqlDAL
             FetchQuery fetchQuery = new FetchQuery(CelloConnectionStringName);
             fetchQuery.SelectCondition = selectStatement;
             fetchQuery.AddParameter("@id", clientSearchCondition.Id);
-            fetchQuery.AddParameter("@name", "'%" + clientSearchCondition.Name + "%'");
-            fetchQuery.AddParameter("@uri", "'%" + clientSearchCondition.Uri + "%'");
+            fetchQuery.AddParameter("@name", "%" + clientSearchCondition.Name + "%");
+            fetchQuery.AddParameter("@uri", "%" + clientSearchCondition.Uri + "%");
             fetchQuery.AddParameter("@tenantId", clientSearchCondition.TenantId);
             fetchQuery.AddParameter("@clientType", clientSearchCondition.ClientType.Value.ToString("F"));
             fetchQuery.AddParameter("@appType", clientSearchCondition.ApplicationTypes.Value.ToString("F"));
@@ -273,8 +273,8 @@ namespace NorbeVex.AuthServer.Extensions.SqlDAL
             FetchQuery fetchQuery = new FetchQuery(CelloConnectionStringName);
             fetchQuery.SelectCondition = selectStatement;
             fetchQuery.AddParameter("@id", searchCondition.Id);
-            fetchQuery.AddParameter("@name", "'%" + searchCondition.Name + "%'");
-            fetchQuery.AddParameter("@uri", "'%" + searchCondition.Uri + "%'");
+            fetchQuery.AddParameter("@name", "%" + searchCondition.Name + "%");
+            fetchQuery.AddParameter("@uri", "%" + searchCondition.Uri + "%");
             fetchQuery.AddParameter("@tenantId", searchCondition.TenantId);
             fetchQuery.AddParameter("@clientType", searchCondition.ClientType.Value.ToString("F"));
             fetchQuery.AddParameter("@appType", searchCondition.ApplicationTypes.Value.ToString("F"));
@@ -294,8 +294,8 @@ namespace NorbeVex.AuthServer.Extensions.SqlDAL
             FetchQuery fetchQuery = new FetchQuery(CelloConnectionStringName);
             fetchQuery.SelectCondition = selectStatement;
             fetchQuery.AddParameter("@id", searchCondition.Id);
-            fetchQuery.AddParameter("@name", "'%" + searchCondition.Name + "%'");
-            fetchQuery.AddParameter("@uri", "'%" + searchCondition.Uri + "%'");
+            fetchQuery.AddParameter("@name", "%" + searchCondition.Name + "%");
+            fetchQuery.AddParameter("@uri", "%" + searchCondition.Uri + "%");
             fetchQuery.AddParameter("@tenantId", searchCondition.TenantId);
             fetchQuery.AddParameter("@clientType", searchCondition.ClientType.Value.ToString("F"));
             fetchQuery.AddParameter("@appType", searchCondition.ApplicationTypes.Value.ToString("F"));
