@@ -114,5 +114,17 @@ namespace NorbeVex.Library
                 : i.GetMethod(methodName, parameterTypes) != null);
             return (match ?? type).FullName;
         }
+
+        /// <summary>
+        /// Creates the workflow rules parser (System.Workflow.Activities.Rules.Parser, which is not
+        /// public) with the given constructor arguments and runs its method of that name.
+        /// </summary>
+        public static object ExecuteMethod(string name, object[] ctorParameters, object[] methodParameters)
+        {
+            Type parserType = Type.GetType("System.Workflow.Activities.Rules.Parser, System.Workflow.Activities, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true);
+            object parser = Activator.CreateInstance(parserType, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance, null, ctorParameters, null);
+            MethodInfo method = parserType.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            return method.Invoke(parser, methodParameters);
+        }
     }
 }
