@@ -1,13 +1,8 @@
 using NorbeVex.Library.Expressions;
-using NorbeVex.Library.Logs;
-using NorbeVex.Rules.Common;
 using NorbeVex.Rules.Core;
 using NorbeVex.Rules.Execution;
 using NorbeVex.Library;
-using NorbeVex.Model.RuleManagement;
 using NorbeVex.ServiceContracts.AccessControlManagement;
-using NorbeVex.ServiceContracts.WorkflowManagement;
-using NorbeVex.WorkFlow.Exceptions;
 using NorbeVex.Rules.Utils;
 using System ;
 using System.Collections.Generic ;
@@ -18,7 +13,6 @@ using System.Workflow.Activities.Rules ;
 using System.CodeDom ;
 using System.Workflow.ComponentModel.Compiler ;
 using System.Security.Principal;
-using NorbeVex.Serialization;
 using NorbeVex.WorkFlow.Model;
 using NorbeVex.WorkFlow.ServiceContracts;
 

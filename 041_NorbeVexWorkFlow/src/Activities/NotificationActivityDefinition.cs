@@ -9,10 +9,6 @@ using System.Runtime.Serialization;
 using NorbeVex.Notification;
 using NorbeVex.WorkFlow.Model;
 using NorbeVex.Library;
-using NorbeVex.ServiceContracts.NotificationManagement;
-using NorbeVex.Template.TemplateManagement;
-using NorbeVex.WorkFlow.Constants;
-using NorbeVex.Notification.Transactions;
 
 namespace NorbeVex.WorkFlow.Activities
 {

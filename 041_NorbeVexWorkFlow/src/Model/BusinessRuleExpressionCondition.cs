@@ -7,7 +7,6 @@ using NorbeVex.WorkFlow.Service;
 using NorbeVex.Rules.Core;
 using NorbeVex.Rules.Utils;
 using NorbeVex.Rules.Execution;
-using NorbeVex.Rules.Evaluation;
 
 
 namespace NorbeVex.WorkFlow.Model

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ServiceModel;
-using NorbeVex.Serialization.XMLSerialization;
 using System;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.ComponentModel;

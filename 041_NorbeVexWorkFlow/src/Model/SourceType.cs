@@ -1,5 +1,4 @@
 using System.ServiceModel;
-using NorbeVex.Serialization.XMLSerialization;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Compiler;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Linq;
-using NorbeVex.WorkFlow.Exceptions;
 using System.Resources;
 using System.Reflection;
 using System.Xml;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System;
-using NorbeVex.WorkFlow.Exceptions;
-using NorbeVex.WorkFlow.Constants;
 
 namespace NorbeVex.WorkFlow.Model
 {

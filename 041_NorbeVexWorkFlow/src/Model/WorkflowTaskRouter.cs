@@ -4,10 +4,7 @@ using System.Workflow.ComponentModel.Compiler;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using NorbeVex.WorkFlow.Service;
-using NorbeVex.ServiceContracts.Tasks;
-using NorbeVex.WorkFlow.Interface;
 using NorbeVex.Rules.Execution;
-using NorbeVex.Rules.Evaluation;
 
 namespace NorbeVex.WorkFlow.Model
 {    

@@ -326,7 +326,7 @@ namespace NorbeVex.WorkFlow.Service
             }
             try
             {
-                var wfTaskInstanceService = new WorkflowTaskInstanceService(workFlowService, wfTaskInstance);
+                var wfTaskInstanceService = new WorkflowTaskInstanceService(workFlowService, wfTaskInstance, null);
 
                 // Not started yet: start the task. Started but not completed: complete it. Already
                 // completed: record that state, so the mapping below still sets the tracking

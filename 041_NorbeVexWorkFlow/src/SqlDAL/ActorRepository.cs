@@ -118,7 +118,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
                     userList = new Dictionary<string, Dictionary<string, string>>();
                 }
                 IUserDetailsService userDetailsService = (IUserDetailsService)ServiceLocator.GetServiceImplementation(typeof(IUserDetailsService));
-                Dictionary<string, UserDetails> users = userDetailsService.SearchUserDetails(new Model.SearchParameters() { searchCondition = new UserDetailsSearchCondition() { TenantId = tenantId } });
+                Dictionary<string, UserDetails> users = userDetailsService.SearchUserDetails(new NorbeVex.Model.SearchParameters() { searchCondition = new UserDetailsSearchCondition() { TenantId = tenantId } });
                 Dictionary<string, string> userDetailsList = new Dictionary<string, string>();
                 users.Values.ToList().ForEach(x =>
                     {

@@ -9,8 +9,6 @@ using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
 using NorbeVex.WorkFlow.DAL;
 using NorbeVex.WorkFlow.Model;
-using NorbeVex.WorkFlow.Model.Observer;
-using NorbeVex.Library.TransactionManagement;
 using System.Globalization;
 
 namespace NorbeVex.WorkFlow.SqlDAL
