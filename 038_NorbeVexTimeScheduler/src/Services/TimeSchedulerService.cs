@@ -391,8 +391,7 @@ namespace NorbeVex.TimeScheduler.Services
                 if (jobType.Count() == 2)
                 {
                     string typeName = jobType[0].Trim();
-                    // The assembly part is not trimmed, unlike the type name.
-                    string assembly = jobType[1].Replace(".dll", "");
+                    string assembly = jobType[1].Replace(".dll", "").Trim();
 
                     try
                     {
