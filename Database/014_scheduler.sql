@@ -82,3 +82,12 @@ CREATE TABLE [dbo].[TimeSchedules] (
     TimeSchedule_UpdatedOn DATETIME NULL,
     TimeSchedule_Status BIT NULL
 );
+
+-- The jobs of 018 NorbeVex.Jobs: the password expiry job the host schedules daily through the time
+-- scheduler service, and the event jobs a tenant's event schedules hand events to
+-- (EventSchedulerService.AddEventJob).
+INSERT INTO [dbo].[Jobs] (Job_Id, Job_Name, Job_Description, Job_Type, Job_Status) VALUES ('6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d01', 'ExpiryPasswordJob', 'Marks the passwords whose expiration date has come as expired', 'NorbeVex.Jobs.ExpiryPasswordJob, NorbeVex.Jobs', 1);
+INSERT INTO [dbo].[Jobs] (Job_Id, Job_Name, Job_Description, Job_Type, Job_Status) VALUES ('6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d02', 'ResetBillingPeriodBlockedUsageJob', 'Resets the blocked usage of the event''s tenant for a new billing period', 'NorbeVex.Jobs.ResetBillingPeriodBlockedUsageJob, NorbeVex.Jobs', 1);
+INSERT INTO [dbo].[Jobs] (Job_Id, Job_Name, Job_Description, Job_Type, Job_Status) VALUES ('6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d03', 'TenantApprovalJob', 'Mails the user of an approved tenant', 'NorbeVex.Jobs.TenantApprovalJob, NorbeVex.Jobs', 1);
+INSERT INTO [dbo].[Jobs] (Job_Id, Job_Name, Job_Description, Job_Type, Job_Status) VALUES ('6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d04', 'UserApprovalJob', 'Tells a linked user who answered the link request', 'NorbeVex.Jobs.UserApprovalJob, NorbeVex.Jobs', 1);
+INSERT INTO [dbo].[Jobs] (Job_Id, Job_Name, Job_Description, Job_Type, Job_Status) VALUES ('6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d05', 'UserCreationJob', 'Mails a new user their account details', 'NorbeVex.Jobs.UserCreationJob, NorbeVex.Jobs', 1);
