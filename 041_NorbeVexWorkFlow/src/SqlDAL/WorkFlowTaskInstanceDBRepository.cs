@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -231,31 +230,9 @@ namespace NorbeVex.WorkFlow.SqlDAL
             return values;
         }
 
-        internal static void Execute(string query, Action<SqlCommand> addParameters, Action<IDataReader> readRow)
+        private static void Execute(string query, Action<SqlCommand> addParameters, Action<IDataReader> readRow)
         {
-            using (SqlConnection connection = new SqlConnection(GetConnectionString()))
-            using (SqlCommand cmd = new SqlCommand(query, connection))
-            {
-                addParameters(cmd);
-                connection.Open();
-                if (readRow == null)
-                {
-                    cmd.ExecuteNonQuery();
-                    return;
-                }
-                using (IDataReader reader = cmd.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        readRow(reader);
-                    }
-                }
-            }
-        }
-
-        private static string GetConnectionString()
-        {
-            return ConfigurationManager.ConnectionStrings["WorkFlowConnectionString"].ToString();
+            WorkflowDbHelper.Execute(query, addParameters, readRow);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -316,7 +315,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
 
         private static void Execute(string query, Action<SqlCommand> addParameters, Action<IDataReader> readRow)
         {
-            WorkFlowTaskInstanceDBRepository.Execute(query, addParameters, readRow);
+            WorkflowDbHelper.Execute(query, addParameters, readRow);
         }
     }
 }
