@@ -19,6 +19,8 @@ namespace NorbeVex.QueryBuilderLibrary.Model
         /// The other entity may be available as a sub-query.
         /// </summary>
         [EnumMember]
-        Child = 1
+        Child = 1,
+        // The screens' name for Child.
+        ChildQuery = Child
     }
 }

@@ -22,6 +22,8 @@ namespace NorbeVex.QueryBuilderLibrary.Model
         /// Chart.
         /// </summary>
         [EnumMember]
-        Chart=2
+        Chart=2,
+        // The screens' name for Both: a query that renders either way.
+        Default=Both
     }
 }
