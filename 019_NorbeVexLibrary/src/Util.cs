@@ -20,19 +20,36 @@ namespace NorbeVex.Library
         }
 
         /// <summary>
-        /// True when the text is an e-mail address of the given pattern (by default, name@domain).
-        /// </summary>
-        public static bool ValidateEmailId(this string emailId, string pattern = @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$")
-        {
-            return !string.IsNullOrEmpty(emailId) && Regex.IsMatch(emailId, pattern);
-        }
-
-        /// <summary>
         /// True when the text is an identifier: letters, digits and underscores only.
         /// </summary>
         public static bool ValidateIdentifier(string value)
         {
             return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, "^[A-Za-z0-9_]+$");
+        }
+
+        /// <summary>
+        /// True when the text holds letters and digits only.
+        /// </summary>
+        public static bool ValidateAlphaNumeric(this string value)
+        {
+            return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, "^[A-Za-z0-9]+$");
+        }
+
+        /// <summary>
+        /// True when the text is one e-mail address matching the pattern (name@domain.tld when
+        /// none is given).
+        /// </summary>
+        public static bool ValidateEmailId(string value, string pattern = @"^[^@\s]+@[^@\s]+\.[^@\s]+$")
+        {
+            return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, pattern);
+        }
+
+        /// <summary>
+        /// The scheme, host and port of the address, such as "http://host:8080".
+        /// </summary>
+        public static string GetBaseUrl(this Uri uri)
+        {
+            return uri == null ? null : uri.GetLeftPart(UriPartial.Authority);
         }
 
         /// <summary>

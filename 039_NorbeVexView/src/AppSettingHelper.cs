@@ -17,5 +17,42 @@ namespace NorbeVex.View
         {
             return ConfigurationManager.AppSettings[AuthServerURI];
         }
+
+        /// <summary>
+        /// Lifetime in seconds of the sign-in cookie when the token names none (CookieTimeout
+        /// setting; 3600 when it is missing).
+        /// </summary>
+        public static long GetCookieTimeout()
+        {
+            long timeout;
+            return long.TryParse(ConfigurationManager.AppSettings["CookieTimeout"], out timeout) ? timeout : 3600;
+        }
+
+        /// <summary>
+        /// Whether a client registered for a tenant asks users for consent (ClientRequireConsent).
+        /// </summary>
+        public static bool IsClientRequiringConsent()
+        {
+            bool value;
+            return bool.TryParse(ConfigurationManager.AppSettings["ClientRequireConsent"], out value) && value;
+        }
+
+        /// <summary>
+        /// Whether users may have such a client remember their consent (ClientAllowRememberConsent).
+        /// </summary>
+        public static bool IsClientConsentRememberable()
+        {
+            bool value;
+            return bool.TryParse(ConfigurationManager.AppSettings["ClientAllowRememberConsent"], out value) && value;
+        }
+
+        /// <summary>
+        /// The path under the client's address that the authorization server calls back
+        /// (AuthorizationCallbackUriSegment, the setting the server reads too).
+        /// </summary>
+        public static string GetCallbackSegments()
+        {
+            return ConfigurationManager.AppSettings["AuthorizationCallbackUriSegment"];
+        }
     }
 }

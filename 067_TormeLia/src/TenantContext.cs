@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Data.SqlClient;
 using NorbeVex.Library;
-using NorbeVex.ServiceContracts.AuthenticationManagement;
 using System.Net.Http;
  
 public static class TenantContext

@@ -23,6 +23,16 @@ namespace NorbeVex.AuthServer.Extensions.Models
         /// <summary>
         /// Multi Tenancy Access.
         /// </summary>
-        MultiTenantAccess
+        MultiTenantAccess,
+
+        /// <summary>
+        /// A tenant's own web application (the one its login URL opens).
+        /// </summary>
+        Tenant,
+
+        /// <summary>
+        /// Any other application.
+        /// </summary>
+        Other
     }
 }

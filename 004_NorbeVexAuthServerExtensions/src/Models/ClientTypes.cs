@@ -7,6 +7,8 @@ namespace NorbeVex.AuthServer.Extensions.Models
     {
         Web,
         Native,
-        UserAgentBasedApp
+        UserAgentBasedApp,
+        SinglePageApplication,
+        Confidential
     }
 }

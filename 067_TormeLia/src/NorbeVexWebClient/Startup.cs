@@ -1,5 +1,4 @@
 using NorbeVex.View;
-using NorbeVexWebClient.AuthServices;
 using Microsoft.Owin;
 using Microsoft.Owin.Extensions;
 using Microsoft.Owin.Security.OAuth;
@@ -16,7 +15,6 @@ using NorbeVex.ServiceProxies.UserManagement;
 using NorbeVex.ServiceProxies.TenantManagement;
 using NorbeVex.ServiceContracts.UserManagement;
 using NorbeVex.AuthServer.Client.Extensions;
-using NorbeVex.ApplicationServices;
 using System.Web.Configuration;
 using NorbeVex.ServiceProxies.AccessControlManagement;
 using NorbeVex.Model.UserManagement;
@@ -56,7 +54,7 @@ namespace NorbeVexWebClient
             {
                 SignInAsAuthenticationType = "ExternalCookie",
                 AccessType = "CelloAuth",
-                AuthenticationMode = AuthenticationMode.Active,
+                AuthenticationMode = Microsoft.Owin.Security.AuthenticationMode.Active,
                 AuthorizationEndpointUri = AppSettingHelper.GetAuthServerUri() + "authorize",
                 TokenEndpointUri = AppSettingHelper.GetAuthServerUri() + "api/token",
                 UserInfoEndpointUri = AppSettingHelper.GetAuthServerUri() + "api/userinfo",

@@ -1,5 +1,6 @@
 #region USING DIRECTIVES
 
+using NorbeVex.AuthServer.Core.Models.Consents;
 using NorbeVex.AuthServer.Extensions.Models;
 using NorbeVex.AuthServer.Extensions.Services;
 using NorbeVex.Library;

@@ -52,7 +52,7 @@ namespace NorbeVexWebClient.Services
 		private static void RegisterClientAndInitSettings(Tenant tenantdetail)
 		{
 			// Throws on a missing tenant, missing details, or empty tenant code.
-			if (tenantdetail == null || tenantdetail.TenantDetails==null || tenantdetail.TenantDetails.TenantCode.IsNullOrEmpty())
+			if (tenantdetail == null || tenantdetail.TenantDetails==null || string.IsNullOrEmpty(tenantdetail.TenantDetails.TenantCode))
 				throw new TenantException("unable to fetch the tenant details");
 		}
 		#endregion

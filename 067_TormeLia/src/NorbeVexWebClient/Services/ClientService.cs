@@ -1,9 +1,12 @@
+using NorbeVex.AuthServer.Core.Models;
+using NorbeVex.AuthServer.Core.Models.Clients;
 using NorbeVex.AuthServer.Extensions.Models;
 using NorbeVex.AuthServer.Extensions.Services;
 using NorbeVex.Library;
 using NorbeVex.Services;
 using NorbeVex.View;
 using NorbeVexWebClient.Models;
+using ApplicationTypes = NorbeVex.AuthServer.Core.Models.ApplicationTypes;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -97,7 +100,7 @@ namespace NorbeVexWebClient.Services
             return status;
         }
 
-        public static async Task<int> UpdateClientAsync(ClientDetailDTO clientDetail)
+        public static async Task<int> UpdateClientAsync(ClientDetail clientDetail)
         {
             // return value
             int status;
@@ -208,7 +211,7 @@ namespace NorbeVexWebClient.Services
                 if (cachedResult != null && cachedResult as ClientDetail != null)
                     return cachedResult as ClientDetail;
 
-                var client = new AuthServerClientService().GetTenantClient(tenantId.ToString(), applicationType);
+                var client = new AuthServerClientService().GetTenantClient(new ClientSearchCondition { TenantId = tenantId, ApplicationTypes = (ApplicationTypes)Enum.Parse(typeof(ApplicationTypes), applicationType, true) });
                 // A null result is not cached, so a tenant without a client reaches the server on
                 // every lookup.
                 if (client == null)

@@ -11,7 +11,8 @@ using NorbeVex.Model.TenantManagement;
 using NorbeVex.Services;
 using Newtonsoft.Json;
 using NorbeVex.View;
-using NorbeVexWebClient.ServiceProxies;
+using ApplicationTypes = NorbeVex.Library.ApplicationTypes;
+using ClientTypes = NorbeVex.AuthServer.Extensions.Models.ClientTypes;
 
 namespace NorbeVexWebClient.Services
 {

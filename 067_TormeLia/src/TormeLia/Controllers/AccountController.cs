@@ -10,7 +10,6 @@ namespace TormeLia.Controllers
     using NorbeVex.Model.AccessControlManagement;
     using NorbeVex.Model.TenantManagement;
     using NorbeVex.Model.UserManagement;
-    using NorbeVex.Reporting.BundleReports;
     using NorbeVex.ServiceContracts.AccessControlManagement;
     using NorbeVex.ServiceContracts.LicenseManagement;
     using NorbeVex.ServiceContracts.TenantManagement;
@@ -32,6 +31,9 @@ namespace TormeLia.Controllers
     using Microsoft.AspNet.Identity;
     using NorbeVexWebClient.Services;
     using NorbeVex.AuthServer.Extensions.Models;
+    using NorbeVex.AuthServer.Core.Models.Clients;
+    using ApplicationTypes = NorbeVex.AuthServer.Extensions.Models.ApplicationTypes;
+    using ClientTypes = NorbeVex.AuthServer.Extensions.Models.ClientTypes;
 
     [HandleError]
     public class AccountController : Controller

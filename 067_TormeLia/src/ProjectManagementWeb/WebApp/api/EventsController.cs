@@ -8,7 +8,6 @@ using System.Web.Http;
 using System.ComponentModel.DataAnnotations;
 
 using NorbeVex.RestApiSDK;
-using NorbeVex.ServiceContracts.AuthenticationManagement;
 using NorbeVex.EventScheduler.ServiceContracts;
 using NorbeVex.EventScheduler.EventPublishingEngine;
 

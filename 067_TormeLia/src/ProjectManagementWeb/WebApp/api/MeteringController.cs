@@ -6,7 +6,6 @@ using System.ComponentModel.DataAnnotations;
 
 using NorbeVex.RestApiSDK;
 using NorbeVex.ServiceContracts.DataManagement;
-using NorbeVex.ServiceContracts.EmailManagement;
 using NorbeVex.Library;
 using NorbeVex.ServiceContracts.LicenseManagement;
 using NorbeVex.ServiceContracts.UserManagement;
