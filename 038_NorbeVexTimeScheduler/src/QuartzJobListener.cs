@@ -47,9 +47,9 @@ namespace NorbeVex.TimeScheduler
                 executionFinishedAt = context.FireTimeUtc.Value.Add(context.JobRunTime);
             }
 
-            // With no exception the run is flagged as an error (true); with one, the flag comes
-            // from JobListenerError.
-            var bError = jobException != null ? jobException.JobListenerError : true;
+            // A run is flagged as an error only when it failed and the exception says so
+            // (JobListenerError).
+            var bError = jobException != null ? jobException.JobListenerError : false;
             var exception = jobException != null ? jobException.GetBaseException() : null;
             var userId = context.JobDetail.JobDataMap.GetString("UserId");
             // Any audit failure is swallowed so that recording a run can never make the job fail.

@@ -65,7 +65,7 @@ namespace NorbeVex.Tests.TimeScheduler
             using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
             {
                 connection.Open();
-                var command = new SqlCommand("SELECT COUNT(*) FROM JobAudits WHERE JobAudit_JobId = @jobId AND JobAudit_CreatedBy = @userId AND JobAudit_EndTime >= JobAudit_StartTime", connection);
+                var command = new SqlCommand("SELECT COUNT(*) FROM JobAudits WHERE JobAudit_JobId = @jobId AND JobAudit_CreatedBy = @userId AND JobAudit_ExecutionStatus = 0 AND JobAudit_EndTime >= JobAudit_StartTime", connection);
                 command.Parameters.AddWithValue("@jobId", jobId);
                 command.Parameters.AddWithValue("@userId", userId);
                 int audits = 0;
