@@ -21,6 +21,7 @@ namespace NorbeVex.Tests.AuthServerExtensions
     {
         private static readonly IPasswordEncrptionService Encryption = PasswordService();
 
+        /// <summary>The password service the tests' container hands out (AES when it names none).</summary>
         private static IPasswordEncrptionService PasswordService()
         {
             try
@@ -35,9 +36,23 @@ namespace NorbeVex.Tests.AuthServerExtensions
             }
         }
 
+        /// <summary>Gives the tenant its own key when the password service encrypts with tenant keys.</summary>
+        private static void KeyTenant(Guid tenantId)
+        {
+            bool aes = Encryption is AESPasswordEncryptionService;
+            if (!aes && !(Encryption is TripleDESPasswordEncryptionService)) return;
+
+            var store = new EncryptionKeyStore();
+            string stored = aes
+                ? AESCryptoService.EncryptValue(store.GetCryptKey(), store.GetAESSampleVector(), "auth server test key of 32 chars")
+                : TripleDESCryptoService.EncryptValue(store.GetCryptKey(), store.Get3DESSampleVector(), "auth server test key 24!");
+            ServiceLocator.Resolve<ITenantKeyStoreService>().StoreTenantKey(tenantId.ToString(), new TenantCryptKey { TenantId = tenantId.ToString(), PublicKey = stored });
+        }
+
         private static Guid AddClient(Guid tenantId, string applicationType, string redirectUris = "[\"https://app.example/callback\"]")
         {
             var id = Guid.NewGuid();
+            KeyTenant(tenantId);
             using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
             using (var command = new SqlCommand("INSERT INTO ClientDetails (Id, TenantId, Name, Secret, Uri, ApplicationTypes, ClientType, Flows, RedirectUris, RequireConsent, AllowRememberConsent, PublicAccessAllowed, IdentityTokenLifetime, AccessTokenLifetime, RefreshTokenLifetime, AuthorizationCodeLifetime, CreatedBy, CreatedOn, Status) " +
                 "VALUES (@id, @tenantId, @name, @secret, @uri, @appType, 'Web', 'Code', @redirect, 1, 1, 0, 0, 0, 0, 120, @tenantId, GETDATE(), 1)", connection))
