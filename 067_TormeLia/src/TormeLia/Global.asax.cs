@@ -1,0 +1,29 @@
+using System.Web;
+using System.Web.Http;
+using System.Web.Mvc;
+using System.Web.Routing;
+using NorbeVex.Library;
+using NorbeVex.Service.App_Start;
+using NorbeVex.View;
+
+namespace TormeLia
+{
+    /// <summary>
+    /// The web application's start (Global.asax): areas, Web API, filters, routes, the multi-tenant
+    /// view engine and the service locator's container from the unity section. The OWIN sign-in
+    /// (NorbeVexWebClient.Startup) is started by the OWIN module.
+    /// </summary>
+    public class MvcApplication : HttpApplication
+    {
+        protected void Application_Start()
+        {
+            AreaRegistration.RegisterAllAreas();
+            GlobalConfiguration.Configure(WebApiConfig.Register);
+            FilterConfig.RegisterGlobalFilters(GlobalFilters.Filters);
+            RouteConfig.RegisterRoutes(RouteTable.Routes);
+            ViewEngines.Engines.Clear();
+            ViewEngines.Engines.Add(new MultiTenantViewEngine());
+            ServiceLocator.Resolve<INorbeVexCacheManager>();
+        }
+    }
+}

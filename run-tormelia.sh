@@ -1,0 +1,44 @@
+#!/usr/bin/env bash
+# Starts the TormeLia web application: builds it (067_TormeLia/site is the site), starts the SQL
+# Server stand-in, and serves the site with fastcgi-mono-server4 behind nginx on 127.0.0.1.
+# Port: first argument, else $TORMELIA_PORT, else 8080 (fastcgi-mono-server4 listens on that port
+# plus 1000). Logs: /tmp/tormelia-*.log
+set -euo pipefail
+root="$(cd "$(dirname "$0")" && pwd)"
+port="${1:-${TORMELIA_PORT:-8080}}"
+site="$root/067_TormeLia/site"
+run="/tmp/tormelia-$port"
+if ! command -v nginx >/dev/null 2>&1 || ! command -v fastcgi-mono-server4 >/dev/null 2>&1; then
+  apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq nginx-light mono-fastcgi-server4 >/dev/null
+fi
+dotnet build "$root/067_TormeLia/TormeLia.csproj" -nologo -v q >/dev/null
+"$root/stubs/SqlServer/start.sh"
+mkdir -p "$run"
+if [ -f "$run/fastcgi.pid" ]; then kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true; fi
+if [ -f "$run/nginx.pid" ]; then kill "$(cat "$run/nginx.pid")" 2>/dev/null || true; sleep 0.5; fi
+fcgi=$((port + 1000))
+nohup fastcgi-mono-server4 --applications=/:"$site" --socket=tcp:127.0.0.1:$fcgi \
+  >"/tmp/tormelia-fastcgi-$port.log" 2>&1 &
+echo $! > "$run/fastcgi.pid"
+cat > "$run/nginx.conf" <<CONF
+pid $run/nginx.pid;
+error_log /tmp/tormelia-nginx-$port.log;
+events {}
+http {
+  access_log off;
+  client_body_temp_path $run;
+  fastcgi_temp_path $run;
+  server {
+    listen 127.0.0.1:$port;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME $site\$fastcgi_script_name;
+      fastcgi_pass 127.0.0.1:$fcgi;
+    }
+  }
+}
+CONF
+nginx -c "$run/nginx.conf" -p "$run"
+echo "TormeLia: http://127.0.0.1:$port/"
