@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NorbeVex.Billing.Model;
+using NorbeVex.EventScheduler.EventPublishingEngine;
+using NorbeVex.Model.DataManagement;
+using NorbeVex.Model.ProductAnalytics;
+using NorbeVex.Notification.Model;
 using NorbeVex.Model.Configuration;
 using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Model.TenantManagement;
@@ -161,6 +165,195 @@ namespace ProjectManagementWeb.WebApp.api
                 item_id = v.ItemId,
                 item_name = v.ItemName,
                 description = v.Description,
+            }).ToList();
+        }
+    
+        private static Guid ToGuidOrEmpty(string value)
+        {
+            return ToGuid(value) ?? Guid.Empty;
+        }
+
+        public static EventDTO ToViewModel(this Event e)
+        {
+            return new EventDTO
+            {
+                id = ToGuidOrEmpty(e.Identifier),
+                event_id = ToGuidOrEmpty(e.EventId),
+                event_name = e.EventName,
+                event_description = e.EventDescription,
+                user_id = ToGuidOrEmpty(e.UserId),
+                template_id = e.TemplateId,
+                transformed_description = e.TransformedDescription,
+                parameter_xml = e.EventParameterXml,
+                tenant_id = ToGuid(e.TenantId),
+                subject_id = e.SubjectId,
+                subject_type = e.SubjectType,
+                subject_xml_value = e.SubjectXmlValue,
+                target_id = e.TargetId,
+                target_type = e.TargetType,
+                target_xml_value = e.TargetXmlValue,
+                context_id = e.ContextId,
+                context_type = e.ContextType,
+                context_xml_value = e.ContextXmlValue,
+                created_on = e.CreatedOn,
+                created_by = ToGuidOrEmpty(e.CreatedBy),
+                status = e.Status,
+                priority = (EventPriorityDTO)(int)e.Priority,
+                event_job_execution_status = (EventStatusDTO)(int)e.EventStatus,
+            };
+        }
+
+        public static IEnumerable<EventDTO> ToViewModel(this IEnumerable<Event> events)
+        {
+            return events.Select(e => e.ToViewModel()).ToList();
+        }
+
+        public static Event ToBusinessEntity(this EventDTO dto)
+        {
+            return new Event
+            {
+                EventId = dto.event_id.ToString(),
+                EventName = dto.event_name,
+                EventDescription = dto.event_description,
+                UserId = dto.user_id.ToString(),
+                TemplateId = dto.template_id,
+                EventParameterXml = dto.parameter_xml,
+                TenantId = dto.tenant_id.HasValue ? dto.tenant_id.ToString() : null,
+                SubjectId = dto.subject_id,
+                SubjectType = dto.subject_type,
+                SubjectXmlValue = dto.subject_xml_value,
+                TargetId = dto.target_id,
+                TargetType = dto.target_type,
+                TargetXmlValue = dto.target_xml_value,
+                ContextId = dto.context_id,
+                ContextType = dto.context_type,
+                ContextXmlValue = dto.context_xml_value,
+                Priority = (EventPriority)(int)dto.priority,
+            };
+        }
+
+        public static IEnumerable<MeteringLogDTO> ToViewModel(this IEnumerable<MeteringLog> logs)
+        {
+            return logs.Select(l => new MeteringLogDTO
+            {
+                id = ToGuidOrEmpty(l.Id),
+                usage_code = l.UsageCode,
+                tenant_id = ToGuid(l.TenantId),
+                logged_date = l.LoggedDate,
+                logged_by = l.LoggedBy,
+                amount = l.Amount,
+            }).ToList();
+        }
+
+        public static IEnumerable<UsageDetailDTO> ToViewModel(this IEnumerable<UsageDetail> usages)
+        {
+            return usages.Select(u => new UsageDetailDTO
+            {
+                usage_code = u.UsageCode,
+                usage_name = u.UsageName,
+                usage_type = u.UsageType,
+                module_code = u.ModuleCode,
+                threshold = u.Threshold,
+                can_generate_invoice = u.CanGenerateInvoice,
+                amount = u.Amount,
+            }).ToList();
+        }
+
+        public static IEnumerable<ProductAnalyticsDTO> ToViewModel(this IEnumerable<ProductAnalytics> items)
+        {
+            return items.Select(a => new ProductAnalyticsDTO
+            {
+                id = ToGuidOrEmpty(a.Id),
+                tenant_id = ToGuid(a.TenantId),
+                controller_name = a.ControllerName,
+                action_name = a.ActionName,
+                url = a.CurrentUrl,
+                request_method = a.RequestMethod,
+                response_status_code = a.ResponseStatusCode,
+                response_length = a.ResponseLength,
+                exception_details = a.ExceptionDetails,
+                ip_address = a.IPAddress,
+                browser_details = a.BrowserDetails,
+                session_id = a.SessionId,
+                time_stamp = a.TimeStamp,
+            }).ToList();
+        }
+
+        public static ProductAnalytics ToBusinessEntity(this ProductAnalyticsDTO dto)
+        {
+            return new ProductAnalytics
+            {
+                Id = dto.id == Guid.Empty ? null : dto.id.ToString(),
+                TenantId = dto.tenant_id.HasValue ? dto.tenant_id.ToString() : null,
+                ControllerName = dto.controller_name,
+                ActionName = dto.action_name,
+                CurrentUrl = dto.url,
+                RequestMethod = dto.request_method,
+                ResponseStatusCode = dto.response_status_code,
+                ResponseLength = dto.response_length,
+                ExceptionDetails = dto.exception_details,
+                IPAddress = dto.ip_address,
+                BrowserDetails = dto.browser_details,
+                SessionId = dto.session_id,
+                TimeStamp = dto.time_stamp,
+            };
+        }
+
+        /// <summary>
+        /// An entity's metadata as seen by the given tenant.
+        /// </summary>
+        public static EntityMetadataDTO ToViewModel(this EntityMetaData entity, Guid tenantId)
+        {
+            return new EntityMetadataDTO
+            {
+                entity_id = entity.EntityIdentifier,
+                entity_name = entity.EntityName,
+                tenant_id = tenantId,
+                referenced_schema = entity.ReferencedSchema,
+                schema_table_name = entity.SchemaTableName,
+                extended_schema_table_name = entity.ExtendedSchemaTableName,
+                privileges = entity.EntityPrivileges == null ? null : entity.EntityPrivileges.ToArray(),
+                features = entity.EntityFeatures == null ? null : entity.EntityFeatures.ToArray(),
+                fields = entity.FieldsMetaData == null ? null : entity.FieldsMetaData.Values.Select(f => new EntityFieldMetadataDTO
+                {
+                    field_id = f.EntityFieldIdentifier,
+                    entity_id = f.EntityId,
+                    tenant_id = ToGuid(f.TenantId),
+                    field_name = f.Name,
+                    type_id = f.TypeID,
+                    validation_regex = f.ValidationRegEx,
+                    is_unique = f.IsUnique,
+                    length = f.Length,
+                    pickup_list_id = f.PickupListId,
+                    mapped_column_name = f.MappedColumnName,
+                    reference_table_name = f.ReferenceTableName,
+                    reference_entity_id = f.ReferenceEntityId,
+                    reference_column_name = f.ReferenceColumnName,
+                    extn_columndetails_id = f.ExtnColumnDetailsId,
+                }).ToArray(),
+                primary_key = entity.PrimaryKeyName,
+                extn_schema_table_connection_name = entity.ExtnSchemaTableConnectionName,
+                is_extensible = entity.IsExtensible,
+                entity_schema_table_connection_string_name = entity.EntitySchemaTableConnectionStringName,
+                display_column_name = entity.DisplayColumnName,
+                tenant_id_column_name = entity.TenantIdColumnName,
+            };
+        }
+
+        public static IEnumerable<EntityMetadataDTO> ToViewModel(this IEnumerable<EntityMetaData> entities, Guid tenantId)
+        {
+            return entities.Select(e => e.ToViewModel(tenantId)).ToList();
+        }
+
+        public static IEnumerable<EmailAuditDTO> ToViewModel(this IEnumerable<NotificationAudit> audits)
+        {
+            return audits == null ? null : audits.Select(a => new EmailAuditDTO
+            {
+                id = ToGuidOrEmpty(a.Id),
+                notification_id = ToGuidOrEmpty(a.NotificationId),
+                tenant_id = ToGuid(a.TenantId),
+                notification_status = a.NotificationStatus.ToString(),
+                created_on = a.CreatedOn,
             }).ToList();
         }
     }
