@@ -98,5 +98,14 @@ namespace NorbeVex.Rules.Core
 		/// Append Action
 		/// </summary>
 		Append,
+
+		/// <summary>
+		/// Text operators the rules designer (060) offers: matches a pattern, doesn't match it, has
+		/// no value, is empty
+		/// </summary>
+		Like,
+		NotLike,
+		Null,
+		Empty,
 	}
 }

@@ -14,13 +14,13 @@ namespace NorbeVex.BusinessRules.UI.Helpers
         {
             switch (var.Type)
             {
-                case VariableType.Number:
+                case VariableType.Int:
                     return typeof(int);
-                case VariableType.Money:
+                case VariableType.Decimal:
                     return typeof(decimal);
                 case VariableType.Date:
                     return typeof(DateTime);
-                case VariableType.Boolean:
+                case VariableType.Bool:
                     return typeof(bool);
                 case VariableType.String:
                 default:
@@ -36,17 +36,17 @@ namespace NorbeVex.BusinessRules.UI.Helpers
         {
             switch (var.Type)
             {
-                case VariableType.Number:
+                case VariableType.Int:
                     return typeof(IntValue);
-                case VariableType.Money:
+                case VariableType.Decimal:
                     return typeof(DecimalValue);
                 case VariableType.Date:
                     return typeof(DateValue);
-                case VariableType.Boolean:
+                case VariableType.Bool:
                     return typeof(BoolValue);
                 case VariableType.String:
                     return typeof(StringValue);
-                case VariableType.Lookup:
+                case VariableType.LOV:
                     return typeof(LookupValue);
                    
                 default:

@@ -40,7 +40,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
 
             // The header content must expose DisplayName for the text and Description for the
             // tooltip.
-            DataTemplate headerTempate = (DataTemplate)XamlReader.Load(
+            DataTemplate headerTempate = (DataTemplate)XamlReader.Parse(
                                             "<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\">"
                                             + "<TextBlock Text=\"{Binding Path=DisplayName}\" HorizontalAlignment='Center' ToolTipService.ToolTip=\"{Binding Path=Description}\"/>"
                                             + "</DataTemplate>");
@@ -57,7 +57,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
         public static DataTemplate GetViewControlTemplate(string columnName,string controlType,IRuleVariable variable)
         {
             StringBuilder stringTemplate = new StringBuilder();
-            VariableType type = VariableType.Lookup;
+            VariableType type = VariableType.LOV;
 
             if (variable is Variable)
                 type = ((Variable)variable).Type;
@@ -80,7 +80,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                                   .Append( type == VariableType.Date  ? ", StringFormat=d" : string.Empty)
                                   .Append(" }\"");
                     // Numbers and money are right-aligned so their digits line up.
-                    if (type == VariableType.Money || type == VariableType.Number)
+                    if (type == VariableType.Decimal || type == VariableType.Int)
                     {
                         stringTemplate.Append(" TextAlignment='Right' Margin='0,0,5,0'");
                     }
@@ -94,7 +94,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                     break;
             }
 
-            return (DataTemplate)XamlReader.Load(String.Format(BaseDataTemplate, stringTemplate.ToString()));
+            return (DataTemplate)XamlReader.Parse(String.Format(BaseDataTemplate, stringTemplate.ToString()));
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                 case "Text Box":
                 default:
                     stringTemplate.Append("<TextBox MinHeight='25' Width='100' VerticalAlignment='Center' HorizontalAlignment='Stretch'");
-                    if (type == VariableType.Money || type == VariableType.Number)
+                    if (type == VariableType.Decimal || type == VariableType.Int)
                     {
                         stringTemplate.Append(" TextAlignment='Right'");
                     }
@@ -124,7 +124,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                     break;
                 // Only Number and Money produce a control here. Other types leave the cell empty.
                 case "Text Box Range":
-                    if (type == VariableType.Number)
+                    if (type == VariableType.Int)
                     {
                         // DisplaySpinBox is false here and true in "Spin Box Range". That flag is
                         // the only difference between the two range variants.
@@ -132,7 +132,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                                       .Append(columnName)
                                       .Append(", Mode=TwoWay }\" />");
                     }
-                    else if (type == VariableType.Money)
+                    else if (type == VariableType.Decimal)
                     {
                         stringTemplate.Append("<my:DecimalRangeCtrl DisplaySpinBox='False' MinHeight='25' VerticalAlignment='Center' HorizontalAlignment='Center' CustomValue=\"{Binding Path=")
                                      .Append(columnName)
@@ -182,7 +182,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                                  .Append("' MinWidth='75'");
                     if (variable is Variable)
                     {
-                        if (((Variable)variable).Type == VariableType.Money)
+                        if (((Variable)variable).Type == VariableType.Decimal)
                         {
                             // Money gets 2 decimals and a 0.25 step. Numbers keep the toolkit
                             // defaults.
@@ -194,13 +194,13 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                                       .Append(" , Mode=TwoWay, Converter={StaticResource rvc}}\"/>");
                     break;
                 case "Spin Box Range":
-                    if (type == VariableType.Number)
+                    if (type == VariableType.Int)
                     {
                         stringTemplate.Append("<my:IntRangeCtrl DisplaySpinBox='True' MinHeight='25' VerticalAlignment='Center' HorizontalAlignment='Stretch' CustomValue=\"{Binding Path=")
                                         .Append(columnName)
                                         .Append(", Mode=TwoWay }\" />");
                     }
-                    else if (type == VariableType.Money)
+                    else if (type == VariableType.Decimal)
                     {
                         stringTemplate.Append("<my:DecimalRangeCtrl DisplaySpinBox='True' MinHeight='25' VerticalAlignment='Center' HorizontalAlignment='Stretch' CustomValue=\"{Binding Path=")
                                      .Append(columnName)
@@ -211,7 +211,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
 
             // The control markup is passed as the format argument, so its binding braces are not
             // read as format items.
-            return (DataTemplate)XamlReader.Load(String.Format(BaseDataTemplate, stringTemplate.ToString()));
+            return (DataTemplate)XamlReader.Parse(String.Format(BaseDataTemplate, stringTemplate.ToString()));
         }
     }
 }

@@ -141,11 +141,11 @@ namespace NorbeVex.BusinessRules.UI.Models
         private ObservableCollection<string> GetOperators(VariableType variableType)
         {
             var operators = new ObservableCollection<string>();
-            operators.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Equals));
+            operators.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualTo));
 
-            if (variableType == VariableType.Numeric)
+            if (variableType == VariableType.Int)
             {
-                operators.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Increment));
+                operators.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Append));
             }
             return operators;
         }
@@ -164,7 +164,7 @@ namespace NorbeVex.BusinessRules.UI.Models
                 }
                 else
                 {
-                    return UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Equals);
+                    return UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualTo);
                 }
             }
             set

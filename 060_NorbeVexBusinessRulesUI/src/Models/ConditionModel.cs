@@ -129,23 +129,23 @@ namespace NorbeVex.BusinessRules.UI.Models
             ObservableCollection<String> collection = new ObservableCollection<string>();
             switch (variableType)
             {
-                case VariableType.Number:
+                case VariableType.Int:
                 case VariableType.Date:
-                case VariableType.Lookup:
+                case VariableType.LOV:
                     {
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Equals));
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.NotEquals));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualTo));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.NotEqualTo));
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.GreaterThan));
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.GreaterOrEquals));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualToOrGreaterThan));
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.LessThan));
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.LessOrEquals));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualToOrLessThan));
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Between));
                         break;
                     }
-                case VariableType.Text:
+                case VariableType.String:
                     {
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Equals));
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.NotEquals));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualTo));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.NotEqualTo));
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.StartsWith));
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EndsWith));
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Contains));
@@ -155,19 +155,19 @@ namespace NorbeVex.BusinessRules.UI.Models
                         collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Empty));
                         break;
                     }
-                case VariableType.Boolean:
+                case VariableType.Bool:
                 // Boolean and any type not listed here offer only Equals and NotEquals.
                 default:
                     {
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.Equals));
-                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.NotEquals));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.EqualTo));
+                        collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.NotEqualTo));
                         break;
                     }
             }
 
             // Lookup variables get every relational operator plus In. In is appended last, so it
             // comes after Between in the list.
-            if (variableType == VariableType.Lookup)
+            if (variableType == VariableType.LOV)
             {
                 collection.Add(UIUtil.GetRuleOperatorForRelationalOperator(RelationalOperator.In));
             }

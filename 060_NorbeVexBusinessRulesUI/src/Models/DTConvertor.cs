@@ -80,7 +80,7 @@ namespace NorbeVex.BusinessRules.UI.Models
                     actionCol.DefaultCellTypeName = col.ColumnDataType.FullName;
                     actionCol.ControlName = col.SelectedControlType;
                     actionCol.Action = col.Statement;
-                    actionCol.ActionMode = ActionMode.AddOrUpdate;
+                    actionCol.ActionMode = ActionMode.UseActionGiven;
                     actionCol.IsRequired = col.IsMandatory;
                     actionCol.IsVisible = true;
                     actionCol.Variable = col.SelectedVariable;

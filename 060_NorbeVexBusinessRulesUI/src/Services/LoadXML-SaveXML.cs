@@ -5,7 +5,8 @@ using System.IO.IsolatedStorage;
 using System.Xml.Linq;
 using System.IO;
 using NorbeVex.BusinessRules.UI.RuleServiceReference;
-using NorbeVex.BusinessRules.UI.CustomElements;
+using RuleContext = NorbeVex.BusinessRules.UI.RuleServiceReference.RuleContext;
+using ScreenContext = NorbeVex.BusinessRules.UI.RuleServiceReference.ScreenContext;
 using NorbeVex.Rules.Utils;
 using NorbeVex.Rules.Core;
 using System.Windows;
@@ -102,7 +103,7 @@ namespace NorbeVex.BusinessRules.UI.Services
         private static RuleServiceClient GetRuleServiceClient()
         {
             var svc = new RuleServiceClient();
-            var wcfuri = (Application.Current as App).WCFServiceURL;
+            var wcfuri = System.Configuration.ConfigurationManager.AppSettings["WCFServiceURL"];
             if (!string.IsNullOrEmpty(wcfuri))
             {
                   // An https base needs a transport-secured binding, or the client cannot talk to

@@ -162,7 +162,7 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
             {
                 // Default is replaced by And, and the underlying condition is updated too, so
                 // constructing this view model can change the model.
-                if (ConditionModel.LogicalOperator == LogicalOperator.Default)
+                if (ConditionModel.LogicalOperator == LogicalOperator.None)
                     ConditionModel.LogicalOperator = LogicalOperator.And;
 
                 Operator = ConditionModel.LogicalOperator.ToString();

@@ -6,6 +6,7 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
     using System.ComponentModel.Composition;
     using System.Linq;
     using System.Windows;
@@ -16,6 +17,9 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
     using NorbeVex.BusinessRules.UI.Helpers;
     using NorbeVex.BusinessRules.UI.Models;
     using NorbeVex.BusinessRules.UI.RuleServiceReference;
+    using RuleContext = NorbeVex.BusinessRules.UI.RuleServiceReference.RuleContext;
+    using ScreenContext = NorbeVex.BusinessRules.UI.RuleServiceReference.ScreenContext;
+    using ScreenType = NorbeVex.BusinessRules.UI.RuleServiceReference.ScreenType;
     using NorbeVex.BusinessRules.UI.Services;
     using NorbeVex.Rules.Core;
     using NorbeVex.Rules.Utils;

@@ -12,6 +12,9 @@ using NorbeVex.Rules.Utils;
 using NorbeVex.BusinessRules.UI.Services;
 using System.Globalization;
 using NorbeVex.BusinessRules.UI.RuleServiceReference;
+using RuleContext = NorbeVex.BusinessRules.UI.RuleServiceReference.RuleContext;
+using ScreenContext = NorbeVex.BusinessRules.UI.RuleServiceReference.ScreenContext;
+using ScreenType = NorbeVex.BusinessRules.UI.RuleServiceReference.ScreenType;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace NorbeVex.BusinessRules.UI.ViewModel

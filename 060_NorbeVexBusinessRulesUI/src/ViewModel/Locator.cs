@@ -26,7 +26,7 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
             // designer has data contexts.
             if (!ViewModelBase.IsInDesignModeStatic)
             {
-                System.ComponentModel.Composition.CompositionInitializer.SatisfyImports(this);
+                new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(Locator).Assembly)).SatisfyImportsOnce(this);
             }
             else
             {
