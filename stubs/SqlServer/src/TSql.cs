@@ -216,6 +216,7 @@ namespace SqlServer
             string first = t.Count > 0 ? t[0].Upper : null;
             if (first == "CREATE") RewriteCreate(t);
             if (first == "CREATE" && t.Count > 2 && t[1].Is("TABLE") && t[2].Text.StartsWith("#", StringComparison.Ordinal)) t[1] = new Token(TokenKind.Word, "TEMP TABLE");
+            if (first == "UPDATE") RemoveSetQualifiers(t);
             if (first == "UPDATE") RewriteUpdateFrom(t);
             if (first == "DELETE") RewriteDelete(t);
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
@@ -300,6 +301,21 @@ namespace SqlServer
                 {
                     t.RemoveRange(i, Close(t, i + 1) - i + 1);
                 }
+            }
+        }
+
+        /// <summary>
+        /// UPDATE T SET T.c = v, ...: SQLite takes no table name before the columns it sets, so T. is dropped.
+        /// </summary>
+        private static void RemoveSetQualifiers(List<Token> t)
+        {
+            int set = t.FindIndex(x => x.Is("SET"));
+            for (int i = set + 1, depth = 0; set > 0 && i + 3 < t.Count; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                if (t[i].IsOp(")")) depth--;
+                if (depth == 0 && (t[i].Is("FROM") || t[i].Is("WHERE"))) break;
+                if (depth == 0 && (t[i - 1].Is("SET") || t[i - 1].IsOp(",")) && t[i].IsName && t[i + 1].IsOp(".") && t[i + 2].IsName && t[i + 3].IsOp("=")) t.RemoveRange(i, 2);
             }
         }
 
