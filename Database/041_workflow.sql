@@ -203,3 +203,18 @@ CREATE TABLE [dbo].[Activities] (
     UpdatedOn DATETIME NULL,
     Status BIT NOT NULL
 );
+
+-- The module configuration settings (036's ModuleConfigurationSettingDAL): the workflow's tenant
+-- lookup reads whether a tenant keeps its own workflow settings. Made here only when no other
+-- script has made it.
+IF NOT EXISTS (SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'ModuleConfigurationSetting')
+CREATE TABLE [dbo].[ModuleConfigurationSetting] (
+    ModuleConfigurationSetting_TenantId NVARCHAR(255) NOT NULL,
+    ModuleConfigurationSetting_ConfigurationId NVARCHAR(255) NOT NULL,
+    ModuleConfigurationSetting_Value NVARCHAR(255) NULL,
+    ModuleConfigurationSetting_CreatedBy NVARCHAR(255) NULL,
+    ModuleConfigurationSetting_CreatedOn DATETIME NULL,
+    ModuleConfigurationSetting_UpdatedBy NVARCHAR(255) NULL,
+    ModuleConfigurationSetting_UpdatedOn DATETIME NULL,
+    ModuleConfigurationSetting_Status BIT NULL
+);

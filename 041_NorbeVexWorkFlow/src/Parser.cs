@@ -8,14 +8,15 @@ using NorbeVex.WorkFlow.Model;
 namespace NorbeVex.WorkFlow
 {
     /// <summary>
-    /// Parses a task expression condition such as <c>Review.Approved and not (Check.Failed)</c>:
-    /// each <c>TaskCode.Outcome</c> word is an OutcomeExpression over the instance's routed tasks;
-    /// and, or, not, true, false and parentheses combine them.
+    /// Parses a task expression condition such as <c>O:Review.Approved and not (O:Check.Failed)</c>:
+    /// each <c>O:TaskCode.Outcome</c> term is an OutcomeExpression over the instance's routed
+    /// tasks, each <c>E:TaskCode.Status</c> term an ExecutionStatusExpression; and, or, not, true,
+    /// false and parentheses combine them.
     /// </summary>
     public class Parser
     {
         private static readonly Regex tokenPattern = new Regex(
-            @"\G\s*(?:(?<lp>\()|(?<rp>\))|(?<q>""[^""]*"")|(?<word>[^\s()""]+)|(?<bad>\S))", RegexOptions.Compiled);
+            @"\G\s*(?:(?<lp>\()|(?<rp>\))|(?<oc>O:)|(?<es>E:)|(?<q>""[^""]*"")|(?<word>[^\s()""]+)|(?<bad>\S))", RegexOptions.Compiled);
 
         private MatchCollection matches;
         private int position;
@@ -73,10 +74,12 @@ namespace NorbeVex.WorkFlow
                 case TokenType.False:
                     this.MoveNext();
                     return new WorkFlowConditionExpression(new WordExpression(value.ToLowerInvariant()));
-                case TokenType.Word:
-                case TokenType.QuotedString:
+                case TokenType.OC:
+                case TokenType.ES:
                     this.MoveNext();
-                    return new OutcomeExpression(new WordExpression(value.Trim('"')), this.tasks);
+                    WordExpression word = new WordExpression((this.current ?? string.Empty).Trim('"'));
+                    this.Expect(this.token == TokenType.QuotedString ? TokenType.QuotedString : TokenType.Word);
+                    return value == "O:" ? (BooleanExpression)new OutcomeExpression(word, this.tasks) : new ExecutionStatusExpression(word, this.tasks);
                 default:
                     throw new SyntaxException("Unexpected " + this.token + " in the task condition.", this.Index());
             }
@@ -108,6 +111,8 @@ namespace NorbeVex.WorkFlow
             this.current = match.Value.Trim();
             if (match.Groups["lp"].Success) this.token = TokenType.LeftParenthesis;
             else if (match.Groups["rp"].Success) this.token = TokenType.RightParenthesis;
+            else if (match.Groups["oc"].Success) this.token = TokenType.OC;
+            else if (match.Groups["es"].Success) this.token = TokenType.ES;
             else if (match.Groups["q"].Success) this.token = TokenType.QuotedString;
             else if (match.Groups["bad"].Success) this.token = TokenType.InvalidCharacter;
             else

@@ -16,6 +16,7 @@ namespace NorbeVex.WorkFlow.Model
         /// <summary>
         /// Determine whether the condition is true or false
         /// </summary>
+        [DataMember]
         private bool IsTrue { get; set; }
 
         /// <summary>

@@ -332,6 +332,7 @@ namespace NorbeVex.WorkFlow.Service
             {
                 IWorkflowService wfService = ServiceLocator.GetServiceImplementation(typeof(IWorkflowService)) as IWorkflowService;
                 wfModel = wfService.GetWorkflow(workflowDefinition.WfId.ToString(), workflowDefinition.TenantId);
+                workflowDefinition.WfModel = wfModel;
             }
 
             //Only draft definition can be saved

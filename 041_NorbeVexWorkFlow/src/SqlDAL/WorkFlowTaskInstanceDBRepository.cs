@@ -36,7 +36,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
                 int order = taskInstances.Count + 1;
                 WorkflowTaskInstance taskInstance = taskDefinition is ManualTaskDefinition ? new ManualWorkflowTaskInstance(id, order)
                     : taskDefinition is AutoTaskDefinition ? new AutoWorkflowTaskInstance(id, order) : new WorkflowTaskInstance(id, order);
-                taskInstance.Task = new WorkflowTask { TaskDefinition = taskDefinition };
+                taskInstance.Task = new WorkflowTask { TaskId = taskDefinitionId, TaskDefinition = taskDefinition };
                 taskInstance.WorkFlowInstanceId = (Guid)reader["WfInstanceId"];
                 taskInstance.WorkFlowDefinitionId = (Guid)reader["WfDefinitionId"];
                 taskInstance.WFId = (Guid)reader["WfId"];

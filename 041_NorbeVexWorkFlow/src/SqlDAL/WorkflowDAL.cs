@@ -149,7 +149,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
                         StartTime = reader["DateTimeStarted"] as DateTime?,
                         DateTimeCompleted = reader["DateTimeCompleted"] as DateTime?,
                         DateTimeExpired = reader["DateTimeExpired"] as DateTime?,
-                        Task = new WorkflowTask { TaskDefinition = new TaskDefinition { TaskId = (Guid)reader["WfTaskDefinitionId"], TaskCode = reader["TaskCode"] as string } }
+                        Task = new WorkflowTask { TaskId = (Guid)reader["WfTaskDefinitionId"], TaskDefinition = new TaskDefinition { TaskId = (Guid)reader["WfTaskDefinitionId"], TaskCode = reader["TaskCode"] as string } }
                     };
                     taskInstances.Add(taskInstance);
                 });
