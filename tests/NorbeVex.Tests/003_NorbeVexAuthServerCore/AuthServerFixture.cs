@@ -11,12 +11,13 @@ using NorbeVex.AuthServer.Core.Services.Serializers;
 using NorbeVex.AuthServer.Core.Services.Settings;
 using NorbeVex.AuthServer.Core.DAL;
 using NorbeVex.AuthServer.Core.Models;
-using NorbeVex.AuthServer.Core.Models.Authorization;
 using NorbeVex.AuthServer.Core.Models.Clients;
-using NorbeVex.AuthServer.Core.Models.SearchConditions;
 using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.ServiceContracts.Validators;
 using NorbeVex.AuthServer.Core.Services;
+using NorbeVex.AuthServer.Core.SqlDAL;
+using NorbeVex.Tests.SqlServer;
+using Xunit;
 using NorbeVex.Library;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
@@ -61,8 +62,8 @@ namespace NorbeVex.Tests.AuthServerCore
     }
 
     /// <summary>
-    /// The authorization server's services as the container hands them out, over client and
-    /// authorization code stores kept in memory (secrets stored as given): one tenant ("acme") with one web client that uses
+    /// The authorization server's services as the container hands them out, over clients kept
+    /// in memory (secrets stored as given) and the authorization code store in the SQL Server stand-in: one tenant ("acme") with one web client that uses
     /// the code flow and may redirect to https://app.example/callback only.
     /// </summary>
     public static class AuthServerFixture
@@ -70,7 +71,6 @@ namespace NorbeVex.Tests.AuthServerCore
         public static readonly Guid TenantId = Guid.NewGuid();
         public const string CompanyCode = "acme";
         public static readonly Dictionary<Guid, ClientDetail> Clients = new Dictionary<Guid, ClientDetail>();
-        public static readonly Dictionary<Guid, AuthorizationCode> Codes = new Dictionary<Guid, AuthorizationCode>();
         public static IClientService ClientService;
         public static IAuthorizationCodeService CodeService;
 
@@ -82,6 +82,7 @@ namespace NorbeVex.Tests.AuthServerCore
             lock (Gate)
             {
                 if (_ready) return;
+                Assert.NotNull(SqlServerStandIn.ConnectionString);
 
                 var plain = Fake<IPasswordEncrptionService>.With(new Dictionary<string, Func<object[], object>>
                 {
@@ -93,13 +94,7 @@ namespace NorbeVex.Tests.AuthServerCore
                 });
                 ClientService = new ClientService(clientDal, plain);
 
-                var codeDal = Fake<IAuthorizationCodeDAL>.With(new Dictionary<string, Func<object[], object>>
-                {
-                    { "StoreAsync", a => { var code = (AuthorizationCode)a[1]; code.Id = Guid.Parse((string)a[0]); Codes[code.Id] = code; return Task.FromResult((string)a[0]); } },
-                    { "GetAsync", a => { AuthorizationCode c; Codes.TryGetValue(((AuthorizationCodeSearchCondition)a[0]).Id, out c); return Task.FromResult(c); } },
-                    { "RemoveAsync", a => { Codes.Remove(Guid.Parse((string)a[0])); return Task.FromResult(1); } }
-                });
-                CodeService = new AuthorizationCodeService(codeDal, ClientService);
+                CodeService = new AuthorizationCodeService(new AuthorizationCodeDAL(), ClientService);
 
                 var tenant = new TenantDetails { TenantCodeString = CompanyCode, Identifier = TenantId.ToString() };
                 Register<IAuthServerResourceProvider>(new EmbeddedResourceProvider());

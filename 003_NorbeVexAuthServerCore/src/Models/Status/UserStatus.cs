@@ -20,5 +20,6 @@ namespace NorbeVex.AuthServer.Core.Models.Status
         NoUserRoles, //View User -No access at all
         SessionActive, //Already logged in
         RequiresRegistration, //Global user with no tenant access leads to self-sign up
+        Undefined, //No status read yet (the authorization server's sign-in)
     }
 }
