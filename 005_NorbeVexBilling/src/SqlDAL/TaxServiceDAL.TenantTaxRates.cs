@@ -18,11 +18,6 @@ namespace NorbeVex.Billing.SqlDAL
             {
                 foreach (TenantTaxRate tenantTaxRate in entity)
                 {
-                    if (tenantTaxRate.TenantTaxRateId == Guid.Empty)
-                    {
-                        tenantTaxRate.TenantTaxRateId = Guid.NewGuid();
-                    }
-
                     ctx.TenantTaxRates.AddObject(tenantTaxRate);
                 }
 

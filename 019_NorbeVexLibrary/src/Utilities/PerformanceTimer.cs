@@ -19,15 +19,23 @@ namespace NorbeVex.Library.Utilities
 
         #region "API Declaration"
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(
+        // The performance counter through Stopwatch, which reads Kernel32's counter on Windows
+        // and the system's monotonic clock elsewhere (Kernel32 is not there under Mono).
+        private static bool QueryPerformanceCounter(
                                                             out long lpPerformanceCount
-                                                          );
+                                                          )
+        {
+            lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+            return true;
+        }
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(
+        private static bool QueryPerformanceFrequency(
                                                             out long lpFrequency
-                                                            );
+                                                            )
+        {
+            lpFrequency = System.Diagnostics.Stopwatch.Frequency;
+            return true;
+        }
         #endregion
 
         #region "Class Member"

@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.Net;
 using System.Text;
-using System.Web;
 using PayPal.AdaptivePayments.Model;
 
 namespace PayPal.AdaptivePayments
@@ -60,8 +59,21 @@ namespace PayPal.AdaptivePayments
                 client.Headers["X-PAYPAL-REQUEST-DATA-FORMAT"] = "NV";
                 client.Headers["X-PAYPAL-RESPONSE-DATA-FORMAT"] = "NV";
                 byte[] answer = client.UploadValues(endpoint.TrimEnd('/') + "/AdaptivePayments/Pay", form);
-                return PayResponse.FromNameValues(HttpUtility.ParseQueryString(Encoding.UTF8.GetString(answer)));
+                return PayResponse.FromNameValues(ParseForm(Encoding.UTF8.GetString(answer)));
             }
+        }
+
+        // Form fields of a name-value body (System.Web's parser would start ASP.NET's configuration).
+        private static NameValueCollection ParseForm(string body)
+        {
+            var values = new NameValueCollection();
+            foreach (string pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = pair.IndexOf('=');
+                values.Add(WebUtility.UrlDecode(equals < 0 ? pair : pair.Substring(0, equals)), equals < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(equals + 1)));
+            }
+
+            return values;
         }
     }
 }

@@ -1,0 +1,101 @@
+// Stand-in for the outside payment gateways the payment processors send to (PayPal's Adaptive
+// Payments Pay call and Authorize.Net's card charge). It listens on 127.0.0.1 and answers every
+// payment unpaid: PayPal's name-value answer with a Failure ack, Authorize.Net's delimited answer
+// with response code 2 (declined). It keeps the requests it received.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace PaymentGateway
+{
+    public sealed class PaymentGatewayStandIn : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly List<NameValueCollection> requests = new List<NameValueCollection>();
+
+        public PaymentGatewayStandIn(int port)
+        {
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        /// <summary>The form fields of each payment request received so far.</summary>
+        public IList<NameValueCollection> Requests
+        {
+            get { lock (requests) { return requests.ToArray(); } }
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (HttpListenerException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    body = reader.ReadToEnd();
+                }
+
+                lock (requests)
+                {
+                    requests.Add(ParseForm(body));
+                }
+
+                string answer = context.Request.Url.AbsolutePath.EndsWith("/AdaptivePayments/Pay", StringComparison.OrdinalIgnoreCase)
+                    ? "responseEnvelope.ack=Failure&paymentExecStatus=ERROR&error(0).errorId=580001&error(0).category=Application&error(0).severity=Error&error(0).message=" + WebUtility.UrlEncode("The payment was declined.")
+                    : "2|1|2|This transaction has been declined.||P|0";
+                byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                context.Response.ContentType = "text/plain";
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        // Form fields of a name-value body (System.Web's parser would start ASP.NET's configuration).
+        private static NameValueCollection ParseForm(string body)
+        {
+            var values = new NameValueCollection();
+            foreach (string pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = pair.IndexOf('=');
+                values.Add(WebUtility.UrlDecode(equals < 0 ? pair : pair.Substring(0, equals)), equals < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(equals + 1)));
+            }
+
+            return values;
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+
+        public static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 14341;
+            using (new PaymentGatewayStandIn(port))
+            {
+                Console.WriteLine("Payment gateway stand-in on http://127.0.0.1:{0}/ (declines every payment)", port);
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}

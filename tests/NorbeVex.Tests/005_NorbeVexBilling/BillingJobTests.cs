@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using NorbeVex.Billing.Model;
+using NorbeVex.Billing.ServiceProxies;
+using NorbeVex.Billing.Services;
+using NorbeVex.Library.Encryption;
+using NorbeVex.Model.LicenseManagement;
+using NorbeVex.Model.TenantManagement;
+using NorbeVex.ServiceContracts.LicenseManagement;
+using NorbeVex.ServiceContracts.TenantManagement;
+using NorbeVex.Tests.EncryptionProvider;
+using NorbeVex.Tests.ServiceProxies;
+using NorbeVex.Tests.SqlServer;
+using PaymentGateway;
+using Xunit;
+
+namespace NorbeVex.Tests.Billing
+{
+    /// <summary>
+    /// The billing jobs on the SQL Server stand-in and the payment gateway stand-in (port of the
+    /// tests' PayPal.endpoint and AuthorizeNet.Url settings). The tenant, licence and metering
+    /// services are the tests' own: the product's are behind the licence check.
+    /// </summary>
+    [Collection("Configured services")]
+    public class BillingJobTests
+    {
+        internal static readonly Lazy<PaymentGatewayStandIn> Gateway = new Lazy<PaymentGatewayStandIn>(StartGateway);
+
+        private static PaymentGatewayStandIn StartGateway()
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    return new PaymentGatewayStandIn(14341);
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    // Another test run on this machine holds the port for its duration.
+                    if (attempt == 120) throw;
+                    System.Threading.Thread.Sleep(500);
+                }
+            }
+        }
+
+        private readonly Guid parentId = Guid.NewGuid();
+        private readonly Guid tenantId = Guid.NewGuid();
+        private readonly RecordingService<IMeteringService> metering = new RecordingService<IMeteringService>();
+        private readonly RecordingService<ILicenseService> licences = new RecordingService<ILicenseService>();
+        private readonly RecordingService<ITenantService> tenants = new RecordingService<ITenantService>();
+
+        public BillingJobTests()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            Assert.NotNull(Gateway.Value);
+            metering.Results["IncrementMeterUsage"] = true;
+            tenants.Results["GetTenantDetailsByTenantId"] = new Tenant
+            {
+                TenantDetails = new TenantDetails { TenantCode = tenantId.ToString(), TenantName = "Acme", ParentTenantId = parentId.ToString(), EnableAutoDebit = true }
+            };
+        }
+
+        /// <summary>A monthly plan of 100 with a per-user line item priced by the given calculation; the tenant's licence began on the given day.</summary>
+        private void SetUpTenant(BillCycleMode mode, DateTime licenceStart, string calculationType = BillingConstants.CalculationTypeConstants.StepPricing)
+        {
+            var planId = BillingPlanProxy.AddPricePlan(new PricePlan
+            {
+                Name = "Standard",
+                PackageId = Guid.NewGuid(),
+                TenantId = parentId,
+                Price = 100,
+                BillFrequency = BillFrequency.Monthly,
+                Status = true,
+                LineItems = new List<PricePlanLineItem>
+                {
+                    new PricePlanLineItem
+                    {
+                        Name = "Users",
+                        PriceTable = new PriceTable
+                        {
+                            SlabMeterVariable = "Users",
+                            ActedOnMeterVariable = "Users",
+                            CalculationType = calculationType,
+                            FactorType = FactorType.Each,
+                            PriceSlabs = new List<PriceSlab>
+                            {
+                                new PriceSlab { StartValue = 0, EndValue = 10, Factor = 2 },
+                                new PriceSlab { StartValue = 11, EndValue = null, Factor = 1 }
+                            }
+                        }
+                    }
+                }
+            });
+
+            BillingProxy.AddBillingSetting(new BillingSetting { TenantId = tenantId, Mode = mode, BillFrequency = BillFrequency.Monthly, StartDay = licenceStart.Day, ChargeDay = licenceStart.Day });
+            var licence = new TenantLicense
+            {
+                TenantId = tenantId.ToString(), TenantLicenseCode = Guid.NewGuid().ToString(), PackageId = Guid.NewGuid().ToString(), PackageName = "Gold", PricePlanId = planId.ToString(), ValidityStart = licenceStart,
+                LicenseUsageDetails = new Dictionary<string, Usage> { { "Users", new Usage { UsageCode = "Users" } } }
+            };
+            licences.Results["GetTenantLicenseHistory"] = new List<TenantLicense> { licence };
+            licences.Results["GetPackageDetailsByPackageId"] = new PackageDetails { PackageId = licence.PackageId, PackageName = "Gold" };
+        }
+
+        private void SetUpPaymentAccount(PaymentAccountType type, string storeKey)
+        {
+            // The parent tenant's key, which the API account's credentials are encrypted with.
+            var keys = new EncryptionKeyStore();
+            string key = TripleDESCryptoService.EncryptValue(keys.GetCryptKey(), keys.Get3DESSampleVector(), "parent tenant's key 24ch");
+            new MemoryTenantKeyStore().StoreTenantKey(parentId.ToString(), new TenantCryptKey { TenantId = parentId.ToString(), PublicKey = key });
+            PaymentProxy.CreateApiAccount(new PaymentApiAccount { TenantId = parentId, AccountType = type, UserName = "api-user", Password = "api-key", Email = "billing@parent.example" });
+            PaymentProxy.CreateAccount(new PaymentAccount { TenantId = tenantId, AccountType = type, StoreKey = storeKey, Email = "payer@tenant.example", CurrencyCode = "USD", Status = true });
+        }
+
+        /// <summary>The stored invoice's line items' total and its status.</summary>
+        private static Tuple<double, int> Stored(Invoice invoice)
+        {
+            using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
+            using (var command = new SqlCommand("SELECT (SELECT SUM(Amount) FROM InvoiceLineItems WHERE InvoiceId = i.Id), i.InvoiceStatus FROM Invoices AS i WHERE i.Id = @id", connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("@id", invoice.Id);
+                using (var reader = command.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    return Tuple.Create(Convert.ToDouble(reader[0]), Convert.ToInt32(reader[1]));
+                }
+            }
+        }
+
+        private PaymentAudit PaymentAuditOf(Invoice invoice)
+        {
+            return PaymentProxy.SearchPaymentAudits(new PaymentAuditSearchCondition { InvoiceId = invoice.Id, TenantIds = new[] { tenantId } }).Items.Values.Single();
+        }
+
+        [Fact]
+        public void PostpaidInvoiceChargesThePlanTheMonthsUsageAndTaxAndTheCardGatewayDeclinesItsPayment()
+        {
+            SetUpTenant(BillCycleMode.Postpaid, DateTime.Today.AddMonths(-1));
+            Guid taxRateId = Guid.NewGuid();
+            TaxProxy.AddTaxRate(new TaxRate { TaxRateId = taxRateId, TenantId = tenantId, TenantTaxRates = new List<TenantTaxRate> { new TenantTaxRate { TenantTaxRateId = Guid.NewGuid(), TaxRateId = taxRateId, Name = "VAT", Percentage = 10, TaxOrder = 0 } } });
+            metering.Results["GetUsageAmount"] = new Dictionary<string, double> { { "Users", 15 } };
+            SetUpPaymentAccount(PaymentAccountType.CreditCard, "4111111111111111/123");
+
+            Invoice invoice = BillingProxy.GenerateInvoice(tenantId);
+
+            Assert.Equal(100, invoice.LineItems.Single(x => x.Type == "Plan").Amount);
+            // 10 users at 2, then the 5 above them at 1; VAT on both.
+            Assert.Equal(25, invoice.LineItems.Single(x => x.Type == "Usage").Amount);
+            Assert.Equal(12.5, invoice.LineItems.Single(x => x.Type == "Tax").Amount);
+            Assert.Equal(InvoiceStatus.UnPaid, invoice.InvoiceStatus);
+            Assert.Equal(Tuple.Create(137.5, (int)InvoiceStatus.UnPaid), Stored(invoice));
+
+            PaymentAudit audit = PaymentAuditOf(invoice);
+            Assert.Equal("FAILURE", audit.Status);
+            Assert.Equal("This transaction has been declined.", audit.Details);
+            Assert.Contains(Gateway.Value.Requests, r => r["x_invoice_num"] == invoice.InvoiceNo && r["x_amount"] == "137.5" && r["x_card_num"] == "4111111111111111");
+        }
+
+        [Fact]
+        public void PrepaidInvoiceChargesTheComingMonthAndPayPalDeclinesItsPayment()
+        {
+            SetUpTenant(BillCycleMode.Prepaid, DateTime.Today);
+            SetUpPaymentAccount(PaymentAccountType.PayPal, "PA-preapproval");
+
+            Invoice invoice = BillingProxy.GenerateInvoice(tenantId);
+
+            Assert.Equal(DateTime.Today, invoice.StartDate);
+            Assert.Equal(DateTime.Today.AddMonths(1), invoice.EndDate);
+            Assert.Equal(100, invoice.LineItems.Single(x => x.Type == "Plan").Amount);
+            Assert.Equal(InvoiceStatus.UnPaid, invoice.InvoiceStatus);
+            Assert.Equal(Tuple.Create(100.0, (int)InvoiceStatus.UnPaid), Stored(invoice));
+
+            PaymentAudit audit = PaymentAuditOf(invoice);
+            Assert.Equal("FAILURE", audit.Status);
+            Assert.Contains("The payment was declined.", audit.Details);
+            Assert.Contains(Gateway.Value.Requests, r => r["preapprovalKey"] == "PA-preapproval" && r["receiverList.receiver(0).invoiceId"] == invoice.Id.ToString());
+        }
+
+        [Fact]
+        public void AnInvoiceThatCannotBePricedIsNotGeneratedAndItsBillingAuditRecordsTheFailure()
+        {
+            SetUpTenant(BillCycleMode.Postpaid, DateTime.Today.AddMonths(-1), "NoSuchCalculator");
+
+            Assert.Null(BillingProxy.GenerateInvoice(tenantId));
+
+            var audit = BillingAuditProxy.SearchBillAudits(new BillingAuditSearchCondition { TenantId = parentId }).Single();
+            Assert.Equal(BillingAuditStatus.Failed, audit.BillingAuditStatus);
+            Assert.Contains("Price calculator type should be FullyQualifiedTypeName,AssemblyName", audit.ExceptionDetails);
+        }
+    }
+}
