@@ -1,4 +1,3 @@
-using Contoso.AuthServer.Models;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +11,6 @@ using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.AuthServer.Core.Extensions;
 using NorbeVex.AuthServer.Core.Models.Authentication;
 using NorbeVex.AuthServer.Core.Models.Consents;
-using NorbeVex.AuthServer.Core.Models.General;
 using NorbeVex.AuthServer.Core.Models.Identity;
 using NorbeVex.AuthServer.Core.Models.Status;
 using NorbeVex.AuthServer.Core.Results.Login;

@@ -7,27 +7,20 @@ namespace NorbeVex.AuthorizationServer.Controllers
     using System.Web.Http;
 
     using AuthServer.Core.Ancilliary;
-    using AuthServer.Core.Ancilliary.Security.Cookies;
     using NorbeVex.AuthServer.Core.Extensions;
     using AuthServer.Core.Models;
     using AuthServer.Core.Models.Authentication;
-    using AuthServer.Core.Models.Authentication.Social;
     using AuthServer.Core.Models.Clients;
     using AuthServer.Core.Models.Consents;
-    using AuthServer.Core.Models.Factors;
-    using AuthServer.Core.Models.Login;
-    using AuthServer.Core.Resources;
     using AuthServer.Core.Results;
     using AuthServer.Core.Results.Login;
     using Localization;
     using Models;
-    using Contoso.AuthServer.Models;
     using System.Security.Claims;
     using NorbeVex.AuthServer.Core.SettingsManagement.Models;
     using System.Web.Http.Results;
     using NorbeVex.AuthServer.Core.Models.Status;
     using System.Net.Http;
-    using NorbeVex.AuthServer.Core.Results.MFA.IO;
     using System.IdentityModel.Tokens;
     /// <summary>
     /// Authentication Controller

@@ -9,20 +9,15 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using NorbeVex.AuthorizationServer.Models;
 using NorbeVex.AuthServer.Core.Ancilliary;
-using NorbeVex.AuthServer.Core.Exceptions;
 using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Authorization;
 using NorbeVex.AuthServer.Core.Models.Clients;
 using NorbeVex.AuthServer.Core.Models.Consents;
-using NorbeVex.AuthServer.Core.Models.Membership;
-using NorbeVex.AuthServer.Core.Models.Settings;
 using NorbeVex.AuthServer.Core.Models.Status;
 using NorbeVex.AuthServer.Core.Results.Login;
 using NorbeVex.AuthServer.Core.Results;
 using NorbeVex.AuthServer.Core.Services;
-using NorbeVex.AuthServer.Core.Stores;
 using NorbeVex.Configuration;
-using NorbeVex.AuthServer.Core.Models.Request;
 using NorbeVex.AuthServer.Core.Models.Authentication;
 using NorbeVex.AuthorizationServer.Localization;
 using NorbeVex.Model.TenantManagement;
@@ -31,10 +26,6 @@ using Microsoft.Owin.Security;
 using Microsoft.Owin.Security.Cookies;
 using NorbeVex.Owin.Security;
 using NorbeVex.AuthServer.Core.Extensions;
-using NorbeVex.AuthorizationServer.Translation;
-using NorbeVex.AuthServer.Core.Exceptions.Authentication;
-using NorbeVex.AuthServer.Core.Licensing;
-using NorbeVex.AuthServer.Core.Models.SAML;
 
 namespace NorbeVex.AuthorizationServer.Controllers
 {

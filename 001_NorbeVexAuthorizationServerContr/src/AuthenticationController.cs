@@ -1,12 +1,9 @@
-using NorbeVex.AccessControlManagement;
 using NorbeVex.AuthorizationServer.Localization;
 using NorbeVex.AuthorizationServer.Models;
 using NorbeVex.AuthServer.Core.Ancilliary;
-using NorbeVex.AuthServer.Core.Configuration;
 using NorbeVex.AuthServer.Core.Contracts;
 using NorbeVex.AuthServer.Core.Extensions;
 using NorbeVex.AuthServer.Core.Models;
-using NorbeVex.AuthServer.Core.Models.Activation;
 using NorbeVex.AuthServer.Core.Models.Authentication;
 using NorbeVex.AuthServer.Core.Models.Authorization;
 using NorbeVex.AuthServer.Core.Models.Consents;
@@ -19,12 +16,9 @@ using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.SettingsManagement.Models;
 using NorbeVex.Configuration;
 using NorbeVex.Library;
-using NorbeVex.MessageLogging;
-using NorbeVex.Model.TenancyManagement;
 using NorbeVex.Model.UserManagement;
 using NorbeVex.Notification.NotificationEngine;
 using NorbeVex.ServiceContracts.AccessControlManagement;
-using NorbeVex.ServiceContracts.TenancyManagement;
 using NorbeVex.ServiceProxies.UserManagement;
 using Microsoft.Owin.Security;
 using System;
@@ -132,59 +126,11 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			}
 		}
 
-		[HttpGet]
-		public async Task<IHttpActionResult> Login(string message)
-		{
-			if (!string.IsNullOrWhiteSpace(message))
-			{
-				var authContext = SingleSignOnProxy.Deserialize<CelloAuthorizationContext>(message);
-				if (authContext != null)
-				{
-					if (_loginRequestStaleEnabled == true)
-					{
-						if (!IsLoginMessageValid(authContext.UserId))
-						{
-							return await ErrorLoginViewResult(authContext.CompanyCode, authContext.ClientId, AuthenticationErrorCodeConstants.LoginRequestStale);
-						}
-					}
-				}
-			}
-
-			return await this.ErrorLoginViewResult(null, null, null);
-		}
-
-		[HttpGet]
-		[Route("loginexternal", Name = "loginexternal")]
-		public async Task<IHttpActionResult> LoginExternal(string provider, string companyCode, string client_Id, string providerid)
-		{
-			var providerName = IdentityProviderConstants.ExternalIdProvider;
-			var providerScheme = provider;
-			var providerId = string.IsNullOrEmpty(providerid) ? AppSettingHelpers.GetValue<string>(string.Format(CultureInfo.InvariantCulture, "{0}AuthProviderId", providerScheme)) : providerid;
-			var url = Url.Route("LoginExternalCallback", new { provider = providerScheme, companyCode, client_Id, providerName, providerid = providerId });
-			var props = new LoginRequestProperties(providerScheme, url);
-			Request.GetOwinContext().Authentication.Challenge(props, providerScheme);
-			return Unauthorized();
-		}
-
-		[Route("locallogin", Name = "locallogin")]
-		[HttpPost]
-		public async Task<IHttpActionResult> LocalLogin(LoginViewModel loginViewModel)
-		{
-			return await AuthenticateAndSignIn(loginViewModel);
-		}
-
 		[Route("UpdateFirsttimeUser", Name = "UpdateFirsttimeUser")]
 		[HttpPost]
 		public async Task<IHttpActionResult> UpdateFirsttimeUser(LoginViewModel loginViewModel)
 		{
 			return await AuthenticateAndSignIn(loginViewModel, UserStatus.FirstTimeUserAuthenticationEnforced);
-		}
-
-		[Route("UpdatePassword", Name = "UpdatePassword")]
-		[HttpPost]
-		public async Task<IHttpActionResult> UpdatePassword(LoginViewModel loginViewModel)
-		{
-			return await AuthenticateAndSignIn(loginViewModel, UserStatus.PasswordResetRequired);
 		}
 
 		[Route("LoginExternalCallback", Name = "LoginExternalCallback")]
@@ -454,12 +400,6 @@ namespace NorbeVex.AuthorizationServer.Controllers
 				return Url.Route("UpdatePassword", new Dictionary<string, object>());
 			return null;
 		} 
-
-		private async Task<IHttpActionResult> ErrorLoginViewResult(string companyCode, string clientId, string errorMessage)
-		{
-			LoginModel loginModel = await SetClientSpecificLogin(companyCode, clientId, TenancyModes.TenantCode);
-			return new LoginViewResult<LoginModel>(loginModel, errorMessage);
-		}
 
 		private IEnumerable<Claim> TransformExternalClaims(AuthenticateResult externalAuthResult)
 		{
@@ -748,70 +688,6 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
 		}
 
-		private async Task<IHttpActionResult> DoSignIn(CelloAuthenticationContext authNCtx, string providerId, string clientId, CelloAuthorizationContext signInMessage, string issuer, List<Claim> claims)
-		{
-			if (authNCtx == null)
-				return await ErrorLoginViewResult(null, clientId, null);
-			var authNMetaContext = AuthenticationContext.GetAuthenticationContext(authNCtx, hashMetadataNames);
-			foreach (KeyValuePair<string, object> dataElement in authNMetaContext.DataCollection)
-			{
-				var nameId = new Claim(dataElement.Key, Convert.ToString(dataElement.Value));
-				claims.Add(nameId);
-			}
-			var id = new ClaimsIdentity(claims.Where(x => !Equals(x.Value, null)).ToArray());
-			(System.Threading.Thread.CurrentPrincipal.Identity as ClaimsIdentity).AddClaims(id.Claims);
-			if (HttpContext.Current.Request.Url.AbsoluteUri.EqualsIgnoreCase(signInMessage.RequestUri))
-			{
-				RecordLoginEvent(id);
-			}
-
-			var status = UserStatus.Undefined;
-			var redirectUri = CelloAuthConstants.DefaultTargetUrl;
-			if (id.FindFirst("cello.auth.status") != null)
-			{
-				status = (UserStatus)Enum.Parse(typeof(UserStatus), id.FindFirst("cello.auth.status").Value, true);
-			}
-
-			switch (status)
-			{
-				case UserStatus.FirstTimeUserAuthenticationEnforced:
-					{
-						redirectUri = Url.Link("UpdateFirsttimeUser", new Dictionary<string, object>());
-						break;
-					}
-				case UserStatus.PasswordResetRequired:
-					{
-						var respString = LightCelloPostRequestBuilder.BuildRequst(signInMessage.RequestUri, signInMessage.CreateFormValueCollection(Guid.NewGuid().ToString()));
-						return new ResponseContentResult<string>(respString);
-					}
-				default:
-					{
-						if (!string.IsNullOrEmpty(authNCtx.CelloApplicationUrl))
-						{
-							var postUrl = authNCtx.CelloApplicationUrl;
-							if (!string.IsNullOrEmpty(postUrl))
-								signInMessage.PostbackUrl = postUrl;
-							var name = string.Empty;
-							if (postUrl != null)
-							{
-								var uri = new Uri(postUrl);
-								if (uri.AbsolutePath.ToLowerInvariant().Contains("hrgeneral"))
-								{
-									name = "uh";
-								}
-							}
-							var respString = LightCelloPostRequestBuilder.BuildRequst(signInMessage.RequestUri, signInMessage.CreateFormValueCollection(Guid.NewGuid().ToString()), name);
-							return new ResponseContentResult<string>(respString);
-						}
-						else
-						{
-							var retVal = authNCtx.Serialize();
-							return new ResponseContentResult<string>(retVal);
-						}
-					}
-			}
-			return Redirect(new Uri(redirectUri));
-		}
 		private void RecordLoginEvent(ClaimsIdentity id)
 		{
 

@@ -257,7 +257,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
             if (validatedResult.ErrorType == ErrorTypes.CompanyCodeProblem && string.IsNullOrEmpty(companyCode))
             {
-                this.SetCidCookie(request.RequestUri.Query, validatedRequest.ClientId, validatedRequest.Client.AccessTokenLifetime);
+                this.SetCidCookie(request.RequestUri.Query, validatedRequest.ClientId, validatedRequest.Client.AccessTokenLifetime.GetValueOrDefault());
                 return new CompanyCodeViewResult(null, null, Url.Route("setcompanycontext", null), validatedRequest.ClientId);
             }
 

@@ -4,7 +4,6 @@ using System.Web.Http;
 using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.AuthServer.Core.Ancilliary.ResourceManagement;
 using NorbeVex.AuthServer.Core.Results.Errors;
-using NorbeVex.AuthServer.Core.Results.Success;
 using NorbeVex.AuthServer.Core.Services.CacheServices;
 using NorbeVex.AuthServer.Core.Services.Clients;
 using NorbeVex.Library;

@@ -7,7 +7,6 @@ using NorbeVex.AuthServer.Core.Extensions;
 using NorbeVex.AuthServer.Core.Results;
 using NorbeVex.Library;
 using NorbeVex.AuthServer.Core.ServiceContracts;
-using NorbeVex.AuthServer.Core.ReferenceData;
 using System.Net.Http;
 using System.Net;
 using NorbeVex.AuthServer.Core.Contracts.Metadata;

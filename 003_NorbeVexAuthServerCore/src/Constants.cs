@@ -52,6 +52,7 @@ namespace NorbeVex.AuthServer.Core
     {
         Client,
         User,
-        PublicClient
+        PublicClient,
+        CompanyCodeProblem
     }
 }

@@ -2,9 +2,6 @@ namespace NorbeVex.AuthorizationServer
 {
     using AuthServer.Core.Ancilliary;
     using AuthServer.Core.Contracts.Clients;
-    using AuthServer.Core.DataContracts.Authentication;
-    using AuthServer.Core.Sso;
-    using Implementation;
     using Library;
     using Microsoft.Owin;
     using Microsoft.Owin.Security;
@@ -24,10 +21,6 @@ namespace NorbeVex.AuthorizationServer
     using App_Start;
     using System.Collections.Generic;
 
-    using ServiceContracts.OWIN.ClientManagement;
-    using ServiceContracts.OWIN.CredentialManagement;
-    using ServiceContracts.OWIN.TicketManagement;
-    using Model.Entities.ClaimTransformers;
     using AuthServer.Core.Contracts.Claims;
     using Owin.Security.GenericOAuth2Authentication;
     using Owin.Security.GenericOAuth2Authentication.Provider;
@@ -178,7 +171,7 @@ namespace NorbeVex.AuthorizationServer
                 OnDemandEndpoints = async (clientid, EndpointUriTypes) =>
                 {
                     var clientEndpointResolver = ServiceLocator.Resolve<IClientEndpointResolver>();
-                    return await clientEndpointResolver.ResolveEndpointUri(EndpointUriTypes, clientid: clientid);
+                    return await clientEndpointResolver.ResolveEndpointUri(EndpointUriTypes, companyCode: clientid);
                 },
                 OnMapContextToClaims = context =>
                 {
@@ -234,7 +227,7 @@ namespace NorbeVex.AuthorizationServer
                 OnDemandEndpoints = async (clientid, EndpointUriTypes) =>
                 {
                     var clientEndpointResolver = ServiceLocator.Resolve<IClientEndpointResolver>();
-                    return await clientEndpointResolver.ResolveEndpointUri(EndpointUriTypes, clientid: clientid, mode: OperationalMode.SelfSSO);
+                    return await clientEndpointResolver.ResolveEndpointUri(EndpointUriTypes, companyCode: clientid, mode: OperationalMode.SelfSSO);
                 },
                 OnMapContextToClaims = context =>
                 {
@@ -281,7 +274,7 @@ namespace NorbeVex.AuthorizationServer
                 OnDemandEndpoints = async (clientid, EndpointUriTypes) =>
                 {
                     var clientEndpointResolver = ServiceLocator.Resolve<IClientEndpointResolver>();
-                    return await clientEndpointResolver.ResolveEndpointUri(EndpointUriTypes, clientid: clientid);
+                    return await clientEndpointResolver.ResolveEndpointUri(EndpointUriTypes, companyCode: clientid);
                 },
                 OnMapContextToClaims = context =>
                 {

@@ -41,6 +41,7 @@ namespace NorbeVex.AuthServer.Core.Models.Consents
         public string CompanyCode { get; set; }
         public Guid TenantId { get; set; }
         public bool AllowRememberConsent { get; set; }
+        public string PostUrl { get; set; }
         public bool RememberConsent { get; set; }
         public List<ScopeViewModel> IdentityScopes { get; set; }
         public List<ScopeViewModel> ApplicationScopes { get; set; }

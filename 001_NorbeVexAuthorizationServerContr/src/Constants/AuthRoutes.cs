@@ -1,0 +1,10 @@
+namespace NorbeVex.AuthorizationServer.Constants
+{
+    /// <summary>
+    /// Route templates of the authentication controller.
+    /// </summary>
+    public static class AuthRoutes
+    {
+        public const string CelloExternalGetRoute = "celloexternal";
+    }
+}

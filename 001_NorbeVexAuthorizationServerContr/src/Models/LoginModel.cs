@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using NorbeVex.AuthServer.Core.Models.Authentication;
+
+namespace NorbeVex.AuthorizationServer.Models
+{
+    /// <summary>
+    /// What a login screen shows: the company and client, the sign-in providers to choose from,
+    /// the form's target and its state token.
+    /// </summary>
+    public class LoginModel : AuthenticationInfo
+    {
+        public string ClientId { get; set; }
+        public string Title { get; set; }
+        public string State { get; set; }
+        public string AccessKey { get; set; }
+        public string PostbackUrl { get; set; }
+        public string Provider { get; set; }
+        public string AuthenticationTypeId { get; set; }
+        public List<LoginProvider> Providers { get; set; }
+    }
+
+    /// <summary>
+    /// A sign-in provider offered on the login screen.
+    /// </summary>
+    public class LoginProvider
+    {
+        public string Name { get; set; }
+        public string ProviderId { get; set; }
+        public string Url { get; set; }
+    }
+}
