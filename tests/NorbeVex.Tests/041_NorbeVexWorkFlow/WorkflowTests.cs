@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using NorbeVex.Library;
+using NorbeVex.Library.Expressions;
+using NorbeVex.Rules.Core;
+using NorbeVex.Tests.SqlServer;
+using NorbeVex.WorkFlow;
+using NorbeVex.WorkFlow.Model;
+using NorbeVex.WorkFlow.Service;
+using NorbeVex.WorkFlow.ServiceContracts;
+using Xunit;
+
+namespace NorbeVex.Tests.WorkFlow
+{
+    /// <summary>
+    /// An order approval workflow (Start, the manual Review, Close) stored in the SQL Server
+    /// stand-in, started for an order and moved on by the review's outcome; each test signs in as
+    /// a tenant of its own and names a workflow of its own.
+    /// </summary>
+    public class WorkflowTests
+    {
+        private readonly string tenantId = Guid.NewGuid().ToString();
+
+        private readonly string mapId = "order-" + Guid.NewGuid();
+
+        public WorkflowTests()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            SignIn("Edit_WorkflowDesign");
+        }
+
+        private void SignIn(params string[] privileges)
+        {
+            Thread.CurrentPrincipal = new SignalRPrincipal(new SignalRIdentity(tenantId, "wf-user", "wanda"), new[] { "GR$Product_Admin" }, privileges, null, new Dictionary<string, string>());
+        }
+
+        /// <summary>The default definition: Start routes to Review, Review to Close when the condition holds.</summary>
+        private static string PublishApproval(ITaskCondition reviewToClose)
+        {
+            string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Approval " + Guid.NewGuid(), Description = "Order approval" });
+            var start = new StartTaskDefinition { TaskCode = "Start", TaskName = "Start" };
+            var review = new ManualTaskDefinition
+            {
+                TaskCode = "Review", TaskName = "Review", TaskActivityDefinition = new StartTaskActivityDefinition(),
+                TypeName = typeof(StartTaskActivityDefinition).FullName, AssemblyName = "NorbeVex.WorkFlow"
+            };
+            var close = new CloseTaskDefinition { TaskCode = "Close", TaskName = "Close" };
+            var definition = new WorkflowDefinition { WfId = new Guid(wfId), Version = 1, CreatedBy = "wf-user" };
+            definition.WorkflowItemDefinitions.AddRange(new IWorkflowItemDefinition[]
+            {
+                start, review, close, Route(start, review, new TrueOrFalseTaskExpressConditions(true)), Route(review, close, reviewToClose)
+            });
+            new WorkflowDefinitionService().SaveWorkflowDefinition(definition);
+            return wfId;
+        }
+
+        private static TaskRouterDefinition Route(TaskDefinition from, TaskDefinition to, ITaskCondition condition)
+        {
+            var router = new TaskRouterDefinition { RouterName = from.TaskCode + " to " + to.TaskCode };
+            router.RoutingTable.RoutingConditions.Add(new RoutingConditions { InputTaskIds = new List<Guid> { from.TaskId }, OutputTaskIds = new List<Guid> { to.TaskId }, Condition = condition });
+            return router;
+        }
+
+        private WorkflowInstanceService StartFor(string wfId)
+        {
+            WorkflowInstanceService instance = WorkflowInstanceService.CreateInstance(tenantId, wfId, mapId, new WorkflowInput { TenantId = tenantId }, "wf-user");
+            instance.Start();
+            return instance;
+        }
+
+        /// <summary>The entity's instance as a later request finds it: by the entity's id.</summary>
+        private WorkflowInstanceService Reload()
+        {
+            return WorkflowInstanceService.GetInstance(mapId, new WorkflowInput { TenantId = tenantId });
+        }
+
+        private static string[] Codes(WorkflowInstanceService instance)
+        {
+            return instance.Instance.RoutedTasks.Select(t => t.Task.TaskDefinition.TaskCode).ToArray();
+        }
+
+        [Fact]
+        public void ADefinitionStartedForAnEntityWaitsAtItsFirstManualTask()
+        {
+            WorkflowInstanceService started = StartFor(PublishApproval(new TaskExpressionCondition("O:Review.Approved")));
+
+            Assert.Equal("Started", started.Instance.Status);
+            Assert.Equal(new[] { "Start", "Review" }, Codes(started));
+            Assert.Equal(new[] { "Routed", "Started", "Executed", "Completed" }, started.Instance.RoutedTasks[0].ExecutionStatus);
+
+            WorkflowInstanceService reloaded = Reload();
+            Assert.Equal(started.Instance.Id, reloaded.Instance.Id);
+            WorkflowTaskInstanceService review = reloaded.GetActiveTaskInstanceService("Review").Single();
+            Assert.Equal("Started", review.TaskInstance.CurrentExecutionStatus);
+        }
+
+        [Fact]
+        public void CompletingTheManualTaskMovesTheInstanceOnToItsClose()
+        {
+            StartFor(PublishApproval(new TaskExpressionCondition("O:Review.Approved")));
+
+            WorkflowInstanceService reloaded = Reload();
+            reloaded.ChangeTaskOutcomes("Review", new[] { "Approved" });
+
+            Assert.Equal("Completed", reloaded.Instance.Status);
+            Assert.Equal(new[] { "Start", "Review", "Close" }, Codes(reloaded));
+            // A completed instance is no longer the entity's active one.
+            Assert.Null(Reload());
+        }
+
+        [Fact]
+        public void ARuleDrivenTransitionAsksTheTenantsRuleSet()
+        {
+            // The business rule condition runs the named rule set in the instance tenant's
+            // sandbox; one the tenant lacks stops the transition and reaches the caller.
+            StartFor(PublishApproval(new BusinessRuleExpressionCondition("OrderApprovalRule = Yes")));
+            WorkflowInstanceService reloaded = Reload();
+
+            var missing = Assert.Throws<RulesetNotFound>(() => reloaded.ChangeTaskOutcomes("Review", new[] { "Approved" }));
+
+            Assert.Contains("OrderApprovalRule", missing.Message);
+            Assert.Contains(tenantId, missing.Message);
+            Assert.Equal("Started", reloaded.Instance.Status);
+            Assert.DoesNotContain("Close", Codes(reloaded));
+        }
+
+        [Fact]
+        public void AnOutcomeConditionHoldsTheRouteUntilItsOutcomeIsGiven()
+        {
+            StartFor(PublishApproval(new TaskExpressionCondition("O:Review.Approved")));
+
+            WorkflowInstanceService reloaded = Reload();
+            reloaded.ChangeTaskOutcomes("Review", new[] { "Rejected" });
+
+            Assert.Equal("Started", reloaded.Instance.Status);
+            Assert.Equal(new[] { "Start", "Review" }, Codes(reloaded));
+        }
+
+        [Fact]
+        public void TaskConditionsCombineOutcomesAndExecutionStatusesOfTheLatestRuns()
+        {
+            var review = new WorkflowTaskInstance(Guid.NewGuid(), 1) { Task = new WorkflowTask { TaskDefinition = new TaskDefinition { TaskCode = "Review" } }, StartTime = DateTime.Now };
+            review.OutComes.Add("Approved");
+            review.ExecutionStatus.AddRange(new[] { "Routed", "Started", "Executed" });
+            var instance = new WorkflowInstance { RoutedTasks = new List<WorkflowTaskInstance> { review } };
+
+            Assert.True(new TaskExpressionCondition("O:Review.Approved and E:Review.Executed").Evaluate(instance));
+            Assert.True(new TaskExpressionCondition("not (O:Review.Rejected or E:Review.Expired)").Evaluate(instance));
+            Assert.False(new TaskExpressionCondition("O:Review.Approved and not E:Review.Started").Evaluate(instance));
+            Assert.False(new TaskExpressionCondition("O:Check.Approved").Evaluate(instance));
+
+            Assert.Throws<SyntaxException>(() => new TaskExpressionCondition("(O:Review.Approved").Evaluate(instance));
+            Assert.Throws<SyntaxException>(() => new TaskExpressionCondition("Review.Approved").Evaluate(instance));
+        }
+
+        [Fact]
+        public void TheEngineRefusesWhatItCannotRun()
+        {
+            string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Bare " + Guid.NewGuid(), Description = "no definition" });
+            var noDefinition = Assert.Throws<WorkFlowException>(() => WorkflowInstanceService.CreateInstance(tenantId, wfId, mapId, null, "wf-user"));
+            Assert.Contains("definition is not found", noDefinition.Message);
+
+            Assert.Throws<WorkFlowException>(() => WorkflowInstanceService.GetInstance(Guid.NewGuid(), null));
+            Assert.Throws<DuplicateWorkflowNameException>(() => new WorkflowService().SaveWorkflow(new WorkflowModel { Name = new WorkflowService().GetWorkflow(wfId, tenantId).Name, Description = "again" }));
+
+            SignIn("View_WorkflowDesign");
+            Assert.Throws<UnauthorizedAccessException>(() => new WorkflowDefinitionService().SaveWorkflowDefinition(new WorkflowDefinition { WfId = new Guid(wfId), Version = 1 }));
+        }
+    }
+}
