@@ -67,5 +67,14 @@ namespace NorbeVex.EventScheduler.EventPublishingEngine
         public string CreatedBy { get; set; }
         [DataMember]
         public bool Status { get; set; }
+
+        /// <summary>
+        /// The event as XML: its data contract with the types of its values, as a workflow started
+        /// for the event reads its map id from it.
+        /// </summary>
+        public string Serialize()
+        {
+            return NorbeVex.Library.CelloXmlSerializer.SerializeUsingNetDataContractSerializer(this);
+        }
     }
 }
