@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Principal;
+using System.Threading;
 using System.Data.SqlClient;
 using System.Linq;
 using NorbeVex.Billing.Model;
 using NorbeVex.Billing.ServiceProxies;
 using NorbeVex.Billing.Services;
+using NorbeVex.Library;
 using NorbeVex.Library.Encryption;
 using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Model.TenantManagement;
@@ -18,14 +21,22 @@ using Xunit;
 
 namespace NorbeVex.Tests.Billing
 {
+    [CollectionDefinition(BillingJobTests.Collection, DisableParallelization = true)]
+    public class BillingCollection
+    {
+    }
+
     /// <summary>
     /// The billing jobs on the SQL Server stand-in and the payment gateway stand-in (port of the
     /// tests' PayPal.endpoint and AuthorizeNet.Url settings). The tenant, licence and metering
     /// services are the tests' own: the product's are behind the licence check.
     /// </summary>
-    [Collection("Configured services")]
+    [Collection(BillingJobTests.Collection)]
     public class BillingJobTests
     {
+        /// <summary>The billing tests register their own tenant, licence and metering services in the shared service locator: they run alone.</summary>
+        internal const string Collection = "Billing";
+
         internal static readonly Lazy<PaymentGatewayStandIn> Gateway = new Lazy<PaymentGatewayStandIn>(StartGateway);
 
         private static PaymentGatewayStandIn StartGateway()
@@ -53,6 +64,8 @@ namespace NorbeVex.Tests.Billing
 
         public BillingJobTests()
         {
+            // No tenant context left on this thread by an earlier test: services come from the shared container.
+            Thread.CurrentPrincipal = new GenericPrincipal(new SignalRIdentity(null, Guid.NewGuid().ToString(), "billing"), new string[0]);
             Assert.NotNull(SqlServerStandIn.ConnectionString);
             Assert.NotNull(Gateway.Value);
             metering.Results["IncrementMeterUsage"] = true;
@@ -63,7 +76,7 @@ namespace NorbeVex.Tests.Billing
         }
 
         /// <summary>A monthly plan of 100 with a per-user line item priced by the given calculation; the tenant's licence began on the given day.</summary>
-        private void SetUpTenant(BillCycleMode mode, DateTime licenceStart, string calculationType = BillingConstants.CalculationTypeConstants.StepPricing)
+        private void SetUpTenant(BillCycleMode mode, DateTime licenceStart, string calculationType = BillingConstants.CalculationTypeConstants.ThresholdPricing)
         {
             var planId = BillingPlanProxy.AddPricePlan(new PricePlan
             {
@@ -147,16 +160,16 @@ namespace NorbeVex.Tests.Billing
             Invoice invoice = BillingProxy.GenerateInvoice(tenantId);
 
             Assert.Equal(100, invoice.LineItems.Single(x => x.Type == "Plan").Amount);
-            // 10 users at 2, then the 5 above them at 1; VAT on both.
-            Assert.Equal(25, invoice.LineItems.Single(x => x.Type == "Usage").Amount);
-            Assert.Equal(12.5, invoice.LineItems.Single(x => x.Type == "Tax").Amount);
+            // 15 users reach the slab above 10, priced 1 each; VAT on both.
+            Assert.Equal(15, invoice.LineItems.Single(x => x.Type == "Usage").Amount);
+            Assert.Equal(11.5, invoice.LineItems.Single(x => x.Type == "Tax").Amount);
             Assert.Equal(InvoiceStatus.UnPaid, invoice.InvoiceStatus);
-            Assert.Equal(Tuple.Create(137.5, (int)InvoiceStatus.UnPaid), Stored(invoice));
+            Assert.Equal(Tuple.Create(126.5, (int)InvoiceStatus.UnPaid), Stored(invoice));
 
             PaymentAudit audit = PaymentAuditOf(invoice);
             Assert.Equal("FAILURE", audit.Status);
             Assert.Equal("This transaction has been declined.", audit.Details);
-            Assert.Contains(Gateway.Value.Requests, r => r["x_invoice_num"] == invoice.InvoiceNo && r["x_amount"] == "137.5" && r["x_card_num"] == "4111111111111111");
+            Assert.Contains(Gateway.Value.Requests, r => r["x_invoice_num"] == invoice.InvoiceNo && r["x_amount"] == "126.5" && r["x_card_num"] == "4111111111111111");
         }
 
         [Fact]
