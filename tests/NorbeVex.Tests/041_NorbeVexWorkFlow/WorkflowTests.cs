@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using NorbeVex.EventScheduler.EventPublishingEngine;
+using NorbeVex.EventScheduler.Model;
+using NorbeVex.EventScheduler.ServiceProxies;
+using NorbeVex.EventScheduler.Services;
 using NorbeVex.Library;
 using NorbeVex.Library.Expressions;
 using NorbeVex.Rules.Core;
@@ -34,6 +38,11 @@ namespace NorbeVex.Tests.WorkFlow
         private void SignIn(params string[] privileges)
         {
             Thread.CurrentPrincipal = new SignalRPrincipal(new SignalRIdentity(tenantId, "wf-user", "wanda"), new[] { "GR$Product_Admin" }, privileges, null, new Dictionary<string, string>());
+        }
+
+        private static string NameOf(string wfId)
+        {
+            return new WorkflowService().GetWorkflow(wfId, null).Name;
         }
 
         /// <summary>The default definition: Start routes to Review, Review to Close when the condition holds.</summary>
@@ -108,6 +117,23 @@ namespace NorbeVex.Tests.WorkFlow
             Assert.Equal(new[] { "Start", "Review", "Close" }, Codes(reloaded));
             // A completed instance is no longer the entity's active one.
             Assert.Null(Reload());
+        }
+
+        [Fact]
+        public void AnEventWhoseScheduleRunsTheWorkflowJobStartsTheWorkflowForItsSubject()
+        {
+            string wfId = PublishApproval(new TaskExpressionCondition("O:Review.Approved"));
+            string eventId = Guid.NewGuid().ToString();
+            string jobId = new SchedulerService().AddJob(new Job { Name = "Start approval", JobType = "NorbeVex.DefaultActivities.WFEventHandler, NorbeVex.WorkFlow", CreatedBy = "wf-user", Status = true });
+            new EventSchedulerService().AddEventJob(eventId, jobId, tenantId);
+
+            EventRegisterProxy.RegisterEvent(new Event
+            {
+                EventId = eventId, TenantId = tenantId, UserId = "wf-user", SubjectId = mapId, SubjectType = "Order",
+                NotificationEventParameter = new WFJobParameter { WFName = NameOf(wfId), MapIdXPath = "/Event/SubjectId" }
+            });
+
+            Assert.Equal(new[] { "Start", "Review" }, Codes(Reload()));
         }
 
         [Fact]
