@@ -7,15 +7,18 @@ using System.Reflection;
 namespace NorbeVex.BusinessRules.UI.Helpers
 {
     /// <summary>
-    /// A faceted object whose dynamic properties belong to the type T, so every instance of T
-    /// (every decision table row) has the same columns. The properties are shown to bindings
-    /// (ICustomTypeProvider) and to TypeDescriptor, through which Validator finds the attributes
-    /// (RequiredAttribute of a mandatory column).
+    /// An object whose dynamic properties belong to the type T, so every instance of T (every
+    /// decision table row) has the same columns. The properties are shown through TypeDescriptor,
+    /// where bindings find them and Validator finds their attributes (RequiredAttribute of a
+    /// mandatory column); the values and errors are kept per instance.
     /// </summary>
-    public class CustomTypeHelper<T> : FacetedObject, ICustomTypeProvider
+    public class CustomTypeHelper<T> : INotifyPropertyChanged, INotifyDataErrorInfo
     {
         private static readonly List<Facet> _properties = new List<Facet>();
         private static readonly Dictionary<string, List<Attribute>> _attributes = new Dictionary<string, List<Attribute>>();
+
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private readonly ValidationErrorManager _errorManager;
 
         static CustomTypeHelper()
         {
@@ -23,8 +26,8 @@ namespace NorbeVex.BusinessRules.UI.Helpers
         }
 
         public CustomTypeHelper()
-            : base()
         {
+            _errorManager = new ValidationErrorManager(this, OnErrorsChanged);
         }
 
         /// <summary>
@@ -39,7 +42,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
 
         #region Properties of the type
 
-        public static new void AddProperty(string name, Type propertyType)
+        public static void AddProperty(string name, Type propertyType)
         {
             AddProperty(name, propertyType, new List<Attribute>());
         }
@@ -70,7 +73,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
             }
         }
 
-        public static new bool HasProperty(string name)
+        public static bool HasProperty(string name)
         {
             return _properties.Any(p => p.PropertyName == name);
         }
@@ -100,14 +103,19 @@ namespace NorbeVex.BusinessRules.UI.Helpers
 
         #region Values and errors of an instance
 
+        /// <summary>
+        /// Null for a property with no value yet.
+        /// </summary>
         public object GetPropertyValue(string name)
         {
-            return this[name];
+            object value;
+            return _values.TryGetValue(name, out value) ? value : null;
         }
 
         public void SetPropertyValue(string name, object value)
         {
-            this[name] = value;
+            _values[name] = value;
+            OnPropertyChanged(name);
         }
 
         /// <summary>
@@ -118,21 +126,46 @@ namespace NorbeVex.BusinessRules.UI.Helpers
             return new FacetedObjectType<T>(_properties).GetFacetProperties();
         }
 
-        public new Type GetCustomType()
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
         {
-            return new FacetedObjectType<T>(_properties);
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
+
+        protected void OnErrorsChanged(string propertyName)
+        {
+            if (ErrorsChanged != null)
+            {
+                ErrorsChanged(this, new DataErrorsChangedEventArgs(propertyName));
+            }
+        }
+
+        public System.Collections.IEnumerable GetErrors(string propertyName)
+        {
+            return _errorManager.GetErrors(propertyName);
+        }
+
+        public bool HasErrors
+        {
+            get { return _errorManager.HasErrors; }
         }
 
         public void AddErrorForProperty(string propertyName, string error)
         {
-            AddError(propertyName, error);
+            _errorManager.AddError(propertyName, error);
         }
 
         public void ClearErrors()
         {
             foreach (var property in _properties)
             {
-                RemoveErrors(property.PropertyName);
+                _errorManager.ClearErrors(property.PropertyName);
             }
         }
 
@@ -205,7 +238,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
 
             public override object GetValue(object component)
             {
-                return ((FacetedObject)component)[Name];
+                return ((CustomTypeHelper<T>)component).GetPropertyValue(Name);
             }
 
             public override void ResetValue(object component)
@@ -214,7 +247,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
 
             public override void SetValue(object component, object value)
             {
-                ((FacetedObject)component)[Name] = value;
+                ((CustomTypeHelper<T>)component).SetPropertyValue(Name, value);
             }
 
             public override bool ShouldSerializeValue(object component)

@@ -166,7 +166,8 @@ namespace NorbeVex.BusinessRules.UI.Helpers
         public static DecisionTableRuleData Deserialize(string xml)
         {
             DecisionTableRuleData newdtd = new DecisionTableRuleData();
-            using (MemoryStream ms = new MemoryStream(UnicodeEncoding.Unicode.GetBytes(xml)))
+            // Read as text, so the utf-8 declaration that Serialize writes doesn't contradict the bytes.
+            using (StringReader ms = new StringReader(xml))
             {
                 //read the column definitions
                 XDocument xdoc = XDocument.Load(ms);
