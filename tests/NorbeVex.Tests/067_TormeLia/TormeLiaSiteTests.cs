@@ -1,0 +1,82 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using Xunit;
+
+namespace NorbeVex.Tests.TormeLia
+{
+    /// <summary>
+    /// The web application through its running site: sign-in, and the REST API's authentication
+    /// handler. The licence manager stand-in refuses every licence, so sign-in ends at its refusal.
+    /// The handler's 401 answers pass the sign-in cookie middleware, which turns them into its
+    /// redirect to Account/Logon with the handler's reason as the body.
+    /// </summary>
+    public class TormeLiaSiteTests : IClassFixture<TormeLiaSite>
+    {
+        private readonly HttpClient client;
+
+        public TormeLiaSiteTests(TormeLiaSite site)
+        {
+            client = site.Client;
+        }
+
+        private static string Body(HttpResponseMessage response)
+        {
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        [Fact]
+        public void Home_sends_an_unsigned_user_to_sign_in()
+        {
+            var response = client.GetAsync("").Result;
+
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            Assert.Equal("/Account/Logon", response.Headers.Location.AbsolutePath);
+        }
+
+        [Fact]
+        public void Sign_in_reaches_the_licence_refusal()
+        {
+            var response = client.GetAsync("Account/LogOn?companyCode=productadmin").Result;
+
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains("LicenseException", Body(response));
+        }
+
+        private static void AssertRefused(HttpResponseMessage response, string reason)
+        {
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            Assert.Equal("/Account/Logon", response.Headers.Location.AbsolutePath);
+            Assert.Contains(reason, Body(response));
+        }
+
+        [Fact]
+        public void Api_without_a_token_is_asked_for_basic_credentials()
+        {
+            AssertRefused(client.GetAsync("api/Tenants/get_tenant_info").Result, "Set Basic Authorization header");
+        }
+
+        [Fact]
+        public void Api_refuses_bad_tokens_and_unknown_tenants()
+        {
+            var malformed = new HttpRequestMessage(HttpMethod.Get, "api/Packages/get_all_packages");
+            malformed.Headers.Authorization = new AuthenticationHeaderValue("Basic", "!!!notbase64");
+            var badCookie = new HttpRequestMessage(HttpMethod.Get, "api/Pickuplists/get_pickup_lists");
+            badCookie.Headers.Add("Cookie", "ApiAuthToken=forged");
+            var unknownTenant = new HttpRequestMessage(HttpMethod.Get, "api/tenantLicenses/get_tenant_license");
+            unknownTenant.Headers.Authorization = new AuthenticationHeaderValue("Basic",
+                Convert.ToBase64String(Encoding.UTF8.GetBytes(Guid.NewGuid() + "/admin:key")));
+
+            var malformedResponse = client.SendAsync(malformed).Result;
+            var badCookieResponse = client.SendAsync(badCookie).Result;
+            var unknownTenantResponse = client.SendAsync(unknownTenant).Result;
+
+            Assert.Equal(HttpStatusCode.BadRequest, malformedResponse.StatusCode);
+            Assert.Contains("Invalid Authorization header", Body(malformedResponse));
+            AssertRefused(badCookieResponse, "Invalid ApiAuthToken cookie");
+            AssertRefused(unknownTenantResponse, "Authentication failed");
+        }
+    }
+}
