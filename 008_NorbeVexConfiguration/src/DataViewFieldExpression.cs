@@ -193,6 +193,15 @@ namespace NorbeVex.Configuration
             return this;
         }
 
+        /// <summary>
+        /// The property the field reads, typed: the field type follows the property's type.
+        /// </summary>
+        public DataViewFieldExpression<T> WithProperty<TProperty>(String propertyName)
+        {
+            WithFieldType((FieldType)DataViewUtility.GetFieldType(typeof(TProperty)));
+            return WithProperty(propertyName);
+        }
+
         public DataViewFieldExpression<T> WithDisplayName(String name)
         {
             CurrentField.DisplayName = name;
