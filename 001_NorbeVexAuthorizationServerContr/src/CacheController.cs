@@ -82,7 +82,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         }
 
         [HttpGet]
-        [Route("clearresourcecache")]
+        [Route("clearstaticresourcecache")]
         public IHttpActionResult FlushResourcesCache()
         {
             try
