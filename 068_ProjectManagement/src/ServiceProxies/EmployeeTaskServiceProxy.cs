@@ -3,8 +3,6 @@ using ProjectManagement.ServiceContracts;
 using System;
 using System.Collections.Generic;
 using NorbeVex.Library;
-using NorbeVex.ServiceProxies.Common;
-using NorbeVex.Services.CustomerManagement;
 using NorbeVex.View;
 
 

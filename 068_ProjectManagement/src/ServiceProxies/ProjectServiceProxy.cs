@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using ProjectManagement.Model;
 using ProjectManagement.ServiceContracts;
 using NorbeVex.Library;
-using NorbeVex.ServiceProxies.Common;
-using NorbeVex.Services.CustomerManagement;
 using NorbeVex.View;
 
 namespace ProjectManagement.ServiceProxies

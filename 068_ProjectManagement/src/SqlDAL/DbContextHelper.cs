@@ -1,13 +1,8 @@
 using NorbeVex.ServiceContracts.AccessControlManagement;
-using NorbeVex.ServiceContracts.TenancyManagement;
 using NorbeVex.ServiceProxies.AccessControlManagement;
-using NorbeVex.ServiceProxies.TenancyManagement;
-using NorbeVex.Model.LoggingManagement;
 using NorbeVex.Model.ViewManagement;
 using NorbeVex.Library;
 using NorbeVex.Model.AccessControlManagement;
-using NorbeVex.Model.Licensing;
-using NorbeVex.Model.TenancyManagement;
 using NorbeVex.Model.UserManagement;
 
 namespace ProjectManagement.SqlDAL

@@ -8,9 +8,7 @@ using System.Linq;
 
 using System.Data.Entity.SqlServer;
 
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using NorbeVex.Model.TenantManagement;
-using NorbeVex.Model.Forms;
 using NorbeVex.DAL;
 using NorbeVex.Rules.Execution;
 using NorbeVex.Library;

@@ -299,7 +299,7 @@ namespace ProjectManagement.SqlDAL
         /// <param name="command">The command.</param>
         /// <param name="hasFilter">if set to <c>true</c> [has filter].</param>
         /// <returns></returns>
-        private static string FormProjectSearchQuery(DataSearchRequest dataSearchRequest, ProjectSearchCondition projectSearchCondition, Microsoft.Practices.EnterpriseLibrary.Data.Database database, System.Data.Common.DbCommand command, bool hasFilter)
+        private static string FormProjectSearchQuery(DataSearchRequest dataSearchRequest, ProjectSearchCondition projectSearchCondition, Database database, System.Data.Common.DbCommand command, bool hasFilter)
         {
 
             // Task columns are aliased with a PT_ prefix because P.* already supplies Id,
