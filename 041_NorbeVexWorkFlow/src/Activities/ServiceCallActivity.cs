@@ -34,11 +34,5 @@ namespace NorbeVex.WorkFlow.Activities
             string xsl = Property(transformProperty);
             return string.IsNullOrEmpty(xsl) || string.IsNullOrEmpty(xml) ? xml : XmlTransformer.Transform(xml, xsl);
         }
-
-        private string Property(string name)
-        {
-            Dictionary<string, ActivityProperty> properties = ActivityDefinition != null ? ActivityDefinition.Properties : null;
-            return properties != null && properties.ContainsKey(name) && properties[name] != null ? properties[name].Value : null;
-        }
     }
 }

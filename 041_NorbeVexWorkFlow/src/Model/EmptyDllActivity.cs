@@ -38,5 +38,14 @@ namespace NorbeVex.WorkFlow.Model
         {
             return false;
         }
+
+        /// <summary>
+        /// The value of the task's activity property of that name, or null.
+        /// </summary>
+        protected string Property(string name)
+        {
+            Dictionary<string, ActivityProperty> properties = ActivityDefinition != null ? ActivityDefinition.Properties : null;
+            return properties != null && properties.ContainsKey(name) && properties[name] != null ? properties[name].Value : null;
+        }
     }
 }
