@@ -863,40 +863,85 @@ namespace SqlServer
         /// <summary>
         /// The SQL Server type of each select list item that is a CAST or CONVERT (also inside CASE or
         /// ISNULL), which SQLite's result loses: CASE WHEN ... THEN CAST(1 AS bit) ... END reads as bit.
+        /// An item that reads a derived table's column ([UnionAll1].[C2]) takes the type of a CAST at
+        /// that column's place in one of the table's UNION branches: SQLite reports the declared type
+        /// of one branch only, and a CAST(NULL AS uniqueidentifier) there leaves the column untyped.
         /// </summary>
         private static List<string> CastHints(List<Token> statement)
         {
             int select = statement.FindIndex(x => x.Is("SELECT"));
             if (select < 0 || statement.Take(select).Any(x => x.IsOp("("))) return null;
-            int from = select + 1;
-            for (int depth = 0; from < statement.Count; from++)
+            var outer = SelectItems(statement, select);
+            if (outer.Any(item => item.Count == 1 && item[0].IsOp("*") || item.Count > 2 && item[item.Count - 1].IsOp("*"))) return null;
+            var derived = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            for (int open = select + 1; open + 1 < statement.Count; open++)
             {
-                if (statement[from].IsOp("(")) depth++;
-                if (statement[from].IsOp(")")) depth--;
-                if (depth == 0 && (statement[from].Is("FROM") || statement[from].Is("WHERE") || statement[from].Is("UNION") || statement[from].Is("ORDER"))) break;
+                if (!statement[open].IsOp("(") || !statement[open + 1].Is("SELECT")) continue;
+                int close = TSql.Close(statement, open), at = close + 1;
+                if (at < statement.Count && statement[at].Is("AS")) at++;
+                if (at >= statement.Count || !statement[at].IsName) continue;
+                var branches = new List<List<List<Token>>> { SelectItems(statement, open + 1) };
+                for (int i = open + 1, depth = 0; i < close; i++)
+                {
+                    if (statement[i].IsOp("(")) depth++;
+                    if (statement[i].IsOp(")")) depth--;
+                    int next = i + (i + 1 < close && statement[i + 1].Is("ALL") ? 2 : 1);
+                    if (depth == 0 && statement[i].Is("UNION") && statement[next].Is("SELECT")) branches.Add(SelectItems(statement, next));
+                }
+
+                for (int c = 0; c < branches[0].Count; c++)
+                {
+                    var column = branches[0][c];
+                    string hint = branches.Where(x => c < x.Count).Select(x => CastHint(x[c])).FirstOrDefault(x => x != null);
+                    if (hint != null && column.Count > 0) derived[statement[at].Text + "." + column[column.Count - 1].Text] = hint;
+                }
             }
 
             var hints = new List<string>();
-            foreach (var item in TSql.SplitCommas(statement, select + 1, from))
+            foreach (var item in outer)
             {
-                if (item.Count == 1 && item[0].IsOp("*") || item.Count > 2 && item[item.Count - 1].IsOp("*")) return null;
-                string hint = null;
-                if (item.Count > 0 && (item[0].Is("CAST") || item[0].Is("CONVERT") || item[0].Is("CASE") || item[0].Is("ISNULL") || item[0].Is("COALESCE")))
+                string hint = CastHint(item), inner;
+                if (hint == null && item.Count >= 3 && item[1].IsOp(".") && (item.Count == 3 || item.Count == 5 && item[3].Is("AS")) && derived.TryGetValue(item[0].Text + "." + item[2].Text, out inner))
                 {
-                    int cast = item.FindIndex(x => x.Is("CAST") || x.Is("CONVERT"));
-                    if (cast >= 0 && item[cast].Is("CONVERT") && cast + 2 < item.Count) hint = item[cast + 2].Text;
-                    if (cast >= 0 && item[cast].Is("CAST"))
-                    {
-                        int close = TSql.Close(item, cast + 1);
-                        int at = item.FindLastIndex(close, close - cast, x => x.Is("AS"));
-                        if (at > 0 && at + 1 < item.Count) hint = item[at + 1].Text;
-                    }
+                    hint = inner;
                 }
 
-                hints.Add(hint != null && Regex.IsMatch(hint, "^(bit|int|bigint|smallint|tinyint|uniqueidentifier|datetime|datetime2|date|decimal|numeric|money|float)$", RegexOptions.IgnoreCase) ? hint : null);
+                hints.Add(hint);
             }
 
             return hints;
+        }
+
+        /// <summary>The items of the select list that begins after t[select], up to its FROM (or the end of its query).</summary>
+        private static List<List<Token>> SelectItems(List<Token> t, int select)
+        {
+            int from = select + 1;
+            for (int depth = 0; from < t.Count; from++)
+            {
+                if (t[from].IsOp("(")) depth++;
+                if (t[from].IsOp(")") && --depth < 0) break;
+                if (depth == 0 && (t[from].Is("FROM") || t[from].Is("WHERE") || t[from].Is("UNION") || t[from].Is("ORDER"))) break;
+            }
+
+            return TSql.SplitCommas(t, select + 1, from);
+        }
+
+        private static string CastHint(List<Token> item)
+        {
+            string hint = null;
+            if (item.Count > 0 && (item[0].Is("CAST") || item[0].Is("CONVERT") || item[0].Is("CASE") || item[0].Is("ISNULL") || item[0].Is("COALESCE")))
+            {
+                int cast = item.FindIndex(x => x.Is("CAST") || x.Is("CONVERT"));
+                if (cast >= 0 && item[cast].Is("CONVERT") && cast + 2 < item.Count) hint = item[cast + 2].Text;
+                if (cast >= 0 && item[cast].Is("CAST"))
+                {
+                    int close = TSql.Close(item, cast + 1);
+                    int at = item.FindLastIndex(close, close - cast, x => x.Is("AS"));
+                    if (at > 0 && at + 1 < item.Count) hint = item[at + 1].Text;
+                }
+            }
+
+            return hint != null && Regex.IsMatch(hint, "^(bit|int|bigint|smallint|tinyint|uniqueidentifier|datetime|datetime2|date|decimal|numeric|money|float)$", RegexOptions.IgnoreCase) ? hint : null;
         }
 
         private static object Read(SqliteDataReader reader, int column, string declared)

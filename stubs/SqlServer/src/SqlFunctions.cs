@@ -85,6 +85,26 @@ namespace SqlServer
             public override object Invoke(object[] args) { return Guid.NewGuid().ToString(); }
         }
 
+        /// <summary>
+        /// NEWSEQUENTIALID(): each GUID greater than the one before, both as the stand-in sorts
+        /// uniqueidentifier columns (their text) and in SQL Server's order (last six bytes first, then
+        /// bytes 8-9, 6-7, 4-5, 0-3). A 64-bit sequence, never less than the clock's ticks, fills the
+        /// first three groups of the text and, shifted, the last two groups.
+        /// </summary>
+        [SqliteFunction(Name = "NEWSEQUENTIALID", Arguments = 0, FuncType = FunctionType.Scalar)]
+        private sealed class NewSequentialId : SqliteFunction
+        {
+            private static readonly object Gate = new object();
+            private static long last;
+
+            public override object Invoke(object[] args)
+            {
+                ulong n;
+                lock (Gate) n = (ulong)(last = Math.Max(last + 1, DateTime.UtcNow.Ticks));
+                return string.Format(CultureInfo.InvariantCulture, "{0:x8}-{1:x4}-{2:x4}-{3:x4}-{4:x12}", n >> 32, (n >> 16) & 0xFFFF, n & 0xFFFF, n & 0xFFFF, n >> 16);
+            }
+        }
+
         [SqliteFunction(Name = "LEN", Arguments = 1, FuncType = FunctionType.Scalar)]
         private sealed class Len : SqliteFunction
         {

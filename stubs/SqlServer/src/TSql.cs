@@ -59,12 +59,12 @@ namespace SqlServer
 
         private static readonly HashSet<string> StringFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "LTRIM", "RTRIM", "UPPER", "LOWER", "REPLACE", "SUBSTRING", "SUBSTR", "NVX_LEFT", "NVX_RIGHT", "LEFT", "RIGHT", "NEWID", "REPLICATE", "SPACE",
+            "LTRIM", "RTRIM", "UPPER", "LOWER", "REPLACE", "SUBSTRING", "SUBSTR", "NVX_LEFT", "NVX_RIGHT", "LEFT", "RIGHT", "NEWID", "NEWSEQUENTIALID", "REPLICATE", "SPACE",
         };
 
         private static readonly Dictionary<string, string> Renamed = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "ISNULL", "IFNULL" }, { "LEFT", "NVX_LEFT" }, { "RIGHT", "NVX_RIGHT" }, { "SUBSTRING", "SUBSTR" }, { "NEWSEQUENTIALID", "NEWID" },
+            { "ISNULL", "IFNULL" }, { "LEFT", "NVX_LEFT" }, { "RIGHT", "NVX_RIGHT" }, { "SUBSTRING", "SUBSTR" },
             { "SCOPE_IDENTITY", "last_insert_rowid" }, { "CEILING", "NVX_CEILING" }, { "FLOOR", "NVX_FLOOR" }, { "STRING_AGG", "group_concat" },
         };
 
