@@ -11,6 +11,7 @@ using NorbeVex.Library.Expressions;
 using NorbeVex.Rules.Core;
 using NorbeVex.Tests.SqlServer;
 using NorbeVex.WorkFlow;
+using NorbeVex.WorkFlow.Activities;
 using NorbeVex.WorkFlow.Model;
 using NorbeVex.WorkFlow.Service;
 using NorbeVex.WorkFlow.ServiceContracts;
@@ -72,9 +73,34 @@ namespace NorbeVex.Tests.WorkFlow
             return router;
         }
 
-        private WorkflowInstanceService StartFor(string wfId)
+        /// <summary>Start, an automatic task sending a notification the tenant lacks, Close.</summary>
+        private static string PublishNotifying(bool handleFailure)
         {
-            WorkflowInstanceService instance = WorkflowInstanceService.CreateInstance(tenantId, wfId, mapId, new WorkflowInput { TenantId = tenantId }, "wf-user");
+            string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Notify " + Guid.NewGuid(), Description = "Order notice" });
+            var start = new StartTaskDefinition { TaskCode = "Start", TaskName = "Start" };
+            var notify = new AutoTaskDefinition
+            {
+                TaskCode = "Notify", TaskName = "Notify", TaskActivityDefinition = new NotificationActivityDefinition(),
+                TypeName = typeof(NotificationActivityDefinition).FullName, AssemblyName = "NorbeVex.WorkFlow",
+                ActivityProperties = new Dictionary<string, ActivityProperty>
+                {
+                    { NotificationActivityConstants.NotificationName, new ActivityProperty { Name = NotificationActivityConstants.NotificationName, Value = "Order shipped " + Guid.NewGuid() } },
+                    { NotificationActivityConstants.HandleExceptionInNotificationActivity, new ActivityProperty { Name = NotificationActivityConstants.HandleExceptionInNotificationActivity, Value = handleFailure.ToString() } }
+                }
+            };
+            var close = new CloseTaskDefinition { TaskCode = "Close", TaskName = "Close" };
+            var definition = new WorkflowDefinition { WfId = new Guid(wfId), Version = 1, CreatedBy = "wf-user" };
+            definition.WorkflowItemDefinitions.AddRange(new IWorkflowItemDefinition[]
+            {
+                start, notify, close, Route(start, notify, new TrueOrFalseTaskExpressConditions(true)), Route(notify, close, new TrueOrFalseTaskExpressConditions(true))
+            });
+            new WorkflowDefinitionService().SaveWorkflowDefinition(definition);
+            return wfId;
+        }
+
+        private WorkflowInstanceService StartFor(string wfId, string entityId = null)
+        {
+            WorkflowInstanceService instance = WorkflowInstanceService.CreateInstance(tenantId, wfId, entityId ?? mapId, new WorkflowInput { TenantId = tenantId }, "wf-user");
             instance.Start();
             return instance;
         }
@@ -179,6 +205,20 @@ namespace NorbeVex.Tests.WorkFlow
 
             Assert.Throws<SyntaxException>(() => new TaskExpressionCondition("(O:Review.Approved").Evaluate(instance));
             Assert.Throws<SyntaxException>(() => new TaskExpressionCondition("Review.Approved").Evaluate(instance));
+        }
+
+        [Fact]
+        public void AFailingActivityLeavesItsTaskErroredWithItsExceptionKeptUnlessTheTaskHandlesTheFailure()
+        {
+            WorkflowInstanceService failed = StartFor(PublishNotifying(false), mapId + "-a");
+            WorkflowTaskInstance notify = failed.Instance.RoutedTasks.Last();
+            Assert.Equal("Errored", notify.CurrentExecutionStatus);
+            Assert.Equal("Started", failed.Instance.Status);
+            Assert.Contains(new WorkflowService().GetWorkflowExceptionDetails(notify.Id.ToString()), m => m.Contains("Notify"));
+
+            WorkflowInstanceService handled = StartFor(PublishNotifying(true), mapId + "-b");
+            Assert.Equal(new[] { "Start", "Notify", "Close" }, Codes(handled));
+            Assert.Equal("Completed", handled.Instance.Status);
         }
 
         [Fact]
