@@ -41,4 +41,8 @@ http {
 }
 CONF
 nginx -c "$run/nginx.conf" -p "$run"
+for _ in $(seq 1 120); do
+  (echo > "/dev/tcp/127.0.0.1/$fcgi") 2>/dev/null && break
+  sleep 0.5
+done
 echo "Authorization server: http://127.0.0.1:$port/"

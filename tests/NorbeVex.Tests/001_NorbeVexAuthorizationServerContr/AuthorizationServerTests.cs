@@ -1,0 +1,110 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace NorbeVex.Tests.AuthorizationServer
+{
+    /// <summary>
+    /// The authorization server's jobs through the running server (run-authserver.sh): client
+    /// management, cache refresh, metadata and the authorization endpoint, which a registered
+    /// client's request takes as far as the licence check (the licence manager stand-in refuses).
+    /// </summary>
+    public class AuthorizationServerTests : IClassFixture<AuthServerSite>
+    {
+        private readonly HttpClient client;
+
+        public AuthorizationServerTests(AuthServerSite site)
+        {
+            client = site.Client;
+        }
+
+        /// <summary>
+        /// A web client of a tenant of its own: a tenant keeps one client of each application and
+        /// client type.
+        /// </summary>
+        private string AddClient(string redirectUri)
+        {
+            var body = new JObject
+            {
+                ["TenantId"] = Guid.NewGuid(), ["Name"] = "Test client " + Guid.NewGuid().ToString("N"), ["Secret"] = "s3cret",
+                ["Uri"] = "http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N"), ["ApplicationTypes"] = "InternalWeb", ["ClientType"] = "Web",
+                ["Flows"] = "Code", ["RedirectUris"] = redirectUri, ["ScopeRestrictions"] = "all", ["SigningKeyType"] = "Default",
+                ["AccessTokenType"] = "JWT", ["AccessTokenLifetime"] = 3600, ["AuthorizationCodeLifetime"] = 300, ["IdentityTokenLifetime"] = 3600,
+                ["RefreshTokenLifetime"] = 3600, ["CreatedBy"] = Guid.NewGuid(), ["CreatedOn"] = DateTime.UtcNow, ["Status"] = true
+            };
+            var response = client.PutAsync("clients/add", new StringContent(body.ToString(), Encoding.UTF8, "application/json")).Result;
+            var answer = response.Content.ReadAsStringAsync().Result;
+            Assert.True(response.StatusCode == HttpStatusCode.OK, answer);
+            return (string)JObject.Parse(answer)["value"];
+        }
+
+        [Fact]
+        public void A_client_is_registered_read_back_and_deactivated()
+        {
+            var redirectUri = "http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N") + "/Account/AuthorizationCallBack";
+            var id = AddClient(redirectUri);
+
+            var stored = JObject.Parse(client.GetStringAsync("clients/get/" + id).Result);
+            Assert.Equal(id, (string)stored["Id"]);
+            Assert.Contains(redirectUri, (string)stored["RedirectUris"]);
+
+            var deleted = client.DeleteAsync("clients/delete/" + id).Result;
+            Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+            Assert.Equal("1", (string)JObject.Parse(deleted.Content.ReadAsStringAsync().Result)["value"]);
+        }
+
+        [Fact]
+        public void The_caches_are_refreshed()
+        {
+            foreach (var path in new[] { "cache/clearobjectcache", "cache/clearresourcecache", "cache/clearstaticresourcecache", "cache/clearapplicationsettings" })
+            {
+                Assert.Equal(HttpStatusCode.OK, client.GetAsync(path).Result.StatusCode);
+            }
+        }
+
+        [Fact]
+        public void An_authorization_request_of_a_registered_client_ends_at_the_licence_check()
+        {
+            var redirectUri = "http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N") + "/Account/AuthorizationCallBack";
+            var id = AddClient(redirectUri);
+
+            var response = client.GetAsync("authorize?response_type=code&scope=all&state=s1&company_code=productadmin&client_id=" + id
+                + "&redirect_uri=" + Uri.EscapeDataString(redirectUri)).Result;
+
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains("No valid licence", response.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void The_metadata_lists_no_sign_in_providers_when_none_is_stored()
+        {
+            var response = client.GetAsync("meta/getproviders").Result;
+
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Contains("Auth type fetch failed", response.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void Errors_unknown_client_unregistered_redirect_and_incomplete_registration()
+        {
+            // An unknown client is told so on the server's page, never sent to the redirect URI it named.
+            var unknown = client.GetAsync("authorize?response_type=code&scope=all&state=s1&client_id=" + Guid.NewGuid()
+                + "&redirect_uri=" + Uri.EscapeDataString("http://evil.example/cb")).Result;
+            Assert.NotEqual(HttpStatusCode.Found, unknown.StatusCode);
+            Assert.Null(unknown.Headers.Location);
+            Assert.Contains("Client has not been registered", unknown.Content.ReadAsStringAsync().Result);
+
+            // Reading a client that is not registered.
+            var missing = client.GetAsync("clients/get/" + Guid.NewGuid()).Result;
+            Assert.Equal(HttpStatusCode.BadRequest, missing.StatusCode);
+            Assert.Contains("Client has not been registered", missing.Content.ReadAsStringAsync().Result);
+
+            // A registration without its signing key type is refused and stores nothing.
+            var body = new StringContent("{\"Name\":\"x\",\"Secret\":\"y\",\"RedirectUris\":\"http://127.0.0.1/cb\"}", Encoding.UTF8, "application/json");
+            Assert.NotEqual(HttpStatusCode.OK, client.PutAsync("clients/add", body).Result.StatusCode);
+        }
+    }
+}
