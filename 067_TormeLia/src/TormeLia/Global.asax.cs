@@ -11,7 +11,8 @@ namespace TormeLia
     /// <summary>
     /// The web application's start (Global.asax): areas, Web API, filters, routes, the multi-tenant
     /// view engine and the service locator's container from the unity section. The OWIN sign-in
-    /// (NorbeVexWebClient.Startup) is started by the OWIN module.
+    /// (NorbeVexWebClient.Startup) is started by the OWIN module. The Quartz scheduler starts with the
+    /// application, with its plug-in from the quartz section.
     /// </summary>
     public class MvcApplication : HttpApplication
     {
@@ -24,6 +25,12 @@ namespace TormeLia
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new MultiTenantViewEngine());
             ServiceLocator.Resolve<INorbeVexCacheManager>();
+            new Quartz.Impl.StdSchedulerFactory().GetScheduler().Start();
+        }
+
+        protected void Application_End()
+        {
+            new Quartz.Impl.StdSchedulerFactory().GetScheduler().Shutdown();
         }
     }
 }
