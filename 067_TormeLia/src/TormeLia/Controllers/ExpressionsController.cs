@@ -9,9 +9,9 @@ using System.Web.Mvc;
 using NorbeVex.ExpressionBuilder.Functions;
 using NorbeVex.ExpressionBuilder.Helpers;
 using NorbeVex.ExpressionBuilder.Inputs;
-using NorbeVex.ExpressionBuilder.Interfaces;
 using NorbeVex.ExpressionBuilder.ServiceProxies;
 using NorbeVex.ExpressionBuilder.ViewModels;
+using Expression = NorbeVex.ExpressionBuilder.ViewModels.Expression;
 using NorbeVex.View;
 #endregion
 
