@@ -13,7 +13,6 @@ using NorbeVex.ServiceProxies.LicenseManagement;
 using NorbeVex.ServiceProxies.DataManagement;
 using NorbeVex.ServiceProxies.AccessControlManagement;
 using NorbeVex.ServiceProxies.TenantManagement;
-using NorbeVex.Model.RoleManagement;
 using Resources;
 
 namespace TormeLia.Controllers
