@@ -28,6 +28,15 @@ namespace NorbeVex.Library
         }
 
         /// <summary>
+        /// True when the text is an identifier that may also hold spaces (a role or field name):
+        /// letters, digits, underscores and spaces only.
+        /// </summary>
+        public static bool ValidateIdentifierWithSpace(this string value)
+        {
+            return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, "^[A-Za-z0-9_ ]+$");
+        }
+
+        /// <summary>
         /// True when the text holds letters and digits only.
         /// </summary>
         public static bool ValidateAlphaNumeric(this string value)

@@ -1,17 +1,10 @@
-using NorbeVex.ChartBuilder.Shared;
-using NorbeVex.ChartBuilder.Shared.Util;
-using NorbeVex.Data;
-using NorbeVex.Data.MetaDataManagement;
 using NorbeVex.Library;
 using NorbeVex.Library.Encryption;
 using NorbeVex.Library.Helpers;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.Configuration;
 using NorbeVex.Model.DataManagement;
-using NorbeVex.Model.DataManagement.Entity;
 using NorbeVex.Model.LicenseManagement;
-using NorbeVex.Model.Partitions;
-using NorbeVex.Model.Tenancy;
 using NorbeVex.Rules.Core;
 using NorbeVex.Rules.Core.Model;
 using NorbeVex.Rules.ServiceContracts;
@@ -563,7 +556,7 @@ namespace TormeLia.Controllers
                     ViewBag.EntityValidationRules = NorbeVex.Rules.ServiceProxies.RuleSetMetadataProxy.
                         CheckEntityHasRule(entityIds, EntityRuleType.Validation);
                     ViewBag.EntityPreprocessRules = NorbeVex.Rules.ServiceProxies.RuleSetMetadataProxy.
-                        CheckEntityHasRule(entityIds, EntityRuleType.Preprocess);
+                        CheckEntityHasRule(entityIds, EntityRuleType.Preprocessor);
                 }
                 Dictionary<string, int> temp = DataManagementProxy.GetExtendedFieldsByTenantId(this.TenantId);
                 if (temp != null && temp.Count() > 0)
@@ -1018,10 +1011,10 @@ namespace TormeLia.Controllers
             ruleSetMetadata.Category = "VirtualEntity Preprocessor Rule";
             string retCode2 = svc.CreateRuleSetMetadata(ruleSetMetadata);
 
-            // Each rule set gets one ServiceMethod activity with an empty "<root></root>" output
+            // Each rule set gets one XML rule activity with an empty "<root></root>" output
             // document.
             RuleActivityDefinition ruleactivitydefinition = new RuleActivityDefinition();
-            ruleactivitydefinition.ActivityType = ActivityType.ServiceMethod;
+            ruleactivitydefinition.ActivityType = ActivityType.XMLRuleActivity;
             ruleactivitydefinition.RulesetCode = validationRulecode;
             ruleactivitydefinition.ServiceOutputXML = "<root></root>";
             ruleactivitydefinition.TenantId = tenantId;
@@ -1029,7 +1022,7 @@ namespace TormeLia.Controllers
             svc.AddRuleActivity(ruleactivitydefinition);
 
             ruleactivitydefinition = new RuleActivityDefinition();
-            ruleactivitydefinition.ActivityType = ActivityType.ServiceMethod;
+            ruleactivitydefinition.ActivityType = ActivityType.XMLRuleActivity;
             ruleactivitydefinition.RulesetCode = preprocessRuleCode;
             ruleactivitydefinition.ServiceOutputXML = "<root></root>";
             ruleactivitydefinition.TenantId = tenantId;

@@ -86,7 +86,7 @@ namespace TormeLia.Controllers
                 {
                     if (data.Properties != null && data.Properties.ContainsKey(mdc.Name))
                     {
-                        if (mdc.DisplayAs == DisplayAs.PickupList || mdc.DisplayAs == DisplayAs.DropDown)
+                        if (mdc.DisplayAs == DisplayAs.PickupList || mdc.DisplayAs == DisplayAs.DDL)
                         {
                             if (crdEntity != null && crdEntity.ChildData != null && crdEntity.ChildData.Count > 0)
                             {
@@ -155,7 +155,7 @@ namespace TormeLia.Controllers
 
             foreach (MasterDataColumnElement mdc in masterDataElement.Columns)
             {
-                if (mdc.DisplayAs != DisplayAs.PickupList && mdc.DisplayAs != DisplayAs.DropDown)
+                if (mdc.DisplayAs != DisplayAs.PickupList && mdc.DisplayAs != DisplayAs.DDL)
                     continue;
 
                 var startWith = "--Select " + mdc.DisplayHeader + "--";
