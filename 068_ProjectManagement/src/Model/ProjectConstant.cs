@@ -17,6 +17,7 @@ namespace ProjectManagement.Model
         public const string TaskStatusNotificationName = "Task Status Mail";
         public const string TaskAssignedEvent = "Task_Assigned";
         public const string TaskStatusEvent = "Task_Status";
+        public const string ProjectCreatedEvent = "Project_Created";
         /// <summary>
         /// Role ids carry a GR$ prefix, and lookups must use the exact string.
         /// </summary>
@@ -33,6 +34,9 @@ namespace ProjectManagement.Model
         public const string EmployeeTaskForm = "EmployeeTaskForm";
         public const string EmployeeTaskGrid = "EmployeeTaskGrid";
         public const string EmployeeTaskViewForm = "EmployeeTaskViewForm";
+        public const string ProjectOwnerList = "ProjectOwnerList";
+        public const string ProjectManagerList = "ProjectManagerList";
+        public const string ProjectPriorityList = "ProjectPriorityList";
 
         //Privilages
         public const string P_AddProject = "Add_Project";

@@ -11,7 +11,6 @@ using System.Web;
 using System.Web.Mvc;
 
 using NorbeVex.EventScheduler.ServiceProxies;
-using ProjectManagement.Model.Constants;
 using NorbeVex.WorkFlow.ServiceProxies;
 using NorbeVex.WorkFlow;
 using NorbeVex.WorkFlow.Model;
@@ -134,11 +133,11 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                     {
                         project.Project_Status = true;
                         project.CreatedBy = Guid.Parse(UserIdentity.UserId);
-                        project.ProjectStatus = UserIdentity.IsInRole(ApplicationConstants.ROLE_PROJECTOWNER) ?
+                        project.ProjectStatus = UserIdentity.IsInRole(ProjectConstant.ProjectOwnerRole) ?
                             ProjectApprovalStatus.Approved.ToString() : ProjectApprovalStatus.WaitingForApproval.ToString();
                         project.Id = ProjectServiceProxy.AddProject(project);
                         var projectEvent = ServiceLocator.Resolve<IEventMetadataService>()
-                          .GetEventMetadataByName(ProjectConstants.EVENT_PROJECTCREATED, UserIdentity.TenantID);
+                          .GetEventMetadataByName(ProjectConstant.ProjectCreatedEvent, UserIdentity.TenantID);
                         Dictionary<string, Job> jobs = null;
                         if (projectEvent != null)
                         {
@@ -208,7 +207,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
 
         private void StartWorkflow(Project project)
         {
-            var projectWorkflow = WorkflowInstanceService.GetInstance(project.Id.ToString());
+            var projectWorkflow = WorkflowInstanceService.GetInstance(project.Id.ToString(), null);
 
             if (projectWorkflow != null && !projectWorkflow.Instance.Status.Equals("Completed"))
             {
@@ -224,7 +223,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
             ProjectHelper.FillProjectOwnerAndManagerDetails(projInput);
 
             var workflow = WorkflowInstanceService.CreateInstance(UserIdentity.TenantID,
-                ApplicationConstants.PROJECT_APPROVAL_WORKFLOWID,
+                ProjectConstant.ProjectApprovalWorkflow,
                 project.Id.ToString(), projInput, UserIdentity.UserId);
             workflow.Start();
         }
@@ -437,7 +436,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                     Value = string.Empty
                 });
             }
-            ViewData[ApplicationConstants.RESULT_PROJECTPRIORITYLIST] = priorityLists;
+            ViewData[ProjectConstant.ProjectPriorityList] = priorityLists;
         }
 
         private void ValidateProject(Project project, DateTime startDate)
@@ -501,12 +500,12 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
             {
                 string projectOwnerId = null, managerId = null;
 
-                if (UserIdentity.IsInRole(ApplicationConstants.ROLE_PROJECTOWNER))
+                if (UserIdentity.IsInRole(ProjectConstant.ProjectOwnerRole))
                 {
                     projectOwnerId = UserIdentity.UserId;
                 }
 
-                if (UserIdentity.IsInRole(ApplicationConstants.ROLE_MANAGER))
+                if (UserIdentity.IsInRole(ProjectConstant.ManagerRole))
                 {
                     managerId = UserIdentity.UserId;
                 }
@@ -525,23 +524,23 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                         Dictionary<string, Dictionary<string, bool>> editableDeletable = AccessControlProxy
                             .CheckPrivilegeForFields(new Project().EntityIdentifier,
                                                         searchProjects.Keys.ToArray(),
-                                                            new string[] { AccessConstants.EDIT_PROJECT, AccessConstants.DELETE_PROJECT });
+                                                            new string[] { ProjectConstant.P_EditProject, ProjectConstant.P_DeleteProject });
 
-                        if (editableDeletable != null && editableDeletable.Count > 0 && editableDeletable.ContainsKey(AccessConstants.EDIT_PROJECT) &&
-                            editableDeletable[AccessConstants.EDIT_PROJECT] != null && editableDeletable[AccessConstants.EDIT_PROJECT].Count > 0)
+                        if (editableDeletable != null && editableDeletable.Count > 0 && editableDeletable.ContainsKey(ProjectConstant.P_EditProject) &&
+                            editableDeletable[ProjectConstant.P_EditProject] != null && editableDeletable[ProjectConstant.P_EditProject].Count > 0)
                         {
-                            ViewBag.EditableProjects = editableDeletable[AccessConstants.EDIT_PROJECT].Where(pp => pp.Value).Select(pp => pp.Key).ToList();
+                            ViewBag.EditableProjects = editableDeletable[ProjectConstant.P_EditProject].Where(pp => pp.Value).Select(pp => pp.Key).ToList();
                         }
 
-                        if (editableDeletable != null && editableDeletable.Count > 0 && editableDeletable.ContainsKey(AccessConstants.DELETE_PROJECT) &&
-                            editableDeletable[AccessConstants.DELETE_PROJECT] != null && editableDeletable[AccessConstants.DELETE_PROJECT].Count > 0)
+                        if (editableDeletable != null && editableDeletable.Count > 0 && editableDeletable.ContainsKey(ProjectConstant.P_DeleteProject) &&
+                            editableDeletable[ProjectConstant.P_DeleteProject] != null && editableDeletable[ProjectConstant.P_DeleteProject].Count > 0)
                         {
-                            ViewBag.DeletableProjects = editableDeletable[AccessConstants.DELETE_PROJECT].Where(pp => pp.Value).Select(pp => pp.Key).ToList();
+                            ViewBag.DeletableProjects = editableDeletable[ProjectConstant.P_DeleteProject].Where(pp => pp.Value).Select(pp => pp.Key).ToList();
                         }
                     }
 
-                    string usageStatus = LicenseProxy.ValidateUsageLicense(null, ProjectConstants.USAGE_PROJECTUSAGE, 1, UserIdentity.TenantID);
-                    ViewBag.UsageStatus = usageStatus != null && usageStatus.Equals(UsageStatus.NONE_EXCEEDED.ToString());
+                    string usageStatus = LicenseProxy.ValidateUsageLicense(null, ProjectConstant.ProjectUsgae, 1, UserIdentity.TenantID);
+                    ViewBag.UsageStatus = usageStatus != null && usageStatus.Equals(UsageStatus.Ok.ToString());
                 }
                 ViewBag.MyApprovalPendingProjects = GetApprovalPendingProjectIds();
             }
@@ -576,12 +575,12 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
 
         private void GetManagerAndOwnerList(string projectOwnerId, string projectManagerId)
         {
-            Dictionary<string, Dictionary<string, UserDetails>> userList = UserDetailsProxy.GetUsersInRoles(new string[] { ApplicationConstants.ROLE_PROJECTOWNER, ApplicationConstants.ROLE_MANAGER });
+            Dictionary<string, Dictionary<string, UserDetails>> userList = UserDetailsProxy.GetUsersInRoles(new string[] { ProjectConstant.ProjectOwnerRole, ProjectConstant.ManagerRole });
             if (userList != null && userList.Count() > 0)
             {
                 List<SelectListItem> ownerList = new List<SelectListItem>();
 
-                if (UserIdentity.IsInRole(ApplicationConstants.ROLE_PROJECTOWNER))
+                if (UserIdentity.IsInRole(ProjectConstant.ProjectOwnerRole))
                 {
                     ownerList.Add(new SelectListItem()
                     {
@@ -591,7 +590,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                 }
                 else
                 {
-                    Dictionary<string, UserDetails> projOwners = userList.ContainsKey(ApplicationConstants.ROLE_PROJECTOWNER) ? userList[ApplicationConstants.ROLE_PROJECTOWNER] : null;
+                    Dictionary<string, UserDetails> projOwners = userList.ContainsKey(ProjectConstant.ProjectOwnerRole) ? userList[ProjectConstant.ProjectOwnerRole] : null;
 
                     if (projOwners != null && projOwners.Count() > 0)
                     {
@@ -608,10 +607,10 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                         Value = string.Empty
                     });
                 }
-                ViewData[ApplicationConstants.RESULT_PROJECTOWNER] = ownerList;
+                ViewData[ProjectConstant.ProjectOwnerList] = ownerList;
 
                 List<SelectListItem> mangerList = new List<SelectListItem>();
-                if (UserIdentity.IsInRole(ApplicationConstants.ROLE_MANAGER) && !UserIdentity.IsInRole(ApplicationConstants.ROLE_PROJECTOWNER))
+                if (UserIdentity.IsInRole(ProjectConstant.ManagerRole) && !UserIdentity.IsInRole(ProjectConstant.ProjectOwnerRole))
                 {
                     mangerList.Add(new SelectListItem()
                     {
@@ -621,7 +620,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                 }
                 else
                 {
-                    Dictionary<string, UserDetails> projOwners = userList.ContainsKey(ApplicationConstants.ROLE_MANAGER) ? userList[ApplicationConstants.ROLE_MANAGER] : null;
+                    Dictionary<string, UserDetails> projOwners = userList.ContainsKey(ProjectConstant.ManagerRole) ? userList[ProjectConstant.ManagerRole] : null;
                     if (projOwners != null && projOwners.Count > 0)
                     {
                         mangerList = projOwners.Values.OrderBy(c => c.MembershipDetails.UserName).Select(item => new SelectListItem
@@ -637,12 +636,12 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                                Value = string.Empty
                            });
                 }
-                ViewData[ApplicationConstants.RESULT_PROJECTMANAGER] = mangerList;
+                ViewData[ProjectConstant.ProjectManagerList] = mangerList;
             }
             else
             {
-                ViewData[ApplicationConstants.RESULT_PROJECTOWNER] = new SelectListItem { Text = "No ProjectOwner", Value = string.Empty };
-                ViewData[ApplicationConstants.RESULT_PROJECTMANAGER] = new SelectListItem { Text = "No ProjectManager", Value = string.Empty };
+                ViewData[ProjectConstant.ProjectOwnerList] = new SelectListItem { Text = "No ProjectOwner", Value = string.Empty };
+                ViewData[ProjectConstant.ProjectManagerList] = new SelectListItem { Text = "No ProjectManager", Value = string.Empty };
             }
         }
 
@@ -652,7 +651,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
             List<WorkflowTaskInstance> workflowResult;
             if (result != null && result.Count > 0)
             {
-                workflowResult = result.Where(x => x.WFId.ToString().Equals(ApplicationConstants.PROJECT_APPROVAL_WORKFLOWID, StringComparison.OrdinalIgnoreCase)
+                workflowResult = result.Where(x => x.WFId.ToString().Equals(ProjectConstant.ProjectApprovalWorkflow, StringComparison.OrdinalIgnoreCase)
                     && !x.CurrentExecutionStatus.Equals("Completed", StringComparison.OrdinalIgnoreCase)).ToList();
                 if (workflowResult != null && workflowResult.Count > 0)
                 {

@@ -16,11 +16,7 @@ using NorbeVex.Notification.NotificationManager;
 using NorbeVex.Notification.Model;
 using NorbeVex.EventScheduler.Model;
 using ProjectManagement.Configuration;
-using NorbeVex.Reporting.ReportManagement.BusinessComponents;
-using NorbeVex.Reporting.ReportManagement.Model;
-using NorbeVex.Reporting.ReportManagement.ServiceRequest;
 using ProjectManagementWeb.Areas.ProjectManagementApp.Helper;
-using ProjectManagement.Model.Constants;
 using ProjectManagementWeb.Areas.ProjectManagementApp.Models;
 using NorbeVex.Model.ViewManagement;
 using NorbeVex.ServiceProxies.AccessControlManagement;
@@ -416,7 +412,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                     projectTaskList = new Dictionary<string, ProjectTaskView>();
                     // The names replace the ids on this project instance only for display on each
                     // task row. An id missing from the lookup is kept as is.
-                    Dictionary<string, string> userNames = ProjectHelper.GetUserNameByUserIds(project.ProjectOwner, project.ProjectManager);
+                    Dictionary<string, string> userNames = ProjectHelper.GetUserNameByUserIds(new[] { project.ProjectOwner, project.ProjectManager });
 
                     if (userNames != null && userNames.Count() > 0)
                     {
@@ -425,7 +421,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                     }
 
                     // Priority master data is read once for the whole list rather than per task.
-                    Dictionary<string, Priority> Priorities = MasterDataHelper.GetMasterDataList<ProjectManagement.Model.Priority>("Priority");
+                    Dictionary<string, ProjectManagement.Model.Priority> Priorities = MasterDataHelper.GetMasterDataList<ProjectManagement.Model.Priority>("Priority");
 
                     foreach (var item in project.ProjectTasks)
                     {
@@ -545,7 +541,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
             // ProjectId is excluded from binding.
             item.ProjectId = projectId;            
 
-            Dictionary<string, string> userNames = ProjectHelper.GetUserNameByUserIds(project.ProjectOwner, project.ProjectManager);
+            Dictionary<string, string> userNames = ProjectHelper.GetUserNameByUserIds(new[] { project.ProjectOwner, project.ProjectManager });
 
             if (userNames != null && userNames.Count() > 0)
             {
@@ -747,7 +743,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                     }
                     else
                     {
-                        Dictionary<string, string> userNames = ProjectHelper.GetUserNameByUserIds(employeeTask.ProjectOwner, employeeTask.ProjectManager);
+                        Dictionary<string, string> userNames = ProjectHelper.GetUserNameByUserIds(new[] { employeeTask.ProjectOwner, employeeTask.ProjectManager });
 
                         if (userNames != null && userNames.Count() > 0)
                         {
@@ -845,7 +841,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                             {
                                 // One lookup returns the details of all three users, keyed by user
                                 // id.
-                                Dictionary<string, UserDetails> userDetails = UserDetailsProxy.GetUserDetails(TaskView.ProjectOwner, TaskView.EmployeeId, TaskView.ProjectManager);
+                                Dictionary<string, UserDetails> userDetails = UserDetailsProxy.GetUserDetails(new[] { TaskView.ProjectOwner, TaskView.EmployeeId, TaskView.ProjectManager });
                                 if (userDetails != null && userDetails.Count > 0)
                                 {
 
@@ -1039,7 +1035,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                             EmployeeTaskView TaskView = GetEmployeeTaskView(employeeTask.ProjectTask.ProjectId, employeeTask.Id);
                             if (TaskView != null && !string.IsNullOrWhiteSpace(TaskView.EmployeeId) && !string.IsNullOrWhiteSpace(TaskView.ProjectOwner) && !string.IsNullOrWhiteSpace(TaskView.ProjectManager))
                             {
-                                Dictionary<string, UserDetails> userDetails = UserDetailsProxy.GetUserDetails(TaskView.ProjectOwner, TaskView.EmployeeId, TaskView.ProjectManager);
+                                Dictionary<string, UserDetails> userDetails = UserDetailsProxy.GetUserDetails(new[] { TaskView.ProjectOwner, TaskView.EmployeeId, TaskView.ProjectManager });
                                 if (userDetails != null && userDetails.Count > 0)
                                 {
 

@@ -10,7 +10,6 @@ using NorbeVex.Notification.Model;
 using NorbeVex.Notification.Model.Content;
 using NorbeVex.Notification.Model.Dispatch;
 using NorbeVex.Notification.NotificationManager;
-using NorbeVex.Notification.NotificationManager.DataAccessMetadata;
 
 using ProjectManagement.Configuration.ViewModel;
 
