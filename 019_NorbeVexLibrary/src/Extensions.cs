@@ -43,7 +43,7 @@ namespace NorbeVex.Library
         /// <summary>
         /// A deep copy of the value, through its serialized form.
         /// </summary>
-        public static T Clone<T>(this T value) where T : class
+        public static T Clone<T>(this object value) where T : class
         {
             return CelloXmlSerializer.Clone<T>(value);
         }

@@ -15,5 +15,13 @@ namespace NorbeVex.Library
         {
             get { return QuartzUserIdentity.ProductAdminUserId; }
         }
+
+        /// <summary>
+        /// True when the current tenant is the product admin tenant.
+        /// </summary>
+        public static bool IsProductAdminTenant
+        {
+            get { return string.Equals(UserIdentity.TenantID, ProductAdminTenantId, System.StringComparison.OrdinalIgnoreCase); }
+        }
     }
 }

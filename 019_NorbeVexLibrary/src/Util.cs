@@ -48,7 +48,15 @@ namespace NorbeVex.Library
         /// True when the text is one e-mail address matching the pattern (name@domain.tld when
         /// none is given).
         /// </summary>
-        public static bool ValidateEmailId(string value, string pattern = @"^[^@\s]+@[^@\s]+\.[^@\s]+$")
+        public static bool ValidateEmailId(this string value, string pattern = @"^[^@\s]+@[^@\s]+\.[^@\s]+$")
+        {
+            return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, pattern);
+        }
+
+        /// <summary>
+        /// True when the text is a phone number matching the pattern.
+        /// </summary>
+        public static bool ValidatePhoneNumber(this string value, string pattern)
         {
             return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, pattern);
         }

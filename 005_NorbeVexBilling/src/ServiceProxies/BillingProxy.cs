@@ -102,7 +102,7 @@ namespace NorbeVex.Billing.ServiceProxies
         /// The result is keyed by date. The tuple's meaning is defined by IBillingService;
         /// childTenantId is passed as a string and not as a Guid.
         /// </summary>
-        public static Dictionary<DateTime, Tuple<int, double, double, double>> GetRevenues(DateTime? fromDate, DateTime? toDate, string childTenantId)
+        public static Dictionary<DateTime, Tuple<int, double, double, double>> GetRevenues(DateTime? fromDate, DateTime? toDate, string childTenantId = null)
         {
             return ServiceLocator.Resolve<IBillingService>().GetRevenues(fromDate, toDate, childTenantId);
         }

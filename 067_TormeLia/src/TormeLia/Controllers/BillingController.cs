@@ -107,7 +107,7 @@ namespace TormeLia.Controllers {
                     ViewBag.TenantInfo = tenant;
                     Guid parentTenantId = Guid.Parse(tenant.TenantDetails.ParentTenantId);
                     ViewBag.PayPalApiAccount = PaymentProxy.GetApiAccount(parentTenantId, PaymentAccountType.PayPal);
-                    ViewBag.AuthorizeNetApiAccount = PaymentProxy.GetApiAccount(parentTenantId, PaymentAccountType.AuthorizeNet);
+                    ViewBag.AuthorizeNetApiAccount = PaymentProxy.GetApiAccount(parentTenantId, PaymentAccountType.CreditCard);
                 }
                 if (!string.IsNullOrWhiteSpace(Request.QueryString["profileId"])) {
                     string profileId = Request.QueryString["profileId"].Decrypt();
@@ -236,7 +236,7 @@ namespace TormeLia.Controllers {
                 // Get API account details
                 Tenant tenant = TenantProxy.GetTenantDetailsByTenantId(TenantId.ToString(), TenantId.ToString());
                 Guid parentTenantId = Guid.Parse(tenant.TenantDetails.ParentTenantId);
-                PaymentApiAccount apiAccount = PaymentProxy.GetApiAccount(parentTenantId, PaymentAccountType.AuthorizeNet);
+                PaymentApiAccount apiAccount = PaymentProxy.GetApiAccount(parentTenantId, PaymentAccountType.CreditCard);
                 // get the iFrame URL of the Authorize.Net hosted form; pick account URL to redirect our web page to after the user enters the Authorize.Net hosted payment form
                 ViewData["form_action"] = apiAccount.Mode ? "https://secure.authorize.net/profile/manage" : "https://test.authorize.net/profile/manage";
             } catch (ArgumentException e) {
@@ -454,7 +454,7 @@ namespace TormeLia.Controllers {
                     ViewBag.payPalAccount = PaymentProxy.GetApiAccount(TenantId, PaymentAccountType.PayPal);
                 }
                 if (ViewBag.creditCardAccount == null) {
-                    ViewBag.creditCardAccount = PaymentProxy.GetApiAccount(TenantId, PaymentAccountType.AuthorizeNet);
+                    ViewBag.creditCardAccount = PaymentProxy.GetApiAccount(TenantId, PaymentAccountType.CreditCard);
                 }
             } catch (ArgumentException e) {
                 ExceptionService.HandleException(e, PolicyName);
@@ -1124,7 +1124,7 @@ namespace TormeLia.Controllers {
                     ViewData["TenantDetails"] = tenant;
                     LoadParentTenantAndLogo(tenant.TenantDetails.ParentTenantId);
                     invoice = BillingProxy.GetInvoiceById(invoiceId.Value, tenantId.Value);
-                    if (invoice != null && invoice.InvoiceStatus == InvoiceStatus.Awaiting) {
+                    if (invoice != null && invoice.InvoiceStatus == InvoiceStatus.Current) {
 
                         if (invoice.LineItems == null)
                             invoice.LineItems = new List<InvoiceLineItem>();
