@@ -17,9 +17,7 @@ using NorbeVex.Rules.Core;
 using NorbeVex.Rules.ServiceProxies;
 using NorbeVex.View;
 using NorbeVex.Reporting.DataSources;
-using NorbeVex.ChartBuilder.Models;
 using TormeLia.Models;
-using TormeLia.Utils;
 using ProjectManagement;
 
 namespace TormeLia.Controllers
@@ -177,7 +175,7 @@ namespace TormeLia.Controllers
                         this.ViewData["CanAddActivity"] = !ruleSetMetadata.IsFixed || (string.IsNullOrEmpty(ruleSetMetadata.TenantId) && UserIdentity.IsInRole("GR$Product_Admin"));
                        Dictionary<string, RuleActivityDefinition> ruleActivityDefinitions =  RuleSetMetadataProxy.GetRuleActivityDefinitions(rulesetCode,this.TenantId);
                        this.ViewData["RuleActivityDefs"] = ruleActivityDefinitions;
-                       if (ruleActivityDefinitions != null && ruleActivityDefinitions.Any(x => x.Value.ActivityType == ActivityType.WebServiceActivity))
+                       if (ruleActivityDefinitions != null && ruleActivityDefinitions.Any(x => x.Value.ActivityType == ActivityType.ServiceCallRuleActivity))
                         {
                             this.ViewData["ServiceEndpoints"] = CelloServiceEndpointProxy.GetServiceEndpointByTenantId(this.TenantId);
 
@@ -206,7 +204,7 @@ namespace TormeLia.Controllers
         {                    
             this.ViewData["rulesetCode"] = rulesetCode;
             this.ViewData["activityType"] = activityType;
-            if (activityType == ActivityType.WebServiceActivity)
+            if (activityType == ActivityType.ServiceCallRuleActivity)
             {
                 List<SelectListItem> list = new List<SelectListItem>();
                 Dictionary<string, CelloServiceEndpoint> endpoints = CelloServiceEndpointProxy.GetServiceEndpointByTenantId(this.TenantId);
@@ -279,7 +277,7 @@ namespace TormeLia.Controllers
 
             switch (activityDefinition.ActivityType)
             {
-                case ActivityType.ExternalXmlProcessingActivity:
+                case ActivityType.XMLRuleActivity:
                     if (string.IsNullOrEmpty(activityDefinition.ServiceOutputXML))
                     {
                         output = Resources.RulesResource.e_ValidXml;
@@ -296,14 +294,14 @@ namespace TormeLia.Controllers
                         }
                     }
                     break;
-                case ActivityType.WebServiceActivity:
+                case ActivityType.ServiceCallRuleActivity:
                     if (string.IsNullOrEmpty(activityDefinition.ServiceEndpointId))
                     {
                         output = Resources.RulesResource.e_ServiceEndpoindInvalid;
                     }
                     break;
-                case ActivityType.LocalRuleConditionActivity:
-                case ActivityType.ExecuteLocalRuleActivity:
+                case ActivityType.EntityRuleActivity:
+                case ActivityType.OpenRuleActivity:
                     if (string.IsNullOrEmpty(activityDefinition.AssemblyType))
                     {
                         output = Resources.RulesResource.e_AssemblyTypeName;
