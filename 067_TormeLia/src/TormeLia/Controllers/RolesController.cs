@@ -785,7 +785,7 @@ Resources.RolesResource.e_Description);
 
                 if (!string.IsNullOrEmpty(roleId))
                 {
-                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(this.TenantId, roleId);
+                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(this.TenantId, new[] { roleId });
 
                     if (rolePrivileges != null && rolePrivileges.Count > 0)
                     {
@@ -834,7 +834,7 @@ Resources.RolesResource.e_Description);
                 }
                 if (!string.IsNullOrEmpty(roleId))
                 {
-                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(this.TenantId, roleId);
+                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(this.TenantId, new[] { roleId });
                     if (rolePrivileges != null && rolePrivileges.Count > 0)
                     {
                         List<RolePrivilege> rolePrivilegeForRole =
@@ -927,7 +927,7 @@ SelectList(dataScopes, "ID", "Name");
             {
                 try
                 {
-                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(tenantId, roleId);
+                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(tenantId, new[] { roleId });
                     var moduleFeaturePrivileges = GetPrivilegesByModuleFeature(tenantId, moduleId, featureId);
 
                     if (rolePrivileges != null && rolePrivileges.Count > 0
@@ -1014,7 +1014,7 @@ Resources.RolesResource.e_FetchTenantLicense);
             {
                 try
                 {
-                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(tenantId, roleId);
+                    var rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(tenantId, new[] { roleId });
                     Dictionary<string, Privilege> privileges = null;
                     var moduleFeaturePrivileges = GetPrivilegesByModuleFeature(tenantId, moduleId, featureId);
 
