@@ -48,7 +48,7 @@ namespace WebApplication.Controllers
                             TenantId = tenantId
                         };
 
-                    if (searchCondition.Filter.Equals(DbAnalyticsFilter.Specific))
+                    if (searchCondition.Filter.Equals(DbAnalyticsFilter.Days))
                     {
                         searchCondition.EndDate = DateTime.Now.AddDays(-1);
                     }
@@ -57,7 +57,7 @@ namespace WebApplication.Controllers
                     if (analyticsDetails != null && analyticsDetails.Count > 0)
                     {
                         this.GetServerNameList(searchCondition.TenantId, searchCondition.Filter);
-                        if (searchCondition.Filter.Equals(DbAnalyticsFilter.Specific))
+                        if (searchCondition.Filter.Equals(DbAnalyticsFilter.Days))
                         {
                             DateTime first = analyticsDetails.OrderBy(c => c.AnalyticsMetrics.AnalyticsDate)
                                                              .Select(c => c.AnalyticsMetrics.AnalyticsDate)
@@ -218,14 +218,14 @@ namespace WebApplication.Controllers
         /// </returns>
         private List<DatabaseAnalytics> GetDatabaseAnalyticsDetails(DbAnalyticsSearchCondition condition)
         {
-            if (condition.Filter.Equals(DbAnalyticsFilter.Specific))
+            if (condition.Filter.Equals(DbAnalyticsFilter.Days))
             {
                 if (condition.StartDate.HasValue && condition.EndDate.HasValue)
                 {
                     if (condition.StartDate.Equals(condition.EndDate))
                     {
                         condition.StartDate = condition.EndDate;
-                        condition.Filter = DbAnalyticsFilter.Date;
+                        condition.Filter = DbAnalyticsFilter.Hours;
                     }
                 }
             }
@@ -274,11 +274,11 @@ namespace WebApplication.Controllers
 
             double sweepCount = 1;
 
-            if (DbAnalyticsFilter.Specific.Equals(filter))
+            if (DbAnalyticsFilter.Days.Equals(filter))
             {
                 sweepCount = ConfigHelper.SweepCount;
             }
-            else if (DbAnalyticsFilter.Weekly.Equals(filter))
+            else if (DbAnalyticsFilter.Weeks.Equals(filter))
             {
                 sweepCount = ConfigHelper.SweepCount * 7;
             }
