@@ -41,6 +41,14 @@ namespace NorbeVex.QueryBuilderLibrary.ServiceProxies
         }
 
         /// <summary>
+        /// This function returns the whole result (no search condition) for given query details and dynamic variables.
+        /// </summary>
+        public static DataTable ExecuteQueryDetails(QueryDetails queryDetails, Dictionary<string, string> variables = null)
+        {
+            return GetQueryDetailsService().ExecuteQueryDetails(queryDetails, null, variables);
+        }
+
+        /// <summary>
         /// This function returns all query details for given tenant.
         /// </summary>
         /// <param name="tenantId">A string represents tenantid.</param>

@@ -277,7 +277,7 @@ namespace TormeLia.Controllers
                 SourceContentViewModel contentViewModel = null;
                 if (dataSource.DataSourceContent != null && !string.IsNullOrEmpty(dataSource.DataSourceContent.Content))
                 {
-                    contentViewModel = SerializationHelper.DeSerializeObject<SourceContentViewModel>(dataSource.DataSourceContent.Content);
+                    contentViewModel = (SourceContentViewModel)SerializationHelper.DeSerializeObject<SourceContentViewModel>(dataSource.DataSourceContent.Content);
                     lst.Add(contentViewModel);
                 }
                 return Json(lst, JsonRequestBehavior.AllowGet);
@@ -337,7 +337,7 @@ namespace TormeLia.Controllers
                 SourceContentViewModel contentViewModel = null;
                 if (tableSource.DataSourceValues != null && tableSource.DataSourceValues.DataSourceContent != null && !string.IsNullOrEmpty(tableSource.DataSourceValues.DataSourceContent.Content))
                 {
-                    contentViewModel = SerializationHelper.DeSerializeObject<SourceContentViewModel>(tableSource.DataSourceValues.DataSourceContent.Content);
+                    contentViewModel = (SourceContentViewModel)SerializationHelper.DeSerializeObject<SourceContentViewModel>(tableSource.DataSourceValues.DataSourceContent.Content);
                     
                 }
 
@@ -466,7 +466,7 @@ namespace TormeLia.Controllers
 
             if (dataSource != null && dataSource.DataSourceContent != null && !string.IsNullOrEmpty(dataSource.DataSourceContent.Content))
             {
-                contentViewModel = SerializationHelper.DeSerializeObject<SourceContentViewModel>(dataSource.DataSourceContent.Content);
+                contentViewModel = (SourceContentViewModel)SerializationHelper.DeSerializeObject<SourceContentViewModel>(dataSource.DataSourceContent.Content);
 
                 Dictionary<string, string> parameterList = contentViewModel.parameters.Select(p => new
                 {
