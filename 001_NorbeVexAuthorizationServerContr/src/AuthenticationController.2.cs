@@ -116,7 +116,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 var client = _clientService.GetAsync(clientId).Result;
                 if (client != null)
                 {
-                    clientCookieReminder = client.AccessTokenLifetime;
+                    clientCookieReminder = client.AccessTokenLifetime.GetValueOrDefault();
                 }
             }
 
@@ -380,7 +380,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         /// <returns></returns>
         private async Task<IHttpActionResult> ValidatePasswordChangeInputs(LoginViewModel loginViewModel, bool comparePasswords = true, UserStatus status = 0)
         {
-            var targetUri = GetStatusBasedTargetUri(status);
+            var targetUri = GetStatusBasedTargetUri(status, string.Empty);
             if (string.IsNullOrEmpty(loginViewModel.Password))
             {
                 return ErrorLoginViewResult(loginViewModel, AuthenticationResource.msg_passwordmissing, status);
@@ -404,11 +404,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 }
             }
 
-            var authInfo = await _userService.GetUserAuthenticationInfo(loginViewModel.UserName, loginViewModel.CompanyCode);
-
-            // An unknown user, a user with no stored hash, and a wrong current password all give
-            // the same message.
-            if (authInfo == null || string.IsNullOrEmpty(authInfo.PasswordHash) || !this._passwordManager.Verify(loginViewModel.Password, authInfo.PasswordHash))
+            // An unknown user and a wrong current password give the same message.
+            if (!NorbeVex.ServiceProxies.UserManagement.UserDetailsProxy.ValidateUser(loginViewModel.UserName, loginViewModel.Password, loginViewModel.CompanyCode))
             {
                 return ErrorLoginViewResult(loginViewModel, AuthenticationResource.msg_OldPasswordInvalid, status);
             }

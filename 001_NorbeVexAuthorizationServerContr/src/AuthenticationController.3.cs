@@ -82,7 +82,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
             switch (enabledtenancymode)
             {
-                case TenancyModes.Multiple:
+                case TenancyModes.MultiTenancy:
                     this.InitLocalLogin(loginModel);
                     break;
                 default:
@@ -193,11 +193,11 @@ namespace NorbeVex.AuthorizationServer.Controllers
         /// </summary>
         /// <param name="loginViewModel">The login information.Login view model.</param>
         /// <returns>Returns Http action result.</returns>
-        [HttpPost, Route("login", Name = "locallogin")]
+        [HttpPost, Route("locallogin", Name = "locallogin")]
         public async Task<IHttpActionResult> LocalLogin(LoginViewModel loginViewModel)
         {
             //Sanitize inputs.
-            Contoso.AuthServer.Models.InputSanitizer.SanitizeInputs(loginViewModel);
+            InputSanitizer.SanitizeInputs(loginViewModel);
             this.CompanyCode = loginViewModel.CompanyCode;
 
             //validate inputs
@@ -236,7 +236,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         public async Task<IHttpActionResult> UpdateFirstTimeUser(LoginViewModel loginViewModel)
         {
             //Sanitize inputs.
-            Contoso.AuthServer.Models.InputSanitizer.SanitizeInputs(loginViewModel);
+            InputSanitizer.SanitizeInputs(loginViewModel);
             // CompanyCode is read before the null substitution below, so a null body leaves it
             // null.
             this.CompanyCode = loginViewModel != null ? loginViewModel.CompanyCode : null;
@@ -245,11 +245,11 @@ namespace NorbeVex.AuthorizationServer.Controllers
             {
                 // A null body is replaced by a model marked for password change, so validation
                 // returns a proper error view instead of throwing.
-                loginViewModel = new LoginViewModel() { Message = UserStatus.PasswordChange.ToString("F") };
+                loginViewModel = new LoginViewModel() { Message = UserStatus.FirstTimeUser.ToString("F") };
             }
 
             //Validate inputs.
-            IHttpActionResult result = await this.ValidateLoginInputParameters(loginViewModel, true, true, false, UserStatus.PasswordChange);
+            IHttpActionResult result = await this.ValidateLoginInputParameters(loginViewModel, true, true, false, UserStatus.FirstTimeUser);
 
             if (result != null)
             {
@@ -270,8 +270,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 // The form is redisplayed with a new token so the next post is not rejected as
                 // stale.
                 loginViewModel.State = this._stateTokenGenerator.GenerateToken();
-                var postback = this.GetStatusBasedTargetUri(UserStatus.PasswordChange, string.Empty);
-                return new LoginViewResult<LoginModel>(this.GetLoginModelFromViewModel(loginViewModel, accountContext.ErrorMessage, UserStatus.PasswordChange, postback));
+                var postback = this.GetStatusBasedTargetUri(UserStatus.FirstTimeUser, string.Empty);
+                return new LoginViewResult<LoginModel>(this.GetLoginModelFromViewModel(loginViewModel, accountContext.ErrorMessage, UserStatus.FirstTimeUser, postback));
             }
             // After a successful change the new password is the current one, so sign-in checks it
             // instead of the old password.

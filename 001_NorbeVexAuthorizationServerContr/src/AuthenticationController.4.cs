@@ -115,7 +115,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
             // AccessDenied is checked before IsError, so an unmatched user goes to registration
             // instead of the error view.
-            if (authenticationContext.UserAuthenticationStatus == UserStatus.AccessDenied)
+            if (authenticationContext.UserAuthenticationStatus == UserStatus.RequiresRegistration)
             {
                 string eClaims = Environment.NewLine;
                 ReportingService.Report(string.Join(eClaims, externalUserClaims.Select(eC => $"Claim Name: {eC.Type} & claim Value: {eC.Value}")));
@@ -136,7 +136,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         /// failures return their own result, and a failed update shows the login view again with
         /// the service's message.
         /// </summary>
-        [Route("")]
+        [Route("UpdatePassword", Name = "UpdatePassword")]
         public async Task<IHttpActionResult> UpdatePassword(LoginViewModel loginViewModel)
         {
             InputSanitizer.SanitizeInputs(loginViewModel);

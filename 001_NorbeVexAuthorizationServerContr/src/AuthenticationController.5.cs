@@ -32,6 +32,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
         /// route with the saved login-request cookie; a failed registration returns the form again
         /// with the error and a fresh state token.
         /// </summary>
+        [Route("Register", Name = "Register")]
+        [HttpPost]
         public async Task<IHttpActionResult> RegisterUser(UserRegistrationInfo registrationInfo)
         {
             // Sanitizing runs before the null check, so the sanitizer is handed a null body when
@@ -92,7 +94,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                         ClientId = registrationInfo.ClientId
                     };
 
-                    return await AuthenticateAndSignIn(model,UserStatus.ENABLED);
+                    return await AuthenticateAndSignIn(model,UserStatus.Active);
                 }
 
             }
@@ -236,7 +238,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 ClientId = client.Id.ToString(),
                 ClientName = client.Name,
                 TenantId = client.TenantId.ToString(),
-                Email = email,
+                EmailId = email,
                 CompanyCode = companyCode,
                 ProviderId = providerid,
                 ProviderName = providerName,

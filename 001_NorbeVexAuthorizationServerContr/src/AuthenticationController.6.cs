@@ -186,7 +186,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 // separate token.
                 vm.AccessKey = vm.State;
 
-                return new LoginViewResult<LoginViewModel>(vm);
+                return new LoginViewResult<LoginModel>(vm);
             }
             else if (isRegistered)
             {

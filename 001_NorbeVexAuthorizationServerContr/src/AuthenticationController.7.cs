@@ -47,7 +47,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 var clientProviderId = GetClientRegisteredProviders(clientId, companyCode);
                 // Isolated tenants always use the configured default provider, and so does any
                 // client with no registered provider.
-                if(tenancyMode == TenancyModes.Isolated  || string.IsNullOrEmpty(clientProviderId))
+                if(tenancyMode == TenancyModes.SingleTenant  || string.IsNullOrEmpty(clientProviderId))
                 {
                     clientProviderId = AppSettingHelpers.GetValue<string>("CelloAuthProviderId");
                 }
@@ -220,7 +220,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                     // For example, 3600 expires one hour after sign-in.
                     var props = new AuthenticationProperties
                     {
-                        ExpiresUtc = new DateTimeOffset?(new DateTimeOffset(DateTime.UtcNow.AddSeconds(client.AccessTokenLifetime)))
+                        ExpiresUtc = new DateTimeOffset?(new DateTimeOffset(DateTime.UtcNow.AddSeconds(client.AccessTokenLifetime.GetValueOrDefault())))
                     };
 
                     context.Authentication.SignIn(props, identity);
@@ -249,7 +249,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         /// Returns null when every check passes. Checks run in order and only the first failure is
         /// reported.
         /// </summary>
-        private async Task<IHttpActionResult> ValidateClientContextForLogin(LoginViewModel loginViewModel, bool skipPasswords, bool isFirsttime, bool isChangePassword, UserStatus status)
+        private async Task<IHttpActionResult> ValidateLoginInputParameters(LoginViewModel loginViewModel, bool skipPasswords = false, bool isFirsttime = false, bool isChangePassword = false, UserStatus status = UserStatus.None)
         {
             if (loginViewModel == null)
             {

@@ -16,6 +16,8 @@ using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.SettingsManagement.Models;
 using NorbeVex.Configuration;
 using NorbeVex.Library;
+using NorbeVex.Library.IdentityProviders;
+using NorbeVex.Model.TenantManagement;
 using NorbeVex.Model.UserManagement;
 using NorbeVex.Notification.NotificationEngine;
 using NorbeVex.ServiceContracts.AccessControlManagement;
@@ -109,8 +111,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
 				Provider = idProvider,
 				ProviderId = providerId,
 				CompanyCode = loginViewModel.CompanyCode,
-				PostbackUrl = loginViewModel.SignInRequest.PostbackUrl,
-				Status = loginViewModel.Status
+				PostbackUrl = loginViewModel.PostbackUrl,
+				UserAuthenticationStatus = loginViewModel.Status
 			};
 
 			authNContext.AuthenticationClaim = new MetaDataAttribute() { Id = Guid.NewGuid().ToString(), UserId = loginViewModel.UserName, Value = ConfigurationManager.AppSettings["AuthTypeId"], Title = "AuthNContext" };
@@ -122,7 +124,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			}
 			catch (Exception ex)
 			{
-				return await ErrorLoginViewResult(loginViewModel.CompanyCode, loginViewModel.SignInRequest.ClientId, ex.Message);
+				return await ErrorLoginViewResult(loginViewModel.CompanyCode, loginViewModel.ClientId, ex.Message);
 			}
 		}
 
@@ -130,7 +132,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 		[HttpPost]
 		public async Task<IHttpActionResult> UpdateFirsttimeUser(LoginViewModel loginViewModel)
 		{
-			return await AuthenticateAndSignIn(loginViewModel, UserStatus.FirstTimeUserAuthenticationEnforced);
+			return await AuthenticateAndSignIn(loginViewModel, UserStatus.FirstTimeUser);
 		}
 
 		[Route("LoginExternalCallback", Name = "LoginExternalCallback")]
@@ -147,13 +149,11 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			return await DoRegistration(companyCode, client_Id, providerName, providerid, transformedClaims, ConfigurationManager.AppSettings[SettingAttributeConstants.DefaultAuthenticationType], null);
 		}
 
-		[Route("Register", Name = "Register")]
-		[HttpPost]
 		public async Task<IHttpActionResult> Register(UserRegistrationInfo registrationInfo)
 		{
-			var authTypes = SettingHelper.GetAllAuthenticationTypes(_settingsService).ToDictionary(c => c.AuthTypeId, c => c);
+			var authTypes = await _consentService.GetAuthenticationTypesAsync();
 
-			return await DoRegistration(registrationInfo.CompanyCode, registrationInfo.ClientId, "Local", registrationInfo.CompanyCode, null, registrationInfo.AuthTypeId, authTypes);
+			return await DoRegistration(registrationInfo.CompanyCode, registrationInfo.ClientId, "Local", registrationInfo.CompanyCode, null, registrationInfo.AuthenticationTypeId, authTypes);
 		}
 
 		[Route("RegisterUser", Name = "RegisterUser")]
@@ -218,7 +218,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			try
 			{
 				LoginModel loginModel = await SetClientSpecificLogin(companyCode, client_Id, TenancyModes.TenantCode);
-				var status = UserStatus.FirstTimeUserAuthenticationEnforced;
+				var status = UserStatus.FirstTimeUser;
 				loginModel.Status = status;
 				authTypeId = TryGetAuthenticationTypeId(companyCode, authTypeId);
 				var openIDClaims = new CelloRegistrationModel
@@ -268,12 +268,12 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
 
 							var tcid = claims.FirstOrDefault(c => c.Type == string.Concat(CelloClaimTypes.TenantIdClaim));
-							var tenantId = tcid != null ? tcid.Value : TenantConstants.DefaultTenantId;
+							var tenantId = tcid != null ? tcid.Value : ProductAdminConstants.ProductAdminTenantId;
 							var roleIds = new List<string>();
-							var roleModel = _roleService.SearchRoles(tenantId, null, new List<Role> { new Role { Name = Convert.ToString(ConfigurationManager.AppSettings["DefaultRoleName"]) } });
-							if (roleModel != null && roleModel.CollectionCount > 0)
+							var roleModel = _roleService.SearchRolesInCurrentTenant(Convert.ToString(ConfigurationManager.AppSettings["DefaultRoleName"]), companyCode);
+							if (roleModel != null && roleModel.Count > 0)
 							{
-								roleIds.Add(roleModel.RecordCollection.FirstOrDefault().Id);
+								roleIds.Add(roleModel.FirstOrDefault().RoleId);
 							}
 							var userRole = CelloClaimTypes.UserRole;
 							var userName = string.Empty;
@@ -295,7 +295,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 							}
 
 
-							var user = new User();
+							var user = new AuthServer.Core.Models.User.User();
 
 							user.TenantId = tenantId;
 							user.IsSystemUser = true;
@@ -341,62 +341,62 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			string idProvider = IdentityProviderConstants.Local;
 			var authenticationMethod = string.Empty;
 			string providerId = AppSettingHelpers.GetValue<string>("CelloAuthProviderId");
-			string postbackUrl = loginViewModel.SignInRequest.PostbackUrl;
+			string postbackUrl = loginViewModel.PostbackUrl;
 
 			try
 			{
-				var result = _userService.Login(loginViewModel.UserName, loginViewModel.Password, loginViewModel.SignInRequest.ClientId);
-				if (result.Success)
+				var result = await _userService.AuthenticateUserAsync(loginViewModel.CompanyCode, loginViewModel.UserName, loginViewModel.Password);
+				if (!result.IsError)
 				{
-					if (result.Status == UserStatus.Locked || result.Status == UserStatus.Disabled)
+					if (result.UserAuthenticationStatus == UserStatus.Locked || result.UserAuthenticationStatus == UserStatus.AccountDeactivated)
 					{
-						var modelResult = await SetClientSpecificLogin(loginViewModel.CompanyCode, loginViewModel.SignInRequest.ClientId, TenancyModes.TenantCode, result.Status.ToString("F"));
-						return new LoginViewResult<CelloAuthorizationContext>(loginViewModel.SignInRequest.CelloAuthorizeRequest, modelResult);
+						var modelResult = await SetClientSpecificLogin(loginViewModel.CompanyCode, loginViewModel.ClientId, TenancyModes.TenantCode, result.UserAuthenticationStatus.ToString("F"));
+						return new LoginViewResult<LoginModel>(modelResult);
 					}
-					var authNContext = new CelloAuthenticationContext
+					var authNContext = new CelloAuthenticationContext(result.Subject, result.Name)
 					{
 						Scheme = idProvider,
 						Provider = idProvider,
 						ProviderId = providerId,
 						CompanyCode = loginViewModel.CompanyCode,
-						PostbackUrl = loginViewModel.SignInRequest.PostbackUrl,
-						Status = loginViewModel.SignInRequest.Status
+						PostbackUrl = loginViewModel.PostbackUrl,
+						UserAuthenticationStatus = loginViewModel.Status
 					};
 
-					authNContext.Status = status != UserStatus.Undefined ? status : result.Status;
-					if (result.Request != null)
+					authNContext.UserAuthenticationStatus = status != UserStatus.Undefined ? status : result.UserAuthenticationStatus;
+					if (result.CelloAuthorizeRequest != null)
 					{
-						authNContext.ClientId = result.Request.ClientId;
-						result.Request.CompanyCode = loginViewModel.CompanyCode;
-						result.Request.PostbackUrl = postbackUrl;
-						result.Request.Status = authNContext.Status;
+						authNContext.ClientId = result.CelloAuthorizeRequest.ClientId;
+						result.CelloAuthorizeRequest.CompanyCode = loginViewModel.CompanyCode;
+						result.CelloAuthorizeRequest.PostbackUrl = postbackUrl;
+						result.CelloAuthorizeRequest.Status = authNContext.UserAuthenticationStatus;
 					}
 					return await SignInAndRedirect(authNContext, authenticationMethod, idProvider, authNContext.ProviderId, authNContext.ClientId);
 				}
 				else
 				{
-					var modelResult = await SetClientSpecificLogin(loginViewModel.CompanyCode, loginViewModel.SignInRequest.ClientId, TenancyModes.TenantCode, result.Status.ToString());
-					if (result.Status == UserStatus.UserNameInvalid)
-						return new LoginViewResult<CelloAuthorizationContext>(loginViewModel.SignInRequest.CelloAuthorizeRequest, modelResult, CelloResources.Instance.GetString(AuthenticationResource.LoginFailure, _executionContext.CultureInfo.Name.ToUpperInvariant()));
+					var modelResult = await SetClientSpecificLogin(loginViewModel.CompanyCode, loginViewModel.ClientId, TenancyModes.TenantCode, result.UserAuthenticationStatus.ToString());
+					if (result.UserAuthenticationStatus == UserStatus.InvalidUsernamePassword)
+						return new LoginViewResult<LoginModel>(modelResult);
 					else
-						return new LoginViewResult<CelloAuthorizationContext>(loginViewModel.SignInRequest.CelloAuthorizeRequest, modelResult);
+						return new LoginViewResult<LoginModel>(modelResult);
 				}
 			}
 			catch (Exception ex)
 			{
-				return await ErrorLoginViewResult(loginViewModel.CompanyCode, loginViewModel.SignInRequest.ClientId, ex.Message);
+				return await ErrorLoginViewResult(loginViewModel.CompanyCode, loginViewModel.ClientId, ex.Message);
 			}
 
 		}
 		private string GetStatusBasedTargetUri(UserStatus status, string errorMessage)
 		{
-			if (!string.IsNullOrEmpty(errorMessage) && errorMessage.EqualsIgnoreCase(UserStatus.FirstTimeUserAuthenticationEnforced.ToString("F")))
-				return Url.Route("UpdateFirsttimeUser", new Dictionary<string, object>());
-			else if (!string.IsNullOrEmpty(errorMessage) && errorMessage.EqualsIgnoreCase(UserStatus.PasswordResetRequired.ToString("F")))
+			if (!string.IsNullOrEmpty(errorMessage) && errorMessage.EqualsIgnoreCase(UserStatus.FirstTimeUser.ToString("F")))
+				return Url.Route("firsttimeuser", new Dictionary<string, object>());
+			else if (!string.IsNullOrEmpty(errorMessage) && errorMessage.EqualsIgnoreCase(UserStatus.PasswordChangeForced.ToString("F")))
 				return Url.Route("UpdatePassword", new Dictionary<string, object>());
-			else if (status != UserStatus.Undefined && status.Equals(UserStatus.FirstTimeUserAuthenticationEnforced))
-				return Url.Route("UpdateFirsttimeUser", new Dictionary<string, object>());
-			else if (status != UserStatus.Undefined && status.Equals(UserStatus.PasswordResetRequired))
+			else if (status != UserStatus.Undefined && status.Equals(UserStatus.FirstTimeUser))
+				return Url.Route("firsttimeuser", new Dictionary<string, object>());
+			else if (status != UserStatus.Undefined && status.Equals(UserStatus.PasswordChangeForced))
 				return Url.Route("UpdatePassword", new Dictionary<string, object>());
 			return null;
 		} 
@@ -414,8 +414,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			loginModel.Message = message == @"undefined" || string.IsNullOrEmpty(message) ? string.Empty : message;
 			if (!string.IsNullOrEmpty(message))
 			{
-				if (message.Equals(UserStatus.UserNameInvalid.ToString()))
-					loginModel.Message = CelloResources.Instance.GetString(AuthenticationResource.LoginFailure);
+				if (message.Equals(UserStatus.InvalidUsernamePassword.ToString()))
+					loginModel.Message = AuthenticationResource.LoginFailure;
 			}
 			else
 				loginModel.Message = AuthenticationResource.LoginFailure;
@@ -464,16 +464,16 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			if (!string.IsNullOrEmpty(requestingProviderIdString) && Guid.TryParse(requestingProviderIdString, out requestingProviderId))
 			{
 				var exts = _externalIdentityProviderService.GetIdpByRequestingProviderId(requestingProviderId);
-				loginModel.Title = CelloResources.Instance.GetString(AuthenticationResource.CelloTitle);
+				loginModel.Title = AuthenticationResource.CelloTitle;
 				foreach (var ext in exts)
 				{
 					if (CelloApiController._identityProviderCapabilityMapService.GetIdentityCapability(ext.Id, ext.ProviderId) == IdProviderCapability.SamlIdp && ext.IsRequestingProvider == true)
 					{
 						var reqniestingClientId = ext.RequestingClientId;
-						var requestingProviderClientDetails = this._clientService.LoadByClientId(reqniestingClientId);
-						if (requestingProviderClientDetails != null && requestingProviderClientDetails.Metadata != null)
+						var requestingProviderClientDetails = _settingsService.Get(reqniestingClientId.ToGuid());
+						if (requestingProviderClientDetails != null)
 						{
-							foreach (var dataRow in requestingProviderClientDetails.Metadata)
+							foreach (var dataRow in requestingProviderClientDetails)
 							{
 								if (dataRow.Value != null && dataRow.Value.Equals(requestingProviderId.ToString()) == true)
 								{
@@ -483,7 +483,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 										var metaDataCol = metaDataCollection.Where(c => c.Title.Equals("AuthNContext")).FirstOrDefault();
 										if (metaDataCol != null && !string.IsNullOrEmpty(metaDataCol.Value))
 										{
-											var authNContext = SingleSignOnProxy.Deserialize<CelloAuthenticationContext>(metaDataCol.Value);
+											var authNContext = AuthServer.Core.Factories.JsonSerializerFactory.DeserializeFromString<CelloAuthenticationContext>(metaDataCol.Value);
 											loginModel.State = authNContext.CelloApplicationUrl;
 											if (!string.IsNullOrEmpty(message))
 											{
@@ -558,7 +558,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 		}
 		private async Task<IHttpActionResult> SignInAndRedirect(CelloAuthenticationContext authNCtx, string authenticationMethod, string idProvider, string providerId, string clientId)
 		{
-			var username = string.Empty;
+			var username = authNCtx.Subject ?? string.Empty;
 			Tenant tenant = null;
 			if (authNCtx.AuthenticationClaim != null && authNCtx.AuthenticationClaim.DataCollection != null)
 			{
@@ -598,7 +598,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 				if (claimtenantId.Key != null && claimtenantId.Value != null)
 				{
 					var tenantId = claimtenantId.Value.ToString();
-					tenant = _tenantService.Get(tenantId);
+					tenant = _tenantService.GetTenantDetailsByTenantId(tenantId);
 				}
 				if (tenant == null)
 				{
@@ -606,33 +606,34 @@ namespace NorbeVex.AuthorizationServer.Controllers
 					if (claimtenantId.Key != null && claimtenantId.Value != null)
 					{
 						var tenantCode = claimtenantId.Value.ToString();
-						tenant = _tenantService.GetTenantFromTenantCode(tenantCode);
+						tenant = _tenantService.GetTenantDetailsByTenantId(_tenantService.GetTenantIdFromTenantCode(tenantCode));
 					}
 				}
 				if (tenant == null)
 				{
-					var tenantId = TenantConstants.DefaultTenantId;
-					tenant = _tenantService.Get(tenantId);
+					var tenantId = ProductAdminConstants.ProductAdminTenantId;
+					tenant = _tenantService.GetTenantDetailsByTenantId(tenantId);
 				}
 
 			}
-			if (tenant != null && tenant.TenantSettings != null)
+			var tenantSettings = tenant != null ? _settingsService.Get(tenant.Identifier) : null;
+			if (tenant != null && tenantSettings != null)
 			{
 
-				var maxCount = tenant.TenantSettings[SettingAttributeConstants.MaximumLoginAttempts] != null ? tenant.TenantSettings[SettingAttributeConstants.MaximumLoginAttempts] : "0";
+				var maxCount = tenantSettings.GetValue(SettingAttributeConstants.MaximumLoginAttempts) != null ? tenantSettings.GetValue(SettingAttributeConstants.MaximumLoginAttempts) : "0";
 
 				UserStatus status;
-				if (UserDetailsProxy.IsIdleUser(username, out status, Convert.ToInt32(maxCount)))
+				if (IsIdleUser(username, out status, Convert.ToInt32(maxCount)))
 				{
 					return await ErrorLoginViewResult(authNCtx.CompanyCode, clientId, status.ToString());
 				}
 				if (status == UserStatus.Locked)
 				{
-					var tenantsettings = _settingsService.Get(tenant.Id);
-					var timeperiod = tenant.TenantSettings["RetryWaitingPeriod"] != null ? Convert.ToInt32(tenantsettings[SettingAttributeConstants.RetryWaitingPeriod]) : 15;
-					ServiceProxies.UserManagement.UserDetailsProxy.UpdateUserStatus(username, UserStatus.Active);
-					ServiceProxies.UserManagement.UserDetailsProxy.UpdateLoginFailureCount(username, 0);
-					ServiceProxies.UserManagement.UserDetailsProxy.UpdateNextLoginAcceptTime(username, DateTime.UtcNow.ToUniversalTime().AddMinutes(timeperiod));
+					var tenantsettings = _settingsService.Get(tenant.Identifier);
+					var timeperiod = tenantSettings.GetValue("RetryWaitingPeriod") != null ? Convert.ToInt32(tenantsettings[SettingAttributeConstants.RetryWaitingPeriod]) : 15;
+					UpdateUserStatus(username, UserStatus.Active);
+					UpdateLoginFailureCount(username, 0);
+					UpdateNextLoginAcceptTime(username, DateTime.UtcNow.ToUniversalTime().AddMinutes(timeperiod));
 					return await ErrorLoginViewResult(authNCtx.CompanyCode, clientId, UserStatus.Locked.ToString());
 				}
 				if (status == UserStatus.PasswordExpired)
@@ -650,12 +651,12 @@ namespace NorbeVex.AuthorizationServer.Controllers
 				new Claim(CelloClaimTypes.AuthIdentityProviderClaim, idProvider),
 				new Claim(CelloClaimTypes.AuthIdentityProviderClientClaim, clientId),
 				new Claim(CelloClaimTypes.AuthIdentityProviderIdClaim, providerId),
-				new Claim(CelloClaimTypes.AuthIdentityProviderStatus, authNCtx.Message),
-				new Claim(CelloClaimTypes.AuthIdentityProviderStatusCode, ((int)authNCtx.Status).ToString())
+				new Claim(CelloClaimTypes.AuthIdentityProviderStatus, authNCtx.ErrorMessage ?? string.Empty),
+				new Claim(CelloClaimTypes.AuthIdentityProviderStatusCode, ((int)authNCtx.UserAuthenticationStatus).ToString())
 			};
-			if (!string.IsNullOrEmpty(authNCtx.Message))
+			if (!string.IsNullOrEmpty(authNCtx.ErrorMessage))
 			{
-				var url = GetStatusBasedTargetUri(authNCtx.Status, authNCtx.Message);
+				var url = GetStatusBasedTargetUri(authNCtx.UserAuthenticationStatus, authNCtx.ErrorMessage);
 				if (!string.IsNullOrEmpty(url))
 					authNCtx.PostbackUrl = url;
 			}
@@ -666,7 +667,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 				message = new CelloAuthorizationContext
 				{
 					ButtonKind = GetButtonKind(),
-					ClientId = CelloApiController._authServiceContext.ClientID,
+					ClientId = clientId,
 					RequestUri = postbackUrl,
 					PostbackUrl = postbackUrl,
 				};
@@ -681,7 +682,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 				Title = authNCtx.Title,
 				ClientId = authNCtx.CelloAuthorizeRequest != null ? authNCtx.CelloAuthorizeRequest.ClientId : authNCtx.ClientId,
 				CompanyCode = authNCtx.CompanyCode,
-				Status = (authNCtx.CelloAuthorizeRequest != null) ? authNCtx.CelloAuthorizeRequest.Status : authNCtx.Status,
+				UserAuthenticationStatus = (authNCtx.CelloAuthorizeRequest != null) ? authNCtx.CelloAuthorizeRequest.Status : authNCtx.UserAuthenticationStatus,
 				AuthenticationClaim = authNCtx.AuthenticationClaim
 			};
 			return await DoSignIn(authNContext, providerId, clientId, message, idProvider, claims);

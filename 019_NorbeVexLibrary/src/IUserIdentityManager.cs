@@ -125,5 +125,9 @@ namespace NorbeVex.Library.IdentityProviders
         public const string Privileges = "Privileges";
 
         public const string TenantSettings = "TenantSettings";
+
+        public const string Local = "local";
+
+        public const string ExternalIdProvider = "external";
     }
 }

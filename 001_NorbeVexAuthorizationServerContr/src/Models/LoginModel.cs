@@ -1,11 +1,13 @@
 using System.Collections.Generic;
+using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Authentication;
 
 namespace NorbeVex.AuthorizationServer.Models
 {
     /// <summary>
     /// What a login screen shows: the company and client, the sign-in providers to choose from,
-    /// the form's target and its state token.
+    /// the form's target and its state token, the company's logos and the sign-in a requesting
+    /// provider started.
     /// </summary>
     public class LoginModel : AuthenticationInfo
     {
@@ -16,13 +18,19 @@ namespace NorbeVex.AuthorizationServer.Models
         public string PostbackUrl { get; set; }
         public string Provider { get; set; }
         public string AuthenticationTypeId { get; set; }
-        public List<LoginProvider> Providers { get; set; }
+        public List<ExternalLoginProviders> Providers { get; set; }
+        public string ReturnUrl { get; set; }
+        public string LogoUrl { get; set; }
+        public bool IsCloudPricingEnabled { get; set; }
+        public string CloudPricingLogoUrl { get; set; }
+        public string ErrorMessage { get; set; }
+        public CelloAuthenticationContext AuthenticationContext { get; set; }
     }
 
     /// <summary>
     /// A sign-in provider offered on the login screen.
     /// </summary>
-    public class LoginProvider
+    public class ExternalLoginProviders
     {
         public string Name { get; set; }
         public string ProviderId { get; set; }

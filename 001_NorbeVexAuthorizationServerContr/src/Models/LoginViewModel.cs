@@ -1,11 +1,10 @@
 using NorbeVex.AuthServer.Core.Models.Authentication;
-using NorbeVex.AuthServer.Core.Models.Authorization;
 
 namespace NorbeVex.AuthorizationServer.Models
 {
     /// <summary>
-    /// The login form as the login screens post it: the user's credentials, the company and the
-    /// stored sign-in request it answers.
+    /// The login form as the login screens post it: the user's credentials, the company, the client
+    /// and the page it was posted from.
     /// </summary>
     public class LoginViewModel : AuthenticationInfo
     {
@@ -14,6 +13,7 @@ namespace NorbeVex.AuthorizationServer.Models
         public string AccessKey { get; set; }
         public string AuthenticationTypeId { get; set; }
         public string Provider { get; set; }
-        public CelloAuthorizationContext SignInRequest { get; set; }
+        public string ClientId { get; set; }
+        public string PostbackUrl { get; set; }
     }
 }

@@ -23,6 +23,15 @@ namespace NorbeVex.AuthServer.Core.Ancilliary
             return _provider.GetValue<T>(propertyName);
         }
 
+        /// <summary>
+        /// The setting, or the given value when the setting is absent.
+        /// </summary>
+        public static T GetValue<T>(string propertyName, T defaultValue)
+        {
+            var value = _provider.GetValue<T>(propertyName);
+            return EqualityComparer<T>.Default.Equals(value, default(T)) ? defaultValue : value;
+        }
+
         public static Dictionary<string, List<string>> IdProviderErrorKeys => _provider.IdProviderErrorKeys;
 
         public static Dictionary<string, string> AuthenticationTypeClaimMaps => _provider.AuthenticationTypeClaimMaps;

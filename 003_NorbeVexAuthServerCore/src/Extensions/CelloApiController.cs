@@ -15,7 +15,7 @@ using System.Web.Http.Results;
 namespace NorbeVex.AuthServer.Core.Extensions
 {
     [DebuggerStepThrough()]
-    public class CelloApiController : ApiController
+    public partial class CelloApiController : ApiController
     {
         /// <summary>
         /// The services are static and shared by every controller instance; they are resolved the

@@ -80,7 +80,8 @@ namespace NorbeVex.AuthServer.Core.Models
     public enum TenancyModes
     {
         MultiTenancy,
-        SingleTenant
+        SingleTenant,
+        TenantCode
     }
 
     public static class HeaderConstants

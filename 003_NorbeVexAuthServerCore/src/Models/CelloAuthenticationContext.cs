@@ -9,12 +9,12 @@ namespace NorbeVex.AuthServer.Core.Models
     /// Result of a login: either an error message, or a subject and name with an optional provider.
     /// </summary>
     [Serializable()]
-    public class CelloAuthenticationContext
+    public partial class CelloAuthenticationContext
     {
         /// <summary>
         /// Every public constructor chains here, so RedirectClaims is non-null after construction.
         /// </summary>
-        protected CelloAuthenticationContext()
+        public CelloAuthenticationContext()
         {
             RedirectClaims = new List<Claim>();
         }

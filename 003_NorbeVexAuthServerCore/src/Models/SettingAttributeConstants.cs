@@ -13,5 +13,7 @@ namespace NorbeVex.AuthServer.Core.Models
         public static string AllowUserRegistration = "AllowUserRegistration";
         public static string LdapAttributeCollection = "LdapAttributeCollection";
         public static string RoleMaps = "RoleMaps";
+        public static string MaximumLoginAttempts = "MaximumLoginAttempts";
+        public static string RetryWaitingPeriod = "RetryWaitingPeriod";
     }
 }

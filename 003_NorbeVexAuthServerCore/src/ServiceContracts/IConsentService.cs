@@ -25,7 +25,7 @@ namespace NorbeVex.AuthServer.Core.ServiceContracts
         /// <summary>
         /// Keys of the returned dictionary are taken from the provider names passed in.
         /// </summary>
-        Task<Dictionary<string, AuthenticationType>> GetAuthenticationTypesAsync(string[] providers);
+        Task<Dictionary<string, AuthenticationType>> GetAuthenticationTypesAsync(params string[] providers);
         Task<SubjectDetail> SearchAsync(SubjectDetailSearchCondition searchCondition);
         Task AddSubjects(List<SubjectDetail> subjects);
         Task<Dictionary<string, AuthenticationProvider>> GetAuthenticationProviders();

@@ -372,7 +372,7 @@ namespace NorbeVex.AuthServer.Core.Services
         /// </summary>
         /// <param name="providers"></param>
         /// <returns></returns>
-        public async Task<Dictionary<string, AuthenticationType>> GetAuthenticationTypesAsync(string[] providers)
+        public async Task<Dictionary<string, AuthenticationType>> GetAuthenticationTypesAsync(params string[] providers)
         {
             // When providers are given, the cache entry is keyed by that set. A null or empty
             // array uses the entry for all types.

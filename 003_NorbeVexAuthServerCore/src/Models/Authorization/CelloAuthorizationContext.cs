@@ -12,7 +12,7 @@ namespace NorbeVex.AuthServer.Core.Models.Authorization
     /// Validated authorization message
     /// </summary>
     [Serializable]
-    public class CelloAuthorizationContext
+    public partial class CelloAuthorizationContext
     {
         /// <summary>
         /// Shared by all instances and resolved on the first construction that finds them null; two

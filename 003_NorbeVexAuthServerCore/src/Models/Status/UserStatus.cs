@@ -21,5 +21,10 @@ namespace NorbeVex.AuthServer.Core.Models.Status
         SessionActive, //Already logged in
         RequiresRegistration, //Global user with no tenant access leads to self-sign up
         Undefined, //No status read yet (the authorization server's sign-in)
+        Locked, //Too many failed sign-ins; waits out the tenant's retry period
+        Active, //Account in use
+        PasswordExpired, //Password older than the tenant allows
+        InvalidUsernamePassword, //User name or password wrong
+        ForgotSecurityQuestions, //Password reset through the security question
     }
 }

@@ -9,7 +9,7 @@ namespace NorbeVex.AuthServer.Core.Models.User
     /// </summary>
     [Serializable]
     [DataContract]
-    public class User
+    public partial class User
     {
         [DataMember] public string Id { get; set; }
         [DataMember] public string MembershipId { get; set; }
