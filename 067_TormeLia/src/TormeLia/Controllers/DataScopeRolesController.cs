@@ -2227,10 +2227,10 @@ namespace TormeLia.Controllers
 
                 string[] roleId = new string[] { strRoleName };
 
-                Dictionary<string, RolePrivilege> rolePrivilege = new Dictionary<string, RolePrivilege>();
+                Dictionary<string, RolePrivilege> rolePrivileges = new Dictionary<string, RolePrivilege>();
                 try
                 {
-                    rolePrivilege = PrivilegeProxy.GetPrivilegesForRoles(TenantId, roleId, null);
+                    rolePrivileges = PrivilegeProxy.GetPrivilegesForRoles(TenantId, roleId, null);
                 }
                 catch (DbException Ex)
                 {
@@ -2244,7 +2244,7 @@ namespace TormeLia.Controllers
                 {
                     ExceptionService.HandleException(Ex, policyName);
                 }
-                ViewData["RolePrivilege"] = rolePrivilege;
+                ViewData["RolePrivilege"] = rolePrivileges;
             }
             else
             {
