@@ -45,6 +45,20 @@ namespace NorbeVex.Tests.TormeLia
             Assert.Contains("LicenseException", Body(response));
         }
 
+        /// <summary>
+        /// The account controller asks for no sign-in: the password change form opens as a page
+        /// of the site (its master, the default theme's stylesheet). Posting it needs the basic
+        /// authentication module's credentials, which end at the licence refusal.
+        /// </summary>
+        [Fact]
+        public void Password_change_form_opens_without_sign_in()
+        {
+            var response = client.GetAsync("Account/ChangePassword").Result;
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("action=\"/Account/ChangePassword\"", Body(response));
+        }
+
         private static void AssertRefused(HttpResponseMessage response, string reason)
         {
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
