@@ -5,6 +5,7 @@ using System.Web.Routing;
 using NorbeVex.Library;
 using NorbeVex.Service.App_Start;
 using NorbeVex.View;
+using ProjectManagementWeb.Areas.ProjectManagementApp;
 
 namespace TormeLia
 {
@@ -18,7 +19,12 @@ namespace TormeLia
     {
         protected void Application_Start()
         {
-            AreaRegistration.RegisterAllAreas();
+            // The ProjectManagementApp area, registered as RegisterAllAreas registers it: that one looks at
+            // every type in bin/, and Mono throws on those with WF3 fields (NorbeVex.Rules.Execution).
+            var area = new ProjectManagementAppAreaRegistration();
+            var areaContext = new AreaRegistrationContext(area.AreaName, RouteTable.Routes);
+            areaContext.Namespaces.Add(area.GetType().Namespace + ".*");
+            area.RegisterArea(areaContext);
             GlobalConfiguration.Configure(WebApiConfig.Register);
             FilterConfig.RegisterGlobalFilters(GlobalFilters.Filters);
             RouteConfig.RegisterRoutes(RouteTable.Routes);
