@@ -25,11 +25,11 @@ namespace NorbeVex.Library
         }
 
         /// <summary>
-        /// Encrypts the text with the default key.
+        /// Encrypts the text with the default key (and the salt, when one is given).
         /// </summary>
-        public static string Encrypt(this string value)
+        public static string Encrypt(this string value, string salt = null)
         {
-            return EncryptionUtility.Encrypt(value, null);
+            return EncryptionUtility.Encrypt(value, salt);
         }
 
         /// <summary>

@@ -162,7 +162,7 @@ namespace TormeLia.Controllers
                                 // Prepaid plans leave here before ActivateTenant runs, so the
                                 // tenant is not activated by this action; the log-on page receives
                                 // the same key and the cookie set just before.
-                                if (billing.Mode == BillCycleMode.PrePaid)
+                                if (billing.Mode == BillCycleMode.Prepaid)
                                 {
                                     SetSecretPrePaidLogonCookie(tenant.TenantDetails.TenantCodeString);
                                     Response.Redirect(Url.Action("InviteLogOn", "Account", new { id = activationKey, message = "" }, Request.Url.Scheme));
@@ -320,7 +320,7 @@ namespace TormeLia.Controllers
                     var billFrequency = pricePlan.BillFrequency;
 
                     BillingSetting productAdminBillingSettings = BillingProxy.GetBillingSetting(billFrequency, productAdmintenantGuid);
-                    if (productAdminBillingSettings.Mode == BillCycleMode.PrePaid)
+                    if (productAdminBillingSettings.Mode == BillCycleMode.Prepaid)
                     {
                         // With a trial, billing is anchored on the day of the month the trial
                         // ends, otherwise on the day the licence starts.
