@@ -92,5 +92,17 @@ namespace NorbeVex.Tests.TormeLia
             AssertRefused(badCookieResponse, "Invalid ApiAuthToken cookie");
             AssertRefused(unknownTenantResponse, "Authentication failed");
         }
+
+        [Fact]
+        public void Sdk_client_with_the_admin_credentials_ends_at_the_licence_refusal()
+        {
+            using (var settings = new NorbeVex.RestApiSDK.TenantSettingsClient(client.BaseAddress + "api/tenantsettings/",
+                       "b590cd25-3093-df11-8deb-001ec9dab123/admin", "Admin@123"))
+            {
+                var refusal = Assert.ThrowsAny<Exception>(() => settings.GetTenantSetting());
+
+                Assert.Contains("LicenseException", refusal.Message);
+            }
+        }
     }
 }
