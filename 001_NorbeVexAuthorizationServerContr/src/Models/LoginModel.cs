@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using NorbeVex.AuthServer.Core.Models;
 using NorbeVex.AuthServer.Core.Models.Authentication;
 
@@ -7,24 +8,26 @@ namespace NorbeVex.AuthorizationServer.Models
     /// <summary>
     /// What a login screen shows: the company and client, the sign-in providers to choose from,
     /// the form's target and its state token, the company's logos and the sign-in a requesting
-    /// provider started.
+    /// provider started. Its base is a data contract, so each member the page reads is a data
+    /// member.
     /// </summary>
+    [DataContract]
     public class LoginModel : AuthenticationInfo
     {
-        public string ClientId { get; set; }
-        public string Title { get; set; }
-        public string State { get; set; }
-        public string AccessKey { get; set; }
-        public string PostbackUrl { get; set; }
-        public string Provider { get; set; }
-        public string AuthenticationTypeId { get; set; }
-        public List<ExternalLoginProviders> Providers { get; set; }
-        public string ReturnUrl { get; set; }
-        public string LogoUrl { get; set; }
-        public bool IsCloudPricingEnabled { get; set; }
-        public string CloudPricingLogoUrl { get; set; }
-        public string ErrorMessage { get; set; }
-        public CelloAuthenticationContext AuthenticationContext { get; set; }
+        [DataMember] public string ClientId { get; set; }
+        [DataMember] public string Title { get; set; }
+        [DataMember] public string State { get; set; }
+        [DataMember] public string AccessKey { get; set; }
+        [DataMember] public string PostbackUrl { get; set; }
+        [DataMember] public string Provider { get; set; }
+        [DataMember] public string AuthenticationTypeId { get; set; }
+        [DataMember] public List<ExternalLoginProviders> Providers { get; set; }
+        [DataMember] public string ReturnUrl { get; set; }
+        [DataMember] public string LogoUrl { get; set; }
+        [DataMember] public bool IsCloudPricingEnabled { get; set; }
+        [DataMember] public string CloudPricingLogoUrl { get; set; }
+        [DataMember] public string ErrorMessage { get; set; }
+        [DataMember] public CelloAuthenticationContext AuthenticationContext { get; set; }
     }
 
     /// <summary>

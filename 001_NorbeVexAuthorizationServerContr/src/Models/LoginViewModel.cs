@@ -1,19 +1,20 @@
+using System.Runtime.Serialization;
 using NorbeVex.AuthServer.Core.Models.Authentication;
 
 namespace NorbeVex.AuthorizationServer.Models
 {
     /// <summary>
-    /// The login form as the login screens post it: the user's credentials, the company, the client
-    /// and the page it was posted from.
+    /// The login form as the login screens post it: the user's credentials (the password is the
+    /// base's), the company, the client and the page it was posted from.
     /// </summary>
+    [DataContract]
     public class LoginViewModel : AuthenticationInfo
     {
-        public string Password { get; set; }
-        public string State { get; set; }
-        public string AccessKey { get; set; }
-        public string AuthenticationTypeId { get; set; }
-        public string Provider { get; set; }
-        public string ClientId { get; set; }
-        public string PostbackUrl { get; set; }
+        [DataMember] public string State { get; set; }
+        [DataMember] public string AccessKey { get; set; }
+        [DataMember] public string AuthenticationTypeId { get; set; }
+        [DataMember] public string Provider { get; set; }
+        [DataMember] public string ClientId { get; set; }
+        [DataMember] public string PostbackUrl { get; set; }
     }
 }

@@ -242,7 +242,8 @@ namespace NorbeVex.AuthServer.Core.Services
             if (string.IsNullOrEmpty(clientId))
                 throw new ClientDetailException(AuthServerResourceManager.GetResourceString("Exception_ClientAddFailed"));
 
-            // The cached object holds the encrypted secret set above, not the plain one.
+            // The cache holds the client as GetAsync returns it, with the plain secret.
+            client.Secret = _encryptionService.DecryptPassword(client.TenantId.ToString(), client.Secret);
             ClientCacheService.Add(client);
 
             return clientId;
@@ -280,7 +281,8 @@ namespace NorbeVex.AuthServer.Core.Services
             if (response < 1)
                 throw new ClientDetailException(AuthServerResourceManager.GetResourceString("Exception_ClientUpdateFailed"));
 
-            // As in AddAsync, the cached client carries the encrypted secret.
+            // As in AddAsync, the cached client carries the plain secret.
+            client.Secret = _encryptionService.DecryptPassword(client.TenantId.ToString(), client.Secret);
             ClientCacheService.Update(client);
 
             return response;

@@ -9,8 +9,9 @@ namespace NorbeVex.Tests.AuthorizationServer
 {
     /// <summary>
     /// The authorization server's jobs through the running server (run-authserver.sh): client
-    /// management, cache refresh, metadata and the authorization endpoint, which a registered
-    /// client's request takes as far as the licence check (the licence manager stand-in refuses).
+    /// management, cache refresh, metadata, the authorization endpoint and the form sign-in, which a
+    /// registered client's request and the product admin's sign-in take as far as the licence check
+    /// (the licence manager stand-in refuses).
     /// </summary>
     public class AuthorizationServerTests : IClassFixture<AuthServerSite>
     {
@@ -50,6 +51,7 @@ namespace NorbeVex.Tests.AuthorizationServer
             var stored = JObject.Parse(client.GetStringAsync("clients/get/" + id).Result);
             Assert.Equal(id, (string)stored["Id"]);
             Assert.Contains(redirectUri, (string)stored["RedirectUris"]);
+            Assert.Equal("s3cret", (string)stored["Secret"]);
 
             var deleted = client.DeleteAsync("clients/delete/" + id).Result;
             Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
@@ -76,6 +78,26 @@ namespace NorbeVex.Tests.AuthorizationServer
 
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             Assert.Contains("No valid licence", response.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void A_login_form_without_its_state_token_is_shown_again_and_with_it_the_sign_in_ends_at_the_licence_check()
+        {
+            var stale = client.PostAsync("Authentication/locallogin", Form("UserName=admin&Password=Admin%40123")).Result;
+            var page = stale.Content.ReadAsStringAsync().Result;
+            Assert.Equal(HttpStatusCode.OK, stale.StatusCode);
+            Assert.Contains("Request stale.", page);
+            var state = System.Text.RegularExpressions.Regex.Match(page, "\"State\":\"([^\"]+)\"").Groups[1].Value;
+            Assert.NotEmpty(state);
+
+            var signIn = client.PostAsync("Authentication/locallogin", Form("CompanyCode=productadmin&State=" + state + "&UserName=admin&Password=Admin%40123")).Result;
+            Assert.Equal(HttpStatusCode.InternalServerError, signIn.StatusCode);
+            Assert.Contains("No valid licence", signIn.Content.ReadAsStringAsync().Result);
+        }
+
+        private static StringContent Form(string fields)
+        {
+            return new StringContent(fields, Encoding.UTF8, "application/x-www-form-urlencoded");
         }
 
         [Fact]
