@@ -81,3 +81,14 @@ CREATE TABLE [dbo].[FederationMetadata] (
     MetadataUrl NVARCHAR(1024) NULL,
     Status BIT NULL
 );
+
+-- Product settings (035 CelloSettingsManager through ProductSettingsDal). AuthServerCertificateKey is
+-- the password of the authorization server's signing certificate (site/Certificates/authserver.pfx,
+-- made by run-authserver.sh), encrypted as TripleDESPasswordEncryptionService encrypts with the
+-- product admin tenant's key.
+CREATE TABLE [dbo].[ProductSettings] (
+    [Key] NVARCHAR(255) NOT NULL PRIMARY KEY,
+    [Value] NVARCHAR(MAX) NULL
+);
+
+INSERT INTO ProductSettings ([Key], [Value]) VALUES (N'AuthServerCertificateKey', N'YiDkofEAM8/mGgTRKp5RPjSky0MspJb2');

@@ -164,7 +164,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			claims.ClientId = client_id;
 			claims.CompanyCode = company_code;
 			claims.AccessKey = access_key;
-			var tenantId = _tenantService.GetTenantIdFromTenantCode(CompanyCode);
+			var tenantId = _tenantService.GetTenantIdFromTenantCode(company_code);
 			var clientsettings = _settingsService.Get(tenantId);
 			DefaultAuthenticationType = ConfigurationManager.AppSettings[SettingAttributeConstants.DefaultAuthenticationType];
 			if (clientsettings != null && clientsettings.Count > 0 && clientsettings.ContainsKey(SettingAttributeConstants.DefaultAuthenticationType))

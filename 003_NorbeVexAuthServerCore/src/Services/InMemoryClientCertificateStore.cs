@@ -108,8 +108,8 @@ namespace NorbeVex.AuthServer.Core.Services
         {
             X509Certificate2 result = null;
 
-            // Look into the cache first
-            if (CertificateCacheService.Store != null)
+            // Look into the cache first; the public certificate shares the slot, and cannot sign
+            if (CertificateCacheService.Store != null && CertificateCacheService.Store.HasPrivateKey)
             {
                 result = CertificateCacheService.Store;
             }

@@ -16,10 +16,11 @@ namespace NorbeVex.Tests.AuthorizationServer
         public const int Port = 18081;
         private readonly string runFolder = "/tmp/authserver-" + Port;
         private readonly int sqlServerPid;
+        private readonly string root;
 
         public AuthServerSite()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
+            root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "run-authserver.sh")))
             {
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
@@ -46,6 +47,12 @@ namespace NorbeVex.Tests.AuthorizationServer
         }
 
         public HttpClient Client { get; private set; }
+
+        /// <summary>The certificate run-authserver.sh made for the server to sign its tokens with.</summary>
+        public string SigningCertificatePath
+        {
+            get { return Path.Combine(root, "001_NorbeVexAuthorizationServerContr/site/Certificates/authserver.pfx"); }
+        }
 
         public void Dispose()
         {

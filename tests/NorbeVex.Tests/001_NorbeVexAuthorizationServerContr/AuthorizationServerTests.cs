@@ -1,6 +1,11 @@
 using System;
+using System.IdentityModel.Tokens;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Security.Claims;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -9,16 +14,18 @@ namespace NorbeVex.Tests.AuthorizationServer
 {
     /// <summary>
     /// The authorization server's jobs through the running server (run-authserver.sh): client
-    /// management, cache refresh, metadata, the authorization endpoint and the form sign-in, which a
-    /// registered client's request and the product admin's sign-in take as far as the licence check
-    /// (the licence manager stand-in refuses).
+    /// management, cache refresh, metadata, user info, the authorization endpoint and the form
+    /// sign-in, which a registered client's request and the product admin's sign-in take as far as
+    /// the licence check (the licence manager stand-in refuses).
     /// </summary>
     public class AuthorizationServerTests : IClassFixture<AuthServerSite>
     {
         private readonly HttpClient client;
+        private readonly AuthServerSite site;
 
         public AuthorizationServerTests(AuthServerSite site)
         {
+            this.site = site;
             client = site.Client;
         }
 
@@ -43,7 +50,7 @@ namespace NorbeVex.Tests.AuthorizationServer
         }
 
         [Fact]
-        public void A_client_is_registered_read_back_and_deactivated()
+        public void A_client_is_registered_read_back_found_by_its_tenant_and_deactivated()
         {
             var redirectUri = "http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N") + "/Account/AuthorizationCallBack";
             var id = AddClient(redirectUri);
@@ -52,6 +59,10 @@ namespace NorbeVex.Tests.AuthorizationServer
             Assert.Equal(id, (string)stored["Id"]);
             Assert.Contains(redirectUri, (string)stored["RedirectUris"]);
             Assert.Equal("s3cret", (string)stored["Secret"]);
+
+            var search = new StringContent("{\"TenantId\":\"" + stored["TenantId"] + "\",\"Status\":true}", Encoding.UTF8, "application/json");
+            var found = JArray.Parse(client.PostAsync("clients/clients", search).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(id, (string)found.Single()["Id"]);
 
             var deleted = client.DeleteAsync("clients/delete/" + id).Result;
             Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
@@ -93,6 +104,35 @@ namespace NorbeVex.Tests.AuthorizationServer
             var signIn = client.PostAsync("Authentication/locallogin", Form("CompanyCode=productadmin&State=" + state + "&UserName=admin&Password=Admin%40123")).Result;
             Assert.Equal(HttpStatusCode.InternalServerError, signIn.StatusCode);
             Assert.Contains("No valid licence", signIn.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void User_info_answers_a_token_signed_with_the_servers_certificate_and_refuses_a_forged_one()
+        {
+            var id = AddClient("http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N") + "/Account/AuthorizationCallBack");
+            var stored = JObject.Parse(client.GetStringAsync("clients/get/" + id).Result);
+            var userId = Guid.NewGuid().ToString();
+            var handler = new JwtSecurityTokenHandler();
+            var token = handler.WriteToken(handler.CreateToken("http://127.0.0.1:8081/", id + "~" + stored["ClientType"] + "~" + stored["ApplicationTypes"],
+                new ClaimsIdentity(new[] { new Claim("sub", userId), new Claim("client_id", id), new Claim("scope", "all") }), DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5),
+                new X509SigningCredentials(new X509Certificate2(File.ReadAllBytes(site.SigningCertificatePath), "authserver-signing"))));
+
+            var profile = UserInfo(id, token);
+            Assert.Equal(HttpStatusCode.OK, profile.StatusCode);
+            Assert.Equal(userId, (string)JObject.Parse(profile.Content.ReadAsStringAsync().Result)["user_id"]);
+
+            var parts = token.Split('.');
+            var forged = parts[0] + "." + Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"sub\":\"someone-else\",\"client_id\":\"" + id + "\"}")).TrimEnd('=').Replace('+', '-').Replace('/', '_') + "." + parts[2];
+            var refused = UserInfo(id, forged);
+            Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+            Assert.Equal("Security token validation failed.", refused.Content.ReadAsStringAsync().Result);
+        }
+
+        private HttpResponseMessage UserInfo(string clientId, string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "api/userinfo?client_id=" + clientId);
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+            return client.SendAsync(request).Result;
         }
 
         private static StringContent Form(string fields)

@@ -1,22 +1,25 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace NorbeVex.AuthServer.Core.Models.Clients
 {
     /// <summary>
-    /// Criteria of a client search: an empty Guid or string drops that filter.
+    /// Criteria of a client search: an empty Guid or string drops that filter. A data contract,
+    /// as ClientDetail, so that a posted search binds by property name.
     /// </summary>
     [Serializable]
+    [DataContract]
     public class ClientSearchCondition
     {
-        public Guid Id { get; set; }
-        public string Name { get; set; }
-        public string Uri { get; set; }
-        public Guid TenantId { get; set; }
-        public ClientTypes? ClientType { get; set; }
-        public ApplicationTypes? ApplicationTypes { get; set; }
-        public bool? PublicAccessible { get; set; }
-        public string Flows { get; set; }
-        public bool IncludeAllClients { get; set; }
-        public bool Status { get; set; }
+        [DataMember] public Guid Id { get; set; }
+        [DataMember] public string Name { get; set; }
+        [DataMember] public string Uri { get; set; }
+        [DataMember] public Guid TenantId { get; set; }
+        [DataMember] public ClientTypes? ClientType { get; set; }
+        [DataMember] public ApplicationTypes? ApplicationTypes { get; set; }
+        [DataMember] public bool? PublicAccessible { get; set; }
+        [DataMember] public string Flows { get; set; }
+        [DataMember] public bool IncludeAllClients { get; set; }
+        [DataMember] public bool Status { get; set; }
     }
 }
