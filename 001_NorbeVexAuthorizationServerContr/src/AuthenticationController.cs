@@ -359,6 +359,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 						Provider = idProvider,
 						ProviderId = providerId,
 						CompanyCode = loginViewModel.CompanyCode,
+						ClientId = loginViewModel.ClientId,
 						PostbackUrl = loginViewModel.PostbackUrl,
 						UserAuthenticationStatus = loginViewModel.Status
 					};
@@ -558,6 +559,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
 		}
 		private async Task<IHttpActionResult> SignInAndRedirect(CelloAuthenticationContext authNCtx, string authenticationMethod, string idProvider, string providerId, string clientId)
 		{
+			// The authorization request a login answers is the one the login page stored.
+			authNCtx.CelloAuthorizeRequest = authNCtx.CelloAuthorizeRequest ?? LoadLoginRequestMessage();
 			var username = authNCtx.Subject ?? string.Empty;
 			Tenant tenant = null;
 			if (authNCtx.AuthenticationClaim != null && authNCtx.AuthenticationClaim.DataCollection != null)
