@@ -8,43 +8,45 @@ using System.Threading;
 namespace NorbeVex.Tests.TormeLia
 {
     /// <summary>
-    /// The TormeLia site started as the README starts it (run-tormelia.sh, here on port 18080),
-    /// stopped again when the tests are done.
+    /// A program started as the README starts it (its run script, on a port of the tests), stopped
+    /// again when the tests are done.
     /// </summary>
-    public sealed class TormeLiaSite : IDisposable
+    public abstract class StartedSite : IDisposable
     {
-        public const int Port = 18080;
-        private readonly string runFolder = "/tmp/tormelia-" + Port;
+        private readonly string runFolder;
         private readonly int sqlServerPid;
 
-        public TormeLiaSite()
+        protected StartedSite(string script, string name, int port, string firstPath)
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "run-tormelia.sh")))
+            runFolder = "/tmp/" + name + "-" + port;
+            Root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(Root, script)))
             {
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
+                Root = Path.GetDirectoryName(Root.TrimEnd('/'));
             }
-            var start = new ProcessStartInfo("bash", "run-tormelia.sh " + Port)
+            var start = new ProcessStartInfo("bash", script + " " + port)
             {
-                WorkingDirectory = root,
+                WorkingDirectory = Root,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             };
-            using (var script = Process.Start(start))
+            using (var run = Process.Start(start))
             {
-                string output = script.StandardOutput.ReadToEnd();
-                script.WaitForExit();
-                if (script.ExitCode != 0) throw new InvalidOperationException("run-tormelia.sh failed: " + output);
+                string output = run.StandardOutput.ReadToEnd();
+                run.WaitForExit();
+                if (run.ExitCode != 0) throw new InvalidOperationException(script + " (nginx, fastcgi-mono-server4) could not start the site: " + output);
                 var pid = Regex.Match(output, @"SQL Server stand-in listening .*\(pid (\d+)");
                 sqlServerPid = pid.Success ? int.Parse(pid.Groups[1].Value) : 0;
             }
-            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:" + Port + "/"), Timeout = TimeSpan.FromMinutes(3) };
+            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:" + port + "/"), Timeout = TimeSpan.FromMinutes(3) };
             // The first request compiles the site's resources; nginx answers 502 until the server listens.
-            for (int attempt = 0; attempt < 120 && Client.GetAsync("Account/Logon").Result.StatusCode == System.Net.HttpStatusCode.BadGateway; attempt++)
+            for (int attempt = 0; attempt < 120 && Client.GetAsync(firstPath).Result.StatusCode == System.Net.HttpStatusCode.BadGateway; attempt++)
             {
                 Thread.Sleep(500);
             }
         }
+
+        protected string Root { get; private set; }
 
         public HttpClient Client { get; private set; }
 
@@ -68,6 +70,16 @@ namespace NorbeVex.Tests.TormeLia
             {
                 Process.Start("kill", pid.ToString()).WaitForExit();
             }
+        }
+    }
+
+    /// <summary>The TormeLia site (run-tormelia.sh), here on port 18080.</summary>
+    public sealed class TormeLiaSite : StartedSite
+    {
+        public const int Port = 18080;
+
+        public TormeLiaSite() : base("run-tormelia.sh", "tormelia", Port, "Account/Logon")
+        {
         }
     }
 }
