@@ -7,6 +7,7 @@
 # one Database/004_AuthServer_Schema.sql stores, encrypted, as the product setting AuthServerCertificateKey.
 certs="$(dirname "$0")/001_NorbeVexAuthorizationServerContr/site/Certificates"
 if [ ! -f "$certs/authserver.pfx" ]; then
+  command -v openssl >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq openssl >/dev/null; }
   mkdir -p "$certs"
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1" -keyout "$certs/authserver.key" -out "$certs/authserver.pem" 2>/dev/null
   openssl x509 -in "$certs/authserver.pem" -outform der -out "$certs/authserver.cer"
