@@ -54,5 +54,18 @@ namespace NorbeVex.View
         {
             return ConfigurationManager.AppSettings["AuthorizationCallbackUriSegment"];
         }
+
+        /// <summary>
+        /// The day of the month on which billing periods start (BillingLogicalStartDay; 1 when it
+        /// is missing): a tenant's billing type may change only on that day.
+        /// </summary>
+        public static int BillingLogicalStartDay
+        {
+            get
+            {
+                int day;
+                return int.TryParse(ConfigurationManager.AppSettings["BillingLogicalStartDay"], out day) ? day : 1;
+            }
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace NorbeVex.Billing.ServiceProxies
     /// Static shortcuts to IBillingService. The service is resolved again on every call, and no
     /// caching or error handling is added here.
     /// </summary>
-    public static class BillingProxy
+    public static partial class BillingProxy
     {
         public static Guid AddBillingSetting(BillingSetting entity)
         {

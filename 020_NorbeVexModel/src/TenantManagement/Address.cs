@@ -13,7 +13,7 @@ namespace NorbeVex.Model.TenantManagement
     [Serializable]
     [DataContract]
     [EntityIdentifier(Name = "Address")]
-    public class Address : BaseEntity
+    public partial class Address : BaseEntity
     {
         /// <summary>
         /// Gets or sets the address id.

@@ -13,7 +13,7 @@ namespace NorbeVex.Model.TenantManagement
     [Serializable]
     [DataContract]
     [EntityIdentifier(Name = "ContactDetails")]
-    public class ContactDetails : BaseEntity
+    public partial class ContactDetails : BaseEntity
     {
         /// <summary>
         /// Gets or sets the contact id.

@@ -14,7 +14,7 @@ namespace NorbeVex.Model.TenantManagement
     [Serializable]
     [DataContract]
     [EntityIdentifier(Name = "TenantDetails")]
-    public class TenantDetails : BaseEntity
+    public partial class TenantDetails : BaseEntity
     {
         /// <summary>
         /// Gets or sets the tenant code.

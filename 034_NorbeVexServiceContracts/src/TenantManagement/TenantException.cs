@@ -9,7 +9,7 @@ namespace NorbeVex.ServiceContracts.TenantManagement
     /// Summary description for TenantException
     /// </summary>
     [Serializable]
-    public class TenantException : BaseException
+    public partial class TenantException : BaseException
     {
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace NorbeVex.ServiceProxies.TenantManagement
     /// <summary>
     /// Tenant managemnet Proxy 
     /// </summary>
-    public static class TenantProxy
+    public static partial class TenantProxy
     {
         /// <summary>
         /// Creates a tenant with related data like contact person details and its address

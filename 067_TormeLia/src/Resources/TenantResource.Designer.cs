@@ -340,5 +340,29 @@ namespace Resources {
                 return ResourceManager.GetString("Username", resourceCulture);
             }
         }
+
+        internal static string e_Address {
+            get {
+                return ResourceManager.GetString("e_Address", resourceCulture);
+            }
+        }
+
+        internal static string e_AdminEmailId {
+            get {
+                return ResourceManager.GetString("e_AdminEmailId", resourceCulture);
+            }
+        }
+
+        internal static string e_ValidityEnd {
+            get {
+                return ResourceManager.GetString("e_ValidityEnd", resourceCulture);
+            }
+        }
+
+        internal static string e_ValidityStart {
+            get {
+                return ResourceManager.GetString("e_ValidityStart", resourceCulture);
+            }
+        }
     }
 }

@@ -14,16 +14,15 @@ using NorbeVex.Library.Helpers;
 using System.Transactions;
 using TormeLia.Models;
 using NorbeVex.Model;
-using NorbeVex.ServiceContracts.CommunicationManagement;
 using TormeLia.Controllers;
 using System.Linq;
 using NorbeVex.Billing.ServiceContracts;
 using NorbeVex.Billing.Model;
 using NorbeVex.Model.UserManagement;
 using NorbeVex.Billing.ServiceProxies;
-using NorbeVex.Rules.Core.RuleIntegration;
 using NorbeVex.Model.ViewManagement;
 using NorbeVex.Library.Encryption;
+using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.PartitionManagement.ServiceProxies;
 using NorbeVex.View;
 using NorbeVexWebClient.Services;
@@ -31,8 +30,6 @@ using NorbeVex.AuthServer.Client.Models;
 using Newtonsoft.Json;
 using Resources;
 using System.Collections;
-using NorbeVex.Wso2TenantUserProvision;
-using NorbeVex.Wso2TenantUserProvision.Model;
 using NorbeVex.Library.Constants;
 using NorbeVex.Library.ValidationHandler;
 using NorbeVex.ServiceProxies.TenantManagement;
@@ -40,14 +37,11 @@ using NorbeVex.ServiceProxies.LicenseManagement;
 using NorbeVex.ServiceProxies.AccessControlManagement;
 using NorbeVex.ServiceProxies.SettingsManagement;
 using NorbeVex.ServiceProxies.UserManagement;
-using NorbeVex.ServiceProxies.Communication;
-using NorbeVex.ServiceProxies.Workflow;
+using NorbeVex.Notification.ServiceProxies;
+using NorbeVex.WorkFlow.ServiceProxies;
 using NorbeVex.Integration.ServiceProxies;
 using NorbeVex.PartitionManagement.Model;
 using NorbeVex.EventScheduler.ServiceProxies;
-using NorbeVex.Wso2TenantUserProvision.Constants;
-using NorbeVex.Library.Logger;
-using TormeLia.Models.ViewModels;
 using NorbeVex.Model.SettingsManagement;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -94,8 +88,8 @@ namespace TormeLia.Controllers
                     if (string.IsNullOrEmpty(idProvider))
                     {
                         // From system wide settings.
-                        idProvider = AppSettingHelper.CelloOpenIdentity;
-                        authenticationType = AppSettingHelper.CelloAuthentication;
+                        idProvider = ConfigHelper.CelloOpenIdProvider;
+                        authenticationType = "CelloOpenId";
                         ViewBag.Provider = "CelloOpenId";
                         ViewBag.AuthenticationType = "CelloOpenId";
                     }
@@ -108,13 +102,13 @@ namespace TormeLia.Controllers
                         Dictionary<string, string> idProviders = AuthenticationService.GetAuthenticationProviders() ?? new Dictionary<string, string>();
                         // Setting Identity provider authentication types.
                         Dictionary<string, Dictionary<string, string>> authenticationTypes = AuthenticationService.GetAuthenticationTypes(idProvider) ?? new Dictionary<string, Dictionary<string, string>>();
-                        var idProviderName = idProviders.ContainsKey(idProvider) ? idProviders[idProvider] : AppSettingHelper.CelloOpenIdentity;
+                        var idProviderName = idProviders.ContainsKey(idProvider) ? idProviders[idProvider] : ConfigHelper.CelloOpenIdProvider;
                         ViewBag.Provider = idProviderName;
 
                         ViewBag.AuthenticationType = authenticationTypes.ContainsKey(idProvider)
                             ? (authenticationTypes[idProvider].ContainsKey(authenticationType) ? authenticationTypes[idProvider][authenticationType] : "CelloOpenId")
                             : "CelloOpenId";
-                        if (string.Equals(idProvider, AppSettingHelper.LDAPIdentity, StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(idProviderName, "LDAP", StringComparison.OrdinalIgnoreCase))
                         {
                             if (tenantSetting != null && tenantSetting.Setting != null
                                 && tenantSetting.Setting.Attributes != null && tenantSetting.Setting.Attributes.Count > 0
@@ -125,13 +119,13 @@ namespace TormeLia.Controllers
                                         tenantSetting.Setting.Attributes[AuthServerSettingConstants.AuthorizationSettings]);
 
                                 Uri authUri = new Uri(authorizationSettings.AuthorizationEndpointUri);
-                                ViewBag.OnPremiseLDAPUri = string.Format(CultureInfo.InvariantCulture, "{0}/{1}", authUri.Scheme, authUri.Authority);
+                                ViewBag.OnPremiseLDAPUri = string.Format(CultureInfo.InvariantCulture, "{0}://{1}", authUri.Scheme, authUri.Authority);
                             }
                         }
                     }
                     if (string.IsNullOrEmpty(authenticationType))
                     {
-                        authenticationType = AppSettingHelper.CelloAuthentication;
+                        authenticationType = "CelloOpenId";
                     }
                 }
 
@@ -293,7 +287,7 @@ namespace TormeLia.Controllers
                 var pricePlan = BillingPlanProxy.GetPricePlan(Guid.Parse(tenantLicense.PricePlanId), parentTenantId);
                 var billFrequency = pricePlan.BillFrequency;
                 var parentSetting = BillingProxy.GetBillingSetting(billFrequency, parentTenantId);
-                if (parentSetting.Mode == BillCycleMode.SubscriptionDaywise)
+                if (parentSetting.Mode == BillCycleMode.Prepaid)
                 {
                     var startDay = tenantLicense.TrialEndDate.HasValue ?
                             tenantLicense.TrialEndDate.Value.Day :
@@ -435,15 +429,15 @@ namespace TormeLia.Controllers
                     tenant = TenantProxy.GetTenantDetailsByTenantId(formCollection["TenantId"], TenantId);
                     tenantLicense = LicenseProxy.GetTenantLicenseHistory(formCollection["TenantId"]).First();
                     var tenantTypes = tenant.Types;
-                    var isIsvOrReseller = tenantTypes.Any(x => (x.ID == Guids.TenantTypeIsvGuid.ToString() || x.ID == Guids.TenantTypeResellerGuid.ToString()));
+                    var isIsvOrReseller = tenantTypes.Any(x => (x.ID == TenantTypeConstants.ISV || x.ID == TenantTypeConstants.Reseller));
 
-                    if (tenant.TenantDetails.Type != int.Parse(formCollection["radioType"]))
+                    if (tenant.TenantDetails.BillingType != formCollection["radioType"])
                     {
-                        tenantDate = EventSchedulerProxy.GetTenantDate(tenant.TenantDetails.Id);
+                        tenantDate = BillingProxy.GetTenantDate(tenant.TenantDetails.TenantCode);
 
                         if (tenantDate.HasValue && tenantDate.Value.Day != (int)AppSettingHelper.BillingLogicalStartDay)
                         {
-                            throw new NorbeVex.Library.Exceptions.ServiceContracts.CelloLibraryProxyException("Billing type can be changed by Biller after the particular BillCycleDay!");
+                            throw new TenantException("Billing type can be changed by Biller after the particular BillCycleDay!");
                         }
                     }
 
@@ -463,10 +457,10 @@ namespace TormeLia.Controllers
                         workflowParameters.Clear();
                         workflowParametersTemplate.Add(tenant.TenantDetails.TenantName ?? string.Empty);
                         workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode ?? string.Empty);
-                        workflowParametersTemplate.Add(tenant.TenantDetails.Id.ToString());
+                        workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode);
                         workflowParameters.Add(tenant.Types[0].ID);
                         proxy.InitiateWorkflow(tenantRegWFConfigs.Workflow.Value.TemplateName.Trim(), tenantRegWFConfigs.Workflow.Value.TemplateUserEmail.Trim(), false, true,
-                            tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.Email,
+                            tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.UserId,
                             string.Empty, Guid.NewGuid(), tenant.ContactDetail.Email);
                     }
 
@@ -477,10 +471,10 @@ namespace TormeLia.Controllers
                         workflowParameters.Clear();
                         workflowParametersTemplate.Add(tenant.TenantDetails.TenantName ?? string.Empty);
                         workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode ?? string.Empty);
-                        workflowParametersTemplate.Add(tenant.TenantDetails.Id.ToString());
+                        workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode);
                         workflowParameters.Add(tenant.Types[0].ID);
                         proxy.InitiateWorkflow(tenantLicenseWFConfigs.Workflow.Value.TemplateName.Trim(), tenantLicenseWFConfigs.Workflow.Value.TemplateUserEmail.Trim(), false, true,
-                            tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.Email,
+                            tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.UserId,
                             string.Empty, Guid.NewGuid(), tenant.ContactDetail.Email);
                     }
                 }
@@ -505,7 +499,7 @@ namespace TormeLia.Controllers
                     contactDetailsProp = tenant.ContactDetail.ContactProperties;
                 }
 
-                var tenantType = tenant.TenantDetails.Type;
+                var tenantType = tenant.TenantDetails.BillingType;
                 tenant.TenantDetails.TenantLogo = formCollection["TenantDetails.TenantLogo"];
                 using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Required, new System.TimeSpan(0, 30, 0)))
                 {
@@ -516,7 +510,7 @@ namespace TormeLia.Controllers
 
                         if (!response.Status)
                             goto invalidstate;
-                        tenant.TenantDetails.Id = new Guid(response.ResultValue);
+                        tenant.TenantDetails.TenantCode = response.ResultValue;
 
                         tenant.TenantDetails.TenantName = String.IsNullOrEmpty(tenant.Address.Company) ? tenant.TenantDetails.TenantName : tenant.Address.Company;
                         response = TenantProxy.UpdateTenant(tenant, UserIdentity.UserId, TenantId);
@@ -587,17 +581,17 @@ namespace TormeLia.Controllers
                             tenantStartDay = tenantType == AppConstants.BILLING_TYPE_SUBSCRIPTION ? DayOfMonth.DaysByConfig : (DayOfMonth)tenantDate.Value.Day;
 
                             // Reset billing start day
-                            EventSchedulerProxy.EndTenant(tenant.TenantDetails.Id);
-                            EventSchedulerProxy.StartTenant(tenant.TenantDetails.Id, tenantStartDay);
+                            BillingProxy.EndTenant(tenant.TenantDetails.TenantCode);
+                            BillingProxy.StartTenant(tenant.TenantDetails.TenantCode, tenantStartDay);
                         }
 
                         response.Status = true;
                     }
-                    if (isOwin)
+                    if (ConfigHelper.UseClaimsIdentity)
                     {
                         #region Capacity Packs
 
-                        if (response.Status && !IsRefreshFromGlobalizationFilter)
+                        if (response.Status)
                         {
                             var selectedCapacities = formCollection["SelectedCapacities"];
                             if (!string.IsNullOrEmpty(selectedCapacities))
@@ -630,7 +624,7 @@ namespace TormeLia.Controllers
                                             }
                                         }
                                     }
-                                    response = TenantProxy.AssignCapacitiesForTenant(capList, tenant.TenantDetails.Id.ToString(), UserIdentity.UserId, TenantId);
+                                    response = TenantProxy.AssignCapacitiesForTenant(capList, tenant.TenantDetails.TenantCode, UserIdentity.UserId, TenantId);
 
                                     if (!response.Status)
                                     {
@@ -649,9 +643,9 @@ namespace TormeLia.Controllers
                         if (Request.Files["TenantDetails.TenantLogo"] != null && Request.Files["TenantDetails.TenantLogo"].ContentLength > 0)
                         {
                             string strFilePath;
-                            string logoFolder = AppSettingHelper.AppSetting("TenantLogoLocation");
+                            string logoFolder = ConfigHelper.LogoImageFolderPath;
                             string uploadedFileName = System.IO.Path.GetFileName(Request.Files["TenantDetails.TenantLogo"].FileName);
-                            strFilePath = logoFolder + AppConfig.GetTenantLogo(uploadedFileName, tenant.TenantDetails.Id.ToString());
+                            strFilePath = logoFolder + AppConfig.GetTenantLogo(uploadedFileName, tenant.TenantDetails.TenantCode);
                             string logoFolderFullPath = System.IO.Path.GetFullPath(string.IsNullOrEmpty(logoFolder) ? "." : logoFolder);
                             if (!System.IO.Path.GetFullPath(strFilePath).StartsWith(logoFolderFullPath, StringComparison.OrdinalIgnoreCase))
                             {
@@ -672,13 +666,13 @@ namespace TormeLia.Controllers
                         scope.Complete();
                         var defaultTenantGroup = default(NorbeVex.Model.TenantManagement.TenantUserGroup);
 
-                        defaultTenantGroup = TenantProxy.GetDefaultTenantGroupByTenant(tenant.TenantDetails.Id.ToString());
+                        defaultTenantGroup = TenantProxy.GetDefaultTenantGroupByTenant(tenant.TenantDetails.TenantCode);
 
                         var groupId = defaultTenantGroup != null ? defaultTenantGroup.GroupId : tenant.TenantDetails.TenantCode;
 
-                        if (TenantProxy.AssociateTenantGroup(tenant.TenantDetails.Id.ToString(), groupId, UserIdentity.UserId))
+                        if (TenantProxy.AssociateTenantGroup(tenant.TenantDetails.TenantCode, groupId, UserIdentity.UserId))
                         {
-                            TenantProxy.AssociateDefaultPrivilegeRole(tenant.TenantDetails.Id.ToString(), groupId, UserIdentity.UserId);
+                            TenantProxy.AssociateDefaultPrivilegeRole(tenant.TenantDetails.TenantCode, groupId, UserIdentity.UserId);
                         }
 
                         if (tenant.Address != null && !string.IsNullOrEmpty(tenant.Address?.OtherWebPages))
@@ -686,13 +680,13 @@ namespace TormeLia.Controllers
                             var websites = tenant.Address.OtherWebPages.Split(new string[] { ";;" }, StringSplitOptions.RemoveEmptyEntries);
                             if (websites != null && websites.Length > 0)
                             {
-                                TenantProxy.AddTenantWebsiteAsync(tenant.TenantDetails.Id.ToString(), websites);
+                                TenantProxy.AddTenantWebsiteAsync(tenant.TenantDetails.TenantCode, websites);
                             }
                         }
 
-                        if (!addMode && tenant.TenantDetails.Type == TenantConstants.TENANT_TYPE_GLOBAL_DEFINITION)
+                        if (!addMode && tenant.TenantDetails.BillingType == TenantConstants.TENANT_TYPE_GLOBAL_DEFINITION)
                         {
-                            IList<TenantUser> users = TenantProxy.GetTenantUserByTenantId(tenant.TenantDetails.Id.ToString());
+                            IList<UserDetails> users = UserDetailsProxy.GetUserDetailsByTenantId(tenant.TenantDetails.TenantCode).Values.ToList();
                             if (users != null && users.Count == 1)
                             {
                                 //worklfow initiation for updation of GlobalDefinition tenant creation
@@ -703,27 +697,27 @@ namespace TormeLia.Controllers
                                     workflowParameters.Clear();
                                     workflowParametersTemplate.Add(tenant.TenantDetails.TenantName ?? string.Empty);
                                     workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode ?? string.Empty);
-                                    workflowParametersTemplate.Add(tenant.TenantDetails.Id.ToString());
+                                    workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode);
                                     workflowParameters.Add(tenant.Types[0].ID);
                                     proxy.InitiateWorkflow(tenantRegWFConfigs.Workflow.Value.TemplateName.Trim(), tenantRegWFConfigs.Workflow.Value.TemplateUserEmail.Trim(), false, true,
-                                    tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.Email,
+                                    tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.UserId,
                                     string.Empty, Guid.NewGuid(), tenant.ContactDetail.Email);
                                 }
 
-                                GeneratePassword passwordGenerator = new GeneratePassword(new NorbeVex.Library.Encryption.Sha256HashGenerator(true));
+                                PasswordGenerator passwordGenerator = new PasswordGenerator();
 
-                                response.Status = UserProxy.ResetUserForTenantWorkflow(users[0].Email, users[0].UserId.ToString(), passwordGenerator.RandomPassword(8), "Tenant Created", UserIdentity.UserId, UserIdentity.TenantID);
+                                response.Status = UserDetailsProxy.ResetPassword(new[] { users[0].User.UserId }, passwordGenerator.GeneratePassword(8), tenant.TenantDetails.TenantCode) == 1;
 
                                 if (!response.Status)
                                     goto invalidstate;
 
-                                string result = CommunicationServiceProxy.SendNotificationByTemplateName("Tenant Created Notification ", "TenantCreated", users[0].Email, "",
+                                string result = CommunicationServiceProxy.SendNotificationByTemplateName("Tenant Created Notification ", "TenantCreated", users[0].MembershipDetails.EmailId, "",
                                     new NameValueCollection() {
                                                  { "[Tenant.Tenant.TenantDetails.TenantName]", tenant.TenantDetails.TenantName},
                                                  { "[tenant.Tenant.ContactDetail.FirstName]", tenant.ContactDetail.FirstName},
                                                  { "[Tenant.Tenant.TenantDetails.TenantCode]", tenant.TenantDetails.TenantCode}
                                                  },
-                                new Dictionary<string, System.IO.Stream>(0), true, new string[] { }, new string[] { }, users[0].UserId.ToString());
+                                new Dictionary<string, System.IO.Stream>(0), true, new string[] { }, new string[] { }, users[0].User.UserId);
                                 if (!string.IsNullOrWhiteSpace(result))
                                 {
                                     response.Status = false;
@@ -738,10 +732,10 @@ namespace TormeLia.Controllers
                                     workflowParameters.Clear();
                                     workflowParametersTemplate.Add(tenant.TenantDetails.TenantName ?? string.Empty);
                                     workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode ?? string.Empty);
-                                    workflowParametersTemplate.Add(tenant.TenantDetails.Id.ToString());
+                                    workflowParametersTemplate.Add(tenant.TenantDetails.TenantCode);
                                     workflowParameters.Add(tenant.Types[0].ID);
                                     proxy.InitiateWorkflow(tenantLicenseWFConfigs.Workflow.Value.TemplateName.Trim(), tenantLicenseWFConfigs.Workflow.Value.TemplateUserEmail.Trim(), false, true,
-                                    tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.Email,
+                                    tenant.TenantDetails.ParentTenantId, workflowParameters.ToArray(), workflowParametersTemplate.ToArray(), UserIdentity.UserId,
                                     string.Empty, Guid.NewGuid(), tenant.ContactDetail.Email);
                                 }
                             }
@@ -781,7 +775,7 @@ namespace TormeLia.Controllers
 
                 ExceptionService.HandleException(ex, DefaultPolicy);
             }
-            catch (DecryptException argex)
+            catch (System.Security.Cryptography.CryptographicException argex)
             {
                 ModelState.AddModelError(TenantResource.TenantPassword, argex.Message);
                 ExceptionService.HandleException(argex, DefaultPolicy);
@@ -811,11 +805,11 @@ namespace TormeLia.Controllers
                 LoadCompanySize(tenant.TenantDetails.CompanySize);
                 LoadTenantTypes(tenant.Types);
                 var tenantCode = string.IsNullOrEmpty(TenantId) ? string.Empty : tenant.TenantDetails.TenantCode;
-                LoadDataPartitionDetails(tenant.TenantDetails.DataPartitionId, tenantCode);
+                LoadDataPartitionDetails(tenant.TenantDetails.DataPartitionId, false, null);
             }
 
             LoadLicensepackages(string.Empty, tenantLicense.PackageId);
-            LoadTenantLicenseTransactions(string.Empty, tenantLicense.PackageId);
+            LoadTenantLicenseHistory(tenantLicense.TenantId);
 
             // Set data for display.
             ViewData["TenantDetails"] = tenant;

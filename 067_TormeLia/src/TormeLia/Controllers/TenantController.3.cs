@@ -16,7 +16,6 @@ namespace TormeLia.Controllers
     using NorbeVex.Integration.ServiceProxies;
     using NorbeVex.ServiceContracts.AccessControlManagement;
     using NorbeVex.ServiceContracts.LicenseManagement;
-    using NorbeVex.ServiceContracts.Tenancy;
     using NorbeVex.ServiceContracts.TenantManagement;
     using NorbeVex.ServiceProxies;
     using NorbeVex.View;
@@ -25,15 +24,12 @@ namespace TormeLia.Controllers
     using System.Linq;
     using System.Web.Mvc;
     using NorbeVex.ServiceProxies.AccessControlManagement;
-    using NorbeVex.ServiceProxies.Logging;
     using NorbeVex.ServiceProxies.LicenseManagement;
     using NorbeVex.ServiceProxies.TenantManagement;
-    using NorbeVex.ServiceProxies.Tenancy;
     using NorbeVex.ServiceProxies.Configuration;
     using Resources;
     using System.Globalization;
     using TormeLia.Models;
-    using TormeLia.DataService;
 
     /// <summary>
     /// Tenant Controller
@@ -61,45 +57,6 @@ namespace TormeLia.Controllers
             {
                 ModelState.AddModelError("DiscountCode", "");
                 ModelState.AddModelError("TenantErrorMessage", TenantResource.e_InvalidDiscountCode);
-            }
-        }
-
-        private static async System.Threading.Tasks.Task ManageTenantClients(Tenant tenant, string tenantCode, Dictionary<string, string> providers, string tenantProvider, Dictionary<string, string> authenticationTypes, string authType, string ldapUri)
-        {
-            if (providers.Values.Contains(tenantProvider))
-            {
-                List<NorbeVex.Integration.Model.TenantAppReg> apps = await WebApiProxy.GetRegisteredApps();
-                if (apps != null)
-                {
-                    foreach (var app in apps)
-                    {
-                        if (tenantProvider.Equals("Azure", StringComparison.OrdinalIgnoreCase))
-                        {
-                            if (tenant.ResellerAdminRole.HasValue && tenant.ResellerAdminRole.Value && !string.IsNullOrEmpty(tenant.TenantDetails.ParentTenantId))
-                            {
-                                string serverTenantId = ControlPanelControllerHelper.GetTenantExtensions(tenant.TenantDetails.ParentTenantId).ServerTenantId;
-                                if (!string.IsNullOrEmpty(serverTenantId) && serverTenantId == tenantCode)
-                                {
-                                    throw new Exception("Reseller admin tenant should be an application client");
-                                }
-                            }
-
-                            if (authType != Resources.TenantResource.Azure_SAAS && app.ClientID == tenantCode)
-                            {
-                                throw new Exception("SqlUser or LDAPUser tenant should not be an Azure application client");
-                            }
-                            break;
-                        }
-                        else if (tenantProvider.Equals("Basic", StringComparison.OrdinalIgnoreCase))
-                        {
-                            if (!string.IsNullOrEmpty(authType) && authenticationTypes != null && authenticationTypes.ContainsKey(authType) && authenticationTypes[authType].Equals("application-client", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(ldapUri))
-                            {
-                                app.ADLDAPPath = ldapUri;
-                                var codes = WebApiProxy.AddOrUpdateAppRegs(new List<NorbeVex.Integration.Model.TenantAppReg> { app });
-                            }
-                        }
-                    }
-                }
             }
         }
 

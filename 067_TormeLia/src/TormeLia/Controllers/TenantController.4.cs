@@ -64,7 +64,7 @@ namespace TormeLia.Controllers
                 // above. Only tenants with an overdue above zero are kept.
                 if (searchCondition.HasOverdue.HasValue && isIsvOrReseller)
                 {
-                    overdues = BillingProxy.GetTenantOverdues();
+                    overdues = BillingProxy.GetTenantOverdues(null);
                     if (overdues != null && overdues.Count > 0)
                     {
                         tenantIds = overdues.Where(t => t.Value > 0).Select(y => y.Key).ToArray();

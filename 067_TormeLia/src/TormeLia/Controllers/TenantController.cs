@@ -7,7 +7,6 @@ using NorbeVex.Library;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.Model;
 using NorbeVex.Model.LicenseManagement;
-using NorbeVex.DataSecurity;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
 using NorbeVex.View;
@@ -17,16 +16,11 @@ using NorbeVex.Library.Encryption;
 using NorbeVex.Library.Helpers;
 using NorbeVex.ServiceProxies.LicenseManagement;
 using NorbeVex.ServiceContracts.LicenseManagement;
-using NorbeVex.ServiceProxies.PartitionManagement;
-using WebConstants = NorbeVex.ProjectManagementWeb.Constants.WebConstants;
-using NorbeVex.Library.Utilities.Messaging;
 using NorbeVex.Billing.ServiceProxies;
 using NorbeVex.Billing.Model;
 using NorbeVex.ServiceContracts.SettingsManagement;
 using NorbeVex.Template.ServiceProxies;
 using NorbeVex.Template.Model;
-using NorbeVex.ServiceContracts.Template;
-using NorbeVex.Template.Contracts;
 
 
 namespace TormeLia.Controllers
