@@ -12,6 +12,7 @@ using NorbeVex.ServiceContracts.MasterData;
 using NorbeVex.ServiceProxies.LicenseManagement;
 using NorbeVex.ServiceProxies.MasterData;
 using NorbeVex.View;
+using TormeLia.Models;
 using Resources;
 
 namespace TormeLia.Controllers
@@ -23,6 +24,16 @@ namespace TormeLia.Controllers
     /// </summary>
     public partial class TenantController : CelloController
     {
+        /// <summary>
+        /// The tenant list (TenantList and the activation actions return here): the current
+        /// tenant's child tenants that pass the search's filters, a page at a time.
+        /// </summary>
+        public ActionResult Index(TenantViewSearch searchCondition)
+        {
+            this.LoadTenantDetails(searchCondition ?? new TenantViewSearch());
+            return this.View();
+        }
+
         /// <summary>
         /// Takes the posted tenant ("Tenant." fields, its types from SelectedTenantTypes, its billing
         /// type from radioType) and licence ("TenantLicense." fields); a new tenant's parent is the
