@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using System.Globalization;
-using System.Threading;
 
 namespace NorbeVex.Library
 {
     /// <summary>
-    /// The context a call runs in: the URL of the request that started it, its culture and named
+    /// The context a call runs in: the URL of the request that started it and named
     /// values such as the signed-in user's claims. A value added under a name already present
     /// replaces it.
     /// </summary>
@@ -14,12 +12,9 @@ namespace NorbeVex.Library
         public NorbeVexExecutionContext()
         {
             Values = new Dictionary<string, object>();
-            CultureInfo = Thread.CurrentThread.CurrentUICulture;
         }
 
         public string RequestUrl { get; set; }
-
-        public CultureInfo CultureInfo { get; set; }
 
         public Dictionary<string, object> Values { get; private set; }
 

@@ -45,7 +45,7 @@ namespace NorbeVex.ServiceProxies.TenantManagement
         /// </summary>
         public static IdentityResponse<string> AssignNewLicenseToTenant(TenantLicense tenantLicense, string userId, string tenantId, string maintainLicenseHistory)
         {
-            if (maintainLicenseHistory == "Internal")
+            if (maintainLicenseHistory == NorbeVex.Library.Constants.TenantLicenseHistoryConstants.Internal)
             {
                 return Respond(() => LicenseProxy.UpdateTenantLicense(tenantLicense));
             }
