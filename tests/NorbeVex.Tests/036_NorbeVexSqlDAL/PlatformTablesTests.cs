@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Principal;
+using System.Threading;
+using NorbeVex.Library;
+using NorbeVex.Model.AccessControlManagement;
+using NorbeVex.Model.DataManagement;
+using NorbeVex.Model.Logger;
+using NorbeVex.ServiceContracts.AccessControlManagement;
+using NorbeVex.ServiceContracts.DataManagement;
+using NorbeVex.ServiceContracts.Logger;
+using NorbeVex.ServiceProxies.MasterData;
+using NorbeVex.Tests.SqlServer;
+using Xunit;
+
+namespace NorbeVex.Tests.SqlDAL
+{
+    /// <summary>
+    /// The platform tables of Database/036_SqlDAL.sql through the services that read and write
+    /// them, on the SQL Server stand-in.
+    /// </summary>
+    public class PlatformTablesTests
+    {
+        public PlatformTablesTests()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            Thread.CurrentPrincipal = new GenericPrincipal(new SignalRIdentity(Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), "anna"), new string[0]);
+        }
+
+        [Fact]
+        public void TheActiveCountriesAreListedByNameAndTheLanguagesWithTheirCodes()
+        {
+            var countries = CountryProxy.GetAllCountry();
+            Assert.Equal(countries.Select(c => c.Name).OrderBy(n => n, StringComparer.Ordinal), countries.Select(c => c.Name));
+            Assert.Contains(countries, c => c.CountryId == "IN" && c.Name == "India" && c.Status);
+
+            Assert.Contains(LanguageProxy.GetAllLanguages(), l => l.Name == "English" && l.Code == "en-US");
+        }
+
+        [Fact]
+        public void TheFieldTypesTheMetadataNamesAreListed()
+        {
+            var types = ServiceLocator.Resolve<IDataManagementService>().GetAllEntityFieldType();
+            Assert.Equal("Int", types[DataFieldType.Int].TypeName);
+            Assert.Equal(8, types.Count);
+        }
+
+        [Fact]
+        public void AnExceptionSubscriptionIsSavedReadAndDeleted()
+        {
+            var logger = ServiceLocator.Resolve<ILoggerService>();
+            Guid id = logger.SaveExceptionSubscription(new ExceptionSubscription { Name = "Ops", Categories = "General", To = "ops@norbevex.test", NotificationId = Guid.NewGuid(), Status = true, CreatedOn = DateTime.Now, UpdatedOn = DateTime.Now });
+
+            Assert.Equal("ops@norbevex.test", logger.GetExceptionSubscription(id).To);
+            logger.DeleteExceptionSubscription(id);
+            Assert.Null(logger.GetExceptionSubscription(id));
+        }
+
+        [Fact]
+        public void AUserEntityPermissionKeepsItsOtherPrivileges()
+        {
+            var permissions = ServiceLocator.Resolve<IUserEntityPermissionService>();
+            string entity = "Order" + Guid.NewGuid().ToString("N");
+            permissions.AddUserEntityPermission(new UserEntityPermission
+            {
+                EntityId = entity,
+                ReferenceId = "order-7",
+                TenantId = UserIdentity.TenantID,
+                ViewPermission = true,
+                Status = true,
+                UserEntityOtherPrivileges = new List<UserEntityOtherPrivilege> { new UserEntityOtherPrivilege { Privilege = "Approve" } }
+            });
+
+            Assert.Equal(new[] { "order-7" }, permissions.GetReferenceIdByPrivilege(null, entity, "Approve"));
+            Assert.Empty(permissions.GetReferenceIdByPrivilege(null, entity, "Reject"));
+        }
+    }
+}
