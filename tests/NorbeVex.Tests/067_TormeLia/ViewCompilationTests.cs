@@ -69,7 +69,8 @@ namespace NorbeVex.Tests.TormeLia
                 }
                 catch (Exception ex)
                 {
-                    // ASP.NET wraps the compiler's failure; its results hold every error of the view.
+                    // ASP.NET wraps the compiler's failure; its results hold every error of the view
+                    // and of the views compiled with it in one batch (their folder), by file.
                     var messages = new List<string>();
                     for (Exception e = ex; e != null; e = e.InnerException)
                     {
@@ -77,7 +78,7 @@ namespace NorbeVex.Tests.TormeLia
                         var results = e.GetType().GetProperty("Results")?.GetValue(e) as CompilerResults;
                         if (results != null)
                         {
-                            messages.AddRange(results.Errors.Cast<CompilerError>().Where(c => !c.IsWarning).Select(c => "line " + c.Line + ": " + c.ErrorNumber + " " + c.ErrorText));
+                            messages.AddRange(results.Errors.Cast<CompilerError>().Where(c => !c.IsWarning).Select(c => Path.GetFileName(c.FileName) + " line " + c.Line + ": " + c.ErrorNumber + " " + c.ErrorText));
                         }
                     }
                     failures.Add(path + ":\n  " + string.Join("\n  ", messages.Distinct()));

@@ -49,7 +49,7 @@ namespace TormeLia.Controllers
         {
             this.RoleList();
             TenantDetails parentTenant = TenantRelationProxy.GetParentTenant(this.TenantId);
-            this.ViewData["CanCopyParent"] = parentTenant != null;
+            this.ViewData["CanCopyFromParent"] = parentTenant != null;
             if (Request.IsAjaxRequest())
             {
                 return PartialView("RoleList");

@@ -747,7 +747,7 @@ namespace TormeLia.Controllers
                     }
                 }
 
-                return Redirect("ViewTenant");
+                return RedirectToAction("Index");
             }
             catch (ModelValidationException ex)
             {
