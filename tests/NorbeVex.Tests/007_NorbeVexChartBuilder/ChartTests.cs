@@ -73,5 +73,38 @@ namespace NorbeVex.Tests.ChartBuilder
             // Neither refusal leaves a data source behind.
             Assert.Single(new DataSourceService().GetAllSources(tenantId));
         }
+
+        [Fact]
+        public void AChartSavedWithItsAxisFieldsIsReadBackWithThemUntilDeactivated()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            SignIn(tenantId, ChartPrivilegeConstants.AddChart, ChartPrivilegeConstants.ViewChart, ChartPrivilegeConstants.DeleteChart);
+            var charts = new ChartDetailsService();
+            charts.SaveQueryAsChart(SaveQuery(tenantId), "Orders", "{\"seriesDefaults\":{\"type\":\"pie\"}}", tenantId, "user-1");
+            string chartId = charts.AddChartDetails(new ChartDetails
+            {
+                ChartName = "Sales",
+                ChartType = "line",
+                ChartSourceId = new DataSourceService().GetAllSources(tenantId).Values.Single().Id,
+                TenantId = tenantId,
+                AddedBy = "user-1",
+                AddedOn = DateTime.Now,
+                Status = true,
+                ChartsAxisFields = new Dictionary<string, ChartAxisFields>
+                {
+                    { "x", new ChartAxisFields { AxisName = "X", FieldName = "Month", Title = "Month", Interval = 1, Status = true, AddedOn = DateTime.Now } },
+                    { "y", new ChartAxisFields { AxisName = "Y", FieldName = "Total", Title = "Sales", Interval = 0.5f, IsDependant = true, Status = true, AddedOn = DateTime.Now } }
+                }
+            });
+
+            ChartDetails chart = charts.GetChartDetails(chartId, tenantId);
+            Assert.Equal("Sales", chart.ChartName);
+            Assert.Equal(new[] { "Month", "Total" }, chart.ChartsAxisFields.Values.Select(a => a.FieldName).OrderBy(f => f));
+            Assert.Equal(0.5f, chart.ChartsAxisFields.Values.Single(a => a.IsDependant).Interval);
+
+            charts.DeactivateChart(chartId);
+            Assert.Null(charts.GetChartDetails(chartId, tenantId));
+        }
     }
 }
