@@ -9,15 +9,15 @@ using Xunit;
 namespace NorbeVex.Tests.WcfEndpoints
 {
     /// <summary>
-    /// The 034 services as .svc endpoints of the running TormeLia site.
+    /// The 034 services as .svc endpoints of the running services application.
     /// </summary>
-    public class WcfEndpointsTests : IClassFixture<TormeLiaSite>
+    public class WcfEndpointsTests : IClassFixture<ServicesSite>
     {
         private const string AdminTenant = "b590cd25-3093-df11-8deb-001ec9dab123";
         private const string DeleteSetting = "UserSettingsService.svc/PermananentDeleteUserSetting/7";
         private readonly HttpClient client;
 
-        public WcfEndpointsTests(TormeLiaSite site)
+        public WcfEndpointsTests(ServicesSite site)
         {
             client = site.Client;
             // The admin tenant's WCF shared key, stored as SaveClientValidatorSetting stores it (3DES

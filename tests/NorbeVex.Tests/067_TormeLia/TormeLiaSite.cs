@@ -82,4 +82,14 @@ namespace NorbeVex.Tests.TormeLia
         {
         }
     }
+
+    /// <summary>The services application (run-services.sh), here on port 18082.</summary>
+    public sealed class ServicesSite : StartedSite
+    {
+        public const int Port = 18082;
+
+        public ServicesSite() : base("run-services.sh", "services", Port, "UserSettingsService.svc/GetUserSettings/1")
+        {
+        }
+    }
 }

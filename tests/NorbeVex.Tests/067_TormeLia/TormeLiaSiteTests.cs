@@ -36,10 +36,14 @@ namespace NorbeVex.Tests.TormeLia
             Assert.Equal("/Account/Logon", response.Headers.Location.AbsolutePath);
         }
 
+        /// <summary>
+        /// The sign-in form's post reaches its action (no module of the site asks for Basic
+        /// credentials) and ends at the licence refusal.
+        /// </summary>
         [Fact]
         public void Sign_in_reaches_the_licence_refusal()
         {
-            var response = client.GetAsync("Account/LogOn?companyCode=productadmin").Result;
+            var response = client.PostAsync("Account/LogOn", new StringContent("CompanyCode=productadmin&UserName=admin&Password=Admin@123", Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
 
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             Assert.Contains("LicenseException", Body(response));
@@ -47,8 +51,7 @@ namespace NorbeVex.Tests.TormeLia
 
         /// <summary>
         /// The account controller asks for no sign-in: the password change form opens as a page
-        /// of the site (its master, the default theme's stylesheet). Posting it needs the basic
-        /// authentication module's credentials, which end at the licence refusal.
+        /// of the site (its master, the default theme's stylesheet).
         /// </summary>
         [Fact]
         public void Password_change_form_opens_without_sign_in()
