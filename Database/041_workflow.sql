@@ -65,16 +65,16 @@ CREATE TABLE [dbo].[WFDefinitionUIModel] (
 
 CREATE TABLE [dbo].[WFInstance] (
     WfInstanceId UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
-    TenantId NVARCHAR(255) NULL,
+    TenantId UNIQUEIDENTIFIER NULL,
     WfDefinitionId UNIQUEIDENTIFIER NOT NULL,
     InstanceStatus NVARCHAR(50) NULL,
     WfId UNIQUEIDENTIFIER NULL,
     WfName NVARCHAR(255) NULL,
     MapId NVARCHAR(255) NULL,
     CreatedOn DATETIME NULL,
-    CreatedBy NVARCHAR(255) NULL,
+    CreatedBy UNIQUEIDENTIFIER NULL,
     UpdatedOn DATETIME NULL,
-    UpdatedBy NVARCHAR(255) NULL,
+    UpdatedBy UNIQUEIDENTIFIER NULL,
     Status BIT NOT NULL
 );
 
@@ -97,9 +97,9 @@ CREATE TABLE [dbo].[WFInstanceTaskRun] (
     DateTimeExpired DATETIME NULL,
     InvokedTaskDefinitionRouterId UNIQUEIDENTIFIER NULL,
     CreatedOn DATETIME NULL,
-    CreatedBy NVARCHAR(255) NULL,
+    CreatedBy UNIQUEIDENTIFIER NULL,
     UpdatedOn DATETIME NULL,
-    UpdatedBy NVARCHAR(255) NULL,
+    UpdatedBy UNIQUEIDENTIFIER NULL,
     Status BIT NOT NULL
 );
 
@@ -108,9 +108,9 @@ CREATE TABLE [dbo].[WFInstanceTaskRunOutcomes] (
     Outcome NVARCHAR(255) NULL,
     DateTime DATETIME NULL,
     CreatedOn DATETIME NULL,
-    CreatedBy NVARCHAR(255) NULL,
+    CreatedBy UNIQUEIDENTIFIER NULL,
     UpdatedOn DATETIME NULL,
-    UpdatedBy NVARCHAR(255) NULL,
+    UpdatedBy UNIQUEIDENTIFIER NULL,
     Status BIT NOT NULL
 );
 
@@ -119,9 +119,9 @@ CREATE TABLE [dbo].[WFInstanceTaskRunExecutionAudit] (
     ExecutionStatus NVARCHAR(50) NULL,
     DateTime DATETIME NULL,
     CreatedOn DATETIME NULL,
-    CreatedBy NVARCHAR(255) NULL,
+    CreatedBy UNIQUEIDENTIFIER NULL,
     UpdatedOn DATETIME NULL,
-    UpdatedBy NVARCHAR(255) NULL,
+    UpdatedBy UNIQUEIDENTIFIER NULL,
     Status BIT NOT NULL
 );
 
@@ -130,7 +130,7 @@ CREATE TABLE [dbo].[WFTaskActor] (
     WfInstanceTaskRunId UNIQUEIDENTIFIER NOT NULL,
     ActorId NVARCHAR(255) NOT NULL,
     CreatedOn DATETIME NULL,
-    CreatedBy NVARCHAR(255) NULL,
+    CreatedBy UNIQUEIDENTIFIER NULL,
     Status BIT NULL
 );
 
@@ -139,9 +139,9 @@ CREATE TABLE [dbo].[WFDynamicTaskActor] (
     TaskCode NVARCHAR(255) NOT NULL,
     ActorId NVARCHAR(255) NOT NULL,
     CreatedOn DATETIME NULL,
-    CreatedBy NVARCHAR(255) NULL,
+    CreatedBy UNIQUEIDENTIFIER NULL,
     UpdatedOn DATETIME NULL,
-    UpdatedBy NVARCHAR(255) NULL,
+    UpdatedBy UNIQUEIDENTIFIER NULL,
     Status BIT NULL
 );
 
