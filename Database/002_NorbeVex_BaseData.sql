@@ -29,6 +29,12 @@ VALUES ('5f0b8c7e-2a4d-4e3b-8c1a-6d2e9f3a4b02', 'b590cd25-3093-df11-8deb-001ec9d
 INSERT INTO UserDetails (User_UserID, User_MembershipID, User_TenantId, User_FirstName, User_LastName, User_CreatedBy, User_CreatedOn, User_Status)
 VALUES ('3398f837-b988-4708-999d-d3dfe11875b3', '5f0b8c7e-2a4d-4e3b-8c1a-6d2e9f3a4b02', 'b590cd25-3093-df11-8deb-001ec9dab123', N'Product', N'Admin', '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1);
 
+-- The product admin tenant's API key, the password of its Basic calls (ValidateWCFUser): the tenant setting
+-- WCFSharedKey, stored as a tenant's settings template and SaveClientValidatorSetting store it (3DES with the
+-- tenant's key). The key is 7d3f9a2c-5b1e-4c8d-a6f0-2e9b4d1c8a53.
+INSERT INTO TenantSetting (TenantSetting_TenantID, TenantSetting_AttributeID, TenantSetting_AttributeValue, TenantSetting_CreatedBY, TenantSetting_CreatedOn, TenantSetting_Status)
+VALUES ('b590cd25-3093-df11-8deb-001ec9dab123', N'WCFSharedKey', N'Qtf+LsTyIZBHHwvxrRxA1Q3f4zv9UylGAmZ4rLESFIc2JMJxZKW9fw==', '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1);
+
 INSERT INTO Roles (Role_ID, Role_Name, Role_Description, Role_TenantCode, Role_CreatedBy, Role_CreatedOn, Role_Status) VALUES
     (N'GR$Product_Admin', N'Product Admin', N'Administers the product and its tenants', NULL, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1),
     (N'GR$Tenant_Admin', N'Tenant Admin', N'Administers a tenant', NULL, '3398f837-b988-4708-999d-d3dfe11875b3', GETDATE(), 1),

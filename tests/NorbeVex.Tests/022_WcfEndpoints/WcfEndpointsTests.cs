@@ -1,4 +1,3 @@
-using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -14,23 +13,14 @@ namespace NorbeVex.Tests.WcfEndpoints
     public class WcfEndpointsTests : IClassFixture<ServicesSite>
     {
         private const string AdminTenant = "b590cd25-3093-df11-8deb-001ec9dab123";
+        // The admin tenant's API key (its WCFSharedKey setting in the base data).
+        private const string ApiKey = "7d3f9a2c-5b1e-4c8d-a6f0-2e9b4d1c8a53";
         private const string DeleteSetting = "UserSettingsService.svc/PermananentDeleteUserSetting/7";
         private readonly HttpClient client;
 
         public WcfEndpointsTests(ServicesSite site)
         {
             client = site.Client;
-            // The admin tenant's WCF shared key, stored as SaveClientValidatorSetting stores it (3DES
-            // with the tenant's key): the admin's own stored password, so the key is Admin@123.
-            using (var connection = new SqlConnection("Data Source=127.0.0.1,1433;Initial Catalog=NorbeVex;User ID=sa;Password=x;Enlist=false"))
-            {
-                connection.Open();
-                var insert = new SqlCommand("INSERT INTO TenantSetting (TenantSetting_TenantID, TenantSetting_AttributeID, TenantSetting_AttributeValue, TenantSetting_Status) SELECT Membership_TenantID, @attribute, Membership_Password, 1 FROM Membership WHERE Membership_UserName = @name AND Membership_TenantID = @tenant AND NOT EXISTS (SELECT 1 FROM TenantSetting WHERE TenantSetting_TenantID = @tenant AND TenantSetting_AttributeID = @attribute)", connection);
-                insert.Parameters.AddWithValue("@attribute", "WCFSharedKey");
-                insert.Parameters.AddWithValue("@name", "admin");
-                insert.Parameters.AddWithValue("@tenant", AdminTenant);
-                insert.ExecuteNonQuery();
-            }
         }
 
         [Fact]
@@ -52,20 +42,20 @@ namespace NorbeVex.Tests.WcfEndpoints
             Assert.Equal(HttpStatusCode.Unauthorized, anonymous.StatusCode);
             Assert.Equal("Basic", anonymous.Headers.WwwAuthenticate.ToString());
 
-            var wrongKey = client.SendAsync(WithCredentials(new HttpRequestMessage(HttpMethod.Delete, DeleteSetting), "admin", "not-the-key")).Result;
+            var wrongKey = client.SendAsync(WithCredentials(new HttpRequestMessage(HttpMethod.Delete, DeleteSetting), "admin", "Admin@123")).Result;
             Assert.Equal(HttpStatusCode.Unauthorized, wrongKey.StatusCode);
             Assert.StartsWith("Logon failed.", wrongKey.ReasonPhrase);
         }
 
         /// <summary>
-        /// With the tenant's shared key the module goes on to the membership, whose DAL the licence
+        /// With the tenant's API key the module goes on to the membership, whose DAL the licence
         /// manager stand-in refuses: the WebInvoke call, and the SOAP call whose inspector meters it,
         /// end in the licence's refusal before they reach the service.
         /// </summary>
         [Fact]
-        public void CallsWithTheSharedKeyAreRefusedByTheLicence()
+        public void CallsWithTheApiKeyAreRefusedByTheLicence()
         {
-            var webInvoke = client.SendAsync(WithCredentials(new HttpRequestMessage(HttpMethod.Delete, DeleteSetting), "admin", "Admin@123")).Result;
+            var webInvoke = client.SendAsync(WithCredentials(new HttpRequestMessage(HttpMethod.Delete, DeleteSetting), "admin", ApiKey)).Result;
             Assert.Equal(HttpStatusCode.InternalServerError, webInvoke.StatusCode);
             Assert.Contains("LicenseException", webInvoke.Content.ReadAsStringAsync().Result);
 
@@ -74,7 +64,7 @@ namespace NorbeVex.Tests.WcfEndpoints
                 Content = new StringContent("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><GetUserSettings xmlns=\"http://tempuri.org/\"><userId>42</userId></GetUserSettings></s:Body></s:Envelope>", Encoding.UTF8, "text/xml"),
             };
             soap.Headers.Add("SOAPAction", "\"http://tempuri.org/IUserSettingsService/GetUserSettings\"");
-            var metered = client.SendAsync(WithCredentials(soap, "admin", "Admin@123")).Result;
+            var metered = client.SendAsync(WithCredentials(soap, "admin", ApiKey)).Result;
             Assert.Contains("LicenseException", metered.Content.ReadAsStringAsync().Result);
         }
 

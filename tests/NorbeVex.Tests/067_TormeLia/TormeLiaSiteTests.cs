@@ -96,16 +96,29 @@ namespace NorbeVex.Tests.TormeLia
             AssertRefused(unknownTenantResponse, "Authentication failed");
         }
 
+        /// <summary>
+        /// The password of a Basic call is the tenant's API key: the admin tenant's (base data) passes
+        /// the key check, and the user lookup behind it ends at the licence refusal. The admin's own
+        /// password is refused: the cookie middleware's redirect takes the client to sign-in.
+        /// </summary>
         [Fact]
         public void Sdk_client_with_the_admin_credentials_ends_at_the_licence_refusal()
         {
-            using (var settings = new NorbeVex.RestApiSDK.TenantSettingsClient(client.BaseAddress + "api/tenantsettings/",
-                       "b590cd25-3093-df11-8deb-001ec9dab123/admin", "Admin@123"))
+            Func<string, Exception> call = key =>
             {
-                var refusal = Assert.ThrowsAny<Exception>(() => settings.GetTenantSetting());
+                using (var settings = new NorbeVex.RestApiSDK.TenantSettingsClient(client.BaseAddress + "api/tenantsettings/",
+                           "b590cd25-3093-df11-8deb-001ec9dab123/admin", key))
+                {
+                    return Assert.ThrowsAny<Exception>(() => settings.GetTenantSetting());
+                }
+            };
 
-                Assert.Contains("LicenseException", refusal.Message);
-            }
+            var rightKey = call("7d3f9a2c-5b1e-4c8d-a6f0-2e9b4d1c8a53");
+            var wrongKey = call("Admin@123");
+
+            Assert.Contains("LicenseException", rightKey.Message);
+            Assert.Contains("ValidateWCFUser", rightKey.Message);
+            Assert.Contains("AccountController.LogOn", wrongKey.Message);
         }
     }
 }
