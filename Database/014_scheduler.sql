@@ -6,7 +6,10 @@
 
 CREATE TABLE [dbo].[Events] (
     Event_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
-    Event_Name NVARCHAR(255) NOT NULL
+    Event_Name NVARCHAR(255) NOT NULL,
+    Event_Category NVARCHAR(255) NULL,
+    Event_Description NVARCHAR(MAX) NULL,
+    Event_TenantId UNIQUEIDENTIFIER NULL
 );
 
 CREATE TABLE [dbo].[Jobs] (
@@ -81,6 +84,28 @@ CREATE TABLE [dbo].[TimeSchedules] (
     TimeSchedule_UpdatedBy NVARCHAR(255) NULL,
     TimeSchedule_UpdatedOn DATETIME NULL,
     TimeSchedule_Status BIT NULL
+);
+
+-- The notification template a tenant sends for an event, and the parameters a tenant gives a job
+-- of an event (serialized with their type).
+CREATE TABLE [dbo].[EventTemplate] (
+    EventTemplate_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    EventTemplate_EventId UNIQUEIDENTIFIER NOT NULL,
+    EventTemplate_TenantId NVARCHAR(255) NULL,
+    EventTemplate_TemplateId NVARCHAR(255) NULL
+);
+
+CREATE TABLE [dbo].[JobParameter] (
+    JobParameter_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    JobParameter_EventId UNIQUEIDENTIFIER NOT NULL,
+    JobParameter_TenantId NVARCHAR(255) NULL,
+    JobParameter_JobId UNIQUEIDENTIFIER NOT NULL,
+    JobParameter_ParameterXML NVARCHAR(MAX) NULL,
+    JobParameter_CreatedBy NVARCHAR(255) NULL,
+    JobParameter_CreatedOn DATETIME NULL,
+    JobParameter_UpdatedBy NVARCHAR(255) NULL,
+    JobParameter_UpdatedOn DATETIME NULL,
+    JobParameter_Status BIT NULL
 );
 
 -- The jobs of 018 NorbeVex.Jobs: the password expiry job the host schedules daily through the time
