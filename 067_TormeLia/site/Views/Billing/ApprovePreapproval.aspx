@@ -1,0 +1,7 @@
+<%@ Page Language="C#" MasterPageFile="~/Views/Shared/Site.Master" Inherits="NorbeVex.View.CelloViewPage" %>
+<asp:Content ContentPlaceHolderID="MainContent" runat="server">
+  <h1>PayPal approval</h1>
+  <%= Html.ValidationSummary() %>
+  <% if (ViewBag.Success == true) { %><p>PayPal is now your payment account.</p><% } %>
+  <a href="<%= Url.Action("ManagePaymentAccount") %>">Payment account</a>
+</asp:Content>
