@@ -11,7 +11,7 @@ namespace NorbeVex.SqlDAL.UserManagement
 {
     /// <summary>
     /// The password expiration record of each membership (UserPasswordExpiration), kept beside the
-    /// Membership rows. Only the members the tenant password expiry setup calls are supported.
+    /// Membership rows. GetUserMembershipIDs, which nothing calls, is not supported.
     /// </summary>
     public class UserPasswordExpiryDAL : IUserPasswordExpiryDAL
     {
@@ -87,14 +87,52 @@ namespace NorbeVex.SqlDAL.UserManagement
             return true;
         }
 
+        // An active record is expired once it is marked so or its expiration date has come.
+        private const string Expired = "E.Expiration_Status = 1 AND (E.Expiration_IsExpired = 1 OR E.Expiration_ExpirationDate <= @now)";
+
+        /// <summary>
+        /// Whether the password of the membership (the request's first identifier) has expired; a
+        /// membership without an active record has no expiry.
+        /// </summary>
         public bool GetExpiryStatus(DataSearchRequest request)
         {
-            throw new NotSupportedException();
+            Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+            DbCommand cmd = db.DbProviderFactory.CreateCommand();
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandText = "SELECT COUNT(*) FROM UserPasswordExpiration E WHERE E.Expiration_Membership_Id = @membershipId AND " + Expired;
+            DbHelper.AddParameter("@membershipId", request.Identifiers[0], db, cmd);
+            DbHelper.AddParameter("@now", DateTime.Now, db, cmd);
+            return Convert.ToInt32(db.ExecuteScalar(cmd)) > 0;
         }
 
+        /// <summary>
+        /// The tenant's (the request's identifier) memberships whose password has expired, with
+        /// their user, by membership id.
+        /// </summary>
         public Dictionary<string, UserDetails> GetExpiredMembershipIds(DataFetchRequest dataFetchRequest)
         {
-            throw new NotSupportedException();
+            Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+            DbCommand cmd = db.DbProviderFactory.CreateCommand();
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandText = "SELECT M.Membership_ID, M.Membership_TenantID, M.Membership_UserName, M.Membership_EmailID, U.User_UserID, U.User_FirstName, U.User_LastName "
+                + "FROM UserPasswordExpiration E INNER JOIN Membership M ON M.Membership_ID = E.Expiration_Membership_Id "
+                + "LEFT JOIN UserDetails U ON U.User_MembershipID = M.Membership_ID WHERE M.Membership_TenantID = @tenantId AND " + Expired;
+            DbHelper.AddParameter("@tenantId", dataFetchRequest.Identifier, db, cmd);
+            DbHelper.AddParameter("@now", DateTime.Now, db, cmd);
+            var expired = new Dictionary<string, UserDetails>();
+            using (IDataReader reader = db.ExecuteReader(cmd))
+            {
+                while (reader.Read())
+                {
+                    string membershipId = reader["Membership_ID"].ToString();
+                    expired[membershipId] = new UserDetails
+                    {
+                        MembershipDetails = new MembershipDetails { MembershipId = membershipId, TenantCode = reader["Membership_TenantID"].ToString(), UserName = reader["Membership_UserName"].ToString(), EmailId = reader["Membership_EmailID"].ToString() },
+                        User = new User { UserId = reader["User_UserID"].ToString(), MembershipId = membershipId, TenantId = reader["Membership_TenantID"].ToString(), FirstName = reader["User_FirstName"].ToString(), LastName = reader["User_LastName"].ToString() }
+                    };
+                }
+            }
+            return expired;
         }
 
         /// <summary>
