@@ -16,8 +16,10 @@ namespace NorbeVex.Notification.ServiceProxies
     public static class CommunicationServiceProxy
     {
         /// <summary>
-        /// Returns an empty string when the email went out, else why it did not. Attachments and the
-        /// body format come from the configured notification.
+        /// Returns an empty string when the email went out, else why it did not. The subject given
+        /// replaces the configured one; each attachment is saved as a file of its name and sent beside
+        /// the configured ones. The mail goes out as HTML whatever isHtml says: the dispatch sends
+        /// every body as HTML.
         /// </summary>
         public static string SendNotificationByTemplateName(string subject, string templateName, string recipient, string secondaryRecipient,
             NameValueCollection placeholders, Dictionary<string, Stream> attachments, bool isHtml, string[] cc, string[] bcc, string trackId)
@@ -37,6 +39,32 @@ namespace NorbeVex.Notification.ServiceProxies
             }
 
             content.Placeholder = new NotificationPlaceholder { Keys = keys };
+            var message = content as TextMessageContent;
+            if (message != null && !string.IsNullOrEmpty(subject))
+            {
+                message.Subject = subject;
+            }
+
+            if (message != null && attachments != null && attachments.Count > 0)
+            {
+                // Absolute paths, which the dispatch takes as given beside the configured folder's files.
+                string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+                Directory.CreateDirectory(folder);
+                var files = new List<string>(message.AttachmentFiles ?? new string[0]);
+                foreach (KeyValuePair<string, Stream> attachment in attachments)
+                {
+                    string path = Path.Combine(folder, Path.GetFileName(attachment.Key));
+                    using (FileStream file = File.Create(path))
+                    {
+                        attachment.Value.CopyTo(file);
+                    }
+
+                    files.Add(path);
+                }
+
+                message.AttachmentFiles = files.ToArray();
+            }
+
             destination.RecipientAddress = recipient;
             destination.SecondaryRecipientAddress = string.IsNullOrEmpty(secondaryRecipient) ? cc : new[] { secondaryRecipient };
             destination.Bcc = bcc;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Data.SqlClient;
 using System.IO;
 using System.Text;
@@ -17,6 +18,7 @@ using NorbeVex.Notification.Model.Ftp;
 using NorbeVex.Notification.NotificationManager;
 using NorbeVex.Notification.NotificationManager.Content;
 using NorbeVex.Notification.ServiceContracts;
+using NorbeVex.Notification.ServiceProxies;
 using NorbeVex.Tests.EncryptionProvider;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
@@ -103,6 +105,27 @@ namespace NorbeVex.Tests.Notification
             Assert.Equal("ada@acme.test", ((EmailDestination)audit.NotificationDestination).RecipientAddress);
             Assert.Equal("secret", ((EmailDestination)audit.NotificationDestination).SmtpPassword);
         }
+        [Fact]
+        public void ATemplateNotificationGoesOutWithTheCallersSubjectAndAttachments()
+        {
+            // As the tenant screen sends one for the signed-in tenant.
+            Thread.CurrentPrincipal = new GenericPrincipal(new SignalRIdentity(this.tenant, this.user, "notifier"), new string[0]);
+            string name = "Tenant Created " + Guid.NewGuid().ToString("N");
+            this.ConfigureEmail(name, "Configured subject", "Welcome to {{TenantName}}.");
+            var attachments = new Dictionary<string, Stream> { { "terms.txt", new MemoryStream(Encoding.UTF8.GetBytes("the terms of use")) } };
+
+            string result = CommunicationServiceProxy.SendNotificationByTemplateName("Tenant {{TenantName}} created", name, "ada@acme.test", "",
+                new NameValueCollection { { "TenantName", "Acme" } }, attachments, true, new string[0], new string[0], this.user);
+
+            Assert.Equal(string.Empty, result);
+            string message;
+            Assert.True(this.smtp.Messages.TryTake(out message, Wait));
+            Assert.Contains("Subject: Tenant Acme created", message);
+            Assert.Contains("attachment; filename=terms.txt", message);
+            Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("the terms of use")), message);
+            Assert.StartsWith("No email notification named", CommunicationServiceProxy.SendNotificationByTemplateName("s", "No such template", "ada@acme.test", "", new NameValueCollection(), attachments, true, null, null, this.user));
+        }
+
         [Fact]
         public void TextMessageOfAStoredNotificationIsFilledFromThePlaceholderObjectsAndMailed()
         {
