@@ -3,15 +3,24 @@ namespace NorbeVex.Billing.Services
     using System;
     using System.Collections.Generic;
     using System.Data.Common;
+    using System.Globalization;
+    using System.Linq;
     using NorbeVex.Billing.DAL;
     using NorbeVex.Billing.Model;
     using NorbeVex.Billing.ServiceContracts;
     using NorbeVex.Library;
     using NorbeVex.Library.DataAccessLayer;
+    using NorbeVex.Model.TenantManagement;
+    using NorbeVex.ServiceContracts.TenantManagement;
+    using PayPal.AdaptivePayments;
+    using PayPalModel = PayPal.AdaptivePayments.Model;
 
     /// <summary>
     /// Tenants' payment accounts, the payment API accounts of their parent tenants and the payment
-    /// audits; pays an invoice through the processor of the tenant's account type.
+    /// audits; pays an invoice through the processor of the tenant's account type. A tenant's PayPal
+    /// preapproval and Authorize.Net customer profile are set up at the gateway through the API
+    /// account of its parent tenant; the account they are kept in stays inactive until the payer
+    /// has approved (PayPal) or entered a payment method (Authorize.Net).
     /// </summary>
     [System.ServiceModel.Activation.AspNetCompatibilityRequirements(RequirementsMode =
               System.ServiceModel.Activation.AspNetCompatibilityRequirementsMode.Allowed)]
@@ -102,12 +111,7 @@ namespace NorbeVex.Billing.Services
                 throw new BillingException("The tenant has no active payment account.");
             }
 
-            PaymentApiAccount apiAccount = PaymentDAL.GetApiAccount(invoiceDetails.ParentTenantId, account.AccountType);
-            if (apiAccount == null)
-            {
-                throw new InvalidPaymentAPIAccountException("No payment API account is set up for this account type.");
-            }
-
+            PaymentApiAccount apiAccount = ApiAccount(invoiceDetails.ParentTenantId, account.AccountType);
             return PaymentProcessorFactory.GetPaymentProcessor(account.AccountType).Pay(invoiceDetails, account, apiAccount);
         }
 
@@ -159,11 +163,32 @@ namespace NorbeVex.Billing.Services
         }
 
         /// <summary>
-        /// PayPal preapprovals are set up on PayPal's pages, which this build does not reach.
+        /// Asks PayPal for a preapproval key and keeps it as the tenant's inactive PayPal account;
+        /// answers the key and PayPal's page where the payer approves it.
         /// </summary>
         public PreapprovalResponse CreatePreapprovalRequest(PreapprovalRequest request)
         {
-            throw new BillingException("PayPal preapproval is not available: the PayPal service is not part of this build.");
+            Guard.Null("request", request);
+            Guard.NullGuid("request.TenantId", request.TenantId);
+            PaymentApiAccount apiAccount = ParentApiAccount(request.TenantId, PaymentAccountType.PayPal);
+            var preapproval = new PayPalModel.PreapprovalRequest(new PayPalModel.RequestEnvelope("en_US"), request.CancelUrl, request.CurrencyCode, request.ReturnUrl,
+                (request.StartingDate == default(DateTime) ? DateTime.Now : request.StartingDate).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture))
+            {
+                endingDate = request.EndingDate == default(DateTime) ? null : request.EndingDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                senderEmail = request.Email
+            };
+            PayPalModel.PreapprovalResponse answer = new AdaptivePaymentsService(BillingSchedulerHelper.GetPayPalConfig(apiAccount)).Preapproval(preapproval);
+            if (answer.responseEnvelope.ack == PayPalModel.AckCode.FAILURE || answer.responseEnvelope.ack == PayPalModel.AckCode.FAILUREWITHWARNING || string.IsNullOrEmpty(answer.preapprovalKey))
+            {
+                throw new BillingException("PayPal refused the preapproval: " + string.Join(" ", answer.error.Select(e => e.message)));
+            }
+
+            SaveAccount(new PayPalAccount { TenantId = request.TenantId, AccountType = PaymentAccountType.PayPal, StoreKey = answer.preapprovalKey, Email = request.Email, CurrencyCode = request.CurrencyCode });
+            return new PreapprovalResponse
+            {
+                PreapprovalKey = answer.preapprovalKey,
+                ReturnUrl = (apiAccount.Mode ? "https://www.paypal.com" : "https://www.sandbox.paypal.com") + "/cgi-bin/webscr?cmd=_ap-preapproval&preapprovalkey=" + Uri.EscapeDataString(answer.preapprovalKey)
+            };
         }
 
         public void CreateCreditCardAccount(CreditCardAccount account)
@@ -175,6 +200,52 @@ namespace NorbeVex.Billing.Services
                 account.StoreKey = account.CreditCardInfo.CardNumber + "/" + account.CreditCardInfo.CCV;
             }
 
+            SaveAccount(account);
+        }
+
+        /// <summary>
+        /// The tenant's Authorize.Net customer profile id: the one its credit card account keeps,
+        /// else a profile created at the gateway and kept as the tenant's inactive account.
+        /// </summary>
+        public string CreateAuthorizeNetCustomerProfile(Guid tenantId)
+        {
+            Guard.NullGuid("tenantId", tenantId);
+            string profileId = CustomerProfileId(tenantId);
+            if (profileId == null)
+            {
+                profileId = AuthorizeNetGateway(tenantId).CreateCustomer(tenantId.ToString()).ProfileID;
+                SaveAccount(new CreditCardAccount { TenantId = tenantId, AccountType = PaymentAccountType.CreditCard, StoreKey = profileId });
+            }
+
+            return profileId;
+        }
+
+        public string GetAuthorizeNetHostedFormToken(Guid tenantId, string returnUrl, string returnUrlText)
+        {
+            return AuthorizeNetGateway(tenantId).GetHostedProfilePageToken(RequiredCustomerProfileId(tenantId), returnUrl, returnUrlText);
+        }
+
+        /// <summary>
+        /// Activates the tenant's credit card account with the first payment method of its customer
+        /// profile (the key customer profile id/payment profile id).
+        /// </summary>
+        public void SaveAuthorizeNetPaymentProfile(Guid tenantId)
+        {
+            string profileId = RequiredCustomerProfileId(tenantId);
+            AuthorizeNet.Customer customer = AuthorizeNetGateway(tenantId).GetCustomer(profileId);
+            if (customer.PaymentProfileIds.Count == 0)
+            {
+                throw new BillingException("The Authorize.Net customer profile holds no payment method.");
+            }
+
+            PaymentAccountSetting account = GetAccountSetting(tenantId);
+            account.StoreKey = profileId + "/" + customer.PaymentProfileIds[0];
+            account.Status = true;
+            UpdateAccount(account);
+        }
+
+        private void SaveAccount(PaymentAccount account)
+        {
             if (GetAccountSetting(account.TenantId) == null)
             {
                 CreateAccount(account);
@@ -185,23 +256,52 @@ namespace NorbeVex.Billing.Services
             }
         }
 
-        /// <summary>
-        /// Authorize.Net customer profiles and hosted forms live on Authorize.Net, which this build
-        /// does not reach.
-        /// </summary>
-        public string CreateAuthorizeNetCustomerProfile(Guid tenantId)
+        // A credit card account's key before a payment method is saved is the customer profile id alone.
+        private string CustomerProfileId(Guid tenantId)
         {
-            throw new BillingException("Authorize.Net customer profiles are not available: the Authorize.Net service is not part of this build.");
+            PaymentAccountSetting account = GetAccountSetting(tenantId);
+            return account != null && account.AccountType == PaymentAccountType.CreditCard && !string.IsNullOrEmpty(account.StoreKey) && !account.StoreKey.Contains("/")
+                ? account.StoreKey : null;
         }
 
-        public string GetAuthorizeNetHostedFormToken(Guid tenantId, string returnUrl, string returnUrlText)
+        private string RequiredCustomerProfileId(Guid tenantId)
         {
-            throw new BillingException("Authorize.Net hosted forms are not available: the Authorize.Net service is not part of this build.");
+            Guard.NullGuid("tenantId", tenantId);
+            string profileId = CustomerProfileId(tenantId);
+            if (profileId == null)
+            {
+                throw new BillingException("The tenant has no Authorize.Net customer profile.");
+            }
+
+            return profileId;
         }
 
-        public void SaveAuthorizeNetPaymentProfile(Guid tenantId)
+        private static AuthorizeNet.CustomerGateway AuthorizeNetGateway(Guid tenantId)
         {
-            throw new BillingException("Authorize.Net payment profiles are not available: the Authorize.Net service is not part of this build.");
+            PaymentApiAccount apiAccount = ParentApiAccount(tenantId, PaymentAccountType.CreditCard);
+            return new AuthorizeNet.CustomerGateway(apiAccount.UserName, apiAccount.Password, apiAccount.Mode ? AuthorizeNet.ServiceMode.Live : AuthorizeNet.ServiceMode.Test);
+        }
+
+        private static PaymentApiAccount ParentApiAccount(Guid tenantId, PaymentAccountType type)
+        {
+            Tenant tenant = ServiceLocator.Resolve<ITenantService>().GetTenantDetailsByTenantId(tenantId.ToString());
+            if (tenant == null || tenant.TenantDetails == null || string.IsNullOrEmpty(tenant.TenantDetails.ParentTenantId))
+            {
+                throw new BillingException("The tenant or its parent tenant is not found.");
+            }
+
+            return ApiAccount(Guid.Parse(tenant.TenantDetails.ParentTenantId), type);
+        }
+
+        private static PaymentApiAccount ApiAccount(Guid parentTenantId, PaymentAccountType type)
+        {
+            PaymentApiAccount apiAccount = PaymentDAL.GetApiAccount(parentTenantId, type);
+            if (apiAccount == null)
+            {
+                throw new InvalidPaymentAPIAccountException("No payment API account is set up for this account type.");
+            }
+
+            return apiAccount;
         }
 
         private static void CopyAccount(PaymentAccount from, PaymentAccount to)

@@ -1,7 +1,9 @@
-// Stand-in for the Authorize.Net SDK's customer gateway: AuthorizeAndCapture posts the order as
-// form fields to the URL of the "AuthorizeNet.Url" app setting and reads the pipe-delimited
-// answer (response code, reason, message, authorization code, transaction id).
+// Stand-in for the Authorize.Net SDK's customer gateway: AuthorizeAndCapture and the customer
+// profile calls (create, read, hosted profile page token) post form fields to the URL of the
+// "AuthorizeNet.Url" app setting and read the pipe-delimited answer (response code, reason,
+// message, authorization code, transaction or profile id or token, payment profile ids).
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Globalization;
@@ -42,6 +44,12 @@ namespace AuthorizeNet
         public string Description { get; set; }
     }
 
+    public class Customer
+    {
+        public string ProfileID { get; set; }
+        public IList<string> PaymentProfileIds { get; set; }
+    }
+
     public class CustomerGateway
     {
         private readonly string apiLogin;
@@ -57,23 +65,61 @@ namespace AuthorizeNet
 
         public IGatewayResponse AuthorizeAndCapture(Order order)
         {
-            string url = ConfigurationManager.AppSettings["AuthorizeNet.Url"];
-            if (string.IsNullOrEmpty(url))
-            {
-                throw new InvalidOperationException("No Authorize.Net gateway URL is configured.");
-            }
-
             var form = new NameValueCollection();
-            form["x_login"] = apiLogin;
-            form["x_tran_key"] = transactionKey;
-            form["x_test_request"] = (mode == ServiceMode.Test).ToString();
-            form["x_type"] = "AUTH_CAPTURE";
             form["x_amount"] = order.Amount.ToString(CultureInfo.InvariantCulture);
             form["x_card_num"] = order.CardNumber;
             form["x_card_code"] = order.CardCode;
             form["x_exp_date"] = order.Expiration;
             form["x_invoice_num"] = order.InvoiceNumber;
             form["x_description"] = order.Description;
+            return Post("AUTH_CAPTURE", form);
+        }
+
+        /// <summary>Creates a customer profile for the merchant's customer id.</summary>
+        public Customer CreateCustomer(string merchantCustomerId)
+        {
+            return ToCustomer(Post("CREATE_CUSTOMER_PROFILE", new NameValueCollection { { "x_cust_id", merchantCustomerId } }));
+        }
+
+        public Customer GetCustomer(string profileId)
+        {
+            return ToCustomer(Post("GET_CUSTOMER_PROFILE", new NameValueCollection { { "x_customer_profile_id", profileId } }));
+        }
+
+        /// <summary>A token for the hosted page where the customer enters payment methods.</summary>
+        public string GetHostedProfilePageToken(string profileId, string returnUrl, string returnUrlText)
+        {
+            var form = new NameValueCollection { { "x_customer_profile_id", profileId }, { "x_return_url", returnUrl }, { "x_return_url_text", returnUrlText } };
+            return Approved(Post("GET_HOSTED_PROFILE_PAGE", form)).TransactionID;
+        }
+
+        private static Customer ToCustomer(GatewayResponse response)
+        {
+            return new Customer { ProfileID = Approved(response).TransactionID, PaymentProfileIds = response.Field(7).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) };
+        }
+
+        private static GatewayResponse Approved(GatewayResponse response)
+        {
+            if (!response.Approved)
+            {
+                throw new InvalidOperationException(response.Message);
+            }
+
+            return response;
+        }
+
+        private GatewayResponse Post(string type, NameValueCollection form)
+        {
+            string url = ConfigurationManager.AppSettings["AuthorizeNet.Url"];
+            if (string.IsNullOrEmpty(url))
+            {
+                throw new InvalidOperationException("No Authorize.Net gateway URL is configured.");
+            }
+
+            form["x_login"] = apiLogin;
+            form["x_tran_key"] = transactionKey;
+            form["x_test_request"] = (mode == ServiceMode.Test).ToString();
+            form["x_type"] = type;
             using (var client = new WebClient())
             {
                 string answer = Encoding.UTF8.GetString(client.UploadValues(url, form));
@@ -90,7 +136,7 @@ namespace AuthorizeNet
                 this.fields = fields;
             }
 
-            private string Field(int index)
+            public string Field(int index)
             {
                 return index < fields.Length ? fields[index] : string.Empty;
             }

@@ -1,6 +1,7 @@
-// Stand-in for the PayPal Adaptive Payments SDK's Pay call and its request and response types.
-// The request is posted as name-value pairs to the "endpoint" property of the configuration
-// (AdaptivePayments/Pay under it) and the name-value answer is read back into a PayResponse.
+// Stand-in for the PayPal Adaptive Payments SDK's Pay and Preapproval calls and their request and
+// response types. The request is posted as name-value pairs to the "endpoint" property of the
+// configuration (AdaptivePayments/Pay or /Preapproval under it) and the name-value answer is read
+// back into a PayResponse or PreapprovalResponse.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -22,12 +23,6 @@ namespace PayPal.AdaptivePayments
 
         public PayResponse Pay(PayRequest payRequest)
         {
-            string endpoint;
-            if (config == null || !config.TryGetValue("endpoint", out endpoint) || string.IsNullOrEmpty(endpoint))
-            {
-                throw new InvalidOperationException("No PayPal endpoint is configured.");
-            }
-
             var form = new NameValueCollection();
             form["requestEnvelope.errorLanguage"] = payRequest.requestEnvelope.errorLanguage;
             form["actionType"] = payRequest.actionType;
@@ -49,6 +44,32 @@ namespace PayPal.AdaptivePayments
                 form[prefix + "paymentType"] = receiver.paymentType;
             }
 
+            return PayResponse.FromNameValues(Post("Pay", form));
+        }
+
+        public PreapprovalResponse Preapproval(PreapprovalRequest preapprovalRequest)
+        {
+            var form = new NameValueCollection();
+            form["requestEnvelope.errorLanguage"] = preapprovalRequest.requestEnvelope.errorLanguage;
+            form["cancelUrl"] = preapprovalRequest.cancelUrl;
+            form["returnUrl"] = preapprovalRequest.returnUrl;
+            form["currencyCode"] = preapprovalRequest.currencyCode;
+            form["startingDate"] = preapprovalRequest.startingDate;
+            form["endingDate"] = preapprovalRequest.endingDate;
+            form["senderEmail"] = preapprovalRequest.senderEmail;
+            NameValueCollection values = Post("Preapproval", form);
+            PayResponse envelope = PayResponse.FromNameValues(values);
+            return new PreapprovalResponse { responseEnvelope = envelope.responseEnvelope, preapprovalKey = values["preapprovalKey"], error = envelope.error };
+        }
+
+        private NameValueCollection Post(string operation, NameValueCollection form)
+        {
+            string endpoint;
+            if (config == null || !config.TryGetValue("endpoint", out endpoint) || string.IsNullOrEmpty(endpoint))
+            {
+                throw new InvalidOperationException("No PayPal endpoint is configured.");
+            }
+
             string user, password;
             config.TryGetValue("account0.apiUsername", out user);
             config.TryGetValue("account0.apiPassword", out password);
@@ -58,8 +79,8 @@ namespace PayPal.AdaptivePayments
                 client.Headers["X-PAYPAL-SECURITY-PASSWORD"] = password ?? string.Empty;
                 client.Headers["X-PAYPAL-REQUEST-DATA-FORMAT"] = "NV";
                 client.Headers["X-PAYPAL-RESPONSE-DATA-FORMAT"] = "NV";
-                byte[] answer = client.UploadValues(endpoint.TrimEnd('/') + "/AdaptivePayments/Pay", form);
-                return PayResponse.FromNameValues(ParseForm(Encoding.UTF8.GetString(answer)));
+                byte[] answer = client.UploadValues(endpoint.TrimEnd('/') + "/AdaptivePayments/" + operation, form);
+                return ParseForm(Encoding.UTF8.GetString(answer));
             }
         }
 
@@ -146,6 +167,33 @@ namespace PayPal.AdaptivePayments.Model
         public bool? reverseAllParallelPaymentsOnError { get; set; }
         public string senderEmail { get; set; }
         public string memo { get; set; }
+    }
+
+    public class PreapprovalRequest
+    {
+        public PreapprovalRequest(RequestEnvelope requestEnvelope, string cancelUrl, string currencyCode, string returnUrl, string startingDate)
+        {
+            this.requestEnvelope = requestEnvelope;
+            this.cancelUrl = cancelUrl;
+            this.currencyCode = currencyCode;
+            this.returnUrl = returnUrl;
+            this.startingDate = startingDate;
+        }
+
+        public RequestEnvelope requestEnvelope { get; set; }
+        public string cancelUrl { get; set; }
+        public string currencyCode { get; set; }
+        public string returnUrl { get; set; }
+        public string startingDate { get; set; }
+        public string endingDate { get; set; }
+        public string senderEmail { get; set; }
+    }
+
+    public class PreapprovalResponse
+    {
+        public ResponseEnvelope responseEnvelope { get; set; }
+        public string preapprovalKey { get; set; }
+        public List<ErrorData> error { get; set; }
     }
 
     public class ErrorData

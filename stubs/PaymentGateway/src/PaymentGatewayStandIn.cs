@@ -1,7 +1,10 @@
 // Stand-in for the outside payment gateways the payment processors send to (PayPal's Adaptive
-// Payments Pay call and Authorize.Net's card charge). It listens on 127.0.0.1 and answers every
-// payment unpaid: PayPal's name-value answer with a Failure ack, Authorize.Net's delimited answer
-// with response code 2 (declined). It keeps the requests it received.
+// Payments Pay and Preapproval calls, Authorize.Net's card charge and customer profiles). It
+// listens on 127.0.0.1 and has taken no payment: every payment is answered unpaid (PayPal's
+// name-value answer with a Failure ack, Authorize.Net's delimited answer with response code 2,
+// declined); a preapproval gets its key but is never approved, as no payer approves it here; a
+// customer profile it created holds no payment method, as no customer fills its hosted page. It
+// keeps the requests it received.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -16,6 +19,7 @@ namespace PaymentGateway
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly List<NameValueCollection> requests = new List<NameValueCollection>();
+        private readonly HashSet<string> customerProfiles = new HashSet<string>();
 
         public PaymentGatewayStandIn(int port)
         {
@@ -54,19 +58,47 @@ namespace PaymentGateway
                     body = reader.ReadToEnd();
                 }
 
+                NameValueCollection form = ParseForm(body);
+                string answer;
                 lock (requests)
                 {
-                    requests.Add(ParseForm(body));
+                    requests.Add(form);
+                    answer = Answer(context.Request.Url.AbsolutePath, form);
                 }
 
-                string answer = context.Request.Url.AbsolutePath.EndsWith("/AdaptivePayments/Pay", StringComparison.OrdinalIgnoreCase)
-                    ? "responseEnvelope.ack=Failure&paymentExecStatus=ERROR&error(0).errorId=580001&error(0).category=Application&error(0).severity=Error&error(0).message=" + WebUtility.UrlEncode("The payment was declined.")
-                    : "2|1|2|This transaction has been declined.||P|0";
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
                 context.Response.ContentType = "text/plain";
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
+            }
+        }
+
+        private string Answer(string path, NameValueCollection form)
+        {
+            if (path.EndsWith("/AdaptivePayments/Pay", StringComparison.OrdinalIgnoreCase))
+            {
+                return "responseEnvelope.ack=Failure&paymentExecStatus=ERROR&error(0).errorId=580001&error(0).category=Application&error(0).severity=Error&error(0).message=" + WebUtility.UrlEncode("The payment was declined.");
+            }
+
+            if (path.EndsWith("/AdaptivePayments/Preapproval", StringComparison.OrdinalIgnoreCase))
+            {
+                return "responseEnvelope.ack=Success&preapprovalKey=PA-" + Guid.NewGuid().ToString("N");
+            }
+
+            string profileId = form["x_customer_profile_id"];
+            switch (form["x_type"])
+            {
+                case "CREATE_CUSTOMER_PROFILE":
+                    profileId = Guid.NewGuid().ToString("N");
+                    customerProfiles.Add(profileId);
+                    return "1|1|1|Successful.|||" + profileId + "|";
+                case "GET_CUSTOMER_PROFILE":
+                    return customerProfiles.Contains(profileId) ? "1|1|1|Successful.|||" + profileId + "|" : "3|1|3|The customer profile was not found.|||";
+                case "GET_HOSTED_PROFILE_PAGE":
+                    return customerProfiles.Contains(profileId) ? "1|1|1|Successful.|||" + Guid.NewGuid().ToString("N") : "3|1|3|The customer profile was not found.|||";
+                default:
+                    return "2|1|2|This transaction has been declined.||P|0";
             }
         }
 

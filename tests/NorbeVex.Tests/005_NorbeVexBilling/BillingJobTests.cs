@@ -117,13 +117,18 @@ namespace NorbeVex.Tests.Billing
             licences.Results["GetPackageDetailsByPackageId"] = new PackageDetails { PackageId = licence.PackageId, PackageName = "Gold" };
         }
 
-        private void SetUpPaymentAccount(PaymentAccountType type, string storeKey)
+        private void SetUpApiAccount(PaymentAccountType type)
         {
             // The parent tenant's key, which the API account's credentials are encrypted with.
             var keys = new EncryptionKeyStore();
             string key = TripleDESCryptoService.EncryptValue(keys.GetCryptKey(), keys.Get3DESSampleVector(), "parent tenant's key 24ch");
             new MemoryTenantKeyStore().StoreTenantKey(parentId.ToString(), new TenantCryptKey { TenantId = parentId.ToString(), PublicKey = key });
             PaymentProxy.CreateApiAccount(new PaymentApiAccount { TenantId = parentId, AccountType = type, UserName = "api-user", Password = "api-key", Email = "billing@parent.example" });
+        }
+
+        private void SetUpPaymentAccount(PaymentAccountType type, string storeKey)
+        {
+            SetUpApiAccount(type);
             PaymentProxy.CreateAccount(new PaymentAccount { TenantId = tenantId, AccountType = type, StoreKey = storeKey, Email = "payer@tenant.example", CurrencyCode = "USD", Status = true });
         }
 
@@ -190,6 +195,38 @@ namespace NorbeVex.Tests.Billing
             Assert.Equal("FAILURE", audit.Status);
             Assert.Contains("The payment was declined.", audit.Details);
             Assert.Contains(Gateway.Value.Requests, r => r["preapprovalKey"] == "PA-preapproval" && r["receiverList.receiver(0).invoiceId"] == invoice.Id.ToString());
+        }
+
+        [Fact]
+        public void APayPalPreapprovalIsKeptAsAnInactiveAccountAsNoPayerHasApprovedIt()
+        {
+            // Without the parent's PayPal API account there is no preapproval.
+            Assert.Throws<InvalidPaymentAPIAccountException>(() => PaymentProxy.CreatePreapprovalRequest(new PreapprovalRequest { TenantId = tenantId }));
+            SetUpApiAccount(PaymentAccountType.PayPal);
+
+            PreapprovalResponse response = PaymentProxy.CreatePreapprovalRequest(new PreapprovalRequest { TenantId = tenantId, Email = "payer@tenant.example", CurrencyCode = "USD", ReturnUrl = "http://127.0.0.1/approved", CancelUrl = "http://127.0.0.1/cancelled" });
+
+            Assert.EndsWith("preapprovalkey=" + response.PreapprovalKey, response.ReturnUrl);
+            PaymentAccountSetting account = PaymentProxy.GetAccountSetting(tenantId);
+            Assert.Equal(Tuple.Create(PaymentAccountType.PayPal, response.PreapprovalKey, false), Tuple.Create(account.AccountType, account.StoreKey, account.Status));
+            Assert.Contains(Gateway.Value.Requests, r => r["senderEmail"] == "payer@tenant.example" && r["returnUrl"] == "http://127.0.0.1/approved" && r["startingDate"] == DateTime.Today.ToString("yyyy-MM-dd"));
+        }
+
+        [Fact]
+        public void AnAuthorizeNetProfileWithNoPaymentMethodLeavesTheCardAccountInactive()
+        {
+            SetUpApiAccount(PaymentAccountType.CreditCard);
+            // The hosted form needs the tenant's customer profile.
+            Assert.Throws<BillingException>(() => PaymentProxy.GetAuthorizeNetHostedFormToken(tenantId, "http://127.0.0.1/back", "Return"));
+
+            string profileId = PaymentProxy.CreateAuthorizeNetCustomerProfile(tenantId);
+
+            Assert.Equal(profileId, PaymentProxy.CreateAuthorizeNetCustomerProfile(tenantId));
+            Assert.NotEmpty(PaymentProxy.GetAuthorizeNetHostedFormToken(tenantId, "http://127.0.0.1/back", "Return"));
+            Assert.Contains(Gateway.Value.Requests, r => r["x_type"] == "GET_HOSTED_PROFILE_PAGE" && r["x_customer_profile_id"] == profileId && r["x_return_url"] == "http://127.0.0.1/back");
+            Assert.Contains("no payment method", Assert.Throws<BillingException>(() => PaymentProxy.SaveAuthorizeNetPaymentProfile(tenantId)).Message);
+            PaymentAccountSetting account = PaymentProxy.GetAccountSetting(tenantId);
+            Assert.Equal(Tuple.Create(PaymentAccountType.CreditCard, profileId, false), Tuple.Create(account.AccountType, account.StoreKey, account.Status));
         }
 
         [Fact]
