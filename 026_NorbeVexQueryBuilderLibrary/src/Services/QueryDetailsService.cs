@@ -7,13 +7,16 @@ using System.Runtime.Serialization;
 using System.Text;
 using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
+using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.DataManagement;
+using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Model.Reporting;
 using NorbeVex.QueryBuilderLibrary.DAL;
 using NorbeVex.QueryBuilderLibrary.Model;
 using NorbeVex.QueryBuilderLibrary.ServiceContracts;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.DataManagement;
+using NorbeVex.ServiceContracts.LicenseManagement;
 
 namespace NorbeVex.QueryBuilderLibrary.Services
 {
@@ -38,6 +41,11 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         private static IDataManagementService MetadataService
         {
             get { return (IDataManagementService)ServiceLocator.GetServiceImplementation(typeof(IDataManagementService)); }
+        }
+
+        private static IAccessControlService AccessControlService
+        {
+            get { return (IAccessControlService)ServiceLocator.GetServiceImplementation(typeof(IAccessControlService)); }
         }
 
         #region Query definitions
@@ -166,10 +174,13 @@ namespace NorbeVex.QueryBuilderLibrary.Services
             string connectionStringName;
             FormedQuery query = FormQuery(queryDetails, querySearchCondition, dynamicVariables, out connectionStringName);
             var executionDAL = (IQueryExecutionDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryExecutionDAL));
+            DataScope dataScope;
+            EntityBasedDataScope entityDataScope;
+            SetViewDataScopes(queryDetails, out dataScope, out entityDataScope);
 
-            DataTable result = executionDAL.ExecuteQuery(query, connectionStringName, null, null, queryDetails.QueryType);
+            DataTable result = executionDAL.ExecuteQuery(query, connectionStringName, dataScope, entityDataScope, queryDetails.QueryType);
             if (querySearchCondition.SetTotalCount)
-                querySearchCondition.TotalCount = executionDAL.TotalCount(query, connectionStringName, null, null, queryDetails.QueryType);
+                querySearchCondition.TotalCount = executionDAL.TotalCount(query, connectionStringName, dataScope, entityDataScope, queryDetails.QueryType);
             return result;
         }
 
@@ -193,7 +204,10 @@ namespace NorbeVex.QueryBuilderLibrary.Services
             string connectionStringName;
             FormedQuery query = FormQuery(queryDetails, new QuerySearchCondition(), dynamicVariables, out connectionStringName);
             var executionDAL = (IQueryExecutionDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryExecutionDAL));
-            return executionDAL.TotalCount(query, connectionStringName, null, null, queryDetails.QueryType);
+            DataScope dataScope;
+            EntityBasedDataScope entityDataScope;
+            SetViewDataScopes(queryDetails, out dataScope, out entityDataScope);
+            return executionDAL.TotalCount(query, connectionStringName, dataScope, entityDataScope, queryDetails.QueryType);
         }
 
         public string GetDataScopeSQLQuery(string queryId)
@@ -228,28 +242,55 @@ namespace NorbeVex.QueryBuilderLibrary.Services
 
         #region Entities and fields
 
+        /// <summary>
+        /// The entities of the module's features in the tenant's licence whose view privilege the user holds.
+        /// </summary>
         public List<string> GetAllViewableEntities(string moduleId, string tenantId)
         {
+            Guard.NullOrEmpty("moduleId", moduleId);
             Guard.NullOrEmpty("tenantId", tenantId);
             var entityService = (IEntityService)ServiceLocator.GetServiceImplementation(typeof(IEntityService));
-            Dictionary<string, EntityMetaData> entities = entityService.GetEntityMetaDataForTenant(tenantId);
-            return entities == null ? new List<string>() : entities.Keys.ToList();
+            Dictionary<string, Module> modules = entityService.GetLicensePackageModulesForTenant(tenantId);
+            if (modules == null || !modules.ContainsKey(moduleId))
+                return new List<string>();
+
+            Dictionary<string, Feature> features;
+            Dictionary<string, Dictionary<string, Feature>> moduleFeatures = ((ILicenseService)ServiceLocator.GetServiceImplementation(typeof(ILicenseService))).GetFeatureByModuleIds(new[] { moduleId });
+            if (moduleFeatures == null || !moduleFeatures.TryGetValue(moduleId, out features) || features.Count == 0)
+                return new List<string>();
+
+            Dictionary<string, EntityMetaData> entities = MetadataService.GetAllEntityMetaDataIsExtendable(features.Values.Select(f => f.FeatureCode).ToArray());
+            return entities == null ? new List<string>() : Viewable(entities.Keys.ToList(), id => id);
         }
 
+        /// <summary>
+        /// The tenant's entities whose tables are parents or children (TypeName "ParentEntity" or
+        /// "ChildEntity") of the entity's table, less the selected tables, that the user may view.
+        /// </summary>
         public List<EntityMetaData> GetViewableRelatedEntities(string selectedTables, string entityId, string tenantId)
         {
             Guard.NullOrEmpty("entityId", entityId);
+            Guard.NullOrEmpty("tenantId", tenantId);
             var related = new List<EntityMetaData>();
-            if (string.IsNullOrEmpty(selectedTables))
+            EntityMetaData entity = MetadataService.GetEntityMetaData(entityId, tenantId);
+            Dictionary<string, EntityMetaData> entities = ((IEntityService)ServiceLocator.GetServiceImplementation(typeof(IEntityService))).GetEntityMetaDataForTenant(tenantId);
+            if (entity == null || string.IsNullOrEmpty(entity.SchemaTableName) || entities == null)
                 return related;
 
-            foreach (string table in selectedTables.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).Where(t => t != entityId))
+            var queryEntityDAL = (IQueryEntityDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryEntityDAL));
+            string connection = entity.EntitySchemaTableConnectionStringName;
+            string[] selected = (selectedTables ?? string.Empty).Split(',').Select(t => t.Trim()).ToArray();
+            foreach (TableRelationshipMetaData relation in queryEntityDAL.GetParentTableDetailsForPrimaryTableWithConnectionString(entity.SchemaTableName, connection).Values
+                .Concat(queryEntityDAL.GetForeignTableDetailsForPrimaryTableWithConnectionString(entity.SchemaTableName, connection).Values))
             {
-                EntityMetaData metaData = MetadataService.GetEntityMetaData(table, tenantId);
-                if (metaData != null)
-                    related.Add(metaData);
+                bool parent = relation.TypeName == "ParentEntity";
+                string table = parent ? relation.ParentTableName : relation.ChildTableName;
+                string schemaTable = (parent ? relation.ParentTableSchema : relation.ChildTableSchema) + "." + table;
+                EntityMetaData match = entities.Values.FirstOrDefault(e => schemaTable.Equals(e.SchemaTableName, StringComparison.OrdinalIgnoreCase) || table.Equals(e.SchemaTableName, StringComparison.OrdinalIgnoreCase));
+                if (match != null && match.EntityIdentifier != entityId && !selected.Contains(match.SchemaTableName, StringComparer.OrdinalIgnoreCase))
+                    related.Add(new EntityMetaData { EntityIdentifier = match.EntityIdentifier, EntityName = match.EntityName, SchemaTableName = match.SchemaTableName, EntitySchemaTableConnectionStringName = match.EntitySchemaTableConnectionStringName, TypeName = relation.TypeName });
             }
-            return related;
+            return Viewable(related, e => e.EntityIdentifier);
         }
 
         public Dictionary<string, EntityFieldInfo> GetFieldInfoForEntityId(string entityId, string tenantId)
@@ -358,6 +399,20 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         #endregion
 
         #region Private
+
+        // The items whose entity's view privilege the user holds.
+        private static List<T> Viewable<T>(List<T> items, Func<T, string> entityId)
+        {
+            bool[] canView = AccessControlService.CheckPrivileges(items.Select(i => EntityPrivilegePrefix.ViewPrefix + entityId(i)).ToArray());
+            return items.Where((item, i) => canView[i]).ToList();
+        }
+
+        // The data scopes of the user's view privilege on the query's primary entity.
+        private static void SetViewDataScopes(QueryDetails queryDetails, out DataScope dataScope, out EntityBasedDataScope entityDataScope)
+        {
+            string entityId = queryDetails.QueryInfo.PrimaryEntityIdentifier;
+            AccessControlService.SetDataScopes(entityId, EntityPrivilegePrefix.ViewPrefix + entityId, out dataScope, out entityDataScope);
+        }
 
         private QueryDetails GetQueryForTenant(string queryId, string tenantId)
         {

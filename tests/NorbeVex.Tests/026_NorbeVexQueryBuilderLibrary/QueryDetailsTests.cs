@@ -1,9 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using NorbeVex.Model.DataManagement;
+using NorbeVex.Model.LicenseManagement;
 using NorbeVex.Model.Reporting;
 using NorbeVex.QueryBuilderLibrary.Model;
 using NorbeVex.QueryBuilderLibrary.ServiceContracts;
 using NorbeVex.QueryBuilderLibrary.ServiceProxies;
+using NorbeVex.ServiceContracts.AccessControlManagement;
+using NorbeVex.ServiceContracts.DataManagement;
+using NorbeVex.ServiceContracts.LicenseManagement;
+using NorbeVex.Tests.ServiceProxies;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
 
@@ -54,6 +61,26 @@ namespace NorbeVex.Tests.QueryBuilderLibrary
             Assert.Equal(new[] { "ViewField_1" }, stored.QueryInfo.FieldPrivileges["Orders"]);
             Assert.Equal("North", QueryDetailsProxy.GetDynamicVariables(queryId)["region"]);
             Assert.Contains(queryId, QueryDetailsProxy.GetShallowQueryDetails(tenantId).Keys);
+        }
+
+        [Fact]
+        public void TheViewableEntitiesAreTheModulesEntitiesWhoseViewPrivilegeTheUserHolds()
+        {
+            // The tenant's licence, the module's features and entities, and the user's privileges are the tests' own: the product's are behind the licence check.
+            var entities = new RecordingService<IEntityService>();
+            var licences = new RecordingService<ILicenseService>();
+            var metadata = new RecordingService<IDataManagementService>();
+            var access = new RecordingService<IAccessControlService>();
+            entities.Results["GetLicensePackageModulesForTenant"] = new Dictionary<string, Module> { { "Sales", new Module { ModuleCode = "Sales" } } };
+            licences.Results["GetFeatureByModuleIds"] = new Dictionary<string, Dictionary<string, Feature>> { { "Sales", new Dictionary<string, Feature> { { "Orders", new Feature { FeatureCode = "Orders" } } } } };
+            metadata.Results["GetAllEntityMetaDataIsExtendable"] = new Dictionary<string, EntityMetaData> { { "Order", new EntityMetaData() }, { "Invoice", new EntityMetaData() } };
+            access.Results["CheckPrivileges"] = new[] { true, false };
+
+            Assert.Equal(new[] { "Order" }, QueryDetailsProxy.GetAllViewableEntities("Sales", "tenant-1"));
+            Assert.Equal(new[] { "Orders" }, (string[])metadata.Calls.Single().GetArg(0));
+            Assert.Equal(new[] { "View_Order", "View_Invoice" }, (string[])access.Calls.Single().GetArg(0));
+            // A module outside the tenant's licence has none.
+            Assert.Empty(QueryDetailsProxy.GetAllViewableEntities("Finance", "tenant-1"));
         }
 
         [Fact]
