@@ -1,7 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/Views/Shared/Site.Master" Inherits="NorbeVex.View.CelloViewPage" %>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
   <h1>Tenants</h1>
-  <p><%: TempData["Success"] %> <%: TempData["Error"] %></p>
+  <p><%: TempData["Message"] %> <%: TempData["Success"] %> <%: TempData["Error"] %></p>
   <%= Html.ValidationSummary() %>
   <form method="get" action="<%= Url.Action("Index", "Tenant") %>">
     <label>Search <%= Html.TextBox("SearchText") %></label>
