@@ -11,9 +11,10 @@ namespace TormeLia
 {
     /// <summary>
     /// The web application's start (Global.asax): areas, Web API, filters, routes, the multi-tenant
-    /// view engine and the service locator's container from the unity section. The OWIN sign-in
-    /// (NorbeVexWebClient.Startup) is started by the OWIN module. The Quartz scheduler starts with the
-    /// application, with its plug-in from the quartz section.
+    /// view engine (and Razor's, for the ProjectManagementApp area's views) and the service locator's
+    /// container from the unity section. The OWIN sign-in (NorbeVexWebClient.Startup) is started by the
+    /// OWIN module. The Quartz scheduler starts with the application, with its plug-in from the quartz
+    /// section.
     /// </summary>
     public class MvcApplication : HttpApplication
     {
@@ -30,6 +31,7 @@ namespace TormeLia
             RouteConfig.RegisterRoutes(RouteTable.Routes);
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new MultiTenantViewEngine());
+            ViewEngines.Engines.Add(new RazorViewEngine());
             ServiceLocator.Resolve<INorbeVexCacheManager>();
             new Quartz.Impl.StdSchedulerFactory().GetScheduler().Start();
         }

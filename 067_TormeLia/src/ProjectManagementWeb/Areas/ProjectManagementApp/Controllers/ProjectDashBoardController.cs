@@ -234,7 +234,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
         {
             UserDetails createdByUserDetail = UserDetailsProxy.GetUserDetailsByUserId(UserIdentity.UserId);
 
-            return View("~/Areas/ProjectManagementApp/Views/ProjectDashBoard/Index.csHtml", createdByUserDetail);
+            return View("~/Areas/ProjectManagementApp/Views/ProjectDashBoard/Index.cshtml", createdByUserDetail);
         }
     }
 }

@@ -247,7 +247,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
             {
                 LoadProjectTaskMasterData(projectTask.TaskPriority, projectTask.TaskType, projectTask.TaskGroup);
             }
-            return PartialView("~/Areas/ProjectManagementApp/Views/ProjectTask/ManageProjectTask.csHtml", projectTask);
+            return PartialView("~/Areas/ProjectManagementApp/Views/ProjectTask/ManageProjectTask.cshtml", projectTask);
         }
 
         /// <summary>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
+<% Html.RenderPartial("HotTrialSearch", new ViewDataDictionary(ViewData) { { "SearchPrefix", "Customer" }, { "SearchAction", "CustomerNeedAttention" } }); %>
