@@ -65,7 +65,11 @@ namespace NorbeVex.Tests.TormeLia
             {
                 try
                 {
-                    BuildManager.GetCompiledType(path);
+                    // Without a build provider for its extension (Razor's is registered in Web.config) a view is not compiled at all.
+                    if (BuildManager.GetCompiledType(path) == null)
+                    {
+                        failures.Add(path + ":\n  no build provider compiles it");
+                    }
                 }
                 catch (Exception ex)
                 {
