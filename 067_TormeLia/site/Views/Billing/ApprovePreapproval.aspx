@@ -2,6 +2,6 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
   <h1>PayPal approval</h1>
   <%= Html.ValidationSummary() %>
-  <% if (ViewBag.Success == true) { %><p>PayPal is now your payment account.</p><% } %>
+  <% if (true.Equals(ViewBag.Success)) { %><p>PayPal is now your payment account.</p><% } %>
   <a href="<%= Url.Action("ManagePaymentAccount") %>">Payment account</a>
 </asp:Content>

@@ -2,6 +2,6 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
   <h1>PayPal approval cancelled</h1>
   <%= Html.ValidationSummary() %>
-  <% if (ViewBag.Success == true) { %><p>The PayPal set-up was cancelled.</p><% } %>
+  <% if (true.Equals(ViewBag.Success)) { %><p>The PayPal set-up was cancelled.</p><% } %>
   <a href="<%= Url.Action("ManagePaymentAccount") %>">Payment account</a>
 </asp:Content>

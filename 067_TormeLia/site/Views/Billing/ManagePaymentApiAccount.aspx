@@ -2,7 +2,7 @@
 <%@ Import Namespace="NorbeVex.Billing.Model" %>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
   <h1>Payment gateway accounts</h1>
-  <p><%: ViewBag.Success %></p>
+  <p><%: (object)ViewBag.Success %></p>
   <%= Html.ValidationSummary() %>
   <% foreach (var prefix in new[] { "PayPal", "CreditCard" }) {
        var account = (prefix == "PayPal" ? ViewBag.payPalAccount : ViewBag.creditCardAccount) as PaymentApiAccount ?? new PaymentApiAccount(); %>

@@ -16,8 +16,8 @@
     <label>Transaction <input name="TransactionId" value="<%: condition.TransactionId %>" /></label>
     <label>Invoice <input name="InvoiceNo" value="<%: condition.InvoiceNo %>" /></label>
     <label>Status <input name="Status" value="<%: condition.Status %>" /></label>
-    <label>Page <input name="page" value="<%: ViewBag.PageNumber ?? 1 %>" /></label>
-    <input type="hidden" name="pageSize" value="<%: ViewBag.PageSize ?? 10 %>" />
+    <label>Page <input name="page" value="<%: (object)ViewBag.PageNumber ?? 1 %>" /></label>
+    <input type="hidden" name="pageSize" value="<%: (object)ViewBag.PageSize ?? 10 %>" />
     <input type="submit" value="Search" />
   </form>
   <% Html.RenderPartial("PaymentAuditsGrid"); %>

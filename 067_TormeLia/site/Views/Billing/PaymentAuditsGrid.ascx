@@ -11,4 +11,4 @@
       <% if (showTenant) { %><td><%: audit.TenantId %></td><% } %><td><%: audit.Amount %></td><td><%: audit.Attempt %></td><td><%: audit.Status %></td><td><%: audit.Details %></td></tr>
   <% } %>
 </table>
-<p>Page <%: ViewBag.PageNumber %>, <%: ViewBag.TotalCount ?? 0 %> audits</p>
+<p>Page <%: (object)ViewBag.PageNumber %>, <%: (object)ViewBag.TotalCount ?? 0 %> audits</p>

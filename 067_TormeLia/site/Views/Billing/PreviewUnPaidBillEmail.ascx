@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
 <%= Html.ValidationSummary() %>
 <% if (ViewBag.Subject != null) { %>
-<p>To: <%: ViewBag.ToAddress %></p>
-<p>Subject: <%: ViewBag.Subject %></p>
-<div><%= ViewBag.BodyContent %></div>
+<p>To: <%: (object)ViewBag.ToAddress %></p>
+<p>Subject: <%: (object)ViewBag.Subject %></p>
+<div><%= (object)ViewBag.BodyContent %></div>
 <% } %>

@@ -9,8 +9,8 @@
    var stats = ViewData["BillStatistics"] as Dictionary<string, Dictionary<Guid, BillStatistics>> ?? new Dictionary<string, Dictionary<Guid, BillStatistics>>(); %>
 <form method="get" action="<%= Url.Action("TenantRevenuesTrends", "Billing") %>">
   <% foreach (var t in tenants) { %><label><input type="checkbox" name="selectedTenantIds" value="<%: t.Key %>" <%= selected.Contains(t.Key) ? "checked=\"checked\"" : "" %> /><%: t.Value.TenantName %></label><% } %>
-  <label>From <input name="minYear" value="<%: ViewBag.minYear %>" /></label>
-  <label>to <input name="maxYear" value="<%: ViewBag.maxYear %>" /></label>
+  <label>From <input name="minYear" value="<%: (object)ViewBag.minYear %>" /></label>
+  <label>to <input name="maxYear" value="<%: (object)ViewBag.maxYear %>" /></label>
   <input type="submit" value="Show" />
 </form>
 <table>

@@ -4,8 +4,8 @@
 <%@ Import Namespace="NorbeVex.Model.TenantManagement" %>
 <%= Html.ValidationSummary() %>
 <form method="get" action="<%= Url.Action("TopRevenueTenants", "Billing") %>">
-  <label>Year <input name="year" value="<%: ViewBag.year %>" /></label>
-  <label>Tenants <input name="topCount" value="<%: ViewBag.topCount %>" /></label>
+  <label>Year <input name="year" value="<%: (object)ViewBag.year %>" /></label>
+  <label>Tenants <input name="topCount" value="<%: (object)ViewBag.topCount %>" /></label>
   <input type="submit" value="Show" />
 </form>
 <% var tenants = ViewData["TenantList"] as Dictionary<string, TenantDetails> ?? new Dictionary<string, TenantDetails>();

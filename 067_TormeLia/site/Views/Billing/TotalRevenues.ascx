@@ -2,7 +2,7 @@
 <%@ Import Namespace="System.Collections.Generic" %>
 <%= Html.ValidationSummary() %>
 <form method="get" action="<%= Url.Action("TotalRevenues", "Billing") %>">
-  <label>Year <input name="year" value="<%: ViewBag.year %>" /></label>
+  <label>Year <input name="year" value="<%: (object)ViewBag.year %>" /></label>
   <input type="submit" value="Show" />
 </form>
 <table>

@@ -3,8 +3,8 @@
   <h1>Test an event</h1>
   <%= Html.ValidationSummary() %>
   <form method="post" action="<%= Url.Action("TestEvent") %>">
-    <label>Event name <input name="eventName" value="<%: ViewBag.eventName %>" /></label>
-    <label>Subject XML <textarea name="subjectXmlValue"><%: ViewBag.subjectXmlValue %></textarea></label>
+    <label>Event name <input name="eventName" value="<%: (object)ViewBag.eventName %>" /></label>
+    <label>Subject XML <textarea name="subjectXmlValue"><%: (object)ViewBag.subjectXmlValue %></textarea></label>
     <input type="submit" value="Raise the event" />
   </form>
 </asp:Content>
