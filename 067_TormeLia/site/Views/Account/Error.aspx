@@ -1,6 +1,6 @@
 <%@ Page Language="C#" MasterPageFile="~/Views/Shared/Site.Master" Inherits="NorbeVex.View.CelloViewPage" %>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
   <h1>Error</h1>
-  <p><%: ViewBag.Message %></p>
+  <p><%: ViewData["Message"] %></p>
   <a href="<%= Url.Action("LogOn", "Account") %>">Sign in</a>
 </asp:Content>
