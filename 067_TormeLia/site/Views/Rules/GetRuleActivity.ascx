@@ -15,7 +15,7 @@
   </tr>
   <% } %>
 </table>
-<% if ((bool)ViewData["CanAddActivity"]) { %>
+<% if (ViewData["CanAddActivity"] as bool? == true) { %>
 <form method="get" action="<%= Url.Action("AddRuleActivity", "Rules") %>">
   <input type="hidden" name="rulesetCode" value="<%: code %>" />
   <%= Html.DropDownList("activityType", new SelectList(Enum.GetNames(typeof(NorbeVex.Rules.Core.ActivityType)))) %>
