@@ -100,7 +100,7 @@ namespace SqlServer
                 engine.Raw("PRAGMA journal_mode = WAL");
                 engine.Raw("CREATE TABLE __procedures (name TEXT COLLATE NOCASE PRIMARY KEY, parameters TEXT, body TEXT)");
                 engine.Raw("CREATE TABLE __types (name TEXT COLLATE NOCASE PRIMARY KEY, columns TEXT)");
-                engine.Raw("CREATE VIEW INFORMATION_SCHEMA_TABLES AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE 'INFORMATION_SCHEMA%' AND name NOT LIKE '!_!_%' ESCAPE '!'");
+                engine.Raw("CREATE VIEW INFORMATION_SCHEMA_TABLES AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE 'INFORMATION_SCHEMA%' AND name NOT LIKE 'sys!_%' ESCAPE '!' AND name NOT LIKE '!_!_%' ESCAPE '!'");
                 engine.Raw("CREATE VIEW INFORMATION_SCHEMA_COLUMNS AS SELECT 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, p.dflt_value AS COLUMN_DEFAULT, CASE p.\"notnull\" WHEN 1 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, lower(CASE WHEN instr(p.type, '(') > 0 THEN substr(p.type, 1, instr(p.type, '(') - 1) ELSE p.type END) AS DATA_TYPE FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'");
                 if (schemaFolder == null || !Directory.Exists(schemaFolder))
                 {
@@ -121,6 +121,17 @@ namespace SqlServer
                         }
                     }
                 }
+
+                // The keys of the loaded schema: each table's primary key (PK_table) and foreign keys (FK_table_n, referring to
+                // PK_referenced), kept as tables, as the query builder joins them five times.
+                const string Tables = "FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%' AND m.name NOT LIKE '!_!_%' ESCAPE '!' AND m.name NOT LIKE 'INFORMATION!_SCHEMA%' ESCAPE '!'";
+                const string Keys = "FROM sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'";
+                engine.Raw("CREATE TABLE INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT DISTINCT 'NorbeVex' AS CONSTRAINT_CATALOG, 'dbo' AS CONSTRAINT_SCHEMA, 'PK_' || m.name AS CONSTRAINT_NAME, 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, 'PRIMARY KEY' AS CONSTRAINT_TYPE " + Tables + " AND p.pk > 0"
+                    + " UNION ALL SELECT 'NorbeVex', 'dbo', 'FK_' || m.name || '_' || f.id, 'NorbeVex', 'dbo', m.name, 'FOREIGN KEY' " + Keys + " AND f.seq = 0");
+                engine.Raw("CREATE TABLE INFORMATION_SCHEMA_KEY_COLUMN_USAGE AS SELECT 'NorbeVex' AS CONSTRAINT_CATALOG, 'dbo' AS CONSTRAINT_SCHEMA, 'PK_' || m.name AS CONSTRAINT_NAME, 'NorbeVex' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.pk AS ORDINAL_POSITION " + Tables + " AND p.pk > 0"
+                    + " UNION ALL SELECT 'NorbeVex', 'dbo', 'FK_' || m.name || '_' || f.id, 'NorbeVex', 'dbo', m.name, f.\"from\", f.seq + 1 " + Keys);
+                engine.Raw("CREATE TABLE INFORMATION_SCHEMA_REFERENTIAL_CONSTRAINTS AS SELECT 'NorbeVex' AS CONSTRAINT_CATALOG, 'dbo' AS CONSTRAINT_SCHEMA, 'FK_' || m.name || '_' || f.id AS CONSTRAINT_NAME, 'NorbeVex' AS UNIQUE_CONSTRAINT_CATALOG, 'dbo' AS UNIQUE_CONSTRAINT_SCHEMA, 'PK_' || f.\"table\" AS UNIQUE_CONSTRAINT_NAME, 'SIMPLE' AS MATCH_OPTION, f.on_update AS UPDATE_RULE, f.on_delete AS DELETE_RULE " + Keys + " AND f.seq = 0");
+                engine.Raw("CREATE VIEW sys_all_columns AS SELECT m.rowid AS object_id, p.name AS name, p.cid + 1 AS column_id " + Tables);
             }
         }
 
@@ -663,6 +674,9 @@ namespace SqlServer
                     t = new List<Token>(t);
                     t.Insert(add + 1, new Token(TokenKind.Word, "COLUMN"));
                     break;
+                case "MERGE":
+                    this.Merge(t);
+                    return;
                 case "SELECT":
                     int first = 1;
                     if (t[first].Is("TOP")) first += t[first + 1].IsOp("(") ? TSql.Close(t, first + 1) - first + 1 : 2;
@@ -676,6 +690,134 @@ namespace SqlServer
             }
 
             this.Query(t, this.sink);
+        }
+
+        /// <summary>
+        /// MERGE [INTO] target [WITH (hints)] [AS] t USING (query) | table [AS] s [(columns)] ON condition
+        /// WHEN MATCHED [AND c] THEN UPDATE SET ... | DELETE, WHEN NOT MATCHED [BY TARGET] [AND c] THEN INSERT (...) VALUES (...):
+        /// for each row of the source, the matched clause runs on the target rows the condition finds,
+        /// or the not-matched clause inserts when it finds none.
+        /// </summary>
+        private void Merge(List<Token> t)
+        {
+            int i = t[1].Is("INTO") ? 2 : 1;
+            int nameStart = i;
+            while (i + 2 < t.Count && t[i + 1].IsOp(".")) i += 2;
+            var target = t.GetRange(nameStart, i - nameStart + 1);
+            i++;
+            if (t[i].Is("WITH") && t[i + 1].IsOp("(")) i = TSql.Close(t, i + 1) + 1;
+            if (t[i].Is("AS")) i++;
+            var alias = t[i].Is("USING") ? target[target.Count - 1] : t[i++];
+            i++;
+            List<Token> source;
+            if (t[i].IsOp("("))
+            {
+                int close = TSql.Close(t, i);
+                source = t.GetRange(i + 1, close - i - 1);
+                i = close + 1;
+            }
+            else
+            {
+                source = new List<Token> { new Token(TokenKind.Word, "SELECT * FROM") };
+                while (i + 2 < t.Count && t[i + 1].IsOp(".")) i += 2;
+                source.Add(t[i++]);
+            }
+
+            if (t[i].Is("AS")) i++;
+            var sourceAlias = t[i++];
+            List<string> columns = null;
+            if (t[i].IsOp("("))
+            {
+                int close = TSql.Close(t, i);
+                columns = TSql.SplitCommas(t, i + 1, close).Select(c => c[0].Text).ToList();
+                i = close + 1;
+            }
+
+            var clauses = new List<List<Token>>();
+            for (int depth = 0, start = i; i <= t.Count; i++)
+            {
+                if (i < t.Count && t[i].IsOp("(")) depth++;
+                if (i < t.Count && t[i].IsOp(")")) depth--;
+                if (i == t.Count || (depth == 0 && (t[i].Is("WHEN") || t[i].IsOp(";"))))
+                {
+                    clauses.Add(t.GetRange(start, i - start));
+                    start = i + 1;
+                }
+            }
+
+            var on = clauses[0].Skip(1).ToList();
+            var rows = new NullSink();
+            this.Query(source, rows);
+            long affected = 0;
+            foreach (var row in rows.Last == null ? new List<object[]>() : rows.Last.Rows)
+            {
+                var names = columns ?? rows.Last.Names.ToList();
+                Func<List<Token>, List<Token>> bind = tokens =>
+                {
+                    var bound = new List<Token>();
+                    for (int k = 0; k < tokens.Count; k++)
+                    {
+                        int column = k + 2 < tokens.Count && string.Equals(tokens[k].Text, sourceAlias.Text, StringComparison.OrdinalIgnoreCase) && tokens[k].IsName && tokens[k + 1].IsOp(".")
+                            ? names.FindIndex(n => string.Equals(n, tokens[k + 2].Text, StringComparison.OrdinalIgnoreCase)) : -1;
+                        if (column < 0) { bound.Add(tokens[k]); continue; }
+                        this.variables["@__merge" + column] = ToSqlite(row[column]);
+                        bound.Add(new Token(TokenKind.Variable, "@__merge" + column));
+                        k += 2;
+                    }
+
+                    return bound;
+                };
+                var from = new List<Token>(target) { new Token(TokenKind.Word, "AS"), alias, new Token(TokenKind.Word, "WHERE (") };
+                from.AddRange(bind(on));
+                from.Add(new Token(TokenKind.Op, ")"));
+                var count = new List<Token> { new Token(TokenKind.Word, "(SELECT COUNT(*) FROM") };
+                count.AddRange(from);
+                count.Add(new Token(TokenKind.Op, ")"));
+                bool matched = Convert.ToInt64(this.Scalar(count), CultureInfo.InvariantCulture) > 0;
+                foreach (var clause in clauses.Skip(1).Where(c => c.Count > 0))
+                {
+                    bool not = clause[0].Is("NOT");
+                    int then = clause.FindIndex(x => x.Is("THEN"));
+                    if (clause.Take(then).Any(x => x.Is("SOURCE"))) throw new SqlFault(50000, "WHEN NOT MATCHED BY SOURCE is not supported by the SQL Server stand-in.");
+                    if (not == matched) continue;
+                    int and = clause.FindIndex(x => x.Is("AND"));
+                    var action = bind(clause.Skip(then + 1).ToList());
+                    var statement = new List<Token>();
+                    if (action[0].Is("INSERT"))
+                    {
+                        statement.Add(new Token(TokenKind.Word, "INSERT INTO"));
+                        statement.AddRange(target);
+                        statement.AddRange(action.Skip(1));
+                        if (and >= 0 && and < then)
+                        {
+                            var test = new List<Token> { new Token(TokenKind.Word, "CASE WHEN") };
+                            test.AddRange(bind(clause.GetRange(and + 1, then - and - 1)));
+                            test.Add(new Token(TokenKind.Word, "THEN 1 ELSE 0 END"));
+                            if (Convert.ToInt64(this.Scalar(test), CultureInfo.InvariantCulture) == 0) continue;
+                        }
+                    }
+                    else
+                    {
+                        statement.Add(new Token(TokenKind.Word, action[0].Is("DELETE") ? "DELETE FROM" : "UPDATE"));
+                        statement.AddRange(from.Take(target.Count + 2));
+                        statement.AddRange(action.Skip(1));
+                        statement.AddRange(from.Skip(target.Count + 2));
+                        if (and >= 0 && and < then)
+                        {
+                            statement.Add(new Token(TokenKind.Word, "AND ("));
+                            statement.AddRange(bind(clause.GetRange(and + 1, then - and - 1)));
+                            statement.Add(new Token(TokenKind.Op, ")"));
+                        }
+                    }
+
+                    this.Query(statement, new NullSink());
+                    affected += this.rowCount;
+                    break;
+                }
+            }
+
+            this.rowCount = affected;
+            this.sink.Done(0xC5, affected, !this.noCount);
         }
 
         private void Store(string table, string columns, string name, params string[] values)
@@ -798,6 +940,7 @@ namespace SqlServer
                 return;
             }
 
+            if (rewritten.Any(x => x.Is("sys_dm_exec_sessions") || x.Is("sys_dm_exec_connections"))) Sessions.Fill(this.connection);
             string sql = TSql.Join(rewritten);
             using (var command = new SqliteCommand(sql, this.connection))
             {
@@ -852,6 +995,7 @@ namespace SqlServer
 
                 bool data = head == "SELECT" || head == "INSERT" || head == "UPDATE" || head == "DELETE";
                 if (data) this.rowCount = count;
+                if (data) Sessions.Count(this.spid, head, count);
                 if (data || rows)
                 {
                     byte command2 = head == "INSERT" ? (byte)0xC3 : head == "DELETE" ? (byte)0xC4 : head == "UPDATE" ? (byte)0xC5 : (byte)0xC1;

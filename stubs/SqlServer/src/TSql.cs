@@ -211,6 +211,7 @@ namespace SqlServer
         public static List<Token> Rewrite(List<Token> input, Func<string, object> variable, out List<Token> outputInto)
         {
             var t = new List<Token>(input);
+            JoinComparisons(t);
             RemoveSchemaPrefixes(t);
             RemoveTableHints(t);
             string first = t.Count > 0 ? t[0].Upper : null;
@@ -222,6 +223,8 @@ namespace SqlServer
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
             if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
             outputInto = MoveOutputClause(t);
+            RewriteSelectAssignments(t);
+            RewriteDerivedColumnLists(t);
             RemoveForXmlPath(t);
             RewriteFunctions(t);
             RewriteLimits(t);
@@ -229,11 +232,30 @@ namespace SqlServer
             return t;
         }
 
+        /// <summary>"&lt; =" with a space between, as SQL Server reads it, is one operator.</summary>
+        private static void JoinComparisons(List<Token> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if ((t[i].IsOp("<") || t[i].IsOp(">") || t[i].IsOp("!")) && (t[i + 1].IsOp("=") || (t[i].IsOp("<") && t[i + 1].IsOp(">"))))
+                {
+                    t[i] = new Token(TokenKind.Op, t[i].Text + t[i + 1].Text);
+                    t.RemoveAt(i + 1);
+                }
+            }
+        }
+
         private static void RemoveSchemaPrefixes(List<Token> t)
         {
             for (int i = 0; i + 1 < t.Count; i++)
             {
-                if (t[i].IsName && t[i].Text.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count)
+                if (t[i].IsName && t[i].Text.Equals("sys", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count && (i == 0 || !t[i - 1].IsOp(".")))
+                {
+                    // sys.all_columns, sys.dm_exec_sessions ...: the views of the same names the stand-in keeps (Sessions, CreateDatabase).
+                    t[i] = new Token(TokenKind.Word, "sys_" + t[i + 2].Text.ToLowerInvariant());
+                    t.RemoveRange(i + 1, 2);
+                }
+                else if (t[i].IsName && t[i].Text.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count)
                 {
                     t[i] = new Token(TokenKind.Word, "INFORMATION_SCHEMA_" + t[i + 2].Text.ToUpperInvariant());
                     t.RemoveRange(i + 1, 2);
@@ -374,6 +396,61 @@ namespace SqlServer
             t.AddRange(tail);
             t[1] = table;
             if (alias != null) t.InsertRange(2, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Quoted, alias) });
+        }
+
+        /// <summary>SELECT name = expression, ...: the item becomes expression AS name.</summary>
+        private static void RewriteSelectAssignments(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!t[i].Is("SELECT")) continue;
+                int j = i + 1;
+                if (j < t.Count && (t[j].Is("DISTINCT") || t[j].Is("ALL"))) j++;
+                if (j + 1 < t.Count && t[j].Is("TOP")) j = (t[j + 1].IsOp("(") ? Close(t, j + 1) : j + 1) + 1;
+                while (j < t.Count)
+                {
+                    int k = j;
+                    for (int depth = 0; k < t.Count; k++)
+                    {
+                        if (t[k].IsOp("(")) depth++;
+                        if (t[k].IsOp(")") && --depth < 0) break;
+                        if (depth == 0 && (t[k].IsOp(",") || t[k].IsOp(";") || t[k].Is("FROM") || t[k].Is("WHERE") || t[k].Is("GROUP") || t[k].Is("ORDER") || t[k].Is("UNION") || t[k].Is("INTO"))) break;
+                    }
+
+                    if (k - j > 2 && t[j].IsName && t[j + 1].IsOp("="))
+                    {
+                        var name = t[j];
+                        t.RemoveRange(j, 2);
+                        k -= 2;
+                        t.Insert(k, new Token(TokenKind.Word, "AS"));
+                        t.Insert(k + 1, name);
+                        k += 2;
+                    }
+
+                    if (k >= t.Count || !t[k].IsOp(",")) break;
+                    j = k + 1;
+                }
+            }
+        }
+
+        /// <summary>(SELECT ...) AS n (c1, c2): the derived table's columns are named through a common table expression inside it.</summary>
+        private static void RewriteDerivedColumnLists(List<Token> t)
+        {
+            for (int open = 0; open + 1 < t.Count; open++)
+            {
+                if (!t[open].IsOp("(") || !(t[open + 1].Is("SELECT") || t[open + 1].Is("VALUES"))) continue;
+                int close = Close(t, open), at = close + 1;
+                if (at < t.Count && t[at].Is("AS")) at++;
+                if (at + 1 >= t.Count || !t[at].IsName || !t[at + 1].IsOp("(")) continue;
+                int listEnd = Close(t, at + 1);
+                var cte = new List<Token> { new Token(TokenKind.Word, "WITH"), t[at] };
+                cte.AddRange(t.GetRange(at + 1, listEnd - at));
+                cte.Add(new Token(TokenKind.Word, "AS"));
+                var name = t[at];
+                t.RemoveRange(at + 1, listEnd - at);
+                t.InsertRange(close + 1, new[] { new Token(TokenKind.Word, "SELECT * FROM"), name, new Token(TokenKind.Op, ")") });
+                t.InsertRange(open + 1, cte.Concat(new[] { new Token(TokenKind.Op, "(") }));
+            }
         }
 
         /// <summary>

@@ -90,6 +90,8 @@ namespace SqlServer
                         this.engine.ResetSession();
                     }
 
+                    Session session;
+                    if (Sessions.All.TryGetValue(this.spid, out session)) session.LastRequestStart = DateTime.Now;
                     switch (type)
                     {
                         case PreLogin: this.Send(BuildPreLoginResponse()); continue;
@@ -100,6 +102,12 @@ namespace SqlServer
                         case BulkLoad: this.HandleBulkLoad(message); break;
                         case Attention: this.tokens.Done(0xFD, 0x0020, 0, 0); break;
                         default: this.Fail(new SqlFault(50000, "TDS message type " + type + " is not supported by the SQL Server stand-in.")); break;
+                    }
+
+                    if (session != null)
+                    {
+                        session.LastRequestEnd = DateTime.Now;
+                        session.CpuTime += (long)(session.LastRequestEnd - session.LastRequestStart).TotalMilliseconds;
                     }
 
                     this.Send(this.tokens.ToArray());
@@ -122,6 +130,8 @@ namespace SqlServer
                     this.engine.Dispose();
                 }
 
+                Session ended;
+                Sessions.All.TryRemove(this.spid, out ended);
                 this.client.Close();
             }
         }
@@ -244,6 +254,17 @@ namespace SqlServer
             }
 
             this.engine = new SqlEngine(this.databaseFile, this.spid);
+            var remote = (IPEndPoint)this.client.Client.RemoteEndPoint;
+            Sessions.All[this.spid] = new Session
+            {
+                Id = this.spid,
+                HostName = ReadLoginString(login, 36),
+                LoginName = ReadLoginString(login, 40),
+                ProgramName = ReadLoginString(login, 48),
+                ClientAddress = remote.Address.ToString(),
+                ClientPort = remote.Port,
+                DatabaseId = database == "master" ? 1 : 5,
+            };
             this.tokens.EnvChange(1, Encoding.Unicode.GetBytes(database), Encoding.Unicode.GetBytes("master"), true);
             this.tokens.EnvChange(7, new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }, new byte[0], false);
             this.tokens.EnvChange(2, Encoding.Unicode.GetBytes("us_english"), new byte[0], true);

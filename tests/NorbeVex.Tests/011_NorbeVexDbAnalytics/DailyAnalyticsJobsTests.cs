@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
 using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
 using NorbeVex.DbAnalytics.Helper;
 using NorbeVex.DbAnalytics.Model;
 using NorbeVex.DbAnalytics.Services;
@@ -76,6 +78,25 @@ namespace NorbeVex.Tests.DbAnalytics
             Assert.True(DbAnalytcisHelper.IsWeekStartDate(new DateTime(2026, 12, 13, 0, 29, 0)));
             Assert.False(DbAnalytcisHelper.IsWeekStartDate(new DateTime(2026, 12, 13, 0, 30, 0)));
             Assert.False(DbAnalytcisHelper.IsWeekStartDate(wednesday));
+        }
+
+        [Fact]
+        public void TheTrackingJobSamplesTheServersSessionsPerProgram()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            var program = new SqlConnectionStringBuilder(SqlServerStandIn.ConnectionString) { ApplicationName = "NorbeVex_Sessions", Pooling = false };
+            using (var connection = new SqlConnection(program.ConnectionString))
+            {
+                connection.Open();
+                new SqlCommand("SELECT COUNT(*) FROM DbAnalyticsTracking", connection).ExecuteScalar();
+                new DbAnalyticsTrackingManagerJob().Execute(null);
+            }
+
+            // The sample of the last two minutes, exported per server: program, server, database, memory, CPU, reads, writes, logical reads, new and total connections.
+            string[] sample = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DbAnalyticsTrackingFiles", "ServerStandIn.csv")).Last(l => l.StartsWith("NorbeVex_Sessions,")).Split(',');
+            Assert.Equal(new[] { "127.0.0.1", "NorbeVex" }, sample.Skip(1).Take(2));
+            Assert.Equal("1", sample[5]);
+            Assert.Equal(new[] { "1", "1" }, sample.Skip(8));
         }
     }
 }

@@ -6,10 +6,13 @@ using System.Threading;
 using NorbeVex.Library;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.DataManagement;
+using NorbeVex.Model.ProductAnalytics;
 using NorbeVex.Model.Logger;
+using NorbeVex.ServiceContracts.ProductAnalytics;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.DataManagement;
 using NorbeVex.ServiceContracts.Logger;
+using NorbeVex.ServiceProxies.Configuration;
 using NorbeVex.ServiceProxies.MasterData;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
@@ -74,6 +77,34 @@ namespace NorbeVex.Tests.SqlDAL
 
             Assert.Equal(new[] { "order-7" }, permissions.GetReferenceIdByPrivilege(null, entity, "Approve"));
             Assert.Empty(permissions.GetReferenceIdByPrivilege(null, entity, "Reject"));
+        }
+
+        [Fact]
+        public void AModuleConfigurationSettingSavedTwiceKeepsOneRowWithTheLastValue()
+        {
+            string tenantId = UserIdentity.TenantID;
+            ModuleConfigurationSettingProxy.UpdateModuleConfigurationSetting(tenantId, "WorkflowSettings", "own");
+            ModuleConfigurationSettingProxy.UpdateModuleConfigurationSetting(tenantId, "WorkflowSettings", "shared");
+
+            Assert.Equal("shared", ModuleConfigurationSettingProxy.GetModuleConfigurationSettingValue(tenantId, "WorkflowSettings"));
+            Assert.Single(ModuleConfigurationSettingProxy.GetModuleConfigurationSettingValue(tenantId));
+        }
+
+        [Fact]
+        public void ADaysUsageIsCountedPerIntervalOfTheDay()
+        {
+            var analytics = ServiceLocator.Resolve<IProductAnalyticsService>();
+            DateTime day = DateTime.Today.AddDays(-1);
+            foreach (int minute in new[] { 605, 620, 700 })
+            {
+                analytics.AddProductAnalytics(new ProductAnalytics { TenantId = UserIdentity.TenantID, UserId = UserIdentity.UserId, ControllerName = "Home", ActionName = "Index", TimeStamp = day.AddMinutes(minute), CreatedOn = day.AddMinutes(minute), Status = true });
+            }
+
+            Dictionary<DateTime, int> usage = analytics.GetProductUsageStats(UserIdentity.TenantID, day, day, 30);
+            Assert.Equal(48, usage.Count);
+            Assert.Equal(2, usage[day.AddHours(10)]);
+            Assert.Equal(1, usage[day.AddHours(11).AddMinutes(30)]);
+            Assert.Equal(3, usage.Values.Sum());
         }
     }
 }
