@@ -21,12 +21,7 @@ namespace NorbeVex.Tests.TormeLia
         [Fact]
         public void Every_view_of_the_site_compiles()
         {
-            string site = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(site, "067_TormeLia", "site")))
-            {
-                site = Path.GetDirectoryName(site.TrimEnd('/'));
-            }
-            site = Path.Combine(site, "067_TormeLia", "site");
+            string site = Site();
             var views = new[] { "Views", "Areas" }.Select(folder => Path.Combine(site, folder)).Where(Directory.Exists)
                 .SelectMany(folder => Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
                 .Where(file => new[] { ".aspx", ".ascx", ".master" }.Contains(Path.GetExtension(file).ToLowerInvariant())
@@ -35,22 +30,37 @@ namespace NorbeVex.Tests.TormeLia
                 .OrderBy(path => path)
                 .ToArray();
 
+            string[] failures = InSiteHost<ViewCompiler>(site, compiler => compiler.Compile(views));
+
+            Assert.True(views.Length > 0, "no views under " + site);
+            Assert.True(failures.Length == 0, failures.Length + " of " + views.Length + " views do not compile:\n" + string.Join("\n", failures));
+        }
+
+        /// <summary>The site folder, 067_TormeLia/site, above the tests' folder.</summary>
+        internal static string Site()
+        {
+            string site = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(site, "067_TormeLia", "site")))
+            {
+                site = Path.GetDirectoryName(site.TrimEnd('/'));
+            }
+            return Path.Combine(site, "067_TormeLia", "site");
+        }
+
+        /// <summary>Runs the work in an application host of the site.</summary>
+        internal static string[] InSiteHost<THost>(string site, Func<THost, string[]> work) where THost : MarshalByRefObject
+        {
             // The host's type is loaded in the site's application domain, which finds it in bin/.
-            string copy = Path.Combine(site, "bin", Path.GetFileName(typeof(ViewCompiler).Assembly.Location));
-            File.Copy(typeof(ViewCompiler).Assembly.Location, copy, true);
-            string[] failures;
+            string copy = Path.Combine(site, "bin", Path.GetFileName(typeof(THost).Assembly.Location));
+            File.Copy(typeof(THost).Assembly.Location, copy, true);
             try
             {
-                var compiler = (ViewCompiler)ApplicationHost.CreateApplicationHost(typeof(ViewCompiler), "/", site);
-                failures = compiler.Compile(views);
+                return work((THost)ApplicationHost.CreateApplicationHost(typeof(THost), "/", site));
             }
             finally
             {
                 File.Delete(copy);
             }
-
-            Assert.True(views.Length > 0, "no views under " + site);
-            Assert.True(failures.Length == 0, failures.Length + " of " + views.Length + " views do not compile:\n" + string.Join("\n", failures));
         }
     }
 
