@@ -25,7 +25,7 @@ namespace NorbeVex.Tests.TormeLia
             // tenant; the invoice template is rendered only with an invoice.
             var pages = new[] { "Data", "MasterData", "Billing", "Events" }
                 .SelectMany(folder => Directory.GetFiles(Path.Combine(site, "Views", folder), "*.aspx"))
-                .Select(file => folder(file) + "/" + Path.GetFileName(file))
+                .Select(file => FolderOf(file) + "/" + Path.GetFileName(file))
                 .Where(page => page != "Billing/Dashboard.aspx" && page != "Billing/DownloadInvoiceTemplate.aspx")
                 .ToArray();
 
@@ -35,7 +35,7 @@ namespace NorbeVex.Tests.TormeLia
             Assert.True(failures.Length == 0, string.Join("\n", failures));
         }
 
-        private static string folder(string file)
+        private static string FolderOf(string file)
         {
             return Path.GetFileName(Path.GetDirectoryName(file));
         }
