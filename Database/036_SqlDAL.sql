@@ -315,6 +315,7 @@ CREATE TABLE [dbo].[VirtualEntity] (
 -- A virtual entity's extended fields: the columns SaveMetaDataAndColumnDetails lays out, five of
 -- each field type in the order of its column metadata (ten text columns).
 CREATE TABLE [dbo].[VirtualEntityExtn] (
+    VirtualEntityExtn_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
     VirtualEntityExtn_ReferenceId NVARCHAR(255) NOT NULL,
     VirtualEntityExtn_EntityId NVARCHAR(255) NOT NULL,
     VirtualEntityExtn_TenantId UNIQUEIDENTIFIER NOT NULL,
