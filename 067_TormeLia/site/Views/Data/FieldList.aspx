@@ -4,7 +4,7 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
   <% string entityId = Request["entityId"]; %>
   <h1>Extended fields of <%: ViewData["EntityName"] %></h1>
-  <p><%: TempData["SuccessMessage"] %> <%: TempData["Success"] %> <%: TempData["Error"] %></p>
+  <p><%: TempData["Error"] %></p>
   <%= Html.ValidationSummary() %>
   <p>
     <a href="<%= Url.Action("ManageField", new { entityId }) %>">Add field</a>

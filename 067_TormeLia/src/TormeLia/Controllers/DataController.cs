@@ -1115,7 +1115,7 @@ namespace TormeLia.Controllers
                 // e_deleted.
                 if (Status)
                 {
-                    TempData["SuccessMessage"] = DataResource.s_deleted_successfully;
+                    TempData["Success"] = DataResource.s_deleted_successfully;
                     return RedirectToAction("FieldList", new { entityId = entityId });
                 }
                 else
