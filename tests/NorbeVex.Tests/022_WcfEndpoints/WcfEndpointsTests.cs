@@ -45,6 +45,16 @@ namespace NorbeVex.Tests.WcfEndpoints
             Assert.Contains("<UserId>42</UserId>", response.Content.ReadAsStringAsync().Result);
         }
 
+        /// <summary>The application's start configures the data views (project management's) the metadata service reads.</summary>
+        [Fact]
+        public void ConfiguredDataViewIsServed()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "ViewMetaDataService.svc/GetDataView/ProjectGrid");
+            request.Headers.Accept.ParseAdd("application/xml");
+
+            Assert.Contains("<DataViewID>ProjectGrid</DataViewID>", client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+        }
+
         [Fact]
         public void BasicAuthenticationModuleRefusesCallsWithoutValidCredentials()
         {

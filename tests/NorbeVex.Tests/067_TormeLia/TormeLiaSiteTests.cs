@@ -62,6 +62,21 @@ namespace NorbeVex.Tests.TormeLia
             Assert.Contains("action=\"/Account/ChangePassword\"", Body(response));
         }
 
+        /// <summary>
+        /// An anonymous self-registration page signs in the self-registration service user
+        /// (TenantSelfRegisterModule) instead of redirecting to sign-in; looking the user up ends at
+        /// the licence refusal.
+        /// </summary>
+        [Fact]
+        public void Self_registration_page_signs_in_its_service_user_without_sign_in()
+        {
+            var response = client.GetAsync("TenantSelfRegistration/Index").Result;
+
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains("RoboUserLogin", Body(response));
+            Assert.Contains("LicenseException", Body(response));
+        }
+
         private static void AssertRefused(HttpResponseMessage response, string reason)
         {
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
