@@ -22,11 +22,11 @@ namespace TormeLia
 {
     /// <summary>
     /// The web application's start (Global.asax): areas, Web API, filters, routes, the multi-tenant
-    /// view engine, the service locator's container from the unity section, and the product's configuration
-    /// (modules, entities and data views, rules, metering post-processors, DAL event handlers, the EF data
-    /// security interceptor, the extended entity row binder). The OWIN sign-in
-    /// (NorbeVexWebClient.Startup) is started by the OWIN module. The Quartz scheduler starts with the
-    /// application, with its plug-in from the quartz section.
+    /// view engine (and Razor's, for the ProjectManagementApp area's views), the service locator's container
+    /// from the unity section, and the product's configuration (modules, entities and data views, rules,
+    /// metering post-processors, DAL event handlers, the EF data security interceptor, the extended entity
+    /// row binder). The OWIN sign-in (NorbeVexWebClient.Startup) is started by the OWIN module. The Quartz
+    /// scheduler starts with the application, with its plug-in from the quartz section.
     /// </summary>
     public class MvcApplication : HttpApplication
     {
@@ -43,6 +43,7 @@ namespace TormeLia
             RouteConfig.RegisterRoutes(RouteTable.Routes);
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new MultiTenantViewEngine());
+            ViewEngines.Engines.Add(new RazorViewEngine());
             ServiceLocator.Resolve<INorbeVexCacheManager>();
             ModelBinders.Binders.Add(typeof(ExtendedEntityRow), new ExtendedEntityRowBinder());
             Configure();
