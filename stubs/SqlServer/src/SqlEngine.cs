@@ -1015,7 +1015,7 @@ namespace SqlServer
         {
             int select = statement.FindIndex(x => x.Is("SELECT"));
             if (select < 0 || statement.Take(select).Any(x => x.IsOp("("))) return null;
-            var outer = SelectItems(statement, select);
+            var outer = TSql.SelectItems(statement, select);
             if (outer.Any(item => item.Count == 1 && item[0].IsOp("*") || item.Count > 2 && item[item.Count - 1].IsOp("*"))) return null;
             var derived = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             for (int open = select + 1; open + 1 < statement.Count; open++)
@@ -1024,13 +1024,13 @@ namespace SqlServer
                 int close = TSql.Close(statement, open), at = close + 1;
                 if (at < statement.Count && statement[at].Is("AS")) at++;
                 if (at >= statement.Count || !statement[at].IsName) continue;
-                var branches = new List<List<List<Token>>> { SelectItems(statement, open + 1) };
+                var branches = new List<List<List<Token>>> { TSql.SelectItems(statement, open + 1) };
                 for (int i = open + 1, depth = 0; i < close; i++)
                 {
                     if (statement[i].IsOp("(")) depth++;
                     if (statement[i].IsOp(")")) depth--;
                     int next = i + (i + 1 < close && statement[i + 1].Is("ALL") ? 2 : 1);
-                    if (depth == 0 && statement[i].Is("UNION") && statement[next].Is("SELECT")) branches.Add(SelectItems(statement, next));
+                    if (depth == 0 && statement[i].Is("UNION") && statement[next].Is("SELECT")) branches.Add(TSql.SelectItems(statement, next));
                 }
 
                 for (int c = 0; c < branches[0].Count; c++)
@@ -1054,20 +1054,6 @@ namespace SqlServer
             }
 
             return hints;
-        }
-
-        /// <summary>The items of the select list that begins after t[select], up to its FROM (or the end of its query).</summary>
-        private static List<List<Token>> SelectItems(List<Token> t, int select)
-        {
-            int from = select + 1;
-            for (int depth = 0; from < t.Count; from++)
-            {
-                if (t[from].IsOp("(")) depth++;
-                if (t[from].IsOp(")") && --depth < 0) break;
-                if (depth == 0 && (t[from].Is("FROM") || t[from].Is("WHERE") || t[from].Is("UNION") || t[from].Is("ORDER"))) break;
-            }
-
-            return TSql.SplitCommas(t, select + 1, from);
         }
 
         private static string CastHint(List<Token> item)

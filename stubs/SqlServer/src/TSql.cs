@@ -225,6 +225,7 @@ namespace SqlServer
             outputInto = MoveOutputClause(t);
             RewriteSelectAssignments(t);
             RewriteDerivedColumnLists(t);
+            RewritePivot(t);
             RemoveForXmlPath(t);
             RewriteFunctions(t);
             RewriteLimits(t);
@@ -451,6 +452,83 @@ namespace SqlServer
                 t.InsertRange(close + 1, new[] { new Token(TokenKind.Word, "SELECT * FROM"), name, new Token(TokenKind.Op, ")") });
                 t.InsertRange(open + 1, cte.Concat(new[] { new Token(TokenKind.Op, "(") }));
             }
+        }
+
+        /// <summary>
+        /// (query) p PIVOT (AGG(value) FOR column IN ([a], [b])) AS pvt: the query's rows grouped by its other
+        /// columns, each listed value of the column a column of the aggregate over the rows that hold it.
+        /// </summary>
+        private static void RewritePivot(List<Token> t)
+        {
+            int pivot = t.FindIndex(x => x.Is("PIVOT"));
+            if (pivot < 2 || !t[pivot - 2].IsOp(")") || pivot + 1 >= t.Count || !t[pivot + 1].IsOp("(")) return;
+            int sourceClose = pivot - 2, sourceOpen = sourceClose;
+            for (int depth = 0; sourceOpen >= 0; sourceOpen--)
+            {
+                if (t[sourceOpen].IsOp(")")) depth++;
+                if (t[sourceOpen].IsOp("(") && --depth == 0) break;
+            }
+
+            int close = Close(t, pivot + 1), forAt = t.FindIndex(pivot, x => x.Is("FOR")), inAt = t.FindIndex(forAt, x => x.Is("IN"));
+            var aggregate = t.GetRange(pivot + 2, forAt - pivot - 2);
+            var column = t[forAt + 1];
+            var values = SplitCommas(t, inAt + 2, Close(t, inAt + 1)).Select(v => v[0]).ToList();
+            int valueOpen = aggregate.FindIndex(x => x.IsOp("("));
+            var valueColumn = aggregate[Close(aggregate, valueOpen) - 1];
+            var groups = SelectItems(t, sourceOpen + 1).Select(item => item[item.Count - 1])
+                .Where(x => !string.Equals(x.Text, column.Text, StringComparison.OrdinalIgnoreCase) && !string.Equals(x.Text, valueColumn.Text, StringComparison.OrdinalIgnoreCase)).ToList();
+            var query = new List<Token> { new Token(TokenKind.Op, "("), new Token(TokenKind.Word, "SELECT") };
+            foreach (var group in groups)
+            {
+                query.Add(group);
+                query.Add(new Token(TokenKind.Op, ","));
+            }
+
+            for (int v = 0; v < values.Count; v++)
+            {
+                if (v > 0) query.Add(new Token(TokenKind.Op, ","));
+                query.AddRange(aggregate.Take(valueOpen + 1));
+                query.Add(new Token(TokenKind.Word, "CASE WHEN"));
+                query.Add(column);
+                query.Add(new Token(TokenKind.Op, "="));
+                query.Add(new Token(TokenKind.String, values[v].Text));
+                query.Add(new Token(TokenKind.Word, "THEN"));
+                query.AddRange(aggregate.Skip(valueOpen + 1).Take(aggregate.Count - valueOpen - 2));
+                query.Add(new Token(TokenKind.Word, "END"));
+                query.Add(new Token(TokenKind.Op, ")"));
+                query.Add(new Token(TokenKind.Word, "AS"));
+                query.Add(new Token(TokenKind.Quoted, values[v].Text));
+            }
+
+            query.Add(new Token(TokenKind.Word, "FROM"));
+            query.AddRange(t.GetRange(sourceOpen, pivot - sourceOpen));
+            if (groups.Count > 0)
+            {
+                query.Add(new Token(TokenKind.Word, "GROUP BY"));
+                for (int g = 0; g < groups.Count; g++)
+                {
+                    if (g > 0) query.Add(new Token(TokenKind.Op, ","));
+                    query.Add(groups[g]);
+                }
+            }
+
+            query.Add(new Token(TokenKind.Op, ")"));
+            t.RemoveRange(sourceOpen, close - sourceOpen + 1);
+            t.InsertRange(sourceOpen, query);
+        }
+
+        /// <summary>The items of the select list that begins after t[select], up to its FROM (or the end of its query).</summary>
+        public static List<List<Token>> SelectItems(List<Token> t, int select)
+        {
+            int from = select + 1;
+            for (int depth = 0; from < t.Count; from++)
+            {
+                if (t[from].IsOp("(")) depth++;
+                if (t[from].IsOp(")") && --depth < 0) break;
+                if (depth == 0 && (t[from].Is("FROM") || t[from].Is("WHERE") || t[from].Is("UNION") || t[from].Is("ORDER"))) break;
+            }
+
+            return SplitCommas(t, select + 1, from);
         }
 
         /// <summary>

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
 using System.Threading;
+using NorbeVex.DAL.Logger;
 using NorbeVex.Library;
+using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.ProductAnalytics;
@@ -58,6 +60,30 @@ namespace NorbeVex.Tests.SqlDAL
             Assert.Equal("ops@norbevex.test", logger.GetExceptionSubscription(id).To);
             logger.DeleteExceptionSubscription(id);
             Assert.Null(logger.GetExceptionSubscription(id));
+        }
+
+        [Fact]
+        public void TheExceptionLogIsSearchedAPageAtATimeWithItsCountsPerSeverity()
+        {
+            string tenantId = UserIdentity.TenantID;
+            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
+            {
+                connection.Open();
+                // Rows as the logging database listener writes them: the entry, its category and their link.
+                var insert = new System.Data.SqlClient.SqlCommand("INSERT INTO ExceptionCategory (CategoryName) VALUES ('General'); DECLARE @category INT = SCOPE_IDENTITY(); " +
+                    "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (1, 1, 'Error', 'Failed', GETDATE(), 'web1', '7', 'mono', 'Disk full', @tenant); " +
+                    "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY()); " +
+                    "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (2, 1, 'Warning', 'Slow', GETDATE(), 'web1', '7', 'mono', 'Slow answer', @tenant); " +
+                    "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY())", connection);
+                insert.Parameters.AddWithValue("@tenant", tenantId);
+                insert.ExecuteNonQuery();
+            }
+
+            // The logger service's search, which then names the entries' tenants and users (licence-checked).
+            var result = DALImplementationFactory.Resolve<ILoggerDAL>().SearchLog(new CelloLogEntrySearchCondition { TenantId = tenantId, Offset = 1, PageSize = 1 });
+            Assert.Equal(2, result.TotalCount);
+            Assert.Equal("General", result.Items.Single().CategoryName);
+            Assert.Equal(new[] { 1, 0, 1 }, new[] { result.TotalError, result.TotalCritical, result.TotalWarning });
         }
 
         [Fact]
