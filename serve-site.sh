@@ -18,6 +18,8 @@ mkdir -p "$run"
 if [ -f "$run/fastcgi.pid" ]; then kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true; fi
 if [ -f "$run/nginx.pid" ]; then kill "$(cat "$run/nginx.pid")" 2>/dev/null || true; sleep 0.5; fi
 fcgi=$((port + 1000))
+# From the site's folder: the sites' ApplicationDirectoryPath setting "." names it.
+cd "$site"
 nohup fastcgi-mono-server4 --applications=/:"$site" --socket=tcp:127.0.0.1:$fcgi \
   >"/tmp/$name-fastcgi-$port.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"

@@ -145,6 +145,14 @@ CREATE TABLE [dbo].[ReportObjectType] (
 )
 GO
 
+-- The report object types the screens and ReportObjectTypeConstants name; Config/ReportBuilder.config maps
+-- the names of those with data sources to their source types.
+INSERT INTO [dbo].[ReportObjectType] (ReportObjectType_Id, ReportObjectType_Name, ReportObjectType_CreatedOn, ReportObjectType_Status) VALUES ('A0DFECED-33F3-4DE1-91C4-3203E5EB2194', 'Table', GETDATE(), 1);
+INSERT INTO [dbo].[ReportObjectType] (ReportObjectType_Id, ReportObjectType_Name, ReportObjectType_CreatedOn, ReportObjectType_Status) VALUES ('AE02E1E0-F37A-41B9-8098-64C9E71360C1', 'Text', GETDATE(), 1);
+INSERT INTO [dbo].[ReportObjectType] (ReportObjectType_Id, ReportObjectType_Name, ReportObjectType_CreatedOn, ReportObjectType_Status) VALUES ('5A3B3969-F960-4B1F-B9DD-9DE2A776AEA5', 'Image', GETDATE(), 1);
+INSERT INTO [dbo].[ReportObjectType] (ReportObjectType_Id, ReportObjectType_Name, ReportObjectType_CreatedOn, ReportObjectType_Status) VALUES ('35F17E82-DC46-491F-A6E2-A874258DC135', 'Chart', GETDATE(), 1);
+GO
+
 CREATE TABLE [dbo].[ReportObject] (
     ReportObject_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
     ReportObject_ReportId NVARCHAR(50) NOT NULL,

@@ -18,7 +18,7 @@ namespace NorbeVex.Reporting.DataSources.Helpers
 
         internal static string GetReportConfigFilePath()
         {
-            return ConfigHelper.GetApplicationDirectoryPath() + ReportConfigFile;
+            return ConfigHelper.GetApplicationDirectoryPath() + ReportConfigFile.Replace('\\', System.IO.Path.DirectorySeparatorChar);
         }
 
         /// <summary>
