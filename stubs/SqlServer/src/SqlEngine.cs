@@ -785,7 +785,8 @@ namespace SqlServer
                     var statement = new List<Token>();
                     if (action[0].Is("INSERT"))
                     {
-                        statement.Add(new Token(TokenKind.Word, "INSERT INTO"));
+                        statement.Add(new Token(TokenKind.Word, "INSERT"));
+                        statement.Add(new Token(TokenKind.Word, "INTO"));
                         statement.AddRange(target);
                         statement.AddRange(action.Skip(1));
                         if (and >= 0 && and < then)
@@ -798,7 +799,8 @@ namespace SqlServer
                     }
                     else
                     {
-                        statement.Add(new Token(TokenKind.Word, action[0].Is("DELETE") ? "DELETE FROM" : "UPDATE"));
+                        statement.Add(action[0]);
+                        if (action[0].Is("DELETE")) statement.Add(new Token(TokenKind.Word, "FROM"));
                         statement.AddRange(from.Take(target.Count + 2));
                         statement.AddRange(action.Skip(1));
                         statement.AddRange(from.Skip(target.Count + 2));
