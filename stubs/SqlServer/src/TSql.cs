@@ -275,6 +275,10 @@ namespace SqlServer
 
         private static void RemoveTableHints(List<Token> t)
         {
+            // A statement's query hints, OPTION (MAXRECURSION n) ...: SQLite plans on its own.
+            int option = t.FindLastIndex(x => x.Is("OPTION"));
+            if (option > 0 && option + 1 < t.Count && t[option + 1].IsOp("(") && Close(t, option + 1) >= t.Count - 2) t.RemoveRange(option, Close(t, option + 1) - option + 1);
+
             for (int i = 0; i < t.Count; i++)
             {
                 int open = t[i].Is("WITH") && i + 1 < t.Count && t[i + 1].IsOp("(") ? i + 1 : t[i].IsOp("(") && i > 0 && t[i - 1].IsName ? i : -1;
