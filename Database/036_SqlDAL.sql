@@ -249,7 +249,7 @@ CREATE TABLE [dbo].[EntityDataScope] (
     EntityDataScope_Property NVARCHAR(255) NULL,
     EntityDataScope_BridgeCondition NVARCHAR(MAX) NULL,
     EntityDataScope_CreatedBy NVARCHAR(255) NULL,
-    EntityDataScope_CreatedOn DATETIME NULL,
+    EntityDataScope_CreatedOn DATETIME NOT NULL,
     EntityDataScope_UpdatedBy NVARCHAR(255) NULL,
     EntityDataScope_UpdatedOn DATETIME NULL,
     EntityDataScope_Status BIT NOT NULL DEFAULT 1

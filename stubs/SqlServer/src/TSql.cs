@@ -226,6 +226,7 @@ namespace SqlServer
             RewriteSelectAssignments(t);
             RewriteDerivedColumnLists(t);
             RewritePivot(t);
+            RewriteBitLiterals(t);
             RemoveForXmlPath(t);
             RewriteFunctions(t);
             RewriteLimits(t);
@@ -455,6 +456,24 @@ namespace SqlServer
                 t.RemoveRange(at + 1, listEnd - at);
                 t.InsertRange(close + 1, new[] { new Token(TokenKind.Word, "SELECT * FROM"), name, new Token(TokenKind.Op, ")") });
                 t.InsertRange(open + 1, cte.Concat(new[] { new Token(TokenKind.Op, "(") }));
+            }
+        }
+
+        /// <summary>
+        /// column = 'true' / 'false' in a condition: SQL Server reads the text as a bit against a bit column, so it
+        /// matches 1 / 0 as well as the text.
+        /// </summary>
+        private static void RewriteBitLiterals(List<Token> t)
+        {
+            int set = t.Count > 0 && t[0].Is("UPDATE") ? t.FindIndex(x => x.Is("SET")) : -1;
+            int where = set < 0 ? -1 : t.FindIndex(set, x => x.Is("WHERE") || x.Is("FROM"));
+            for (int i = 1; i + 1 < t.Count; i++)
+            {
+                if (!t[i].IsOp("=") || t[i + 1].Kind != TokenKind.String || !t[i - 1].IsName || (set >= 0 && i > set && (where < 0 || i < where))) continue;
+                string text = t[i + 1].Text.ToLowerInvariant();
+                if (text != "true" && text != "false") continue;
+                t[i] = new Token(TokenKind.Word, "IN (");
+                t.InsertRange(i + 2, new[] { new Token(TokenKind.Op, ","), new Token(TokenKind.Number, text == "true" ? "1" : "0"), new Token(TokenKind.Op, ")") });
             }
         }
 

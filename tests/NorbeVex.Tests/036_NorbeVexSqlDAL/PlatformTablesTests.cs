@@ -87,6 +87,25 @@ namespace NorbeVex.Tests.SqlDAL
         }
 
         [Fact]
+        public void AnEntitysActiveDataScopeIsFoundWithItsBridgeProperty()
+        {
+            string entity = "Order" + Guid.NewGuid().ToString("N"), scope = Guid.NewGuid().ToString();
+            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
+            {
+                connection.Open();
+                var insert = new System.Data.SqlClient.SqlCommand("INSERT INTO DataScope (DataScope_ID, DataScope_Name, DataScope_Status) VALUES (@scope, 'Own region', 1); " +
+                    "INSERT INTO EntityDataScope (EntityDataScope_EntityID, EntityDataScope_DataScopeID, EntityDataScope_Property, EntityDataScope_CreatedOn, EntityDataScope_Status) VALUES (@entity, @scope, 'Region', GETDATE(), 1)", connection);
+                insert.Parameters.AddWithValue("@scope", scope);
+                insert.Parameters.AddWithValue("@entity", entity);
+                insert.ExecuteNonQuery();
+            }
+
+            var found = ServiceLocator.Resolve<IDataAccessService>().GetEntityBasedDataScope(entity, scope);
+            Assert.Equal("Own region", found.DataScopeName);
+            Assert.Equal("Region", found.BridgeFilter.ConditionProperty);
+        }
+
+        [Fact]
         public void AUserEntityPermissionKeepsItsOtherPrivileges()
         {
             var permissions = ServiceLocator.Resolve<IUserEntityPermissionService>();
