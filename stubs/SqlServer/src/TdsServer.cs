@@ -289,18 +289,38 @@ namespace SqlServer
             }
         }
 
+        /// <summary>
+        /// One RPC, or several that a batching client (a data adapter's UpdateBatchSize) sends in one
+        /// request, each after a 0xFF (0x80 before TDS 7.2) separator: each gets its own DONEPROC, all
+        /// but the last with DONE_MORE.
+        /// </summary>
         private void HandleRpc(byte[] message)
         {
             var reader = new TdsReader(message, SkipAllHeaders(message));
-            int nameLength = reader.UInt16();
-            string procName = nameLength == 0xFFFF ? ProcName(reader.UInt16()) : reader.Chars(nameLength);
-            reader.UInt16();
-            var parameters = new List<RpcParameter>();
-            while (reader.Position < message.Length && message[reader.Position] != 0x80 && message[reader.Position] != 0xFF)
+            while (true)
             {
-                parameters.Add(reader.Parameter());
-            }
+                int nameLength = reader.UInt16();
+                string procName = nameLength == 0xFFFF ? ProcName(reader.UInt16()) : reader.Chars(nameLength);
+                reader.UInt16();
+                var parameters = new List<RpcParameter>();
+                while (reader.Position < message.Length && message[reader.Position] != 0x80 && message[reader.Position] != 0xFF)
+                {
+                    parameters.Add(reader.Parameter());
+                }
 
+                bool last = reader.Position >= message.Length;
+                this.ExecuteRpc(procName, parameters, last ? (ushort)0 : (ushort)0x0001);
+                if (last)
+                {
+                    return;
+                }
+
+                reader.Byte();
+            }
+        }
+
+        private void ExecuteRpc(string procName, List<RpcParameter> parameters, ushort more)
+        {
             this.inProc = true;
             try
             {
@@ -326,11 +346,11 @@ namespace SqlServer
                     }
                 }
 
-                this.tokens.Done(0xFE, 0, 0, 0);
+                this.tokens.Done(0xFE, more, 0, 0);
             }
             catch (SqlFault fault)
             {
-                this.Fail(fault);
+                this.Fail(fault, more);
             }
         }
 
@@ -421,11 +441,11 @@ namespace SqlServer
             }
         }
 
-        private void Fail(SqlFault fault)
+        private void Fail(SqlFault fault, ushort more = 0)
         {
             Console.Error.WriteLine("SqlServer stand-in: error " + fault.Number + ": " + fault.Message);
             this.tokens.Error(fault.Number, fault.Message);
-            this.tokens.Done(this.inProc ? (byte)0xFE : (byte)0xFD, 0x0002, 0, 0);
+            this.tokens.Done(this.inProc ? (byte)0xFE : (byte)0xFD, (ushort)(0x0002 | more), 0, 0);
         }
 
         void IResultSink.Result(ResultSet set)
