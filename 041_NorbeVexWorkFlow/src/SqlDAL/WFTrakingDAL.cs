@@ -55,7 +55,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
                 WFtaskInstanceId = reader["WFTaskInstanceRunId"].ToString(),
                 WFInstanceId = reader["WFInstanceId"].ToString(),
                 WFId = reader["WfId"].ToString(),
-                TenantId = reader["TenantId"] as string,
+                TenantId = reader["TenantId"] == DBNull.Value ? null : reader["TenantId"].ToString(),
                 MapId = reader["MapId"] as string,
                 WFTrackingStatus = (WFTrackingStatus)Enum.Parse(typeof(WFTrackingStatus), reader["Status"].ToString()),
                 UpdatedTime = Convert.ToDateTime(reader["DateTime"]),

@@ -105,7 +105,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
                 {
                     Id = (Guid)reader["WfInstanceId"],
                     DefinitionId = (Guid)reader["WfDefinitionId"],
-                    TenantId = reader["TenantId"] as string,
+                    TenantId = reader["TenantId"] == DBNull.Value ? null : reader["TenantId"].ToString(),
                     Status = reader["InstanceStatus"] as string,
                     MapId = reader["MapId"] as string,
                     CreatedOn = reader["CreatedOn"] as DateTime? ?? DateTime.MinValue,

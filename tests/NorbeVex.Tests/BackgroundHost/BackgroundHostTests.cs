@@ -198,9 +198,12 @@ namespace NorbeVex.Tests.BackgroundHost
         }
 
         [Fact]
-        public void OpenTrackingRowOfTheManualTaskIsTakenByATrackingCycle()
+        public void OpenTrackingRowOfTheManualTaskIsTakenAndLeftOpenByATrackingCycle()
         {
-            Assert.Equal("1", Await("1", "SELECT COUNT(*) FROM WFTrackAudit A JOIN WFTracking T ON T.WFTaskInstanceRunId = A.WFTaskInstanceRunId WHERE T.MapId = 'order-1'"));
+            // The review's start writes and audits the row; a cycle stamps it with its tracking id, finds the task not
+            // completable, opens it again and audits that.
+            Assert.Equal("Open", Await("Open", "SELECT Status FROM WFTracking WHERE MapId = 'order-1' AND TrackingId IS NOT NULL"));
+            Assert.Equal("audited", Await("audited", "SELECT CASE WHEN COUNT(*) > 1 THEN 'audited' END FROM WFTrackAudit A JOIN WFTracking T ON T.WFTaskInstanceRunId = A.WFTaskInstanceRunId WHERE T.MapId = 'order-1'"));
         }
     }
 }
