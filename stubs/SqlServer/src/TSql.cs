@@ -211,6 +211,7 @@ namespace SqlServer
         public static List<Token> Rewrite(List<Token> input, Func<string, object> variable, out List<Token> outputInto)
         {
             var t = new List<Token>(input);
+            JoinComparisons(t);
             RemoveSchemaPrefixes(t);
             RemoveTableHints(t);
             string first = t.Count > 0 ? t[0].Upper : null;
@@ -222,6 +223,9 @@ namespace SqlServer
             if (first == "INSERT" && t.Count > 1 && !t[1].Is("INTO")) t.Insert(1, new Token(TokenKind.Word, "INTO"));
             if (first == "TRUNCATE") { t.RemoveAt(1); t[0] = new Token(TokenKind.Word, "DELETE FROM"); }
             outputInto = MoveOutputClause(t);
+            RewriteSelectAssignments(t);
+            RewriteDerivedColumnLists(t);
+            RewritePivot(t);
             RemoveForXmlPath(t);
             RewriteFunctions(t);
             RewriteLimits(t);
@@ -229,11 +233,30 @@ namespace SqlServer
             return t;
         }
 
+        /// <summary>"&lt; =" with a space between, as SQL Server reads it, is one operator.</summary>
+        private static void JoinComparisons(List<Token> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if ((t[i].IsOp("<") || t[i].IsOp(">") || t[i].IsOp("!")) && (t[i + 1].IsOp("=") || (t[i].IsOp("<") && t[i + 1].IsOp(">"))))
+                {
+                    t[i] = new Token(TokenKind.Op, t[i].Text + t[i + 1].Text);
+                    t.RemoveAt(i + 1);
+                }
+            }
+        }
+
         private static void RemoveSchemaPrefixes(List<Token> t)
         {
             for (int i = 0; i + 1 < t.Count; i++)
             {
-                if (t[i].IsName && t[i].Text.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count)
+                if (t[i].IsName && t[i].Text.Equals("sys", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count && (i == 0 || !t[i - 1].IsOp(".")))
+                {
+                    // sys.all_columns, sys.dm_exec_sessions ...: the views of the same names the stand-in keeps (Sessions, CreateDatabase).
+                    t[i] = new Token(TokenKind.Word, "sys_" + t[i + 2].Text.ToLowerInvariant());
+                    t.RemoveRange(i + 1, 2);
+                }
+                else if (t[i].IsName && t[i].Text.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase) && t[i + 1].IsOp(".") && i + 2 < t.Count)
                 {
                     t[i] = new Token(TokenKind.Word, "INFORMATION_SCHEMA_" + t[i + 2].Text.ToUpperInvariant());
                     t.RemoveRange(i + 1, 2);
@@ -252,6 +275,10 @@ namespace SqlServer
 
         private static void RemoveTableHints(List<Token> t)
         {
+            // A statement's query hints, OPTION (MAXRECURSION n) ...: SQLite plans on its own.
+            int option = t.FindLastIndex(x => x.Is("OPTION"));
+            if (option > 0 && option + 1 < t.Count && t[option + 1].IsOp("(") && Close(t, option + 1) >= t.Count - 2) t.RemoveRange(option, Close(t, option + 1) - option + 1);
+
             for (int i = 0; i < t.Count; i++)
             {
                 int open = t[i].Is("WITH") && i + 1 < t.Count && t[i + 1].IsOp("(") ? i + 1 : t[i].IsOp("(") && i > 0 && t[i - 1].IsName ? i : -1;
@@ -374,6 +401,138 @@ namespace SqlServer
             t.AddRange(tail);
             t[1] = table;
             if (alias != null) t.InsertRange(2, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Quoted, alias) });
+        }
+
+        /// <summary>SELECT name = expression, ...: the item becomes expression AS name.</summary>
+        private static void RewriteSelectAssignments(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!t[i].Is("SELECT")) continue;
+                int j = i + 1;
+                if (j < t.Count && (t[j].Is("DISTINCT") || t[j].Is("ALL"))) j++;
+                if (j + 1 < t.Count && t[j].Is("TOP")) j = (t[j + 1].IsOp("(") ? Close(t, j + 1) : j + 1) + 1;
+                while (j < t.Count)
+                {
+                    int k = j;
+                    for (int depth = 0; k < t.Count; k++)
+                    {
+                        if (t[k].IsOp("(")) depth++;
+                        if (t[k].IsOp(")") && --depth < 0) break;
+                        if (depth == 0 && (t[k].IsOp(",") || t[k].IsOp(";") || t[k].Is("FROM") || t[k].Is("WHERE") || t[k].Is("GROUP") || t[k].Is("ORDER") || t[k].Is("UNION") || t[k].Is("INTO"))) break;
+                    }
+
+                    if (k - j > 2 && t[j].IsName && t[j + 1].IsOp("="))
+                    {
+                        var name = t[j];
+                        t.RemoveRange(j, 2);
+                        k -= 2;
+                        t.Insert(k, new Token(TokenKind.Word, "AS"));
+                        t.Insert(k + 1, name);
+                        k += 2;
+                    }
+
+                    if (k >= t.Count || !t[k].IsOp(",")) break;
+                    j = k + 1;
+                }
+            }
+        }
+
+        /// <summary>(SELECT ...) AS n (c1, c2): the derived table's columns are named through a common table expression inside it.</summary>
+        private static void RewriteDerivedColumnLists(List<Token> t)
+        {
+            for (int open = 0; open + 1 < t.Count; open++)
+            {
+                if (!t[open].IsOp("(") || !(t[open + 1].Is("SELECT") || t[open + 1].Is("VALUES"))) continue;
+                int close = Close(t, open), at = close + 1;
+                if (at < t.Count && t[at].Is("AS")) at++;
+                if (at + 1 >= t.Count || !t[at].IsName || !t[at + 1].IsOp("(")) continue;
+                int listEnd = Close(t, at + 1);
+                var cte = new List<Token> { new Token(TokenKind.Word, "WITH"), t[at] };
+                cte.AddRange(t.GetRange(at + 1, listEnd - at));
+                cte.Add(new Token(TokenKind.Word, "AS"));
+                var name = t[at];
+                t.RemoveRange(at + 1, listEnd - at);
+                t.InsertRange(close + 1, new[] { new Token(TokenKind.Word, "SELECT * FROM"), name, new Token(TokenKind.Op, ")") });
+                t.InsertRange(open + 1, cte.Concat(new[] { new Token(TokenKind.Op, "(") }));
+            }
+        }
+
+        /// <summary>
+        /// (query) p PIVOT (AGG(value) FOR column IN ([a], [b])) AS pvt: the query's rows grouped by its other
+        /// columns, each listed value of the column a column of the aggregate over the rows that hold it.
+        /// </summary>
+        private static void RewritePivot(List<Token> t)
+        {
+            int pivot = t.FindIndex(x => x.Is("PIVOT"));
+            if (pivot < 2 || !t[pivot - 2].IsOp(")") || pivot + 1 >= t.Count || !t[pivot + 1].IsOp("(")) return;
+            int sourceClose = pivot - 2, sourceOpen = sourceClose;
+            for (int depth = 0; sourceOpen >= 0; sourceOpen--)
+            {
+                if (t[sourceOpen].IsOp(")")) depth++;
+                if (t[sourceOpen].IsOp("(") && --depth == 0) break;
+            }
+
+            int close = Close(t, pivot + 1), forAt = t.FindIndex(pivot, x => x.Is("FOR")), inAt = t.FindIndex(forAt, x => x.Is("IN"));
+            var aggregate = t.GetRange(pivot + 2, forAt - pivot - 2);
+            var column = t[forAt + 1];
+            var values = SplitCommas(t, inAt + 2, Close(t, inAt + 1)).Select(v => v[0]).ToList();
+            int valueOpen = aggregate.FindIndex(x => x.IsOp("("));
+            var valueColumn = aggregate[Close(aggregate, valueOpen) - 1];
+            var groups = SelectItems(t, sourceOpen + 1).Select(item => item[item.Count - 1])
+                .Where(x => !string.Equals(x.Text, column.Text, StringComparison.OrdinalIgnoreCase) && !string.Equals(x.Text, valueColumn.Text, StringComparison.OrdinalIgnoreCase)).ToList();
+            var query = new List<Token> { new Token(TokenKind.Op, "("), new Token(TokenKind.Word, "SELECT") };
+            foreach (var group in groups)
+            {
+                query.Add(group);
+                query.Add(new Token(TokenKind.Op, ","));
+            }
+
+            for (int v = 0; v < values.Count; v++)
+            {
+                if (v > 0) query.Add(new Token(TokenKind.Op, ","));
+                query.AddRange(aggregate.Take(valueOpen + 1));
+                query.Add(new Token(TokenKind.Word, "CASE WHEN"));
+                query.Add(column);
+                query.Add(new Token(TokenKind.Op, "="));
+                query.Add(new Token(TokenKind.String, values[v].Text));
+                query.Add(new Token(TokenKind.Word, "THEN"));
+                query.AddRange(aggregate.Skip(valueOpen + 1).Take(aggregate.Count - valueOpen - 2));
+                query.Add(new Token(TokenKind.Word, "END"));
+                query.Add(new Token(TokenKind.Op, ")"));
+                query.Add(new Token(TokenKind.Word, "AS"));
+                query.Add(new Token(TokenKind.Quoted, values[v].Text));
+            }
+
+            query.Add(new Token(TokenKind.Word, "FROM"));
+            query.AddRange(t.GetRange(sourceOpen, pivot - sourceOpen));
+            if (groups.Count > 0)
+            {
+                query.Add(new Token(TokenKind.Word, "GROUP BY"));
+                for (int g = 0; g < groups.Count; g++)
+                {
+                    if (g > 0) query.Add(new Token(TokenKind.Op, ","));
+                    query.Add(groups[g]);
+                }
+            }
+
+            query.Add(new Token(TokenKind.Op, ")"));
+            t.RemoveRange(sourceOpen, close - sourceOpen + 1);
+            t.InsertRange(sourceOpen, query);
+        }
+
+        /// <summary>The items of the select list that begins after t[select], up to its FROM (or the end of its query).</summary>
+        public static List<List<Token>> SelectItems(List<Token> t, int select)
+        {
+            int from = select + 1;
+            for (int depth = 0; from < t.Count; from++)
+            {
+                if (t[from].IsOp("(")) depth++;
+                if (t[from].IsOp(")") && --depth < 0) break;
+                if (depth == 0 && (t[from].Is("FROM") || t[from].Is("WHERE") || t[from].Is("UNION") || t[from].Is("ORDER"))) break;
+            }
+
+            return SplitCommas(t, select + 1, from);
         }
 
         /// <summary>

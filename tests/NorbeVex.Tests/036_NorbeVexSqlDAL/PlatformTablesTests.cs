@@ -3,13 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
 using System.Threading;
+using NorbeVex.DAL.Logger;
 using NorbeVex.Library;
+using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.DataManagement;
+using NorbeVex.Model.ProductAnalytics;
 using NorbeVex.Model.Logger;
+using NorbeVex.ServiceContracts.ProductAnalytics;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.DataManagement;
 using NorbeVex.ServiceContracts.Logger;
+using NorbeVex.ServiceProxies.Configuration;
 using NorbeVex.ServiceProxies.MasterData;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
@@ -58,6 +63,30 @@ namespace NorbeVex.Tests.SqlDAL
         }
 
         [Fact]
+        public void TheExceptionLogIsSearchedAPageAtATimeWithItsCountsPerSeverity()
+        {
+            string tenantId = UserIdentity.TenantID;
+            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
+            {
+                connection.Open();
+                // Rows as the logging database listener writes them: the entry, its category and their link.
+                var insert = new System.Data.SqlClient.SqlCommand("INSERT INTO ExceptionCategory (CategoryName) VALUES ('General'); DECLARE @category INT = SCOPE_IDENTITY(); " +
+                    "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (1, 1, 'Error', 'Failed', GETDATE(), 'web1', '7', 'mono', 'Disk full', @tenant); " +
+                    "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY()); " +
+                    "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (2, 1, 'Warning', 'Slow', GETDATE(), 'web1', '7', 'mono', 'Slow answer', @tenant); " +
+                    "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY())", connection);
+                insert.Parameters.AddWithValue("@tenant", tenantId);
+                insert.ExecuteNonQuery();
+            }
+
+            // The logger service's search, which then names the entries' tenants and users (licence-checked).
+            var result = DALImplementationFactory.Resolve<ILoggerDAL>().SearchLog(new CelloLogEntrySearchCondition { TenantId = tenantId, Offset = 1, PageSize = 1 });
+            Assert.Equal(2, result.TotalCount);
+            Assert.Equal("General", result.Items.Single().CategoryName);
+            Assert.Equal(new[] { 1, 0, 1 }, new[] { result.TotalError, result.TotalCritical, result.TotalWarning });
+        }
+
+        [Fact]
         public void AUserEntityPermissionKeepsItsOtherPrivileges()
         {
             var permissions = ServiceLocator.Resolve<IUserEntityPermissionService>();
@@ -74,6 +103,34 @@ namespace NorbeVex.Tests.SqlDAL
 
             Assert.Equal(new[] { "order-7" }, permissions.GetReferenceIdByPrivilege(null, entity, "Approve"));
             Assert.Empty(permissions.GetReferenceIdByPrivilege(null, entity, "Reject"));
+        }
+
+        [Fact]
+        public void AModuleConfigurationSettingSavedTwiceKeepsOneRowWithTheLastValue()
+        {
+            string tenantId = UserIdentity.TenantID;
+            ModuleConfigurationSettingProxy.UpdateModuleConfigurationSetting(tenantId, "WorkflowSettings", "own");
+            ModuleConfigurationSettingProxy.UpdateModuleConfigurationSetting(tenantId, "WorkflowSettings", "shared");
+
+            Assert.Equal("shared", ModuleConfigurationSettingProxy.GetModuleConfigurationSettingValue(tenantId, "WorkflowSettings"));
+            Assert.Single(ModuleConfigurationSettingProxy.GetModuleConfigurationSettingValue(tenantId));
+        }
+
+        [Fact]
+        public void ADaysUsageIsCountedPerIntervalOfTheDay()
+        {
+            var analytics = ServiceLocator.Resolve<IProductAnalyticsService>();
+            DateTime day = DateTime.Today.AddDays(-1);
+            foreach (int minute in new[] { 605, 620, 700 })
+            {
+                analytics.AddProductAnalytics(new ProductAnalytics { TenantId = UserIdentity.TenantID, UserId = UserIdentity.UserId, ControllerName = "Home", ActionName = "Index", TimeStamp = day.AddMinutes(minute), CreatedOn = day.AddMinutes(minute), Status = true });
+            }
+
+            Dictionary<DateTime, int> usage = analytics.GetProductUsageStats(UserIdentity.TenantID, day, day, 30);
+            Assert.Equal(48, usage.Count);
+            Assert.Equal(2, usage[day.AddHours(10)]);
+            Assert.Equal(1, usage[day.AddHours(11).AddMinutes(30)]);
+            Assert.Equal(3, usage.Values.Sum());
         }
     }
 }
