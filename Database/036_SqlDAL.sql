@@ -105,7 +105,7 @@ CREATE TABLE [dbo].[TenantScope] (
     TenantScope_Description NVARCHAR(MAX) NULL,
     TenantScope_FilterQuery NVARCHAR(MAX) NULL,
     TenantScope_CreatedBy NVARCHAR(255) NULL,
-    TenantScope_CreatedOn DATETIME NULL,
+    TenantScope_CreatedOn DATETIME NOT NULL,
     TenantScope_UpdatedBy NVARCHAR(255) NULL,
     TenantScope_UpdatedOn DATETIME NULL,
     TenantScope_Status BIT NOT NULL DEFAULT 1

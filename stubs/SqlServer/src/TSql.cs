@@ -226,7 +226,7 @@ namespace SqlServer
             RewriteSelectAssignments(t);
             RewriteDerivedColumnLists(t);
             RewritePivot(t);
-            RewriteBitLiterals(t);
+            RewriteBitLiterals(t, variable);
             RemoveForXmlPath(t);
             RewriteFunctions(t);
             RewriteLimits(t);
@@ -460,17 +460,18 @@ namespace SqlServer
         }
 
         /// <summary>
-        /// column = 'true' / 'false' in a condition: SQL Server reads the text as a bit against a bit column, so it
-        /// matches 1 / 0 as well as the text.
+        /// column = 'true' / 'false' in a condition, as text or a text parameter: SQL Server reads the text as a bit
+        /// against a bit column, so it matches 1 / 0 as well as the text.
         /// </summary>
-        private static void RewriteBitLiterals(List<Token> t)
+        private static void RewriteBitLiterals(List<Token> t, Func<string, object> variable)
         {
             int set = t.Count > 0 && t[0].Is("UPDATE") ? t.FindIndex(x => x.Is("SET")) : -1;
             int where = set < 0 ? -1 : t.FindIndex(set, x => x.Is("WHERE") || x.Is("FROM"));
             for (int i = 1; i + 1 < t.Count; i++)
             {
-                if (!t[i].IsOp("=") || t[i + 1].Kind != TokenKind.String || !t[i - 1].IsName || (set >= 0 && i > set && (where < 0 || i < where))) continue;
-                string text = t[i + 1].Text.ToLowerInvariant();
+                var value = t[i + 1].Kind == TokenKind.String ? t[i + 1].Text : t[i + 1].Kind == TokenKind.Variable ? variable(t[i + 1].Text) as string : null;
+                if (!t[i].IsOp("=") || value == null || !t[i - 1].IsName || (set >= 0 && i > set && (where < 0 || i < where))) continue;
+                string text = value.ToLowerInvariant();
                 if (text != "true" && text != "false") continue;
                 t[i] = new Token(TokenKind.Word, "IN (");
                 t.InsertRange(i + 2, new[] { new Token(TokenKind.Op, ","), new Token(TokenKind.Number, text == "true" ? "1" : "0"), new Token(TokenKind.Op, ")") });

@@ -106,6 +106,21 @@ namespace NorbeVex.Tests.SqlDAL
         }
 
         [Fact]
+        public void TheActiveTenantScopesAreListed()
+        {
+            string id = Guid.NewGuid().ToString();
+            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
+            {
+                connection.Open();
+                var insert = new System.Data.SqlClient.SqlCommand("INSERT INTO TenantScope (TenantScope_Id, TenantScope_Name, TenantScope_CreatedOn, TenantScope_Status) VALUES (@id, 'Children', GETDATE(), 1)", connection);
+                insert.Parameters.AddWithValue("@id", id);
+                insert.ExecuteNonQuery();
+            }
+
+            Assert.Equal("Children", ServiceLocator.Resolve<ITenantAccessService>().GetAllTenantScope()[id].Name);
+        }
+
+        [Fact]
         public void AUserEntityPermissionKeepsItsOtherPrivileges()
         {
             var permissions = ServiceLocator.Resolve<IUserEntityPermissionService>();
