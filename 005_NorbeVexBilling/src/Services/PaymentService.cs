@@ -56,10 +56,10 @@ namespace NorbeVex.Billing.Services
             switch (setting.AccountType)
             {
                 case PaymentAccountType.PayPal:
-                    account = new PayPalAccount { PreApprovalKey = setting.StoreKey };
+                    account = new PayPalAccount { PreApprovalKey = setting.StoreKey, PreapprovalDetails = PreapprovalDetails(setting) };
                     break;
                 case PaymentAccountType.CreditCard:
-                    account = new CreditCardAccount();
+                    account = new CreditCardAccount { CreditCardInfo = CreditCardInfo(setting) };
                     break;
                 default:
                     account = new PaymentAccount();
@@ -242,6 +242,42 @@ namespace NorbeVex.Billing.Services
             account.StoreKey = profileId + "/" + customer.PaymentProfileIds[0];
             account.Status = true;
             UpdateAccount(account);
+        }
+
+        // The preapproval as PayPal answers it: approved once the payer has approved it.
+        private static PreapprovalDetails PreapprovalDetails(PaymentAccountSetting account)
+        {
+            if (string.IsNullOrEmpty(account.StoreKey))
+            {
+                return null;
+            }
+
+            PayPalModel.PreapprovalDetailsResponse answer = new AdaptivePaymentsService(BillingSchedulerHelper.GetPayPalConfig(ParentApiAccount(account.TenantId, PaymentAccountType.PayPal)))
+                .PreapprovalDetails(new PayPalModel.PreapprovalDetailsRequest(new PayPalModel.RequestEnvelope("en_US"), account.StoreKey));
+            if (answer.responseEnvelope.ack == PayPalModel.AckCode.FAILURE || answer.responseEnvelope.ack == PayPalModel.AckCode.FAILUREWITHWARNING)
+            {
+                throw new BillingException("PayPal refused the preapproval details: " + string.Join(" ", answer.error.Select(e => e.message)));
+            }
+
+            return new PreapprovalDetails
+            {
+                Approved = answer.approved, Status = answer.status, SenderEmail = answer.senderEmail, CurrencyCode = answer.currencyCode, StartingDate = answer.startingDate,
+                EndingDate = answer.endingDate, ReturnUrl = answer.returnUrl, CancelUrl = answer.cancelUrl
+            };
+        }
+
+        // The payment method of the account's customer profile (customer profile id/payment profile id), if the profile holds one.
+        private static CreditCardInfo CreditCardInfo(PaymentAccountSetting account)
+        {
+            if (string.IsNullOrEmpty(account.StoreKey))
+            {
+                return null;
+            }
+
+            string[] key = account.StoreKey.Split('/');
+            AuthorizeNet.Customer customer = AuthorizeNetGateway(account.TenantId).GetCustomer(key[0]);
+            string paymentProfileId = customer.PaymentProfileIds.FirstOrDefault(id => key.Length == 1 || id == key[1]);
+            return paymentProfileId == null ? null : new CreditCardInfo { CustomerProfileId = customer.ProfileID, PaymentProfileId = paymentProfileId };
         }
 
         private void SaveAccount(PaymentAccount account)

@@ -1,7 +1,7 @@
-// Stand-in for the PayPal Adaptive Payments SDK's Pay and Preapproval calls and their request and
-// response types. The request is posted as name-value pairs to the "endpoint" property of the
-// configuration (AdaptivePayments/Pay or /Preapproval under it) and the name-value answer is read
-// back into a PayResponse or PreapprovalResponse.
+// Stand-in for the PayPal Adaptive Payments SDK's Pay, Preapproval and PreapprovalDetails calls and
+// their request and response types. The request is posted as name-value pairs to the "endpoint"
+// property of the configuration (AdaptivePayments/<operation> under it) and the name-value answer
+// is read back into a PayResponse, PreapprovalResponse or PreapprovalDetailsResponse.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -60,6 +60,29 @@ namespace PayPal.AdaptivePayments
             NameValueCollection values = Post("Preapproval", form);
             PayResponse envelope = PayResponse.FromNameValues(values);
             return new PreapprovalResponse { responseEnvelope = envelope.responseEnvelope, preapprovalKey = values["preapprovalKey"], error = envelope.error };
+        }
+
+        public PreapprovalDetailsResponse PreapprovalDetails(PreapprovalDetailsRequest preapprovalDetailsRequest)
+        {
+            var form = new NameValueCollection();
+            form["requestEnvelope.errorLanguage"] = preapprovalDetailsRequest.requestEnvelope.errorLanguage;
+            form["preapprovalKey"] = preapprovalDetailsRequest.preapprovalKey;
+            NameValueCollection values = Post("PreapprovalDetails", form);
+            PayResponse envelope = PayResponse.FromNameValues(values);
+            bool approved;
+            return new PreapprovalDetailsResponse
+            {
+                responseEnvelope = envelope.responseEnvelope,
+                error = envelope.error,
+                approved = bool.TryParse(values["approved"], out approved) ? approved : (bool?)null,
+                status = values["status"],
+                senderEmail = values["senderEmail"],
+                currencyCode = values["currencyCode"],
+                startingDate = values["startingDate"],
+                endingDate = values["endingDate"],
+                returnUrl = values["returnUrl"],
+                cancelUrl = values["cancelUrl"]
+            };
         }
 
         private NameValueCollection Post(string operation, NameValueCollection form)
@@ -194,6 +217,32 @@ namespace PayPal.AdaptivePayments.Model
         public ResponseEnvelope responseEnvelope { get; set; }
         public string preapprovalKey { get; set; }
         public List<ErrorData> error { get; set; }
+    }
+
+    public class PreapprovalDetailsRequest
+    {
+        public PreapprovalDetailsRequest(RequestEnvelope requestEnvelope, string preapprovalKey)
+        {
+            this.requestEnvelope = requestEnvelope;
+            this.preapprovalKey = preapprovalKey;
+        }
+
+        public RequestEnvelope requestEnvelope { get; set; }
+        public string preapprovalKey { get; set; }
+    }
+
+    public class PreapprovalDetailsResponse
+    {
+        public ResponseEnvelope responseEnvelope { get; set; }
+        public List<ErrorData> error { get; set; }
+        public bool? approved { get; set; }
+        public string status { get; set; }
+        public string senderEmail { get; set; }
+        public string currencyCode { get; set; }
+        public string startingDate { get; set; }
+        public string endingDate { get; set; }
+        public string returnUrl { get; set; }
+        public string cancelUrl { get; set; }
     }
 
     public class ErrorData

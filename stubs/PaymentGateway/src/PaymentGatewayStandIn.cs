@@ -1,14 +1,16 @@
 // Stand-in for the outside payment gateways the payment processors send to (PayPal's Adaptive
-// Payments Pay and Preapproval calls, Authorize.Net's card charge and customer profiles). It
+// Payments Pay, Preapproval and PreapprovalDetails calls, Authorize.Net's card charge and customer profiles). It
 // listens on 127.0.0.1 and has taken no payment: every payment is answered unpaid (PayPal's
 // name-value answer with a Failure ack, Authorize.Net's delimited answer with response code 2,
-// declined); a preapproval gets its key but is never approved, as no payer approves it here; a
+// declined); a preapproval gets its key but is never approved, as no payer approves it here (its details
+// answer it unapproved, with the terms it was asked with); a
 // customer profile it created holds no payment method, as no customer fills its hosted page. It
 // keeps the requests it received.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -20,6 +22,7 @@ namespace PaymentGateway
         private readonly HttpListener listener = new HttpListener();
         private readonly List<NameValueCollection> requests = new List<NameValueCollection>();
         private readonly HashSet<string> customerProfiles = new HashSet<string>();
+        private readonly Dictionary<string, NameValueCollection> preapprovals = new Dictionary<string, NameValueCollection>();
 
         public PaymentGatewayStandIn(int port)
         {
@@ -83,7 +86,26 @@ namespace PaymentGateway
 
             if (path.EndsWith("/AdaptivePayments/Preapproval", StringComparison.OrdinalIgnoreCase))
             {
-                return "responseEnvelope.ack=Success&preapprovalKey=PA-" + Guid.NewGuid().ToString("N");
+                string key = "PA-" + Guid.NewGuid().ToString("N");
+                preapprovals[key] = form;
+                return "responseEnvelope.ack=Success&preapprovalKey=" + key;
+            }
+
+            if (path.EndsWith("/AdaptivePayments/PreapprovalDetails", StringComparison.OrdinalIgnoreCase))
+            {
+                NameValueCollection preapproval;
+                if (!preapprovals.TryGetValue(form["preapprovalKey"] ?? string.Empty, out preapproval))
+                {
+                    return "responseEnvelope.ack=Failure&error(0).errorId=580022&error(0).category=Application&error(0).severity=Error&error(0).message=" + WebUtility.UrlEncode("The preapproval key is not valid.");
+                }
+
+                var answer = new StringBuilder("responseEnvelope.ack=Success&approved=false&status=ACTIVE");
+                foreach (string name in new[] { "senderEmail", "currencyCode", "startingDate", "endingDate", "returnUrl", "cancelUrl" }.Where(n => !string.IsNullOrEmpty(preapproval[n])))
+                {
+                    answer.Append('&').Append(name).Append('=').Append(WebUtility.UrlEncode(preapproval[name]));
+                }
+
+                return answer.ToString();
             }
 
             string profileId = form["x_customer_profile_id"];

@@ -210,6 +210,9 @@ namespace NorbeVex.Tests.Billing
             PaymentAccountSetting account = PaymentProxy.GetAccountSetting(tenantId);
             Assert.Equal(Tuple.Create(PaymentAccountType.PayPal, response.PreapprovalKey, false), Tuple.Create(account.AccountType, account.StoreKey, account.Status));
             Assert.Contains(Gateway.Value.Requests, r => r["senderEmail"] == "payer@tenant.example" && r["returnUrl"] == "http://127.0.0.1/approved" && r["startingDate"] == DateTime.Today.ToString("yyyy-MM-dd"));
+            // The account read back carries the preapproval as the gateway answers it: not approved.
+            PreapprovalDetails details = ((PayPalAccount)PaymentProxy.GetAccountDetails(tenantId)).PreapprovalDetails;
+            Assert.Equal(Tuple.Create((bool?)false, "payer@tenant.example", "http://127.0.0.1/cancelled"), Tuple.Create(details.Approved, details.SenderEmail, details.CancelUrl));
         }
 
         [Fact]
@@ -227,6 +230,7 @@ namespace NorbeVex.Tests.Billing
             Assert.Contains("no payment method", Assert.Throws<BillingException>(() => PaymentProxy.SaveAuthorizeNetPaymentProfile(tenantId)).Message);
             PaymentAccountSetting account = PaymentProxy.GetAccountSetting(tenantId);
             Assert.Equal(Tuple.Create(PaymentAccountType.CreditCard, profileId, false), Tuple.Create(account.AccountType, account.StoreKey, account.Status));
+            Assert.Null(((CreditCardAccount)PaymentProxy.GetAccountDetails(tenantId)).CreditCardInfo);
         }
 
         [Fact]

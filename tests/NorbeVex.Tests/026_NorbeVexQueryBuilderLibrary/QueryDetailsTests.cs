@@ -84,6 +84,25 @@ namespace NorbeVex.Tests.QueryBuilderLibrary
         }
 
         [Fact]
+        public void TheViewableRelatedEntitiesAreThoseOnTheTablesForeignKeysThatTheUserMayView()
+        {
+            // The entities' metadata and the user's privileges are the tests' own; the keys are those of 007's chart tables on the SQL Server stand-in.
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            var entities = new RecordingService<IEntityService>();
+            var metadata = new RecordingService<IDataManagementService>();
+            var access = new RecordingService<IAccessControlService>();
+            metadata.Results["GetEntityMetaData"] = new EntityMetaData { EntityIdentifier = "SectionProperty", SchemaTableName = "dbo.ChartSectionProperties", EntitySchemaTableConnectionStringName = "NorbeVexConnectionString" };
+            entities.Results["GetEntityMetaDataForTenant"] = new[] { "Section:dbo.ChartSections", "Property:dbo.ChartProperty", "Value:dbo.ChartPropertyValues", "Chart:dbo.Charts" }
+                .ToDictionary(e => e.Split(':')[0], e => new EntityMetaData { EntityIdentifier = e.Split(':')[0], SchemaTableName = e.Split(':')[1] });
+            access.Results["CheckPrivileges"] = new[] { true, false };
+
+            // The parent ChartSections is viewable, the child ChartPropertyValues is not; ChartProperty is already selected.
+            List<EntityMetaData> related = QueryDetailsProxy.GetViewableRelatedEntities("dbo.ChartProperty", "SectionProperty", "tenant-1");
+            Assert.Equal(Tuple.Create("Section", "ParentEntity"), Tuple.Create(related.Single().EntityIdentifier, related.Single().TypeName));
+            Assert.Equal(new[] { "View_Section", "View_Value" }, (string[])access.Calls.Single().GetArg(0));
+        }
+
+        [Fact]
         public void ADuplicateNameOrAnUnknownQueryIsRefused()
         {
             Assert.NotNull(SqlServerStandIn.ConnectionString);
