@@ -38,8 +38,12 @@ namespace NorbeVex.Tests.Services
                     Type contract = Type.GetType((string)register.Attribute("type"), true);
                     Type implementation = Type.GetType((string)register.Attribute("mapTo"), true);
                     Assert.True(contract.IsAssignableFrom(implementation), implementation + " is no " + contract);
-                    // The service container looks a contract up under its type name.
-                    Assert.True(container.IsRegistered(contract, contract.Name), contract + " is not registered under " + contract.Name);
+                    // The service container looks a contract up under its type name (an unnamed registration is a
+                    // constructor's dependency; the DataAccess container is the DAL factory's).
+                    if (register.Attribute("name") != null && (string)register.Parent.Attribute("name") == "Services")
+                    {
+                        Assert.True(container.IsRegistered(contract, contract.Name), contract + " is not registered under " + contract.Name);
+                    }
                 }
                 Assert.IsType<ExpressionParserProvider>(container.Resolve<IExpressionParserProvider>(typeof(IExpressionParserProvider).Name));
             }
