@@ -78,3 +78,41 @@ CREATE TABLE [dbo].[ProjectTaskExtn] (
     ProjectTaskExtn_Status BIT NOT NULL DEFAULT 1
 )
 GO
+
+-- The master data of the project screens (TormeLia's masterDataConfiguration, read and written by 036's
+-- MasterDataDAL): the priorities of projects and tasks, the task groups and task types (ProjectPriority,
+-- TaskPriority, TaskGroup and TaskType above hold their ids); a group or type with no tenant is for all tenants.
+CREATE TABLE [dbo].[Priority] (
+    Priority_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    Priority_Name NVARCHAR(255) NOT NULL,
+    Priority_Status BIT NOT NULL,
+    Priority_CreatedBy UNIQUEIDENTIFIER NOT NULL,
+    Priority_CreatedOn DATETIME NOT NULL,
+    Priority_UpdatedBy UNIQUEIDENTIFIER NULL,
+    Priority_UpdatedOn DATETIME NULL
+)
+GO
+
+CREATE TABLE [dbo].[TaskGroup] (
+    TaskGroup_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    TaskGroup_Name NVARCHAR(255) NOT NULL,
+    TaskGroup_Status BIT NOT NULL,
+    TaskGroup_TenantId UNIQUEIDENTIFIER NULL,
+    TaskGroup_CreatedBy UNIQUEIDENTIFIER NOT NULL,
+    TaskGroup_CreatedOn DATETIME NOT NULL,
+    TaskGroup_UpdatedBy UNIQUEIDENTIFIER NULL,
+    TaskGroup_UpdatedOn DATETIME NULL
+)
+GO
+
+CREATE TABLE [dbo].[TaskType] (
+    TaskType_Id UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    TaskType_Name NVARCHAR(255) NOT NULL,
+    TaskType_Status BIT NOT NULL,
+    TaskType_TenantId UNIQUEIDENTIFIER NULL,
+    TaskType_CreatedBy UNIQUEIDENTIFIER NOT NULL,
+    TaskType_CreatedOn DATETIME NOT NULL,
+    TaskType_UpdatedBy UNIQUEIDENTIFIER NULL,
+    TaskType_UpdatedOn DATETIME NULL
+)
+GO
