@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -7,11 +6,11 @@ using System.Security.Principal;
 using System.Threading;
 using System.Xml;
 using Microsoft.Practices.Unity;
-using Microsoft.Practices.Unity.Configuration;
 using NorbeVex.EventScheduler.DAL;
 using NorbeVex.EventScheduler.EventPublishingEngine;
 using NorbeVex.EventScheduler.ServiceProxies;
 using NorbeVex.Library;
+using NorbeVex.Tests.Services;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
 
@@ -25,32 +24,6 @@ namespace NorbeVex.Tests.TormeLia
     [Collection("Scheduler and jobs")]
     public class ProgramRegistrationTests
     {
-        private static readonly string Root = FindRoot();
-
-        private static string FindRoot()
-        {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "run-tormelia.sh")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
-            }
-            return root;
-        }
-
-        /// <summary>A container of the programs' unity fragment, configured as ServiceLocator configures its own.</summary>
-        private static IUnityContainer ProgramContainer(string name)
-        {
-            string file = Path.Combine(Path.GetTempPath(), "norbevex-program-" + Guid.NewGuid() + ".config");
-            string unity = File.ReadAllText(Path.Combine(Root, "Config/unity.config"));
-            File.WriteAllText(file, "<configuration><configSections><section name=\"unity\" type=\"" + typeof(UnityConfigurationSection).AssemblyQualifiedName + "\" /></configSections>"
-                + unity.Substring(unity.IndexOf("<unity>", StringComparison.Ordinal)) + "</configuration>");
-            var configuration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = file }, ConfigurationUserLevel.None);
-            var container = new UnityContainer();
-            ((UnityConfigurationSection)configuration.GetSection("unity")).Containers[name].Configure(container);
-            File.Delete(file);
-            return container;
-        }
-
         private static object Scalar(string sql, string parameter)
         {
             using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
@@ -65,9 +38,9 @@ namespace NorbeVex.Tests.TormeLia
         [Fact]
         public void LogServiceWritesWhereTheSitesLog4netSectionSays()
         {
-            var logService = ProgramContainer("Services").Resolve<NorbeVex.Library.Logging.ICelloLogService>("ICelloLogService");
+            var logService = UnityConfigTests.ProgramContainer("Services").Resolve<NorbeVex.Library.Logging.ICelloLogService>("ICelloLogService");
             var site = new XmlDocument();
-            site.Load(Path.Combine(Root, "067_TormeLia/site/Web.config"));
+            site.Load(Path.Combine(ViewCompilationTests.Site(), "Web.config"));
             var section = (XmlElement)site.SelectSingleNode("/configuration/log4net");
             string logFile = section.SelectSingleNode("appender/file/@value").Value;
             log4net.Config.XmlConfigurator.Configure(section);
@@ -83,7 +56,7 @@ namespace NorbeVex.Tests.TormeLia
         public void EventAuditDalOfTheProgramsStoresTheEvent()
         {
             Assert.NotNull(SqlServerStandIn.ConnectionString);
-            var dal = ProgramContainer("DataAccess").Resolve<IEventAuditDAL>("IEventAuditDAL");
+            var dal = UnityConfigTests.ProgramContainer("DataAccess").Resolve<IEventAuditDAL>("IEventAuditDAL");
             string subject = Guid.NewGuid().ToString();
 
             dal.CreateActivityEventLog(new Event { EventId = "fa9980ec-36a6-e111-98c8-000000000000", TenantId = Guid.NewGuid().ToString(), SubjectId = subject, SubjectType = "Tenant" });
