@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Data.SqlClient;
 using System.IO;
 using System.Text;
 using System.Linq;
@@ -201,7 +200,7 @@ namespace NorbeVex.Tests.Notification
 
             NotificationManagerDetails.ProcessAndSendNotification(details.NotificationId, this.tenant, new NotificationPlaceholder { Keys = new Dictionary<string, string> { { "Task", "T-42" } } }, null);
 
-            Assert.Equal("Task T-42 is yours.", Scalar("SELECT SystemNotificationDetails_Content FROM SystemNotificationDetails WHERE SystemNotificationDetails_MapId = @p", map));
+            Assert.Equal("Task T-42 is yours.", SqlServerStandIn.Scalar("SELECT SystemNotificationDetails_Content FROM SystemNotificationDetails WHERE SystemNotificationDetails_MapId = @p", map));
         }
 
         [Fact]
@@ -209,7 +208,7 @@ namespace NorbeVex.Tests.Notification
         {
             string templateId = Guid.NewGuid().ToString();
             string french = Guid.NewGuid().ToString();
-            Scalar("INSERT INTO Template (Template_Id, Template_TenantId, Template_Name, Template_Content, Template_CreatedOn, Template_Status) VALUES (@p, '" + this.tenant + "', 'Reminder', 'Reminder for {{Name}}', GETDATE(), 1)", templateId);
+            SqlServerStandIn.Scalar("INSERT INTO Template (Template_Id, Template_TenantId, Template_Name, Template_Content, Template_CreatedOn, Template_Status) VALUES (@p, '" + this.tenant + "', 'Reminder', 'Reminder for {{Name}}', GETDATE(), 1)", templateId);
             NotificationConfigurationManager.ConfigureLocaleTemplate(new LocaleTemplate { TemplateId = templateId, LocaleId = french, LocaleName = "fr-FR", ContentText = new StringBuilder("Rappel pour {{Name}}"), CreatedBy = this.user });
 
             var details = new NotificationDetails
@@ -281,18 +280,6 @@ namespace NorbeVex.Tests.Notification
 
             Assert.Throws<NotificationException>(() => NotificationManagerDetails.ProcessAndSendNotification(Guid.NewGuid().ToString(), this.tenant, (NotificationPlaceholder)null, destination));
             Assert.Single(NotificationAuditManager.SearchNotificationAuditDetails(new NotificationAuditSearchCondition { TenantId = this.tenant }).Result);
-        }
-
-        /// <summary>Runs a statement with one parameter on the stand-in and returns its first value.</summary>
-        private static string Scalar(string sql, string parameter)
-        {
-            using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.Parameters.AddWithValue("@p", parameter);
-                return Convert.ToString(command.ExecuteScalar());
-            }
         }
 
         public class Invitee

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Security.Principal;
@@ -24,17 +23,6 @@ namespace NorbeVex.Tests.TormeLia
     [Collection("Scheduler and jobs")]
     public class ProgramRegistrationTests
     {
-        private static object Scalar(string sql, string parameter)
-        {
-            using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
-            {
-                connection.Open();
-                var command = new SqlCommand(sql, connection);
-                command.Parameters.AddWithValue("@value", parameter);
-                return command.ExecuteScalar();
-            }
-        }
-
         [Fact]
         public void LogServiceWritesWhereTheSitesLog4netSectionSays()
         {
@@ -61,7 +49,7 @@ namespace NorbeVex.Tests.TormeLia
 
             dal.CreateActivityEventLog(new Event { EventId = "fa9980ec-36a6-e111-98c8-000000000000", TenantId = Guid.NewGuid().ToString(), SubjectId = subject, SubjectType = "Tenant" });
 
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM EventAudit WHERE EventAudit_SubjectId = @value", subject)));
+            Assert.Equal(1, Convert.ToInt32(SqlServerStandIn.Scalar("SELECT COUNT(*) FROM EventAudit WHERE EventAudit_SubjectId = @p", subject)));
         }
 
         /// <summary>The product admin's schedule of the base data hands an approved tenant to TenantApprovalJob.</summary>
@@ -73,12 +61,12 @@ namespace NorbeVex.Tests.TormeLia
             Thread.CurrentPrincipal = new GenericPrincipal(new SignalRIdentity(productAdmin, userId, "events"), new string[0]);
             Assert.NotNull(SqlServerStandIn.ConnectionString);
             string subject = Guid.NewGuid().ToString();
-            int before = Convert.ToInt32(Scalar("SELECT COUNT(*) FROM JobAudits WHERE JobAudit_JobId = @value", "6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d03"));
+            int before = Convert.ToInt32(SqlServerStandIn.Scalar("SELECT COUNT(*) FROM JobAudits WHERE JobAudit_JobId = @p", "6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d03"));
 
             EventRegisterProxy.RegisterEvent(new Event { EventId = "fa9980ec-36a6-e111-98c8-000000000000", TenantId = productAdmin, UserId = userId, SubjectId = subject, SubjectType = "Tenant" });
 
-            Assert.Equal(before + 1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM JobAudits WHERE JobAudit_JobId = @value", "6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d03")));
-            Assert.Equal("Success", Scalar("SELECT EventAudit_EventStatus FROM EventAudit WHERE EventAudit_SubjectId = @value", subject));
+            Assert.Equal(before + 1, Convert.ToInt32(SqlServerStandIn.Scalar("SELECT COUNT(*) FROM JobAudits WHERE JobAudit_JobId = @p", "6a1c8a5e-2f0b-4d3e-9a51-0c7e3b1f4d03")));
+            Assert.Equal("Success", SqlServerStandIn.Scalar("SELECT EventAudit_EventStatus FROM EventAudit WHERE EventAudit_SubjectId = @p", subject));
         }
     }
 }

@@ -153,13 +153,7 @@ namespace NorbeVex.Tests.BackgroundHost
             string value = null;
             for (int i = 0; i < 120 && value != expected; i++, Thread.Sleep(500))
             {
-                using (var connection = new SqlConnection(SqlServerStandIn.ConnectionString))
-                using (var command = new SqlCommand(sql, connection))
-                {
-                    connection.Open();
-                    command.Parameters.AddWithValue("@p", (object)parameter ?? DBNull.Value);
-                    value = Convert.ToString(command.ExecuteScalar());
-                }
+                value = SqlServerStandIn.Scalar(sql, parameter);
             }
 
             return value;

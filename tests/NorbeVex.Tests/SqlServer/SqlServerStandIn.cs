@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -18,6 +19,18 @@ namespace NorbeVex.Tests.SqlServer
         public static string ConnectionString
         {
             get { return connectionString.Value; }
+        }
+
+        /// <summary>Runs a statement with its one parameter @p (null when none) on the stand-in and returns its first value as text.</summary>
+        public static string Scalar(string sql, string parameter = null)
+        {
+            using (var connection = new SqlConnection(ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("@p", (object)parameter ?? DBNull.Value);
+                return Convert.ToString(command.ExecuteScalar());
+            }
         }
 
         private static string Start()
