@@ -50,7 +50,7 @@ namespace NorbeVex.Tests.SqlDAL
     }
 
     /// <summary>Runs in the site's application domain, as the site's services run.</summary>
-    public sealed class MasterDataSite : MarshalByRefObject
+    public sealed class MasterDataSite : InSiteWork
     {
         /// <summary>The DAL's refusal, then each master data as "name:table:columns".</summary>
         public string[] Read()
@@ -75,11 +75,6 @@ namespace NorbeVex.Tests.SqlDAL
                 found.Add(element.Name + ":" + table + ":" + string.Join(",", columns));
             }
             return found.ToArray();
-        }
-
-        public override object InitializeLifetimeService()
-        {
-            return null;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace NorbeVex.Tests.TormeLia
     }
 
     /// <summary>Renders pages inside the site's application domain, as their controller's view.</summary>
-    public sealed class PageRenderer : MarshalByRefObject
+    public sealed class PageRenderer : InSiteWork
     {
         public string[] Render(string[] pages)
         {
@@ -66,11 +66,6 @@ namespace NorbeVex.Tests.TormeLia
                     return page + ": " + ex.GetBaseException();
                 }
             }).Where(failure => failure != null).ToArray();
-        }
-
-        public override object InitializeLifetimeService()
-        {
-            return null;
         }
 
         private sealed class EmptyController : Controller

@@ -48,7 +48,7 @@ namespace NorbeVex.Tests.TormeLia
         }
 
         /// <summary>Runs the work in an application host of the site.</summary>
-        internal static string[] InSiteHost<THost>(string site, Func<THost, string[]> work) where THost : MarshalByRefObject
+        internal static string[] InSiteHost<THost>(string site, Func<THost, string[]> work) where THost : InSiteWork
         {
             // The host's type is loaded in the site's application domain, which finds it in bin/.
             string copy = Path.Combine(site, "bin", Path.GetFileName(typeof(THost).Assembly.Location));
@@ -64,8 +64,17 @@ namespace NorbeVex.Tests.TormeLia
         }
     }
 
+    /// <summary>Work the tests run inside the site's application domain, kept alive for as long as they hold it.</summary>
+    public abstract class InSiteWork : MarshalByRefObject
+    {
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+
     /// <summary>Compiles views inside the site's application domain.</summary>
-    public sealed class ViewCompiler : MarshalByRefObject
+    public sealed class ViewCompiler : InSiteWork
     {
         public string[] Compile(string[] virtualPaths)
         {
@@ -99,11 +108,6 @@ namespace NorbeVex.Tests.TormeLia
                 }
             }
             return failures.ToArray();
-        }
-
-        public override object InitializeLifetimeService()
-        {
-            return null;
         }
     }
 }
