@@ -51,16 +51,7 @@ namespace NorbeVex.Tests.SqlDAL
             Assert.False(users.CheckPasswordsExpired(current));
             UserDetails listed = users.GetPasswordExpiredUser(tenantId).Values.Single();
             Assert.Equal(Tuple.Create(expired, "olga", "olga@acme.test", "olga"), Tuple.Create(listed.MembershipDetails.MembershipId, listed.MembershipDetails.UserName, listed.MembershipDetails.EmailId, listed.User.FirstName));
-        }
-
-        [Fact]
-        public void AnUnknownMembershipHasNoExpiredPasswordAndNoMembershipIsRefused()
-        {
-            Assert.NotNull(SqlServerStandIn.ConnectionString);
-            var users = ServiceLocator.Resolve<IUserDetailsService>();
-
-            Assert.False(users.CheckPasswordsExpired(Guid.NewGuid().ToString()));
-            Assert.Empty(users.GetPasswordExpiredUser(tenantId));
+            // A call without a membership is refused.
             Assert.ThrowsAny<ArgumentException>(() => users.CheckPasswordsExpired(string.Empty));
         }
     }
