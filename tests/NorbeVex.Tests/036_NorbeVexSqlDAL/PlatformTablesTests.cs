@@ -66,18 +66,12 @@ namespace NorbeVex.Tests.SqlDAL
         public void TheExceptionLogIsSearchedAPageAtATimeWithItsCountsPerSeverity()
         {
             string tenantId = UserIdentity.TenantID;
-            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
-            {
-                connection.Open();
-                // Rows as the logging database listener writes them: the entry, its category and their link.
-                var insert = new System.Data.SqlClient.SqlCommand("INSERT INTO ExceptionCategory (CategoryName) VALUES ('General'); DECLARE @category INT = SCOPE_IDENTITY(); " +
-                    "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (1, 1, 'Error', 'Failed', GETDATE(), 'web1', '7', 'mono', 'Disk full', @tenant); " +
-                    "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY()); " +
-                    "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (2, 1, 'Warning', 'Slow', GETDATE(), 'web1', '7', 'mono', 'Slow answer', @tenant); " +
-                    "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY())", connection);
-                insert.Parameters.AddWithValue("@tenant", tenantId);
-                insert.ExecuteNonQuery();
-            }
+            // Rows as the logging database listener writes them: the entry, its category and their link.
+            SqlServerStandIn.Scalar("INSERT INTO ExceptionCategory (CategoryName) VALUES ('General'); DECLARE @category INT = SCOPE_IDENTITY(); " +
+                "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (1, 1, 'Error', 'Failed', GETDATE(), 'web1', '7', 'mono', 'Disk full', @p); " +
+                "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY()); " +
+                "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId) VALUES (2, 1, 'Warning', 'Slow', GETDATE(), 'web1', '7', 'mono', 'Slow answer', @p); " +
+                "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY())", tenantId);
 
             // The logger service's search, which then names the entries' tenants and users (licence-checked).
             var result = DALImplementationFactory.Resolve<ILoggerDAL>().SearchLog(new CelloLogEntrySearchCondition { TenantId = tenantId, Offset = 1, PageSize = 1 });
@@ -109,13 +103,7 @@ namespace NorbeVex.Tests.SqlDAL
         public void TheActiveTenantScopesAreListed()
         {
             string id = Guid.NewGuid().ToString();
-            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
-            {
-                connection.Open();
-                var insert = new System.Data.SqlClient.SqlCommand("INSERT INTO TenantScope (TenantScope_Id, TenantScope_Name, TenantScope_CreatedOn, TenantScope_Status) VALUES (@id, 'Children', GETDATE(), 1)", connection);
-                insert.Parameters.AddWithValue("@id", id);
-                insert.ExecuteNonQuery();
-            }
+            SqlServerStandIn.Scalar("INSERT INTO TenantScope (TenantScope_Id, TenantScope_Name, TenantScope_CreatedOn, TenantScope_Status) VALUES (@p, 'Children', GETDATE(), 1)", id);
 
             Assert.Equal("Children", ServiceLocator.Resolve<ITenantAccessService>().GetAllTenantScope()[id].Name);
         }
