@@ -4,6 +4,7 @@ using System.Linq;
 using NorbeVex.EventScheduler.EventPublishingEngine;
 using NorbeVex.Jobs;
 using NorbeVex.Library;
+using NorbeVex.Library.Encryption;
 using NorbeVex.Model.UserManagement;
 using NorbeVex.Notification.Model;
 using NorbeVex.Notification.Model.Content;
@@ -12,6 +13,8 @@ using NorbeVex.Notification.ServiceContracts;
 using NorbeVex.ServiceContracts.LicenseManagement;
 using NorbeVex.ServiceContracts.UserManagement;
 using NorbeVex.Services.UserManagement;
+using NorbeVex.Tests.EncryptionProvider;
+using NorbeVex.Tests.Notification;
 using NorbeVex.Tests.ServiceProxies;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
@@ -113,6 +116,25 @@ namespace NorbeVex.Tests.Jobs
             notifications = NotificationsWithEmailDestination();
             new UserCreationJob().Execute(new Event { TenantId = tenantId, SubjectValue = withAddress });
             Assert.Equal("ada@acme.test", ((EmailDestination)Assert.Single(notifications.Calls, call => call.MethodName == "ProcessAndSendNotification").GetArg(4)).RecipientAddress);
+        }
+
+        [Fact]
+        public void TenantApprovalSendsTheBaseDataMailToTheUserOfTheEvent()
+        {
+            // The notification service of the product; the base data's mail server (this machine's port 25) is the
+            // test's receiver, and its password is kept under the key store's default tenant key.
+            using (var smtp = new SmtpReceiver())
+            {
+                SqlServerStandIn.Scalar("UPDATE EmailDispatchDetails SET EmailDispatchDetails_PortNumber = " + smtp.Port);
+                new MemoryTenantKeyStore().StoreTenantKey(string.Empty, new TenantCryptKey { TenantId = string.Empty, PublicKey = SqlServerStandIn.Scalar("SELECT TenantCryptKey_Key FROM TenantCryptKey WHERE TenantCryptKey_TenantId IS NULL") });
+
+                new TenantApprovalJob().Execute(new Event { TenantId = tenantId, SubjectValue = new UserDetails { User = new User { FirstName = "Ada" }, MembershipDetails = new MembershipDetails { UserName = "ada", EmailId = "ada@acme.test" } } });
+
+                string message;
+                Assert.True(smtp.Messages.TryTake(out message, TimeSpan.FromSeconds(20)));
+                Assert.Contains("RCPT TO:<ada@acme.test>", message);
+                Assert.Contains("Hello Ada,</p><p>Your user account ada is ready to use.", message);
+            }
         }
 
         [Fact]
