@@ -109,7 +109,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 context.ReturnUrl.TryGetQueryParameter("client_id", out clientId);
             }
 
-            var clientCookieReminder = double.MaxValue;
+            var clientCookieReminder = 0d;
 
             if (!string.IsNullOrEmpty(clientId))
             {
