@@ -196,18 +196,20 @@ namespace NorbeVex.AuthorizationServer.Controllers
         /// </summary>
         public async Task<IHttpActionResult> SocialRegisterCallBack(string email, string companyCode, string client_Id, string providerName, string providerid, IEnumerable<Claim> claims)
         {
-            // FirstOrDefault().Value throws when no claim has the configured auth-type claim type,
-            // and enumerating claims throws when it is null.
-            var authTypeId = claims.Where(c => c.Type == AppSettingHelpers.GetValue(NorbeVex.AuthServer.Core.Ancilliary.CelloClaimTypes.AuthTypeId, ""))
-                                                                                                                                        .FirstOrDefault().Value;
+            // A null claims argument or no claim with the configured auth-type claim type leaves
+            // authTypeClaim null, and the form is returned with an error below.
+            var authTypeClaim = claims == null ? null : claims.Where(c => c.Type == AppSettingHelpers.GetValue(NorbeVex.AuthServer.Core.Ancilliary.CelloClaimTypes.AuthTypeId, ""))
+                                                                                                                                        .FirstOrDefault();
+            var authTypeId = authTypeClaim == null ? null : authTypeClaim.Value;
 
-            // authTypes is read later with no null or empty check, and the Name lookup there
-            // throws when no type matches providerid.
+            // A null map or no type matching providerid leaves authType null, and the form is
+            // returned with an error below.
             var authTypes = await _consentService.GetAuthenticationTypesAsync(providerid);
+            var authType = authTypes == null ? null : authTypes.Values.Where(at => ((at.ProviderId) == providerid.ToGuid())).FirstOrDefault();
 
             var client = await _clientService.GetAsync(client_Id);
-            // Only the client is checked here. The provider and auth type come straight from the
-            // caller's arguments and claims.
+            // The client is checked here and the auth type below. The provider comes straight from
+            // the caller's arguments.
             if (client == null || client.TenantId.IsEmpty())
             {
                 UserRegistrationInfo registrationInfo1 = new UserRegistrationInfo()
@@ -228,6 +230,26 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 return new RegistrationResult(registrationInfo1);
             }
 
+            if (authTypeClaim == null || authType == null)
+            {
+                UserRegistrationInfo registrationInfo2 = new UserRegistrationInfo()
+                {
+                    State = _stateTokenGenerator.GenerateToken(),
+                    PostbackUrl = Request.GetUrlHelper().Route("Register", new { }),
+
+                    ClientId = null,
+                    ClientName = null,
+                    TenantId = null,
+                    CompanyCode = null,
+                    ProviderId = null,
+                    ProviderName = null,
+                    AuthenticationTypeId = null,
+                    AuthenticationType = null,
+                };
+                registrationInfo2.Message = AuthenticationResource.msg_AuthProviderInferenceFailed;
+                return new RegistrationResult(registrationInfo2);
+            }
+
           
 
             UserRegistrationInfo registrationInfo = new UserRegistrationInfo()
@@ -243,7 +265,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 ProviderId = providerid,
                 ProviderName = providerName,
                 AuthenticationTypeId = authTypeId,
-                AuthenticationType = authTypes.Values.Where(at => ((at.ProviderId) == providerid.ToGuid())).FirstOrDefault().Name,
+                AuthenticationType = authType.Name,
             };
 
             return new RegistrationResult(registrationInfo);
