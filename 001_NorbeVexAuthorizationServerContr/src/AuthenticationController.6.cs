@@ -253,7 +253,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         {
             // Matches the provider caption against configured type names without regard to case.
             var atyp = array.FirstOrDefault(at => at.Value.Name.Equals(authProvider.Caption, StringComparison.OrdinalIgnoreCase));
-            if (atyp.NotNull())
+            if (atyp.Key != null)
             {
                 // The caption is replaced by the dictionary key, so later lookups by caption index
                 // authTypes directly.
