@@ -113,7 +113,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
                 foreach (var authProvider in authTypes)
                 {
-                    var authTypeKey = consentTypes.Where(atyp => atyp.Value.Name.Equals(authProvider.Caption, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Value.ProviderId.ToString();
+                    var authTypeKey = consentTypes.Where(atyp => atyp.Value.Name.Equals(authProvider.Caption, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Value?.ProviderId.ToString();
                     
                     if (model.Providers == null)
                     {
