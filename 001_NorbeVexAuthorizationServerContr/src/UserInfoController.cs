@@ -56,7 +56,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         {
             if (Request.Headers == null || Request.Headers.Authorization == null || String.IsNullOrEmpty(Request.Headers.Authorization.Parameter))
             {
-                return null;
+                return Unauthorized(AuthenticationHeaderHelper.AuthenticateHeader);
             }
 
             //validate client id
@@ -132,7 +132,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
         {
             if (Request.Headers == null || Request.Headers.Authorization == null || String.IsNullOrEmpty(Request.Headers.Authorization.Parameter))
             {
-                return null;
+                return Unauthorized(AuthenticationHeaderHelper.AuthenticateHeader);
             }
 
             //validate client id

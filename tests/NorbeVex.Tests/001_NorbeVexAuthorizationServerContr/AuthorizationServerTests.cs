@@ -126,6 +126,9 @@ namespace NorbeVex.Tests.AuthorizationServer
             var refused = UserInfo(id, forged);
             Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
             Assert.Equal("Security token validation failed.", refused.Content.ReadAsStringAsync().Result);
+
+            // Without a token the caller is challenged.
+            Assert.Equal(HttpStatusCode.Unauthorized, client.GetAsync("api/userinfo?client_id=" + id).Result.StatusCode);
         }
 
         private HttpResponseMessage UserInfo(string clientId, string token)
