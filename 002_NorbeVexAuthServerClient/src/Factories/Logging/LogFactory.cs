@@ -6,8 +6,8 @@ using System.Reflection;
 namespace NorbeVex.AuthServer.Client.Factories.Logging
 {
     /// <summary>
-    /// Caches log4net loggers by name, ignoring case. The dictionary is not locked, so concurrent
-    /// first use of a name from the pool-thread logging can collide.
+    /// Caches log4net loggers by name, ignoring case. Access to the dictionary is locked, so
+    /// concurrent use from the pool-thread logging is serialised.
     /// </summary>
     public static class LogFactory
     {
@@ -27,16 +27,18 @@ namespace NorbeVex.AuthServer.Client.Factories.Logging
         /// </summary>
         private static void Reset()
         {
-            foreach (var logger in new List<string>(_registeredLoggers.Keys))
+            lock (_registeredLoggers)
             {
-                _registeredLoggers.Remove(logger);
+                foreach (var logger in new List<string>(_registeredLoggers.Keys))
+                {
+                    _registeredLoggers.Remove(logger);
+                }
+                _registeredLoggers.Add(DefaultLogger, LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType));
             }
-            _registeredLoggers.Add(DefaultLogger, LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType));
         }
 
         /// <summary>
-        /// Returns false only if adding fails, for example when another thread added the same name
-        /// first.
+        /// Returns false only if adding fails.
         /// </summary>
         private static bool TryInitialize(string loggerName)
         {
@@ -58,16 +60,19 @@ namespace NorbeVex.AuthServer.Client.Factories.Logging
 
         public static ILog GetLogger(string loggerName)
         {
-            if (!_registeredLoggers.ContainsKey(loggerName))
+            lock (_registeredLoggers)
             {
-                if (!TryInitialize(loggerName))
+                if (!_registeredLoggers.ContainsKey(loggerName))
                 {
-                    // Fallback is an uncached logger for LogFactory's type.
-                    return LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-                }
+                    if (!TryInitialize(loggerName))
+                    {
+                        // Fallback is an uncached logger for LogFactory's type.
+                        return LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+                    }
 
+                }
+                return _registeredLoggers[loggerName];
             }
-            return _registeredLoggers[loggerName];
         }
 
 
