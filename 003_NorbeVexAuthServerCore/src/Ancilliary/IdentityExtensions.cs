@@ -21,7 +21,7 @@ namespace NorbeVex.AuthServer.Core.Ancilliary
 
             var identity = (ClaimsPrincipal)claimsPrincipal;
 
-            string authTimeClaim = identity.FindFirst("auth_time").Value;
+            string authTimeClaim = identity.FindFirst("auth_time")?.Value;
 
             long authTime = 0;
 
