@@ -45,6 +45,7 @@ namespace NorbeVex.AuthServer.Core.Ancilliary.ResourceManagement
         private static ResourceManager resourceManager;
         private readonly string resourceKey = "NorbeVex.AuthServer.Core.Resources";
         private static Dictionary<string, string> _resources;
+        private static readonly object _resourcesLock = new object();
 
         #endregion
 
@@ -52,6 +53,8 @@ namespace NorbeVex.AuthServer.Core.Ancilliary.ResourceManagement
 
         public string GetResourceString(string key)
         {
+            lock (_resourcesLock)
+            {
             // check if exists in dictionary first
             if (_resources.ContainsKey(key))
             {
@@ -66,6 +69,7 @@ namespace NorbeVex.AuthServer.Core.Ancilliary.ResourceManagement
             _resources.Add(key, resxString);
 
             return resxString;
+            }
         }
 
         public string GetString(string name, CultureInfo culture)
