@@ -27,7 +27,7 @@ namespace NorbeVex.AuthServer.Core.Ancilliary
                 var queryString = HttpUtility.ParseQueryString(uri.Query);
                 parameterValue = queryString[queryParameterName];
 
-                return true;
+                return parameterValue != null;
             }
             catch (ArgumentNullException)
             {
@@ -46,12 +46,18 @@ namespace NorbeVex.AuthServer.Core.Ancilliary
         {
             if (audienceUri.Segments == null || audienceUri.Segments.Length < 1) return audienceUrlString; 
             
+            var authorityIndex = audienceUrlString.IndexOf(audienceUri.Authority, Math.Min(audienceUri.Scheme.Length, audienceUrlString.Length), StringComparison.OrdinalIgnoreCase);
+            var prefix = authorityIndex < 0 ? string.Empty : audienceUrlString.Substring(0, authorityIndex + audienceUri.Authority.Length);
+            var path = audienceUrlString.Substring(prefix.Length);
+
             foreach (var token in audienceUri.Segments)
             {
                 if (token.EqualsIgnoreCase("/")) continue;
 
-                audienceUrlString = audienceUrlString.Replace(token, string.Empty);
+                path = path.Replace(token, string.Empty);
             }
+
+            audienceUrlString = prefix + path;
 
             if (audienceUrlString.Contains("?"))
                 return audienceUrlString.Replace(audienceUrlString.Substring(audienceUrlString.IndexOf('?')), string.Empty);
