@@ -12,7 +12,7 @@ namespace NorbeVex.AuthServer.Core.Extensions
         /// The cache field is static and is set from MemoryCache.Default, so every instance and the
         /// static Get share the same process-wide cache.
         /// </summary>
-        static ObjectCache _cache;
+        static ObjectCache _cache = MemoryCache.Default;
 
         public InMemoryCacheStore()
         {
