@@ -9,8 +9,8 @@ namespace NorbeVex.AuthServer.Core.Extensions
     public class MiddlewareLogger : ILogger
     {
         /// <summary>
-        /// All levels are logged through the exception, so the text comes from exception.ToString()
-        /// and the formatter and state are not used.
+        /// Levels are logged through the exception, so the text comes from exception.ToString();
+        /// verbose entries without an exception take their text from the formatter and state.
         /// </summary>
         public bool WriteCore(TraceEventType eventType, int eventId, object state, Exception exception, Func<object, Exception, string> formatter)
         {
@@ -34,7 +34,7 @@ namespace NorbeVex.AuthServer.Core.Extensions
                 case TraceEventType.Transfer:
                 // Information, tracing and any unlisted level all go to verbose.
                 default:
-                    Task.Run(() => LogService.Verbose("AuthServer", exception.ToString(), exception));
+                    Task.Run(() => LogService.Verbose("AuthServer", exception?.ToString() ?? formatter?.Invoke(state, exception) ?? state?.ToString(), exception));
                     break;
             }
             // Always reports that the entry was handled, even though the write runs later on a
