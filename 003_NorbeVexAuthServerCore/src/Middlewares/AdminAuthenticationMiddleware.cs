@@ -81,6 +81,17 @@ namespace NorbeVex.AuthServer.Core.Middlewares
                 }
             }
 
+            if (string.IsNullOrEmpty(authInfo.TenantId) && string.IsNullOrEmpty(authInfo.ClientId))
+            {
+                context.Response.StatusCode = 401;
+
+                await context.Response
+                    .WriteAsync(AuthServerResourceManager.GetResourceString("Exception_ClientIdentifierInvalid"))
+                    .ConfigureAwait(continueOnCapturedContext: false);
+
+                return;
+            }
+
             if (!string.IsNullOrEmpty(authInfo.TenantId))
             {
                 if (!await _tenantValidator
