@@ -50,7 +50,7 @@ namespace NorbeVex.AuthServer.Core.Services.CacheServices
         public void Add<T>(string key, T value)
         {
             // DateTime.MaxValue is MemoryCache's marker for no absolute expiry.
-            DateTime expiryTime = DateTime.MaxValue;
+            DateTime expiryTime = DateTime.SpecifyKind(DateTime.MaxValue, DateTimeKind.Utc);
             if (_defaultExpiryInSeconds > 0)
             {
                 // For example, a setting of 300 makes an item added at 10:00:00 expire at 10:05:00
