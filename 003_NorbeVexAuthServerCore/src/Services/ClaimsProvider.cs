@@ -142,8 +142,14 @@ namespace NorbeVex.AuthServer.Core.Services
                 subject.FindFirst("email"),
             };
 
+            claims.RemoveAll(c => c == null);
+
             // The upn claim repeats the value of the name claim.
-            claims.Add(new Claim("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/upn", subject.FindFirst("name").Value));
+            var nameClaim = subject.FindFirst("name");
+            if (nameClaim != null)
+            {
+                claims.Add(new Claim("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/upn", nameClaim.Value));
+            }
 
             return claims;
         }
