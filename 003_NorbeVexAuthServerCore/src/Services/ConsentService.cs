@@ -104,12 +104,13 @@ namespace NorbeVex.AuthServer.Core.Services
             }
             else
             {
-                var tempScopes = JsonSerializerFactory.DeserializeFromString<List<string>>(consent.ConsentedScopes);
+                // The stored scopes are a JSON array as saved here, or a comma list as the consent
+                // screen saves them.
+                var tempScopes = consent.ConsentedScopes.TrimStart().StartsWith("[") ? JsonSerializerFactory.DeserializeFromString<List<string>>(consent.ConsentedScopes) : consent.ConsentedScopes.Split(',').ToList();
 
-                // Stored scopes can only shrink here: a scope is kept only if it is also in the
-                // new list, and new scopes are never added. For example, stored [a, b, c] and new
-                // [b, d] leave [b]. The comparison is ordinal and case-sensitive.
-                tempScopes = ((IEnumerable<string>)tempScopes).Intersect(scopes).ToList();
+                // Stored scopes are kept and new scopes are added. For example, stored [a, b, c]
+                // and new [b, d] leave [a, b, c, d]. The comparison is ordinal and case-sensitive.
+                tempScopes = ((IEnumerable<string>)tempScopes).Union(scopes).ToList();
 
                 consent.ConsentedScopes = JsonSerializerFactory.SerializeToString<List<string>>(tempScopes);
             }
@@ -178,9 +179,13 @@ namespace NorbeVex.AuthServer.Core.Services
 
             List<string> consentedScopesList;
 
-            // A value with no comma is treated as one consented scope. Otherwise the stored text
-            // is split on commas, with no trimming.
-            if (!consent.ConsentedScopes.Contains(','))
+            // A JSON array is read as a list of scopes. Otherwise a value with no comma is treated
+            // as one consented scope, and other stored text is split on commas, with no trimming.
+            if (consent.ConsentedScopes.TrimStart().StartsWith("["))
+            {
+                consentedScopesList = JsonSerializerFactory.DeserializeFromString<List<string>>(consent.ConsentedScopes);
+            }
+            else if (!consent.ConsentedScopes.Contains(','))
             {
                 consentedScopesList = new List<string>();
 

@@ -64,6 +64,11 @@ namespace NorbeVex.Tests.AuthServerCore
             Assert.True(await Service().RequiresConsentAsync(client, tenant, User(user), new[] { "openid", "email" }));
             Assert.True(await Service().RequiresConsentAsync(client, tenant, User(Guid.NewGuid()), new[] { "openid" }));
             Assert.False(await Service().RequiresConsentAsync(AuthServerFixture.AddClient(), tenant, User(Guid.NewGuid()), new[] { "openid" }));
+
+            // Consent to a further scope is remembered beside the earlier ones.
+            client.AllowRememberConsent = true;
+            await Service().UpdateAsync(client, User(user), new[] { "email" });
+            Assert.False(await Service().RequiresConsentAsync(client, tenant, User(user), new[] { "openid", "api", "email" }));
         }
 
         [Fact]
