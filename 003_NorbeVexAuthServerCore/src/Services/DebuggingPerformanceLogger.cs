@@ -38,17 +38,18 @@ namespace NorbeVex.AuthServer.Core.Services
         /// </summary>
         public static void StopLogging(int key, string methodName)
         {
-            if (_watches.ContainsKey(key))
+            lock (_lock)
             {
-                lock (_lock)
+                if (_watches.ContainsKey(key))
                 {
                     var watch = _watches[key];
                     watch.Stop();
                     // The write runs on a worker thread so logging does not add to the caller's
                     // time; the elapsed value is read there, after Stop, so it stays fixed.
+                    var stopped = watch;
                     Task.Run(() =>
                     {
-                        LogService.Write("method name : " + methodName + " took : " + watch.ElapsedMilliseconds, TraceEventType.Information);
+                        LogService.Write("method name : " + methodName + " took : " + stopped.ElapsedMilliseconds, TraceEventType.Information);
                     });
                     _watches.Remove(key);
                     watch = null;
