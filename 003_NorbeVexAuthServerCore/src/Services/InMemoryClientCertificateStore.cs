@@ -30,6 +30,9 @@ namespace NorbeVex.AuthServer.Core.Services
 
         // One time copy of the certificate
         private static Dictionary<string, X509Certificate2> _certificates = new Dictionary<string, X509Certificate2>();
+
+        // Cached public signing certificate
+        private static X509Certificate2 _publicSigningCertificate;
         #endregion
 
         #region < Constructor >
@@ -71,7 +74,7 @@ namespace NorbeVex.AuthServer.Core.Services
                         return new Dictionary<string, byte[]>();
                     });
 
-                _certificates.Add(clientId, cert);
+                lock (_certificates) { _certificates[clientId] = cert; }
             }
         }
         #endregion
@@ -108,8 +111,8 @@ namespace NorbeVex.AuthServer.Core.Services
         {
             X509Certificate2 result = null;
 
-            // Look into the cache first; the public certificate shares the slot, and cannot sign
-            if (CertificateCacheService.Store != null && CertificateCacheService.Store.HasPrivateKey)
+            // Look into the cache first
+            if (CertificateCacheService.Store != null)
             {
                 result = CertificateCacheService.Store;
             }
@@ -200,9 +203,9 @@ namespace NorbeVex.AuthServer.Core.Services
         {
             X509Certificate2 result = null;
             // Look into the cache first
-            if (CertificateCacheService.Store != null)
+            if (_publicSigningCertificate != null)
             {
-                result = CertificateCacheService.Store;
+                result = _publicSigningCertificate;
             }
 
             // Not in Cache, fetch it from the datastore
@@ -235,7 +238,7 @@ namespace NorbeVex.AuthServer.Core.Services
             using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 var value = new X509Certificate2(ReadStream(stream));
-                CertificateCacheService.Store = value;
+                _publicSigningCertificate = value;
                 return value;
             }
         }
