@@ -14,6 +14,8 @@ namespace NorbeVex.AuthServer.Core.Services.Throttling
         // Singleton - to save the request information between subsequent requests
         private static IDictionary<string, long> _store;
 
+        private static readonly object _storeLock = new object();
+
         public InMemoryThrottleStore()
         {
             if (_store == null)                                 // If not already initialized.
@@ -29,13 +31,16 @@ namespace NorbeVex.AuthServer.Core.Services.Throttling
         /// <param name="amount">The amount.</param>
         public void Increment(string key, long amount)
         {
-            if (_store.ContainsKey(key))
+            lock (_storeLock)
             {
-                _store[key] += amount;
-            }
-            else
-            {
-                _store.Add(key, amount);
+                if (_store.ContainsKey(key))
+                {
+                    _store[key] += amount;
+                }
+                else
+                {
+                    _store.Add(key, amount);
+                }
             }
         }
 
@@ -46,13 +51,16 @@ namespace NorbeVex.AuthServer.Core.Services.Throttling
         /// <returns></returns>
         public long Get(string key)
         {
-            if (!_store.ContainsKey(key))
+            lock (_storeLock)
             {
-                return 0;
-            }
-            else
-            {
-                return _store[key];
+                if (!_store.ContainsKey(key))
+                {
+                    return 0;
+                }
+                else
+                {
+                    return _store[key];
+                }
             }
         }
 
@@ -64,7 +72,10 @@ namespace NorbeVex.AuthServer.Core.Services.Throttling
         /// </returns>
         public bool ReInitializeStore()
         {
-            _store = new Dictionary<string, long>();
+            lock (_storeLock)
+            {
+                _store = new Dictionary<string, long>();
+            }
 
             return true;
         }
