@@ -124,7 +124,7 @@ namespace NorbeVex.AuthServer.Core.Services.Tokens
             {
                 ClientId = clientId,
                 CompanyCode = companyCode,
-                Conjunction = SearchConditionConjunctions.Or
+                Conjunction = SearchConditionConjunctions.And
             };
 
             
