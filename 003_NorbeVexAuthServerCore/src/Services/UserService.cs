@@ -594,6 +594,8 @@ namespace NorbeVex.AuthServer.Core.Services {
                         return new CelloAuthenticationContext(AuthServerResourceManager.GetResourceString("Exception_ClaimMapInvalid"));
 
                     userDetails = _userService.GetUserDetailsByEmailId(claim.Value);
+                    if (userDetails != null && userDetails.User != null && !tenantId.EqualsIgnoreCase(userDetails.User.TenantId))
+                        userDetails = null;
                     break;
             }
 
