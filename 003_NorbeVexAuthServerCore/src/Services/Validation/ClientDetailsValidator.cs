@@ -62,8 +62,8 @@ namespace NorbeVex.AuthServer.Core.Services.Validation
             {
                 return false;
             }
-            byte[] a = Encoding.UTF8.GetBytes(expected.ToUpperInvariant());
-            byte[] b = Encoding.UTF8.GetBytes(provided.ToUpperInvariant());
+            byte[] a = Encoding.UTF8.GetBytes(expected);
+            byte[] b = Encoding.UTF8.GetBytes(provided);
             if (b.Length == 0)
             {
                 return a.Length == 0;
