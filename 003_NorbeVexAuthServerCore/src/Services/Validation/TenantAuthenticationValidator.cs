@@ -49,9 +49,9 @@ namespace NorbeVex.AuthServer.Core.Services.Validation
 
             string sharedKey = tenantSettings.GetValue("WCFSharedKey");
 
-            // The key comparison ignores case, and a tenant with no configured key is always
+            // The key comparison is case-sensitive, and a tenant with no configured key is always
             // rejected.
-            if (string.IsNullOrEmpty(sharedKey) || !sharedKey.EqualsIgnoreCase(secret))
+            if (string.IsNullOrEmpty(sharedKey) || !sharedKey.Equals(secret))
             {
                 return false;
             }
