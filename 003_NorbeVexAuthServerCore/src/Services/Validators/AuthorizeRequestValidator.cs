@@ -128,15 +128,6 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
 
             #endregion
 
-            #region Validate Scopes
-
-            result = ManageScopes(parameters);
-            if (result != null)
-            {
-                return result;
-            }
-            #endregion
-
             authorizeRequest.RedirectUri = new Uri(redirectUri);
 
             #region Get and Validate Client
@@ -154,6 +145,21 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
             if ((client == null) || client.TenantId.IsEmpty())
             {
                 return new ValidationResult(true, ErrorTypes.Client, AuthServerResourceManager.GetResourceString("Exception_ClientFetchFailed"));
+            }
+
+            result = CheckTenancyMode(parameters, client);
+            if (result != null)
+            {
+                return result;
+            }
+            #endregion
+
+            #region Validate Scopes
+
+            result = ManageScopes(parameters);
+            if (result != null)
+            {
+                return result;
             }
             #endregion
 
@@ -174,12 +180,6 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
             string companyCode = null;
 
             result = ManageCompanyIdentification(parameters, client, out companyCode);
-            if (result != null)
-            {
-                return result;
-            }
-
-            result = CheckTenancyMode(parameters, client);
             if (result != null)
             {
                 return result;
@@ -605,13 +605,10 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
                 Enum.TryParse<TenancyModes>(tenancyModeString, true, out tenancyMode);
             }
 
-            if (tenancyMode.Equals(TenancyModes.MultiTenancy))
+            bool tenancyStatus = ClientRedirectUriValidator.Validate(client, authorizeRequest.RedirectUri);
+            if (!tenancyStatus)
             {
-                bool tenancyStatus = ClientRedirectUriValidator.Validate(client, authorizeRequest.RedirectUri);
-                if (!tenancyStatus)
-                {
-                    return new ValidationResult(true, ErrorTypes.Client, AuthServerResourceManager.GetResourceString(ResourceConstants.Exception_RedirectUriMismatch));
-                }
+                return new ValidationResult(true, ErrorTypes.Client, AuthServerResourceManager.GetResourceString(ResourceConstants.Exception_RedirectUriMismatch));
             }
 
             return null;
