@@ -116,7 +116,7 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
                     return new CelloAuthenticationContext(AuthServerResourceManager.GetResourceString("Exception_InvalidLDAPConnectionInfo"));
                 }
 
-                if (string.IsNullOrEmpty(ldapUserName) || string.IsNullOrEmpty(ldapUserPassword))
+                if (string.IsNullOrEmpty(ldapUserName) || string.IsNullOrEmpty(ldapUserPassword) || string.IsNullOrEmpty(password))
                 {
                     return new CelloAuthenticationContext(AuthServerResourceManager.GetResourceString("Exception_InvalidLDAPCredentials"));
                 }
@@ -127,7 +127,8 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
 
                 // This entry is only the search root. The PrincipalContext below does the
                 // credential check, and the search runs only after that check passes.
-                using (DirectoryEntry rootDirectory = new DirectoryEntry(connectionString))
+                using (DirectoryEntry rootDirectory = new DirectoryEntry(connectionString,
+                    ldapUserName.TransformAsLDAPUserName(connectionString), ldapUserPassword))
                 {
                     using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain,
                         connectionString.LDAPDomainName(), ldapUserName.TransformAsLDAPUserName(connectionString), ldapUserPassword))
