@@ -181,8 +181,8 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
 
                         if (isUserFound)
                         {
-                            // Only the first value of each attribute is used. A user in several
-                            // groups gets a single memberOf claim.
+                            // Only the first value of each attribute is used, except memberOf: a
+                            // user in several groups gets one memberOf claim naming them all.
                             foreach (string attribute in attributes)
                             {
                                 if (result.Properties.Contains(attribute))
@@ -206,6 +206,10 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
                                         Guid identifierGuid = new Guid(result.Properties["objectguid"][0] as byte[]);
                                         redirectClaims.Add(new Claim(claimType, identifierGuid.ToString()));
                                         uniqueIdentifier = identifierGuid.ToString();
+                                    }
+                                    else if (attribute.EqualsIgnoreCase("memberOf"))
+                                    {
+                                        redirectClaims.Add(new Claim(claimType, string.Join(",", result.Properties[attribute].OfType<string>())));
                                     }
                                     else
                                     {

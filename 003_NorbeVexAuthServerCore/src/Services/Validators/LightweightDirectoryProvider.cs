@@ -59,7 +59,7 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
 
             foreach (byte b in guidBytes)
             {
-                sb.Append(string.Format("\\{0}", b.ToString("X")));
+                sb.Append(string.Format("\\{0}", b.ToString("X2")));
             }
             return sb.ToString();
         }
@@ -103,7 +103,7 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
                 User = new NorbeVex.Model.UserManagement.User()
             };
 
-            using (DirectoryEntry directoryEntry = new DirectoryEntry(connectionString))
+            using (DirectoryEntry directoryEntry = new DirectoryEntry(connectionString, username.TransformAsLDAPUserName(connectionString), password))
             {
                 String criteria = string.Format(System.Globalization.CultureInfo.InvariantCulture, "(&(objectCategory={0})(objectguid={1}))", AppSettingHelpers.GetValue<string>("objectCategory"), GetBinaryStringFromGuid(userId));
 
@@ -138,7 +138,7 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
                             }
                             else if (property.EqualsIgnoreCase("memberOf"))
                             {
-                                roles = (result.Properties[property][0] as String).Split(',').ToArray();
+                                roles = result.Properties[property].OfType<String>().SelectMany(g => g.Split(',')).ToArray();
                             }
                             else if (property.EqualsIgnoreCase("mail"))
                             {
