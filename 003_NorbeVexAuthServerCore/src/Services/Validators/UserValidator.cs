@@ -65,8 +65,8 @@ namespace NorbeVex.AuthServer.Core.Services.Validators
             else
             {
                 // A caller-supplied tenant id wins. When the credentials passed, authContext is
-                // null, so a null tenantId would dereference it here.
-                return GetAndValidateUser(null, companyCode, tenantId ?? authContext.TenantId, userName);
+                // null, so the tenant id is resolved from the company code.
+                return GetAndValidateUser(null, companyCode, tenantId ?? (authContext != null ? authContext.TenantId : _tenantService.GetTenantIdFromTenantCode(companyCode)), userName);
             }
         }
 
