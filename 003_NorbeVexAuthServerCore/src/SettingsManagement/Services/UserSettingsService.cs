@@ -97,7 +97,27 @@ namespace NorbeVex.AuthServer.Core.SettingsManagement.Services
             {
                 DalInput = userId,
             };
-            clientSettingAddInvoker.Invoke(_dal.Add, userSettings, SettingExceptionHandler.DataStoreExceptionsHandler, EntityAction.Create);
+            try
+            {
+                clientSettingAddInvoker.Invoke(_dal.Add, userSettings, SettingExceptionHandler.DataStoreExceptionsHandler, EntityAction.Create);
+            }
+            catch
+            {
+                // Drop the pairs stored before the failure and put the previously stored settings back
+                // before passing the error on.
+                if (oldUserSettings.Count > 0)
+                {
+                    try
+                    {
+                        this.Delete(userId);
+                        clientSettingAddInvoker.Invoke(_dal.Add, oldUserSettings, SettingExceptionHandler.DataStoreExceptionsHandler, EntityAction.Create);
+                    }
+                    catch
+                    {
+                    }
+                }
+                throw;
+            }
 
             return;
         }
