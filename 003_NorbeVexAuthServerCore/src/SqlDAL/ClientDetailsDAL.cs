@@ -40,7 +40,8 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
                     await context.SaveChangesAsync();
                 }
                 catch (Exception)
-                {                    
+                {
+                    throw;
                 }
 
                 // The Id is returned in the default Guid string form, the same form used for
@@ -280,9 +281,8 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
 
                 if (!String.IsNullOrEmpty(clientSearchCondition.Name))
                 {
-                    // Contains means an existing name that merely includes the given name counts
-                    // as a duplicate, e.g. "Portal" matches "Admin Portal".
-                    query = query.Where(c => c.Name.Contains(clientSearchCondition.Name));
+                    // Only an existing name equal to the given name counts as a duplicate.
+                    query = query.Where(c => c.Name == clientSearchCondition.Name);
                 }
 
                 if (!clientSearchCondition.TenantId.IsEmpty())
