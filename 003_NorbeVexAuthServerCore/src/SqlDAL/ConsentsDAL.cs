@@ -84,7 +84,8 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
                         // An existing subject without UpdatedBy is marked Unchanged, so adding the
                         // consent only links to it and never inserts or overwrites the subject
                         // row.
-                        ctx.Entry(consent.SubjectDetail).State = EntityState.Unchanged;
+                        if (consent.SubjectDetail != null)
+                            ctx.Entry(consent.SubjectDetail).State = EntityState.Unchanged;
                     }
                 }
                 ctx.UserConsents.Add(consent);
@@ -165,9 +166,11 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
                     consents = consents.Where(uc => uc.Id == gConsentId);
                 }
 
-                // FirstOrDefault gives null when nothing matches, and the Attach that follows then
-                // receives null.
+                // FirstOrDefault gives null when nothing matches, and then nothing is deleted.
                 UserConsent userconsent = consents.FirstOrDefault();
+
+                if (userconsent == null)
+                    return 0;
 
                 ctx.UserConsents.Attach(userconsent);
                 ctx.Entry(userconsent).State = EntityState.Deleted;
