@@ -148,25 +148,30 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
 
         private static void InitializeFilters(FedMetadataSearchCondition searchCondition, StringBuilder query)
         {
+            var start = query.Length;
             if (!String.IsNullOrEmpty(searchCondition.TenantId))
             {
-                query.AppendFormat(CultureInfo.InvariantCulture, "{0} TenantId = @tenantId ", searchCondition.Conjunction.ToString(EnumFullNameFormatter));
+                query.AppendFormat(CultureInfo.InvariantCulture, "{0} TenantId = @tenantId ", query.Length == start ? "AND (" : searchCondition.Conjunction.ToString(EnumFullNameFormatter));
             }
             if (!String.IsNullOrEmpty(searchCondition.CompanyCode))
             {
-                query.AppendFormat(CultureInfo.InvariantCulture, " {0} TenantCodeString = @companycode ", searchCondition.Conjunction.ToString(EnumFullNameFormatter));
+                query.AppendFormat(CultureInfo.InvariantCulture, " {0} TenantCodeString = @companycode ", query.Length == start ? "AND (" : searchCondition.Conjunction.ToString(EnumFullNameFormatter));
             }
             if (!String.IsNullOrEmpty(searchCondition.ClientId))
             {
-                query.AppendFormat(CultureInfo.InvariantCulture, " {0} ClientId = @clientid ", searchCondition.Conjunction.ToString(EnumFullNameFormatter));
+                query.AppendFormat(CultureInfo.InvariantCulture, " {0} ClientId = @clientid ", query.Length == start ? "AND (" : searchCondition.Conjunction.ToString(EnumFullNameFormatter));
             }
             if (!String.IsNullOrEmpty(searchCondition.Id))
             {
-                query.AppendFormat(CultureInfo.InvariantCulture, " {0} Id = @id ", searchCondition.Conjunction.ToString(EnumFullNameFormatter));
+                query.AppendFormat(CultureInfo.InvariantCulture, " {0} Id = @id ", query.Length == start ? "AND (" : searchCondition.Conjunction.ToString(EnumFullNameFormatter));
             }
             if (!String.IsNullOrEmpty(searchCondition.Issuer))
             {
-                query.AppendFormat(CultureInfo.InvariantCulture, " {0} Issuer = @issuer ", searchCondition.Conjunction.ToString(EnumFullNameFormatter));
+                query.AppendFormat(CultureInfo.InvariantCulture, " {0} Issuer = @issuer ", query.Length == start ? "AND (" : searchCondition.Conjunction.ToString(EnumFullNameFormatter));
+            }
+            if (query.Length > start)
+            {
+                query.Append(") ");
             }
         }
 
