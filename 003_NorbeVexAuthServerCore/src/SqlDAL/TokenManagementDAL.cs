@@ -76,6 +76,8 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
                 var gid = Id.ToGuid();
                 // The row is loaded first so that the tracked entity can be marked Deleted.
                 var t = context.TokenDetails.Where(td => td.Id == gid).FirstOrDefault();
+                if (t == null)
+                    return 0;
                 context.TokenDetails.Attach(t);
                 context.Entry(t).State = EntityState.Deleted;
                 return await context.SaveChangesAsync();
@@ -102,14 +104,14 @@ namespace NorbeVex.AuthServer.Core.SqlDAL
             using (var context = TokenContext())
             {
                 //query preparation
-                var query = context.TokenDetails.Where(td => td.Status);
+                var query = context.TokenDetails.AsQueryable();
 
                 //start with token type if it is defined
                 if (!String.IsNullOrEmpty(searchCondition.TokenType))
                     query = query.Where(td => td.TokenType == searchCondition.TokenType);
                 //condition for including expired and invalidated tokens
-                if (!searchCondition.Status)
-                    query = query.Where(t => !t.Status);
+                if (searchCondition.Status)
+                    query = query.Where(t => t.Status);
                 //condition for client id 
                 if (!searchCondition.ClientId.IsEmpty())
                     query = query.Where(t => t.ClientId == searchCondition.ClientId);
