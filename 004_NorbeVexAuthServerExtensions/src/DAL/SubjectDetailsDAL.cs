@@ -17,11 +17,12 @@ namespace NorbeVex.AuthServer.Extensions.DAL
         {
             // The client id is looked up in the same batch: either the tenant's InternalWeb client
             // or a MultiTenantAccess client of the fixed tenant id. With no match, @clientId stays
-            // null. TOP(1) without ORDER BY takes any one match.
+            // null. The tenant's InternalWeb client is preferred when both match.
             StringBuilder strInsertor = new StringBuilder();
             strInsertor.Append("declare @clientId uniqueidentifier = null; select top(1) @clientId = Id ");
             strInsertor.Append(" from clientdetails where (tenantid = @tenantId and Applicationtypes='InternalWeb' ) ");
             strInsertor.Append(" or (tenantid='B590CD25-3093-DF11-8DEB-001EC9DAB123' and ApplicationTypes='MultiTenantAccess')");
+            strInsertor.Append(" order by case when tenantid = @tenantId and Applicationtypes='InternalWeb' then 0 else 1 end; ");
             strInsertor.Append("INSERT [SubjectDetails]([Id], [UserId], [AuthenticationType], [ClientId], [Name], [MembershipId], [TenantId], [ProviderId], [CreatedBy], [CreatedOn], [Status])");
             strInsertor.Append(" VALUES (@id, @userid, @authenticationType, @clientId, @name, @membershipId, @tenantId, @providerUserId, @createdby, getdate(), 1);");
 
