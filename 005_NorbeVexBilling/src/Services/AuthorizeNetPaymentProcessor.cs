@@ -82,8 +82,16 @@ namespace NorbeVex.Billing.Services
             }
             catch (Exception e)
             {
-                pa.Status = "ERROR";
-                pa.Details = e.Message;
+                if (paidAmount > 0)
+                {
+                    // The charge was captured; keep the audit as completed with its transaction id.
+                    pa.Details = string.Format(CultureInfo.InvariantCulture, "{0}, Invoice update error: {1}", pa.Details, e.Message);
+                }
+                else
+                {
+                    pa.Status = "ERROR";
+                    pa.Details = e.Message;
+                }
                 Logger.Debug(e);
             }
 

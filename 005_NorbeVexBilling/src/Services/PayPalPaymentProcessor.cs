@@ -86,8 +86,11 @@ namespace NorbeVex.Billing.Services
             catch (Exception ex)
             {
                 // Exceptions are swallowed so that the audit entry is always written and the event
-                // is always raised for the attempt.
-                payAudit.Status = "ERROR";
+                // is always raised for the attempt. A payment already taken keeps its status.
+                if (paidAmount <= 0)
+                {
+                    payAudit.Status = "ERROR";
+                }
                 payAudit.Details = ex.Message;
                 Logger.Debug(ex);
             }
