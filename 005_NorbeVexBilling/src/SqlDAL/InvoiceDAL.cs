@@ -67,14 +67,13 @@ namespace NorbeVex.Billing.SqlDAL
                 entity.UpdatedOn = DateTime.Now;
 
                 // Children are reconciled while the stored graph is tracked, before the incoming
-                // invoice is attached as modified.
+                // values are applied to the stored invoice.
                 UpdateLineItems(entity.LineItems, ctx, original);
                 UpdatePayments(entity.Payments, ctx, original);
 
-                ctx.Invoices.Attach(entity);
-                // Marking the invoice Modified writes every mapped column from the incoming
-                // entity, not only the changed ones.
-                ctx.ObjectStateManager.ChangeObjectState(entity, System.Data.Entity.EntityState.Modified);
+                // The incoming values are copied onto the tracked invoice, so the changed columns
+                // are written.
+                ctx.Invoices.ApplyCurrentValues(entity);
                 ctx.SaveChanges();
             }
         }
@@ -785,7 +784,7 @@ namespace NorbeVex.Billing.SqlDAL
             {
                 if (orginal.Payments != null && orginal.Payments.Count > 0)
                 {
-                    foreach (var lineItem in orginal.Payments)
+                    foreach (var lineItem in orginal.Payments.ToList())
                     {
                         if (!payments.Any(x => x.Id == lineItem.Id))
                         {
@@ -819,7 +818,7 @@ namespace NorbeVex.Billing.SqlDAL
             {
                 if (orginal.LineItems != null && orginal.LineItems.Count > 0)
                 {
-                    foreach (var lineItem in orginal.LineItems)
+                    foreach (var lineItem in orginal.LineItems.ToList())
                     {
                         if (!lineItems.Any(x => x.Id == lineItem.Id))
                         {
@@ -847,8 +846,8 @@ namespace NorbeVex.Billing.SqlDAL
         {
             InvoiceLineItem originalItem = null;
 
-            // A matching Id marks the incoming item Modified, so all its columns overwrite the
-            // stored row. An Id not stored on this invoice is inserted as new.
+            // A matching Id copies the incoming item's values onto the stored row. An Id not
+            // stored on this invoice is inserted as new.
             if (orginal.LineItems != null && orginal.LineItems.Any(x => x.Id == lineItem.Id))
             {
                 originalItem = orginal.LineItems.Single(x => x.Id == lineItem.Id);
@@ -856,8 +855,7 @@ namespace NorbeVex.Billing.SqlDAL
 
             if (originalItem != null)
             {
-                ctx.InvoiceLineItems.Attach(lineItem);
-                ctx.ObjectStateManager.ChangeObjectState(lineItem, System.Data.Entity.EntityState.Modified);
+                ctx.InvoiceLineItems.ApplyCurrentValues(lineItem);
             }
             else
             {
@@ -877,8 +875,7 @@ namespace NorbeVex.Billing.SqlDAL
 
             if (originalPayment != null)
             {
-                ctx.InvoicePayments.Attach(payment);
-                ctx.ObjectStateManager.ChangeObjectState(payment, System.Data.Entity.EntityState.Modified);
+                ctx.InvoicePayments.ApplyCurrentValues(payment);
             }
             else
             {

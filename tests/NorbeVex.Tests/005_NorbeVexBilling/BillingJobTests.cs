@@ -198,6 +198,26 @@ namespace NorbeVex.Tests.Billing
         }
 
         [Fact]
+        public void AManualPaymentAndARemovedLineItemAreSavedOnTheStoredInvoice()
+        {
+            DateTime day = DateTime.Today;
+            Guid invoiceId = BillingProxy.CreateInvoice(new Invoice
+            {
+                TenantId = tenantId, ParentTenantId = parentId, PackageId = Guid.NewGuid(), PricePlanId = Guid.NewGuid(), InvoiceStatus = InvoiceStatus.UnPaid,
+                InvoiceDate = day, StartDate = day, EndDate = day.AddMonths(1), NextInvoiceDate = day.AddMonths(1), DueDate = day,
+                LineItems = new List<InvoiceLineItem> { new InvoiceLineItem { TenantId = tenantId, Name = "Plan", Type = "Plan", Amount = 100 }, new InvoiceLineItem { TenantId = tenantId, Name = "Setup", Type = "Other", Amount = 20 } }
+            });
+
+            BillingProxy.AddInvoicePayment(new InvoicePayment { InvoiceId = invoiceId, TenantId = tenantId, PaidAmount = 40, PaymentDate = day, PaymentMode = PaymentMode.Cash });
+            Invoice invoice = BillingProxy.GetInvoiceById(invoiceId, tenantId);
+            invoice.LineItems = invoice.LineItems.Where(x => x.Type == "Plan").ToList();
+            BillingProxy.UpdateInvoice(invoice);
+
+            Assert.Equal(Tuple.Create(100.0, (int)InvoiceStatus.UnPaid), Stored(invoice));
+            Assert.Equal(40, BillingProxy.GetInvoiceById(invoiceId, tenantId).PaidAmount);
+        }
+
+        [Fact]
         public void APayPalPreapprovalIsKeptAsAnInactiveAccountAsNoPayerHasApprovedIt()
         {
             // Without the parent's PayPal API account there is no preapproval.
