@@ -103,8 +103,6 @@ namespace NorbeVex.CacheProviders.Redis
         public void Add(string key, object value)
         {
             TimeSpan? ts = null;
-            if (_configuration.ConnectTimeout > 0)
-                ts = TimeSpan.FromMilliseconds(_configuration.ConnectTimeout);
 
             AddToCaches(key, value, ts, null);
         }
