@@ -21,7 +21,7 @@ namespace NorbeVex.CacheProviders.RedisCacheProvider
             if (_cache.Contains(key))
                 _cache.Remove(key);
 
-            _cache.Add(key, value, new CacheItemPolicy());
+            _cache.Add(key, value, new CacheItemPolicy { AbsoluteExpiration = offset });
         }
         public static bool Contains(string key)
         {
