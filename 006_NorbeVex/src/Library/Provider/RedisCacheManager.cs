@@ -31,7 +31,7 @@ namespace NorbeVex.Library.Provider
 
         public void Add(string key, object value, CacheItemPriority scavengingPriority, ICacheItemRefreshAction refreshAction, params ICacheItemExpiration[] expirations)
         {
-            TimeSpan ts = TimeSpan.Zero;
+            TimeSpan? ts = null;
 
             if (expirations != null)
             {
@@ -54,10 +54,6 @@ namespace NorbeVex.Library.Provider
         {
              
             TimeSpan? ts=null;
-            if (_configuration.ConnectTimeout > 0)
-            {
-                ts = TimeSpan.FromMilliseconds(_configuration.ConnectTimeout);
-            }
             AddToCaches(key, value, ts);
         }
 
