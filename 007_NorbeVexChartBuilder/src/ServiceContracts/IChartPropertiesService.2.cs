@@ -50,7 +50,7 @@ namespace NorbeVex.ChartBuilder.ServiceContracts
         /// </summary>
         /// <param name="propertyId">List containing the property ids</param>
         /// <returns>Dictionary containing all the chart properties for the given property ids</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetAllChartPropertiesByIds")]
         Dictionary<string, ChartProperty> GetAllChartProperties(string[] propertyId);
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace NorbeVex.ChartBuilder.ServiceContracts
         /// <param name="allChartProperties">contains the indicator value for whether the retrieved property should be an
         /// affected one or not</param>
         /// <returns>Dictionary containing all the chart properties for the given property ids</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetAllChartPropertiesByIdsAndFlag")]
         Dictionary<string, ChartProperty> GetAllChartProperties(string[] propertyId,bool allChartProperties);
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace NorbeVex.ChartBuilder.ServiceContracts
         /// <param name="allSections">indicator value for whether the retrived sections should be the 
         /// affected ones(or) all sections</param>
         /// <returns>Dictionary containing all the chart sections for the given section ids</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetAllChartSectionsByIdsAndFlag")]
         Dictionary<string, ChartSections> GetAllChartSections(string[] sectionId,bool allSections);
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace NorbeVex.ChartBuilder.ServiceContracts
         /// <param name="chartId">Chart Id</param>
         /// <param name="tenantId">Tenant Id</param>
         /// <returns>Dictionary containing the chart section properties</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetChartSectionPropertiesByChart")]
         Dictionary<string, ChartSectionProperties> GetChartSectionProperties(string chartId, string tenantId);
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace NorbeVex.ChartBuilder.ServiceContracts
         /// </summary>
         /// <param name="sectionId">List containing the section ids</param>
         /// <returns>Dictionary containing all the chart sections for the given section ids</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetAllChartSectionsByIds")]
         Dictionary<string, ChartSections> GetAllChartSections(string[] sectionId);
 
         /// <summary>
