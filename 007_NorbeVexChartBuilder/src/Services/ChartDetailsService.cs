@@ -317,9 +317,9 @@ namespace NorbeVex.ChartBuilder.Services
                     }
 
                     Dictionary<string, ChartAxisFields> chartAxisFields = chartAxisFieldsDAL.GetChartAxisFieldsForChart(chartDetails.ChartId);
-                    // Axis fields are assigned only when more than one entry comes back. Otherwise
+                    // Axis fields are assigned only when at least one entry comes back. Otherwise
                     // ChartsAxisFields stays as the DAL returned it.
-                    if (chartAxisFields != null && chartAxisFields.Count > 1)
+                    if (chartAxisFields != null && chartAxisFields.Count > 0)
                     {
                         chartDetails.ChartsAxisFields = chartAxisFields;
                     }
@@ -580,6 +580,7 @@ namespace NorbeVex.ChartBuilder.Services
                 throw new ChartBuilderException("Invalid chart options given!");
             }
             var chartType = chartProperties["seriesDefaults.type"].PropertyValue;
+            string chartId;
 
             TransactionOptions transactionOptions = new TransactionOptions();
             transactionOptions.IsolationLevel = IsolationLevel.ReadCommitted;
@@ -622,12 +623,12 @@ namespace NorbeVex.ChartBuilder.Services
                 // AddChartDetails runs its own privilege check and duplicate-name check again
                 // inside this transaction. If it throws, this scope is disposed without Complete,
                 // and the data source insert is rolled back as well.
-                AddChartDetails(chartDetails);
+                chartId = AddChartDetails(chartDetails);
 
                 transactionalScope.Complete();
             }
 
-            return null;
+            return chartId;
         }
 
         private static Dictionary<string, ChartPropertyValues> TransformChartPropertiesFromJson(string json, string tenantId, string userId)
