@@ -283,6 +283,9 @@ namespace NorbeVex.ChartBuilder.SqlDAL
             insertQuery.Append("INSERT INTO ChartProperty(ChartProperty_PropertyName, ChartProperty_AddedBy, ChartProperty_AddedOn,ChartProperty_Status) OUTPUT Inserted.ChartProperty_Id VALUES (@name,@addedby,@addedon,@status)");
 
             InsertQuery insertQueryobject = new InsertQuery(GetConnectionStringName());
+            insertQueryobject.Columns = new StringBuilder(" (ChartProperty_PropertyName, ChartProperty_AddedBy, ChartProperty_AddedOn,ChartProperty_Status) OUTPUT Inserted.ChartProperty_Id ");
+            insertQueryobject.Values = new StringBuilder(" (@name,@addedby,@addedon,@status) ");
+            insertQueryobject.PrimaryTableName = "ChartProperty";
             insertQueryobject.AddParameter("@name", chartProperty.PropertyName);
             insertQueryobject.AddParameter("@addedby", chartProperty.AddedBy);
             insertQueryobject.AddParameter("@addedon", chartProperty.AddedOn);
@@ -435,10 +438,11 @@ namespace NorbeVex.ChartBuilder.SqlDAL
             updateSection.Append("UPDATE ChartPropertyValues SET ChartPropertyValues_Value=@value, ChartPropertyValues_UpdatedBy=@updatedby ");
             updateSection.Append(", ChartPropertyValues_UpdatedOn=@updatedon ");
             StringBuilder condition = new StringBuilder();
-            condition.Append(" WHERE ChartPropertyValues_SectionPropertyId=@sectionpropertyid ");
+            condition.Append(" ChartPropertyValues_SectionPropertyId=@sectionpropertyid ");
             // Rows are matched on section property, tenant and chart together, so exactly these
             // three must identify the stored value.
-            condition.Append(" AND ChartPropertyValues_TenantId=@tenantid AND ChartPropertyValues_ChartId=@chartid");
+            condition.Append(" AND (ChartPropertyValues_TenantId=@tenantid OR (@tenantid IS NULL AND ChartPropertyValues_TenantId IS NULL))");
+            condition.Append(" AND (ChartPropertyValues_ChartId=@chartid OR (@chartid IS NULL AND ChartPropertyValues_ChartId IS NULL))");
 
             UpdateQuery updateQuery = new UpdateQuery(GetConnectionStringName()) { Query = updateSection, Condition = condition };
             if (string.IsNullOrEmpty(chartPropertyValues.ChartId))
@@ -665,6 +669,9 @@ namespace NorbeVex.ChartBuilder.SqlDAL
             insertQuery.Append("INSERT INTO ChartSections (ChartSections_SectionName,ChartSections_AddedBy,ChartSections_AddedOn,ChartSections_Status) OUTPUT Inserted.ChartSections_Id VALUES (@name,@addedby,@addedon,@status)");
 
             InsertQuery insertDataBase = new InsertQuery(GetConnectionStringName());
+            insertDataBase.Columns = new StringBuilder(" (ChartSections_SectionName,ChartSections_AddedBy,ChartSections_AddedOn,ChartSections_Status) OUTPUT Inserted.ChartSections_Id ");
+            insertDataBase.Values = new StringBuilder(" (@name,@addedby,@addedon,@status) ");
+            insertDataBase.PrimaryTableName = "ChartSections";
             insertDataBase.AddParameter("@name", chartSections.SectionName);
             insertDataBase.AddParameter("@addedby", chartSections.AddedBy);
             insertDataBase.AddParameter("@addedon", chartSections.AddedOn);

@@ -106,5 +106,19 @@ namespace NorbeVex.Tests.ChartBuilder
             charts.DeactivateChart(chartId);
             Assert.Null(charts.GetChartDetails(chartId, tenantId));
         }
+
+        [Fact]
+        public void AChartPropertyAndASectionAreAddedUnderTheIdsTheyAreReadBackBy()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            SignIn(Guid.NewGuid().ToString());
+            var properties = new ChartPropertiesService();
+
+            string propertyId = properties.AddChartProperty(new ChartProperty { PropertyName = "legend.show", AddedBy = "user-1", AddedOn = DateTime.Now, Status = true });
+            string sectionId = properties.AddChartSection(new ChartSections { SectionName = "Legend", AddedBy = "user-1", AddedOn = DateTime.Now, Status = true });
+
+            Assert.Equal("legend.show", properties.GetAllChartProperties()[propertyId].PropertyName);
+            Assert.Equal("Legend", properties.GetAllChartSections()[sectionId].SectionName);
+        }
     }
 }
