@@ -653,7 +653,7 @@ namespace NorbeVex.Configuration
 
                 Dictionary<string, Model.LicenseManagement.Feature> featureInfo = CelloConfigurator.ModuleConfiguration.Features
                     .Where(x => moduleIds.Contains(x.Key)).SelectMany(x => x.Value.DictFeatures)
-                    .Distinct().ToDictionary(x => x.Key, x => x.Value);
+                    .GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.First().Value);
                 
                 featureData.Add(serviceId, featureInfo);
             }
