@@ -311,9 +311,10 @@ namespace NorbeVex.Configuration
         public static void Reset()
         {
             // Replaces the built configuration and the pending configurator lists with empty ones;
-            // IsConfigured is left unchanged.
+            // IsConfigured is cleared so the next Configure call applies new registrations.
             lock(lockObject)
                 {
+            IsConfigured = false;
             ModuleConfiguration = new ModuleConfig();
             EntityConfiguration = new EntityConfig();
             DataViewConfiguration = new DataViewConfigExpression();
