@@ -398,7 +398,7 @@ namespace NorbeVex.Configuration
             {
                 XmlElement dataView = doc.CreateElement("DataView");
                 dataView.SetAttribute("ID", view.Value.DataView.ID.ToString(CultureInfo.InvariantCulture));
-                dataView.SetAttribute("Name", view.Value.DataViewName);
+                dataView.SetAttribute("Name", view.Value.DataView.DataViewID);
                 dataView.SetAttribute("MainEntity", view.Value.DataView.MainEntity);
                 dataView.SetOptionalAttribute("Description", view.Value.DataView.Description);
 
@@ -447,6 +447,18 @@ namespace NorbeVex.Configuration
                         fieldNode.SetOptionalAttribute("RegularExpression", field.Value.RegularExpression);
                         fieldNode.SetOptionalAttribute("RequiredFieldErrorMessage", field.Value.RequiredFieldErrorMessage);
                         fieldNode.SetOptionalAttribute("RegularExpressionErrorMessage", field.Value.RegularExpressionErrorMessage);
+                        fieldNode.SetOptionalAttribute("IsHidden", field.Value.IsHidden ? field.Value.IsHidden.ToString() : String.Empty);
+                        fieldNode.SetOptionalAttribute("DefaultValue", field.Value.DefaultValue);
+                        var pickupListField = field.Value as PickupListMetaData;
+                        if (pickupListField != null)
+                        {
+                            fieldNode.SetOptionalAttribute("IsMultiLine", pickupListField.IsMultiLine ? pickupListField.IsMultiLine.ToString() : String.Empty);
+                        }
+                        var cascadeField = field.Value as CascadePickupListMetaData;
+                        if (cascadeField != null)
+                        {
+                            fieldNode.SetOptionalAttribute("ControlFieldId", cascadeField.ControlFieldId);
+                        }
                         fieldsNode.AppendChild(fieldNode);
                     }
                 }

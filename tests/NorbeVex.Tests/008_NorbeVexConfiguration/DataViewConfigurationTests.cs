@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Xml.Linq;
 using NorbeVex.Configuration;
 using Xunit;
@@ -34,6 +35,14 @@ namespace NorbeVex.Tests.Configuration
             XElement status = (XElement)number.NextNode;
             Assert.Equal("OrderStatus", (string)status.Attribute("PickupListId"));
             Assert.Null(status.Attribute("IsVisible"));
+        }
+
+        [Fact]
+        public void AHiddenPickListFieldKeepsItsDefaultAndMultiLineWhenWrittenBack()
+        {
+            string xml = DataViews.Replace("PickupListId='OrderStatus'", "PickupListId='OrderStatus' IsHidden='True' DefaultValue='Open' IsMultiLine='True'");
+            XElement status = XElement.Parse(new DataViewConfigExpression().ReadFromXml(xml).GenerateConfigXml()).Descendants("Field").Last();
+            Assert.Equal(new[] { "True", "Open", "True" }, new[] { "IsHidden", "DefaultValue", "IsMultiLine" }.Select(a => (string)status.Attribute(a)));
         }
     }
 }
