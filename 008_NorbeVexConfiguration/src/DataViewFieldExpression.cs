@@ -300,16 +300,16 @@ namespace NorbeVex.Configuration
 
         /// <summary>
         /// Fields added after this one continue from this ordinal, plus one. For example,
-        /// WithOrdinal(10) and then Add gives the new field ordinal 10, after which the counter is
-        /// 11.
+        /// WithOrdinal(10) and then Add gives the new field ordinal 11, after which the counter is
+        /// 12.
         /// </summary>
         public DataViewFieldExpression<T> WithOrdinal(Int32 ordinal)
         {
             this.CurrentField.Ordinal = ordinal;
 
-            // The next Add uses this value and then increments it, so the next field gets the same
-            // ordinal as this one.
-            CurrentOrdinal = ordinal;
+            // The next Add uses this value and then increments it, so the next field gets the
+            // ordinal after this one.
+            CurrentOrdinal = ordinal + 1;
 
             return this;
         }
