@@ -162,10 +162,11 @@ namespace NorbeVex.Configuration
                  )
                     return "0cb87b97-1064-4bd5-9446-19f63cb44913";
 
-                // Lowercase "double" without "?" is not listed and falls through to the default
-                // identifier.
+                // Lowercase "double", with or without "?", is matched here as a numeric type.
                 if (
                   dataType.Equals("float")
+                  ||
+                  dataType.Equals("double")
                   ||
                   dataType.Equals("Double")
                   ||
