@@ -617,9 +617,10 @@ namespace NorbeVex.Configuration
                 // bool.ToString gives "True" or "False", which Boolean.Parse in ReadFromXml
                 // accepts.
                 entityElement.SetAttribute("IsExtensible", item.Value.IsExtensible.ToString());
-                // PrimaryKeyName and DisplayColumnName are not written, so this output read back
-                // by ReadFromXml gives an empty primary key and a null display column.
+                // PrimaryKeyName and DisplayColumnName are written so ReadFromXml restores them.
                 entityElement.SetAttribute("TenantIdColumnName", item.Value.TenantIdColumnName);
+                entityElement.SetOptionalAttribute("PrimaryKeyName", item.Value.PrimaryKeyName);
+                entityElement.SetOptionalAttribute("DisplayColumnName", item.Value.DisplayColumnName);
 
                 //privileges
                 XmlElement privsElement = doc.CreateElement("Privileges");
