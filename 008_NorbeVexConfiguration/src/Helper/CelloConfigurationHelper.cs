@@ -107,11 +107,11 @@ namespace NorbeVex.Configuration.Helper
             {
                 string searchDir = ConfigurationManager.AppSettings[ModuleConfiguration];
 
-                // Only the last segment of a relative setting is kept and joined to the
-                // application base, so "..\\Config\\Mods" resolves to BaseDirectory\\Mods.
+                // A relative setting is resolved in full against the application base, so
+                // "..\\Config\\Mods" resolves to the Config\\Mods folder beside BaseDirectory.
                 if (searchDir.StartsWith("..\\") || searchDir.StartsWith(".\\") || searchDir.StartsWith("./") || searchDir.StartsWith("../"))
                 {
-                    searchDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(searchDir));
+                    searchDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, searchDir));
                 }
 
                 if (Directory.Exists(searchDir))
