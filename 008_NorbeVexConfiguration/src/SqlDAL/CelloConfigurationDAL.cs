@@ -366,9 +366,11 @@ namespace NorbeVex.Configuration.SqlDAL
             {
                 while (dbDataReader.Read())
                 {
-                    // CreateField returns null when the row has no type id. The assignments below
-                    // expect an instance.
+                    // CreateField returns null when the row has no type id. Such rows are
+                    // skipped.
                     DataViewFieldMetaData dataViewFieldDefaultValues = CreateField(dbDataReader);
+                    if (dataViewFieldDefaultValues == null)
+                        continue;
                     dataViewFieldDefaultValues.ID = Convert.ToInt32(dbDataReader["DataViewField_ID"]);
                     dataViewFieldDefaultValues.FieldID = Convert.ToString(dbDataReader["DataViewField_FieldID"]);
                     // IsFixed is set only when the column has a value; otherwise it keeps the
