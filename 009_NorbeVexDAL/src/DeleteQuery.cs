@@ -117,11 +117,12 @@ namespace NorbeVex.DAL
                     throw new DBAccessException(string.Format("TenantId is already there in query."));
                 }
 
-                // When Condition contains ")", the clause goes before the last ")" and so lands
-                // inside that group.
+                // When Condition contains ")", the whole Condition (up to any ";") is wrapped in
+                // parentheses and the clause follows it, so it restricts every group.
                 if (Condition.ToString().Contains(")"))
                 {
-                    Condition.Insert(Condition.ToString().LastIndexOf(")"), " and TenantId = @tenantId");
+                    int end = Condition.ToString().Contains(";") ? Condition.ToString().LastIndexOf(";") : Condition.Length;
+                    Condition.Insert(end, ") and TenantId = @tenantId").Insert(0, "(");
                 }
                 else if (Condition.ToString().Contains(";"))
                 {
