@@ -45,9 +45,9 @@ namespace NorbeVex.DAL
 
             // DoCreateAsync and the Created handlers, such as the extended-row and audit saves,
             // share one ReadCommitted scope, so an exception in either leaves nothing committed.
-            // The scope is created without TransactionScopeAsyncFlowOption, so the ambient
-            // transaction is not guaranteed to flow across the await.
-            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }))
+            // The scope is created with TransactionScopeAsyncFlowOption.Enabled, so the ambient
+            // transaction flows across the await.
+            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }, TransactionScopeAsyncFlowOption.Enabled))
             {
                 // Do create
                 string createdIdentifier = await this.DoCreateAsync(dataCreateRequest);
@@ -148,7 +148,7 @@ namespace NorbeVex.DAL
                 throw exception;
             }
 
-            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }))
+            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }, TransactionScopeAsyncFlowOption.Enabled))
             {
                 await this.DoUpdateAsync(dataUpdateRequest);
 
@@ -170,7 +170,7 @@ namespace NorbeVex.DAL
         {
             // The Deleting event, the delete and the Deleted event all run inside one scope, so
             // work done by any handler rolls back with the delete.
-            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }))
+            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }, TransactionScopeAsyncFlowOption.Enabled))
             {
                 DataDeleteArgs dataDeleteArgs = new DataDeleteArgs(dataDeleteRequest.Identifier, dataDeleteRequest);
 
@@ -188,7 +188,7 @@ namespace NorbeVex.DAL
 
         public async Task SoftDeleteAsync(DataDeleteRequest dataDeleteRequest)
         {
-            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }))
+            using (TransactionScope transactionScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }, TransactionScopeAsyncFlowOption.Enabled))
             {
                 DataDeleteArgs dataDeleteArgs = new DataDeleteArgs(dataDeleteRequest.Identifier, dataDeleteRequest);
 
