@@ -122,9 +122,9 @@ namespace NorbeVex.DAL.Linq
         private static Expression<Func<T, string>> GetPropExpression<T>(ParameterExpression parameter, MemberExpression propertyExpr)
         {
             // A null member expression gives a null lambda, and GetPropertyExpressionFunc then
-            // returns a null delegate. Expression.Convert to string builds a conversion node;
-            // whether it succeeds depends on the property type.
-            return propertyExpr != null ? Expression.Lambda<Func<T, string>>(Expression.Convert(propertyExpr, typeof(string)), parameter) : null;
+            // returns a null delegate. A string property is used as is; any other type is turned
+            // into a string through its ToString method.
+            return propertyExpr != null ? Expression.Lambda<Func<T, string>>(propertyExpr.Type == typeof(string) ? (Expression)propertyExpr : Expression.Call(propertyExpr, "ToString", null), parameter) : null;
         }
 
         /// <summary>
