@@ -110,6 +110,7 @@ namespace NorbeVex.DAL
         /// </summary>
         public virtual DataSet ExecuteDataSet(FetchQuery query, CommandType commandType)
         {
+            bool connectionOpened = false;
             try
             {
                 if (query == null)
@@ -140,6 +141,7 @@ namespace NorbeVex.DAL
 
                 if (QueryParser.ValidateFetchQuery(query.ToString()).Equals(QueryValidateResult.SUCCESS))
                 {
+                    connectionOpened = true;
                     return SetContextInfoAndExecuteDataSet(query, null);
                 }
 
@@ -152,9 +154,12 @@ namespace NorbeVex.DAL
             }
             finally
             {
-                // Closes the connection that SetContextInfoAndExecuteDataSet opened. This runs on
-                // every path, including validation failures, where nothing was opened.
-                CloseConnection();
+                // Closes the connection that SetContextInfoAndExecuteDataSet opened. This runs only
+                // when this call reached that method, so other paths leave the connection alone.
+                if (connectionOpened)
+                {
+                    CloseConnection();
+                }
             }
         }
 
@@ -507,6 +512,7 @@ namespace NorbeVex.DAL
         /// </summary>
         public virtual object ExecuteScalar(FetchQuery query, CommandType commandType)
         {
+            bool connectionOpened = false;
             try
             {
                 if (query == null)
@@ -533,6 +539,7 @@ namespace NorbeVex.DAL
 
                 if (QueryParser.ValidateFetchQuery(query.ToString()).Equals(QueryValidateResult.SUCCESS))
                 {
+                    connectionOpened = true;
                     return SetContextInfoAndExecuteScalar(query, null);
                 }
 
@@ -545,7 +552,10 @@ namespace NorbeVex.DAL
             }
             finally
             {
-                CloseConnection();
+                if (connectionOpened)
+                {
+                    CloseConnection();
+                }
             }
         }
 
@@ -1067,6 +1077,7 @@ namespace NorbeVex.DAL
             cmd = new SqlCommand()
             {
                 CommandText = query.GetCommand().CommandText,
+                CommandType = query.GetCommand().CommandType,
                 Connection = connection
             };
 
@@ -1134,10 +1145,11 @@ namespace NorbeVex.DAL
             }
 
             cmd.ExecuteNonQuery();
-            // Only CommandText is copied, so the command runs with the default CommandType.Text.
+            // CommandText and CommandType are copied, so stored-procedure calls work on this path.
             cmd = new SqlCommand()
             {
-                CommandText = query.GetCommand().CommandText
+                CommandText = query.GetCommand().CommandText,
+                CommandType = query.GetCommand().CommandType
             };
 
             if (sqlTransaction != null)
