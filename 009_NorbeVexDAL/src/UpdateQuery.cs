@@ -124,12 +124,13 @@ namespace NorbeVex.DAL
                     throw new DBAccessException(string.Format("TenantId is already there in query."));
                 }
 
-                // When Condition contains ")", the tenant clause goes before the last ")". "(a =
-                // 1)" becomes "(a = 1 and TenantId = @tenantId)", so the clause lands inside that
-                // group.
+                // When Condition contains ")", the whole Condition (up to any ";") is wrapped in
+                // parentheses and the tenant clause follows it, so it restricts every group.
                 if (Condition.ToString().Contains(")"))
                 {
-                    Condition.Insert(Condition.ToString().LastIndexOf(")"), " and TenantId = @tenantId");
+                    int end = Condition.ToString().Contains(";") ? Condition.ToString().IndexOf(";") : Condition.Length;
+                    Condition.Insert(end, ") and TenantId = @tenantId");
+                    Condition.Insert(0, "(");
                 }
                 else if (Condition.ToString().Contains(";"))
                 {

@@ -41,6 +41,20 @@ namespace NorbeVex.Tests.DAL
         }
     }
 
+    /// <summary>The tenant clause that UpdateQuery and DeleteQuery add to a condition holding parentheses.</summary>
+    public class TransactionalQueryTests
+    {
+        [Fact]
+        public void TenantClauseRestrictsTheWholeCondition()
+        {
+            var update = new UpdateQuery("LibraryTestDb") { Query = new StringBuilder("update Orders set Orders_Status = 0"), Condition = new StringBuilder("(Orders_Status = 1 or Orders_Status = 2)") };
+            Assert.Equal("update Orders set Orders_Status = 0 where ((Orders_Status = 1 or Orders_Status = 2)) and TenantId = @tenantId", update.ToString("t1"));
+
+            var delete = new DeleteQuery("LibraryTestDb") { Query = new StringBuilder("delete from Orders"), Condition = new StringBuilder("Orders_Id in (@a, @b)") };
+            Assert.Equal("delete from Orders where (Orders_Id in (@a, @b)) and TenantId = @tenantId", delete.ToString("t1"));
+        }
+    }
+
     /// <summary>The select text FetchQuery builds from data scopes, tenant scopes and the caller's filter.</summary>
     public class FetchQueryTests
     {
