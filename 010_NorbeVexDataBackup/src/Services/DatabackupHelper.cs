@@ -475,14 +475,14 @@ namespace NorbeVex.DataBackup.Services
             using (XmlWriter writer = XmlWriter.Create(stream, xmlSetting))
             {
                 writer.WriteStartDocument();
-                writer.WriteStartElement(table.Name);
+                writer.WriteStartElement(XmlConvert.EncodeLocalName(table.Name));
                 writer.WriteAttributeString("Schema", table.Schema);
                 while (reader.Read())
                 {
                     writer.WriteStartElement("Row");
                     foreach (ColumnDetails col in table.Columns)
                     {
-                        writer.WriteStartElement(col.Name);
+                        writer.WriteStartElement(XmlConvert.EncodeLocalName(col.Name));
                         writer.WriteAttributeString("SqlDataType", col.DataType.SqlDataType.ToString());
                         writer.WriteValue(GetFieldValue(col, reader, false));
                         writer.WriteEndElement();
@@ -547,7 +547,13 @@ namespace NorbeVex.DataBackup.Services
         {
             for (var i = 0; i < table.Columns.Count; i++)
             {
-                streamWriter.Write(GetFieldValue(table.Columns[i], reader, addStringQuotes));
+                var value = Convert.ToString(GetFieldValue(table.Columns[i], reader, addStringQuotes), CultureInfo.InvariantCulture);
+                if (!addStringQuotes && value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+                {
+                    value = "\"" + value.Replace("\"", "\"\"") + "\"";
+                }
+
+                streamWriter.Write(value);
                 if (i < table.Columns.Count - 1)
                 {
                     streamWriter.Write(",");
@@ -582,19 +588,26 @@ namespace NorbeVex.DataBackup.Services
                     return Convert.ToDouble(reader[col.Name], CultureInfo.InvariantCulture);
                 case SqlDataType.Bit:
                 case SqlDataType.Int:
-                case SqlDataType.Money:
-                case SqlDataType.Real:
-                case SqlDataType.Numeric:
                     return Convert.ToInt32(reader[col.Name], CultureInfo.InvariantCulture);
+                case SqlDataType.Money:
+                case SqlDataType.Numeric:
+                case SqlDataType.SmallMoney:
+                    return Convert.ToDecimal(reader[col.Name], CultureInfo.InvariantCulture);
+                case SqlDataType.Real:
+                    return Convert.ToSingle(reader[col.Name], CultureInfo.InvariantCulture);
                 case SqlDataType.SmallInt:
                 case SqlDataType.TinyInt:
-                case SqlDataType.SmallMoney:
                     return Convert.ToInt16(reader[col.Name], CultureInfo.InvariantCulture);
-                case SqlDataType.DateTime:
-                case SqlDataType.Timestamp:
-                case SqlDataType.Date:
                 case SqlDataType.Time:
                 case SqlDataType.DateTimeOffset:
+                    if (addStringQuotes)
+                    {
+                        return string.Format(CultureInfo.InvariantCulture, "'{0}'", reader[col.Name]);
+                    }
+
+                    return string.Format(CultureInfo.InvariantCulture, "{0}", reader[col.Name]);
+                case SqlDataType.DateTime:
+                case SqlDataType.Date:
                 case SqlDataType.DateTime2:
                     // Dates go through Convert.ToDateTime and invariant formatting, so SQL output
                     // holds them in single quotes.
@@ -606,6 +619,7 @@ namespace NorbeVex.DataBackup.Services
                     return string.Format(CultureInfo.InvariantCulture, "{0}", Convert.ToDateTime(reader[col.Name], CultureInfo.InvariantCulture));
 
                 case SqlDataType.Binary:
+                case SqlDataType.Timestamp:
                 case SqlDataType.Char:
                 case SqlDataType.Image:
                 case SqlDataType.NChar:
@@ -623,15 +637,14 @@ namespace NorbeVex.DataBackup.Services
                 case SqlDataType.Xml:
                 case SqlDataType.SysName:
                 default:
-                    // Every type not listed above also lands here. SecurityElement.Escape replaces
-                    // <, >, &, ' and " with XML entities. The value is then wrapped in single
-                    // quotes for the SQL format.
+                    // Every type not listed above also lands here. The value is wrapped in single
+                    // quotes for the SQL format, with embedded single quotes doubled.
                     if (addStringQuotes)
                     {
-                        return string.Format(CultureInfo.InvariantCulture, "'{0}'", SecurityElement.Escape(reader[col.Name].ToString()));
+                        return string.Format(CultureInfo.InvariantCulture, "'{0}'", reader[col.Name].ToString().Replace("'", "''"));
                     }
 
-                    return string.Format(CultureInfo.InvariantCulture, "{0}", SecurityElement.Escape(reader[col.Name].ToString()));
+                    return string.Format(CultureInfo.InvariantCulture, "{0}", reader[col.Name].ToString());
             }
         }
         #endregion

@@ -104,7 +104,7 @@ namespace NorbeVex.Tests.DataBackup
         [Fact]
         public void TenantsRowsAreExportedAsInsertScripts()
         {
-            Guid tenant = AddActivation("exported");
+            Guid tenant = AddActivation("it's exported");
             AddActivation("not exported");
             string folder = Path.Combine(Path.GetTempPath(), "norbevex-backup-files-" + Guid.NewGuid().ToString("N"));
 
@@ -114,7 +114,7 @@ namespace NorbeVex.Tests.DataBackup
             string[] lines = File.ReadAllLines(Path.Combine(folder, "dbo_TenantActivationDetails.SQL"));
             Assert.Equal(1, lines.Length);
             Assert.StartsWith("INSERT INTO [dbo].[TenantActivationDetails] VALUES (", lines[0]);
-            Assert.Contains("'" + tenant + "','exported'", lines[0]);
+            Assert.Contains("'" + tenant + "','it''s exported'", lines[0]);
             Directory.Delete(folder, true);
         }
 
