@@ -46,7 +46,10 @@ namespace NorbeVex.DataBackup.Services
                 }
 
 
-                var tasks = DatabackupHelper.BackupDataToFile(request.TenantIds, setting, destDetails.FilePath, destDetails.DataFormat, connectionInfo, tables);
+                var tasks = DatabackupHelper.BackupDataToFile(request.TenantIds, setting, destDetails.FilePath, destDetails.DataFormat, connectionInfo, tables).ToArray();
+
+                // Rethrows any export failure before the backup is marked completed.
+                Task.WaitAll(tasks);
 
                 // Completion is stamped before zipping and uploading, so it excludes those steps.
                 request.CompletedDate = DateTimeHelper.GetDatabaseDateTime();
@@ -55,7 +58,7 @@ namespace NorbeVex.DataBackup.Services
 
                 foreach (var task in tasks)
                 {
-                    // Faulted or empty export tasks are skipped silently and leave their tables
+                    // Empty export tasks are skipped silently and leave their tables
                     // out of the backup.
                     if (task.IsCompleted && !task.IsFaulted && task.Result != null && task.Result.Length > 0)
                     {
