@@ -158,7 +158,7 @@ namespace NorbeVex.DbAnalytics.Helper
                     // The failed file is renamed to a random name in the same directory. It still
                     // matches "*.csv" and is picked up again on a later run.
                     System.IO.FileInfo fileInfo = new System.IO.FileInfo(path);
-                    string newName = new Random().Next().ToString() + ".csv";
+                    string newName = Guid.NewGuid().ToString() + ".csv";
                     string destination = System.IO.Path.Combine(fileInfo.DirectoryName, newName);
                     fileInfo.MoveTo(destination);
                 }
