@@ -232,15 +232,15 @@ namespace NorbeVex.DbAnalytics.SqlDAL
             {
                 connection.Open();
                 // @previousStatus carries the status being written (newStatus) and @currentStatus
-                // the one being matched. Both date bounds are exclusive.
-                using (SqlCommand analyticsCommand = new SqlCommand("Update DbAnalyticsTracking Set Status=@previousStatus where Status=@currentStatus and  AnalyticsDate>@previousDate and AnalyticsDate<@StartDate", connection))
+                // the one being matched. The lower date bound is inclusive and the upper one exclusive.
+                using (SqlCommand analyticsCommand = new SqlCommand("Update DbAnalyticsTracking Set Status=@previousStatus where Status=@currentStatus and  AnalyticsDate>=@previousDate and AnalyticsDate<@StartDate", connection))
                 {
                     analyticsCommand.Parameters.AddWithValue("@currentStatus", currentStatus);
                     analyticsCommand.Parameters.AddWithValue("@previousStatus", newStatus);
                     analyticsCommand.Parameters.Add("@StartDate", SqlDbType.DateTime).Value = todayDate.Date;
-                    // The range is the day before todayDate. AnalyticsDate must be greater than
-                    // that midnight and less than todayDate's midnight.
-                    analyticsCommand.Parameters.Add("@previousDate", SqlDbType.DateTime).Value = todayDate.Date.AddDays(-1);
+                    // The range matches the tracking read: from the start of the week holding the
+                    // day before todayDate, up to but not including todayDate's midnight.
+                    analyticsCommand.Parameters.Add("@previousDate", SqlDbType.DateTime).Value = todayDate.AddDays((-1)).StartOfWeek(DayOfWeek.Sunday).Date;
                     analyticsCommand.ExecuteNonQuery();
                 }
             }
