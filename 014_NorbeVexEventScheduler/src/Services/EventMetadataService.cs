@@ -93,6 +93,11 @@ namespace NorbeVex.EventScheduler.Services
             Guard.NullOrEmpty("eventName", eventName);
             try
             {
+                if (string.IsNullOrEmpty(tenantId))
+                {
+                    tenantId = UserIdentity.TenantID;
+                }
+
                 string eventId = EventSchedulerCacheService.GetEventIdFromCache(eventName, tenantId);
 
                 if (string.IsNullOrEmpty(eventId))
@@ -229,7 +234,12 @@ namespace NorbeVex.EventScheduler.Services
                     throw new DuplicateEventNameException("Event name already exists");
                 }
 
+                EventMetadata existingMetadata = dal.GetEventMetadataByEventId(eventMetadata.EventId, eventMetadata.TenantId);
                 dal.UpdateEventMetadata(eventMetadata);
+                if (existingMetadata != null)
+                {
+                    EventSchedulerCacheService.DeleteEventIdFromCache(existingMetadata.EventName, eventMetadata.TenantId);
+                }
                 EventSchedulerCacheService.DeleteEventMetadatas();
             }
             catch (System.Data.Common.DbException dbException)
