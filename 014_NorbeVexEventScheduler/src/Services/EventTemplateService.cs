@@ -71,6 +71,7 @@ namespace NorbeVex.EventScheduler.Services
             {
 
                 ((IEventTemplateDAL)DALImplementationFactory.GetDALImplementation(typeof(IEventTemplateDAL))).DeleteEventTemplate(eventTemplateId);
+                EventSchedulerCacheService.DeleteEventMetadatas();
             }
             catch (System.Data.Common.DbException dbException)
             {
@@ -92,6 +93,7 @@ namespace NorbeVex.EventScheduler.Services
             {
 
                 ((IEventTemplateDAL)DALImplementationFactory.GetDALImplementation(typeof(IEventTemplateDAL))).UpdateEventTemplate(eventTemplate);
+                EventSchedulerCacheService.DeleteEventMetadatas();
             }
             catch (System.Data.Common.DbException dbException)
             {

@@ -32,6 +32,9 @@ namespace NorbeVex.Tests.EventScheduler
             Assert.Equal("shipped-mail", templates.GetEventTemplateByEventTemplateId(id).TemplateId);
             Assert.Equal("shipped-mail", templates.GetEventTemplate(eventId, tenantId));
             Assert.Equal("shipped-mail", new EventMetadataService().GetEventMetadataByEventId(eventId, tenantId).TemplateId);
+
+            templates.UpdateEventTemplate(new EventTemplate { EventTemplateId = id, EventId = eventId, TenantId = tenantId, TemplateId = "shipped-sms" });
+            Assert.Equal("shipped-sms", new EventMetadataService().GetEventMetadataByEventId(eventId, tenantId).TemplateId);
         }
 
         [Fact]
