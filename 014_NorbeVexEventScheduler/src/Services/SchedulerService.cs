@@ -500,8 +500,10 @@ namespace NorbeVex.EventScheduler.Services
                 Name = schedule.Name,
             };
 
+            // The name search ignores tenants (a tenant filter would take precedence over the name
+            // in the DAL), so only a schedule of the same tenant counts as a duplicate.
             Dictionary<string, Schedule> dupSchedules = objJobDAL.SearchSchedule(scheduleCondition);
-            return dupSchedules != null && dupSchedules.Count > 0;
+            return dupSchedules != null && dupSchedules.Values.Any(s => string.Equals(s.TenantId, schedule.TenantId ?? string.Empty, StringComparison.OrdinalIgnoreCase));
         }
 
         #endregion

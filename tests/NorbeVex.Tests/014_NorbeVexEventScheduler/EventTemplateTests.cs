@@ -2,6 +2,7 @@ using System;
 using System.Security.Principal;
 using System.Threading;
 using NorbeVex.EventScheduler.Model;
+using NorbeVex.EventScheduler.ServiceContracts;
 using NorbeVex.EventScheduler.Services;
 using NorbeVex.Library;
 using NorbeVex.Tests.SqlServer;
@@ -35,6 +36,18 @@ namespace NorbeVex.Tests.EventScheduler
 
             templates.UpdateEventTemplate(new EventTemplate { EventTemplateId = id, EventId = eventId, TenantId = tenantId, TemplateId = "shipped-sms" });
             Assert.Equal("shipped-sms", new EventMetadataService().GetEventMetadataByEventId(eventId, tenantId).TemplateId);
+        }
+
+        [Fact]
+        public void AScheduleNameIsTakenOnlyWithinItsTenant()
+        {
+            var scheduler = new SchedulerService();
+            string name = "Nightly " + tenantId;
+            scheduler.AddSchedule(new Schedule { Name = name, TenantId = Guid.NewGuid().ToString(), Status = true });
+
+            scheduler.AddSchedule(new Schedule { Name = name, Status = true });
+            scheduler.AddSchedule(new Schedule { Name = "Weekly " + tenantId, Status = true });
+            Assert.Throws<ScheduleException>(() => scheduler.AddSchedule(new Schedule { Name = name, Status = true }));
         }
 
         [Fact]
