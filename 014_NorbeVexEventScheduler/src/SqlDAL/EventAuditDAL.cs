@@ -362,6 +362,7 @@ namespace NorbeVex.EventScheduler.SqlDAL
         /// once it has any entries. With no extra strings configured, the configuration is scanned
         /// again on each call.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private static List<string> GetEventAuditConnectionStrings()
         {
             if (_connectionStrings != null && _connectionStrings.Count > 0)
@@ -742,7 +743,7 @@ namespace NorbeVex.EventScheduler.SqlDAL
                 updateQuery.AddParameter("@EventAudit_ContextXml", DBNull.Value);
             }
 
-            if (!string.IsNullOrEmpty(eventAudit.EventName))
+            if (Enum.IsDefined(typeof(EventStatus), eventAudit.EventStatus))
             {
                 updateQuery.AddParameter("@EventAudit_EventStatus", eventAudit.EventStatus.ToString());
             }
@@ -753,7 +754,7 @@ namespace NorbeVex.EventScheduler.SqlDAL
 
             if (eventAudit.NotificationEventParameter != null)
             {
-                updateQuery.AddParameter("@EventAudit_EventParameterValue", CelloXmlSerializer.Serialize(eventAudit.NotificationEventParameter));
+                updateQuery.AddParameter("@EventAudit_EventParameterValue", CelloXmlSerializer.SerializeWithType(eventAudit.NotificationEventParameter));
             }
             else
             {
