@@ -44,8 +44,8 @@ namespace NorbeVex.EventScheduler.SqlDAL
 
 			if (result != null)
 			{
-				string name = result.Assembly.Value;
-				string typeNmae = result.TypeName.Value;
+				string name = result.Name.Value;
+				string typeNmae = result.FullName.Value;
 
 				if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(typeNmae))
 				{

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Security.Principal;
 using System.Threading;
 using NorbeVex.EventScheduler.EventPublishingEngine;
@@ -74,13 +75,14 @@ namespace NorbeVex.Tests.EventScheduler
         [Fact]
         public void RegisteredEventIsAuditedAndRunsTheJobsOfItsSchedules()
         {
-            var raised = new Event { EventId = eventId, TenantId = tenantId, UserId = userId, SubjectId = "order-7", SubjectType = "Order" };
+            var raised = new Event { EventId = eventId, TenantId = tenantId, UserId = userId, SubjectId = "order-7", SubjectType = "Order", SubjectValue = "order seven" };
 
             EventRegisterProxy.RegisterEvent(raised);
 
             Assert.Same(raised, RecordingEventJob.Received);
             Assert.Equal(EventStatus.Success.ToString(), Audited("EventAudit_EventStatus", "order-7"));
             Assert.Equal(1, JobAudits(false));
+            Assert.Equal("order seven", new EventAuditService().GetEventAuditDetails(new EventAuditSearchCondition { TenantId = tenantId, SubjectId = "order-7" }).Result.Values.Single().SubjectValue);
         }
 
         [Fact]
