@@ -839,6 +839,11 @@ namespace NorbeVex.EventScheduler.SqlDAL
                     query.Append(" INNER JOIN Schedules _sc  ON _sc.Schedule_Id =_sj.ScheduleJobs_ScheduleId");
                     query.Append(" AND _sc.Schedule_TenantId = " + AddSearchParameter("@tenantId", jobSearchConditon.TenantId, parameters));
                 }
+                else if (jobSearchConditon.TenantIds != null && jobSearchConditon.TenantIds.Length > 0)
+                {
+                    query.Append(" INNER JOIN Schedules _sc  ON _sc.Schedule_Id =_sj.ScheduleJobs_ScheduleId");
+                    query.Append(" AND _sc.Schedule_TenantId IN (" + AddSearchParameters("@tenantIds", jobSearchConditon.TenantIds, parameters) + ")");
+                }
 
                 query.Append(" WHERE Job_Status=1");
 
@@ -907,9 +912,10 @@ namespace NorbeVex.EventScheduler.SqlDAL
         {
             StringBuilder query = new StringBuilder();
 
-            // A ScheduleId given together with an EventId skips this branch and is handled in the
-            // event branch below.
-            if (!string.IsNullOrEmpty(searchCondition.ScheduleId) && string.IsNullOrEmpty(searchCondition.EventId))
+            // A ScheduleId given together with an EventId or EventIds skips this branch and is
+            // handled in the event branches below.
+            if (!string.IsNullOrEmpty(searchCondition.ScheduleId) && string.IsNullOrEmpty(searchCondition.EventId)
+                && (searchCondition.EventIds == null || searchCondition.EventIds.Length == 0))
             {
                 query.Append(" WHERE Schedules.Schedule_Id=" + AddSearchParameter("@scheduleId", searchCondition.ScheduleId, parameters));
                 if (!string.IsNullOrEmpty(searchCondition.TenantId))
@@ -920,7 +926,9 @@ namespace NorbeVex.EventScheduler.SqlDAL
                 return query.ToString();
             }
             else if (searchCondition.ScheduleIds != null
-                    && searchCondition.ScheduleIds.Length>0)
+                    && searchCondition.ScheduleIds.Length>0
+                    && string.IsNullOrEmpty(searchCondition.EventId)
+                    && (searchCondition.EventIds == null || searchCondition.EventIds.Length == 0))
             {
                 query.Append(" WHERE Schedules.Schedule_Id IN(" + AddSearchParameters("@scheduleIds", searchCondition.ScheduleIds, parameters) + ")");
                 if (!string.IsNullOrEmpty(searchCondition.TenantId))
@@ -945,13 +953,15 @@ namespace NorbeVex.EventScheduler.SqlDAL
                 query.Append(" ON   _es.EventSchedule_EventId = " + AddSearchParameter("@eventId", searchCondition.EventId, parameters));
                 if (!string.IsNullOrEmpty(searchCondition.ScheduleId))
                 {
-                    query.Append(" AND  _es.EventSchedule_ScheduleId = " + AddSearchParameter("@scheduleId", searchCondition.ScheduleId, parameters));
+                    query.Append(" AND  _es.EventSchedule_ScheduleId = " + AddSearchParameter("@scheduleId", searchCondition.ScheduleId, parameters)
+                        + " AND  _es.EventSchedule_ScheduleId = Schedules.Schedule_Id");
                 }
                 else if (searchCondition.ScheduleIds != null
                     && searchCondition.ScheduleIds.Length > 0)
                 {
                     query.Append(" AND _es.EventSchedule_ScheduleId IN("
-                        + AddSearchParameters("@scheduleIds", searchCondition.ScheduleIds, parameters) + ")");
+                        + AddSearchParameters("@scheduleIds", searchCondition.ScheduleIds, parameters) + ")"
+                        + " AND  _es.EventSchedule_ScheduleId = Schedules.Schedule_Id");
                 }
                 else
                 {
@@ -981,13 +991,15 @@ namespace NorbeVex.EventScheduler.SqlDAL
                     + AddSearchParameters("@eventIds", searchCondition.EventIds, parameters) + ")");
                 if (!string.IsNullOrEmpty(searchCondition.ScheduleId))
                 {
-                    query.Append(" AND _es.EventSchedule_ScheduleId = " + AddSearchParameter("@scheduleId", searchCondition.ScheduleId, parameters));
+                    query.Append(" AND _es.EventSchedule_ScheduleId = " + AddSearchParameter("@scheduleId", searchCondition.ScheduleId, parameters)
+                        + " AND  _es.EventSchedule_ScheduleId = Schedules.Schedule_Id");
                 }
                 else if (searchCondition.ScheduleIds != null
                     && searchCondition.ScheduleIds.Length > 0)
                 {
                     query.Append(" AND _es.EventSchedule_ScheduleId IN("
-                        + AddSearchParameters("@scheduleIds", searchCondition.ScheduleIds, parameters) + ")");
+                        + AddSearchParameters("@scheduleIds", searchCondition.ScheduleIds, parameters) + ")"
+                        + " AND  _es.EventSchedule_ScheduleId = Schedules.Schedule_Id");
                 }
                 else
                 {
