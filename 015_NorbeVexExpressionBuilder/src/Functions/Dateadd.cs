@@ -70,14 +70,14 @@ namespace NorbeVex.ExpressionBuilder.Functions
         }
 
         /// <summary>
-        /// Inputs are walked in dictionary enumeration order, not re-sorted by ordinal. Their order
-        /// therefore decides the argument order in the emitted SQL.
+        /// Inputs are walked in ascending ordinal order, so the argument order in the emitted SQL
+        /// does not depend on the order in which they were added.
         /// </summary>
         public void Translate()
         {
             ValidateInput();
             var strbdr = "DATEADD(";
-            foreach (var ip in Inputs)
+            foreach (var ip in Inputs.OrderBy(i => i.Value.Ordinal))
             {
                 // A missing input value is emitted as the SQL literal null rather than left empty.
                 var value = ip.Value.GetInputValue() ?? "null";
