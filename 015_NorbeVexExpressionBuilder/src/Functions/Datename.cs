@@ -65,13 +65,13 @@ namespace NorbeVex.ExpressionBuilder.Functions
         }
 
         /// <summary>
-        /// Inputs are not re-sorted here, so dictionary order decides argument order.
+        /// Inputs are sorted by ordinal here, so ordinal decides argument order.
         /// </summary>
         public void Translate()
         {
             this.ValidateInput();
             var strbdr = "DATENAME(";
-            foreach (var ip in Inputs)
+            foreach (var ip in SortInputsByOrdinal())
             {
                 // A null input value is written as the SQL literal null.
                 var value = ip.Value.GetInputValue() ?? "null";
