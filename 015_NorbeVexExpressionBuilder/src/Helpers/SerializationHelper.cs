@@ -367,9 +367,8 @@ namespace NorbeVex.ExpressionBuilder.Helpers
             // id, so a renamed function or a changed id makes loading fail.
             var function = ResolveFunctionFromXml(expressionFunction);
 
-            // A function with no child nodes cannot be loaded, even though a function with no
-            // inputs would have been written that way.
-            if (expressionFunction.ChildNodes.Count < 1)
+            // A function with no child nodes can only be loaded when its definition has no inputs.
+            if (expressionFunction.ChildNodes.Count < 1 && function.InputDefinition != null && function.InputDefinition.Count > 0)
             {
                 throw new InvalidFunctionException("No Arguments found for this Function " + function.Name);
             }
