@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using NorbeVex.ExpressionBuilder.Functions;
 
 namespace NorbeVex.ExpressionBuilder.Inputs
@@ -86,11 +87,19 @@ namespace NorbeVex.ExpressionBuilder.Inputs
                     switch (DataType)
                     {
                         case SqlDbType.VarChar:
+                        case SqlDbType.NVarChar:
+                        case SqlDbType.Char:
+                        case SqlDbType.NChar:
+                        case SqlDbType.Text:
+                        case SqlDbType.NText:
                         case SqlDbType.DateTime:
                             retVal = String.Format(@"'{0}'", Value == null ? null : Value.Replace("'", "''"));
                             break;
                         default:
-                            retVal = Value;
+                            decimal number;
+                            retVal = Value == null || decimal.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out number)
+                                ? Value
+                                : String.Format(@"'{0}'", Value.Replace("'", "''"));
                             break;
                     }
                     break;
