@@ -25,7 +25,7 @@ namespace NorbeVex.ExpressionBuilder.Services
 
         public Dictionary<string, IFunction> GetFunctionsByReturnType(SqlDbType returnDataType)
         {
-            var func = from function in GetAllFunctions()
+            var func = from function in GetAllFunctions() ?? new Dictionary<string, IFunction>()
                        where function.Value.OutputDataType.Equals(returnDataType)
                        select new { key = Guid.NewGuid().ToString(), value = function.Value };
             return func.ToDictionary(function => function.key, function => function.value);
