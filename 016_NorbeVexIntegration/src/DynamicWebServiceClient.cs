@@ -176,7 +176,7 @@ namespace NorbeVex.Integration
         {
             CustomBinding customBinding = new CustomBinding();
 
-            if (!string.IsNullOrEmpty(credentials.UserName.UserName))
+            if (credentials != null && !string.IsNullOrEmpty(credentials.UserName.UserName))
             {
                 if (endpointUri.Scheme == "https")
                 {
@@ -195,7 +195,7 @@ namespace NorbeVex.Integration
                 };
             }
 
-            if (credentials.ClientCertificate.Certificate != null)
+            if (credentials != null && credentials.ClientCertificate.Certificate != null)
             {
                 customBinding.Elements.Add(SecurityBindingElement.CreateCertificateOverTransportBindingElement());
             }
