@@ -278,6 +278,11 @@ namespace NorbeVex.Integration.Services
             {
                 CelloServiceEndpoint endpoint = EndpointCacheService.Get(endpointId);
 
+                if (endpoint != null && !string.Equals(endpoint.TenantId, tenantId, StringComparison.OrdinalIgnoreCase))
+                {
+                    endpoint = null;
+                }
+
                 if (endpoint == null)
                 {
                     ICelloServiceEndpointDAL celloServiceEndpointDAL
