@@ -182,7 +182,7 @@ namespace NorbeVex.Integration.Services
                 {
                     using (StreamReader streamReader = new StreamReader(responseStream))
                     {
-                        output = HttpUtility.HtmlDecode(streamReader.ReadToEnd());
+                        output = streamReader.ReadToEnd();
                     }
                 }
 
