@@ -16,12 +16,6 @@ namespace NorbeVex.Library
         /// </summary>
         private static PerformanceDispatcher _dispatcher = Introspection.Dispatchers.PerformanceDispatcher;
         /// <summary>
-        /// Holds the context between executing and executed; MVC may reuse one filter instance
-        /// across requests, so this field is not per request.
-        /// </summary>
-        private PerformanceIntrospectionContext context;
-
-        /// <summary>
         /// Called before the action method executes.
         /// </summary>
         /// <param name="ctx">The ctx.</param>
@@ -29,14 +23,16 @@ namespace NorbeVex.Library
         {
             string actionName = ctx.ActionDescriptor.ActionName;
             string controllerName = ctx.ActionDescriptor.ControllerDescriptor.ControllerName;
-            context = new PerformanceIntrospectionContext()
+            var context = new PerformanceIntrospectionContext()
             {
                 MethodName = actionName,
                 TypeName = controllerName
             };
 
             // The context passed here must be the same object handed to StopIntercept, since the
-            // timer key travels in its State.
+            // timer key travels in its State. MVC may reuse one filter instance across requests,
+            // so the context is kept in the request's items, not in a field.
+            ctx.HttpContext.Items[this] = context;
             _dispatcher.StartIntercept(context);
         }
 
@@ -46,6 +42,7 @@ namespace NorbeVex.Library
         /// <param name="filterContext">The filter context.</param>
         public override void OnActionExecuted(ActionExecutedContext filterContext)
         {
+            var context = (PerformanceIntrospectionContext)filterContext.HttpContext.Items[this];
             // A null exception means the action completed and the record is marked successful.
             context.Exception = filterContext.Exception;
             _dispatcher.StopIntercept(context);
