@@ -421,7 +421,7 @@ namespace NorbeVex.Library
             // name; otherwise a SingletonServiceContainer is used.
             if (container.IsRegistered(t, t.Name))
             {
-                DefaultServiceContainer = container.Resolve<NorbeVex.Library.Containers.IServiceContainer>();
+                DefaultServiceContainer = container.Resolve<NorbeVex.Library.Containers.IServiceContainer>(t.Name);
             }
             else
             {
@@ -579,9 +579,8 @@ namespace NorbeVex.Library
             var section = (Microsoft.Practices.Unity.Configuration.UnityConfigurationSection)System.Configuration.ConfigurationManager.GetSection("unity");
             section.Containers[ContainerName].Configure(container);
 
-            // Resolves IServiceContainer without a name, unlike the static constructor, which
-            // checks the named registration.
-            return container.Resolve<NorbeVex.Library.Containers.IServiceContainer>();
+            // Resolves IServiceContainer under its type name, as the static constructor does.
+            return container.Resolve<NorbeVex.Library.Containers.IServiceContainer>(typeof(NorbeVex.Library.Containers.IServiceContainer).Name);
         }
 
         /// <summary>
