@@ -50,7 +50,19 @@ namespace NorbeVex.Library.Caching
                         Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "Removing Cache {1} from cache server {0}",
                                                       hostAddress, key));
                         
-                        client.BeginRemove(key, cacheManagerName, ar => { }, null);
+                        client.BeginRemove(key, cacheManagerName, ar =>
+                        {
+                            try
+                            {
+                                client.EndRemove(ar);
+                                client.Close();
+                            }
+                            catch (Exception callbackEx)
+                            {
+                                client.Abort();
+                                ExceptionService.HandleException(callbackEx, policyName);
+                            }
+                        }, null);
                     }
                     catch (Exception ex)
                     {
@@ -81,7 +93,19 @@ namespace NorbeVex.Library.Caching
                         Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "Updating Cache Value for cache server {0} with key {1}",
                                                       hostAddress, key));
                         
-                        client.BeginUpdate(key, CelloXmlSerializer.SerializeUsingNetDataContractSerializer(value), cacheManagerName, ar => { }, null);
+                        client.BeginUpdate(key, CelloXmlSerializer.SerializeUsingNetDataContractSerializer(value), cacheManagerName, ar =>
+                        {
+                            try
+                            {
+                                client.EndUpdate(ar);
+                                client.Close();
+                            }
+                            catch (Exception callbackEx)
+                            {
+                                client.Abort();
+                                ExceptionService.HandleException(callbackEx, policyName);
+                            }
+                        }, null);
                     }
                     catch (Exception ex)
                     {
