@@ -64,7 +64,7 @@ namespace NorbeVex.Library
                 exceptionSeverity= settings.ExceptionSeverity.Get(exception.ExceptionDetails.Severity.ToString());               
                    policyName = exceptionSeverity.PolicyName;
             }
-            return HandleException(exception, policyName);
+            return HandleException((System.Exception)exception, policyName);
         }
 
         /// <summary>
