@@ -140,13 +140,12 @@ namespace NorbeVex.Library.Containers
             var container = this.GetContainer(UserIdentity.TenantID, out name);
 
             // This check only looks for a default (unnamed) registration of the interface. The
-            // resolve below nevertheless asks for a named one.
+            // resolve below asks for a named one when a name is given or registered.
             if (container.IsRegistered(interfaceType))
             {
-                // Once this default applies, registrationName is never empty. The ternary below
-                // therefore always resolves by name, and the unnamed Resolve branch is never
-                // taken.
-                if (string.IsNullOrEmpty(registrationName))
+                // Without a given name, the interface name is used only when a registration under
+                // that name exists; otherwise the unnamed registration is resolved.
+                if (string.IsNullOrEmpty(registrationName) && container.IsRegistered(interfaceType, interfaceType.Name))
                 {
                     registrationName = interfaceType.Name;
                 }
@@ -249,12 +248,8 @@ namespace NorbeVex.Library.Containers
             var containerName = string.Empty;
             var container = GetContainer(null, out containerName);
 
-            // Registration happens only when both a name and a lifetime manager are given. Any
-            // other combination is ignored.
-            if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
-            {
-                container.RegisterType<T>(name, lifetimeManager);
-            }
+            // Every combination of name and lifetime manager registers the type.
+            container.RegisterType<T>(name, lifetimeManager);
         }
 
         /// <summary>
@@ -268,15 +263,8 @@ namespace NorbeVex.Library.Containers
             var containerName = string.Empty;
             var container = GetContainer(null, out containerName);
 
-            // A call without a lifetime manager registers nothing, whatever the name.
-            if (string.IsNullOrEmpty(name) && lifetimeManager != null)
-            {
-                container.RegisterType(t, lifetimeManager);
-            }
-            else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
-            {
-                container.RegisterType(t, name, lifetimeManager);
-            }
+            // Every combination of name and lifetime manager registers the type.
+            container.RegisterType(t, name, lifetimeManager);
         }
 
         /// <summary>

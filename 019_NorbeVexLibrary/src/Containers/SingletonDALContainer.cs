@@ -225,12 +225,8 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(null, out containerName);
-            // Registers only when both a name and a lifetime manager are given. Any other
-            // combination does nothing.
-            if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
-            {
-                container.RegisterType<T>(name, lifetimeManager);
-            }
+            // Every combination of name and lifetime manager registers the type.
+            container.RegisterType<T>(name, lifetimeManager);
         }
 
         /// <summary>
@@ -243,15 +239,8 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(null, out containerName);
-            // Without a lifetime manager nothing is registered, whatever the name.
-            if (string.IsNullOrEmpty(name) && lifetimeManager != null)
-            {
-                container.RegisterType(t, lifetimeManager);
-            }
-            else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
-            {
-                container.RegisterType(t, name, lifetimeManager);
-            }
+            // Every combination of name and lifetime manager registers the type.
+            container.RegisterType(t, name, lifetimeManager);
         }
 
         /// <summary>
