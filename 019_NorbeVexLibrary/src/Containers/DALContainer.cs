@@ -79,10 +79,8 @@ namespace NorbeVex.Library.Containers
             where TTo : Type, TFrom
         {
             var name = string.Empty;
-            // Registration goes to the container chosen for a null tenant. Resolution uses
-            // UserIdentity.TenantID, so a type registered here is seen by a tenant only when that
-            // tenant falls back to the same container.
-            GetContainer(null, out name).RegisterType(interfaceType, implementation, new InjectionMember[0]);
+            // Registration goes to the current tenant's container, the one resolution uses.
+            GetContainer(UserIdentity.TenantID, out name).RegisterType(interfaceType, implementation, new InjectionMember[0]);
         }
 
         /// <summary>

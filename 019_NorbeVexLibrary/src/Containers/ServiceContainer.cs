@@ -237,8 +237,8 @@ namespace NorbeVex.Library.Containers
             var containerName = string.Empty;
             var container = GetContainer(null, out containerName);
 
-            // Registration happens only when both a name and a lifetime manager are supplied.
-            if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
+            // Registration happens only when a name is supplied.
+            if (!string.IsNullOrEmpty(name))
             {
                 container.RegisterType<T>(name, lifetimeManager);
             }
@@ -255,12 +255,12 @@ namespace NorbeVex.Library.Containers
             var containerName = string.Empty;
             var container = GetContainer(null, out containerName);
 
-            // A call without a lifetime manager registers nothing.
+            // A call without a name or a lifetime manager registers nothing.
             if (string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType(t, lifetimeManager);
             }
-            else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
+            else if (!string.IsNullOrEmpty(name))
             {
                 container.RegisterType(t, name, lifetimeManager);
             }
@@ -342,10 +342,9 @@ namespace NorbeVex.Library.Containers
 
             var container = this.GetContainer(UserIdentity.TenantID, out name);
 
-            // Only a registration named after the interface's simple name counts. A registration
-            // under any other name alone does not prevent the convention path, even when
-            // registrationName asks for it.
-            if (container.IsRegistered(interfaceType, interfaceType.Name))
+            // The registration asked for by registrationName counts, else the one named after the
+            // interface's simple name.
+            if (container.IsRegistered(interfaceType, string.IsNullOrEmpty(registrationName) ? interfaceType.Name : registrationName))
             {
                 // After this default, registrationName is always non-empty, so resolution is
                 // always by name.

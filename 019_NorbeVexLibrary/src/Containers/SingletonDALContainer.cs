@@ -90,8 +90,7 @@ namespace NorbeVex.Library.Containers
                 //Check container exists in dictionary
                 if (containers.ContainsKey(name) && containers[name] != null)
                 {
-                    // Reached only when the default has been stored in the dictionary. Nothing in
-                    // this method stores it.
+                    // Reached once the default container has been stored in the dictionary below.
                     return containers[ContainerName];
                 }
 
@@ -106,8 +105,8 @@ namespace NorbeVex.Library.Containers
                     defaultContainer = new UnityContainer();
                 }
 
-                // The default container is returned without being stored, so each fallback call
-                // builds a new one. Registrations made through it do not persist to the next call.
+                // The default container is cached, so registrations made through it persist.
+                lock (containers) { containers[ContainerName] = defaultContainer; }
                 container = defaultContainer;
             }
             else
@@ -134,9 +133,8 @@ namespace NorbeVex.Library.Containers
             where TFrom : Type
         {
             string containerName = string.Empty;
-            // Registration always passes a null tenant, so it targets whatever container
-            // ContainerHelper maps a null tenant to, never a tenant-specific one.
-            var container = GetContainer(null, out containerName);
+            // Registration goes to the current tenant's container, the one lookups use.
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             container.RegisterType(interfaceType, implementation);
         }
 
@@ -344,8 +342,8 @@ namespace NorbeVex.Library.Containers
         /// <returns>Dal Implementation</returns>
         public object GetDALImplementation(Type interfaceType, string registrationName = null)
         {
-            // Lookups use the current user's tenant, but registrations above use a null tenant. A
-            // tenant with its own config container does not see run-time registrations.
+            // Lookups use the current user's tenant, but most registrations above use a null
+            // tenant. A tenant with its own config container does not see those.
             Guard.Null("interfaceType", interfaceType);
 
             object retVal = null;

@@ -74,8 +74,8 @@ namespace NorbeVex.Library.Containers
             //Check whether container already exists in the dictionary
             if (containers.ContainsKey(containerName) && containers[containerName] != null)
             {
-                // Cached tenant containers are reused. Only containers found in config are ever
-                // stored.
+                // Cached containers are reused, including the default container used as a
+                // fallback.
                 return containers[containerName];
             }
 
@@ -92,8 +92,7 @@ namespace NorbeVex.Library.Containers
                 //Check container exists in dictionary
                 if (containers.ContainsKey(name) && containers[name] != null)
                 {
-                    // Only reached if the default was stored in the dictionary, which this method
-                    // never does.
+                    // Reached once the default container has been stored in the dictionary below.
                     return containers[ContainerName];
                 }
 
@@ -107,9 +106,9 @@ namespace NorbeVex.Library.Containers
                     defaultContainer = new UnityContainer();
                 }
 
-                // The default container is not cached, so each fallback call builds a new one.
-                // Registrations made into it, including those in GetGenericServiceImplementation,
-                // are lost on the next call.
+                // The default container is cached, so registrations made into it, including those
+                // in GetGenericServiceImplementation, persist across calls.
+                lock (containers) { containers[ContainerName] = defaultContainer; }
                 container = defaultContainer;
             }
             else
@@ -150,8 +149,8 @@ namespace NorbeVex.Library.Containers
         /// </returns>
         public static object GetGenericServiceImplementation<T>(Type interfaceType, string registrationName = null)
         {
-            // Service lookups use the current tenant. Registrations elsewhere in this class use a
-            // null tenant.
+            // Service lookups use the current tenant. Most registrations in this class use a null
+            // tenant.
             Guard.Null("interfaceType", interfaceType);
 
             object retVal = null;
@@ -160,7 +159,7 @@ namespace NorbeVex.Library.Containers
             var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             //Check whether type has already been registered
-            if (container.IsRegistered(interfaceType, interfaceType.Name))
+            if (container.IsRegistered(interfaceType, string.IsNullOrEmpty(registrationName) ? interfaceType.Name : registrationName))
             {
                 if (string.IsNullOrEmpty(registrationName))
                 {
@@ -252,7 +251,7 @@ namespace NorbeVex.Library.Containers
             where TFrom : Type
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             container.RegisterType(interfaceType, implementation);
         }
 
@@ -363,8 +362,8 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(null, out containerName);
-            // Registers only when both a name and a lifetime manager are given.
-            if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
+            // Registers only when a name is given.
+            if (!string.IsNullOrEmpty(name))
             {
                 container.RegisterType<T>(name, lifetimeManager);
             }
@@ -380,12 +379,12 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(null, out containerName);
-            // Without a lifetime manager nothing is registered.
+            // Without a name or a lifetime manager nothing is registered.
             if (string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType(t, lifetimeManager);
             }
-            else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
+            else if (!string.IsNullOrEmpty(name))
             {
                 container.RegisterType(t, name, lifetimeManager);
             }
