@@ -20,7 +20,7 @@ namespace NorbeVex.Library.Encryption
         /// <summary>
         /// Key size in bits
         /// </summary>
-		private const int keyWordSize = 1024;
+		private const int keyWordSize = 2048;
 		      
         /// <summary>
         /// Encrypt plain text     
@@ -38,7 +38,7 @@ namespace NorbeVex.Library.Encryption
                 provider.FromXmlString(xmlValue);
 
                 // Convert the plain text string into a byte array
-                int bufferSize = keyWordSize / 8;
+                int bufferSize = provider.KeySize / 8;
                 byte[] bytes = Encoding.UTF32.GetBytes(inputValue);
 
                 // The hash function in use by the .NET RSACryptoServiceProvider is SHA-1
@@ -85,7 +85,7 @@ namespace NorbeVex.Library.Encryption
                 decryptionProvider.FromXmlString(xmlValue);
 
                 // length of one base64 encoded block
-                int incomingBufferSize = ((keyWordSize / 8) + 2) / 3 * 4;
+                int incomingBufferSize = ((decryptionProvider.KeySize / 8) + 2) / 3 * 4;
                 int totalBytes = inputValue.Length / incomingBufferSize;
                 ArrayList decryptedBytes = new ArrayList();
 
