@@ -45,7 +45,7 @@ namespace NorbeVex.Library
         {
             DateTime val;
             // A null or empty string also yields DateTime.MinValue rather than throwing.
-            DateTime.TryParseExact(dateString, DateTimeHelper.GetDateFormat(), CultureInfo.CurrentCulture, DateTimeStyles.None, out val);
+            DateTime.TryParseExact(dateString, DateTimeHelper.GetDateFormat(), CultureInfo.InvariantCulture, DateTimeStyles.None, out val);
             return val;
         }
     }
