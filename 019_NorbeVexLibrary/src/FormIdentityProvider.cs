@@ -152,10 +152,8 @@ namespace NorbeVex.Library
             set
             {
                 if (HttpContext.Current == null) return;
-                // The check is on a null value rather than on whether the key exists. When the key
-                // exists with a null value, Items.Add throws ArgumentException for the duplicate
-                // key.
-                if (HttpContext.Current.Items["Privileges"] == null)
+                // The check is on whether the key exists, so Items.Add is used only for a new key.
+                if (!HttpContext.Current.Items.Contains("Privileges"))
                     HttpContext.Current.Items.Add("Privileges", value);
                 else
                     HttpContext.Current.Items["Privileges"] = value;
@@ -327,9 +325,8 @@ namespace NorbeVex.Library
             set
             {
                 if (HttpContext.Current == null) return;
-                // The same rule applies as for Privileges: a key that is present with a null value
-                // makes Add throw.
-                if (HttpContext.Current.Items["LoggedInUserPrivileges"] == null)
+                // The same rule applies as for Privileges: Add is used only when the key is absent.
+                if (!HttpContext.Current.Items.Contains("LoggedInUserPrivileges"))
                     HttpContext.Current.Items.Add("LoggedInUserPrivileges", value);
                 else
                     HttpContext.Current.Items["LoggedInUserPrivileges"] = value;
@@ -358,9 +355,8 @@ namespace NorbeVex.Library
             set
             {
                 if (HttpContext.Current == null) return;
-                // The same rule applies as for Privileges: a key that is present with a null value
-                // makes Add throw.
-                if (HttpContext.Current.Items["TenantSettings"] == null)
+                // The same rule applies as for Privileges: Add is used only when the key is absent.
+                if (!HttpContext.Current.Items.Contains("TenantSettings"))
                     HttpContext.Current.Items.Add("TenantSettings", value);
                 else
                     HttpContext.Current.Items["TenantSettings"] = value;
