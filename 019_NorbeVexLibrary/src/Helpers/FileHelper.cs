@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 
 namespace NorbeVex.Library.Helpers
 {
@@ -17,10 +18,13 @@ namespace NorbeVex.Library.Helpers
             }
             string filePath = ConfigurationManager.AppSettings["AllowableFilePath"];
 
-            string[] filelist = filePath.Split(new char[] { ',' });
+            string fullPath = Path.GetFullPath(checkValue);
+            string[] filelist = filePath.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string l in filelist)
             {
-                if (checkValue.StartsWith(l))
+                string allowed = Path.GetFullPath(l.Trim()).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                if (fullPath.Equals(allowed, StringComparison.OrdinalIgnoreCase)
+                    || fullPath.StartsWith(allowed + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                 {
                     return;
                 }
