@@ -185,8 +185,7 @@ namespace NorbeVex.Library
             // The caller's dictionary object is therefore modified.
             if (formsHelper.AdditionalProperties != null && formsHelper.AdditionalProperties.Count > 0)
             {
-                // The merge is skipped when value is empty or null, so an empty dictionary is
-                // stored as it is.
+                // The merge is skipped when value is null.
                 MergeAdditionalProperties(formsHelper, value);
             }
 
@@ -222,12 +221,11 @@ namespace NorbeVex.Library
 
         private static void MergeAdditionalProperties(FormsIdentityPrincipalHelper formsHelper, Dictionary<string, string> settings)
         {
-            if (formsHelper.AdditionalProperties != null && formsHelper.AdditionalProperties.Count > 0 && settings != null && settings.Count > 0)
+            if (formsHelper.AdditionalProperties != null && formsHelper.AdditionalProperties.Count > 0 && settings != null)
             {
                 foreach (var item in formsHelper.AdditionalProperties)
                 {
                     // Existing keys are kept as they are and helper values never overwrite them.
-                    // An empty settings dictionary receives nothing at all.
                     if (!settings.ContainsKey(item.Key))
                         settings.Add(item.Key, item.Value);
                 }

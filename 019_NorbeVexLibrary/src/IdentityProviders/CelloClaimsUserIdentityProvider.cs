@@ -231,12 +231,12 @@ namespace NorbeVex.Library.IdentityProviders
         {
             var settings = GlobalContext.Get("AdditionalProperties");
 
-            if (settings == null || !(settings is Dictionary<string, string>))
+            if ((settings == null || !(settings is Dictionary<string, string>)) && (helper.AdditionalProperties == null || helper.AdditionalProperties.Count == 0))
             {
                 return null;
             }
 
-            Dictionary<string, string> result = settings as Dictionary<string, string>;
+            Dictionary<string, string> result = settings as Dictionary<string, string> ?? new Dictionary<string, string>();
 
             MergeAdditionalProperties(helper, result);
 
@@ -250,7 +250,7 @@ namespace NorbeVex.Library.IdentityProviders
         /// <param name="settings">The settings.</param>
         private static void MergeAdditionalProperties(CelloClaimsHelper helper, Dictionary<string, string> settings)
         {
-            if (helper.AdditionalProperties != null && helper.AdditionalProperties.Count > 0 && settings != null && settings.Count > 0)
+            if (helper.AdditionalProperties != null && helper.AdditionalProperties.Count > 0 && settings != null)
             {
                 foreach (var pair in helper.AdditionalProperties)
                 {
