@@ -54,7 +54,7 @@ namespace NorbeVex.Library
             if (types == null) return baseType.FullName;
 
             var matches = (paramTypes == null ?
-                types.Where(x => x.GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance) != null) :
+                types.Where(x => x.GetMethods(BindingFlags.Public | BindingFlags.Instance).Any(m => m.Name == methodName)) :
                 types.Where(x => x.GetMethod(methodName, paramTypes) != null));
 
             return matches != null && matches.Count() > 0 ? matches.First().FullName : baseType.FullName;

@@ -110,7 +110,7 @@ namespace NorbeVex.Library
         public static string GetInterfaceName(Type type, string methodName, Type[] parameterTypes)
         {
             Type match = type.GetInterfaces().FirstOrDefault(i => parameterTypes == null
-                ? i.GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance) != null
+                ? i.GetMethods(BindingFlags.Public | BindingFlags.Instance).Any(m => m.Name == methodName)
                 : i.GetMethod(methodName, parameterTypes) != null);
             return (match ?? type).FullName;
         }
