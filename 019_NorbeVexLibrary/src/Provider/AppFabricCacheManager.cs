@@ -166,8 +166,8 @@ namespace NorbeVex.Library.Provider
                 }
             }
 
-            // DataCache.Add fails if the key already exists; it does not overwrite.
-            _realCache.Add(key, value, expiration);
+            // DataCache.Put replaces any item already stored under the key.
+            _realCache.Put(key, value, expiration);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace NorbeVex.Library.Provider
         /// <param name="value">The item to cache.</param>
         public void Add(string key, object value)
         {
-            _realCache.Add(key, value);
+            _realCache.Put(key, value);
         }
 
         /// <summary>

@@ -65,6 +65,20 @@ namespace Microsoft.ApplicationServer.Caching
             }
         }
 
+        public void Put(string key, object value)
+        {
+            Put(key, value, TimeSpan.Zero);
+        }
+
+        /// <summary>Stores an item that expires after the timeout (never for a zero timeout), replacing one under the key.</summary>
+        public void Put(string key, object value, TimeSpan timeout)
+        {
+            if (value == null)
+                throw new ArgumentNullException("value");
+
+            Region(SystemRegion)[key] = new Entry(value, timeout > TimeSpan.Zero ? DateTime.UtcNow + timeout : DateTime.MaxValue);
+        }
+
         public object Get(string key)
         {
             Entry entry;
