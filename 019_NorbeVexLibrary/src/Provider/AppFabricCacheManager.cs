@@ -68,9 +68,8 @@ namespace NorbeVex.Library.Provider
 
         private static void FillSecuritySettings(DataCacheFactoryConfiguration factoryConfiguration, AppFabricCacheManagerData configuration)
         {
-            // The match is exact and case-sensitive; any value other than "Message" gives no
-            // security, including a misspelling.
-            DataCacheSecurityMode securityMode = configuration.SecurityMode.Equals(DataCacheSecurityMode.Message.ToString()) ? DataCacheSecurityMode.Message : DataCacheSecurityMode.None;
+            // The setting reads a defined mode name, or None, and selects that mode.
+            DataCacheSecurityMode securityMode = (DataCacheSecurityMode)Enum.Parse(typeof(DataCacheSecurityMode), configuration.SecurityMode);
 
             // Only the exact names "EncryptAndSign" and "Sign" are recognised; anything else gives
             // no protection.

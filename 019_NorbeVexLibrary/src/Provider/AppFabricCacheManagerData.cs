@@ -347,8 +347,8 @@ namespace NorbeVex.Library.Provider
         {
             get
             {
-                // An empty value defaults to Message security. Any other text that is not exactly
-                // "Message" (case-sensitive) is read as None.
+                // An empty value defaults to Message security. A defined mode name, in any case,
+                // is returned as that mode; any other text is read as None.
                 if (String.IsNullOrEmpty(Convert.ToString(this[SecurityModeString], CultureInfo.InvariantCulture)))
                 {
                     return Microsoft.ApplicationServer.Caching.DataCacheSecurityMode.Message.ToString();
@@ -356,9 +356,10 @@ namespace NorbeVex.Library.Provider
                 else
                 {
                     String mode = Convert.ToString(this[SecurityModeString], CultureInfo.InvariantCulture);
-                    if(mode.Equals(Microsoft.ApplicationServer.Caching.DataCacheSecurityMode.Message.ToString()) )
+                    Microsoft.ApplicationServer.Caching.DataCacheSecurityMode parsedMode;
+                    if (Enum.TryParse(mode.Trim(), true, out parsedMode) && Enum.IsDefined(typeof(Microsoft.ApplicationServer.Caching.DataCacheSecurityMode), parsedMode))
                     {
-                        return Microsoft.ApplicationServer.Caching.DataCacheSecurityMode.Message.ToString();
+                        return parsedMode.ToString();
                     }
                     else
                     {
@@ -380,8 +381,8 @@ namespace NorbeVex.Library.Provider
         {
             get
             {
-                // An empty value defaults to EncryptAndSign. Unrecognized text, including text
-                // differing only in case, falls to None.
+                // An empty value defaults to EncryptAndSign. A defined level name, in any case,
+                // is returned as that level; unrecognized text falls to EncryptAndSign.
                 if (String.IsNullOrEmpty(Convert.ToString(this[ProtectionLevelString], CultureInfo.InvariantCulture)))
                 {
                     return Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.EncryptAndSign.ToString();
@@ -389,17 +390,14 @@ namespace NorbeVex.Library.Provider
                 else
                 {
                     String protectLevel = Convert.ToString(this[ProtectionLevelString], CultureInfo.InvariantCulture);
-                    if (protectLevel.Equals(Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.Sign.ToString()))
+                    Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel parsedLevel;
+                    if (Enum.TryParse(protectLevel.Trim(), true, out parsedLevel) && Enum.IsDefined(typeof(Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel), parsedLevel))
                     {
-                        return Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.Sign.ToString();
-                    }
-                    else if (protectLevel.Equals(Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.EncryptAndSign.ToString()))
-                    {
-                        return Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.EncryptAndSign.ToString();
+                        return parsedLevel.ToString();
                     }
                     else
                     {
-                        return Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.None.ToString();
+                        return Microsoft.ApplicationServer.Caching.DataCacheProtectionLevel.EncryptAndSign.ToString();
                     }
                     
                 }
