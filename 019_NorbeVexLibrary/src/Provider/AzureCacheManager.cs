@@ -64,16 +64,16 @@ namespace NorbeVex.Library.Provider
             FillCacheClientSettings(factoryConfiguration, configuration);
 
                    
-            // This is an exact, case-sensitive match on the serializer type name. Only then is the
-            // value split on ',' into two parts, the first passed to Activator.CreateInstance as
-            // the assembly name and the second as the type name.
-            if (configuration.SerializationType.Equals(DataCacheObjectSerializerType.CustomSerializer.ToString()) && !String.IsNullOrEmpty(configuration.SerializationType))
+            // ObjectSerializer names a custom serializer as "type, assembly". Only then is the
+            // value split on ',' into two parts, the second passed to Activator.CreateInstance as
+            // the assembly name and the first as the type name.
+            if (!String.IsNullOrEmpty(configuration.ObjectSerializer))
             {
-                string[] serializationConfig = configuration.SerializationType.Split(',');
+                string[] serializationConfig = configuration.ObjectSerializer.Split(',');
 
                 if (serializationConfig != null && serializationConfig.Count() == 2)
                 {
-                    IDataCacheObjectSerializer serializer = (IDataCacheObjectSerializer)Activator.CreateInstance(serializationConfig[1], serializationConfig[0]);
+                    IDataCacheObjectSerializer serializer = (IDataCacheObjectSerializer)Activator.CreateInstance(serializationConfig[1].Trim(), serializationConfig[0].Trim()).Unwrap();
                     factoryConfiguration.SerializationProperties = new DataCacheSerializationProperties(DataCacheObjectSerializerType.CustomSerializer, (IDataCacheObjectSerializer)serializer);
                 }
             }
@@ -184,7 +184,7 @@ namespace NorbeVex.Library.Provider
         /// <param name="expirations">Expiration policy for the item. Default is null. </param>
         public void Add(string key, object value, CacheItemPriority scavengingPriority, ICacheItemRefreshAction refreshAction, params ICacheItemExpiration[] expirations)
         {
-            // A zero TimeSpan stays in place when no SlidingTime is given. If several are given,
+            // With no SlidingTime given, the item is stored without a timeout. If several are given,
             // the last one wins, and other expiration kinds, the priority and the refresh action
             // are not applied.
             TimeSpan timeSpan = TimeSpan.Zero;
@@ -198,7 +198,14 @@ namespace NorbeVex.Library.Provider
                     }
                 }
             }
-            this._realCache.Add(key, value, timeSpan);
+            if (timeSpan > TimeSpan.Zero)
+            {
+                this._realCache.Put(key, value, timeSpan);
+            }
+            else
+            {
+                this._realCache.Put(key, value);
+            }
         }
 
         /// <summary>
@@ -208,7 +215,7 @@ namespace NorbeVex.Library.Provider
         /// <param name="value">Value of the item to add to cache.</param>
         public void Add(string key, object value)
         {
-            this._realCache.Add(key, value);
+            this._realCache.Put(key, value);
         }
 
         /// <summary>
@@ -231,9 +238,9 @@ namespace NorbeVex.Library.Provider
         {
             get
             {
-                // This counts and clears only the "default" region, so items added without a
-                // region are not part of these.
-                return this._realCache.GetObjectsInRegion(AzureCacheManager.DefaultRegionName).Count();
+                // This counts and clears the system regions, where items added without a
+                // region are kept.
+                return this._realCache.GetSystemRegions().Sum(region => this._realCache.GetObjectsInRegion(region).Count());
             }
         }
 
@@ -242,7 +249,10 @@ namespace NorbeVex.Library.Provider
         /// </summary>
         public void Flush()
         {
-            this._realCache.ClearRegion(AzureCacheManager.DefaultRegionName);
+            foreach (string region in this._realCache.GetSystemRegions())
+            {
+                this._realCache.ClearRegion(region);
+            }
         }
 
         /// <summary>
