@@ -96,8 +96,8 @@ namespace NorbeVex.Library.Provider
 
         private static void FillSecuritySettings(DataCacheFactoryConfiguration factoryConfiguration, AzureCacheManagerData configuration)
         {
-            // Only the exact text "Message" selects Message mode. Anything else selects None.
-            DataCacheSecurityMode securityMode = configuration.SecurityMode.Equals(DataCacheSecurityMode.Message.ToString()) ? DataCacheSecurityMode.Message : DataCacheSecurityMode.None;
+            // The setting reads Transport or None, and selects that mode.
+            DataCacheSecurityMode securityMode = configuration.SecurityMode.Equals(DataCacheSecurityMode.Transport.ToString()) ? DataCacheSecurityMode.Transport : DataCacheSecurityMode.None;
             // Protection falls through None, then Sign, and otherwise EncryptAndSign.
             DataCacheProtectionLevel protectionLevel = configuration.ProtectionLevel.Equals(DataCacheProtectionLevel.None.ToString()) ? DataCacheProtectionLevel.None : configuration.ProtectionLevel.Equals(DataCacheProtectionLevel.Sign.ToString()) ? DataCacheProtectionLevel.Sign : DataCacheProtectionLevel.EncryptAndSign;
 

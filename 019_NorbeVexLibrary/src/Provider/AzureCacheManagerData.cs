@@ -381,18 +381,18 @@ namespace NorbeVex.Library.Provider
         {
             get
             {
-                // An empty value defaults to Transport, yet any non-empty text that is not exactly
-                // Transport gives None.
+                // An empty or unrecognised value defaults to Transport; only None, in any case,
+                // gives None.
                 if (String.IsNullOrEmpty(Convert.ToString(this[SecurityModeString], CultureInfo.InvariantCulture)))
                 {
                     return DataCacheSecurityMode.Transport.ToString();
                 }
                 String securityMode = Convert.ToString(this[SecurityModeString], CultureInfo.InvariantCulture);
-                if (securityMode.Equals(DataCacheSecurityMode.Transport.ToString()))
+                if (securityMode.Equals(DataCacheSecurityMode.None.ToString(), StringComparison.OrdinalIgnoreCase))
                 {
-                    return DataCacheSecurityMode.Transport.ToString();
+                    return DataCacheSecurityMode.None.ToString();
                 }
-                return DataCacheSecurityMode.None.ToString();
+                return DataCacheSecurityMode.Transport.ToString();
             }
             set
             {
@@ -409,22 +409,22 @@ namespace NorbeVex.Library.Provider
         {
             get
             {
-                // Empty defaults to EncryptAndSign, but unrecognised non-empty text, including a
-                // case variant, gives None.
+                // Empty or unrecognised text defaults to EncryptAndSign; names match in any
+                // case.
                 if (String.IsNullOrEmpty(Convert.ToString(this[ProtectionLevelString], CultureInfo.InvariantCulture)))
                 {
                     return DataCacheProtectionLevel.EncryptAndSign.ToString();
                 }
                 String protectionLevel = Convert.ToString(this[ProtectionLevelString], CultureInfo.InvariantCulture);
-                if (protectionLevel.Equals(DataCacheProtectionLevel.Sign.ToString()))
+                if (protectionLevel.Equals(DataCacheProtectionLevel.Sign.ToString(), StringComparison.OrdinalIgnoreCase))
                 {
                     return DataCacheProtectionLevel.Sign.ToString();
                 }
-                else if (protectionLevel.Equals(DataCacheProtectionLevel.EncryptAndSign.ToString()))
+                else if (protectionLevel.Equals(DataCacheProtectionLevel.None.ToString(), StringComparison.OrdinalIgnoreCase))
                 {
-                    return DataCacheProtectionLevel.EncryptAndSign.ToString();
+                    return DataCacheProtectionLevel.None.ToString();
                 }
-                return DataCacheProtectionLevel.None.ToString();
+                return DataCacheProtectionLevel.EncryptAndSign.ToString();
             }
             set
             {
