@@ -151,6 +151,8 @@ namespace NorbeVex.Library.Provider
         public static void RefreshCache()
         {
             CelloCacheManager.RemoveFromCache(_cacheKey);
+            ConfigurationManager.RefreshSection("EntityPermission");
+            serializableEntityCategoryList = new Dictionary<string, SerializableEntityCategory>();
         }
     }
 
