@@ -101,7 +101,7 @@ namespace NorbeVex.Library.Provider
 				break;
 			case TokenType.Not:
 				this.MoveNext();
-				result = new NotOperator(this.ParseOrOperator());
+				result = new NotOperator(this.ParseSimpleExpression());
 				break;
 			case TokenType.True:
 				this.MoveNext();

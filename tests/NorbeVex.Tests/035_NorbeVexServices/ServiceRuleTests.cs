@@ -44,9 +44,12 @@ namespace NorbeVex.Tests.Services
             SignIn("Approve_Order");
             Assert.True(BLSecurityManager.IsConfigured("NorbeVex.Tests.Services.IOrderService", "Approve"));
             Assert.True(BLSecurityManager.CheckPermission("NorbeVex.Tests.Services.IOrderService", "Approve"));
+            // NOT takes one operand: the rule lets in a viewer who is no approver, and no approver.
+            Assert.False(AuthorizationManager.CheckRule("NOT P:Approve_Order AND P:View_Order", Thread.CurrentPrincipal));
 
             SignIn("View_Order");
             Assert.False(BLSecurityManager.CheckPermission("NorbeVex.Tests.Services.IOrderService", "Approve"));
+            Assert.True(AuthorizationManager.CheckRule("NOT P:Approve_Order AND P:View_Order", Thread.CurrentPrincipal));
             // An operation with no rule is open.
             Assert.True(BLSecurityManager.CheckPermission("NorbeVex.Tests.Services.IOrderService", "Cancel"));
             Assert.False(BLSecurityManager.IsConfigured("NorbeVex.Tests.Services.IOrderService", "Cancel"));
