@@ -86,7 +86,7 @@ namespace NorbeVex.Library.Provider
         /// <param name="expirations">The expirations.</param>
         public void Add(string key, object value, CacheItemPriority scavengingPriority, ICacheItemRefreshAction refreshAction, params ICacheItemExpiration[] expirations)
         {
-            TimeSpan expiration = TimeSpan.Zero;
+            TimeSpan? expiration = null;
             if ((expirations != null))
             {
                 foreach (ICacheItemExpiration expiry in expirations)
@@ -101,17 +101,13 @@ namespace NorbeVex.Library.Provider
         }
 
         /// <summary>
-        /// Adds the specified key, expiring after the configured connect timeout when one is set.
+        /// Adds the specified key without expiration.
         /// </summary>
         /// <param name="key">The key.</param>
         /// <param name="value">The value.</param>
         public void Add(string key, object value)
         {
             TimeSpan? expiration = null;
-            if (_configuration.ConnectTimeout > 0)
-            {
-                expiration = TimeSpan.FromMilliseconds(_configuration.ConnectTimeout);
-            }
             _cache.StringSet(key, Serialize(value), expiration);
         }
 
