@@ -55,7 +55,7 @@ namespace NorbeVex.Library.Provider
             if (expirations != null)
             {
                 // If several SlidingTime entries are given, the last one wins. With none, or a
-                // null array, TimeSpan.Zero is passed on as the timeout.
+                // null array, the item is added without a timeout.
                 foreach (var item in expirations)
                 {
                     if (item != null && item is SlidingTime)
@@ -63,12 +63,15 @@ namespace NorbeVex.Library.Provider
                 }
             }
 
-            this._realCache.Add(key, value, expiration);
+            if (expiration == TimeSpan.Zero)
+                this._realCache.Put(key, value);
+            else
+                this._realCache.Put(key, value, expiration);
         }
 
         public void Add(string key, object value)
         {
-            this._realCache.Add(key, value);
+            this._realCache.Put(key, value);
         }
 
         public bool Contains(string key)
