@@ -138,10 +138,9 @@ namespace NorbeVex.Library
                 if (HttpContext.Current == null)
                     return;
 
-                // A stored null is treated as absent, so Add runs only when the key is missing or
-                // holds null. In the null case the key already exists and Add throws an
-                // ArgumentException.
-                if (HttpContext.Current.Items["Privileges"] == null)
+                // Add runs only when the key is missing. An existing entry, even one holding null,
+                // is overwritten.
+                if (!HttpContext.Current.Items.Contains("Privileges"))
                     HttpContext.Current.Items.Add("Privileges", value);
                 else
                     HttpContext.Current.Items["Privileges"] = value;
@@ -226,9 +225,8 @@ namespace NorbeVex.Library
                 if (HttpContext.Current == null)
                     return;
 
-                // Same store rule as Privileges. An existing null entry makes Add throw because
-                // the key is already present.
-                if (HttpContext.Current.Items["LoggedInUserPrivileges"] == null)
+                // Same store rule as Privileges.
+                if (!HttpContext.Current.Items.Contains("LoggedInUserPrivileges"))
                     HttpContext.Current.Items.Add("LoggedInUserPrivileges", value);
                 else
                     HttpContext.Current.Items["LoggedInUserPrivileges"] = value;
@@ -257,9 +255,8 @@ namespace NorbeVex.Library
                 if (HttpContext.Current == null)
                     return;
 
-                // Same store rule as Privileges. An existing null entry makes Add throw because
-                // the key is already present.
-                if (HttpContext.Current.Items["TenantSettings"] == null)
+                // Same store rule as Privileges.
+                if (!HttpContext.Current.Items.Contains("TenantSettings"))
                     HttpContext.Current.Items.Add("TenantSettings", value);
                 else
                     HttpContext.Current.Items["TenantSettings"] = value;
