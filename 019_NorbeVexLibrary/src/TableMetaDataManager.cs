@@ -93,9 +93,10 @@ namespace NorbeVex.Library
             }
 
 
-            // This adds to the same dictionary instance held in the cache. Removing and re-adding
-            // the key refreshes the cache entry with the grown dictionary.
-            dicTableMetadata.Add(tableName, newMetadata);
+            // The entry is added to a copy, so the dictionary instance held in the cache never
+            // changes. Removing and re-adding the key refreshes the cache entry with the grown copy.
+            dicTableMetadata = new Dictionary<string, TableMetaData>(dicTableMetadata);
+            dicTableMetadata[tableName] = newMetadata;
             CacheManager.RemoveFromCache(TableMetadataCacheKey);
             CacheManager.AddToCacheWithAutoRefresh(TableMetadataCacheKey, dicTableMetadata);
 
@@ -125,20 +126,22 @@ namespace NorbeVex.Library
             // Extracting metadata table info from cache
             foreach (string tableName in tableNameList.ToList())
             {
+                string upperTableName = tableName.ToUpperInvariant();
                 //If exist then returing cached result
-                if (dicTableMetadata.ContainsKey(tableName))
+                if (dicTableMetadata.ContainsKey(upperTableName))
                 {
-                    dicRetivalTable.Add(tableName, dicTableMetadata[tableName]);
+                    dicRetivalTable.Add(upperTableName, dicTableMetadata[upperTableName]);
                 }
                 else
                 {
                     //If not available then add tables to search list
-                    tempSearchTableList.Add(tableName);
+                    tempSearchTableList.Add(upperTableName);
                 }
             }
-            // Names here are matched exactly as passed. Cached keys are upper-invariant.
+            // Names here are upper-cased to match the cached keys, which are upper-invariant.
             if (tempSearchTableList.Count > 0)
             {
+                dicTableMetadata = new Dictionary<string, TableMetaData>(dicTableMetadata);
                 List<string> parameterNames = new List<string>();
                 for (int index = 0; index < tempSearchTableList.Count; index++)
                 {
