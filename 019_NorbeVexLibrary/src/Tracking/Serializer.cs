@@ -672,7 +672,7 @@ namespace NorbeVex.Library.Tracking
                                     DateTimeFormatInfo info = new DateTimeFormatInfo();
                                     info.FullDateTimePattern = dateTimeFormat;
 
-                                    CultureInfo cultureInfo = CultureInfo.InvariantCulture;
+                                    CultureInfo cultureInfo = CultureInfo.CurrentCulture;
 
                                     objectValue = DateTime.ParseExact(
                                         propertyValue, dateTimeFormat, cultureInfo);
@@ -940,6 +940,23 @@ namespace NorbeVex.Library.Tracking
 
             if (IsSimpleType(objectType))
             {
+                if (objectType.IsEquivalentTo(typeof(Guid)))
+                {
+                    return Guid.Parse(innerXml);
+                }
+
+                if (objectType.IsEquivalentTo(typeof(DateTime)))
+                {
+                    string dateTimeFormat = ConfigHelper.ConfiguredDateTimeFormat;
+
+                    if (string.IsNullOrEmpty(dateTimeFormat))
+                    {
+                        dateTimeFormat = CultureInfo.CurrentUICulture.DateTimeFormat.FullDateTimePattern;
+                    }
+
+                    return DateTime.ParseExact(innerXml, dateTimeFormat, CultureInfo.CurrentCulture);
+                }
+
                 return Convert.ChangeType(innerXml, objectType);
             }
 

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using NorbeVex.Library.Tracking;
 using Xunit;
 
@@ -18,6 +21,8 @@ namespace NorbeVex.Tests.Library
         public int? Rank { get; set; }
         public TrackedAddress Address { get; set; }
         public List<string> Tags { get; set; }
+        public DateTime Joined { get; set; }
+        public List<Guid> Owners { get; set; }
     }
 
     /// <summary>The history of a tracked entity: a snapshot written to XML and read back as the same object.</summary>
@@ -48,6 +53,28 @@ namespace NorbeVex.Tests.Library
             Assert.Equal("Oslo", read.Address.City);
             Assert.Equal(3, read.Address.Floor);
             Assert.Equal(new[] { "gold", "new" }, read.Tags);
+        }
+
+        [Fact]
+        public void SnapshotWithDatesAndGuidsRoundTripsUnderAGermanCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+            try
+            {
+                Guid owner = Guid.NewGuid();
+                var customer = new TrackedCustomer { Name = "Ann", Joined = new DateTime(2024, 3, 5, 14, 30, 0), Owners = new List<Guid> { owner } };
+
+                var read = (TrackedCustomer)new Serializer().Deserialize(new Serializer().Serialize(new Changes { Current = customer })).Current;
+
+                Assert.Equal(customer.Joined, read.Joined);
+                Assert.Equal(new[] { owner }, read.Owners);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
         }
 
         [Fact]
