@@ -10,7 +10,8 @@ namespace NorbeVex.Library.Wcf
     /// </summary>
     public class CelloOperationContext : IExtension<OperationContext>
     {
-        private static CelloOperationContext tempContext = new CelloOperationContext();
+        [System.ThreadStatic]
+        private static CelloOperationContext tempContext;
         private readonly IDictionary items;
         private CelloOperationContext()
         {
@@ -38,7 +39,7 @@ namespace NorbeVex.Library.Wcf
             get
             {
                 if (OperationContext.Current == null)
-                    return tempContext;
+                    return tempContext ?? (tempContext = new CelloOperationContext());
 
                 CelloOperationContext context = OperationContext.Current.Extensions.Find<CelloOperationContext>();
                 if (context == null)
