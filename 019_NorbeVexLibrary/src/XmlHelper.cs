@@ -133,8 +133,9 @@ namespace NorbeVex.Library
                     case "int":
                     case "int16":
                     case "int32":
-                    case "int64":
                         return string.IsNullOrEmpty(value) ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+                    case "int64":
+                        return string.IsNullOrEmpty(value) ? 0 : Convert.ToInt64(value, CultureInfo.InvariantCulture);
                     case "datetime":
                     case "date":
                         return string.IsNullOrEmpty(value) ? DateTime.MinValue : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
