@@ -21,11 +21,12 @@ namespace NorbeVex.MultiTenancyEnablement.Models
         }
 
         /// <summary>
-        /// This constructor does not pass info to the base, so a deserialized instance loses its
+        /// This constructor passes info to the base, so a deserialized instance keeps its
         /// message.
         /// </summary>
         [SecuritySafeCritical]
         protected DBMigrationException (SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 
