@@ -235,9 +235,9 @@ GO
                         sqlQueryStr.Add("GO");
                         sqlQueryStr.Add("CREATE VIEW " + tableName ?? "");
                         sqlQueryStr.Add("AS");
-                        // The base table is referenced without a schema, so it resolves against
-                        // the caller's default schema.
-                        sqlQueryStr.Add("SELECT * from [" + EscapeIdentifier(tableNameWithPrefix) + "] where " + tenantColumnName + " = dbo.fnGetTenant();");
+                        // The base table is referenced with its schema, since the rename keeps
+                        // it in the same schema.
+                        sqlQueryStr.Add("SELECT * from [" + EscapeIdentifier(table.Schema) + "].[" + EscapeIdentifier(tableNameWithPrefix) + "] where " + tenantColumnName + " = dbo.fnGetTenant();");
                         sqlQueryStr.Add("GO");
                     }
                 }
