@@ -33,6 +33,8 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
             }
             try
             {
+                using (TransactionScope scope = new TransactionScope())
+                {
 
                 //Add Notification Batch details to database
                 INotificationAuditDetailsDAL auditDal = (INotificationAuditDetailsDAL)DALImplementationFactory.GetDALImplementation(typeof(INotificationAuditDetailsDAL));
@@ -52,9 +54,11 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
                 }
 
                 emailDal.AddBatchEmailDetails(batch);
-                // Only database errors are wrapped. If a later write fails, the batch row added
-                // earlier stays in place, because no transaction is used here.
+                // Only database errors are wrapped. If a later write fails, the transaction is not
+                // completed and the batch row added earlier is rolled back.
                 auditDal.UpdateAuditDetails(batch.NotificationBatch.BatchId, batch.AuditId, batch.UpdatedBy);
+                scope.Complete();
+                }
             }
             catch (System.Data.Common.DbException exc)
             {

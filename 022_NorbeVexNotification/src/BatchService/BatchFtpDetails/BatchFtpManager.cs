@@ -5,6 +5,7 @@ using NorbeVex.Notification.DAL;
 using NorbeVex.Notification.Model.Ftp;
 using System;
 using System.Data.Common;
+using System.Transactions;
 
 namespace NorbeVex.Notification.BatchService.BatchFtpDetails
 {
@@ -27,6 +28,8 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
 
             try
             {
+                using (TransactionScope scope = new TransactionScope())
+                {
                 var auditDal = DALImplementationFactory.GetDALImplementation<INotificationAuditDetailsDAL>();
                 // The batch id must be assigned first, because the combined record copies it and
                 // the items are saved with this batch.
@@ -50,6 +53,8 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
                 // encrypted form, and those items are mutated in place.
                 ftpDetailsDal.AddBatchFtpDetails(batch);
                 auditDal.UpdateAuditDetails(batch.NotificationBatch.BatchId, batch.AuditId, batch.UpdatedBy);
+                scope.Complete();
+                }
             }
             catch (DbException ex)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Transactions;
 
 using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Notification.DAL;
@@ -27,6 +28,8 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
             }
             try
             {
+                using (TransactionScope scope = new TransactionScope())
+                {
                 //Get Notification Audit Details DAL
                 INotificationAuditDetailsDAL notificationAuditDetailsDAL = DALImplementationFactory.GetDALImplementation(typeof(INotificationAuditDetailsDAL)) as INotificationAuditDetailsDAL;
 
@@ -35,13 +38,14 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
                 systemNotificationBatch.NotificationBatch.BatchId = notificationAuditDetailsDAL.AddNotificationBatchDetails(systemNotificationBatch.NotificationBatch);
                 //Get System Notification DAL
                 ISystemNotificationDAL systemNotificationDAL = DALImplementationFactory.GetDALImplementation(typeof(ISystemNotificationDAL)) as ISystemNotificationDAL;
-                // These writes are separate DAL calls with no shared transaction shown, so a
-                // failure here leaves the batch row already saved.
+                // These writes share one transaction, so a failure here also rolls back the
+                // batch row saved above.
                 systemNotificationDAL.AddBatchSystemNotificationDetails(systemNotificationBatch);
                 // The audit entry is linked to the batch last, once the batch id and its
                 // notifications exist.
                 notificationAuditDetailsDAL.UpdateAuditDetails(systemNotificationBatch.NotificationBatch.BatchId, systemNotificationBatch.AuditId, systemNotificationBatch.UpdatedBy);
-
+                scope.Complete();
+                }
             }
             catch (DbException ex)
             {
