@@ -50,6 +50,7 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
         /// contents is done under a lock on this list.
         /// </summary>
         private static List<EmailDetails> emailQueue = new List<EmailDetails>();
+        private static readonly object fillEmailQueueLock = new object();
         private static Timer fillEmailQueueTimer;
         private static Timer updateDispatchStatusTimer;
         #endregion
@@ -128,28 +129,31 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
         {
             try
             {
-                var emailDetailsList = GetEmailsToProcess(GetEmailQueueName());
-                if (emailDetailsList != null && emailDetailsList.Count != 0)
+                lock (fillEmailQueueLock)
                 {
-                    bool logEnabled = ConfigurationManager.AppSettings["LogDispatchDetails"] != null && Convert.ToBoolean(ConfigurationManager.AppSettings["LogDispatchDetails"], CultureInfo.InvariantCulture) ? true : false;
-                    if (logEnabled)
+                    var emailDetailsList = GetEmailsToProcess(GetEmailQueueName());
+                    if (emailDetailsList != null && emailDetailsList.Count != 0)
                     {
-                        LogService.Write(PerformaceLogCategory, string.Concat(" Fill Email Queue process started. File Count ", emailDetailsList.Count));
-                    }
+                        bool logEnabled = ConfigurationManager.AppSettings["LogDispatchDetails"] != null && Convert.ToBoolean(ConfigurationManager.AppSettings["LogDispatchDetails"], CultureInfo.InvariantCulture) ? true : false;
+                        if (logEnabled)
+                        {
+                            LogService.Write(PerformaceLogCategory, string.Concat(" Fill Email Queue process started. File Count ", emailDetailsList.Count));
+                        }
 
-                    // Status is set before the update so the database records Queued and the same
-                    // rows are not loaded again as open on the next tick.
-                    emailDetailsList.ForEach(mail => mail.EmailStatus = EmailStatus.Queued);
-                    // The database update and the append happen under the same lock, so a dispatch
-                    // worker cannot take these emails before their Queued status is saved.
-                    lock (EmailQueue)
-                    {
-                        UpdateEmailStatus(emailDetailsList);
-                        EmailQueue.AddRange(emailDetailsList);
-                    }
-                    if (logEnabled)
-                    {
-                        LogService.Write(PerformaceLogCategory, " Fill Email Queue process ended.");
+                        // Status is set before the update so the database records Queued and the same
+                        // rows are not loaded again as open on the next tick.
+                        emailDetailsList.ForEach(mail => mail.EmailStatus = EmailStatus.Queued);
+                        // The database update and the append happen under the same lock, so a dispatch
+                        // worker cannot take these emails before their Queued status is saved.
+                        lock (EmailQueue)
+                        {
+                            UpdateEmailStatus(emailDetailsList);
+                            EmailQueue.AddRange(emailDetailsList);
+                        }
+                        if (logEnabled)
+                        {
+                            LogService.Write(PerformaceLogCategory, " Fill Email Queue process ended.");
+                        }
                     }
                 }
             }
@@ -416,11 +420,11 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
                 // Items are removed and marked InProgress under the lock, so two workers never
                 // receive the same email.
                 emailCollection = EmailQueue.GetRange(0, eCount);
-                EmailQueue.RemoveRange(0, eCount);
 
                 emailCollection.ForEach(mail => mail.EmailStatus = EmailStatus.InProgress);
 
                 UpdateEmailStatus(emailCollection);
+                EmailQueue.RemoveRange(0, eCount);
             }
             return emailCollection;
         }
