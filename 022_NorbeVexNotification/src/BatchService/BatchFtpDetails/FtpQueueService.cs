@@ -66,6 +66,10 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
         /// Ftp Details queue
         /// </summary>
         private static List<FtpDetails> ftpQueue = new List<FtpDetails>();
+
+        private static readonly object fillFtpQueueLock = new object();
+
+        private static readonly object updateBatchStatusLock = new object();
         #endregion
 
         #region Properties
@@ -137,8 +141,14 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
         /// </summary>
         public static void FillFtpQueue()
         {
+            bool fillLockTaken = false;
             try
             {
+                Monitor.TryEnter(fillFtpQueueLock, ref fillLockTaken);
+                if (!fillLockTaken)
+                {
+                    return;
+                }
                 //Fetch FTP queue name
                 string ftpQueueName = GetFtpQueueName();
 
@@ -172,6 +182,10 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
             catch (Exception exc)
             {
                 ExceptionService.HandleException(exc, ExceptionPolicyName);
+            }
+            finally
+            {
+                if (fillLockTaken) Monitor.Exit(fillFtpQueueLock);
             }
         }
 
@@ -276,8 +290,14 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
         /// </summary>
         private static void UpdateNotificationBatchStatus()
         {
+            bool updateLockTaken = false;
             try
             {
+                Monitor.TryEnter(updateBatchStatusLock, ref updateLockTaken);
+                if (!updateLockTaken)
+                {
+                    return;
+                }
                 IFtpDetailsDAL ftpDal = (IFtpDetailsDAL)DALImplementationFactory.GetDALImplementation(typeof(IFtpDetailsDAL));
                 var batchDetailsWithFtpStatus = ftpDal.GetBatchDetailsCountWithFtpStatus();
 
@@ -302,6 +322,10 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
             {
                 ExceptionService.HandleException(exc, ExceptionPolicyName);
             }
+            finally
+            {
+                if (updateLockTaken) Monitor.Exit(updateBatchStatusLock);
+            }
         }
 
         private static void UpdateNotificationBatchDispatchedStatus(List<string> updatableBatchIds)
@@ -320,7 +344,15 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
                     if (notificationBatch.Combine)
                     {
                         //Trigger dispatch for the merged file
-                        notificationBatch.DispatchStatus = DispatchMergedFile(notificationBatch.BatchId);
+                        try
+                        {
+                            notificationBatch.DispatchStatus = DispatchMergedFile(notificationBatch.BatchId);
+                        }
+                        catch (ArgumentException exc)
+                        {
+                            ExceptionService.HandleException(exc, ExceptionPolicyName);
+                            continue;
+                        }
                     }
                     else
                     {
@@ -330,7 +362,10 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
                     batchdispatchStatuses.Add(notificationBatch.BatchId, notificationBatch.DispatchStatus);
                 }
 
-                auditdal.UpdateNotificationBatchDispatchedStatus(batchdispatchStatuses);
+                if (batchdispatchStatuses.Count > 0)
+                {
+                    auditdal.UpdateNotificationBatchDispatchedStatus(batchdispatchStatuses);
+                }
             }
         }
 
@@ -460,14 +495,14 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
                 //Get FTP queue records to process
                 ftpDetails = FtpQueue.GetRange(0, batchSize);
 
-                //Remove the list from Queue
-                FtpQueue.RemoveRange(0, batchSize);
-
                 //Set FTP status as Dispatch Initiated for the records fetch from the queue
                 ftpDetails.ForEach(details => details.FtpStatus = FtpStatus.InProgress);
 
                 //Update FTP status in database
                 UpdateFtpStatus(ftpDetails);
+
+                //Remove the list from Queue
+                FtpQueue.RemoveRange(0, batchSize);
             }
             return ftpDetails;
         }
