@@ -46,6 +46,7 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
         private static System.Timers.Timer fillSystemNotificationQueueTimer;
         private static System.Timers.Timer updateDispatchStatusTimer;
         private static bool initialized = false;
+        private static readonly object fillSystemNotificationQueueLock = new object();
         /// <summary>
         /// Shared work list. The fill timer appends to it and the parallel dispatch workers drain
         /// it from the front. Always modify it under a lock on this instance.
@@ -103,46 +104,48 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
 
         /// <summary>
         /// Loads open notifications, persists them as Queued, and appends them to the shared queue.
-        /// It runs on each fill timer tick, and ticks may overlap if a fill takes longer than the
-        /// interval.
+        /// It runs on each fill timer tick, and ticks that overlap run one after another.
         /// </summary>
         public static void FillSystemNotificationQueue()
         {
-            try
+            lock (fillSystemNotificationQueueLock)
             {
-                var systemNotificationQueueName = GetSystemNotificationQueueName();
-
-                //Get open system notifications
-                var systemNotificationDetailsList = GetSystemNotificationsToProcess(systemNotificationQueueName);
-
-                if (systemNotificationDetailsList == null || systemNotificationDetailsList.Count == 0)
-                    return;
-
-                var logProcessPerformance = ConfigurationManager.AppSettings["LogDispatchDetails"] != null
-                                                && Convert.ToBoolean(ConfigurationManager.AppSettings["LogDispatchDetails"], CultureInfo.InvariantCulture);
-
-                if (logProcessPerformance)
-                    LogService.Write(PerformaceLogCategory, " Fill system notification Queue process started. File Count " + systemNotificationDetailsList.Count);
-
-                //Update Queued status.
-                systemNotificationDetailsList.ForEach(systemNotification => systemNotification.SystemNotificationStatus = SystemNotificationStatus.Queued);
-
-                // lock the shared queue while it is modified.
-                lock (SystemNotificationQueue)
+                try
                 {
-                    // The Queued status is stored before the items become visible to dispatchers.
-                    // This keeps a later InProgress or Success write from being overwritten by
-                    // Queued. It also stops the next fill from reading them as open again.
-                    UpdateSystemNotificationStatus(systemNotificationDetailsList);
-                    SystemNotificationQueue.AddRange(systemNotificationDetailsList);
-                }
+                    var systemNotificationQueueName = GetSystemNotificationQueueName();
 
-                if (logProcessPerformance)
-                    LogService.Write(PerformaceLogCategory, " Fill system notification Queue process ended.");
-            }
-            catch (Exception ex)
-            {
-                ExceptionService.HandleException(ex, ExceptionPolicyName);
+                    //Get open system notifications
+                    var systemNotificationDetailsList = GetSystemNotificationsToProcess(systemNotificationQueueName);
+
+                    if (systemNotificationDetailsList == null || systemNotificationDetailsList.Count == 0)
+                        return;
+
+                    var logProcessPerformance = ConfigurationManager.AppSettings["LogDispatchDetails"] != null
+                                                    && Convert.ToBoolean(ConfigurationManager.AppSettings["LogDispatchDetails"], CultureInfo.InvariantCulture);
+
+                    if (logProcessPerformance)
+                        LogService.Write(PerformaceLogCategory, " Fill system notification Queue process started. File Count " + systemNotificationDetailsList.Count);
+
+                    //Update Queued status.
+                    systemNotificationDetailsList.ForEach(systemNotification => systemNotification.SystemNotificationStatus = SystemNotificationStatus.Queued);
+
+                    // lock the shared queue while it is modified.
+                    lock (SystemNotificationQueue)
+                    {
+                        // The Queued status is stored before the items become visible to dispatchers.
+                        // This keeps a later InProgress or Success write from being overwritten by
+                        // Queued. It also stops the next fill from reading them as open again.
+                        UpdateSystemNotificationStatus(systemNotificationDetailsList);
+                        SystemNotificationQueue.AddRange(systemNotificationDetailsList);
+                    }
+
+                    if (logProcessPerformance)
+                        LogService.Write(PerformaceLogCategory, " Fill system notification Queue process ended.");
+                }
+                catch (Exception ex)
+                {
+                    ExceptionService.HandleException(ex, ExceptionPolicyName);
+                }
             }
         }
 
@@ -200,18 +203,28 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
                     //update notification audit status.
                     lock (notificationsToSend)
                     {
-                        // Each batch id is added once, however many of its notifications are in
-                        // the block. For example, five notifications from two batches give two
-                        // entries.
+                        // Each batch id whose notifications are all dispatched is added once,
+                        // however many of its notifications are in the block. For example, five
+                        // notifications from two batches give at most two entries.
                         var notificationAuditDispatchStatus = new Dictionary<string, DispatchStatus>();
+                        var batchNotificationCountDictionary = systemNotificationDal.GetBatchDetailsCountWithSystemNotificationStatus();
 
                         foreach (var systemNotification in notificationsToSend)
                         {
-                            if (!notificationAuditDispatchStatus.ContainsKey(systemNotification.BatchId))
-                                notificationAuditDispatchStatus.Add(systemNotification.BatchId, DispatchStatus.Completed);
+                            var batchId = systemNotification.BatchId;
+                            if (notificationAuditDispatchStatus.ContainsKey(batchId) || !batchNotificationCountDictionary.ContainsKey(batchId))
+                                continue;
+
+                            var notificationStatusCountDictionary = batchNotificationCountDictionary[batchId];
+                            if (notificationStatusCountDictionary != null
+                                && !notificationStatusCountDictionary.ContainsKey(SystemNotificationStatus.Open)
+                                && !notificationStatusCountDictionary.ContainsKey(SystemNotificationStatus.InProgress)
+                                && !notificationStatusCountDictionary.ContainsKey(SystemNotificationStatus.Queued))
+                                notificationAuditDispatchStatus.Add(batchId, DispatchStatus.Completed);
                         }
 
-                        auditDal.UpdateNotificationAuditStatus(notificationAuditDispatchStatus);
+                        if (notificationAuditDispatchStatus.Count > 0)
+                            auditDal.UpdateNotificationAuditStatus(notificationAuditDispatchStatus);
                     }
                 }
             }
@@ -389,12 +402,12 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
                     blockSize = SystemNotificationQueue.Count;
 
                 currentBlock = SystemNotificationQueue.GetRange(0, blockSize);
-                SystemNotificationQueue.RemoveRange(0, blockSize);
 
                 //Update Inprogress status.
                 currentBlock.ForEach(systemNotification => systemNotification.SystemNotificationStatus = SystemNotificationStatus.InProgress);
 
                 UpdateSystemNotificationStatus(currentBlock);
+                SystemNotificationQueue.RemoveRange(0, blockSize);
             }
             return currentBlock;
         }
