@@ -22,7 +22,7 @@ namespace NorbeVex.Template.Helpers
 {
     public static class TemplateHelper
     {
-        private const string TemplatePattern = @"\{\{(?<field>[^{}]*(?:\s*[^{}]*\s*)+[^{}]*)\}\}";
+        private const string TemplatePattern = @"\{\{(?<field>[^{}]*)\}\}";
 
         private static Regex TemplateRegex = new Regex(TemplatePattern, RegexOptions.Compiled);
 

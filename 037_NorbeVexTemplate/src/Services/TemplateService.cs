@@ -279,7 +279,7 @@ namespace NorbeVex.Template.Services
             }
             // Placeholders are text inside double braces containing no brace, e.g.
             // "{{Customer.Name}}" gives field "Customer.Name".
-            return TemplateHelper.ProcessTemplate(templateContent, keys, objects, inputObjects.ToArray(), tenantId, @"\{\{(?<field>[^{}]*(?:\s*[^{}]*\s*)+[^{}]*)\}\}");
+            return TemplateHelper.ProcessTemplate(templateContent, keys, objects, inputObjects.ToArray(), tenantId, @"\{\{(?<field>[^{}]*)\}\}");
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace NorbeVex.Template.Services
             }
             // Same placeholder pattern as GetProcessedContent, so both methods accept the same
             // template syntax.
-            return TemplateHelper.ProcessTemplate(templateContent, keys, null, inputObjects.ToArray(), tenantId, @"\{\{(?<field>[^{}]*(?:\s*[^{}]*\s*)+[^{}]*)\}\}");
+            return TemplateHelper.ProcessTemplate(templateContent, keys, null, inputObjects.ToArray(), tenantId, @"\{\{(?<field>[^{}]*)\}\}");
         }
 
         #region Locale Template

@@ -6,6 +6,7 @@ using System.Text;
 using System.Linq;
 using System.Security.Principal;
 using System.Threading;
+using System.Threading.Tasks;
 using NorbeVex.Library;
 using NorbeVex.Library.Encryption;
 using NorbeVex.Notification.Configuration;
@@ -244,6 +245,9 @@ namespace NorbeVex.Tests.Notification
             new TextMessageContentManager().ProcessContent(single, this.tenant);
             Assert.Equal("Hi Ada", single.ProcessedContent);
             Assert.Equal("For Ada", single.Subject);
+            var unclosed = new TextMessageContent { Content = new StringBuilder("Hi {{Name, your order has been shipped today."), Placeholder = single.Placeholder };
+            Assert.True(Task.Run(() => new TextMessageContentManager().ProcessContent(unclosed, this.tenant)).Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("Hi {{Name, your order has been shipped today.", unclosed.ProcessedContent);
 
             var own = new TextMessageContent { Content = new StringBuilder("Own text for {{Name}}"), Placeholder = new NotificationPlaceholder { Keys = new Dictionary<string, string> { { "Name", "Bob" } } } };
             var shared = new TextMessageContent { Placeholder = new NotificationPlaceholder { Keys = new Dictionary<string, string> { { "Name", "Eve" } } } };

@@ -55,7 +55,7 @@ namespace NorbeVex.Notification.NotificationManager.Content
         {
             // Captures the text between a pair of double braces as the group "field", which may
             // not itself contain a brace; for "Hi {{Name}}!" the field is "Name".
-            string strRegExp = @"\{\{(?<field>[^{}]*(?:\s*[^{}]*\s*)+[^{}]*)\}\}";
+            string strRegExp = @"\{\{(?<field>[^{}]*)\}\}";
 
             // The pattern is passed in with the call, so the placeholder syntax is fixed here and
             // not by TemplateHelper.
