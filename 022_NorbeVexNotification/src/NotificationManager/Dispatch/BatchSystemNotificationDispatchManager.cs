@@ -92,11 +92,11 @@ namespace NorbeVex.Notification.NotificationManager.Dispatch
                 }
             }
 
-            // The common content is used only when it is a BatchSystemNotificationContent. Any
+            // The common content is used only when it is a SystemNotificationContent. Any
             // other type leaves the batch Content unset.
             if (batchSystemNotificationContent.CommonNotificationContent != null)
             {
-                var commonSystemNotificationContent = batchSystemNotificationContent.CommonNotificationContent as BatchSystemNotificationContent;
+                var commonSystemNotificationContent = batchSystemNotificationContent.CommonNotificationContent as SystemNotificationContent;
                 if (commonSystemNotificationContent != null)
                 {
                     systemNotificationBatch.Content = commonSystemNotificationContent.ProcessedContent;
