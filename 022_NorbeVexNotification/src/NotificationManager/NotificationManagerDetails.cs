@@ -604,7 +604,7 @@ namespace NorbeVex.Notification.NotificationManager
             if ((notificationDetails.NotificationContent.Template != null && !string.IsNullOrEmpty(notificationDetails.NotificationContent.Template.TemplateId)) || !string.IsNullOrEmpty(notificationDetails.NotificationContent.RuleSetCode))
             {
                 notificationDetails.NotificationContent.LocaleId = localeId;
-                NotificationContentManager.PrepareContentFromTemplate(notificationDetailsId, notificationDetails.NotificationContent.Template.TemplateId, tenantId, notificationDetails.NotificationContent);
+                NotificationContentManager.PrepareContentFromTemplate(notificationDetailsId, notificationDetails.NotificationContent.Template != null ? notificationDetails.NotificationContent.Template.TemplateId : null, tenantId, notificationDetails.NotificationContent);
             }
 
             NotificationContentManager.ProcessContent(notificationDetails.NotificationContent, tenantId);
@@ -688,7 +688,7 @@ namespace NorbeVex.Notification.NotificationManager
 
             if ((notificationDetails.NotificationContent.Template != null && !string.IsNullOrEmpty(notificationDetails.NotificationContent.Template.TemplateId)) || !string.IsNullOrEmpty(notificationDetails.NotificationContent.RuleSetCode))
             {
-                NotificationContentManager.PrepareContentFromTemplate(notificationDetailsId, notificationDetails.NotificationContent.Template.TemplateId, tenantId, notificationDetails.NotificationContent);
+                NotificationContentManager.PrepareContentFromTemplate(notificationDetailsId, notificationDetails.NotificationContent.Template != null ? notificationDetails.NotificationContent.Template.TemplateId : null, tenantId, notificationDetails.NotificationContent);
             }
 
             NotificationContentManager.ProcessContent(notificationDetails.NotificationContent, tenantId);
