@@ -35,6 +35,11 @@ namespace NorbeVex.Notification.Services
         private static string DefaultAttachmentFolder = string.IsNullOrEmpty(ConfigurationManager.AppSettings["AttachmentFileFolderPath"]) ? AppDomain.
                 CurrentDomain.BaseDirectory : ConfigurationManager.AppSettings["AttachmentFileFolderPath"];
 
+        /// <summary>
+        /// Serialises use of the process wide certificate validation callback between sends.
+        /// </summary>
+        private static readonly object CertificateCallbackLock = new object();
+
         #region IEmailDispatchService Members
 
         /// <summary>
@@ -178,13 +183,23 @@ namespace NorbeVex.Notification.Services
                         return sslPolicyErrors == SslPolicyErrors.None;
                     });
 
-                // This callback is process wide, so concurrent sends on other threads, and any
-                // other TLS traffic in the process, are validated by it while it is set.
-                System.Net.ServicePointManager.ServerCertificateValidationCallback = certValidationCallback;
-
-                // Send is synchronous and blocks until the server accepts the message or the
-                // attempt fails.
-                smtpClient.Send(mailMessage);
+                // This callback is process wide, so any other TLS traffic in the process is
+                // validated by it while it is set; sends take turns and restore the previous one.
+                lock (CertificateCallbackLock)
+                {
+                    RemoteCertificateValidationCallback previousCallback = System.Net.ServicePointManager.ServerCertificateValidationCallback;
+                    System.Net.ServicePointManager.ServerCertificateValidationCallback = certValidationCallback;
+                    try
+                    {
+                        // Send is synchronous and blocks until the server accepts the message or the
+                        // attempt fails.
+                        smtpClient.Send(mailMessage);
+                    }
+                    finally
+                    {
+                        System.Net.ServicePointManager.ServerCertificateValidationCallback = previousCallback;
+                    }
+                }
 
                 email.EmailStatus = EmailStatus.Success;
             }
@@ -200,9 +215,6 @@ namespace NorbeVex.Notification.Services
             }
             finally
             {
-                // Removes only this call's delegate; if another send replaced the global callback
-                // meanwhile, that delegate stays in place.
-                System.Net.ServicePointManager.ServerCertificateValidationCallback -= certValidationCallback;
                 if (smtpClient != null)
                 {
                     // Disposing the client closes the connection; the mail message and its
