@@ -359,7 +359,7 @@ namespace NorbeVex.Notification.SqlDAL
                 updateSqlDataAdapter.InsertCommand.Parameters.Add("@EmailDetails_EmailStatus", SqlDbType.VarChar).SourceColumn = "EmailDetails_EmailStatus";
                 updateSqlDataAdapter.InsertCommand.Parameters.Add("@EmailDetails_StatusMessage", SqlDbType.VarChar).SourceColumn = "EmailDetails_StatusMessage";
                 updateSqlDataAdapter.InsertCommand.Parameters.Add("@EmailDetails_Id", SqlDbType.UniqueIdentifier).SourceColumn = "EmailDetails_Id";
-                updateSqlDataAdapter.InsertCommand.Parameters.Add("@EmailDetails_UpdatedBy", SqlDbType.VarChar).SourceColumn = "EmailDetails_UpdatedBy";
+                updateSqlDataAdapter.InsertCommand.Parameters.Add("@EmailDetails_UpdatedBy", SqlDbType.UniqueIdentifier).SourceColumn = "EmailDetails_UpdatedBy";
                 updateSqlDataAdapter.InsertCommand.Parameters.Add("@EmailDetails_UpdatedOn", SqlDbType.DateTime).SourceColumn = "EmailDetails_UpdatedOn";
                 updateSqlDataAdapter.InsertCommand.UpdatedRowSource = UpdateRowSource.None;
 
@@ -911,8 +911,8 @@ namespace NorbeVex.Notification.SqlDAL
                 emailTableRow["EmailDetails_CreatedOn"] = DateTime.Now;
 
                 emailTableRow["EmailDetails_UpdatedBy"] = DBNull.Value;
-                emailTableRow[("EmailDetails_UpdatedBy")] = email.UpdatedBy != null ? email.UpdatedBy : batch.UpdatedBy;
-                if (emailTableRow["EmailDetails_UpdatedBy"] != null)
+                emailTableRow[("EmailDetails_UpdatedBy")] = (object)(email.UpdatedBy != null ? email.UpdatedBy : batch.UpdatedBy) ?? DBNull.Value;
+                if (emailTableRow["EmailDetails_UpdatedBy"] != DBNull.Value)
                 {
                     emailTableRow["EmailDetails_UpdatedOn"] = DateTime.Now;
                 }
@@ -973,6 +973,9 @@ namespace NorbeVex.Notification.SqlDAL
                 {
                     emailDetailsRow["EmailDetails_StatusMessage"] = DBNull.Value;
                 }
+
+                emailDetailsRow["EmailDetails_UpdatedBy"] = (object)email.UpdatedBy ?? DBNull.Value;
+                emailDetailsRow["EmailDetails_UpdatedOn"] = DateTime.Now;
 
                 emailStatusTable.Rows.Add(emailDetailsRow);
             }
