@@ -310,7 +310,7 @@ namespace NorbeVex.Notification.SqlDAL
 
                 adapter.InsertCommand.Parameters.Add("@FtpDetails_StatusMessage", System.Data.SqlDbType.VarChar).SourceColumn = "FtpDetails_StatusMessage";
                 adapter.InsertCommand.Parameters.Add("@FtpDetails_UpdatedOn", System.Data.SqlDbType.DateTime).SourceColumn = "FtpDetails_UpdatedOn";
-                adapter.InsertCommand.Parameters.Add("@FtpDetails_UpdatedBy", System.Data.SqlDbType.VarChar).SourceColumn = "FtpDetails_UpdatedBy";
+                adapter.InsertCommand.Parameters.Add("@FtpDetails_UpdatedBy", System.Data.SqlDbType.UniqueIdentifier).SourceColumn = "FtpDetails_UpdatedBy";
                 adapter.InsertCommand.Parameters.Add("@FtpDetails_FtpStatus", System.Data.SqlDbType.VarChar).SourceColumn = "FtpDetails_FtpStatus";
                 adapter.InsertCommand.Parameters.Add("@FtpDetails_Id", System.Data.SqlDbType.UniqueIdentifier).SourceColumn = "FtpDetails_Id";
 
@@ -717,6 +717,7 @@ namespace NorbeVex.Notification.SqlDAL
                 newRow["FtpDetails_FilePath"] = successfulFtp.FilePath;
                 newRow["FtpDetails_FtpStatus"] = (int)successfulFtp.FtpStatus;
                 newRow["FtpDetails_FileName"] = successfulFtp.FileName;
+                newRow["FtpDetails_CreatedBy"] = successfulFtp.CreatedBy;
                 newRow["FtpDetails_UpdatedBy"] = successfulFtp.UpdatedBy;
                 newRow["FtpDetails_UpdatedOn"] = DateTime.Now;
                 newRow["FtpDetails_IsSecured"] = successfulFtp.IsSecured;
@@ -807,7 +808,7 @@ namespace NorbeVex.Notification.SqlDAL
                     newRow["FtpDetails_UpdatedBy"] = DBNull.Value;
                 }
 
-                if (newRow["FtpDetails_UpdatedBy"] != null)
+                if (newRow["FtpDetails_UpdatedBy"] != DBNull.Value)
                 {
                     newRow["FtpDetails_UpdatedOn"] = DateTime.Now;
                 }
@@ -838,6 +839,8 @@ namespace NorbeVex.Notification.SqlDAL
                 DataRow newRow = ftpStatusTable.NewRow();
                 newRow["FtpDetails_Id"] = ftpDetail.Id;
                 newRow["FtpDetails_FtpStatus"] = (int)ftpDetail.FtpStatus;
+                newRow["FtpDetails_UpdatedOn"] = DateTime.Now;
+                newRow["FtpDetails_UpdatedBy"] = string.IsNullOrEmpty(ftpDetail.UpdatedBy) ? (object)DBNull.Value : ftpDetail.UpdatedBy;
 
                 if (!string.IsNullOrEmpty(ftpDetail.StatusMessage))
                 {
