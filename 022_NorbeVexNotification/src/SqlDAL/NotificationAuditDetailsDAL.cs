@@ -2448,6 +2448,8 @@ namespace NorbeVex.Notification.SqlDAL
 
             batchQuery.Insert(0, "Select * from (" + queryWithRowNumber.ToString() + ") as NotificationAuditDetails");
 
+            dbCommand.CommandText = batchQuery.ToString();
+
             using (IDataReader reader = database.ExecuteReader(dbCommand))
             {
                 while (reader.Read())
@@ -2475,11 +2477,21 @@ namespace NorbeVex.Notification.SqlDAL
                 "NotificationDetails on NotificationDetails_Id = NotificationAudit_NotificationId inner join NotificationMaster on NotificationDetails_NotificationId = NotificationMaster_Id " +
                 "left outer join NotificationDispatch on NotificationDispatch_NotificationAuditId = NotificationAudit_Id");
             queryWithRowNumber.Append(" left outer join NotificationAuditFailure on NotificationAuditFailure_NotificationAuditId = NotificationAudit_Id left outer join NotificationBatch on NotificationBatch_Id=NotificationAudit_NotificationBatchId");
-            // The OR grouping matches GetNotificationAuditDetails, so a status filter here limits
-            // only the non-batch branch.
+            // The OR grouping matches GetNotificationAuditDetails, so the dispatch, failure and
+            // status filters are added in each branch.
             queryWithRowNumber.Append(" where NotificationAudit_Status = 1 AND (NotificationAudit_Notificationstatus in('"
                 + Convert.ToInt16(NotificationStatus.Success, CultureInfo.InvariantCulture) + "','"
                 + Convert.ToInt16(NotificationStatus.Failure, CultureInfo.InvariantCulture) + "') and NotificationAudit_NotificationBatchId is null ");
+            if (notificationAuditSearchCondition != null
+                && !string.IsNullOrEmpty(notificationAuditSearchCondition.NotificationDispatchId))
+            {
+                queryWithRowNumber.Append(" and NotificationDispatch_Id = @notificationDispatchId ");
+            }
+            if (notificationAuditSearchCondition != null
+                && !string.IsNullOrEmpty(notificationAuditSearchCondition.NotificationFailureId))
+            {
+                queryWithRowNumber.Append(" AND NotificationAuditFailure_Id = @notificationFailureId ");
+            }
             if (notificationAuditSearchCondition != null)
             {
                 if (notificationAuditSearchCondition.NotificationStatus.HasValue)
@@ -2489,15 +2501,49 @@ namespace NorbeVex.Notification.SqlDAL
                           CultureInfo.InvariantCulture) + "' ");
                 }
             }
-            // The batch branch and the outer group are closed here, so the filters added after
-            // this apply to both branches.
+            // The batch branch and the outer group are closed below, so the filters added after
+            // that apply to both branches.
             queryWithRowNumber.Append(" or (NotificationAudit_NotificationBatchId is Not Null and NotificationBatch_DispatchedStatus in ('"
                                       + Convert.ToInt16(DispatchStatus.Completed, CultureInfo.InvariantCulture)
                                       + "','" + Convert.ToInt16(DispatchStatus.Failure, CultureInfo.InvariantCulture)
-                                      + "')))");
+                                      + "')");
+            if (notificationAuditSearchCondition != null
+                && !string.IsNullOrEmpty(notificationAuditSearchCondition.NotificationDispatchId))
+            {
+                queryWithRowNumber.Append(" and NotificationDispatch_Id = @notificationDispatchId ");
+            }
+            if (notificationAuditSearchCondition != null
+                && !string.IsNullOrEmpty(notificationAuditSearchCondition.NotificationFailureId))
+            {
+                queryWithRowNumber.Append(" AND NotificationAuditFailure_Id = @notificationFailureId ");
+            }
+            if (notificationAuditSearchCondition != null
+                && notificationAuditSearchCondition.NotificationStatus.HasValue)
+            {
+                if (notificationAuditSearchCondition.NotificationStatus.Equals(NotificationStatus.Success))
+                {
+                    queryWithRowNumber.Append(" AND NotificationAuditFailure_Id is Null");
+                }
+                else
+                {
+                    queryWithRowNumber.Append(" AND NotificationAuditFailure_Id is not Null");
+                }
+            }
+            queryWithRowNumber.Append("))");
             Database database = CelloDbFactory.CreateDataBase(GetConnectionString());
 
             DbCommand dbCommand = database.DbProviderFactory.CreateCommand();
+
+            if (notificationAuditSearchCondition != null
+                && !string.IsNullOrEmpty(notificationAuditSearchCondition.NotificationDispatchId))
+            {
+                dbCommand.Parameters.Add(GetSqlParameter("@notificationDispatchId", notificationAuditSearchCondition.NotificationDispatchId));
+            }
+            if (notificationAuditSearchCondition != null
+                && !string.IsNullOrEmpty(notificationAuditSearchCondition.NotificationFailureId))
+            {
+                dbCommand.Parameters.Add(GetSqlParameter("@notificationFailureId", notificationAuditSearchCondition.NotificationFailureId));
+            }
 
             // add filters
             SetSearchConditions(notificationAuditSearchCondition, queryWithRowNumber, dbCommand as SqlCommand);
