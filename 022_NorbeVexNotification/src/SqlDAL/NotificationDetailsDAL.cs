@@ -2249,9 +2249,9 @@ namespace NorbeVex.Notification.SqlDAL
             AddParameter("@FtpDispatchDetails_UserName", ftpDestination.UserName, command as SqlCommand);
             AddParameter("@FtpDispatchDetails_Password", ftpDestination.Password, command as SqlCommand);
             AddParameter("@FtpDispatchDetails_IsSecured", ftpDestination.IsSecured, command as SqlCommand);
-            // UpdatedBy goes through AddParameter, so a null value in the model is passed as is
-            // instead of as DBNull.
-            AddParameter("@FtpDispatchDetails_UpdatedBy", ftpDestination.UpdatedBy, command as SqlCommand);
+            // UpdatedBy goes through AddParameterWithNull, so a null or empty value in the model is
+            // stored as NULL.
+            AddParameterWithNull("@FtpDispatchDetails_UpdatedBy", ftpDestination.UpdatedBy, command as SqlCommand);
             // Edits always leave the FTP dispatch row active.
             AddParameter("@FtpDispatchDetails_Status", true, command as SqlCommand);
 
@@ -2277,7 +2277,7 @@ namespace NorbeVex.Notification.SqlDAL
             AddParameter("@FileContentDetails_ContentDetailsId", fileContent.NotificationContentId, command as SqlCommand);
             AddParameter("@FileContentDetails_FilePath", fileContent.FilePath, command as SqlCommand);
             AddParameter("@FileContentDetails_FileName", fileContent.FileName, command as SqlCommand);
-            AddParameter("@FileContentDetails_UpdatedBy", fileContent.UpdatedBy, command as SqlCommand);
+            AddParameterWithNull("@FileContentDetails_UpdatedBy", fileContent.UpdatedBy, command as SqlCommand);
             // The FTP content row is always left active after an edit.
             AddParameter("@FileContentDetails_Status", true, command as SqlCommand);
 
