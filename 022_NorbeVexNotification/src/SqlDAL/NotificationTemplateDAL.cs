@@ -215,9 +215,9 @@ namespace NorbeVex.Notification.SqlDAL
                 userTemplate.TemplateName = dataReader["Template_Name"].ToString();
                 userTemplate.Description = dataReader["Template_Description"].ToString();
                 // The left outer join keeps the template row even when no localized row matches,
-                // so LocaleTemplate_Content can be DBNull; DBNull.ToString() yields an empty
-                // string, giving empty content rather than the base Template_Content.
-                userTemplate.TemplateContentText = new StringBuilder(dataReader["LocaleTemplate_Content"].ToString());
+                // so LocaleTemplate_Content can be DBNull; in that case the base Template_Content
+                // is used instead.
+                userTemplate.TemplateContentText = new StringBuilder((dataReader["LocaleTemplate_Content"] is DBNull ? dataReader["Template_Content"] : dataReader["LocaleTemplate_Content"]).ToString());
                 userTemplate.CreatedBy = dataReader["Template_CreatedBy"].ToString();
                 // Invariant culture keeps the conversion independent of the server's regional
                 // settings.

@@ -205,7 +205,7 @@ namespace NorbeVex.Tests.Notification
         }
 
         [Fact]
-        public void StoredTemplateFillsTheContentInTheRequestedLocaleAndALocaleWithoutTextSendsNothing()
+        public void StoredTemplateFillsTheContentInTheRequestedLocaleAndItsBaseTextWhereTheLocaleHasNone()
         {
             string templateId = Guid.NewGuid().ToString();
             string french = Guid.NewGuid().ToString();
@@ -229,8 +229,9 @@ namespace NorbeVex.Tests.Notification
             Assert.True(this.smtp.Messages.TryTake(out message, Wait));
             Assert.Contains("Rappel pour Ada", message);
 
-            Assert.ThrowsAny<ArgumentException>(() => NotificationManagerDetails.ProcessAndSendNotification(details.NotificationId, this.tenant, Guid.NewGuid().ToString(), placeholder, null));
-            Assert.False(this.smtp.Messages.TryTake(out message, TimeSpan.FromSeconds(1)));
+            NotificationManagerDetails.ProcessAndSendNotification(details.NotificationId, this.tenant, placeholder, null);
+            Assert.True(this.smtp.Messages.TryTake(out message, Wait));
+            Assert.Contains("Reminder for Ada", message);
         }
 
         [Fact]
