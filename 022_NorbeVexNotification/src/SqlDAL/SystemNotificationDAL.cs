@@ -251,7 +251,7 @@ namespace NorbeVex.Notification.SqlDAL
                 adapter.InsertCommand.Parameters.Add("@SystemNotificationDetails_SystemNotificationStatus", SqlDbType.VarChar).SourceColumn = "SystemNotificationDetails_SystemNotificationStatus";
                 adapter.InsertCommand.Parameters.Add("@SystemNotificationDetails_StatusMessage", SqlDbType.VarChar).SourceColumn = "SystemNotificationDetails_StatusMessage";
                 adapter.InsertCommand.Parameters.Add("@SystemNotificationDetails_Id", SqlDbType.UniqueIdentifier).SourceColumn = "SystemNotificationDetails_Id";
-                adapter.InsertCommand.Parameters.Add("@SystemNotificationDetails_UpdatedBy", SqlDbType.VarChar).SourceColumn = "SystemNotificationDetails_UpdatedBy";
+                adapter.InsertCommand.Parameters.Add("@SystemNotificationDetails_UpdatedBy", SqlDbType.UniqueIdentifier).SourceColumn = "SystemNotificationDetails_UpdatedBy";
                 adapter.InsertCommand.Parameters.Add("@SystemNotificationDetails_UpdatedOn", SqlDbType.DateTime).SourceColumn = "SystemNotificationDetails_UpdatedOn";
                 // Nothing is read back from the UPDATE into the DataTable rows. The table is used
                 // only as a parameter source and is thrown away afterwards.
@@ -623,10 +623,10 @@ namespace NorbeVex.Notification.SqlDAL
                 row["SystemNotificationDetails_UpdatedBy"] = DBNull.Value;
                 // This replaces the DBNull set just above. A null per-notification value falls
                 // back to the batch value.
-                row["SystemNotificationDetails_UpdatedBy"] = systemNotification.UpdatedBy != null ? systemNotification.UpdatedBy : batch.UpdatedBy;
-                // The DataRow indexer returns DBNull, never null, for an unset value. So this test
-                // always passes and UpdatedOn is always stamped.
-                if (row["SystemNotificationDetails_UpdatedBy"] != null)
+                row["SystemNotificationDetails_UpdatedBy"] = systemNotification.UpdatedBy != null ? systemNotification.UpdatedBy : (object)batch.UpdatedBy ?? DBNull.Value;
+                // The DataRow indexer returns DBNull, never null, for an unset value, so UpdatedOn
+                // is stamped only when an updater is set.
+                if (row["SystemNotificationDetails_UpdatedBy"] != DBNull.Value)
                 {
                     row["SystemNotificationDetails_UpdatedOn"] = DateTime.Now;
                 }
@@ -646,9 +646,11 @@ namespace NorbeVex.Notification.SqlDAL
             foreach (SystemNotificationDetails systemNotification in systemNotificationList)
             {
                 DataRow row = systemNotificationStatusTable.NewRow();
-                // Only Id, status and message are filled. The remaining columns stay DBNull in the
-                // table.
+                // Only Id, status, message and the update audit columns are filled. The remaining
+                // columns stay DBNull in the table.
                 row["SystemNotificationDetails_Id"] = systemNotification.Id;
+                row["SystemNotificationDetails_UpdatedBy"] = !string.IsNullOrEmpty(systemNotification.UpdatedBy) ? (object)systemNotification.UpdatedBy : DBNull.Value;
+                row["SystemNotificationDetails_UpdatedOn"] = DateTime.Now;
                 row["SystemNotificationDetails_SystemNotificationStatus"] = systemNotification.SystemNotificationStatus;
                 if (!string.IsNullOrEmpty(systemNotification.StatusMessage))
                 {
