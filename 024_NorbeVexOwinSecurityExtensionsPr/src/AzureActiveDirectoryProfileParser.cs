@@ -69,7 +69,7 @@ namespace NorbeVex.Owin.Security.Extensions.Profiles
             var userProfile = new UserProfile
             {
                 Id = profile.GetPropertyValue("objectId"),
-                IsActive = Convert.ToBoolean(profile.GetPropertyValue("accountEnabled") ?? "true"),
+                IsActive = Convert.ToBoolean(String.IsNullOrEmpty(profile.GetPropertyValue("accountEnabled")) ? "true" : profile.GetPropertyValue("accountEnabled")),
                 City = profile.GetPropertyValue("city"),
                 Country = profile.GetPropertyValue("country"),
                 Department = profile.GetPropertyValue("department"),

@@ -35,6 +35,7 @@ namespace NorbeVex.Tests.OwinSecurity
             Assert.Equal("a@x.com", parser.ParseFullProfile("{\"otherMails\":[\"a@x.com\",\"b@x.com\"],\"userPrincipalName\":\"ann.lee@contoso.com\"}").Email);
             Assert.Equal("ann.lee@contoso.com", parser.ParseFullProfile("{\"userPrincipalName\":\"ann.lee@contoso.com\"}").Email);
             Assert.Null(parser.ParseFullProfile("{\"userPrincipalName\":\"ANN\\\\lee\"}").Email);
+            Assert.True(parser.ParseFullProfile("{\"objectId\":\"o-2\",\"accountEnabled\":null}").IsActive);
         }
 
         [Fact]
