@@ -74,8 +74,9 @@ namespace NorbeVex.Owin.Security.Extensions.Profiles
             }
             if (profile == null)
             {
-                // After logging, execution still goes on to build the profile from a null object.
+                // After logging, null is returned instead of building a profile from a null object.
                 Task.Run(() => _logger.WriteCore(TraceEventType.Critical, 0, null, new ArgumentNullException("User Profile is null"), null));
+                return null;
             }
             var userProfile = new UserProfile
             {

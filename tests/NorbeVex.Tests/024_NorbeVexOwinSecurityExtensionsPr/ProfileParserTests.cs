@@ -46,6 +46,7 @@ namespace NorbeVex.Tests.OwinSecurity
             Assert.Equal(TraceEventType.Error, logger.Entries.Take());
             Assert.Null(new AzureActiveDirectoryProfileParser(logger).ParseFullProfile(""));
             Assert.Null(new LinkedInProfileParser(logger).ParseFullProfile(null));
+            Assert.Null(new LinkedInProfileParser(logger).ParseFullProfile("not json"));
         }
 
         [Fact]
