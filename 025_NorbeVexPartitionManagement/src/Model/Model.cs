@@ -345,6 +345,7 @@ namespace NorbeVex.PartitionManagement.Model
         /// UpdatedOn : 
         /// This property is used to map the UpdatedOn column of the DataModules table.
         /// </summary>
+        [DataMember]
         public DateTime? UpdatedOn { get; set; }
     }
 
