@@ -483,8 +483,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
             {
                 string schemaTableName = null;
                 IQueryEntityDAL dalImp = (IQueryEntityDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryEntityDAL));
-                // Accepts "Table" or "schema.Table". A bare name is looked up as "dbo.Table", and
-                // the DAL always receives only the table part.
+                // Accepts "Table" or "schema.Table". A bare name is looked up as "dbo.Table".
                 if (!tableName.Contains('.'))
                 {
                     schemaTableName = string.Format("{0}.{1}", "dbo", tableName);
@@ -502,7 +501,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 }
                 // The return may be null or empty when the table has no tenant column. Callers
                 // below treat that as "no values".
-                return dalImp.GetTenantIdColumnWithConnectionString(tableName, emd.EntitySchemaTableConnectionStringName);
+                return dalImp.GetTenantIdColumnWithConnectionString(schemaTableName, emd.EntitySchemaTableConnectionStringName);
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -566,7 +565,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 // The first column whose name matches the tenant pattern, ignoring case, is taken
                 // as the tenant field. Column order therefore decides ties. Null is returned when
                 // nothing matches.
-                if (System.Text.RegularExpressions.Regex.IsMatch(col.Value.PrimaryColumnName, @"tenant[.\-_]*[identifier|id|code]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                if (System.Text.RegularExpressions.Regex.IsMatch(col.Value.PrimaryColumnName, @"tenant[.\-_]*(identifier|id|code)", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {
                     tenantInfo = new EntityFieldInfo
                         {
@@ -776,9 +775,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 var tenantColumnName = auditFieldDetails.TenantColumnName;
                 if (string.IsNullOrEmpty(tenantColumnName))
                 {
-                    // SchemaTableName must contain a dot, because index 1 is read. A name without
-                    // a schema throws IndexOutOfRangeException.
-                    tenantColumnName = GetTenantColumnName(emd.SchemaTableName.Split('.')[1]);
+                    tenantColumnName = GetTenantColumnName(emd.SchemaTableName);
                 }
                 if (string.IsNullOrEmpty(tenantColumnName))
                 {
@@ -798,9 +795,9 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 return null;
             }
 
-            // Same "schema.Table" requirement as above. Values are always filtered by the tenant
-            // column, so a table without one returns null.
-            string tenantColumnName_base = GetTenantColumnName(emd_base.SchemaTableName.Split('.')[1]);
+            // The full schema table name is passed so its schema is kept. Values are always
+            // filtered by the tenant column, so a table without one returns null.
+            string tenantColumnName_base = GetTenantColumnName(emd_base.SchemaTableName);
             if (string.IsNullOrEmpty(tenantColumnName_base))
             {
                 return null;
@@ -861,7 +858,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                     // NullReferenceException rather than falling back.
                     if (string.IsNullOrEmpty(tenantColumnName))
                     {
-                        tenantColumnName = GetTenantColumnName(emd.SchemaTableName.Split('.')[1]);
+                        tenantColumnName = GetTenantColumnName(emd.SchemaTableName);
                     }
                 }
                 if (string.IsNullOrEmpty(tenantColumnName))

@@ -1072,9 +1072,6 @@ namespace NorbeVex.QueryBuilderLibrary.Services
         private static string GetPrimaryEntityTenantIdColumn(string tableName, string connectionStringName)
         {
             var queryDAL = (IQueryEntityDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryEntityDAL));
-            if (tableName.Contains('.'))
-                tableName = tableName.Split('.')[1];
-
             return queryDAL.GetTenantIdColumnWithConnectionString(tableName, connectionStringName);
         }
         #endregion
