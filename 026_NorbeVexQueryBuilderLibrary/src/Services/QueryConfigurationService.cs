@@ -183,8 +183,8 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 // Group 0 is the whole match. The entity id is read from the start of the name and
                 // the column from the end, and a name that fails either pattern is skipped
                 // silently.
-                Match entityNameMatch = Regex.Match(referenceFieldName, "^([a-z-_]+[a-z.-_]+)");
-                Match mappedColumnNameMatch = Regex.Match(referenceFieldName, "([a-z-_]+[a-z.-_]+)$");
+                Match entityNameMatch = Regex.Match(referenceFieldName, @"^[^.]+(?=\.)");
+                Match mappedColumnNameMatch = Regex.Match(referenceFieldName, @"(?<=\.)[^.]+$");
 
                 if (entityNameMatch.Success && mappedColumnNameMatch.Success)
                 {
@@ -418,7 +418,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 ColumnName = node.GetAttribute("MappedColumnName"),
                 DisplayName = node.GetAttribute("DisplayName"),
                 ColumnId = node.GetAttribute("MappedColumnName"),
-                EntityIdentifier = parentNode.GetAttribute("MappedColumnName"),
+                EntityIdentifier = parentNode.GetAttribute("Identifier"),
                 SchemaName = entitySchemaName,
                 SchemaTableName = parentNodeSchemaTableName,
                 ReferenceEntityName = node.GetAttribute("ReferenceEntity")
