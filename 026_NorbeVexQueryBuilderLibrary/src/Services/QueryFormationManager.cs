@@ -68,7 +68,10 @@ namespace NorbeVex.QueryBuilderLibrary.Services
             }
         }
 
-        private static Dictionary<string, string> ResolvedReferences { get; set; }
+        [ThreadStatic]
+        private static Dictionary<string, string> resolvedReferences;
+
+        private static Dictionary<string, string> ResolvedReferences { get { return resolvedReferences; } set { resolvedReferences = value; } }
 
         /// <summary>
         /// Initializes a new instance of the QueryFormationManager.
@@ -125,6 +128,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
 
             ProcessFields();
 
+            ResolvedReferences = new Dictionary<string, string>();
             ResolveReferences(queryDetails.QueryInfo.ExpressionFields);
             //Form Join Clause Query
             string joinClause = string.Empty;
@@ -496,7 +500,12 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                     {
                         if (field.EntityName == PrimaryEntityId)
                         {
-                            refEntityId = string.Format("{0}{1}", refEntityId, new Random().Next(100));
+                            string selfRefEntityId = refEntityId;
+                            Random aliasRandom = new Random();
+                            do
+                            {
+                                refEntityId = string.Format("{0}{1}", selfRefEntityId, aliasRandom.Next(100));
+                            } while (joinDetails.ContainsKey(refEntityId));
 
                             if (!joinDetails.ContainsKey(refEntityId))
                             {
@@ -533,7 +542,12 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                         }
                         else
                         {
-                            refEntityId = string.Format("{0}{1}", refEntityId, new Random().Next(101, 200));
+                            string parentRefEntityId = refEntityId;
+                            Random aliasRandom = new Random();
+                            do
+                            {
+                                refEntityId = string.Format("{0}{1}", parentRefEntityId, aliasRandom.Next(101, 200));
+                            } while (joinDetails.ContainsKey(refEntityId));
 
                             if (!joinDetails.ContainsKey(refEntityId))
                             {
@@ -647,9 +661,9 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                 queryInfo.FreeFlowFilterClause = queryInfo.FreeFlowFilterClause.Trim();
 
                 if (queryInfo.FreeFlowFilterClause.EndsWith(ConjuctionOperator.AND.ToString("F"), StringComparison.OrdinalIgnoreCase))
-                    commonFilterClause.Append(string.Format("{0}  {1} ", queryInfo.FreeFlowFilterClause, ConjuctionOperator.AND.ToString("F")));
+                    commonFilterClause.Append(string.Format("{0} ", queryInfo.FreeFlowFilterClause));
                 else if (queryInfo.FreeFlowFilterClause.EndsWith(ConjuctionOperator.OR.ToString("F"), StringComparison.OrdinalIgnoreCase))
-                    commonFilterClause.Append(string.Format("{0}  {1} ", queryInfo.FreeFlowFilterClause, ConjuctionOperator.OR.ToString("F")));
+                    commonFilterClause.Append(string.Format("{0} ", queryInfo.FreeFlowFilterClause));
                 else
                     commonFilterClause.Append(string.Format("{0}  {1} ", queryInfo.FreeFlowFilterClause, ConjuctionOperator.AND.ToString("F")));
             }
@@ -707,7 +721,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
                         filterQuery.Append(GetFieldString(list, fieldID));
                     }
                 }
-                filterQuery.Append(" )");
+                filterQuery.Append(hasUserCommonFilter ? " )" : string.Empty);
             }
             return filterQuery.ToString();
         }
@@ -874,7 +888,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
 
             foreach (KeyValuePair<string, string> reference in ResolvedReferences)
                 if (expressionColumn.Contains(reference.Key))
-                    return expressionColumn.Replace(reference.Key, reference.Value);
+                    expressionColumn = expressionColumn.Replace(reference.Key, reference.Value);
 
             return expressionColumn;
         }
@@ -950,7 +964,7 @@ namespace NorbeVex.QueryBuilderLibrary.Services
             if (queryInfo.ExpressionColumns == null || queryInfo.ExpressionColumns.Count < 1)
                 return true;
 
-            ExpressionColumnInfo expCol = queryInfo.ExpressionColumns.Single(p => p.Alias.Equals(expressionAliasName, StringComparison.OrdinalIgnoreCase));
+            ExpressionColumnInfo expCol = queryInfo.ExpressionColumns.FirstOrDefault(p => p.Alias.Equals(expressionAliasName, StringComparison.OrdinalIgnoreCase));
 
             if (expCol == null)
                 return false;

@@ -7,6 +7,7 @@ using NorbeVex.Model.Reporting;
 using NorbeVex.QueryBuilderLibrary.Model;
 using NorbeVex.QueryBuilderLibrary.ServiceContracts;
 using NorbeVex.QueryBuilderLibrary.ServiceProxies;
+using NorbeVex.QueryBuilderLibrary.Services;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.DataManagement;
 using NorbeVex.ServiceContracts.LicenseManagement;
@@ -100,6 +101,37 @@ namespace NorbeVex.Tests.QueryBuilderLibrary
             List<EntityMetaData> related = QueryDetailsProxy.GetViewableRelatedEntities("dbo.ChartProperty", "SectionProperty", "tenant-1");
             Assert.Equal(Tuple.Create("Section", "ParentEntity"), Tuple.Create(related.Single().EntityIdentifier, related.Single().TypeName));
             Assert.Equal(new[] { "View_Section", "View_Value" }, (string[])access.Calls.Single().GetArg(0));
+        }
+
+        [Fact]
+        public void ADataScopeQueryWithSeveralFiltersGivesSqlThatRuns()
+        {
+            // The entity's metadata and query configuration are the tests' own (the product's are behind the licence check); its table is the stand-in's Query table.
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            new RecordingService<IQueryConfigurationService>();
+            var metadata = new RecordingService<IDataManagementService>();
+            metadata.Results["GetEntityMetaData"] = new EntityMetaData { EntityIdentifier = "Query", SchemaTableName = "dbo.Query", PrimaryKeyName = "Query_Id", EntitySchemaTableConnectionStringName = "NorbeVexConnectionString" };
+            Func<string, string, FilterClauseModel> nameIs = (id, value) => new FilterClauseModel
+            {
+                FieldInfo = new EntityFieldInfo { EntityName = "Query", FieldIdentifier = id, MappedFieldName = "Query_Name", DisplayName = "Name", Type = "nvarchar", IsVisible = true },
+                Operator = FilterOperator.EQUALS, ValueType = FilterFieldValueType.Static, Value = "'" + value + "'"
+            };
+            var scope = new QueryDetails
+            {
+                Name = "Scope " + tenantId, TenantId = tenantId, Status = true, QueryType = QueryTypes.DatascopeQuery,
+                QueryInfo = new QueryInfo
+                {
+                    PrimaryEntityIdentifier = "Query",
+                    PrimaryEntityAlias = "Query",
+                    SelectClauseFields = new List<SelectClauseModel> { new SelectClauseModel { FieldInfo = nameIs("1", "").FieldInfo, AggregateFunction = AggregateFunction.NONE } },
+                    FilterClauseFields = new List<FilterClauseModel> { nameIs("1", "Scope " + tenantId), nameIs("2", "None") },
+                    WhereCondition = "1 OR 2"
+                }
+            };
+            string sql = new QueryDetailsService().GetDataScopeSQLQuery(QueryDetailsProxy.SaveQuery(scope));
+
+            Assert.Equal("Scope " + tenantId, SqlServerStandIn.Scalar(sql));
         }
 
         [Fact]
