@@ -58,10 +58,16 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
             
                 Context.ElevatePrivilege();
 
-                string guid = dbAccess.InsertAndReturnGUIDWithOutTenantContext(insertQuery, "Query_Id");
+                string guid;
+                try
+                {
+                    guid = dbAccess.InsertAndReturnGUIDWithOutTenantContext(insertQuery, "Query_Id");
+                }
+                finally
+                {
+                    Context.ClearPrivilegeElevation();
+                }
                 
-                Context.ClearPrivilegeElevation();
-
                 return guid;
 
             
@@ -250,15 +256,20 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
 
             Context.ElevatePrivilege();
 
-            var affectedRows = dbAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
+            try
+            {
+                var affectedRows = dbAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
 
-            Context.ClearPrivilegeElevation();
-
-            // An empty string means no row had this Query_Id.
-            if (affectedRows >= 1)
-                return queryDetails.Identifier;
-            else
-                return string.Empty;
+                // An empty string means no row had this Query_Id.
+                if (affectedRows >= 1)
+                    return queryDetails.Identifier;
+                else
+                    return string.Empty;
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         /// <summary>
@@ -282,9 +293,14 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
 
             Context.ElevatePrivilege();
 
-            dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery);
-
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         public QueryDetails GetQueryDetailsByQueryId(string queryId)
@@ -365,9 +381,15 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
 
             Context.ElevatePrivilege();
 
-            int queryCount = Convert.ToInt32(dbAccess.ExecuteScalarWithOutTenantContext(fetchQuery));
-
-            Context.ClearPrivilegeElevation();
+            int queryCount;
+            try
+            {
+                queryCount = Convert.ToInt32(dbAccess.ExecuteScalarWithOutTenantContext(fetchQuery));
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
 
             // Any other row with the name counts as a duplicate, regardless of its status.
             return queryCount != 0;
@@ -397,7 +419,7 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
                 fetchQuery.AddParameter("@queryId", queryId);
             }
 
-            selectCondition.Append(" AND Query_TenantId = @tenantId");
+            selectCondition.Append(" AND (Query_TenantId = @tenantId OR (@tenantId IS NULL AND Query_TenantId IS NULL))");
             if (!string.IsNullOrEmpty(tenantId))
             {
 
@@ -414,9 +436,15 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
 
             Context.ElevatePrivilege();
 
-            int queryCount = Convert.ToInt32(dbAccess.ExecuteScalarWithOutTenantContext(fetchQuery));
-
-            Context.ClearPrivilegeElevation();
+            int queryCount;
+            try
+            {
+                queryCount = Convert.ToInt32(dbAccess.ExecuteScalarWithOutTenantContext(fetchQuery));
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
 
             return queryCount != 0;
         }
@@ -733,11 +761,10 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
                 }
 
                 queriesScope.Complete();
-
-                Context.ClearPrivilegeElevation();
             }
             finally
             {
+                Context.ClearPrivilegeElevation();
                 if (queriesScope != null) queriesScope.Dispose();
             }
 
@@ -794,11 +821,10 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
                 }
 
                 queriesScope.Complete();
-
-                Context.ClearPrivilegeElevation();
             }
             finally
             {
+                Context.ClearPrivilegeElevation();
                 if (queriesScope != null) queriesScope.Dispose();
             }
 
@@ -859,8 +885,12 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
             }
 
             // Only an active query is loaded. For an inactive one, this returns an empty
-            // QueryDetails, and its empty fields would be inserted.
+            // QueryDetails, and nothing is copied.
             QueryDetails queryDetails = GetQueryDetailsByQueryId(queryId);
+            if (string.IsNullOrEmpty(queryDetails.Identifier))
+            {
+                return 0;
+            }
 
             
                 InsertQuery insertQuery = new InsertQuery(GetConnectionStringName());

@@ -46,6 +46,12 @@ namespace NorbeVex.Tests.QueryBuilderLibrary
             };
         }
 
+        private static QueryDetails Global(QueryDetails query)
+        {
+            query.IsGlobal = true;
+            return query;
+        }
+
         [Fact]
         public void AQueryDefinitionIsSavedAndReadBackWithItsFiltersAndDynamicVariables()
         {
@@ -142,6 +148,10 @@ namespace NorbeVex.Tests.QueryBuilderLibrary
             QueryDetailsProxy.SaveQuery(Definition("Sales", tenantId));
 
             Assert.Throws<DuplicateQueryDetailsNameException>(() => QueryDetailsProxy.SaveQuery(Definition("Sales", tenantId)));
+            // Global queries, stored without a tenant, are checked among themselves.
+            string globalName = "Global " + tenantId;
+            QueryDetailsProxy.SaveQuery(Global(Definition(globalName, tenantId)));
+            Assert.Throws<DuplicateQueryDetailsNameException>(() => QueryDetailsProxy.SaveQuery(Global(Definition(globalName, tenantId))));
             Assert.Throws<QueryBuilderException>(() => QueryDetailsProxy.ExecuteQueryById(Guid.NewGuid().ToString(), tenantId, new QuerySearchCondition()));
         }
     }
