@@ -14,7 +14,7 @@ namespace NorbeVex.ReportBuilder.SqlDAL
 
     /// <summary>
     /// Data access for reports and their report objects. Every query is filtered by tenant id,
-    /// except the type lookup, the source-id lookup and the column delete inside DeleteReport. Each
+    /// except the type lookup and the source-id lookup. Each
     /// database call runs between Context.ElevatePrivilege and Context.ClearPrivilegeElevation.
     /// </summary>
     public class ReportDAL : IReportDAL
@@ -295,6 +295,8 @@ namespace NorbeVex.ReportBuilder.SqlDAL
             using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, new System.Transactions.TransactionOptions() { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }))
             {
                 Context.ElevatePrivilege();
+                try
+                {
 
                 DeleteQuery deleteQuery = new DeleteQuery(DBHelpers.GetNorbeVexConnectionStringName);
 
@@ -303,9 +305,10 @@ namespace NorbeVex.ReportBuilder.SqlDAL
                 // removed in that order before their parents go, and the subquery needs the
                 // ReportObject rows to still exist.
                 deleteQuery.Query = new StringBuilder(" DELETE FROM TableResultColumn ");
-                deleteQuery.Condition = new StringBuilder(" TableResultColumn_ReportObjectId in (SELECT ReportObject_Id FROM ReportObject WHERE ReportObject_ReportId=@reportid) ");
+                deleteQuery.Condition = new StringBuilder(" TableResultColumn_ReportObjectId in (SELECT ReportObject_Id FROM ReportObject WHERE ReportObject_ReportId=@reportid AND ReportObject_TenantId=@tenantId) ");
 
                 deleteQuery.AddParameter("@reportid", reportId);
+                deleteQuery.AddParameter("@tenantId", tenantId);
 
                 DBAccess dbAccess = new DBAccess(DBHelpers.GetNorbeVexConnectionStringName);
                 deleted = dbAccess.ExecuteNonQuery(deleteQuery);
@@ -332,8 +335,11 @@ namespace NorbeVex.ReportBuilder.SqlDAL
                 // Complete has to be called before the scope is disposed, or the deletes are
                 // rolled back.
                 ts.Complete();
-
+                }
+                finally
+                {
                 Context.ClearPrivilegeElevation();
+                }
             }
             // The row counts of the three tables are added together, and any total above zero is
             // reported as 1. For example, 3 columns plus 2 objects plus 1 report gives 6, which
@@ -475,6 +481,9 @@ namespace NorbeVex.ReportBuilder.SqlDAL
 
             using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, new System.Transactions.TransactionOptions() { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }))
             {
+                Context.ElevatePrivilege();
+                try
+                {
                 // Each entry is inserted separately inside one transaction, so one failure rolls
                 // back every insert.
                 foreach (var reportObject in reportObjects)
@@ -499,13 +508,15 @@ namespace NorbeVex.ReportBuilder.SqlDAL
                     saveQuery.AddParameter("@createdBy", reportObject.Value.CreatedBy);
                     saveQuery.AddParameter("@typeId", reportObject.Value.TypeId);
                     saveQuery.PrimaryTableName = "ReportObject";
-                    Context.ElevatePrivilege();
                     DBAccess dbAccess = new DBAccess(DBHelpers.GetNorbeVexConnectionStringName);
                     dbAccess.ExecuteNonQuery(saveQuery);
                 }
                 ts.Complete();
-
+                }
+                finally
+                {
                 Context.ClearPrivilegeElevation();
+                }
             }
             // This returns the count of inputs, not the number of rows inserted.
             return reportObjects.Count;
@@ -528,6 +539,8 @@ namespace NorbeVex.ReportBuilder.SqlDAL
             using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, new System.Transactions.TransactionOptions() { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }))
             {
                 Context.ElevatePrivilege();
+                try
+                {
                 foreach (var reportObject in reportObjects)
                 {
                     updateQuery = new UpdateQuery(DBHelpers.GetNorbeVexConnectionStringName);
@@ -548,7 +561,11 @@ namespace NorbeVex.ReportBuilder.SqlDAL
                     dbAccess.ExecuteNonQuery(updateQuery);
                 }
                 ts.Complete();
+                }
+                finally
+                {
                 Context.ClearPrivilegeElevation();
+                }
             }
             // This returns the count of inputs. An entry whose id or tenant does not match still
             // counts.
@@ -885,6 +902,8 @@ namespace NorbeVex.ReportBuilder.SqlDAL
             using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, new System.Transactions.TransactionOptions() { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }))
             {
                 Context.ElevatePrivilege();
+                try
+                {
                 foreach (var reportObject in reportObjectPositions)
                 {
                     updateQuery = new UpdateQuery(DBHelpers.GetNorbeVexConnectionStringName);
@@ -901,8 +920,12 @@ namespace NorbeVex.ReportBuilder.SqlDAL
                     DBAccess dbAccess = new DBAccess(DBHelpers.GetNorbeVexConnectionStringName);
                     dbAccess.ExecuteNonQuery(updateQuery);
                 }
-                Context.ClearPrivilegeElevation();
                 ts.Complete();
+                }
+                finally
+                {
+                Context.ClearPrivilegeElevation();
+                }
             }
             // The count of requested positions is returned, not the number of rows actually
             // changed. Ids that do not belong to the report still count.
