@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 using NorbeVex;
 using NorbeVex.Library;
@@ -10,7 +11,7 @@ namespace NorbeVex.Reporting.DataSources.Services
 {
     /// <summary>
     /// Keeps one cache entry holding tenant id mapped to a dictionary of data source id to source.
-    /// Every method reads and changes that shared object in place, with no locking.
+    /// Every method reads and changes that shared object in place, and only adds are serialized.
     /// </summary>
     internal static class DataSourceCacheService
     {
@@ -22,6 +23,7 @@ namespace NorbeVex.Reporting.DataSources.Services
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal static void AddDataSourceToCache(string tenantId, IObjectSource dataSource)
         {
             if (string.IsNullOrEmpty(tenantId) || dataSource == null)
