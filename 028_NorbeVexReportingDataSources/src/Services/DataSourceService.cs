@@ -147,10 +147,9 @@ namespace NorbeVex.Reporting.DataSources.Services
             {
                 Dictionary<string, IObjectSource> dataSource = DataSourceCacheService.GetDataSourcesFromCache(tenantId, sourceIds);
 
-                // Any non-empty cache result is returned as is, so if only some of the ids are
-                // cached, the others are missing from the result instead of being loaded from the
-                // database.
-                if (dataSource != null && dataSource.Count > 0)
+                // The cache result is returned only when it holds an entry for every requested id.
+                // Otherwise all of the ids are loaded from the database.
+                if (dataSource != null && dataSource.Count > 0 && dataSource.Count >= sourceIds.Count)
                 {
                     return dataSource;
                 }
@@ -409,7 +408,8 @@ namespace NorbeVex.Reporting.DataSources.Services
                         // keeps the result of the source update.
                         if (Helpers.Helpers.IsNullOrEmptyOrWhiteSpace(dataSourceObj.DataSourceContent.ContentId))
                         {
-                            dataSourceObj.DataSourceContent.ContentId = dataSourceDAO.AddSourceContent(dataSourceObj.DataSourceContent);
+                            dataSourceObj.SourceContentId = dataSourceObj.DataSourceContent.ContentId = dataSourceDAO.AddSourceContent(dataSourceObj.DataSourceContent);
+                            rowsUpdated = dataSourceDAO.UpdateSource(dataSourceObj);
                         }
                         else
                         {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using NorbeVex.Library;
 using NorbeVex.Reporting.DataSources.Helpers;
 using NorbeVex.Reporting.DataSources.Model;
 using NorbeVex.Reporting.DataSources.Model.ViewModel;
@@ -40,7 +42,7 @@ namespace NorbeVex.Tests.ReportingDataSources
             var service = new DataSourceService();
 
             string first = service.AddSource(TextQuerySource(tenantId, "Sources", "SELECT DataSource_Name FROM DataSource WHERE DataSource_TenantId = @TenantId ORDER BY DataSource_Name", "@TenantId", tenantId));
-            service.AddSource(TextQuerySource(tenantId, "Another", "SELECT DataSource_Name FROM DataSource"));
+            string second = service.AddSource(TextQuerySource(tenantId, "Another", "SELECT DataSource_Name FROM DataSource"));
 
             DataTable rows = service.ExecuteSource(first, tenantId);
 
@@ -48,6 +50,10 @@ namespace NorbeVex.Tests.ReportingDataSources
             Assert.Equal("Another", rows.Rows[0]["DataSource_Name"]);
             Assert.Equal("Sources", rows.Rows[1]["DataSource_Name"]);
             Assert.Equal("Sources", service.GetShallowSources(tenantId)[first]);
+            // With the cache emptied (as after a restart) and one source read again, both are still given.
+            CacheManager.Flush();
+            service.GetSource(first, tenantId);
+            Assert.Equal(2, service.GetSources(new List<string> { first, second }, tenantId).Count);
         }
 
         [Fact]
