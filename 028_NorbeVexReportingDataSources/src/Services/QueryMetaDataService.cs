@@ -39,9 +39,9 @@ namespace NorbeVex.Reporting.DataSources.Services
         /// <returns></returns>
         public List<string> GetColumnMetaDataForQuery(string query, string connectionStringName, Dictionary<string, string> queryParameters = null)
         {
-            // The match is case-sensitive and only finds lowercase "where". Everything from it to
-            // the end of the first line is cut before column metadata is read.
-            var match = Regex.Match(query, @"(where).+");
+            // The match ignores case and spans lines. Everything from "where" to the end of the
+            // query is cut before column metadata is read.
+            var match = Regex.Match(query, @"(where).+", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (match.Success)
             {
                 // Replace removes every occurrence of the matched text, not just the first.
