@@ -208,9 +208,9 @@ namespace NorbeVex.AuthorizationServer.Controllers
             var authType = authTypes == null ? null : authTypes.Values.Where(at => ((at.ProviderId) == providerid.ToGuid())).FirstOrDefault();
 
             var client = await _clientService.GetAsync(client_Id);
-            // The client is checked here and the auth type below. The provider comes straight from
+            // The client and the auth type are checked here. The provider comes straight from
             // the caller's arguments.
-            if (client == null || client.TenantId.IsEmpty())
+            if (client == null || client.TenantId.IsEmpty() || authTypeClaim == null || authType == null)
             {
                 UserRegistrationInfo registrationInfo1 = new UserRegistrationInfo()
                 {
@@ -226,28 +226,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
                     AuthenticationTypeId = null,
                     AuthenticationType = null,
                 };
-                registrationInfo1.Message = AuthenticationResource.msg_ClientInfoMissing;
+                registrationInfo1.Message = client == null || client.TenantId.IsEmpty() ? AuthenticationResource.msg_ClientInfoMissing : AuthenticationResource.msg_AuthProviderInferenceFailed;
                 return new RegistrationResult(registrationInfo1);
-            }
-
-            if (authTypeClaim == null || authType == null)
-            {
-                UserRegistrationInfo registrationInfo2 = new UserRegistrationInfo()
-                {
-                    State = _stateTokenGenerator.GenerateToken(),
-                    PostbackUrl = Request.GetUrlHelper().Route("Register", new { }),
-
-                    ClientId = null,
-                    ClientName = null,
-                    TenantId = null,
-                    CompanyCode = null,
-                    ProviderId = null,
-                    ProviderName = null,
-                    AuthenticationTypeId = null,
-                    AuthenticationType = null,
-                };
-                registrationInfo2.Message = AuthenticationResource.msg_AuthProviderInferenceFailed;
-                return new RegistrationResult(registrationInfo2);
             }
 
           
