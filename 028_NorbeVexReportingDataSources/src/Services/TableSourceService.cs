@@ -132,6 +132,11 @@ namespace NorbeVex.Reporting.DataSources.Services
 
                 if (columns != null && columns.Count > 0)
                 {
+                    if (tableSource.ReportColumns == null)
+                    {
+                        tableSource.ReportColumns = new Dictionary<string, TableResultColumns>();
+                    }
+
                     foreach (var column in columns)
                     {
                         // Each discovered column gets a fresh GUID key and is marked active. For

@@ -72,6 +72,21 @@ namespace NorbeVex.Tests.ReportingDataSources
         }
 
         [Fact]
+        public void ATableSourceIsReadWithTheColumnsOfItsQuery()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            ServiceLocator.RegisterInstance(typeof(IQueryMetaDataService), new QueryMetaDataService());
+            string dataSourceId = new DataSourceService().AddSource(TextQuerySource(tenantId, "Names", "SELECT DataSource_Name FROM DataSource"));
+            var service = new TableSourceService();
+            string id = service.AddSource(new TableSource { Name = "Names table", TenantId = tenantId, CreatedBy = "tester", Status = true, DataSourceId = dataSourceId });
+
+            var read = (TableSource)service.GetSource(id, tenantId);
+
+            Assert.Equal("DataSource_Name", Assert.Single(read.ReportColumns.Values).Column);
+        }
+
+        [Fact]
         public void ContentThatChangesDataOrHidesStatementsCountsAsInjected()
         {
             Assert.False(Helpers.IsInfected("SELECT CreatedBy, UpdatedOn FROM Orders WHERE Name = @name"));
