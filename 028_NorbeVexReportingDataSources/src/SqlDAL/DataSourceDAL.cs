@@ -275,8 +275,8 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
                     sourceLine = FillDataSourceFromReader(dataReader);
                 }
 
-                // Returns null when no row matches the tenant and id. Callers in this class use
-                // the result without checking it, so they need the source to exist.
+                // Returns null when no row matches the tenant and id. The delete methods then
+                // affect no row; the execute methods need the source to exist.
                 return sourceLine;
             }
             finally
@@ -361,6 +361,11 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
             // The content id is read from the stored source, so the caller passes only the data
             // source id.
             var source = GetSource(dataSourceId, tenantId) as DataSource;
+            if (source == null)
+            {
+                return 0;
+            }
+
             var contentSourceId = source.SourceContentId;
 
             StringBuilder strQuery = new StringBuilder();
@@ -437,6 +442,10 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
             // The content id to delete is taken from the joined content row, not from
             // DataSource_ContentId.
             var source = GetSource(sourceId, tenantId) as DataSource;
+            if (source == null)
+            {
+                return 0;
+            }
 
             StringBuilder strQuery = new StringBuilder();
             strQuery.Append("SET TRANSACTION ISOLATION LEVEL Read committed; ");
@@ -751,7 +760,7 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
             dbCommand.Parameters.Add(DBHelpers.GetParameter(dataBase, "@tid", tenantId));
             dbCommand.Parameters.Add(DBHelpers.GetParameter(dataBase, "@status", true));
 
-            // Only these two type ids bind @typeid. The query text always refers to @typeid.
+            // Every path binds @typeid, because the query text always refers to @typeid.
             switch (typeId)
             {
                 case "295CE098-8B9B-454C-B65C-1FEC6F7B69EA":
@@ -760,6 +769,10 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
 
                 case "56B8A747-C55D-42A8-A801-2C66E9EC2AAC":
                     dbCommand.Parameters.Add(DBHelpers.GetParameter(dataBase, "@typeid", "56B8A747-C55D-42A8-A801-2C66E9EC2AAC"));
+                    break;
+
+                default:
+                    dbCommand.Parameters.Add(DBHelpers.GetParameter(dataBase, "@typeid", typeId));
                     break;
             }
 
