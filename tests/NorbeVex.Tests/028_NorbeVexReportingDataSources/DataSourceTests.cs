@@ -72,6 +72,18 @@ namespace NorbeVex.Tests.ReportingDataSources
         }
 
         [Fact]
+        public void AColumnNamedWithSelectDoesNotSpoilTheQuery()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            var service = new DataSourceService();
+
+            string id = service.AddSource(TextQuerySource(tenantId, "Selection", "SELECT DataSource_Name AS SelectedName FROM DataSource"));
+
+            Assert.True(service.ExecuteSource(id, tenantId).Columns.Contains("SelectedName"));
+        }
+
+        [Fact]
         public void ATableSourceIsReadWithTheColumnsOfItsQuery()
         {
             Assert.NotNull(SqlServerStandIn.ConnectionString);
