@@ -366,8 +366,8 @@ namespace NorbeVex.Reporting.DataSources.Services
 
                         if (newReportcolumns.Count() > 0)
                         {
-                            //add new table columns
-                            tableSourceDAL.AddResultTableColumns(newReportcolumns, updatedTableSrc.TenantId);
+                            //add new table columns, linked to the updated source
+                            tableSourceDAL.UpdateTableResultColumns(newReportcolumns, updatedTableSrc.Id, updatedTableSrc.TenantId);
                         }
 
                         if (updatedReportcolumns.Count > 0)

@@ -313,8 +313,9 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
                 if (objectSource.ReportColumns == null || objectSource.ReportColumns.Count < 1)
                     return tableSourceId;
 
-                // The mappings are written from their own TableSourceId values, not from the id
-                // just generated.
+                // The mappings are linked to the id just generated.
+                foreach (KeyValuePair<string, TableResultColumns> kvp in objectSource.ReportColumns)
+                    kvp.Value.TableSourceId = tableSourceId;
                 int addedColumns = AddResultTableColumns(objectSource.ReportColumns, tblSource.TenantId);
                 // Each mapping is one INSERT statement, so fewer affected rows than mappings means
                 // at least one insert did not happen.
@@ -447,10 +448,12 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
             Dictionary<string, object> idParameters = new Dictionary<string, object>();
             StringBuilder query = new StringBuilder();
 
+            string inClause = BuildInClause("id", tblSourceIds, idParameters);
             query.Append("DELETE FROM TableResultColumn ");
-            // The statement works on TableResultColumn rows filtered by tenant and the given id
-            // list.
-            query.Append("WHERE TableResultColumn_TenantId=@tenantid AND TableResultColumn_Id IN (" + BuildInClause("id", tblSourceIds, idParameters) + ")");
+            // The mappings of the given sources are removed first, then the sources themselves,
+            // both filtered by tenant and the given id list.
+            query.Append("WHERE TableResultColumn_TenantId=@tenantid AND TableResultColumn_TableSourceId IN (" + inClause + "); ");
+            query.Append("DELETE FROM TableSource WHERE TableSource_TenantId=@tenantid AND TableSource_Id IN (" + inClause + ")");
             try
             {
                 Database database = CelloDbFactory.CreateDataBase(NorbeVex.Reporting.DataSources.Helpers.DBHelpers.GetNorbeVexConnectionStringName);
@@ -582,7 +585,7 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
                         // Ordinals are 1-based and wrap around the column count, e.g. ordinal 3
                         // with 5 columns goes to index 2, ordinal 7 with 5 columns goes to index
                         // 1.
-                        if (colMapping.Value.Ordinal.Value > -1 && resultTable.Columns.Contains(colMapping.Value.Column))
+                        if (colMapping.Value.Ordinal.Value > 0 && resultTable.Columns.Contains(colMapping.Value.Column))
                             resultTable.Columns[colMapping.Value.Column].SetOrdinal((colMapping.Value.Ordinal.Value - 1) % resultTable.Columns.Count);
                     }
 

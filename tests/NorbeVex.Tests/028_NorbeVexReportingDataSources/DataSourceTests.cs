@@ -7,6 +7,7 @@ using NorbeVex.Reporting.DataSources.Model;
 using NorbeVex.Reporting.DataSources.Model.ViewModel;
 using NorbeVex.Reporting.DataSources.ServiceContracts;
 using NorbeVex.Reporting.DataSources.Services;
+using NorbeVex.Reporting.DataSources.SqlDAL;
 using NorbeVex.Tests.SqlServer;
 using Xunit;
 
@@ -96,6 +97,18 @@ namespace NorbeVex.Tests.ReportingDataSources
             var read = (TableSource)service.GetSource(id, tenantId);
 
             Assert.Equal("DataSource_Name", Assert.Single(read.ReportColumns.Values).Column);
+        }
+
+        [Fact]
+        public void TheColumnsOfANewTableSourceAreStoredUnderIt()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            var columns = new Dictionary<string, TableResultColumns> { { "name", new TableResultColumns { Column = "DataSource_Name", CreatedBy = "tester", Status = true } } };
+
+            string id = new TableSourceService().AddSource(new TableSource { Name = "Mapped", TenantId = tenantId, CreatedBy = "tester", Status = true, ReportColumns = columns });
+
+            Assert.Equal("DataSource_Name", Assert.Single(new TableSourceDAL().GetTableSourceColumns(tenantId, new List<string> { id })[id].Values).Column);
         }
 
         [Fact]
