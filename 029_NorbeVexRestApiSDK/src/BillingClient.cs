@@ -1,6 +1,7 @@
 using NorbeVex.RestApiSDK;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using NorbeVex.RestApiSDK.DomainModels;
@@ -70,11 +71,11 @@ namespace NorbeVex.RestApiSDK
         public Dictionary<DateTime, Tuple<int, double, double, double>> GetRevenues(DateTime? fromDate, DateTime? toDate, string childTenantId)
         {
 
-            // A null date concatenates as an empty string, giving "fromDate=&toDate=..."; non-null
-            // dates are formatted with the current culture and not URL-encoded.
-            string uri = "get_revenues?fromDate=" + fromDate;
+            // A null date yields an empty string, giving "fromDate=&toDate=..."; non-null
+            // dates are formatted as invariant round-trip strings and URL-encoded.
+            string uri = "get_revenues?fromDate=" + (fromDate.HasValue ? Uri.EscapeDataString(fromDate.Value.ToString("o", CultureInfo.InvariantCulture)) : "");
 
-            uri += "&toDate=" + toDate;
+            uri += "&toDate=" + (toDate.HasValue ? Uri.EscapeDataString(toDate.Value.ToString("o", CultureInfo.InvariantCulture)) : "");
 
             // The child tenant id is a string appended unencoded; null yields an empty parameter.
             uri += "&childTenantId=" + childTenantId;
