@@ -33,9 +33,9 @@ namespace NorbeVex.RestApiSDK
         {
             string uri = "increment?usage_code=" + HttpUtility.UrlEncode(usage_code);
 
-            // The amount is appended unencoded using the current culture, so a culture with a
-            // comma decimal separator sends, for example, "1,5" instead of "1.5".
-            uri += "&amount=" + amount;
+            // The amount is appended encoded using the invariant culture, so the decimal
+            // separator is always a period, for example "1.5".
+            uri += "&amount=" + HttpUtility.UrlEncode(amount.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
 
             // The usage code and amount go both in the query string and in the JSON body.
             var response = Client.PostAsJsonAsync(uri, new { usage_code = usage_code, amount = amount }).Result;
@@ -55,7 +55,7 @@ namespace NorbeVex.RestApiSDK
 
             string uri = "decrement?usage_code=" + HttpUtility.UrlEncode(usage_code);
 
-            uri += "&amount=" + amount;
+            uri += "&amount=" + HttpUtility.UrlEncode(amount.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
 
             var response = Client.DeleteAsync(uri).Result;
 
