@@ -88,7 +88,7 @@ namespace NorbeVex.Rules.Core
         }
 
         /// <summary>
-        /// The Condition2 fields are not copied, so a clone drops the second range template.
+        /// Copies the condition templates, including the Condition2 fields, into a new column.
         /// </summary>
         public override SingleColumnBase Clone()
         {
@@ -99,6 +99,9 @@ namespace NorbeVex.Rules.Core
             col.Condition = this.Condition;
             col.ConditionParameter = this.ConditionParameter;
             col.ValueDumpModeCondition = this.ValueDumpModeCondition;
+            col.Condition2 = this.Condition2;
+            col.Condition2Parameter = this.Condition2Parameter;
+            col.ValueDumpModeCondition2 = this.ValueDumpModeCondition2;
             return col;
         }
     }
