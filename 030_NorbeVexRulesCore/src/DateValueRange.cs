@@ -80,13 +80,13 @@ namespace NorbeVex.Rules.Core
             StringBuilder sb = new StringBuilder();
             
             if (StartValue != null)                            
-                sb.Append(strFirstCondition.Replace("@va", StartValue.ToString()));
+                sb.Append(strFirstCondition.Replace("@va", "DateTime.Parse(\"" + StartValue.ToString() + "\")"));
 
             if (sb.Length > 0)
                 sb.Append(" && ");
             
             if (EndValue != null )           
-                sb.Append(strSecondCondition.Replace("@va", EndValue.ToString()));
+                sb.Append(strSecondCondition.Replace("@va", "DateTime.Parse(\"" + EndValue.ToString() + "\")"));
 
             return sb.ToString();
         }
