@@ -61,7 +61,7 @@ namespace NorbeVex.Rules.Core
                 sb.Append(strFirstCondition.Replace("@va", string.Format("System.Convert.ToDouble(\"{0}\")", StartValue.ToString())));
             }
 
-            if (sb.Length > 0)
+            if (sb.Length > 0 && EndValue != decimal.MinusOne)
                 sb.Append(" && ");
 
             if (EndValue != decimal.MinusOne)
