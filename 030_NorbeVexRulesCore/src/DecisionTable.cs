@@ -222,8 +222,8 @@ namespace NorbeVex.Rules.Core
                     if (column is ConditionColumn)
                     {
                         rule.Conditions.Add(((ConditionColumn)column).GetConditionFor(cell, mode, wm));
-                        // The index advances only for condition and action columns. Any other
-                        // top-level column consumes no cell.
+                        // The index advances for condition and action columns here. Any other
+                        // non-dynamic top-level column consumes one cell as well.
                         i++;
                     }
                     else if (column is ActionColumn)
@@ -248,6 +248,10 @@ namespace NorbeVex.Rules.Core
                             // UpdateCells creates a cell for each member.
                             i++;
                         }
+                    }
+                    else if (!(column is IDynamicColumn))
+                    {
+                        i++;
                     }
                 }
                 // A rule with actions but no conditions gets an EmptyCondition, so the rule always
