@@ -15,6 +15,7 @@ namespace NorbeVex.Rules.Core
         {
             base.Initialise();
             this.ClearCellTypes();
+            this.DefaultCellTypeNames.Clear();
             foreach (string typename in (StringSet)this.DefaultCellTypeName)
             {
                 this.DefaultCellTypeNames.Add(typename);
