@@ -78,7 +78,7 @@ namespace NorbeVex.Rules.Core
                 sb.Append(strFirstCondition.Replace("@va", StartValue.ToString()));
             }
 
-            if (sb.Length > 0)
+            if (sb.Length > 0 && EndValue != -1)
                 sb.Append(" && ");
 
             if (EndValue != -1)

@@ -58,6 +58,18 @@ namespace NorbeVex.Tests.RulesCore
         }
 
         [Fact]
+        public void RangeOpenAtTheEndUsesOnlyTheFirstTemplate()
+        {
+            var table = Table(typeof(IntValueRange).AssemblyQualifiedName);
+            var row = table.NewRow();
+            ((IntValueRange)row[0].Value).StartValue = 18;
+            ((IntValueRange)row[0].Value).EndValue = -1;
+            row[1].Value.FromString("7");
+
+            Assert.Equal("(Age >= 18)", Rule(table.ToRuleObjects(ExecutionMode.ActionMode, new WorkingMemory()), 0).Conditions.Single().ToRuleString().Trim());
+        }
+
+        [Fact]
         public void RangeTextThatDoesNotFitIsRefused()
         {
             var range = new IntValueRange();
