@@ -73,10 +73,21 @@ namespace NorbeVex.Rules.Core.MySqlDAL
 		{
 			Ruleset ruleset = null;
 
+			// The code-to-id lookups run before the SQL is built and the parameters are bound,
+			// since the group filter and the bound values depend on the resolved ids.
+			if (string.IsNullOrEmpty(rsid.CodeDBId) && !string.IsNullOrEmpty(rsid.Code))
+				rsid.CodeDBId = GetRuleSetTypeId(rsid.Code);
+
+			if (string.IsNullOrEmpty(rsid.GroupCodeDBId) && !string.IsNullOrEmpty(rsid.GroupCode))
+				rsid.GroupCodeDBId = GetRuleSetGroupId(rsid.GroupCode);
+
 			StringBuilder sbQuery = new StringBuilder();
 			sbQuery.Append("SELECT rs.RuleSetId, rs.RuleContent, rs.RuleSetTypeId, rs.RulesSetGroupId ");
 			sbQuery.Append(" ,rs.TenantId FROM RuleSet rs");
-			sbQuery.Append(" WHERE rs.TenantId = @TenantId");
+			if (string.IsNullOrEmpty(tenantId))
+				sbQuery.Append(" WHERE rs.TenantId IS NULL");
+			else
+				sbQuery.Append(" WHERE rs.TenantId = @TenantId");
 			sbQuery.Append(" AND rs.RuleSetTypeId = @RuleSetTypeId");
 
 			// The group filter is added only for a valid group id, and the parameter is added
@@ -90,16 +101,9 @@ namespace NorbeVex.Rules.Core.MySqlDAL
 			DbCommand dbCommand = database.DbProviderFactory.CreateCommand();
 			dbCommand.CommandText = sbQuery.ToString();
 
-			// The code-to-id lookups run before the parameters are bound, since the bound values
-			// must be the resolved ids.
-			if (string.IsNullOrEmpty(rsid.CodeDBId) && !string.IsNullOrEmpty(rsid.Code))
-				rsid.CodeDBId = GetRuleSetTypeId(rsid.Code);
-
-			if (string.IsNullOrEmpty(rsid.GroupCodeDBId) && !string.IsNullOrEmpty(rsid.GroupCode))
-				rsid.GroupCodeDBId = GetRuleSetGroupId(rsid.GroupCode);
-
 			AddParameter("@RuleSetTypeId", rsid.CodeDBId, database, dbCommand);
-			AddParameter("@TenantId", tenantId, database, dbCommand);
+			if (!string.IsNullOrEmpty(tenantId))
+				AddParameter("@TenantId", tenantId, database, dbCommand);
 
 			if (!rsid.GroupCodeDBId.IsInValid())
 			{
@@ -253,8 +257,6 @@ namespace NorbeVex.Rules.Core.MySqlDAL
 			if (lst.Count <= 0)
 				return;
 
-			Ruleset rs = null;
-
 			StringBuilder sbQuery = new StringBuilder();
 			sbQuery.Append("SELECT RuleSetTypeId, RuleSetTypeCode FROM LookupRuleSetType; ");
 			sbQuery.Append("SELECT RuleSetGroupId, RuleSetGroupCode FROM LookupRuleSetGroup");
@@ -270,12 +272,11 @@ namespace NorbeVex.Rules.Core.MySqlDAL
 				while (reader.Read())
 				{
 					id = reader["RuleSetTypeId"].ToString();
-					// Get returns a single ruleset, so when several rulesets share a type id, only
-					// the one it returns receives the code.
-					rs = lst.Get(r => r.Identifier.CodeDBId.IsEqualTo(id));
-					if (rs != null)
+					// Every ruleset that shares this type id receives the code.
+					foreach (Ruleset item in lst)
 					{
-						rs.Identifier.Code = reader["RuleSetTypeCode"].ToString();
+						if (item.Identifier.CodeDBId.IsEqualTo(id))
+							item.Identifier.Code = reader["RuleSetTypeCode"].ToString();
 					}
 				}
 
@@ -286,10 +287,10 @@ namespace NorbeVex.Rules.Core.MySqlDAL
 				while (reader.Read())
 				{
 					id = reader["RuleSetGroupId"].ToString();
-					rs = lst.Get(r => r.Identifier.GroupCodeDBId.IsEqualTo(id));
-					if (rs != null)
+					foreach (Ruleset item in lst)
 					{
-						rs.Identifier.GroupCode = reader["RuleSetGroupCode"].ToString();
+						if (item.Identifier.GroupCodeDBId.IsEqualTo(id))
+							item.Identifier.GroupCode = reader["RuleSetGroupCode"].ToString();
 					}
 				}
 			}
@@ -301,7 +302,7 @@ namespace NorbeVex.Rules.Core.MySqlDAL
 		/// </summary>
 		private void PopulateRulesetCodeDBIds(Ruleset rs)
 		{
-			if (rs.Count <= 0)
+			if (rs == null)
 				return;
 
 			StringBuilder sbQuery = new StringBuilder();
