@@ -92,6 +92,18 @@ namespace NorbeVex.Rules.Core.SqlDAL
         {
             Ruleset ruleset = null;
 
+            // Codes are resolved to ids before the query text is built, so a group given only by
+            // its code is filtered on and bound as a parameter as well.
+            if (string.IsNullOrEmpty(rsid.CodeDBId) && !string.IsNullOrEmpty(rsid.Code))
+            {
+                rsid.CodeDBId = GetRuleSetTypeId(rsid.Code);
+            }
+
+            if (string.IsNullOrEmpty(rsid.GroupCodeDBId) && !string.IsNullOrEmpty(rsid.GroupCode))
+            {
+                rsid.GroupCodeDBId = GetRuleSetGroupId(rsid.GroupCode);
+            }
+
             #region Query
 
             StringBuilder query = new StringBuilder();
@@ -123,20 +135,6 @@ namespace NorbeVex.Rules.Core.SqlDAL
             Database database = CelloDbFactory.CreateDataBase(GetConnectionStringName());
             DbCommand cmd = database.DbProviderFactory.CreateCommand();
             cmd.CommandText = query.ToString();
-
-            // Codes are resolved to ids after the query text is built. The query text only checks
-            // GroupCodeDBId, so a group resolved here from GroupCode is still not filtered on. It
-            // is also not bound as a parameter, because the later check at line 128 uses the
-            // resolved value.
-            if (string.IsNullOrEmpty(rsid.CodeDBId) && !string.IsNullOrEmpty(rsid.Code))
-            {
-                rsid.CodeDBId = GetRuleSetTypeId(rsid.Code);
-            }
-
-            if (string.IsNullOrEmpty(rsid.GroupCodeDBId) && !string.IsNullOrEmpty(rsid.GroupCode))
-            {
-                rsid.GroupCodeDBId = GetRuleSetGroupId(rsid.GroupCode);
-            }
 
             // When the type id is missing or was not found, the code itself is bound as the
             // RuleSetTypeId value.
@@ -264,7 +262,7 @@ namespace NorbeVex.Rules.Core.SqlDAL
                 AddParameter("@RulesSetGroupId", rs.Identifier.GroupCodeDBId, database, cmd);
 
             AddParameter("@RuleContent", rs.ToXML(), database, cmd);
-            AddParameter("@TenantId", rs.Identifier.TenantId, database, cmd);
+            AddParameter("@TenantId", (object)rs.Identifier.TenantId ?? DBNull.Value, database, cmd);
             // A null userId is recorded as "Admin".
             AddParameter("@CreatedBy", userId ?? "Admin", database, cmd);
 
@@ -348,7 +346,6 @@ namespace NorbeVex.Rules.Core.SqlDAL
             if (lst == null || lst.Count == 0)
                 return;
 
-            Ruleset r = null;
             string id = null;
 
             #region Query
@@ -367,12 +364,11 @@ namespace NorbeVex.Rules.Core.SqlDAL
                 while (reader.Read())
                 {
                     id = reader["RuleSetTypeId"].ToString();
-                    // Get returns one matching rule set, so if several share a type id, only that
-                    // one receives the code.
-                    r = lst.Get(rs => rs.Identifier.CodeDBId.IsEqualTo(id));
-                    if (r != null)
+                    // Every rule set that shares this type id receives the code.
+                    foreach (Ruleset item in lst)
                     {
-                        r.Identifier.Code = reader["RuleSetTypeCode"].ToString();
+                        if (item.Identifier.CodeDBId.IsEqualTo(id))
+                            item.Identifier.Code = reader["RuleSetTypeCode"].ToString();
                     }
                 }
 
@@ -382,10 +378,10 @@ namespace NorbeVex.Rules.Core.SqlDAL
                 while (reader.Read())
                 {
                     id = reader["RuleSetGroupId"].ToString();
-                    r = lst.Get(rs => rs.Identifier.GroupCodeDBId.IsEqualTo(id));
-                    if (r != null)
+                    foreach (Ruleset item in lst)
                     {
-                        r.Identifier.GroupCode = reader["RuleSetGroupCode"].ToString();
+                        if (item.Identifier.GroupCodeDBId.IsEqualTo(id))
+                            item.Identifier.GroupCode = reader["RuleSetGroupCode"].ToString();
                     }
                 }
             }
@@ -397,8 +393,8 @@ namespace NorbeVex.Rules.Core.SqlDAL
         /// </summary>
         private void PopulateRulesetCodeDBIds(Ruleset rs)
         {
-            // Returns early when the rule set has no items, so no ids are looked up for it.
-            if (rs == null || rs.Count == 0)
+            // Returns early when there is no rule set, so no ids are looked up for it.
+            if (rs == null)
                 return;
 
             #region Query
