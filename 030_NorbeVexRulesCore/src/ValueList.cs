@@ -17,11 +17,11 @@ namespace NorbeVex.Rules.Core
         }
 
         /// <summary>
-        /// This returns the List type's default string, not the values.
+        /// This returns the values, separated by commas.
         /// </summary>
         public override string ToString()
         {
-            return base.ToString();
+            return string.Join(", ", this);
         }
     }
 }
