@@ -59,11 +59,10 @@ namespace NorbeVex.Rules.Core
             {
                 return false;
             }
-            // Failures in the parts are ignored, so the method returns true even when a bound does
-            // not parse.
-            this.Start.FromString(parsed[0].ToString().Trim());
-            this.End.FromString(parsed[1].ToString().Trim());
-            return true;
+            // The method returns true only when both bounds parse.
+            bool startParsed = this.Start.FromString(parsed[0].ToString().Trim());
+            bool endParsed = this.End.FromString(parsed[1].ToString().Trim());
+            return startParsed && endParsed;
         }
     }
 }
