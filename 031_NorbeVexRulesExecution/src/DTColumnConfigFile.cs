@@ -72,10 +72,11 @@ namespace NorbeVex.Rules.Execution
                     case "extendedcolumn":
                         config = new ExtendedColumnConfig(child);
                         break;
+                    default:
+                        continue;
                 }
 
-                // An unrecognised name adds config unchanged, which is the previous column's
-                // config or null on the first child.
+                // Each recognised child adds its config; an unrecognised name is skipped.
                 retVal.Add(config);
             }
 
