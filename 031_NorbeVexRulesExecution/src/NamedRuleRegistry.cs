@@ -28,9 +28,10 @@ namespace NorbeVex.Rules.Execution
 			int count = 0;
 		    if (rs.Identifier.RulesetLevel == RulesetLevel.TenantLevel)
 		    {
-		        // Tenant and parent level rulesets clear every entry with the same code and group
-		        // whatever its tenant; other levels also match on tenant id.
+		        // Parent level rulesets clear every entry with the same code and group
+		        // whatever its tenant; tenant and other levels also match on tenant id.
 		        base.DeleteAll(rid => rid.RulesetCode.IsEqualTo(rs.Identifier.Code) &&
+		                              rid.TenantId.IsEqualTo(rs.Identifier.TenantId) &&
 		                              rid.RulesetGroupCode.IsEqualTo(rs.Identifier.GroupCode));
 		    }
             else if (rs.Identifier.RulesetLevel==RulesetLevel.ParentLevel) {
