@@ -93,14 +93,16 @@ namespace NorbeVex.Rules.Execution
         #region Private Methods
 
         /// <summary>
-        /// The parts are joined with no separator and then uppercased. Code "AB" with group "C"
-        /// gives the same key as code "A" with group "BC", and keys ignore case.
+        /// Code and group are each prefixed with their length, so distinct pairs give distinct
+        /// keys; the key is uppercased, so keys ignore case.
         /// </summary>
         private static string GetKey(RulesetIdentifier rsIdentifier)
         {
+            var code = "" + rsIdentifier.Code;
+            var group = "" + rsIdentifier.GroupCode;
             return ("RuleCacheKey" +
-                    rsIdentifier.Code +
-                    rsIdentifier.GroupCode +
+                    code.Length + ":" + code +
+                    group.Length + ":" + group +
                     rsIdentifier.TenantId)
                     .ToUpperInvariant();
 
