@@ -18,7 +18,8 @@ namespace NorbeVex.Rules.Execution
     public static class RuleConfiguration
     {
         /// <summary>
-        /// Guards writes to RuleActivityMappings; the read methods below take no lock.
+        /// Guards writes to RuleActivityMappings and the reads in GetActivityDefinitions and
+        /// GetAllRulesetMetadata; the other read methods below take no lock.
         /// </summary>
         private static object lockObject = new object();
         public static RuleActivityMapper RuleActivityMappings { get; private set; }
@@ -116,12 +117,15 @@ namespace NorbeVex.Rules.Execution
         public static Dictionary<string, RuleActivityDefinition> GetActivityDefinitions(string ruleSetCode)
         {
             List<RuleActivityDefinition> lstAD = null;
-            if (RuleConfiguration.RuleActivityMappings.RuleActivityDefinitions.TryGetValue(ruleSetCode, out lstAD))
+            lock (lockObject)
             {
-                return lstAD.ToDictionary(x => x.Id, y =>
-                     {
-                         return y.Clone<RuleActivityDefinition>();
-                     });
+                if (RuleConfiguration.RuleActivityMappings.RuleActivityDefinitions.TryGetValue(ruleSetCode, out lstAD))
+                {
+                    return lstAD.ToDictionary(x => x.Id, y =>
+                         {
+                             return y.Clone<RuleActivityDefinition>();
+                         });
+                }
             }
 
             return null;
@@ -133,9 +137,12 @@ namespace NorbeVex.Rules.Execution
         public static Dictionary<string, RuleSetMetadata> GetAllRulesetMetadata()
         {
             Dictionary<string, RuleSetMetadata> dictAD = new Dictionary<string, RuleSetMetadata>();
-            foreach (KeyValuePair<string, RuleSetMetadata> pair in RuleConfiguration.RuleActivityMappings.RuleDetails)
+            lock (lockObject)
             {
-                dictAD.Add(pair.Key, pair.Value.Clone<RuleSetMetadata>());
+                foreach (KeyValuePair<string, RuleSetMetadata> pair in RuleConfiguration.RuleActivityMappings.RuleDetails)
+                {
+                    dictAD.Add(pair.Key, pair.Value.Clone<RuleSetMetadata>());
+                }
             }
 
             return dictAD;
