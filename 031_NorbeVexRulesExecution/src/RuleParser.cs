@@ -111,7 +111,7 @@ namespace NorbeVex.Rules.Execution
 						foreach (var varName in this.subsitutions.Keys)
 						{
 							// substitue right hand side
-							Regex pat = new Regex(@"(?:\$|@)(?<var>" + varName + ")");
+							Regex pat = new Regex(@"(?:\$|@)(?<var>" + varName + @")\b");
 
 							rightExpression = pat.Replace(rightExpression, this.subsitutions[varName]);
 						}
@@ -136,7 +136,7 @@ namespace NorbeVex.Rules.Execution
 					foreach (var varName in this.subsitutions.Keys)
 					{
 						// substitue right hand side
-						Regex pat = new Regex(@"(?:\$|@)(?<var>" + varName + ")");
+						Regex pat = new Regex(@"(?:\$|@)(?<var>" + varName + @")\b");
 
 						inputExpression = pat.Replace(inputExpression, this.subsitutions[varName]);
 					}
