@@ -12,6 +12,8 @@ namespace NorbeVex.Rules.Execution
     /// </summary>
     public static class RuleCacheService
     {
+        private static readonly object keysLock = new object();
+
         public static void Add(Ruleset rs)
         {
             if (rs == null || rs.Identifier == null)
@@ -22,20 +24,23 @@ namespace NorbeVex.Rules.Execution
             var key = GetKey(rs.Identifier);
             CelloCacheManager.AddToCacheWithAutoRefresh(key, rs.ToXML());
 
-            // This read, change and write of the shared key list is not atomic, so concurrent Add
-            // or Remove calls can lose keys.
-            var keys = CelloCacheManager.GetData("RuleCacheKey") as List<string>;
-            if (keys == null)
+            // This read, change and write of the shared key list is locked, so concurrent Add
+            // or Remove calls keep every key.
+            lock (keysLock)
             {
-                keys = new List<string>();
-            }
+                var keys = CelloCacheManager.GetData("RuleCacheKey") as List<string>;
+                if (keys == null)
+                {
+                    keys = new List<string>();
+                }
 
-            if (!keys.Contains(key))
-            {
-                keys.Add(key);
-            }
+                if (!keys.Contains(key))
+                {
+                    keys.Add(key);
+                }
 
-            CelloCacheManager.AddToCacheWithAutoRefresh("RuleCacheKey", keys);
+                CelloCacheManager.AddToCacheWithAutoRefresh("RuleCacheKey", keys);
+            }
         }
 
         public static Ruleset Get(RulesetIdentifier identifier)
@@ -67,11 +72,14 @@ namespace NorbeVex.Rules.Execution
 
             CelloCacheManager.RemoveFromCache(key);
 
-            var keys = CelloCacheManager.GetData("RuleCacheKey") as List<string>;
-            if (keys != null && keys.Contains(key))
+            lock (keysLock)
             {
-                keys.Remove(key);
-                CelloCacheManager.AddToCacheWithAutoRefresh("RuleCacheKey", keys);
+                var keys = CelloCacheManager.GetData("RuleCacheKey") as List<string>;
+                if (keys != null && keys.Contains(key))
+                {
+                    keys.Remove(key);
+                    CelloCacheManager.AddToCacheWithAutoRefresh("RuleCacheKey", keys);
+                }
             }
         }
 

@@ -35,6 +35,8 @@ namespace NorbeVex.Rules.Execution
 
         private const string TenantSandboxCacheKey = "TenantSandboxCacheArea";
 
+        private static readonly object sandboxKeysLock = new object();
+
         /// <summary>
         /// The key list stored under TenantSandboxCacheKey is the only record of which tenant
         /// sandboxes exist; without it they could not be found to remove.
@@ -95,8 +97,9 @@ namespace NorbeVex.Rules.Execution
                     RuleAudit.GlobalLog.Trace("Added Rule Sandbox For Tenant '{0}' to Cache", tenantId);
 
                     // Records the key so ClearSandboxCache can remove it later. The
-                    // read-modify-write is not locked, so concurrent first requests can lose a
-                    // key.
+                    // read-modify-write is locked so concurrent first requests keep every key.
+                    lock (sandboxKeysLock)
+                    {
                     List<string> cacheKeys = CelloCacheManager.GetData(TenantSandboxCacheKey) as List<string>;
                     if (cacheKeys == null)
                     {
@@ -108,6 +111,7 @@ namespace NorbeVex.Rules.Execution
                         cacheKeys.Add(cacheKey);
 
                         CelloCacheManager.AddToCache(TenantSandboxCacheKey, cacheKeys);
+                    }
                     }
                 }
                 else

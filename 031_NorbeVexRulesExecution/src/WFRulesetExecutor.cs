@@ -16,6 +16,9 @@ namespace NorbeVex.Rules.Execution
     public class WFRulesetExecutor : IRulesetExecutor
     {
         private const string WFRulesetCacheKey = "WFRulesetCacheArea";
+
+        private static readonly object keysLock = new object();
+
         /// <summary>
         /// Runs items in flow order. A missing or empty ruleset only logs a warning and the loop
         /// continues, and the method always returns true even when a ruleset throws.
@@ -127,15 +130,18 @@ namespace NorbeVex.Rules.Execution
             CelloCacheManager.AddToCacheWithAutoRefresh(cacheKey, wfRuleSet);
 
             // Keeps a list of all ruleset keys under the area key so ClearCache() can find them.
-            // The read, append and write are not atomic, so concurrent adds can drop a key.
-            List<string> keys = CelloCacheManager.GetData(WFRulesetCacheKey) as List<string>;
-            if (keys == null)
-                keys = new List<string>();
+            // The read, append and write are locked, so concurrent adds keep every key.
+            lock (keysLock)
+            {
+                List<string> keys = CelloCacheManager.GetData(WFRulesetCacheKey) as List<string>;
+                if (keys == null)
+                    keys = new List<string>();
 
-            if (!keys.Contains(cacheKey))
-                keys.Add(cacheKey);
+                if (!keys.Contains(cacheKey))
+                    keys.Add(cacheKey);
 
-            CelloCacheManager.AddToCacheWithAutoRefresh(WFRulesetCacheKey, keys);
+                CelloCacheManager.AddToCacheWithAutoRefresh(WFRulesetCacheKey, keys);
+            }
         }
 
         /// <summary>
