@@ -154,8 +154,8 @@ namespace NorbeVex.Rules.Execution
         }
 
         /// <summary>
-        /// Exclusion by ruleset code wins. A column with no config, or any config, is allowed,
-        /// because every remaining path ends in true.
+        /// Exclusion by ruleset code wins. A column with no config, or with no used ruleset codes, is
+        /// allowed; otherwise the ruleset code must be listed.
         /// </summary>
         public bool CanBeIncludedInScreen(string columncode, ScreenContext context)
         {
@@ -170,6 +170,8 @@ namespace NorbeVex.Rules.Execution
 
                 if (variableContextConfig.UsedRulesetCodes.Contains(context.RuleContext.RulesetCode))
                     return true;
+
+                return false;
             }
 
             return true;
