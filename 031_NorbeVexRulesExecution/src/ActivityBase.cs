@@ -260,6 +260,7 @@ namespace NorbeVex.Rules.Execution
                                     break;
                                 case "Decimal":
                                 case "Float":
+                                case "Single":
                                 case "Double":
                                     variableRegistry.RegisterDouble(propertyInfo.Name, ruleSetCode, this, false);
                                     break;

@@ -233,7 +233,8 @@ namespace NorbeVex.Rules.Execution
             // the removal itself ignores type and activity.
             if (HasVariable(name, source, type, activity))
             {
-                // This call is made without checking Log for null, unlike the trace calls below.
+                // This call is made only when Log is set, like the trace calls below.
+                if (Log != null)
                 this.Log.Warning("Removing variable Name: {0}, Source: {1}, Type: {2}, Activity: {3}", 
                     name, source, type, activity.Name);
                 DeleteAll(item => item.Variable.Name.IsEqualTo(name) && item.Variable.Source.IsEqualTo(source));
@@ -383,10 +384,10 @@ namespace NorbeVex.Rules.Execution
                         {
                             Log.VerboseTrace("Variable Registry: Update variable '{0}'", varInfo.Variable.Name);
                         }
-                        // The activity is fetched again by variable name across all sources, not
-                        // taken from varInfo, and it is cast directly. A loading activity that
-                        // does not implement IDynamicActivity throws InvalidCastException.
-                        IDynamicActivity act = (IDynamicActivity)this.Get(r => r.Variable.Name.IsEqualTo(varInfo.Variable.Name)).LoadedFromActivity;
+                        // The activity is taken from varInfo and it is cast directly. A loading
+                        // activity that does not implement IDynamicActivity throws
+                        // InvalidCastException.
+                        IDynamicActivity act = (IDynamicActivity)varInfo.LoadedFromActivity;
                         WorkingMemory workingmem = new WorkingMemory();
                         act.UpdateDynamicVariable(varInfo.Variable, workingmem, this);
                         if (Log != null)
@@ -471,6 +472,7 @@ namespace NorbeVex.Rules.Execution
                         // Decimal is registered as a Double variable.
                         case "Decimal":
                         case "Float":
+                        case "Single":
                         case "Double":
                             this.RegisterDouble(property.Name, source, activity);
                             break;
