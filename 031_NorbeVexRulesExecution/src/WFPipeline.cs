@@ -89,6 +89,8 @@ namespace NorbeVex.Rules.Execution
 			this.ExecuteActivities(context);
 			// One mapped workflow variable is created per working memory key, typed from its
 			// current value, so null values throw here.
+			vars.Clear();
+			args.Clear();
 			foreach(var k in wm.Keys) {
 				vars.Add(Variable.Create(k,wm[k].GetType(),VariableModifiers.Mapped));
 			}
@@ -97,8 +99,8 @@ namespace NorbeVex.Rules.Execution
 				args.Add(new RuntimeArgument(argin, wm[argin].GetType(), ArgumentDirection.In,true));				
 			}
 			
-			// Variables and arguments accumulate in lists, so a second Execute on the same
-			// instance adds duplicates; use one pipeline per run.
+			// Variables and arguments are rebuilt on each Execute from the current working memory
+			// and inputs.
 			WorkflowInvoker.Invoke(this, context.Inputs);
 			
 			return true;
@@ -130,8 +132,8 @@ namespace NorbeVex.Rules.Execution
 		
 		private void ExecuteActivities(ExecutionContext context)
 		{			
-			// Every entry must be a WFActivity or the cast throws.
-			foreach (WFActivity a in this.Activities)
+			// Each body entry is the WFActivity wrapper of an added activity.
+			foreach (WFActivity a in this.Body.Activities)
 			{
 				a.PopulateFacts(context);
 			}
