@@ -72,9 +72,9 @@ namespace NorbeVex.Rules.Execution
                 foreach (object obj in objArray)
                 {
                     this.PopulateVarsFromModel(vars, obj);
-                    // The cast throws InvalidCastException for an input object that is not a
-                    // BaseEntity; a null element passes through and is ignored by the callee.
-                    this.PopulateFactsForExtendedFields((BaseEntity)obj);
+                    // An input object that is not a BaseEntity, or a null element, becomes null
+                    // and is ignored by the callee.
+                    this.PopulateFactsForExtendedFields(obj as BaseEntity);
                 }
             }
 
