@@ -36,12 +36,11 @@ namespace NorbeVex.Rules.Utils
 
 
         /// <summary>
-        /// Moves the cursor forward by one rather than to the new row, so after MoveFirst the first
-        /// NewRow lands on index 0.
+        /// Moves the cursor to the new row, wherever the cursor was.
         /// </summary>
         public DataDictionary NewRow()
         {
-            CurrentRowNo++;
+            CurrentRowNo = Items.Count;
             var dd = new DataDictionary();
 
             Items.Add(dd);

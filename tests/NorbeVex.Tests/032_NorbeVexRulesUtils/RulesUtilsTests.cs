@@ -60,6 +60,20 @@ namespace NorbeVex.Tests.RulesUtils
         }
 
         [Fact]
+        public void NewRowAfterReadingTheListIsTheRowWritten()
+        {
+            var list = new DataList("Name");
+            list.NewRow();
+            list["Name"] = "first";
+            list.ToList("Name");
+
+            list.NewRow();
+            list["Name"] = "second";
+
+            Assert.Equal(new object[] { "first", "second" }, list.ToList("Name"));
+        }
+
+        [Fact]
         public void LogSessionWritesEntriesOfItsTenantAndModule()
         {
             var log = new MemoryLog();
