@@ -38,6 +38,7 @@ namespace NorbeVex.Rules.Utils
                     // Only public classes that implement T directly or through a base class; one
                     // failing type stops the loop and keeps the plugins found so far.
                     if (type.IsClass
+                        && !type.IsAbstract
                         && !type.IsNotPublic
                         && type.GetInterfaces().Contains(typeof(T)))
                     {
