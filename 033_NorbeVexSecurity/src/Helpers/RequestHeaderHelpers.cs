@@ -101,8 +101,16 @@ namespace NorbeVex.Security.Helpers
 
             var encoding = Encoding.GetEncoding(codePage);
             var encodedCredentials = authHeader.Substring(6);
-            var credentialData = encoding.GetString(Convert.FromBase64String(encodedCredentials));
-            var credentialParts = credentialData.Split(new[] { ':' });
+            string credentialData;
+            try
+            {
+                credentialData = encoding.GetString(Convert.FromBase64String(encodedCredentials));
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            var credentialParts = credentialData.Split(new[] { ':' }, 2);
 
             if (credentialParts.Length != 2 || string.IsNullOrEmpty(credentialParts[0]) || string.IsNullOrEmpty(credentialParts[1]))
             {

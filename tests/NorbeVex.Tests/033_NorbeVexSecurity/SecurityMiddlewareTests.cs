@@ -172,6 +172,9 @@ namespace NorbeVex.Tests.Security
             response = Send(pipeline, "/api/tenants", "Authorization", "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("bob-without-password")));
             Assert.Equal(401, response.StatusCode);
             Assert.Equal("none", response.Headers["X-User"]);
+
+            response = Send(pipeline, "/api/tenants", "Authorization", "Basic T1/bob:key");
+            Assert.Equal(401, response.StatusCode);
         }
     }
 }
