@@ -11,6 +11,10 @@ using Microsoft.Owin.Security.Cookies;
 using Microsoft.Owin.Security.DataHandler;
 using Microsoft.Owin.Security.DataProtection;
 using Microsoft.Owin.Security.OAuth;
+using NorbeVex.Library.Encryption;
+using NorbeVex.Model.LicenseManagement;
+using NorbeVex.Model.SettingsManagement;
+using NorbeVex.Model.TenantManagement;
 using NorbeVex.Model.UserManagement;
 using NorbeVex.Security.Extensions;
 using NorbeVex.Security.Options.BasicAuthentication;
@@ -175,6 +179,31 @@ namespace NorbeVex.Tests.Security
 
             response = Send(pipeline, "/api/tenants", "Authorization", "Basic T1/bob:key");
             Assert.Equal(401, response.StatusCode);
+        }
+
+        /// <summary>The tenant's WCFSharedKey setting is stored encrypted: the caller's plain key signs the user in.</summary>
+        [Fact]
+        public void BasicCredentialsWithTheTenantsApiKeySignTheUserIn()
+        {
+            PrivilegesOf("View_Tenant");
+            new RecordingService<ILicenseService>().Results["GetTenantLicense"] = new TenantLicense();
+            new RecordingService<ITenantSettingsService>().Results["GetTenantSettings"] = new TenantSetting
+            {
+                Setting = new Settings { Attributes = new Dictionary<string, string> { { "WCFSharedKey", "encrypted-key" }, { "Language", "en-US" } } }
+            };
+            new RecordingService<IPasswordEncrptionService>().Results["DecryptPassword"] = "key";
+            new RecordingService<IUserDetailsService>().Results["GetUserDetailsByName"] = new UserDetails
+            {
+                User = new User { UserId = "U1" },
+                MembershipDetails = new MembershipDetails { UserName = "bob", TenantCode = "T1" }
+            };
+            new RecordingService<IRoleService>().Results["GetUserRolesForTenant"] = new[] { "GR$Admin" };
+            new RecordingService<ITenantService>().Results["GetTenantDetailsByTenantId"] = new Tenant { TenantDetails = new TenantDetails { TenantCodeString = "acme" } };
+            var pipeline = OwinHttpModule.Build(typeof(BasicStartup), "NorbeVex.Tests.Security.Basic");
+
+            var response = Send(pipeline, "/api/tenants", "Authorization", "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("T1/bob:key")));
+            Assert.Equal(200, response.StatusCode);
+            Assert.Equal("bob", response.Headers["X-User"]);
         }
     }
 }

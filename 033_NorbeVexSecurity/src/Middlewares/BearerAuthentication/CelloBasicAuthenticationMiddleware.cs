@@ -40,11 +40,11 @@ namespace NorbeVex.Security.Middlewares.BearerAuthentication
         private static ITenantSettingsService tenantSettingsSvc;
 
         /// <summary>
-        /// Returns the second argument when it is non-empty, otherwise the first. Callers pass
-        /// (sessionTenantId, tenantId), so the result is the home tenant id whenever it is set, and
-        /// the session tenant id only when the home id is empty.
+        /// Returns the first argument when it is non-empty, otherwise the second. Callers pass
+        /// (sessionTenantId, tenantId), so the result is the session tenant id whenever it is set, and
+        /// the home tenant id only when the session id is empty.
         /// </summary>
-        private Func<String, String, String> GetContextualTenantId = (tenantid, sessiontenantid) =>
+        private Func<String, String, String> GetContextualTenantId = (sessiontenantid, tenantid) =>
         {
             return !String.IsNullOrEmpty(sessiontenantid) ? sessiontenantid : tenantid;
         };
@@ -277,7 +277,7 @@ namespace NorbeVex.Security.Middlewares.BearerAuthentication
             List<string> userPrivileges = ServiceLocator.Resolve<IPrivilegeService>().GetPrivilegeNames(GetContextualTenantId(sessionTenantId, tenantId), userRoles);
 
             //Initialize other facilities
-            String apiKey = InitializeCultureAndGetApiKey(GetContextualTenantId(sessionTenantId, tenantId), tenantSettings);
+            String apiKey = InitializeCultureAndGetApiKey(tenantId, tenantSettings);
 
             /* Values that needs to be added to HTTP Context */
             if (userPrivileges != null && userPrivileges.Count > 0)
@@ -445,7 +445,11 @@ namespace NorbeVex.Security.Middlewares.BearerAuthentication
                         apiKey = ConfigHelper.CommonApiKey;
 
                     if (tenantSettings.Setting.Attributes.ContainsKey("WCFSharedKey"))
+                    {
                         apiKey = tenantSettings.Setting.Attributes["WCFSharedKey"];
+                        if (!String.IsNullOrEmpty(apiKey))
+                            apiKey = ServiceLocator.Resolve<IPasswordEncrptionService>().DecryptPassword(tenantId, apiKey);
+                    }
 
                     //Validate shared key
                     if (string.IsNullOrEmpty(apiKey))
