@@ -66,7 +66,7 @@ namespace NorbeVex.Security.Middlewares.BearerAuthentication
                     api_key = tenantSetting.Setting.Attributes["WCFSharedKey"];
                 }
 
-                return new CelloPrincipal(new CelloIdentity(loggedInUserTenantCode, userId, userDetails.MembershipDetails.UserName, "Basic"), roles, privileges?.ToArray(), api_key, tenantSetting?.Setting.Attributes, additionalSettings);
+                return new CelloPrincipal(new CelloIdentity(loggedInUserTenantCode, userId, userDetails.MembershipDetails.UserName, "Basic"), roles, privileges?.ToArray(), api_key, tenantSetting?.Setting?.Attributes, additionalSettings);
             }
             catch (Exception e)
             {
