@@ -33,10 +33,10 @@ namespace NorbeVex.Security.Middlewares
         /// <param name="context">The context.</param>
         /// <param name="message">Error message.</param>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private void ReportAndContinue(IOwinContext context, string message)
+        private Task ReportAndContinue(IOwinContext context, string message)
         {
             Task.Run(() => _logger.WriteCritical(message));
-            this.Next.Invoke(context);
+            return this.Next.Invoke(context);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace NorbeVex.Security.Middlewares
 
             if (context.Authentication.User == null || !context.Authentication.User.Identity.IsAuthenticated)
             {
-                this.Next.Invoke(context);
+                await this.Next.Invoke(context);
                 return;
             }
 
@@ -135,21 +135,21 @@ namespace NorbeVex.Security.Middlewares
             Claim userId = claimsPrincipal.FindFirst("sub");
             if (userId == null || string.IsNullOrEmpty(userId.Value))
             {
-                this.ReportAndContinue(context, Resources.msg_UserInfoNotFound);
+                await this.ReportAndContinue(context, Resources.msg_UserInfoNotFound);
                 return;
             }
 
             Claim tenantCode = claimsPrincipal.FindFirst("company_code");
             if (tenantCode == null || string.IsNullOrEmpty(tenantCode.Value))
             {
-                this.ReportAndContinue(context, Resources.msg_CompanyInfoNotFound);
+                await this.ReportAndContinue(context, Resources.msg_CompanyInfoNotFound);
                 return;
             }
 
             string tenantId = TenantProxy.GetTenantIdFromTenantCode(tenantCode.Value);
             if (string.IsNullOrEmpty(tenantId))
             {
-                this.ReportAndContinue(context, Resources.msg_InvalidTenantId);
+                await this.ReportAndContinue(context, Resources.msg_InvalidTenantId);
                 return;
             }
 
@@ -162,7 +162,7 @@ namespace NorbeVex.Security.Middlewares
                 GlobalContext.Add("WCFSharedKey", principal.ApiKey);
             }
 
-            this.Next.Invoke(context);
+            await this.Next.Invoke(context);
         }
     }
 }
