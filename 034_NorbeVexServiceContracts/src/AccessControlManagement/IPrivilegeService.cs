@@ -226,7 +226,7 @@ namespace NorbeVex.ServiceContracts.AccessControlManagement
         /// <param name="privilegeIds">The privilege identifiers</param>
         /// <returns>Key is roleid_privilegeid and value is RolePrivilege.</returns>
         [OperationContract]
-        [WebGet(UriTemplate = "/GetPrivilegesForRolesAndPrivileges")]
+        [WebInvoke(Method = "POST", UriTemplate = "/GetPrivilegesForRolesAndPrivileges", BodyStyle = WebMessageBodyStyle.Wrapped)]
         Dictionary<string, RolePrivilege> GetPrivilegesForRolesAndPrivileges(string tenantId, string[] roleIds, string[] privilegeIds);
 
         /// <summary>
