@@ -639,6 +639,7 @@ namespace NorbeVex.ServiceContracts.AccessControlManagement
         /// <param name="userId">The user id.</param>
         /// <param name="stratifiedTenantIds">The stratified tenant ids.</param>
         /// <returns></returns>
+        [OperationContract]
         [WebInvoke(Method = "POST",
             UriTemplate = "/GetUserRolesForStratifiedTenants",
             BodyStyle = WebMessageBodyStyle.Wrapped)]
