@@ -68,7 +68,7 @@ namespace NorbeVex.ServiceContracts.AccessControlManagement
         /// </summary>
         /// <param name="userEntityPermissionId">The user entity permission id.</param>
         /// <param name="privileges">The privileges.</param>
-        [OperationContract]
+        [OperationContract(Name = "SaveUserEntityOtherPrivilegesById")]
         void SaveUserEntityOtherPrivileges(string userEntityPermissionId, string[] privileges);
 
         /// <summary>
