@@ -121,7 +121,7 @@ namespace NorbeVex.ServiceContracts.Configuration
         /// <param name="lstPickupListValues">The PickupListValue collections.</param>
         /// <returns></returns>
         [OperationContract(Name = "AddPickupListValues")]
-        [WebInvoke(Method = "POST", UriTemplate = "/AddPickupListValue", BodyStyle = WebMessageBodyStyle.Wrapped)]
+        [WebInvoke(Method = "POST", UriTemplate = "/AddPickupListValues", BodyStyle = WebMessageBodyStyle.Wrapped)]
         bool AddPickupListValue(List<PickupListValue> lstPickupListValues);
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace NorbeVex.ServiceContracts.Configuration
         /// <param name="pickupListValueMapping">The pickup list value mapping.</param>
         /// <returns></returns>
         [OperationContract]
-        [WebInvoke(Method="POST",UriTemplate="/UpdateRelationshipMetaData")]
+        [WebInvoke(Method="POST",UriTemplate="/AddPickupListValueMapping")]
         string AddPickupListValueMapping(PickupListValueMapping pickupListValueMapping);
 
         /// <summary>
