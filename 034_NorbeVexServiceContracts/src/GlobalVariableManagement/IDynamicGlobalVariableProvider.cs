@@ -15,7 +15,7 @@ namespace NorbeVex.ServiceContracts.GlobalVariableManagement
         /// </summary>
         /// <param name="values">Parameters used to identify the global variable.</param>
         /// <returns>value of the global variable or null, if not found</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetGlobalVariableValueByValues")]
         object GetGlobalVariableValue(object[] values);
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace NorbeVex.ServiceContracts.GlobalVariableManagement
         /// </summary>
         /// <param name="value">Parameters used to identify the global variable.</param>
         /// <returns>value of the global variable or null, if not found</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetGlobalVariableValueByValue")]
         object GetGlobalVariableValue(object value);
     }
 }
