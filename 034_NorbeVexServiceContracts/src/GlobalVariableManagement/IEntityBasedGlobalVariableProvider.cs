@@ -14,7 +14,7 @@ namespace NorbeVex.ServiceContracts.GlobalVariableManagement
         /// Gets the global variable value
         /// </summary>
         /// <returns>Value of the global variable</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetEntityBasedGlobalVariableValue")]
         object GetGlobalVariableValue();
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace NorbeVex.ServiceContracts.GlobalVariableManagement
         /// <param name="entityId">Entity id of the Instance</param>
         /// <param name="privilegeName">Privilege name which is used at run time. Ex: Create,Edit etc</param>
         /// <returns>global variable value</returns>
-        [OperationContract]
+        [OperationContract(Name = "GetGlobalVariableValueForEntity")]
         object GetGlobalVariableValue(string entityId, string privilegeName);
 
 
