@@ -85,7 +85,7 @@ namespace NorbeVex.ServiceContracts.ProductAnalytics
         /// <param name="to">To.</param>
         /// <returns></returns>
         [OperationContract]
-        [WebInvoke(UriTemplate = "/GetTenantUsageStatistics")]
+        [WebInvoke(UriTemplate = "/GetTenantUsageStatistics", BodyStyle = WebMessageBodyStyle.WrappedRequest)]
         Dictionary<string, Dictionary<DateTime, int>> GetTenantUsageStatistics(DateTime? from, DateTime? to);
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace NorbeVex.ServiceContracts.ProductAnalytics
         /// <param name="to">To.</param>
         /// <returns></returns>
         [OperationContract]
-        [WebInvoke(UriTemplate = "/GetUserUsageStatictics")]
+        [WebInvoke(UriTemplate = "/GetUserUsageStatictics", BodyStyle = WebMessageBodyStyle.WrappedRequest)]
         Dictionary<string, Dictionary<DateTime, int>> GetUserUsageStatictics(string tenantId, DateTime? from, DateTime? to);
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace NorbeVex.ServiceContracts.ProductAnalytics
         /// <param name="to">To.</param>
         /// <returns></returns>
         [OperationContract]
-        [WebInvoke(UriTemplate = "/GetControllerUsageStatictics")]
+        [WebInvoke(UriTemplate = "/GetControllerUsageStatictics", BodyStyle = WebMessageBodyStyle.WrappedRequest)]
         Dictionary<string, Dictionary<DateTime, int>> GetControllerUsageStatictics(string tenantId, DateTime? from, DateTime? to);
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace NorbeVex.ServiceContracts.ProductAnalytics
         /// <param name="interval">The interval.</param>
         /// <returns></returns>
         [OperationContract]
-        [WebInvoke(UriTemplate = "/GetProductUsageStats")]
+        [WebInvoke(UriTemplate = "/GetProductUsageStats", BodyStyle = WebMessageBodyStyle.WrappedRequest)]
         Dictionary<DateTime, int> GetProductUsageStats(string tenantId, DateTime? from, DateTime? to, int interval);
 
     }
