@@ -180,7 +180,7 @@ namespace NorbeVex.ServiceContracts.TenantManagement
         /// <param name="condition">TenantDetailsSearchCondition</param>
         /// <returns>Returns TenantDetails based on provided TenantDetailsSearchCondition object.</returns>
         [OperationContract]
-        [WebGet(UriTemplate = "/SearchTenantDetails}")]
+        [WebInvoke(Method = "POST", UriTemplate = "/SearchTenantDetails")]
         TenantDetailsSearchResult SearchTenantDetails(TenantDetailsSearchCondition condition);
 
         /// <summary>
@@ -389,6 +389,7 @@ namespace NorbeVex.ServiceContracts.TenantManagement
         /// <param name="roleId">The role id.</param>
         /// <param name="tenantId">The tenant id.</param>        
         /// <returns>Role Id of the inserted Tenant</returns>
+        [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "/InsertUserRoleTenantMapping", BodyStyle = WebMessageBodyStyle.Wrapped)]
         string InsertUserRoleTenantMapping(string userId, string roleId, string tenantId);
 
