@@ -15,9 +15,7 @@ namespace NorbeVex.ServiceContracts.TenantManagement
     /// C, and all gives B and C. AddTenantRelation, UpdateTenantRelation and
     /// GetAllChildTenantsCount are web methods that take several parameters. Those marked BodyStyle
     /// Wrapped expect each argument as a named member of the request body. GetAllChildTenantsCount
-    /// is bound to WebGet with no route variable for its Guid array, so over web HTTP the array
-    /// cannot be carried in the query string as written. Callers that need it should use the SOAP
-    /// endpoint. Its result maps each requested tenant id to a count.
+    /// takes its Guid array as the request body. Its result maps each requested tenant id to a count.
     /// </summary>
     [ServiceContract]
     public interface ITenantRelationService
@@ -177,7 +175,7 @@ namespace NorbeVex.ServiceContracts.TenantManagement
         /// <param name="tenantIds">The tenant ids.</param>
         /// <returns></returns>
         [OperationContract]
-        [WebGet(UriTemplate = "/GetAllChildTenantsCount")]
+        [WebInvoke(Method = "POST", UriTemplate = "/GetAllChildTenantsCount")]
         Dictionary<Guid, int> GetAllChildTenantsCount(Guid[] tenantIds);
     }
 }

@@ -181,7 +181,7 @@ namespace NorbeVex.ServiceContracts.UserManagement
         /// Each inner dictionary contains users who are mapped to the role.
         /// </returns>
         [OperationContract]
-        [WebGet(UriTemplate = "/GetUsersInRoles")]
+        [WebInvoke(Method = "POST", UriTemplate = "/GetUsersInRoles")]
         Dictionary<string, Dictionary<string, UserDetails>> GetUsersInRoles(string[] roleIds);
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace NorbeVex.ServiceContracts.UserManagement
         /// <param name="privilegeIds">The privilege ids.</param>
         /// <returns>Dictionary with Key as privilegeid and value as Dictionary of users who are all mapped to the particular privilege.</returns>
         [OperationContract]
-        [WebGet(UriTemplate = "/GetUserInPrivileges")]
+        [WebInvoke(Method = "POST", UriTemplate = "/GetUserInPrivileges")]
         Dictionary<string, Dictionary<string, UserDetails>> GetUserInPrivileges(string[] privilegeIds);
 
         /// <summary>
