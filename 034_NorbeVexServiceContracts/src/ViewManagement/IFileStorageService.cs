@@ -23,7 +23,7 @@ namespace NorbeVex.ServiceContracts.ViewManagement
         /// <param name="location">The location.</param>
         /// <param name="fileName">Name of the file.</param>
         /// <param name="index">The index.</param>
-        [OperationContract]
+        [OperationContract(Name = "StoreFileByIndex")]
         void StoreFile(string location, string fileName, int index);
 
         /// <summary>
