@@ -541,8 +541,8 @@ namespace NorbeVex.Services.AccessControlManagement
             if (!UserIdentity.IsInRole("GR$Product_Admin"))
             {
                 Dictionary<string, Dictionary<string, TenantDetails>> tenantPrivileges = GetTenantAccessPrivileges(UserIdentity.UserId, tempPrivilege);
-                Dictionary<string, TenantDetails> tempTenantDetailsList = tenantPrivileges[privilege];
-                if (tenantPrivileges.Count > 0 && tenantDetailsList.Count > 0)
+                Dictionary<string, TenantDetails> tempTenantDetailsList = (tenantPrivileges != null && tenantPrivileges.ContainsKey(privilege)) ? tenantPrivileges[privilege] : new Dictionary<string, TenantDetails>();
+                if (tenantDetailsList.Count > 0)
                 {
                     var tenants = (from t in tenantDetailsList.Keys select t).Intersect(from t in tempTenantDetailsList.Keys select t);
                     Dictionary<string, TenantDetails> result = tenants.ToDictionary(t => t, t => tenantDetailsList[t]);
@@ -690,7 +690,7 @@ namespace NorbeVex.Services.AccessControlManagement
         /// <returns>Dictionary<string, RolePrivilege> of Role Privilege</returns>
         private static Dictionary<string, RolePrivilege> GetRolePrivilegeFromRequest(string[] permissionList, out string[] missedPermissionList)
         {
-            missedPermissionList = null;
+            missedPermissionList = permissionList;
 
             Dictionary<string, RolePrivilege> rolePrivilege = null;
 
