@@ -298,7 +298,15 @@ namespace NorbeVex.Services.AccessControlManagement
         /// <returns></returns>
         public string UpdateRole(string roleIdentifier, string roleDescription, string qualifierQuery)
         {
-            Role role = new Role() { RoleId = roleIdentifier, Description = roleDescription, Status = true };
+            Role existingRole = GetRoleDetailsByRoleId(roleIdentifier);
+            Role role = new Role()
+            {
+                RoleId = roleIdentifier,
+                RoleName = existingRole != null ? existingRole.RoleName : null,
+                TenantId = existingRole != null ? existingRole.TenantId : null,
+                Description = roleDescription,
+                Status = true
+            };
 
             return UpdateRole(role, qualifierQuery);
         }
@@ -1144,7 +1152,7 @@ namespace NorbeVex.Services.AccessControlManagement
 
             try
             {
-                string[] userRoles = GetUserRoles(userIdentifier);
+                string[] userRoles = GetUserRoles(userIdentifier, tenantId);
 
                 List<string> insertRoles = new List<string>();
                 List<string> deleteRoles = new List<string>();
