@@ -460,18 +460,23 @@ namespace NorbeVex.Services.AccessControlManagement
             Guard.NullOrEmpty("referenceId", referenceId);
             Guard.NullOrEmpty("privilege", privilege);
 
+            var roles = ((IRoleService)ServiceLocator.GetServiceImplementation(typeof(IRoleService)))
+                .GetUserRoles(userId)
+                .ToList();
+
             // Status = true is sent as a filter together with the tenant, entity, user and record.
             var searchCondition = new UserEntityPermissionSearchCondition
             {
                 EntityId = entityId,
                 UserId = userId,
+                RoleIds = roles,
                 ReferenceId = referenceId,
                 TenantId = tenantId,
                 Status = true
             };
 
-            // This overload searches by UserId only, with no RoleIds. Only grants that list the
-            // privilege directly for the user are counted.
+            // This overload searches by UserId and the user's RoleIds. Grants that list the
+            // privilege for the user or any of the user's roles are counted.
             return SearchUserEntityPermissionDetails(searchCondition)
                 .Where(userEntityPermission => 
                     userEntityPermission.Value.UserEntityOtherPrivileges != null 
