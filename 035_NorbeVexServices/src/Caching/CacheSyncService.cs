@@ -36,9 +36,9 @@ namespace NorbeVex.Services.Caching
                 CelloXmlSerializer.DeserializeUsingNetDataContractSerializer(xmlValue);
 
                 if (string.IsNullOrEmpty(cacheManagerName))
-                    CacheManager.GetData(key);
+                    CacheManager.RemoveFromCache(key);
                 else
-                    CacheManager.GetData(cacheManagerName, key);
+                    CacheManager.RemoveFromCache(cacheManagerName, key);
             }
             catch (Exception ex)
             {
