@@ -56,9 +56,10 @@ namespace NorbeVex.Services.Configuration
                 var dalObj = (DAL.Configuration.IModuleConfigurationSettingDAL)DALImplementationFactory.GetDALImplementation(typeof(DAL.Configuration.IModuleConfigurationSettingDAL));
                 dalObj.UpdateModuleConfigurationSetting(tenantId, configurationIdValuePair);
 
-                // Only the supplied pairs are merged into the tenant's cached dictionary. Other
-                // cached settings for the tenant are kept.
-                ModuleConfigCacheService.AddModuleConfigurationSettingValue(tenantId, configurationIdValuePair);
+                // Only the supplied pairs are merged into the tenant's cached dictionary, when one
+                // is cached. Other cached settings for the tenant are kept.
+                if (ModuleConfigCacheService.GetModuleConfigurationSettingValue(tenantId) != null)
+                    ModuleConfigCacheService.AddModuleConfigurationSettingValue(tenantId, configurationIdValuePair);
             }
             catch (DbException dbEx)
             {
@@ -142,7 +143,7 @@ namespace NorbeVex.Services.Configuration
                     var dalObj = (DAL.Configuration.IModuleConfigurationSettingDAL)DALImplementationFactory.GetDALImplementation(typeof(DAL.Configuration.IModuleConfigurationSettingDAL));
                     configSettingValue = dalObj.GetModuleConfigurationSettingValue(tenantId, configurationId);
                     // A setting missing in the database falls back to "OwnSetting". That default
-                    // is cached, so later reads skip the database.
+                    // is cached with the tenant's cached settings, so later reads skip the database.
                     if (string.IsNullOrEmpty(configSettingValue))
                         configSettingValue = "OwnSetting";
                     ModuleConfigCacheService.AddModuleConfigurationSettingValue(tenantId, configurationId, configSettingValue);
@@ -308,10 +309,11 @@ namespace NorbeVex.Services.Configuration
 
             var item = CelloCacheManager.GetData(cacheKey);
             var configValue = item as Dictionary<string, string>;
+            // Without a tenant dictionary already cached nothing is stored, so a partial
+            // dictionary never stands in for all of the tenant's settings.
             if (configValue == null)
             {
-                configValue = new Dictionary<string, string>();
-
+                return;
             }
             // The value is merged into the tenant's existing dictionary, so other settings already
             // cached for the tenant survive the write.

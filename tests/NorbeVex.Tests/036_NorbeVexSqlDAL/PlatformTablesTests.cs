@@ -139,6 +139,16 @@ namespace NorbeVex.Tests.SqlDAL
         }
 
         [Fact]
+        public void ATenantsStoredSettingsAreAllListedAfterOneIsWritten()
+        {
+            string tenantId = UserIdentity.TenantID;
+            SqlServerStandIn.Scalar("INSERT INTO ModuleConfigurationSetting (ModuleConfigurationSetting_TenantId, ModuleConfigurationSetting_ConfigurationId, ModuleConfigurationSetting_Value, ModuleConfigurationSetting_Status) VALUES (@p, 'KernelSettings', 'own', 1)", tenantId);
+            ModuleConfigurationSettingProxy.UpdateModuleConfigurationSetting(tenantId, "WorkflowSettings", "shared");
+
+            Assert.Equal(2, ModuleConfigurationSettingProxy.GetModuleConfigurationSettingValue(tenantId).Count);
+        }
+
+        [Fact]
         public void ADaysUsageIsCountedPerIntervalOfTheDay()
         {
             var analytics = ServiceLocator.Resolve<IProductAnalyticsService>();
