@@ -135,9 +135,9 @@ namespace NorbeVex.Services.DataManagement
                 }
                 return CopyExtendedFields(entityId, tenantId, parentTenantId);
             }
-            catch
+            catch (Exception ex)
             {
-                throw new DataManagementException("Exception while copying extended fields from parent.");
+                throw new DataManagementException("Exception while copying extended fields from parent.", ex);
             }
         }
         public int CopyAllParentExtendedFields(string tenantId)
@@ -189,9 +189,9 @@ namespace NorbeVex.Services.DataManagement
                 }
                 return copyCount;
             }
-            catch
+            catch (Exception ex)
             {
-                throw new DataManagementException("Exception while copying extended fields from parent.");
+                throw new DataManagementException("Exception while copying extended fields from parent.", ex);
             }
         }
 
@@ -381,7 +381,7 @@ namespace NorbeVex.Services.DataManagement
                     { 
                         // Only extensible entities are returned, so a copy never reaches
                         // non-extensible entities.
-                        return GetAllEntityMetaDataIsExtendable(featureIds); 
+                        return GetAllEntityMetaDataIsExtendable(featureIds, tenantId ?? UserIdentity.TenantID); 
                     }
                 }
 
@@ -779,6 +779,11 @@ namespace NorbeVex.Services.DataManagement
 
         public Dictionary<string, EntityMetaData> GetAllEntityMetaDataIsExtendable(string[] featureIds)
         {
+            return GetAllEntityMetaDataIsExtendable(featureIds, UserIdentity.TenantID);
+        }
+
+        private Dictionary<string, EntityMetaData> GetAllEntityMetaDataIsExtendable(string[] featureIds, string tenantId)
+        {
             Guard.Null("featureIds", featureIds);
 
             //Entities from virtual tables gateway
@@ -794,7 +799,7 @@ namespace NorbeVex.Services.DataManagement
                                                                                                                            .ToDictionary(k => k.Key, v => v.Value);
 
                 //Entities from virtual tables datalayer
-                Dictionary<string, EntityMetaData> dicEntityMetaData = DALImplementationFactory.GetDALImplementation<IExtendedSchemaDAL>().GetAllEntityMetaDataIsExtendable(featureIds, UserIdentity.TenantID);
+                Dictionary<string, EntityMetaData> dicEntityMetaData = DALImplementationFactory.GetDALImplementation<IExtendedSchemaDAL>().GetAllEntityMetaDataIsExtendable(featureIds, tenantId);
 
                 //Concatenate both data
                 if (configManagerEntityMetaData == null)
@@ -945,27 +950,28 @@ namespace NorbeVex.Services.DataManagement
                     {
                         // Clearing the identifier makes SaveFieldMetaData treat the field as new
                         // and build "Extn_" plus the name without spaces.
-                        field.Value.EntityFieldIdentifier = string.Empty;
-                        field.Value.TenantId = tenantId;
-                        if (!string.IsNullOrEmpty(field.Value.PickupListId))
+                        EntityFieldMetaData copiedField = field.Value.Clone<EntityFieldMetaData>();
+                        copiedField.EntityFieldIdentifier = string.Empty;
+                        copiedField.TenantId = tenantId;
+                        if (!string.IsNullOrEmpty(copiedField.PickupListId))
                         {
-                            PickupList pk = pickupListService.GetPickupListDetails(field.Value.PickupListId);
+                            PickupList pk = pickupListService.GetPickupListDetails(copiedField.PickupListId);
                             if (pk != null)
                             {
                                 // The pick list is copied to the child tenant and then looked up
                                 // again by name to obtain the new id; if that lookup fails, the
                                 // field keeps the parent's pick list id.
-                                pickupListService.CopyPickupList(field.Value.PickupListId, tenantId);
+                                pickupListService.CopyPickupList(copiedField.PickupListId, tenantId);
                                 PickupList pkNew = pickupListService.GetPickupListDetailsByName(pk.Name, tenantId);
                                 if (pkNew != null)
                                 {
-                                    field.Value.PickupListId = pkNew.Id;
+                                    copiedField.PickupListId = pkNew.Id;
                                 }
                             }
                         }
                         // The result of the save is not checked, so copyCount counts attempted
                         // copies, not successful saves.
-                        SaveFieldMetaData(entityId, tenantId, field.Value);
+                        SaveFieldMetaData(entityId, tenantId, copiedField);
                         copyCount++;
                     }
 
@@ -1046,7 +1052,7 @@ namespace NorbeVex.Services.DataManagement
                 // On a cache hit the extended fields are fetched again and merged into the cached
                 // object, so fields added after caching still appear; the merge writes into the
                 // cached dictionary itself.
-                Dictionary<string, EntityFieldMetaData> extendedFieldMetaData = ServiceLocator.Resolve<IDataManagementService>().GetExtendedFields(entityIdentifier, tenantIdentifier);
+                Dictionary<string, EntityFieldMetaData> extendedFieldMetaData = ServiceLocator.Resolve<IDataManagementService>().GetOwnExtendedFields(entityIdentifier, tenantIdentifier);
                 if (extendedFieldMetaData != null && extendedFieldMetaData.Count > 0)
                 {
                     MergeEntityFields(entityMetaData.FieldsMetaData, extendedFieldMetaData);
