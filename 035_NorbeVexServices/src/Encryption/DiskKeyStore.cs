@@ -37,6 +37,7 @@ namespace NorbeVex.Services.Encryption
 				// stored for a tenant is the one that is used.
 				StreamWriter sw = File.AppendText(sFileName);
 				sw.WriteLine(tenantKey.EncryptionKey);
+				sw.WriteLine(tenantKey.PrivateKey);
 				sw.Close();
 
 				// Store public key to public key store
@@ -47,14 +48,14 @@ namespace NorbeVex.Services.Encryption
 				}
 				var pubwriter = File.AppendText(sFileName);
 				pubwriter.WriteLine(tenantKey.PublicKey);
-				pubwriter.WriteLine(tenantKey.PrivateKey);
 				pubwriter.Close();
 			}
 			catch
 			{
-				// Ignore exception - as of now..
+				// Writing failed; report it to the caller.
+				return false;
 			}
-			// Returns true even when writing failed, because every exception is swallowed above.
+			// Returns true only when every write succeeded.
 			return true;
 		}
 
