@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using NorbeVex.Library;
+using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.GlobalVariables;
 using NorbeVex.Services.AccessControlManagement;
+using NorbeVex.Services.EntityFrameWork.Interceptors;
 using NorbeVex.ServiceContracts.GlobalVariableManagement;
 using Xunit;
 
@@ -82,6 +84,15 @@ namespace NorbeVex.Tests.Services
             string query = GlobalVariablesHelper.TransformGlobalVariables("SELECT * FROM Orders WHERE Customer = 'CustomerName' AND Amount < 'OrderLimit' AND Region = 'Region'");
             Assert.Equal("SELECT * FROM Orders WHERE Customer = 'O''Neil' AND Amount < 500 AND Region = 'Region'", query);
             Assert.Null(GlobalVariablesHelper.TransformGlobalVariables(string.Empty));
+        }
+
+        [Fact]
+        public void AnEntityQuerysOwnFilterGetsTheUsersTenant()
+        {
+            SignIn();
+            string query = new SqlServerQueryParser().TransformQuery("SELECT [E].[Id] FROM [dbo].[Orders] AS [E] WHERE [E].[Status] = 1",
+                null, new EntityMetaData { SchemaTableName = "Orders", TenantIdColumnName = "TenantId" }, false, true);
+            Assert.Contains("WHERE [E].[Status] = 1 AND [E].[TenantId]='tenant-1'", query);
         }
     }
 }

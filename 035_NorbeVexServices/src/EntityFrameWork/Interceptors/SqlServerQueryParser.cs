@@ -89,6 +89,8 @@ namespace NorbeVex.Services.EntityFrameWork.Interceptors
                         {
                             i = i + 1;
                             temp = i;
+                            if (temp >= splits.Length)
+                                break;
                             if (splits[temp] == "(" || splits[temp].Equals("(select", StringComparison.OrdinalIgnoreCase))
                                 bracketCount++;
                             else if (splits[temp] == ")")
@@ -108,9 +110,8 @@ namespace NorbeVex.Services.EntityFrameWork.Interceptors
                     else if (splits[i].Equals(tableName, StringComparison.OrdinalIgnoreCase) ||
                              splits[i].Equals(")", StringComparison.OrdinalIgnoreCase))
                     {
-                        // No bounds check is made. A query ending in the table name throws
-                        // IndexOutOfRangeException here.
-                        if (splits[i + 1].Trim().Equals("AS", StringComparison.OrdinalIgnoreCase))
+                        // The bounds check covers a query that ends in the table name.
+                        if (i + 2 < splits.Length && splits[i + 1].Trim().Equals("AS", StringComparison.OrdinalIgnoreCase))
                         {
                             return splits[i + 2];
                         }
@@ -182,15 +183,18 @@ namespace NorbeVex.Services.EntityFrameWork.Interceptors
                     if (indexTemp > 0)
                         break;
                 }
-                // IndexOf returns -1 when the keyword is missing, and the loop also stops at 0, so
-                // in practice this branch always runs.
+                // IndexOf returns -1 when no keyword is found; a filter without trailing clauses
+                // takes the else branch.
                 if (indexTemp > -1)
                     whereClause = autoTenantIsolation && !applyTenantScope && whereClause.IndexOf(tenantColumnName) < 0
                         ? whereClause.Insert(indexTemp, $" AND {aliasName}.[{tenantColumnName}]='{EscapeStringLiteral(UserIdentity.TenantID)}' ")
-                        : whereClause.Insert(indexTemp, "AND " + datascopeQuery);
+                        : string.IsNullOrEmpty(datascopeQuery) ? whereClause : whereClause.Insert(indexTemp, $" AND {datascopeQuery} ");
                 else
                 {
-                    whereClause = !string.IsNullOrEmpty(datascopeQuery) ? $" {whereClause} and {datascopeQuery} " : whereClause;
+                    whereClause = !string.IsNullOrEmpty(datascopeQuery) ? $" {whereClause} and {datascopeQuery} "
+                        : autoTenantIsolation && whereClause.IndexOf(tenantColumnName) < 0
+                            ? $" {whereClause} AND {aliasName}.[{tenantColumnName}]='{EscapeStringLiteral(UserIdentity.TenantID)}' "
+                            : whereClause;
                 }
             }
             if (index > 0 && !string.IsNullOrEmpty(whereClause))
@@ -378,8 +382,8 @@ namespace NorbeVex.Services.EntityFrameWork.Interceptors
 	        }
 
             datascopeQuery = !string.IsNullOrEmpty(tableAliasName)
-                                ? datascopeQuery.Replace("{alias}", tableAliasName)
-                                : datascopeQuery.Replace("{alias}.", string.Empty);
+                                ? datascopeQuery?.Replace("{alias}", tableAliasName)
+                                : datascopeQuery?.Replace("{alias}.", string.Empty);
 
 			string whereClause = null;
             string identifierLiteral = EscapeStringLiteral(identifier);
