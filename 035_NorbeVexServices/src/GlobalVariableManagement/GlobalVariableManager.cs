@@ -20,6 +20,7 @@ namespace NorbeVex.Services.GlobalVariableManagement
     {
         private static GlobalVariableConfiguration globalVariableConfiguration = null;
         private static Dictionary<string, LambdaExpression> compiledExpressions = null;
+        private static readonly object compiledExpressionsLock = new object();
 
         /// <summary>
         /// Initializes static members of the <see cref="GlobalVariableManager"/> class.
@@ -333,9 +334,15 @@ namespace NorbeVex.Services.GlobalVariableManagement
 
             type = string.Format(CultureInfo.InvariantCulture, "{0},{1}", type, assembly);
 
-            if (compiledExpressions.Count > 0 && compiledExpressions.ContainsKey(type))
+            LambdaExpression cachedExpression = null;
+            lock (compiledExpressionsLock)
             {
-                return (IGlobalVariableProvider)((LambdaExpression)compiledExpressions[type]).Compile().DynamicInvoke();
+                compiledExpressions.TryGetValue(type, out cachedExpression);
+            }
+
+            if (cachedExpression != null)
+            {
+                return (IGlobalVariableProvider)cachedExpression.Compile().DynamicInvoke();
             }
 
             Trace.WriteLine("NOCACHE: Resolved Manually");
@@ -349,9 +356,12 @@ namespace NorbeVex.Services.GlobalVariableManagement
 
             var e = Expression.Lambda(Expression.New(t));
 
-            if (!compiledExpressions.ContainsKey(type))
+            lock (compiledExpressionsLock)
             {
-                compiledExpressions.Add(type, e);
+                if (!compiledExpressions.ContainsKey(type))
+                {
+                    compiledExpressions.Add(type, e);
+                }
             }
 
             return (IGlobalVariableProvider)e.Compile().DynamicInvoke();
