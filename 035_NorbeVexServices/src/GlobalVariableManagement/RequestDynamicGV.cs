@@ -26,7 +26,7 @@ namespace NorbeVex.Services.GlobalVariableManagement
             var ret = new Dictionary<object, object>();
             foreach (var value in values)
             {
-                if (HttpContext.Current.Items.Contains(value))
+                if (HttpContext.Current.Request.QueryString.AllKeys.Contains(value.ToString()))
                     ret.Add(value, HttpContext.Current.Request.QueryString[value.ToString()]);
             }
             return ret;
