@@ -1753,7 +1753,12 @@ namespace NorbeVex.Services.LicenseManagement
                     foreach (var module in moduleDetail.Value)
                     {
                         if (featDetails.ContainsKey(module.Key))
-                            featureDetails.Add(moduleDetail.Key, featDetails[module.Key]);
+                        {
+                            if (!featureDetails.ContainsKey(moduleDetail.Key))
+                                featureDetails.Add(moduleDetail.Key, new Dictionary<string, Feature>());
+                            foreach (var feature in featDetails[module.Key])
+                                featureDetails[moduleDetail.Key][feature.Key] = feature.Value;
+                        }
                     }
                 }
                 return featureDetails;
