@@ -39,9 +39,12 @@ namespace NorbeVex.Services.Logger
                         // details themselves are not used.
                         searchCondition.userIds = (from c in uDictionary select c.Key).ToArray();
                     }
+                    else
+                    {
+                        return new CelloLogEntrySearchResult { Items = new List<CelloLogEntry>() };
+                    }
                     // The raw text is cleared so the DAL filters by the resolved user ids only; if
-                    // no user matched, userIds stays as it was and the search runs with neither
-                    // filter.
+                    // no user matched, an empty result is returned without searching.
                     searchCondition.SearchValue = null;
                 }
 
@@ -160,10 +163,10 @@ namespace NorbeVex.Services.Logger
             {
                 ILoggerDAL loggerDAL = DALImplementationFactory.Resolve<ILoggerDAL>();
 
-                // Unlike save, delete leaves the cached category index in place, so a deleted
-                // subscription can still be returned by the category lookup until that cache entry
-                // goes.
+                // Like save, delete drops the cached category index so the next category lookup
+                // rebuilds it from the database.
                 loggerDAL.DeleteExceptionSubscription(id);
+                CelloCacheManager.RemoveFromCache(ExceptionSubscriptionCacheKey);
             }
             catch (DbException ex)
             {
