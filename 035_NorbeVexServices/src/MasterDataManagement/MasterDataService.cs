@@ -170,7 +170,7 @@ namespace NorbeVex.Services.MasterDataManagement
                 DataScope dataScope = null;
                 EntityBasedDataScope entityBasedDataScope = null;
                 MasterDataSearchCondition condition = new MasterDataSearchCondition();
-                condition.TenantId = tenantId;
+                condition.TenantId = UserIdentity.TenantID;
                 condition.Status = true;
 
                 IMasterDataDAL<T> masterDataDAL = (IMasterDataDAL<T>)DALImplementationFactory.GetDALImplementation(typeof(IMasterDataDAL<T>));
@@ -327,7 +327,7 @@ namespace NorbeVex.Services.MasterDataManagement
 
                             IMasterDataDAL<T> masterDataDal = (IMasterDataDAL<T>)DALImplementationFactory.GetDALImplementation(typeof(IMasterDataDAL<T>));
 
-                            data.ChildData.Add(columnElement.Name, masterDataDal.GetChildData(columnElement, tenantId));
+                            data.ChildData.Add(columnElement.Name, masterDataDal.GetChildData(columnElement, UserIdentity.TenantID));
                             break;
                         case DisplayAs.PickupList:
 
