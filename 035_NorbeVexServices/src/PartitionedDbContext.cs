@@ -44,9 +44,9 @@ namespace NorbeVex.Services
             {
                 var partitionId = tenant.DataPartitionId;
                 // Tenants with no partition use the module's default connection; strings are
-                // lower-cased so duplicates differ only in case are merged.
-                var connstr = string.IsNullOrEmpty(partitionId) ? ConfigurationManager.ConnectionStrings[moduleName].ConnectionString.ToLower() : dataPartitionService.GetConnectionString(Guid.Parse(partitionId), moduleName).ToLower();
-                if (!connnectionStrings.Contains(connstr))
+                // compared ignoring case so duplicates differ only in case are merged.
+                var connstr = string.IsNullOrEmpty(partitionId) ? ConfigurationManager.ConnectionStrings[moduleName].ConnectionString : dataPartitionService.GetConnectionString(Guid.Parse(partitionId), moduleName);
+                if (!connnectionStrings.Contains(connstr, StringComparer.OrdinalIgnoreCase))
                     connnectionStrings.Add(connstr);
             }
             // The tenant list travels to the query through the shared AdditionalProperties
@@ -96,10 +96,9 @@ namespace NorbeVex.Services
             var dataPartitionService = ServiceLocator.Resolve<IDataPartitionService>();
 
             //Get distinct DB Connection from the transaction tenant list
-            if (tenantInfo.DataPartitionId != null)
+            if (!string.IsNullOrEmpty(tenantInfo.DataPartitionId))
             {
-                // Only a null partition id uses the default connection here; an empty string goes
-                // to Guid.Parse and throws.
+                // A null or empty partition id uses the default connection here.
                 tenantDbConnection = dataPartitionService.GetConnectionString(Guid.Parse(tenantInfo.DataPartitionId), moduleName);
             }
             var guid = saveFunction.Invoke(tenantDbConnection, entity);
