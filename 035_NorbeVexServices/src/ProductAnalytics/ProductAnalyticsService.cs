@@ -132,6 +132,7 @@ namespace NorbeVex.Services.ProductAnalytics
             if (!UserIdentity.IsInRole(ProductAdminRoleId))
             {
                 Guard.NullOrEmpty("condition.TenantId", condition.TenantId, true);
+                condition.TenantId = UserIdentity.TenantID;
             }
 
             try
@@ -237,6 +238,11 @@ namespace NorbeVex.Services.ProductAnalytics
         public Dictionary<string, Dictionary<DateTime, int>> GetUserUsageStatictics(string tenantId, DateTime? from, DateTime? to)
         {
             Guard.NullOrEmpty("tenantId", tenantId, false);
+
+            if (!UserIdentity.IsInRole(ProductAdminRoleId))
+            {
+                tenantId = UserIdentity.TenantID;
+            }
 
             try
             {
@@ -347,6 +353,11 @@ namespace NorbeVex.Services.ProductAnalytics
             if (String.IsNullOrEmpty(tenantId))
             {
                 throw new ArgumentNullException("tenantId");
+            }
+
+            if (!UserIdentity.IsInRole(ProductAdminRoleId))
+            {
+                tenantId = UserIdentity.TenantID;
             }
 
             try
