@@ -53,9 +53,9 @@ namespace NorbeVex.Services.SettingsManagement
                 {
                     ISettingsMetaDataDAL objSettingMetaDAL = DALImplementationFactory.Resolve<ISettingsMetaDataDAL>();
                     settingMeta = objSettingMetaDAL.GetSettingsMetaData();
-                    // On a cache miss the freshly loaded object is both cached and returned; a
-                    // caller that changes it also changes the cached copy until it is evicted.
-                    AddToCache(settingMeta);
+                    // On a cache miss a clone of the freshly loaded object is cached, so a caller
+                    // that changes the returned object does not change the cached copy.
+                    AddToCache(BinaryCloneUtility.Clone(settingMeta));
                 }
                 return settingMeta;
             }
