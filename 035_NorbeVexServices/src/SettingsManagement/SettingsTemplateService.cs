@@ -1010,7 +1010,9 @@ namespace NorbeVex.Services.SettingsManagement
 
                 SettingsTemplate template = settingsTemplateDal.GetSettingsTemplateDetails(tenantSettingsTemplate.TemplateId);
 
-                if(!template.Attributes.Where(x => x.AttributeId.Equals("WCFSharedKey")).FirstOrDefault().AttributeValue.Equals(attribute.AttributeValue))
+                SettingsAttribute templateAttribute = template.Attributes.Where(x => x.AttributeId.Equals("WCFSharedKey")).FirstOrDefault();
+
+                if(templateAttribute == null || !string.Equals(templateAttribute.AttributeValue, attribute.AttributeValue))
                 {
                     IPasswordEncrptionService encrptionService =
                         (IPasswordEncrptionService)ServiceLocator.GetServiceImplementation(typeof(IPasswordEncrptionService));
