@@ -292,7 +292,7 @@ namespace NorbeVex.Services.SettingsManagement
         {
             IAccessControlService access = (IAccessControlService)ServiceLocator.GetServiceImplementation(typeof(IAccessControlService));
 
-            if (!access.CheckPrivilege(PrivilegeConstants.DeleteTenantSettings) && !access.CheckPrivilege(TenantSettingsTemplatePrivilegeConstants.DeleteTenantTemplate) && !access.CheckPrivilege(TenantSettingsTemplatePrivilegeConstants.EditTenantTemplate))
+            if (!access.CheckPrivilege(PrivilegeConstants.DeleteTenantSettings) || !access.CheckPrivilege(TenantSettingsTemplatePrivilegeConstants.DeleteTenantTemplate) || !access.CheckPrivilege(TenantSettingsTemplatePrivilegeConstants.EditTenantTemplate))
             {
                 throw new UnauthorizedAccessException("Permission to access Delete Tenant Settings is denied.");
             }
