@@ -198,7 +198,7 @@ namespace NorbeVex.Services.TenantManagement
                 if (!acessControl.CheckTenantAccessWithTenantScope(
                              UserIdentity.UserId,
                              PrivilegeConstants.UpdateTenant,
-                             tenant.TenantDetails.ParentTenantId,
+                             tenant.TenantDetails.TenantCode,
                              new TenantDetails().EntityIdentifier,
                              FetchType.Manage,
                              UserIdentity.TenantID))
@@ -1998,7 +1998,7 @@ namespace NorbeVex.Services.TenantManagement
 
                         if (tenant.TenantDetails.IsSelfRegistered)
                         {
-                            if (tenantSettingsTemplate.Attributes != null && tenantSettingsTemplate.Attributes.Count > 0
+                            if (tenantSettingsTemplate != null && tenantSettingsTemplate.Attributes != null && tenantSettingsTemplate.Attributes.Count > 0
                                 && tenantSettingsTemplate.Attributes.Any(attr => attr.AttributeId.Equals("IdProviders")
                                 && attr.AttributeValue.Equals(ConfigHelper.CelloOpenIdProvider)))
                             {
@@ -2006,7 +2006,7 @@ namespace NorbeVex.Services.TenantManagement
                             }
                             else
                             {
-                                if (tenantSettingsTemplate.Attributes != null && tenantSettingsTemplate.Attributes.Count > 0
+                                if (tenantSettingsTemplate != null && tenantSettingsTemplate.Attributes != null && tenantSettingsTemplate.Attributes.Count > 0
                                     && tenantSettingsTemplate.Attributes.Any(attr => attr.AttributeId.Equals("IdProviders")
                                     && !attr.AttributeValue.Equals(ConfigHelper.CelloOpenIdProvider)))
                                 {
