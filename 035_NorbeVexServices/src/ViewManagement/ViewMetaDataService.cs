@@ -468,10 +468,15 @@ namespace NorbeVex.Services.ViewManagement
                     if (dataViewFieldMetaData == null)
                         dataViewFieldMetaData = new DataViewFieldMetaData();
                     // A null TenantID marks a record with no tenant-specific override, so it is
-                    // replaced by the configured default for this field. TryGetValue sets the
-                    // variable to null when the field has no default.
+                    // replaced by the configured default for this field. When the field has no
+                    // default, the record is kept as it is.
                     if (dataViewFieldMetaData.TenantID == null)
-                        GetDataViewFieldDefaultValues(dataViewId).TryGetValue(fieldIdentifier, out dataViewFieldMetaData);
+                    {
+                        Dictionary<string, DataViewFieldMetaData> defaultValues = GetDataViewFieldDefaultValues(dataViewId);
+                        DataViewFieldMetaData defaultField;
+                        if (defaultValues != null && defaultValues.TryGetValue(fieldIdentifier, out defaultField) && defaultField != null)
+                            dataViewFieldMetaData = defaultField;
+                    }
 
                     // GetDataView resolves the view with the tenant of the current user identity,
                     // not with the tenantId parameter.
@@ -770,6 +775,8 @@ namespace NorbeVex.Services.ViewManagement
                 // This includes extended fields that have no stored row; their ID is 0 or less,
                 // and the loop below leaves them out of the save.
                 DataViewMetaData dataViewMetaData = GetDataViewMetaData(tenantId, dataViewId, entityId);
+                if (dataViewMetaData == null || dataViewMetaData.DataView == null)
+                    return false;
 
                 foreach (KeyValuePair<string, DataViewFieldMetaData> kvp in dataViewMetaData.AvailableFields)
                 {
