@@ -86,6 +86,8 @@ namespace NorbeVex.Services.WCF
 
             TenantSetting tenantSettings;
             string apiKey = GetApiKey(tenantId, out tenantSettings);
+            if (tenantSettings == null)
+                return null;
 
             return new CelloPrincipal(new CelloIdentity(tenantId, userId, userName, "Basic"), rolenames, (privileges != null) ? privileges.ToArray() : null, apiKey, tenantSettings.Setting.Attributes);
         }
