@@ -41,6 +41,8 @@ namespace NorbeVex.Services.WCF
         internal static void ValidateAndAddToOperationContext(string username, string tenantId)
         {
             UserDetails details = GetUserDetails(username, tenantId);
+            if (details == null)
+                throw new FaultException("Invalid user.");
             CelloOperationContext.Current.Items.Add("Name", details.MembershipDetails.UserName);
             CelloOperationContext.Current.Items.Add("UserId", details.User.UserId);
             CelloOperationContext.Current.Items.Add("TenantID", details.MembershipDetails.TenantCode);
@@ -165,7 +167,7 @@ namespace NorbeVex.Services.WCF
                 return "text/xml";
             }
             var requestProperty = OperationContext.Current.RequestContext.RequestMessage.Properties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
-            return (requestProperty.Headers[HttpRequestHeader.Accept] ?? requestProperty.Headers[HttpRequestHeader.ContentType]).ToLowerInvariant();
+            return (requestProperty.Headers[HttpRequestHeader.Accept] ?? requestProperty.Headers[HttpRequestHeader.ContentType] ?? "text/xml").ToLowerInvariant();
         }
     }
 }
