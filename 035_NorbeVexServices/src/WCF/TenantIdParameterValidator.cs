@@ -77,9 +77,14 @@ namespace NorbeVex.Services.WCF
             if (parameters == null || parameters.Length == 0)
                 return;
 
+            int inputIndex = 0;
             foreach (var param in parameters)
             {
-                ValidateObjectTenantValue(inputs[param.Position], methodName, serviceName, param.Name);
+                //out parameters are not part of the inputs array
+                if (param.IsOut && !param.IsIn)
+                    continue;
+
+                ValidateObjectTenantValue(inputs[inputIndex++], methodName, serviceName, param.Name);
             }
         }
 
@@ -94,10 +99,33 @@ namespace NorbeVex.Services.WCF
         /// <exception cref="System.UnauthorizedAccessException"></exception>
         private static bool ValidateObjectTenantValue(object inputObject, string methodName, string serviceName, string paramName)
         {
+            return ValidateObjectTenantValue(inputObject, methodName, serviceName, paramName, new List<object>());
+        }
+
+        private static bool ValidateObjectTenantValue(object inputObject, string methodName, string serviceName, string paramName, List<object> visited)
+        {
             //skip if not an object
-            if (inputObject == null || inputObject is object[] || inputObject is ICollection
-                || (!(inputObject is string) && inputObject is IEnumerable))
+            if (inputObject == null || (!(inputObject is ICollection) && !(inputObject is string) && inputObject is IEnumerable))
                 return false;
+
+            if (!(inputObject is string) && !inputObject.GetType().IsValueType)
+            {
+                if (visited.Any(x => ReferenceEquals(x, inputObject)))
+                    return false;
+                visited.Add(inputObject);
+            }
+
+            //validate each item of a collection
+            if (inputObject is ICollection)
+            {
+                foreach (object item in (ICollection)inputObject)
+                {
+                    //primitive items (e.g. the bytes of a byte[]) carry no tenant value
+                    if (item != null && !item.GetType().IsPrimitive)
+                        ValidateObjectTenantValue(item, methodName, serviceName, string.Empty, visited);
+                }
+                return false;
+            }
 
             string tenantValue = null;
             var inputType = inputObject.GetType();
@@ -132,7 +160,7 @@ namespace NorbeVex.Services.WCF
                 //non tenant entity - loop thru complex properties to find tenant id value
                 foreach (PropertyInfo property in inputType.GetProperties().Where(x => !ReflectionHelper.IsFrameWorkType(x.PropertyType)))
                 {
-                    ValidateObjectTenantValue(property.GetValue(inputObject, null), methodName, serviceName, string.Empty);
+                    ValidateObjectTenantValue(property.GetValue(inputObject, null), methodName, serviceName, string.Empty, visited);
                 }
             }
 
