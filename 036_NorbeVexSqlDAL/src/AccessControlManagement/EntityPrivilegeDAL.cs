@@ -116,11 +116,14 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                     EntityPrivilege entityPrivilege = new EntityPrivilege();
                     entityPrivilege = GetEntityPrivilegeDetailsFromReader(reader);
                     // Rows without an id are skipped. Unlike the bulk lookup, this map is keyed by
-                    // PrivilegeId, and Add throws if a tenant rule and a shared rule carry the
-                    // same PrivilegeId.
+                    // PrivilegeId; when a tenant rule and a shared rule carry the same PrivilegeId,
+                    // the tenant rule is kept.
                     if (!string.IsNullOrEmpty(entityPrivilege.Id))
                     {
-                        entityPrices.Add(entityPrivilege.PrivilegeId, entityPrivilege);
+                        if (!entityPrices.ContainsKey(entityPrivilege.PrivilegeId) || !(reader["EntityPrivileges_TenantId"] is DBNull))
+                        {
+                            entityPrices[entityPrivilege.PrivilegeId] = entityPrivilege;
+                        }
                     }
                 }
             }
