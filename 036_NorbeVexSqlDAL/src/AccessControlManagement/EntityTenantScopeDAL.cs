@@ -188,7 +188,20 @@ where EntityTenantScope_TenantId=@tenantId and EntityTenantScope_Status=@status"
             // The right outer join keeps the TenantScope row even when no EntityTenantScope points
             // at it. The result is filtered to one scope id rather than to a tenant, and the
             // bridge condition is matched on the entity id that was passed in.
-            const string queryString = @"Select ETS.*,TS.*,EBTS.EntityBasedTenantScope_BridgeCondition from EntityTenantScope ETS right outer join TenantScope TS on TS.TenantScope_Id = ETS.EntityTenantScope_TenantScopeId and TS.TenantScope_Status = @status left outer join EntityBasedTenantScope EBTS on EBTS.EntityBasedTenantScope_EntityId = @entityId and EBTS.EntityBasedTenantScope_Status =@status where  TenantScope_Id = @tenantScopeId";
+            const string queryString = @"Select ETS.*,TS.*,
+TS.TenantScope_Id as ViewTenantScope_Id,
+TS.TenantScope_Name as ViewTenantScope_Name,
+TS.TenantScope_Description as ViewTenantScope_Description,
+TS.TenantScope_FilterQuery as ViewTenantScope_FilterQuery,
+TS.TenantScope_Id as EditTenantScope_Id,
+TS.TenantScope_Name as EditTenantScope_Name,
+TS.TenantScope_Description as EditTenantScope_Description,
+TS.TenantScope_FilterQuery as EditTenantScope_FilterQuery,
+TS.TenantScope_Id as DeleteTenantScope_Id,
+TS.TenantScope_Name as DeleteTenantScope_Name,
+TS.TenantScope_Description as DeleteTenantScope_Description,
+TS.TenantScope_FilterQuery as DeleteTenantScope_FilterQuery,
+EBTS.EntityBasedTenantScope_BridgeCondition from EntityTenantScope ETS right outer join TenantScope TS on TS.TenantScope_Id = ETS.EntityTenantScope_TenantScopeId and TS.TenantScope_Status = @status left outer join EntityBasedTenantScope EBTS on EBTS.EntityBasedTenantScope_EntityId = @entityId and EBTS.EntityBasedTenantScope_Status =@status where  TS.TenantScope_Id = @tenantScopeId";
 
             Database database = CelloDbFactory.CreateDataBase(GetConnectionStringName());
             DbCommand dbCommand = database.DbProviderFactory.CreateCommand();

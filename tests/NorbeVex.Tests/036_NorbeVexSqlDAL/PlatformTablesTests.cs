@@ -109,6 +109,16 @@ namespace NorbeVex.Tests.SqlDAL
         }
 
         [Fact]
+        public void AnEntitysDefaultTenantScopeIsTheDefaultScopeForEachOperation()
+        {
+            SqlServerStandIn.Scalar("INSERT INTO TenantScope (TenantScope_Id, TenantScope_Name, TenantScope_CreatedOn, TenantScope_Status) VALUES (@p, 'Own', GETDATE(), 1)", "52e4a5ee-db8f-e111-95b3-000c29c8e241");
+
+            var scope = ServiceLocator.Resolve<ITenantAccessService>().GetDefaultEntityTenantScope("Order");
+            Assert.Equal("Own", scope.ViewTenantScope.Name);
+            Assert.Equal("Own", scope.DeleteTenantScope.Name);
+        }
+
+        [Fact]
         public void AUserEntityPermissionKeepsItsOtherPrivileges()
         {
             var permissions = ServiceLocator.Resolve<IUserEntityPermissionService>();
