@@ -499,15 +499,16 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
 					if (rolePrivilege != null)
 					{
 						// TenantId comes from ToNullableString and can be null for rows with a
-						// null tenant; using it as a Dictionary key would then throw.
-						if (!rolePrivileges.ContainsKey(rolePrivilege.TenantId))
+						// null tenant; such rows are grouped under an empty string key.
+						string tenantKey = rolePrivilege.TenantId ?? string.Empty;
+						if (!rolePrivileges.ContainsKey(tenantKey))
 						{
-							rolePrivileges.Add(rolePrivilege.TenantId, new Dictionary<string, RolePrivilege>());
+							rolePrivileges.Add(tenantKey, new Dictionary<string, RolePrivilege>());
 						}
 
-						if (!rolePrivileges[rolePrivilege.TenantId].ContainsKey(rolePrivilege.Id))
+						if (!rolePrivileges[tenantKey].ContainsKey(rolePrivilege.Id))
 						{
-							rolePrivileges[rolePrivilege.TenantId].Add(rolePrivilege.Id, rolePrivilege);
+							rolePrivileges[tenantKey].Add(rolePrivilege.Id, rolePrivilege);
 						}
 					}
 				}
