@@ -993,7 +993,7 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
         public Dictionary<string, bool> CheckUserRoleDeletability(string userId, string[] roleIds, string roleAssigningTenantId)
         {
             StringBuilder commandText = new StringBuilder();
-            commandText.Append("SELECT UserRole_RoleID,count(*) AS TotalCount FROM UserRoleTenant ");
+            commandText.Append("SELECT UserRole_RoleID,SUM(CASE WHEN UserRoleTenant_RoleAssigningTenantId <> @assignedTenantId THEN 1 ELSE 0 END) AS TotalCount FROM UserRoleTenant ");
             commandText.Append(" inner join UserRoles on UserRole_ID = UserRoleTenant_UserRoleId ");
             commandText.Append(" where UserRoleTenant_UserRoleId IN (SELECT UserRole_ID FROM UserRoles ");
             commandText.Append("WHERE UserRole_UserID=@userId and UserRole_RoleID IN (" + GetInClauseParameterNames("@roleIdItem", roleIds) + ")) ");
