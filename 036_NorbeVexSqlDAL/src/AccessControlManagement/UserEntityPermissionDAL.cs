@@ -188,6 +188,17 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
             return string.Equals(trimmed, "ASC", StringComparison.OrdinalIgnoreCase) || string.Equals(trimmed, "DESC", StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// Determines whether the given flag column value is set. A null or empty value is not set.
+        /// </summary>
+        /// <param name="value">The column value.</param>
+        /// <returns><c>true</c> if the flag is set.</returns>
+        private static bool IsFlagSet(object value)
+        {
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            return !string.IsNullOrEmpty(text) && Convert.ToBoolean(text, CultureInfo.InvariantCulture);
+        }
+
         #endregion
 
         #region User Entity Permission
@@ -477,6 +488,11 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                 finalQueryBuilder.Append(string.Format(" WHERE RowNum>={0} AND RowNum<={1} ", userEntityPermissionSearchCondition.RecordStart, userEntityPermissionSearchCondition.RecordEnd));
             }
 
+            if (!string.IsNullOrEmpty(userEntityPermissionSearchCondition.SortString))
+            {
+                finalQueryBuilder.Append(" ORDER BY RowNum");
+            }
+
             dataBaseCommand.CommandText = finalQueryBuilder.ToString();
             dataBaseCommand.CommandType = CommandType.Text;
 
@@ -605,11 +621,6 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                 if (userEntityPermissionSearchCondition.RoleIds != null && userEntityPermissionSearchCondition.RoleIds.Count > 0)
                 {
                     queryAppend.Append(" AND (RoleId IN ('" + JoinSqlValues(userEntityPermissionSearchCondition.RoleIds) + "') OR RoleId is NULL)");
-                }
-
-                if (!string.IsNullOrEmpty(userEntityPermissionSearchCondition.SortString))
-                {
-                    queryAppend.Append(" ORDER BY " + sortString + sortExpression);
                 }
 
             }
@@ -1034,32 +1045,31 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                 {
                     // A row is added to every requested bucket whose flag it sets. For example, a
                     // row with ViewPermission=1 and EditPermission=1, read for View and Edit,
-                    // lands in both buckets. The (bool) casts require non-null flag columns on the
-                    // returned rows.
+                    // lands in both buckets. A null flag column counts as not granted.
                     foreach (EntityOperation item in operation)
                     {
                         switch (item)
                         {
                             case EntityOperation.Add:
-                                if ((bool)dataReader["AddPermission"] && permissions["AddPermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
+                                if (IsFlagSet(dataReader["AddPermission"]) && permissions["AddPermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
                                 {
                                     permissions["AddPermission"].Add(dataReader["ReferenceId"].ToString());
                                 }
                                 break;
                             case EntityOperation.View:
-                                if ((bool)dataReader["ViewPermission"] && permissions["ViewPermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
+                                if (IsFlagSet(dataReader["ViewPermission"]) && permissions["ViewPermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
                                 {
                                     permissions["ViewPermission"].Add(dataReader["ReferenceId"].ToString());
                                 }
                                 break;
                             case EntityOperation.Edit:
-                                if ((bool)dataReader["EditPermission"] && permissions["EditPermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
+                                if (IsFlagSet(dataReader["EditPermission"]) && permissions["EditPermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
                                 {
                                     permissions["EditPermission"].Add(dataReader["ReferenceId"].ToString());
                                 }
                                 break;
                             case EntityOperation.Delete:
-                                if ((bool)dataReader["DeletePermission"] && permissions["DeletePermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
+                                if (IsFlagSet(dataReader["DeletePermission"]) && permissions["DeletePermission"].Contains(dataReader["ReferenceId"].ToString()) == false)
                                 {
                                     permissions["DeletePermission"].Add(dataReader["ReferenceId"].ToString());
                                 }
@@ -1181,12 +1191,14 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                     break;
             }
 
+            query.Append(" AND Status=@status ");
             query.Append("ORDER BY FieldIdentifier ASC");
 
             dataBaseCommand.CommandText = query.ToString();
             dataBaseCommand.CommandType = CommandType.Text;
 
             DbHelper.AddParameter("@userId", userId, dataBase, dataBaseCommand);
+            DbHelper.AddParameter("@status", true, dataBase, dataBaseCommand);
 
             using (IDataReader dataReader = dataBase.ExecuteReader(dataBaseCommand))
             {
@@ -1539,24 +1551,24 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                         permissions.Add(referenceId, new List<string>());
                     }                   
 
-                    // The flag columns must read as True or False. An empty flag makes
-                    // Convert.ToBoolean fail for that row.
-                    if (Convert.ToBoolean(rdr["ViewPermission"].ToString(), CultureInfo.InvariantCulture))
+                    // The flag columns must read as True or False. An empty flag is read as not
+                    // set.
+                    if (IsFlagSet(rdr["ViewPermission"]))
                     {                       
                         permissions[referenceId].Add(string.Format(CultureInfo.InvariantCulture, "{0}{1}", EntityPrivilegePrefix.ViewPrefix, entityIdValue));
                     }
 
-                    if (Convert.ToBoolean(rdr["AddPermission"].ToString(), CultureInfo.InvariantCulture))
+                    if (IsFlagSet(rdr["AddPermission"]))
                     {
                         permissions[referenceId].Add(string.Format(CultureInfo.InvariantCulture, "{0}{1}", EntityPrivilegePrefix.AddPrefix, entityIdValue));
                     }
 
-                    if (Convert.ToBoolean(rdr["EditPermission"].ToString(), CultureInfo.InvariantCulture))
+                    if (IsFlagSet(rdr["EditPermission"]))
                     {
                         permissions[referenceId].Add(string.Format(CultureInfo.InvariantCulture, "{0}{1}", EntityPrivilegePrefix.EditPrefix, entityIdValue));
                     }
 
-                    if (Convert.ToBoolean(rdr["DeletePermission"].ToString(), CultureInfo.InvariantCulture))
+                    if (IsFlagSet(rdr["DeletePermission"]))
                     {
                         permissions[referenceId].Add(string.Format(CultureInfo.InvariantCulture, "{0}{1}", EntityPrivilegePrefix.DeletePrefix, entityIdValue));
                     }
@@ -1744,14 +1756,14 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
         /// Builds names such as View_ plus the entity id for each set flag, then adds the raw extra
         /// privilege name. Each name is added only if the list does not already hold it, so the
         /// repeated rows from the left join collapse. The flag columns must read as True or False,
-        /// because an empty value fails Convert.ToBoolean. The entity and reference keys must
+        /// and an empty value is read as not set. The entity and reference keys must
         /// already exist in the map.
         /// </summary>
         private static void FillPrivileges(Dictionary<string, Dictionary<string, List<string>>> entityPermissions, IDataReader rdr, string entityIdValue, string referenceId)
         {
             string priv = null;
 
-            if (Convert.ToBoolean(rdr["ViewPermission"].ToString(), CultureInfo.InvariantCulture))
+            if (IsFlagSet(rdr["ViewPermission"]))
             {
                 priv = string.Format(CultureInfo.InvariantCulture, "View_{0}", entityIdValue);
                 if (!entityPermissions[entityIdValue][referenceId].Contains(priv))
@@ -1760,7 +1772,7 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                 }
             }
 
-            if (Convert.ToBoolean(rdr["AddPermission"].ToString(), CultureInfo.InvariantCulture))
+            if (IsFlagSet(rdr["AddPermission"]))
             {
                 priv = string.Format(CultureInfo.InvariantCulture, "Add_{0}", entityIdValue);
 
@@ -1770,7 +1782,7 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                 }
             }
 
-            if (Convert.ToBoolean(rdr["EditPermission"].ToString(), CultureInfo.InvariantCulture))
+            if (IsFlagSet(rdr["EditPermission"]))
             {
                 priv = string.Format(CultureInfo.InvariantCulture, "Edit_{0}", entityIdValue);
                 if (!entityPermissions[entityIdValue][referenceId].Contains(priv))
@@ -1779,7 +1791,7 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                 }
             }
 
-            if (Convert.ToBoolean(rdr["DeletePermission"].ToString(), CultureInfo.InvariantCulture))
+            if (IsFlagSet(rdr["DeletePermission"]))
             {
                 priv = string.Format(CultureInfo.InvariantCulture, "Delete_{0}", entityIdValue);
                 if (!entityPermissions[entityIdValue][referenceId].Contains(priv))
