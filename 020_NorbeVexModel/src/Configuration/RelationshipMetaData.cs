@@ -97,5 +97,11 @@ namespace NorbeVex.Model.Configuration
         /// </summary>
         [DataMember]
         public string UpdatedBy { get; set; }
+
+        /// <summary>
+        /// Gets or sets the updated on.
+        /// </summary>
+        [DataMember]
+        public DateTime UpdatedOn { get; set; }
     }
 }

@@ -524,7 +524,7 @@ namespace NorbeVex.SqlDAL.Configuration
 
         public Dictionary<string, List<PickupListValue>> GetAllPickupListValues(string[] pickupListIds, string tenantId)
         {
-            return GetPickuplistValuesByStatus(pickupListIds, tenantId, true);
+            return GetPickuplistValuesByStatus(pickupListIds, tenantId, false);
         }
 
         private List<PickupListValue> GetPickuplistValuesByStatus(string pickupListId, string tenantId, bool status)
@@ -1238,6 +1238,7 @@ namespace NorbeVex.SqlDAL.Configuration
             sbQuery.Append("(\tSELECT PickupList_Name FROM PickupList ");
             sbQuery.Append(" WHERE PickupList_ID = @srcId OR PickupList_ID = @tgtId AND PickupList_TenantCode=@parentTenantId AND PickupList_Status =1");
             sbQuery.Append(" ) AND PickupList_TenantCode=@childTenantId AND PickupList_Status = 1");
+            sbQuery.Append(" ORDER BY CASE WHEN PickupList_Name = (SELECT PickupList_Name FROM PickupList WHERE PickupList_ID = @srcId) THEN 0 ELSE 1 END");
 
             Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
             DbCommand dbCommand = db.DbProviderFactory.CreateCommand();
@@ -1274,8 +1275,8 @@ namespace NorbeVex.SqlDAL.Configuration
                 while (dataReader.Read())
                 {
                     // The first row read becomes the source id and every later row overwrites the
-                    // target id. The result therefore rests on the order the database returns rows
-                    // in, which the query does not fix with an ORDER BY.
+                    // target id. The query's ORDER BY returns the row named like the source list
+                    // first.
                     if (index++ == 0)
                     {
                         sourceId = dataReader[0].ToString();
@@ -1408,8 +1409,8 @@ namespace NorbeVex.SqlDAL.Configuration
             // that were never updated.
             if (!string.IsNullOrEmpty(dataReader["RelationshipMetaData_UpdatedOn"].ToString()))
             {
-                // This assignment writes the update time into CreatedOn.
-                relationshipMetaData.CreatedOn = Convert.ToDateTime(dataReader["RelationshipMetaData_UpdatedOn"]);
+                // This assignment writes the update time into UpdatedOn.
+                relationshipMetaData.UpdatedOn = Convert.ToDateTime(dataReader["RelationshipMetaData_UpdatedOn"]);
             }
 
             relationshipMetaData.Status = Convert.ToBoolean(dataReader["RelationshipMetaData_Status"], CultureInfo.InvariantCulture);
@@ -1667,9 +1668,13 @@ namespace NorbeVex.SqlDAL.Configuration
                     if (string.IsNullOrEmpty(targetTableName))
                     {
                         targetTableName = GetTableName(item.TargetId);
-                        // If the filtered value does not exist, this returns null and the next
-                        // line throws a NullReferenceException.
+                        // If the filtered value does not exist, this returns null and null is
+                        // returned to the caller.
                         returnPickupListValue = GetPickupListValue(filterPickupListValueId, filterPickupListId);
+                        if (returnPickupListValue == null)
+                        {
+                            return null;
+                        }
                         dtTargetValue = new DataTable();
                         dtTargetValue.Locale = CultureInfo.InvariantCulture;
                         // NewRow takes its schema from the table at the time of the call. Columns
@@ -1733,6 +1738,10 @@ namespace NorbeVex.SqlDAL.Configuration
                     {
                         sourceTableName = GetTableName(item.SourceId);
                         returnPickupListValue = GetPickupListValue(filterPickupListValueId, filterPickupListId);
+                        if (returnPickupListValue == null)
+                        {
+                            return null;
+                        }
                         dtTargetValue = new DataTable();
                         dtTargetValue.Locale = CultureInfo.InvariantCulture;
                         returnPickupListValue.Details = dtTargetValue.NewRow();
@@ -1779,7 +1788,7 @@ namespace NorbeVex.SqlDAL.Configuration
         public string AddPickupListValueMapping(PickupListValueMapping pickupListValueMapping)
         {
             StringBuilder sbQuery = new StringBuilder();
-            sbQuery.Append("Insert into PickupListValueMapping(PickupListValueMapping_SourceValueID,PickupListValueMapping_TargetValueID,PickupListValueMapping_RelationshipMetaDataID,PickupListValueMapping_TenantID,PickupListValueMapping_CreatedOn,PickupListValueMapping_CreatedBy,PickupListValueMapping_Status) ");
+            sbQuery.Append("Insert into PickupListValueMapping(PickupListValueMapping_SourceValueID,PickupListValueMapping_TargetValueID,PickupListValueMapping_RelationshipMetaDataID,PickupListValueMapping_TenantID,PickupListValueMapping_CreatedOn,PickupListValueMapping_CreatedBy,PickupListValueMapping_Status) OUTPUT Inserted.PickupListValueMapping_ID ");
             sbQuery.Append(" values(@sourceValueId,@targetValueId,@relationshipMetaDataId,@tenantId,@createdOn,@createdBy,@status) ");
 
             Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
@@ -1835,8 +1844,8 @@ namespace NorbeVex.SqlDAL.Configuration
             {
                 dataReader = db.ExecuteReader(dbCommand);
 
-                // The insert has no OUTPUT clause, so Read normally finds no row and an empty
-                // string is returned.
+                // The OUTPUT clause returns the new id, and an empty string is returned when no
+                // row came back.
                 return !dataReader.Read() ? string.Empty : dataReader.GetGuid(0).ToString();
             }
             finally
