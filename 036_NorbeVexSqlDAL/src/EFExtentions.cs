@@ -125,8 +125,8 @@ namespace NorbeVex.SqlDAL
             efQueryValue.Add(Guid.Parse(extendedFieldsSearchCondition.TenantIdentifier));
             efQueryValue.Add(true);
 
-            // The base condition is stored on the search object so the wildcard path can prefix it
-            // to its OR list; the normal path does not read it.
+            // The base condition is stored on the search object so both search paths can prefix it
+            // to their own conditions.
             extendedFieldsSearchCondition.Condition = query.ToString();
         }
 
@@ -161,7 +161,7 @@ namespace NorbeVex.SqlDAL
             {
                 var extendedPrefix = extendedEntity.ElementType.Name;
                 var innerQuery = extendedEntity.AsQueryable();
-                innerQuery = innerQuery.Where(extendedQuery, efQueryValue.ToArray());
+                innerQuery = innerQuery.Where(condition.Condition + " AND (" + extendedQuery + ")", efQueryValue.ToArray());
 
                 return SortRecords(query, primarykey, condition, extendedFields, extendedPrefix, ref innerQuery);
             }
@@ -229,8 +229,11 @@ namespace NorbeVex.SqlDAL
                 paramCount++;
             }
             // Drops the trailing " OR" left by the last field. If no field passes the checks
-            // above, this removes " AND (" characters from the prefix instead and the resulting
-            // expression will not parse.
+            // above, nothing can match and the result is empty.
+            if (paramCount == 3)
+            {
+                return query.Where(x => false);
+            }
             queryForAllFields.Remove(queryForAllFields.Length - 3, 3);// remove OR
             queryForAllFields.Append(")");
             innerQuery = innerQuery.Where(queryForAllFields.ToString(), extendedParams.ToArray());
@@ -275,11 +278,14 @@ namespace NorbeVex.SqlDAL
 
                 // Left and right are written in order into the same builder, so the text reads
                 // left operator right; parameters are added in the same order, keeping @n indexes
-                // in sequence.
+                // in sequence. The whole group is bracketed, so it keeps its place in the tree.
+                int groupStart = query.Length;
                 FormEFCondition(condition.LHSOperand, query, extendedFieldsValue, efQueryValue);
                 query.Append(ExtendedFieldsConstants.GetOperator(condition.Operator));
 
                 FormEFCondition(condition.RHSOperand, query, extendedFieldsValue, efQueryValue);
+                query.Insert(groupStart, " ( ");
+                query.Append(" ) ");
             }
 
             else// both LHS and RHS is Field condition
@@ -309,6 +315,7 @@ namespace NorbeVex.SqlDAL
             }
 
             var evalFieldName = evalField.entityExtnColumnDetails.ColumnName;
+            var leafStart = query.Length;
             var fieldCondition = condition.LHSOperand as FieldCondition;
 
             // Split search value , needed for multiple values.
@@ -322,30 +329,11 @@ namespace NorbeVex.SqlDAL
                 }
             }
 
-            var searchValue = new StringBuilder();
-            if (fieldCondition.DataType.Equals(ExtendedFieldDataType.String) || fieldCondition.DataType.Equals(ExtendedFieldDataType.Boolean) ||
-                 fieldCondition.DataType.Equals(ExtendedFieldDataType.DateTime))
-            {
-                // String, boolean and date values are quoted and rejoined, e.g. a,b becomes
-                // 'a','b'; the quotes are only used to split the Between bounds again, since
-                // values are passed as parameters.
-                for (int i = 0; i < values.Length; i++)
-                {
-                    values[i] = "'" + values[i] + "',";
-                    searchValue.Append(values[i]);
-                }
-                searchValue.Remove(searchValue.Length - 1, 1);
-            }
-            else
-            {
-                searchValue.Append(condition.RHSOperand.Value);
-            }
-
             switch (condition.Operator)
             {
                 case ExtendedFieldsOperators.Between:
                     {
-                        values = searchValue.ToString().Split(new char[] { ',' });
+                        values = condition.RHSOperand.Value.Split(new char[] { ',' });
                         if (values.Count() >= 2)
                         {
                             // Only the first two values become the lower and upper bounds; any
@@ -423,11 +411,10 @@ namespace NorbeVex.SqlDAL
                     break;
             }
 
-            // Brackets wrap everything in the shared builder, including text from earlier sibling
-            // conditions, and not only this leaf.
+            // Brackets wrap only the text written for this leaf.
             if (condition is BracketCondition)
             {
-                query.Insert(0, " ( ");
+                query.Insert(leafStart, " ( ");
                 query.Append(" ) ");
             }
         }
