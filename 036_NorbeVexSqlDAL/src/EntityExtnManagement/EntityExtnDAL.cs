@@ -59,11 +59,11 @@ namespace NorbeVex.SqlDAL.EntityExtnManagement
             // InvalidCastException.
             return new EntityExtnColumnDetails
             {
-                Id = reader["Id"].ToString(),
-                EntityId = reader["EntityId"].ToString(),
-                ColumnMetadataId = reader["ColumnMetadataId"].ToString(),
-                ColumnName = reader["ColumnName"].ToString(),
-                IsInUse = Convert.ToBoolean(reader["IsInUse"], CultureInfo.InvariantCulture)
+                Id = reader["EntityExtnColumnDetails_Id"].ToString(),
+                EntityId = reader["EntityExtnColumnDetails_EntityId"].ToString(),
+                ColumnMetadataId = reader["EntityExtnColumnDetails_ColumnMetadataId"].ToString(),
+                ColumnName = reader["EntityExtnColumnDetails_ColumnName"].ToString(),
+                IsInUse = Convert.ToBoolean(reader["EntityExtnColumnDetails_Status"], CultureInfo.InvariantCulture)
             };
         }
 
@@ -83,11 +83,11 @@ namespace NorbeVex.SqlDAL.EntityExtnManagement
             // OverflowException.
             return new EntityExtnColumnMetadata
             {
-                Id = reader["Id"].ToString(),
-                EntityId = reader["EntityId"].ToString(),
-                DataType = reader["DataType"].ToString(),
-                NoOfColumn = Convert.ToInt16(reader["NoOfColumn"], CultureInfo.InvariantCulture),
-                Dimension = reader["Dimension"].ToString()
+                Id = reader["EntityExtnColumnMetadata_Id"].ToString(),
+                EntityId = reader["EntityExtnColumnMetadata_EntityId"].ToString(),
+                DataType = reader["DataFieldType_ID"].ToString(),
+                NoOfColumn = Convert.ToInt16(reader["EntityExtnColumnMetadata_NoOfColumn"], CultureInfo.InvariantCulture),
+                Dimension = reader["EntityExtnColumnMetadata_Dimension"].ToString()
             };
         }
 
@@ -424,9 +424,10 @@ namespace NorbeVex.SqlDAL.EntityExtnManagement
                 Dictionary<string, int> usedDataTypes = new Dictionary<string, int>();
                 while (reader.Read())
                 {
-                    if (!usedDataTypes.ContainsKey(usedDataTypes.Keys.ToString()))
+                    string dataTypeId = Convert.ToString(reader["DataFieldType_ID"], CultureInfo.InvariantCulture);
+                    if (!usedDataTypes.ContainsKey(dataTypeId))
                     {
-                        usedDataTypes.Add(Convert.ToString(reader["DataFieldType_ID"], CultureInfo.InvariantCulture), Convert.ToInt16(reader["EntityExtnColumnMetadata_NoOfColumn"], CultureInfo.InvariantCulture));
+                        usedDataTypes.Add(dataTypeId, Convert.ToInt16(reader["EntityExtnColumnMetadata_NoOfColumn"], CultureInfo.InvariantCulture));
                     }
                 }
 
