@@ -1699,7 +1699,7 @@ namespace NorbeVex.SqlDAL
             };
 
             // Field metadata is read for the tenant of the current user, not for the tenantId
-            // argument, and the rows below are also stamped with that user's tenant.
+            // argument.
             Dictionary<string, EntityFieldMetaData> fieldsMetaData = GetExtendedFields(entityName, UserIdentity.TenantID);
 
             var dt = new DataTable();
@@ -1717,13 +1717,13 @@ namespace NorbeVex.SqlDAL
                 dt.Columns.Add("CreatedBy", typeof(Guid));
                
 
-                dbBulkCopy.ColumnMappings.Add(   new SqlBulkCopyColumnMapping { SourceColumn = "Id",DestinationColumn = this.extendedSchemaTableName + "_Id"});
-                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "Status", DestinationColumn = this.extendedSchemaTableName + "_Status" });
-                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "ReferenceId", DestinationColumn = this.extendedSchemaTableName + "_ReferenceId" });
-                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "TenantId", DestinationColumn = this.extendedSchemaTableName + "_TenantId" });
-                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "EntityId", DestinationColumn = this.extendedSchemaTableName + "_EntityId" });
-                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "CreatedOn", DestinationColumn = this.extendedSchemaTableName + "_CreatedOn" });
-                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "CreatedBy", DestinationColumn = this.extendedSchemaTableName + "_CreatedBy" });
+                dbBulkCopy.ColumnMappings.Add(   new SqlBulkCopyColumnMapping { SourceColumn = "Id",DestinationColumn = this.extnColumnPrefix + "_Id"});
+                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "Status", DestinationColumn = this.extnColumnPrefix + "_Status" });
+                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "ReferenceId", DestinationColumn = this.extnColumnPrefix + "_ReferenceId" });
+                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "TenantId", DestinationColumn = this.extnColumnPrefix + "_TenantId" });
+                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "EntityId", DestinationColumn = this.extnColumnPrefix + "_EntityId" });
+                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "CreatedOn", DestinationColumn = this.extnColumnPrefix + "_CreatedOn" });
+                dbBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping { SourceColumn = "CreatedBy", DestinationColumn = this.extnColumnPrefix + "_CreatedBy" });
                 
 
                 // The DataTable columns and the bulk copy mappings come from the first row only,
@@ -1764,9 +1764,9 @@ namespace NorbeVex.SqlDAL
                 // stops the whole batch before anything is written.
                 dataRow["CreatedBy"] = Guid.Parse(UserIdentity.UserId);
                 dataRow["ReferenceId"] = extendedEntityRow.ReferenceId;
-                // The tenant column is filled from the current user's tenant, matching the tenant
-                // used to load the field metadata above.
-                dataRow["TenantId"] = Guid.Parse(UserIdentity.TenantID);
+                // The tenant column is filled from the tenantId argument, the same tenant that
+                // reads and updates filter on.
+                dataRow["TenantId"] = Guid.Parse(tenantId);
                
 
                 foreach (ExtendedEntityColumn extendedColumn in extendedEntityRow.ExtendedEntityColumnValues.Values)
