@@ -31,7 +31,7 @@ namespace NorbeVex.SqlDAL
                 // being read in a local format; a null value gives 0.
                 return Convert.ToInt32(fieldValue, CultureInfo.InvariantCulture);
             case ExtendedFieldDataTypes.FLOAT:
-                return Convert.ToDouble(fieldValue, CultureInfo.InvariantCulture);
+                return Convert.ToDouble(fieldValue, CultureInfo.CurrentCulture);
             case ExtendedFieldDataTypes.BIT:
                 // Only "True" or "False" in any case, trimmed, are accepted; "1" or "yes" throw.
                 // Null gives false.
