@@ -207,9 +207,9 @@ namespace NorbeVex.SqlDAL
             }
 
             // Entity, tenant and active-status filters are always ANDed on, so one tenant cannot
-            // read another tenant's rows. The leading condition has no outer brackets, so a
-            // top-level OR must already be bracketed or it binds looser than these filters.
-            extendedFieldsSearchCondition.Condition = extendedFieldsSearchCondition.Condition +
+            // read another tenant's rows. The leading condition is wrapped in brackets, so a
+            // top-level OR cannot bind looser than these filters.
+            extendedFieldsSearchCondition.Condition = "(" + extendedFieldsSearchCondition.Condition + ")" +
                                                       string.Format(
                                                           CultureInfo.InvariantCulture,
                                                           " AND {0}_EntityId ='{1}'  AND {0}_TenantId = '{2}' AND {0}_Status='True'",
@@ -303,11 +303,14 @@ namespace NorbeVex.SqlDAL
                 {
                     throw new InvalidSearchConditionException("Invalid search condition!");
                 }
+                int groupStart = query.Length;
                 FormCondition(condition.LHSOperand, query, extendedFieldsValue);
-                // The operator text is appended between the two halves with no brackets added, so
-                // grouping comes only from BracketCondition.
+                // The operator text is appended between the two halves and the whole group is
+                // bracketed, so it keeps its place in the condition tree.
                 query.Append(ExtendedFieldsConstants.GetOperator(condition.Operator));
                 FormCondition(condition.RHSOperand, query, extendedFieldsValue);
+                query.Insert(groupStart, " ( ");
+                query.Append(" ) ");
             }
             // Field condition
             else
@@ -338,6 +341,7 @@ namespace NorbeVex.SqlDAL
                 throw new InvalidSearchConditionException("Invalid field name " + condition.LHSOperand.Value);
             }
             string columnName = entityFieldMetaData.entityExtnColumnDetails.ColumnName;
+            int leafStart = query.Length;
             var fieldCondition = condition.LHSOperand as FieldCondition;
             // Multiple values are comma separated, so a single text value that contains a comma is
             // split and checked as several values.
@@ -420,11 +424,10 @@ namespace NorbeVex.SqlDAL
                     string.IsNullOrEmpty(ExtendedFieldsConstants.GetOperator(condition.Operator)) ? null : ExtendedFieldsConstants.GetOperator(condition.Operator),
                     outputValues));
             }
-            // The bracket wraps the whole builder, including earlier sibling clauses, not just
-            // this leaf.
+            // The bracket wraps only this leaf, not earlier sibling clauses.
             if (condition is BracketCondition)
             {
-                query.Insert(0, " ( ");
+                query.Insert(leafStart, " ( ");
                 query.Append(" ) ");
             }
         }
