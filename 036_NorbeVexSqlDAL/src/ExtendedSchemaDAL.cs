@@ -1867,14 +1867,9 @@ namespace NorbeVex.SqlDAL
                 dbparam.Value = extendedEntityRowId;
                 dbCmd.Parameters.Add(dbparam);
 
-                // A parent with no value rows returns false here, and the parent row itself is
-                // left in place. Complete is still called, but nothing has been changed at this
-                // point.
-                if (db.ExecuteNonQuery(dbCmd) < 1)
-                {
-                    transactionScope.Complete();
-                    return false;
-                }
+                // A parent with no value rows deletes nothing here, and the parent row is still
+                // removed below.
+                db.ExecuteNonQuery(dbCmd);
 
                 queryBuilder = new StringBuilder();
                 queryBuilder.Append("DELETE FROM " + extendedSchemaTableName + " WHERE " + extendedSchemaTableName + "_EntityId = @EntityId and " + extendedSchemaTableName + "_TenantId = @TenantId and " + extendedSchemaTableName + "_ReferenceId = @ReferenceId");
