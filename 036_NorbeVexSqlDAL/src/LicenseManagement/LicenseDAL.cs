@@ -1372,8 +1372,8 @@ WHERE TL.TenantLicense_Code IN (SELECT b.LicenseId FROM
 
         /// <summary>
         /// True when another active mapping of the same service for the tenant overlaps the given
-        /// period. With an end date, an existing mapping overlaps if it covers the new end date, or
-        /// if it is bounded and covers the new start date. The mapping's own id is excluded so that
+        /// period. With an end date, an existing mapping overlaps if it starts on or before the new
+        /// end date and is open-ended or ends on or after the new start date. The mapping's own id is excluded so that
         /// an update does not conflict with itself. Without an end date, any existing mapping that
         /// is open-ended or ends on or after the new start overlaps.
         /// </summary>
@@ -1385,20 +1385,19 @@ WHERE TL.TenantLicense_Code IN (SELECT b.LicenseId FROM
             query.Append(" AND TenantServiceMapping_TenantId=@tenantId");
             if (tenantServiceMapping.EndDate.HasValue)
             {
-                query.Append(" AND ((TenantServiceMapping_StartDate <= @endDate ");
-                query.Append(" AND (TenantServiceMapping_EndDate IS NULL OR TenantServiceMapping_EndDate >= @endDate))");
-                query.Append(" OR (TenantServiceMapping_StartDate <= @startDate and TenantServiceMapping_EndDate >= @startDate) )");
-
-                if (!String.IsNullOrEmpty(tenantServiceMapping.TenantServiceMappingId))
-                {
-                    // The own-id exclusion applies only in the end-date branch. In the open-ended
-                    // branch the mapping can match itself.
-                    query.Append(" AND TenantServiceMapping_Id NOT IN(@tenantServiceMappingId)");
-                }
+                query.Append(" AND (TenantServiceMapping_StartDate <= @endDate ");
+                query.Append(" AND (TenantServiceMapping_EndDate IS NULL OR TenantServiceMapping_EndDate >= @startDate))");
             }
             else
             {
                 query.Append(" AND (TenantServiceMapping_EndDate IS NULL OR TenantServiceMapping_EndDate >= @startDate)");
+            }
+
+            if (!String.IsNullOrEmpty(tenantServiceMapping.TenantServiceMappingId))
+            {
+                // The own-id exclusion applies in both branches, so the mapping never matches
+                // itself.
+                query.Append(" AND TenantServiceMapping_Id NOT IN(@tenantServiceMappingId)");
             }
 
             NorbeVex.Library.DataAccessLayer.Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
@@ -1427,11 +1426,11 @@ WHERE TL.TenantLicense_Code IN (SELECT b.LicenseId FROM
                 dbParam.ParameterName = "@endDate";
                 dbParam.Value = tenantServiceMapping.EndDate.Value.Date;
                 dbCmd.Parameters.Add(dbParam);
+            }
 
-                if (!String.IsNullOrEmpty(tenantServiceMapping.TenantServiceMappingId))
-                {
-                    DbHelper.AddParameter("@tenantServiceMappingId", tenantServiceMapping.TenantServiceMappingId, db, dbCmd);
-                }
+            if (!String.IsNullOrEmpty(tenantServiceMapping.TenantServiceMappingId))
+            {
+                DbHelper.AddParameter("@tenantServiceMappingId", tenantServiceMapping.TenantServiceMappingId, db, dbCmd);
             }
             // Convert.ToInt16 overflows above 32767 matches, but the result is only tested for >
             // 0.
