@@ -237,7 +237,7 @@ namespace NorbeVex.SqlDAL.Logger
                     userIdParameters.Add(parameterName);
                     DbHelper.AddParameter(parameterName, condition.userIds[index], db, command);
                 }
-                sb.Append("AND EL.UserID IN(" + string.Join(",", userIdParameters) + ")");
+                sb.Append(" AND EL.UserID IN(" + string.Join(",", userIdParameters) + ")");
             }
             return sb;
         }

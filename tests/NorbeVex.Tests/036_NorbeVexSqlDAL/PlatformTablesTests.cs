@@ -81,6 +81,21 @@ namespace NorbeVex.Tests.SqlDAL
         }
 
         [Fact]
+        public void TheExceptionLogIsSearchedForTheGivenUsers()
+        {
+            string tenantId = UserIdentity.TenantID;
+            SqlServerStandIn.Scalar("INSERT INTO ExceptionCategory (CategoryName) VALUES ('General'); DECLARE @category INT = SCOPE_IDENTITY(); " +
+                "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId, UserID) VALUES (1, 1, 'Error', 'Failed', GETDATE(), 'web1', '7', 'mono', 'Disk full', @p, 'anna'); " +
+                "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY()); " +
+                "INSERT INTO ExceptionLog (EventId, Priority, Severity, Title, [TimeStamp], MachineName, ProcessID, ProcessName, Message, TenantId, UserID) VALUES (2, 1, 'Error', 'Failed', GETDATE(), 'web1', '7', 'mono', 'Disk full', @p, 'ben'); " +
+                "INSERT INTO ExceptionCategoryLog (CategoryId, LogId) VALUES (@category, SCOPE_IDENTITY())", tenantId);
+
+            var result = DALImplementationFactory.Resolve<ILoggerDAL>().SearchLog(new CelloLogEntrySearchCondition { TenantId = tenantId, userIds = new[] { "anna" }, Offset = 1, PageSize = 10 });
+            Assert.Equal(1, result.TotalCount);
+            Assert.Equal("anna", result.Items.Single().UserId);
+        }
+
+        [Fact]
         public void AnEntitysActiveDataScopeIsFoundWithItsBridgeProperty()
         {
             string entity = "Order" + Guid.NewGuid().ToString("N"), scope = Guid.NewGuid().ToString();
