@@ -120,13 +120,19 @@ namespace NorbeVex.SqlDAL.MasterData
 
             var dbAccess = new DBAccess(GetConnectionStringName());
 
-            // This pair has no try/finally, so if the insert throws, the elevation is not cleared
-            // here, unlike in DoFetch and DoSearch.
+            // The finally below clears the elevation even if the insert throws, as in DoFetch and
+            // DoSearch.
             Context.ElevatePrivilege();
-            // The identifier comes back from the OUTPUT clause as a string, and the same value is
-            // returned to the caller.
-            addressDetails.Identifier = dbAccess.InsertAndReturnGUIDWithOutTenantContext(iQuery, "Address_ID");
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                // The identifier comes back from the OUTPUT clause as a string, and the same value is
+                // returned to the caller.
+                addressDetails.Identifier = dbAccess.InsertAndReturnGUIDWithOutTenantContext(iQuery, "Address_ID");
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
 
             return addressDetails.Identifier;
         }
@@ -333,13 +339,19 @@ namespace NorbeVex.SqlDAL.MasterData
             var dbAccess = new DBAccess(GetConnectionStringName());
 
             Context.ElevatePrivilege();
-            // Zero rows affected, such as an unknown id, is reported as ArgumentException; the
-            // elevation is then not cleared, since the clear below is skipped.
-            if (dbAccess.ExecuteNonQueryWithOutTenantContext(uQuery) < 1)
+            try
             {
-                throw new ArgumentException("Address details is not updated successfully.");
+                // Zero rows affected, such as an unknown id, is reported as ArgumentException; the
+                // finally below still clears the elevation.
+                if (dbAccess.ExecuteNonQueryWithOutTenantContext(uQuery) < 1)
+                {
+                    throw new ArgumentException("Address details is not updated successfully.");
+                }
             }
-            Context.ClearPrivilegeElevation();
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
 
         }
 
@@ -361,13 +373,19 @@ namespace NorbeVex.SqlDAL.MasterData
             var dbAccess = new DBAccess(GetConnectionStringName());
 
             Context.ElevatePrivilege();
-            // Zero deleted rows throws, so deleting an id that is already gone is an error, not a
-            // no-op.
-            if (dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery) < 1)
+            try
             {
-                throw new ArgumentException("Address details is not deleted successfully.");
+                // Zero deleted rows throws, so deleting an id that is already gone is an error, not a
+                // no-op.
+                if (dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery) < 1)
+                {
+                    throw new ArgumentException("Address details is not deleted successfully.");
+                }
             }
-            Context.ClearPrivilegeElevation();
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
 
@@ -391,12 +409,18 @@ namespace NorbeVex.SqlDAL.MasterData
             var dbAccess = new DBAccess(GetConnectionStringName());
 
             Context.ElevatePrivilege();
-            // As in the hard delete, a missing id throws and leaves the elevation in place.
-            if (dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery) < 1)
+            try
             {
-                throw new ArgumentException("Address details is not deactivated successfully.");
+                // As in the hard delete, a missing id throws; the finally still clears the elevation.
+                if (dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery) < 1)
+                {
+                    throw new ArgumentException("Address details is not deactivated successfully.");
+                }
             }
-            Context.ClearPrivilegeElevation();
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
 
