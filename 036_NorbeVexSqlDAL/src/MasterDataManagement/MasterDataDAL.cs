@@ -275,10 +275,10 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 			}
 			foreach (KeyValuePair<string, object> property in masterDataEntity.Properties)
 			{
-				// Primary, tenant and status columns are skipped here because they were already
-				// added above; a repeated name would give a duplicate column and parameter in the
+				// Primary, tenant, status and added-on/by columns are skipped here because they were
+				// already handled above; a repeated name would give a duplicate column and parameter in the
 				// insert. Properties with no matching table column are dropped silently.
-				if (!property.Key.Equals(primaryKey) && !property.Key.Equals(tenantColumnName) && !property.Key.Equals(statusColumnName) && columnMetaData != null && columnMetaData.ContainsKey(property.Key))
+				if (!property.Key.Equals(primaryKey) && !property.Key.Equals(tenantColumnName) && !property.Key.Equals(statusColumnName) && !property.Key.Equals(addedOn) && !property.Key.Equals(addedBy) && columnMetaData != null && columnMetaData.ContainsKey(property.Key))
 				{
 					currColumnMetaData = columnMetaData[property.Key];
 					columns.Append(property.Key + ",");
@@ -316,14 +316,19 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 			// Insert, update and delete all run with elevated privilege and outside tenant
 			// context, so the tenant column value written here is what scopes the row.
 			Context.ElevatePrivilege();
-			// A result below one row counts as failure; elevation is cleared before throwing so
-			// the context is not left elevated on this path.
-			if (dataAccess.ExecuteNonQueryWithOutTenantContext(insertQuery) < 1)
+			// A result below one row counts as failure; elevation is cleared in every case so
+			// the context is not left elevated.
+			try
+			{
+				if (dataAccess.ExecuteNonQueryWithOutTenantContext(insertQuery) < 1)
+				{
+					throw new Exception("MasterData is not inserted");
+				}
+			}
+			finally
 			{
 				Context.ClearPrivilegeElevation();
-				throw new Exception("MasterData is not inserted");
 			}
-			Context.ClearPrivilegeElevation();
 			return masterDataEntity.Identifier;
 
 		}
@@ -404,8 +409,14 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 				}
 				DBAccess dataAccess = new DBAccess(GetConnectionStringName());
 				Context.ElevatePrivilege();
-				dbDataReader = dataAccess.ExecuteReaderWithoutTenantContext(query);
-				Context.ClearPrivilegeElevation();
+				try
+				{
+					dbDataReader = dataAccess.ExecuteReaderWithoutTenantContext(query);
+				}
+				finally
+				{
+					Context.ClearPrivilegeElevation();
+				}
 				// Only the first matching row is read; when no row matches, null is returned as
 				// the summary states.
 				if (dbDataReader.Read())
@@ -500,8 +511,14 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 				}
 				DBAccess dataAccess = new DBAccess(GetConnectionStringName());
 				Context.ElevatePrivilege();
-                dbDataReader = dataAccess.ExecuteReaderWithoutTenantContext(query);
-				Context.ClearPrivilegeElevation();
+				try
+				{
+					dbDataReader = dataAccess.ExecuteReaderWithoutTenantContext(query);
+				}
+				finally
+				{
+					Context.ClearPrivilegeElevation();
+				}
                 eMasterDataCollection = new Dictionary<string, T>();
 				while (dbDataReader.Read())
 				{
@@ -574,9 +591,9 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 				currColumnMetaData = columnMetaData[primaryKey];
 				parameter.ParameterName = "@" + primaryKey;
 				parameter.SourceColumn = primaryKey;
-				// The where clause uses the entity's Identifier; dataUpdateRequest.Identifier only
-				// passes the earlier check and is not used as the value here.
-				parameter.Value = masterDataEntity.Identifier;
+				// The where clause uses the entity's Identifier, or dataUpdateRequest.Identifier
+				// when the entity has none.
+				parameter.Value = string.IsNullOrEmpty(masterDataEntity.Identifier) ? dataUpdateRequest.Identifier : masterDataEntity.Identifier;
 				query.AddParameter(parameter);
 
 			}
@@ -623,7 +640,7 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 			}
 			foreach (KeyValuePair<string, object> property in masterDataEntity.Properties)
 			{
-				if (!property.Key.Equals(primaryKey) && !property.Key.Equals(tenantColumnName) && !property.Key.Equals(statusColumnName) && columnMetaData != null && columnMetaData.ContainsKey(property.Key))
+				if (!property.Key.Equals(primaryKey) && !property.Key.Equals(tenantColumnName) && !property.Key.Equals(statusColumnName) && !property.Key.Equals(updatedOn) && !property.Key.Equals(updatedBy) && columnMetaData != null && columnMetaData.ContainsKey(property.Key))
 				{
 					currColumnMetaData = columnMetaData[property.Key];
 					if (currColumnMetaData.AllowDBNull && string.IsNullOrEmpty(Convert.ToString(property.Value)))
@@ -649,12 +666,17 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 			query.Condition = new StringBuilder().Append(" " + condition.ToString());
 			DBAccess dataAccess = new DBAccess(GetConnectionStringName());
 			Context.ElevatePrivilege();
-			if (dataAccess.ExecuteNonQueryWithOutTenantContext(query) < 1)
+			try
+			{
+				if (dataAccess.ExecuteNonQueryWithOutTenantContext(query) < 1)
+				{
+					throw new Exception("MasterData is not updated.");
+				}
+			}
+			finally
 			{
 				Context.ClearPrivilegeElevation();
-				throw new Exception("MasterData is not updated.");
 			}
-			Context.ClearPrivilegeElevation();
 		}
 		#endregion Updation
 
@@ -691,7 +713,7 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 				ColumnMetadata currColumnMetaData = columnMetaData[primaryKey];
 				parameter.ParameterName = "@" + primaryKey;
 				parameter.SourceColumn = primaryKey;
-				parameter.Value = masterDataEntity.Identifier;
+				parameter.Value = string.IsNullOrEmpty(masterDataEntity.Identifier) ? dataDeleteRequest.Identifier : masterDataEntity.Identifier;
 				query.AddParameter(parameter);
 
 			}
@@ -706,12 +728,17 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 			query.Condition = new StringBuilder().Append(condition.ToString());
 			DBAccess dataAccess = new DBAccess(GetConnectionStringName());
 			Context.ElevatePrivilege();
-			if (dataAccess.ExecuteNonQueryWithOutTenantContext(query) < 1)
+			try
+			{
+				if (dataAccess.ExecuteNonQueryWithOutTenantContext(query) < 1)
+				{
+					throw new Exception("Employee basic details is not deleted successfully.");
+				}
+			}
+			finally
 			{
 				Context.ClearPrivilegeElevation();
-				throw new Exception("Employee basic details is not deleted successfully.");
 			}
-			Context.ClearPrivilegeElevation();
 
 		}
 
@@ -809,12 +836,21 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 				query.Append(" Where " + filter.ToString());
 			}
 			// When the parent table has its own connection string, this instance's connection name
-			// is replaced and stays replaced for later calls.
+			// is replaced only while the database is created, then restored.
+			string previousConnectionStringName = this.connectionStringName;
 			if (masterDataElement != null && !string.IsNullOrEmpty(masterDataElement.ConnectionstringNameProperty))
 			{
 				this.connectionStringName = masterDataElement.ConnectionstringNameProperty;
 			}
-			Database dataBase = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+			Database dataBase;
+			try
+			{
+				dataBase = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+			}
+			finally
+			{
+				this.connectionStringName = previousConnectionStringName;
+			}
 			DbCommand dbCommand = dataBase.DbProviderFactory.CreateCommand();
 			dbCommand.CommandText = query.ToString();
 			dbCommand.CommandType = CommandType.Text;
@@ -922,13 +958,22 @@ namespace NorbeVex.SqlDAL.MasterDataManagement
 			}
 			filter.Append(childRelation.ChildForeignKeyColumnName + "= @" + childRelation.ChildForeignKeyColumnName);
 			query.Append(" Where " + filter.ToString());
-			// As in GetChildData, the child table's connection string replaces this instance's for
-			// later calls.
+			// As in GetChildData, the child table's connection string replaces this instance's only
+			// while the database is created.
+			string previousConnectionStringName = this.connectionStringName;
 			if (masterDataElement != null && !string.IsNullOrEmpty(masterDataElement.ConnectionstringNameProperty))
 			{
 				this.connectionStringName = masterDataElement.ConnectionstringNameProperty;
 			}
-			Database dataBase = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+			Database dataBase;
+			try
+			{
+				dataBase = CelloDbFactory.CreateDataBase(GetConnectionStringName());
+			}
+			finally
+			{
+				this.connectionStringName = previousConnectionStringName;
+			}
 			DbCommand dbCommand = dataBase.DbProviderFactory.CreateCommand();
 			dbCommand.CommandText = query.ToString();
 			dbCommand.CommandType = CommandType.Text;
