@@ -99,7 +99,9 @@ namespace NorbeVex.SqlDAL.SettingsManagement
                             settingMetaData.AttributeMetaData.Add(attributeId, PackAttributeMetaData(dr));
                         }
                     }
-                    else
+                    // A row with a module or feature code, with or without a set, is also packed
+                    // into its module.
+                    if (!string.IsNullOrEmpty(moduleCode) || !string.IsNullOrEmpty(featureCode))
                     {
                         // A fresh module is built for every row. It is replaced below by the
                         // cached one when the module code is already known.
@@ -205,7 +207,7 @@ namespace NorbeVex.SqlDAL.SettingsManagement
                 // attribute entries it produced are carried up.
                 if (!string.IsNullOrEmpty(featureCode))
                 {
-                    moduleSettingsMetaData.FeatureSettingsMetaData.Add(featureCode, featureSettingsMetaData);
+                    moduleSettingsMetaData.FeatureSettingsMetaData[featureCode] = featureSettingsMetaData;
                 }
 
                 if (featureSettingsMetaData != null)
@@ -251,8 +253,7 @@ namespace NorbeVex.SqlDAL.SettingsManagement
                     AttributeMetaData = new Dictionary<string, AttributeMetaData>()
                 };
 
-                // Without a set id nothing is added to the feature, and its dictionaries stay as
-                // they were.
+                // Without a set id the attribute is stored on the feature itself.
                 if (!string.IsNullOrEmpty(attributeSetId))
                 {
                     if (featureSettingsMetaData.AttributeSetSettingsMetaData.ContainsKey(attributeSetId))
@@ -261,7 +262,7 @@ namespace NorbeVex.SqlDAL.SettingsManagement
                     }
 
                     attributeSetSettingsMetaData = PackAttributeSetSettingsMetaData(attributeSetSettingsMetaData, attributeSetId, attributeId, dataReader);
-                    featureSettingsMetaData.AttributeSetSettingsMetaData.Add(attributeSetId, attributeSetSettingsMetaData);
+                    featureSettingsMetaData.AttributeSetSettingsMetaData[attributeSetId] = attributeSetSettingsMetaData;
 
                     // The attribute is looked up in the set that was just packed, so the set must
                     // hold it under the same id.
@@ -269,6 +270,10 @@ namespace NorbeVex.SqlDAL.SettingsManagement
                     {
                         featureSettingsMetaData.AttributeMetaData.Add(attributeId, attributeSetSettingsMetaData.AttributeMetaData[attributeId]);
                     }
+                }
+                else if (!string.IsNullOrEmpty(attributeId) && !featureSettingsMetaData.AttributeMetaData.ContainsKey(attributeId))
+                {
+                    featureSettingsMetaData.AttributeMetaData.Add(attributeId, PackAttributeMetaData(dataReader));
                 }
             }
 

@@ -189,5 +189,30 @@ namespace NorbeVex.Tests.SqlDAL
             Assert.Equal(1, usage[day.AddHours(11).AddMinutes(30)]);
             Assert.Equal(3, usage.Values.Sum());
         }
+
+        /// <summary>Runs a statement on the stand-in with the given values as @p0, @p1, ...</summary>
+        private static void Execute(string sql, params object[] values)
+        {
+            using (var connection = new System.Data.SqlClient.SqlConnection(SqlServerStandIn.ConnectionString))
+            using (var command = new System.Data.SqlClient.SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void TheSettingsOfAModuleFeatureAreLoadedIntoTheFeatureWithOrWithoutASet()
+        {
+            string module = "M" + Guid.NewGuid().ToString("N"), feature = "F" + Guid.NewGuid().ToString("N"), set = Guid.NewGuid().ToString();
+            string plain = Guid.NewGuid().ToString(), inSet = Guid.NewGuid().ToString();
+            Execute("INSERT INTO SettingsAttribute (SettingsAttribute_ID, SettingsAttribute_Name, SettingsAttribute_AttributeSetId, SettingsAttribute_ModuleCode, SettingsAttribute_FeatureCode, SettingsAttribute_Status) VALUES (@p0, 'Theme', NULL, @p2, @p3, 1), (@p1, 'Smtp host', @p4, @p2, @p3, 1)", plain, inSet, module, feature, set);
+
+            var settings = DALImplementationFactory.Resolve<NorbeVex.DAL.SettingsManagement.ISettingsMetaDataDAL>().GetSettingsMetaData();
+
+            Assert.Equal(new[] { inSet, plain }.OrderBy(id => id), settings.ModuleSettingsMetaData[module].FeatureSettingsMetaData[feature].AttributeMetaData.Keys.OrderBy(id => id));
+            Assert.Equal(new[] { inSet }, settings.AttributeSetSettingsMetaData[set].AttributeMetaData.Keys);
+        }
     }
 }
