@@ -311,13 +311,22 @@ namespace NorbeVex.SqlDAL.SettingsManagement
 
             var metaDataSchemaManage = new DBAccess(GetConnectionStringName());
 
-            // Elevation is cleared as soon as the reader is open. If
-            // ExecuteReaderWithoutTenantContext throws, the clear below is never reached.
+            // Elevation is cleared as soon as the reader is open, and also if
+            // ExecuteReaderWithoutTenantContext throws.
             Context.ElevatePrivilege();
 
-            using (IDataReader reader = metaDataSchemaManage.ExecuteReaderWithoutTenantContext(fetchQuery))
+            IDataReader reader;
+            try
+            {
+                reader = metaDataSchemaManage.ExecuteReaderWithoutTenantContext(fetchQuery);
+            }
+            finally
             {
                 Context.ClearPrivilegeElevation();
+            }
+
+            using (reader)
+            {
                 while (reader.Read())
                 {
                     //do not add partial entities
