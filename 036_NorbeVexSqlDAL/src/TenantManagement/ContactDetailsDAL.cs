@@ -95,12 +95,17 @@ namespace NorbeVex.SqlDAL.TenantManagement
             // Elevation is switched on just before the database call and cleared right after it,
             // so only this statement runs with elevated rights and without the tenant filter.
             Context.ElevatePrivilege();
-
-            // The id comes back through the OUTPUT clause as a string and is written onto the
-            // entity, so the caller's object carries its new key. The column name here must match
-            // the OUTPUT column.
-            details.Identifier = dBAccess.InsertAndReturnGUIDWithOutTenantContext(query, "contact_id");
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                // The id comes back through the OUTPUT clause as a string and is written onto the
+                // entity, so the caller's object carries its new key. The column name here must match
+                // the OUTPUT column.
+                details.Identifier = dBAccess.InsertAndReturnGUIDWithOutTenantContext(query, "contact_id");
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
 
             return details.Identifier;
         }
@@ -121,12 +126,20 @@ namespace NorbeVex.SqlDAL.TenantManagement
 
             DBAccess dAL = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
+            IDataReader fetchReader;
+            try
+            {
+                fetchReader = dAL.ExecuteReaderWithoutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
 
-            using (IDataReader dataReader = dAL.ExecuteReaderWithoutTenantContext(query))
+            using (IDataReader dataReader = fetchReader)
             {
                 // Privilege is cleared as soon as the reader exists, before any row is read. Row
                 // mapping below does not need elevation.
-                Context.ClearPrivilegeElevation();
                 ContactDetails details = null;
                 // Only the first row is mapped. An identifier with no row gives null, not an
                 // exception.
@@ -171,9 +184,18 @@ namespace NorbeVex.SqlDAL.TenantManagement
             DBAccess dAL = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
 
-            using (IDataReader dataReader = dAL.ExecuteReaderWithoutTenantContext(query))
+            IDataReader searchReader;
+            try
             {
-              Context.ClearPrivilegeElevation();
+                searchReader = dAL.ExecuteReaderWithoutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
+
+            using (IDataReader dataReader = searchReader)
+            {
                 Dictionary<string, ContactDetails> dictionary = new Dictionary<string, ContactDetails>();
                 ContactDetails details = null;
                 while (dataReader.Read())
@@ -256,8 +278,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
             DBAccess dAL = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
 
-            dAL.ExecuteNonQueryWithOutTenantContext(query);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dAL.ExecuteNonQueryWithOutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         /// <summary>
@@ -280,8 +308,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
             DBAccess dAL = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
 
-            dAL.ExecuteNonQueryWithOutTenantContext(query);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dAL.ExecuteNonQueryWithOutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         /// <summary>
@@ -305,8 +339,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
             DBAccess dAL = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
 
-            dAL.ExecuteNonQueryWithOutTenantContext(query);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dAL.ExecuteNonQueryWithOutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
        
         /// <summary>
