@@ -437,7 +437,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
                 {
                     if (!string.IsNullOrEmpty(tenant.Address.Address1))
                     {
-                        DataCreateRequest dataCreateAddressRequest = new DataCreateRequest(tenant.Address);
+                        DataCreateRequest dataCreateAddressRequest = new DataCreateRequest(tenant.Address, tenantId);
                         tenant.Address.AddressId = tenant.TenantDetails.AddressID = addressDAL.Create(dataCreateAddressRequest);
                     }
                 }
