@@ -333,7 +333,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             {
                 // When the flag is true, tenants with at least one matching child row are kept.
                 // When it is false, only tenants with none are kept.
-                query.AppendFormat(CultureInfo.InvariantCulture, " AND (SELECT COUNT(t1.Tenant_Code) FROM TenantDetails AS t1 WHERE t1.ParentTenantId = td.Tenant_Code) {0} 0", tenantdetailsearchCondition.HasChildTenants.Value ? ">" : "=");
+                query.AppendFormat(CultureInfo.InvariantCulture, " AND (SELECT COUNT(t1.Tenant_Code) FROM TenantDetails AS t1 WHERE t1.Tenant_ParentTenantId = td.Tenant_Code) {0} 0", tenantdetailsearchCondition.HasChildTenants.Value ? ">" : "=");
             }
 
             if (tenantdetailsearchCondition.HasOnlineUsers.HasValue)
@@ -993,7 +993,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             FetchQuery fetchQuery = new FetchQuery("Tenant", FetchType.Static, GetConnectionStringName(), string.Empty);
             fetchQuery.SelectCondition = query;
             fetchQuery.FilterCondition = new StringBuilder(" UR.UserRole_ID = @userRoleId");
-            fetchQuery.AddParameter(" @userRoleId", userRoleId);
+            fetchQuery.AddParameter("@userRoleId", userRoleId);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
             //BUG FIX - To Elevate the privilage to read tenant data
