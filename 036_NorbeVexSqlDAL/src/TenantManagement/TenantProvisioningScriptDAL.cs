@@ -157,12 +157,12 @@ namespace NorbeVex.SqlDAL.TenantManagement
             query.AppendFormat("CREATE TABLE {0} (OldTemplateId varchar(50),  NewTemplateId varchar(50));", tableName);
             query.AppendFormat("INSERT INTO {0} (OldTemplateId, NewTemplateId) ", tableName);
             // The joins can return one template several times when several notification details
-            // use it, and no DISTINCT is applied here, so such a template gets more than one new
-            // id and is copied more than once.
-            query.Append("select T.Template_Id, NEWID() from Template as T ");
+            // use it, so the template ids are made distinct first and each template gets a single
+            // new id and is copied once.
+            query.Append("select X.Template_Id, NEWID() from (select distinct T.Template_Id from Template as T ");
             query.Append(" inner join EmailContentDetails as ECD on T.Template_Id = ECD.EmailContentDetails_TemplateId ");
             query.Append(" inner join NotificationDetails as ND on ND.NotificationDetails_ContentDetailsId = ECD.EmailContentDetails_ContentDetailsId ");
-            query.AppendFormat(" where T.Template_Category = '{0}' AND ND.NotificationDetails_TenantId IS NULL AND ECD.EmailContentDetails_TemplateId IS NOT NULL;", category);
+            query.AppendFormat(" where T.Template_Category = '{0}' AND ND.NotificationDetails_TenantId IS NULL AND ECD.EmailContentDetails_TemplateId IS NOT NULL) as X;", category);
 
             //Insert template
             query.Append("INSERT INTO Template(Template_Id, Template_TenantId, Template_Name, Template_Description, Template_Category, Template_CreatedBy, Template_CreatedOn, Template_Status)");

@@ -214,5 +214,20 @@ namespace NorbeVex.Tests.SqlDAL
             Assert.Equal(new[] { inSet, plain }.OrderBy(id => id), settings.ModuleSettingsMetaData[module].FeatureSettingsMetaData[feature].AttributeMetaData.Keys.OrderBy(id => id));
             Assert.Equal(new[] { inSet }, settings.AttributeSetSettingsMetaData[set].AttributeMetaData.Keys);
         }
+
+        [Fact]
+        public void AGlobalNotificationTemplateUsedTwiceIsCopiedOnceToANewTenant()
+        {
+            string template = Guid.NewGuid().ToString(), content = Guid.NewGuid().ToString(), tenant = Guid.NewGuid().ToString();
+            Execute("INSERT INTO Template (Template_Id, Template_Category, Template_Name, Template_Status) VALUES (@p0, 'NotificationTemplate', 'Welcome', 1); " +
+                "INSERT INTO LocaleTemplate (LocaleTemplate_Id, LocaleTemplate_TemplateId, LocaleTemplate_LocaleName, LocaleTemplate_Content, LocaleTemplate_Status) VALUES (NEWID(), @p0, 'en-US', 'Hello', 1); " +
+                "INSERT INTO EmailContentDetails (EmailContentDetails_ContentDetailsId, EmailContentDetails_TemplateId, EmailContentDetails_Subject, EmailContentDetails_Status) VALUES (@p1, @p0, 'Welcome', 1); " +
+                "INSERT INTO NotificationDetails (NotificationDetails_Id, NotificationDetails_ContentDetailsId, NotificationDetails_Status) VALUES (NEWID(), @p1, 1), (NEWID(), @p1, 1)", template, content);
+
+            DALImplementationFactory.Resolve<NorbeVex.DAL.TenantManagement.ITenantProvisioningScriptDAL>().CopyNotificationTemplates(tenant);
+
+            Assert.Equal("1", SqlServerStandIn.Scalar("SELECT COUNT(*) FROM Template WHERE Template_TenantId = @p AND Template_Name = 'Welcome'", tenant));
+            Assert.Equal("1", SqlServerStandIn.Scalar("SELECT COUNT(*) FROM LocaleTemplate AS L INNER JOIN Template AS T ON L.LocaleTemplate_TemplateId = T.Template_Id WHERE T.Template_TenantId = @p", tenant));
+        }
     }
 }
