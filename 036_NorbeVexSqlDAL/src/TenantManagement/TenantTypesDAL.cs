@@ -170,11 +170,16 @@ namespace NorbeVex.SqlDAL.TenantManagement
 					insertQuery.AddParameter(param);
 
 					// The write runs outside tenant context under elevated privilege; the
-					// elevation is cleared only if the call returns, so an exception here leaves
-					// it set.
+					// elevation is cleared whether or not the call returns.
 					Context.ElevatePrivilege();
-					oDAL.ExecuteNonQueryWithOutTenantContext(insertQuery);
-					Context.ClearPrivilegeElevation();
+					try
+					{
+						oDAL.ExecuteNonQueryWithOutTenantContext(insertQuery);
+					}
+					finally
+					{
+						Context.ClearPrivilegeElevation();
+					}
 				}
 			}
 
@@ -200,8 +205,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
 					param.Value = tenantType.Value.ID;
 					deleteQry.AddParameter(param);
 					Context.ElevatePrivilege();
-					oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
-					Context.ClearPrivilegeElevation();
+					try
+					{
+						oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
+					}
+					finally
+					{
+						Context.ClearPrivilegeElevation();
+					}
 				}
 			}
 		}
@@ -226,8 +237,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
 
 			// Removes every mapping row of the tenant, whatever its type or status.
 			Context.ElevatePrivilege();
-			oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
-			Context.ClearPrivilegeElevation();
+			try
+			{
+				oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
+			}
+			finally
+			{
+				Context.ClearPrivilegeElevation();
+			}
 		}
 
 		/// <summary>
@@ -251,8 +268,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
 			deleteQry.AddParameter(param);
 
 			Context.ElevatePrivilege();
-			oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
-			Context.ClearPrivilegeElevation();
+			try
+			{
+				oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
+			}
+			finally
+			{
+				Context.ClearPrivilegeElevation();
+			}
 		}
 		#region EntityDAL members
 
@@ -304,9 +327,17 @@ namespace NorbeVex.SqlDAL.TenantManagement
 			DBAccess oDAL = new DBAccess(GetConnectionStringName());
 			// Elevation is cleared as soon as the reader is open, before the rows are read.
 			Context.ElevatePrivilege();
-			using (IDataReader rdr = oDAL.ExecuteReaderWithoutTenantContext(fetchQuery))
+			IDataReader reader;
+			try
+			{
+				reader = oDAL.ExecuteReaderWithoutTenantContext(fetchQuery);
+			}
+			finally
 			{
 				Context.ClearPrivilegeElevation();
+			}
+			using (IDataReader rdr = reader)
+			{
 				while (rdr.Read())
 				{
 					TenantType tenantType = new TenantType()
@@ -361,8 +392,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
 			deleteQry.AddParameter(param);
 
 			Context.ElevatePrivilege();
-			oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
-			Context.ClearPrivilegeElevation();
+			try
+			{
+				oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
+			}
+			finally
+			{
+				Context.ClearPrivilegeElevation();
+			}
 		}
 
 		/// <summary>
@@ -396,8 +433,14 @@ namespace NorbeVex.SqlDAL.TenantManagement
 			deleteQry.AddParameter(param);
 
 			Context.ElevatePrivilege();
-			oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
-			Context.ClearPrivilegeElevation();
+			try
+			{
+				oDAL.ExecuteNonQueryWithOutTenantContext(deleteQry);
+			}
+			finally
+			{
+				Context.ClearPrivilegeElevation();
+			}
 		}
 
 		/// <summary>
