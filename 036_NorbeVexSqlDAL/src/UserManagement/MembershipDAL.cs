@@ -477,7 +477,11 @@ namespace NorbeVex.SqlDAL.UserManagement
                     }
                     query1.Append(" Membership_UserName in ('" + String.Join("','", EscapeSqlValues(userNames[val]), (range - 1) * 1000, (userNames[val].Count % 1000)) + "')");
                 }
-                // Each tenant's block is appended without an OR between blocks.
+                // Each tenant's block is joined to the previous one with an OR.
+                if (filter.Length > 0)
+                {
+                    filter.Append(" or ");
+                }
                 filter.Append(" ( Membership_TenantID = '" + EscapeSqlValue(val) + "' and (" + query1 + ")) ");
             }
             query.FilterCondition = filter;
