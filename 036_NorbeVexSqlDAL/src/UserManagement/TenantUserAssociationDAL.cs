@@ -387,7 +387,7 @@ namespace NorbeVex.SqlDAL.UserManagement
                 Dictionary<string, bool> setExists = new Dictionary<string, bool>();
                 while (dataReader.Read())
                 {
-                    setExists.Add(dataReader["LinkByOtherTenantUsers_UserId"].ToString(), true);
+                    setExists[dataReader["LinkByOtherTenantUsers_UserId"].ToString()] = true;
                 }
                 // Every requested id ends up in the result, with false for those not returned by
                 // the query. The ContainsKey check also absorbs duplicate ids in the input array.
