@@ -210,10 +210,10 @@ namespace NorbeVex.SqlDAL.UserManagement
         {
             StringBuilder commandText = new StringBuilder();
             // The span is in milliseconds, from the stored time to the database's current time.
-            // DATEDIFF in MS overflows int for gaps beyond about 24.8 days, for example 25 days is
-            // 2,160,000,000 ms.
+            // The gap is counted in whole seconds as bigint and the millisecond parts are added,
+            // so gaps beyond about 24.8 days do not overflow int.
             commandText.Append(
-                "SELECT DATEDIFF(MS,UserActivity.UserActivity_LastActivityTimeStamp,GETDATE()) FROM UserActivity WITH (NOLOCK) WHERE UserActivity_UserId=@userid");
+                "SELECT CAST(DATEDIFF(SECOND,UserActivity.UserActivity_LastActivityTimeStamp,GETDATE()) AS BIGINT) * 1000 + DATEPART(MS,GETDATE()) - DATEPART(MS,UserActivity.UserActivity_LastActivityTimeStamp) FROM UserActivity WITH (NOLOCK) WHERE UserActivity_UserId=@userid");
 
             Database database = CelloDbFactory.CreateDataBase(NorbeVexConnectionStringName);
             DbCommand command = database.DbProviderFactory.CreateCommand();
