@@ -37,11 +37,17 @@ namespace NorbeVex.SqlDAL.UserManagement
             query.AddParameter("@userId", userId);
             DBAccess dataBaseAccess = new DBAccess(GetConnectionStringName());
             // The statement runs outside the tenant context under raised privilege, so the update
-            // is not limited to the caller's tenant. The clear is not in a finally, so if
-            // execution throws, the elevation stays in place.
+            // is not limited to the caller's tenant. The clear is in a finally, so the elevation
+            // is removed even if execution throws.
             Context.ElevatePrivilege();
-            dataBaseAccess.ExecuteNonQueryWithOutTenantContext(query);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dataBaseAccess.ExecuteNonQueryWithOutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         /// <summary>
@@ -120,8 +126,14 @@ namespace NorbeVex.SqlDAL.UserManagement
             Context.ElevatePrivilege();
             // UserId and Identifier are both set to the new id, so later fetches and searches that
             // key on Identifier find the created object.
-            user.UserId = user.Identifier = dataBaseAccess.InsertAndReturnGUIDWithOutTenantContext(insertQuery, "User_UserID");
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                user.UserId = user.Identifier = dataBaseAccess.InsertAndReturnGUIDWithOutTenantContext(insertQuery, "User_UserID");
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
             return user.Identifier;
         }
 
@@ -146,11 +158,19 @@ namespace NorbeVex.SqlDAL.UserManagement
             query.AddParameter("@userId", dataFetchRequest.Identifier);
             DBAccess dbAccess = new DBAccess(GetConnectionStringName(), dataFetchRequest.OperationalTenantId);
             Context.ElevatePrivilege();
-            using (IDataReader dataReader = dbAccess.ExecuteReaderWithoutTenantContext(query))
+            IDataReader fetchReader;
+            try
+            {
+                fetchReader = dbAccess.ExecuteReaderWithoutTenantContext(query);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
+            using (IDataReader dataReader = fetchReader)
             {
                 // Elevation is cleared once the reader is open but before rows are read. Reading
                 // the rows does not need it.
-                Context.ClearPrivilegeElevation();
                 if (dataReader.Read())
                 {
                     return GetUserDetailsFromReader(dataReader);
@@ -369,8 +389,14 @@ namespace NorbeVex.SqlDAL.UserManagement
             updateQuery.AddNullableParameter("@description", user.User_Description);
             DBAccess dataBaseAccess = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
-            dataBaseAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dataBaseAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         /// <summary>
@@ -388,8 +414,14 @@ namespace NorbeVex.SqlDAL.UserManagement
             deleteQuery.AddParameter("@userId", dataDeleteRequest.Identifier);
             DBAccess dataBaseAccess = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
-            dataBaseAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dataBaseAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         /// <summary>
@@ -405,8 +437,14 @@ namespace NorbeVex.SqlDAL.UserManagement
             updateQuery.AddParameter("@userId", dataDeleteRequest.Identifier);
             DBAccess dataBaseAccess = new DBAccess(GetConnectionStringName());
             Context.ElevatePrivilege();
-            dataBaseAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
-            Context.ClearPrivilegeElevation();
+            try
+            {
+                dataBaseAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
+            }
+            finally
+            {
+                Context.ClearPrivilegeElevation();
+            }
         }
 
         #endregion
