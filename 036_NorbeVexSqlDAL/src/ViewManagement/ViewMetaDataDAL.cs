@@ -173,7 +173,7 @@ namespace NorbeVex.SqlDAL.ViewManagement
             cmd.CommandType = CommandType.Text;
 
             maxIdentifier = database.ExecuteScalar(cmd);
-            if (maxIdentifier == null)
+            if (maxIdentifier == null || maxIdentifier == DBNull.Value)
             {
                 maxIdentifier = 0;
             }
@@ -334,18 +334,27 @@ namespace NorbeVex.SqlDAL.ViewManagement
                 Database database = CelloDbFactory.CreateDataBase(GetCelloConnectionStringName());
                 StringBuilder queryBuilder = new StringBuilder();
                 string strDataViewFieldIds = string.Empty;
-                strDataViewFieldIds = "'" + string.Join("','", dataViewMetaData.AvailableFields.Keys) + "'";
-                queryBuilder.Append("DELETE FROM DataViewFieldProperties WHERE FieldProperties_FieldID in (@FieldId) and FieldProperties_TenantID=@TenantId;");
+                List<string> fieldIdParameterNames = new List<string>();
+                for (int fieldIndex = 0; fieldIndex < dataViewMetaData.AvailableFields.Count; fieldIndex++)
+                {
+                    fieldIdParameterNames.Add("@FieldId" + fieldIndex.ToString(CultureInfo.InvariantCulture));
+                }
+                strDataViewFieldIds = string.Join(",", fieldIdParameterNames);
+                queryBuilder.Append("DELETE FROM DataViewFieldProperties WHERE FieldProperties_FieldID in (" + strDataViewFieldIds + ") and FieldProperties_TenantID=@TenantId;");
 
                 DbCommand cmd = database.DbProviderFactory.CreateCommand();
                 cmd.CommandText = queryBuilder.ToString();
                 cmd.CommandType = CommandType.Text;
 
-                DbParameter param = database.DbProviderFactory.CreateParameter();
-
-                param.ParameterName = "@FieldId";
-                param.Value = strDataViewFieldIds;
-                cmd.Parameters.Add(param);
+                DbParameter param;
+                int fieldParamIndex = 0;
+                foreach (DataViewFieldMetaData field in dataViewMetaData.AvailableFields.Values)
+                {
+                    param = database.DbProviderFactory.CreateParameter();
+                    param.ParameterName = "@FieldId" + (fieldParamIndex++).ToString(CultureInfo.InvariantCulture);
+                    param.Value = field.ID;
+                    cmd.Parameters.Add(param);
+                }
 
                 param = database.DbProviderFactory.CreateParameter();
                 param.ParameterName = "@TenantId";
@@ -368,18 +377,28 @@ namespace NorbeVex.SqlDAL.ViewManagement
                 Database database = CelloDbFactory.CreateDataBase(GetCelloConnectionStringName());
                 StringBuilder queryBuilder = new StringBuilder();
                 string strDataViewFieldIds = string.Empty;
-                strDataViewFieldIds = "'" + string.Join("','", dataViewMetaData.AvailableFields.Keys) + "'";
+                List<string> fieldIdParameterNames = new List<string>();
+                for (int fieldIndex = 0; fieldIndex < dataViewMetaData.AvailableFields.Count; fieldIndex++)
+                {
+                    fieldIdParameterNames.Add("@FieldId" + fieldIndex.ToString(CultureInfo.InvariantCulture));
+                }
+                strDataViewFieldIds = string.Join(",", fieldIdParameterNames);
 
-                queryBuilder.Append("DELETE FROM DataViewFields WHERE DataViewField_Id in (@FieldId) and DataViewField_ExtendedTenantCode=@TenantId;");
+                queryBuilder.Append("DELETE FROM DataViewFields WHERE DataViewField_Id in (" + strDataViewFieldIds + ") and DataViewField_ExtendedTenantCode=@TenantId;");
 
                 DbCommand cmd = database.DbProviderFactory.CreateCommand();
                 cmd.CommandText = queryBuilder.ToString();
                 cmd.CommandType = CommandType.Text;
 
-                DbParameter param = database.DbProviderFactory.CreateParameter();
-                param.ParameterName = "@FieldId";
-                param.Value = strDataViewFieldIds;
-                cmd.Parameters.Add(param);
+                DbParameter param;
+                int fieldParamIndex = 0;
+                foreach (DataViewFieldMetaData field in dataViewMetaData.AvailableFields.Values)
+                {
+                    param = database.DbProviderFactory.CreateParameter();
+                    param.ParameterName = "@FieldId" + (fieldParamIndex++).ToString(CultureInfo.InvariantCulture);
+                    param.Value = field.ID;
+                    cmd.Parameters.Add(param);
+                }
 
                 param = database.DbProviderFactory.CreateParameter();
                 param.ParameterName = "@TenantId";
@@ -2126,8 +2145,10 @@ namespace NorbeVex.SqlDAL.ViewManagement
             {
                 dataViewFieldMetaData.DefaultValue = dataReader["FieldProperties_DefaultValue"].ToString();
             }
-            // This column is converted without the empty check that the other columns get.
-            dataViewFieldMetaData.IsHidden = Convert.ToBoolean(dataReader["FieldProperties_IsHidden"], CultureInfo.InvariantCulture);
+            if (!string.IsNullOrEmpty(dataReader["FieldProperties_IsHidden"].ToString()))
+            {
+                dataViewFieldMetaData.IsHidden = Convert.ToBoolean(dataReader["FieldProperties_IsHidden"], CultureInfo.InvariantCulture);
+            }
 
             return dataViewFieldMetaData;
         }
