@@ -471,7 +471,7 @@ namespace NorbeVex.SqlDAL.VirtualEntityManagement
 
             dbParameter = virtualEntity.DbProviderFactory.CreateParameter();
             dbParameter.ParameterName = "@Status";
-            dbParameter.Value = true;
+            dbParameter.Value = false;
             dbCommand.Parameters.Add(dbParameter);
 
             dbParameter = virtualEntity.DbProviderFactory.CreateParameter();
