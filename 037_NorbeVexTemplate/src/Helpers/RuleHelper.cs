@@ -46,9 +46,9 @@ namespace NorbeVex.Template.Helpers
                 }
 
                 // Wraps in a single root when there may be several XML fragments, e.g. inputXml
-                // plus one placeholder gives "<root>……</root>". It counts all input objects, not
-                // only XML ones, so two plain objects also wrap.
-                if (!string.IsNullOrEmpty(inputXml) || inputObjects.Length > 1)
+                // plus one placeholder gives "<root>……</root>". It counts only XML inputs, so
+                // plain objects never cause a wrap.
+                if ((string.IsNullOrEmpty(inputXml) ? 0 : 1) + (inputObjects.Length - filteredInputObjects.Count) > 1)
                 {
                     inputBuilder.Insert(0, "<root>");
                     inputBuilder.Append("</root>");
