@@ -107,10 +107,12 @@ namespace NorbeVex.TimeScheduler.Services
 
                 Type jobType = jobInstance.GetType();
 
-                // The job name depends only on JobReferenceName, so a second schedule with the
-                // same reference name clashes with the stored job.
+                // Puts the tenant into the job and trigger names so that the same reference, schedule and
+                // job ids for different tenants get different jobs and triggers.
+                string scheduleName = timeSchedule.JobReferenceName + "_" + GetCurrentTenantId() + "_" + timeSchedule.ScheduleId + "_" + timeSchedule.JobId;
+
                 var jobDetail = new JobDetail(
-                    "QRTZ_JOB_" + timeSchedule.JobReferenceName,
+                    "QRTZ_JOB_" + scheduleName,
                     GroupName,
                     jobType,
                     false,
@@ -124,10 +126,6 @@ namespace NorbeVex.TimeScheduler.Services
                 jobDetail.JobDataMap["UserId"] =
                     timeSchedule.CreatedBy ?? "Admin";
                 jobDetail.JobDataMap.Put("JOBPARAMS", jobParameters);
-
-                // Puts the tenant into the trigger name so that the same reference, schedule and
-                // job ids for different tenants get different triggers.
-                string scheduleName = timeSchedule.JobReferenceName + "_" + GetCurrentTenantId() + "_" + timeSchedule.ScheduleId + "_" + timeSchedule.JobId;
 
                 var simpleTrigger = new SimpleTrigger(
                     "QRTZ_TRIGGER_" + scheduleName,
@@ -153,7 +151,15 @@ namespace NorbeVex.TimeScheduler.Services
                 jobDetail.AddJobListener(jobListener.Name);
                 quartzScheduler.ScheduleJob(jobDetail, simpleTrigger);
 
-                return DALImplementationFactory.GetDALImplementation<ITimeSchedulerDAL>().CreateTimeSchedule(timeSchedule);
+                try
+                {
+                    return DALImplementationFactory.GetDALImplementation<ITimeSchedulerDAL>().CreateTimeSchedule(timeSchedule);
+                }
+                catch
+                {
+                    quartzScheduler.DeleteJob(jobDetail.Name, GroupName);
+                    throw;
+                }
             }
             catch (DbException ex)
             {

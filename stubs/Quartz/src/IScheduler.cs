@@ -27,6 +27,11 @@ namespace Quartz
         DateTime ScheduleJob(JobDetail jobDetail, Trigger trigger);
 
         /// <summary>
+        /// Removes the job with its trigger; false when no such job is stored.
+        /// </summary>
+        bool DeleteJob(string jobName, string groupName);
+
+        /// <summary>
         /// Starts firing triggers; nothing fires before.
         /// </summary>
         void Start();

@@ -80,6 +80,22 @@ namespace NorbeVex.Tests.TimeScheduler
         }
 
         [Fact]
+        public void JobScheduledTwiceUnderOneReferenceNameGetsBothSchedules()
+        {
+            string userId = Guid.NewGuid().ToString();
+            Thread.CurrentPrincipal = new GenericPrincipal(new SignalRIdentity(Guid.NewGuid().ToString(), userId, "scheduler"), new string[0]);
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string jobId = new SchedulerService().AddJob(new Job { Name = "Nightly", JobType = typeof(CountingJob).FullName + ", NorbeVex.Tests.dll", CreatedBy = userId, Status = true });
+            var service = new TimeSchedulerService();
+
+            string first = service.AddTimeScheduleToQuartz(new TimeSchedule { JobId = jobId, JobReferenceName = "Nightly" + jobId, ScheduleId = "weekdays", StartDateTime = DateTime.UtcNow.AddDays(1) }, new List<JobParameter>());
+            string second = service.AddTimeScheduleToQuartz(new TimeSchedule { JobId = jobId, JobReferenceName = "Nightly" + jobId, ScheduleId = "weekends", StartDateTime = DateTime.UtcNow.AddDays(2) }, new List<JobParameter>());
+
+            Assert.Equal(2, service.GetTimeScheduleByJobId(jobId).Count);
+            Assert.NotEqual(first, second);
+        }
+
+        [Fact]
         public void JobNotStoredIsRefusedBeforeAnythingIsScheduled()
         {
             Assert.NotNull(SqlServerStandIn.ConnectionString);

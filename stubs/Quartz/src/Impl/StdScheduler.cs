@@ -82,6 +82,14 @@ namespace Quartz.Impl
             }
         }
 
+        public bool DeleteJob(string jobName, string groupName)
+        {
+            lock (sync)
+            {
+                return jobs.Remove(groupName + "." + jobName);
+            }
+        }
+
         public void Start()
         {
             lock (sync)
