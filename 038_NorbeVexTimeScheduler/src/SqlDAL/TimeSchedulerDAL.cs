@@ -83,7 +83,7 @@ namespace NorbeVex.TimeScheduler.SqlDAL
             Guard.NullOrEmpty("timeSchedule", timeSchedule.JobId, false);
 
             // SQL query to update timeSchedule detail
-            const string SqlQuery = " UPDATE TimeSchedules SET TimeSchedule_jobId=@jobId , TimeSchedule_ScheduleId=@scheduleId , TimeSchedule_JobReferenceName=@jobReferenceName , TimeSchedule_StartDateTime=@startDateTime , TimeSchedule_UpdatedBy=@updatedBy , TimeSchedule_UpdatedOn=GETDATE() , TimeSchedule_Status=@status " +
+            const string SqlQuery = " UPDATE TimeSchedules SET TimeSchedule_jobId=@jobId , TimeSchedule_ScheduleId=@scheduleId , TimeSchedule_JobReferenceName=@jobReferenceName , TimeSchedule_StartDateTime=@startDateTime , TimeSchedule_EndDateTime=@endDateTime , TimeSchedule_UpdatedBy=@updatedBy , TimeSchedule_UpdatedOn=GETDATE() , TimeSchedule_Status=@status " +
                                     " WHERE TimeSchedule_Id=@id";
 
             // get database connection
