@@ -57,7 +57,7 @@ namespace NorbeVex.View
                 response.Headers.Remove("Content-Encoding");
                 response.Headers.Add("Content-Encoding", "deflate");
             }
-            response.AppendHeader("vary", "Content-Encoding");
+            response.AppendHeader("vary", "Accept-Encoding");
         }
     }
 }
