@@ -94,6 +94,13 @@ namespace NorbeVex.View.Controls
                 }
             }
 
+            if (this.RequiredPermissionsForEditbaility != null && !AccessControlProxy.CheckPermission(this.RequiredPermissionsForEditbaility))
+            {
+                var attributes = this.HtmlAttributes != null ? new Dictionary<string, object>(this.HtmlAttributes) : new Dictionary<string, object>();
+                attributes["readonly"] = "readonly";
+                this.HtmlAttributes = attributes;
+            }
+
             // If either dimension is below 1, the overload without rows and columns is used. For
             // example, 5 rows and 0 columns falls back to the default size. The four-argument
             // constructor leaves both at 0, so it always takes this branch.
