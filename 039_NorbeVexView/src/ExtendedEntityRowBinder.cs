@@ -62,7 +62,7 @@ namespace NorbeVex.View
                 requestFormCollection = JsonConvert.DeserializeObject<IDictionary<string, string>>(new StreamReader(request.InputStream).ReadToEnd()) as Dictionary<string, string>;
             }
 
-            selectedTenantId = request.Form["OperationalTenantId"];
+            requestFormCollection.TryGetValue("OperationalTenantId", out selectedTenantId);
             if (string.IsNullOrEmpty(selectedTenantId))
             {
                 selectedTenantId =  UserIdentity.TenantID;
