@@ -217,18 +217,16 @@ namespace NorbeVex.View
 
         public static bool ValidateDate(string extendedFieldValue, string regularExpression, out DateTime outputDate)
         {
-            // A value that parses in the general culture format returns here, so range constraints
-            // are only checked for dates that need the exact configured format.
+            // A value may parse in the general culture format or the exact configured format;
+            // range constraints are checked either way.
             bool dateParse = DateTime.TryParse(extendedFieldValue, out outputDate);
-
-            if (dateParse)
-            {
-                return true;
-            }
 
             var dateFormat = DateTimeHelper.GetDateFormat();
 
-            dateParse = DateTime.TryParseExact(extendedFieldValue, dateFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out outputDate);
+            if (!dateParse)
+            {
+                dateParse = DateTime.TryParseExact(extendedFieldValue, dateFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out outputDate);
+            }
 
             if (!dateParse)
             {

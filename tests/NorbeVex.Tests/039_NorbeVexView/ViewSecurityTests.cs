@@ -169,5 +169,17 @@ namespace NorbeVex.Tests.View
             Assert.Equal("Authentication failed. The tenant T1 has no valid licence.", response.Content.ReadAsStringAsync().Result);
             Assert.Null(principal);
         }
+
+        [Fact]
+        public void AnExtendedDateOutsideItsConfiguredRangeIsRefused()
+        {
+            string format = NorbeVex.Library.Helpers.DateTimeHelper.GetDateFormat();
+            Func<int, string> year = y => new DateTime(y, 6, 1).ToString(format, System.Globalization.CultureInfo.CurrentCulture);
+            string range = "<" + year(2020) + ",>" + year(2010);
+            DateTime date;
+
+            Assert.True(FieldValidators.ValidateDate(year(2015), range, out date));
+            Assert.False(FieldValidators.ValidateDate(year(2030), range, out date));
+        }
     }
 }
