@@ -539,11 +539,11 @@ namespace NorbeVex.View
             // use, so that the posted value binds to the same model member.
             if (fieldData.IsExtendedField)
             {
-                name = modelPrefix + ".ExtendedRow." + name;
+                name = String.IsNullOrEmpty(modelPrefix) ? "ExtendedRow." + name : modelPrefix + ".ExtendedRow." + name;
             }
             else
             {
-                name = modelPrefix + "." + name;
+                name = String.IsNullOrEmpty(modelPrefix) ? name : modelPrefix + "." + name;
             }
             return GetHiddenField(htmlHelper, value, name, fieldData);
         }
@@ -684,7 +684,8 @@ namespace NorbeVex.View
                 if (!htmlAttributes.ContainsKey("Multiple"))
                 {
                     htmlAttributes.Add("Multiple", "multiple");
-                    htmlAttributes.Add("Style", "Height:50px");
+                    if (!htmlAttributes.ContainsKey("Style"))
+                        htmlAttributes.Add("Style", "Height:50px");
                 }
             }
 
@@ -772,7 +773,7 @@ namespace NorbeVex.View
                         {
                             entityList = GetSelectedListItems(fieldData.PickupListId, value, fieldData.TenantID);
                         }
-                        else if ((!string.IsNullOrEmpty(fieldData.ViewDataName)) && htmlHelper.ViewData[fieldData.ViewDataName] != null)
+                        else if (entityList == null && (!string.IsNullOrEmpty(fieldData.ViewDataName)) && htmlHelper.ViewData[fieldData.ViewDataName] != null)
                         {
                             entityList = (IEnumerable<SelectListItem>)htmlHelper.ViewData[fieldData.ViewDataName];
                         }
