@@ -100,7 +100,8 @@ namespace NorbeVex.View.HttpModules
                 if (formsAuthenticationCookie != null)
                 {
                     FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(formsAuthenticationCookie.Value);
-                    helper.ConstructFromUserData(ticket.UserData);
+                    if (ticket != null)
+                        helper.ConstructFromUserData(ticket.UserData);
                     // For example, session "A" with logged-in "B" gives tenant A, session A,
                     // logged-in B. Session "A" with logged-in "A" leaves sessionTenantId null and
                     // both others "A".
