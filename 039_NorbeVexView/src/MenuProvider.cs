@@ -172,7 +172,7 @@ namespace NorbeVex.View
                             continue;
                         }
 
-                        virEntityBuilder.AppendFormat("<li><a href=\"/VirtualEntity/GetVirtualEntityDataViews?entityId={0}&entityName={1}\"><span>Manage {1}</span></a></li>", entity.EntityIdentifier, entity.EntityName);
+                        virEntityBuilder.AppendFormat("<li><a href=\"/VirtualEntity/GetVirtualEntityDataViews?entityId={0}&entityName={1}\"><span>Manage {2}</span></a></li>", entity.EntityIdentifier, HttpUtility.UrlEncode(entity.EntityName), helper.Encode(entity.EntityName));
                     }
                 }
 
