@@ -110,9 +110,19 @@ namespace NorbeVex.View
             else
                 rootNode = System.Web.SiteMap.Providers[providerName].RootNode;
 
-            if (showStartingNode)
+            if (showStartingNode && rootNode != null)
             {
                 rootNodes.Add(rootNode);
+            }
+            else if (rootNode != null)
+            {
+                rootNodes.AddRange(rootNode.ChildNodes);
+            }
+
+            //No starting node (e.g. a page outside the site map): there is no menu to render
+            if (rootNodes.Count == 0)
+            {
+                return string.Empty;
             }
 
             //Check menuProvider if value is null initalize menuProvider
