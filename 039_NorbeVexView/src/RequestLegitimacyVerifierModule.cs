@@ -55,7 +55,7 @@ namespace NorbeVex.View
             var allowedFileExt = ConfigHelper.AllowableFileExtensions();
 
             if (Regex.IsMatch(
-                    HttpContext.Current.Request.Url.ToString(),
+                    context.Request.Url.AbsolutePath,
                     allowedFileExt, RegexOptions.IgnoreCase))
             {
                 return;
