@@ -44,7 +44,7 @@ namespace NorbeVex.View
 
             // The access-denied page is always let through; checking it too would redirect the
             // user back to the same page again and again.
-            if (baseUrl.IndexOf(AccessDeniedUrl, System.StringComparison.OrdinalIgnoreCase) >= 0)
+            if (HttpContext.Current.Request.Path.TrimEnd('/').EndsWith(AccessDeniedUrl.TrimEnd('/'), System.StringComparison.OrdinalIgnoreCase))
                 return;
 
             if (Thread.CurrentPrincipal.Identity == null || !Thread.CurrentPrincipal.Identity.IsAuthenticated)
