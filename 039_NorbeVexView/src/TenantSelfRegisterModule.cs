@@ -45,7 +45,7 @@ namespace NorbeVex.View
                     string[] UrlSegemnts = HttpContext.Current.Request.Url.Segments;
                     string TenantSelfRegController = ConfigHelper.TenantSelfRegistartionController;
                     string[] TenantSplitted = TenantSelfRegController.Split('/');
-                    string self = UrlSegemnts[1].Replace("/", String.Empty);
+                    string self = UrlSegemnts.Length > 1 ? UrlSegemnts[1].Replace("/", String.Empty) : String.Empty;
                     if (TenantSplitted.Count() > 1)
                     {
                         for (int i = 1; i < TenantSplitted.Count(); i++)

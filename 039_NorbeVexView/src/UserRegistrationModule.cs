@@ -57,7 +57,7 @@ namespace NorbeVex.View
 
                 // Segments[1] is the first path segment with its trailing slash, e.g. "Register/"
                 // for "/Register/Step1".
-                var controller = url[1].Replace("/", string.Empty);
+                var controller = url.Length > 1 ? url[1].Replace("/", string.Empty) : string.Empty;
 
                 // A multi-part setting such as "register/new" takes its later parts from the
                 // setting itself, so only the first segment is compared with the URL.
