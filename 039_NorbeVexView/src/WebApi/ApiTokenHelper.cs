@@ -22,7 +22,7 @@ namespace NorbeVex.View.WebApi
             // A zero timeout falls back to 10 minutes. For example, a 30 minute timeout gives
             // expires = issued + 30 minutes, in server local time.
             var minutes = timeout.TotalMinutes != 0 ? timeout.TotalMinutes : 10;
-            string token = JsonConvert.SerializeObject(new { tenant_id, username, issued = DateTime.Now, expires = DateTime.Now.AddMinutes(minutes) });
+            string token = JsonConvert.SerializeObject(new { tenant_id, username, issued = DateTime.Now, expires = DateTime.Now.AddMinutes(minutes) }, new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii });
             var encoding = Encoding.GetEncoding("iso-8859-1");
             // Only code using the same machine key and the same TokenPurpose string can unprotect
             // this.
