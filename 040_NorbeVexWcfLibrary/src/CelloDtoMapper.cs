@@ -376,7 +376,8 @@ namespace NorbeVex.WcfLibrary
         {
             if (TenantDTOFunctions.ContainsKey(tenantId) && TenantDTOFunctions[tenantId] != null)
             {
-                return (TDestination)TenantDTOFunctions[tenantId](source);
+                object result = TenantDTOFunctions[tenantId](source);
+                return (result == null || result is TDestination) ? (TDestination)result : Mapper.Map<TSource, TDestination>(source);
             }
             else
             {
