@@ -79,9 +79,12 @@ namespace NorbeVex.WcfLibrary
         /// <returns></returns>
         public static string GetEndpointAddress(string tenantId, string serviceName)
         {
-            if (RegistrationInfo.ContainsKey(tenantId) && RegistrationInfo[tenantId].ContainsKey(serviceName))
+            lock (lockObject)
             {
-                return RegistrationInfo[tenantId][serviceName];
+                if (RegistrationInfo.ContainsKey(tenantId) && RegistrationInfo[tenantId].ContainsKey(serviceName))
+                {
+                    return RegistrationInfo[tenantId][serviceName];
+                }
             }
 
             return string.Empty;
