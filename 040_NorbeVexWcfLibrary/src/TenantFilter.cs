@@ -58,11 +58,22 @@ namespace NorbeVex.WcfLibrary
         /// </returns>
         public override bool Match(Message message)
         {
-            UserContext userContext = message.Headers.GetHeader<UserContext>("UserContext", typeof(UserContext).Namespace);
+            int headerIndex = message.Headers.FindHeader("UserContext", typeof(UserContext).Namespace);
+            if (headerIndex < 0)
+                return false;
+
+            UserContext userContext = message.Headers.GetHeader<UserContext>(headerIndex);
+            if (userContext == null || userContext.TenantID == null)
+                return false;
 
             this.TenantId = userContext.TenantID.ToUpperInvariant();
 
-            this.ServiceName = message.Headers.Action.Substring(0, message.Headers.Action.LastIndexOf("/", System.StringComparison.OrdinalIgnoreCase));
+            string action = message.Headers.Action;
+            int slashIndex = action == null ? -1 : action.LastIndexOf("/", System.StringComparison.OrdinalIgnoreCase);
+            if (slashIndex < 0)
+                return false;
+
+            this.ServiceName = action.Substring(0, slashIndex);
 
 
             if (!string.IsNullOrEmpty(this.TenantId))

@@ -69,6 +69,7 @@ namespace NorbeVex.Tests.WcfLibrary
             IEnumerable<ServiceEndpoint> value;
             Assert.False(table.GetMatchingValue(OrderMessage(""), out value));
             Assert.Null(value);
+            Assert.False(table.GetMatchingValue(Message.CreateMessage(MessageVersion.Soap12WSAddressing10, Action), out value));
         }
     }
 }
