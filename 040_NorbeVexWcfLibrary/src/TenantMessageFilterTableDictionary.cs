@@ -144,8 +144,12 @@ namespace NorbeVex.WcfLibrary
                         if (Routing != null)
                             Routing(this, new RoutingEventArgs(tenantFilter.TenantId, tenantFilter.ServiceName, address));
                     }
+                    else
+                    {
+                        value = this.filters[key];
+                    }
 
-                    return true; // return the first match
+                    return value != null; // return the first match
                 }
             }
             return false;

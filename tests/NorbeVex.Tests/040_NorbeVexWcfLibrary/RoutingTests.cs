@@ -55,7 +55,7 @@ namespace NorbeVex.Tests.WcfLibrary
 
             service.Unregister("T-ROUTE", "http://norbevex/IOrderService");
             Assert.Contains("-http://127.0.0.1:8001/orders", registered);
-            Assert.True(table.GetMatchingValue(OrderMessage("t-route"), out value));
+            Assert.False(table.GetMatchingValue(OrderMessage("t-route"), out value));
             Assert.Null(value);
             Assert.Equal("", ServiceRegistrationList.Unregister("T-ROUTE", "http://norbevex/IOrderService"));
         }
