@@ -33,8 +33,8 @@ namespace NorbeVex.WorkFlow.Model
         /// <param name="istrueCondition">True if expression evaluates to true. false otherwise</param>
         public TrueOrFalseTaskExpressConditions(bool istrueCondition)
         {
-            // The constructors and DeSerailizeFromXML are the only places that set this. The
-            // default constructor sets it to true.
+            // The constructors, the ConditionExpression setter and DeSerailizeFromXML are the only
+            // places that set this. The default constructor sets it to true.
             IsTrue = istrueCondition;
         }
 
@@ -49,9 +49,9 @@ namespace NorbeVex.WorkFlow.Model
             {
                 return IsTrue ? "1 == 1" : "1 != 1";
             }
-            // Assignments are ignored so that data-contract deserialization does not fail. The
-            // value always comes from IsTrue.
-            set { }
+            // Assigning "1 == 1" or "1 != 1" restores IsTrue, as data-contract deserialization does.
+            // Other values are ignored.
+            set { if (value == "1 == 1") IsTrue = true; else if (value == "1 != 1") IsTrue = false; }
         }
 
         /// <summary>
