@@ -16,8 +16,8 @@ using NorbeVex.WorkFlow.ServiceContracts;
 namespace NorbeVex.WorkFlow.Service
 {
     /// <summary>
-    /// Every operation resolves the data layer through the factory on each call and, except delete,
-    /// scopes reads and writes to the tenant of the current user identity.
+    /// Every operation resolves the data layer through the factory on each call and
+    /// scopes reads, deletes and writes to the tenant of the current user identity.
     /// </summary>
     public class ActivityService : IActivityService
     {
@@ -133,7 +133,7 @@ namespace NorbeVex.WorkFlow.Service
 
             try
             {
-                ((IActivityDetailsDAL)DALImplementationFactory.GetDALImplementation(typeof(IActivityDetailsDAL))).DeleteActivity(workflowId, activityId, string.Empty);
+                ((IActivityDetailsDAL)DALImplementationFactory.GetDALImplementation(typeof(IActivityDetailsDAL))).DeleteActivity(workflowId, activityId, UserIdentity.TenantID);
             }
             catch (DbException dbEx)
             {

@@ -222,6 +222,18 @@ namespace NorbeVex.Tests.WorkFlow
         }
 
         [Fact]
+        public void ATenantDeletesItsOwnActivity()
+        {
+            var service = new ActivityService();
+            var activity = new ActivityDetails { WorkflowId = Guid.NewGuid(), TenantId = tenantId, Name = "Ship", Description = "Ships the order", TypeName = typeof(NotificationActivity).FullName, AssemblyName = "NorbeVex.WorkFlow", CreatedBy = "wf-user" };
+            string id = service.CreateActivity(activity).ToString();
+
+            service.DeleteActivity(activity.WorkflowId.ToString(), id);
+
+            Assert.Null(service.GetActivity(activity.WorkflowId.ToString(), id));
+        }
+
+        [Fact]
         public void TheEngineRefusesWhatItCannotRun()
         {
             string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Bare " + Guid.NewGuid(), Description = "no definition" });
