@@ -72,6 +72,8 @@ namespace NorbeVex.WorkFlow.Service
                 // finished one.
                 Thread.Sleep(10000);
                 var trackingId = Guid.NewGuid();
+                try
+                {
                 var dateTimeNow = DateTimeHelper.GetDatabaseDateTime();
 
                 // Claims every Open track for this cycle by switching it to Queued and stamping it
@@ -99,6 +101,12 @@ namespace NorbeVex.WorkFlow.Service
 
                     service.UpdateTrackingStatus(incompleteTracks);
                     txScope.Complete();
+                }
+                }
+                catch (Exception ex)
+                {
+                    LogService.Write("WFTrackAudit", "Exception: " + ex.ToString());
+                    continue;
                 }
                 var maxProcessThreads = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"])
                                   ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"])
