@@ -69,11 +69,13 @@ namespace NorbeVex.WorkFlow.Service
         /// <param name="wfTracList">Workflow tracking list</param>
         public void UpdateTrackingStatus(List<WFTrack> wfTracList)
         {
-            ((IWFTrakingDAL)DALImplementationFactory.GetDALImplementation(typeof(IWFTrakingDAL))).SaveWFTracking(wfTracList);
-
-            // Unlike SaveWFTracking, the data layer write above always happens, and the batch
-            // repository, when set, is written as well, so a status update lands in both stores.
-            if (Repository != null)
+            // Like SaveWFTracking, the tracks go to exactly one store, the batch repository when
+            // set, otherwise the data layer.
+            if (Repository == null)
+            {
+                ((IWFTrakingDAL)DALImplementationFactory.GetDALImplementation(typeof(IWFTrakingDAL))).SaveWFTracking(wfTracList);
+            }
+            else
             {
                 Repository.SaveWFTracking(wfTracList);
             }
