@@ -250,6 +250,7 @@ namespace NorbeVex.WorkFlow.Service
                 {
                     ExceptionService.HandleException(ex, WorkFlowBatchManager.ExceptionPolicyName);
                     running = true;
+                    System.Threading.Thread.Sleep(delayTimeAfterDispatch);
                 }
             }
         }
@@ -267,6 +268,7 @@ namespace NorbeVex.WorkFlow.Service
                     newWfRequestLst.ForEach(item => item.Status = WFRecordStatus.Queued);
                     requestService.UpdateRequestStatus(newWfRequestLst);
                 }
+                transactionScope.Complete();
                 return newWfRequestLst;
             }
         }
@@ -290,8 +292,8 @@ namespace NorbeVex.WorkFlow.Service
             {
                 WorkflowModel workFlowModel = wfService.GetWorkflow(id, string.Empty);
                 
-                // WFInputFinderType is read as "type, assembly"; the first part is the type name
-                // and the second the assembly passed to Activator.CreateInstance.
+                // WFInputFinderType is read as "assembly,type"; the first part is the assembly
+                // and the second the type name passed to Activator.CreateInstance.
                 IWorkFlowInputFinder wfFinder=(IWorkFlowInputFinder)Activator.CreateInstance(workFlowModel.WFInputFinderType.Split(',')[0],
                                                                                     workFlowModel.WFInputFinderType.Split(',')[1]).Unwrap();
 
