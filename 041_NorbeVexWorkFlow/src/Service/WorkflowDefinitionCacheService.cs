@@ -125,11 +125,11 @@ namespace NorbeVex.WorkFlow.Service
                 CelloCacheManager.AddToCache(CacheKey, cachedDefs);
             }
 
-            // The cached instance itself is refilled from its stored XML and returned, so changes
-            // made by the caller reach the cached copy.
+            // A clone of the cached instance is refilled from its stored XML and returned, so changes
+            // made by the caller do not reach the cached copy.
             if (!string.IsNullOrEmpty(workflowDefinitionId) && cachedDefs.ContainsKey(workflowDefinitionId))
             {
-                var def = cachedDefs[workflowDefinitionId];
+                var def = CelloXmlSerializer.Clone<WorkflowDefinition>(cachedDefs[workflowDefinitionId]);
                 string xmlData = CelloCacheManager.GetData(WFXmlCacheKey + workflowDefinitionId) as string;
                 def.DeSerailizeFromXML(xmlData);
                 return def;
