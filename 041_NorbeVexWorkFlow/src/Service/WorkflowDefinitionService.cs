@@ -1020,6 +1020,11 @@ namespace NorbeVex.WorkFlow.Service
                         router.RoutingTable.RoutingConditions[index].InputTaskIds.RemoveAll(id => !taskIds.Contains(id));
                         // Remove the output task ids which are not in the dropped collection
                         router.RoutingTable.RoutingConditions[index].OutputTaskIds.RemoveAll(id => !taskIds.Contains(id));
+                        if (router.RoutingTable.RoutingConditions[index].InputTaskIds.Count == 0)
+                        {
+                            index++;
+                            continue;
+                        }
                         // Assumption: Only one input task is there
                         // Should be replaced with the task completion condition
                         string inputTaskId = router.RoutingTable.RoutingConditions[index].InputTaskIds[0].ToString();

@@ -234,6 +234,24 @@ namespace NorbeVex.Tests.WorkFlow
         }
 
         [Fact]
+        public void ADesignWhoseConnectedStepWasDeletedIsStillSaved()
+        {
+            SignIn("Add_WorkflowDesign", "Edit_WorkflowDesign");
+            string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Design " + Guid.NewGuid(), Description = "Order design" });
+            var designer = new WorkflowDefinitionService();
+            string defId = designer.CreateTemporaryWorkflowDefinition(wfId, null, tenantId, "wf-user", true).DefinitionId.ToString();
+            string start = Guid.NewGuid().ToString(), close = Guid.NewGuid().ToString();
+            designer.CreateTaskDefinition(defId, start, WFTaskType.Start);
+            designer.CreateTaskDefinition(defId, close, WFTaskType.Close);
+            designer.AddRouterConnections(defId, Guid.NewGuid().ToString(), start, close, false);
+            designer.DeleteTaskDefinition(defId, start);
+
+            designer.SaveWorkflowDefinition(defId, "wf-user");
+
+            Assert.Equal(new[] { "EndStep" }, designer.GetWorkflowDefinitionUnCached(defId).WorkflowItemDefinitions.OfType<TaskDefinition>().Select(t => t.TaskCode));
+        }
+
+        [Fact]
         public void TheEngineRefusesWhatItCannotRun()
         {
             string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Bare " + Guid.NewGuid(), Description = "no definition" });
