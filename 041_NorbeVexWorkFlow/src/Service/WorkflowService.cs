@@ -518,8 +518,8 @@ namespace NorbeVex.WorkFlow.Service
             if (wfModel != null)
             {
 
-                // WFInputFinderType must look like "TypeName,AssemblyName". The first part is the
-                // type and the second is the assembly. A value without a comma throws
+                // WFInputFinderType must look like "AssemblyName,TypeName". The first part is the
+                // assembly and the second is the type. A value without a comma throws
                 // IndexOutOfRangeException. Activator throws when it cannot load the type.
                 var wfFinder = (IWorkFlowInputFinder)Activator.CreateInstance(wfModel.WFInputFinderType.Split(',')[0],
                     wfModel.WFInputFinderType.Split(',')[1]).Unwrap();
@@ -618,6 +618,9 @@ namespace NorbeVex.WorkFlow.Service
             try
             {
                 ((IWorkflowDAL)DALImplementationFactory.GetDALImplementation(typeof(IWorkflowDAL))).DeleteWorkflowModel(workflowId);
+
+                WorkflowDefinitionCacheService.ClearCache();
+                WorkflowCacheService.ClearCache();
             }
             catch (DbException dbEx)
             {
@@ -792,13 +795,15 @@ namespace NorbeVex.WorkFlow.Service
                     // entry filed under the wrong key.
                     if (taskInstance.WorkFlowInstanceId == wfInstance.Id)
                     {
-                        // Every task found for an instance needs its definition to be loaded and
-                        // to have the task's id as a key in TaskDefinitions. A null definition
-                        // raises NullReferenceException, and a missing key raises
-                        // KeyNotFoundException. Either one escapes the DbException handler in the
-                        // caller.
-                        taskInstance.Task.TaskDefinition =
-                            wfInstance.WorkflowDefinition.TaskDefinitions[taskInstance.Task.TaskId.ToString()];
+                        // The task definition is assigned only when the instance's definition is
+                        // loaded and has the task's id as a key in TaskDefinitions. Otherwise the
+                        // task keeps its current definition.
+                        if (wfInstance.WorkflowDefinition != null &&
+                            wfInstance.WorkflowDefinition.TaskDefinitions.ContainsKey(taskInstance.Task.TaskId.ToString()))
+                        {
+                            taskInstance.Task.TaskDefinition =
+                                wfInstance.WorkflowDefinition.TaskDefinitions[taskInstance.Task.TaskId.ToString()];
+                        }
 
                         switch (taskInstance.CurrentExecutionStatus)
                         {
