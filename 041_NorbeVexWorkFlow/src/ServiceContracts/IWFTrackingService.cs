@@ -50,7 +50,7 @@ namespace NorbeVex.WorkFlow.ServiceContracts
         /// <param name="maxCount">The max count.</param>
         /// <param name="trackingId">The tracking id.</param>
         /// <returns></returns>
-        [OperationContract]
+        [OperationContract(Name = "GetWFTrackDetailsByTrackingId")]
         List<WFTrack> GetWFTrackDetails(WFTrackingStatus[] status, int maxCount, string trackingId);
     }
 }
