@@ -132,10 +132,9 @@ namespace NorbeVex.WorkFlow
                     if(Command.Parameters[i].Direction == ParameterDirection.Output)
                     {
                         OutParameters.Add(new SqlParameter(Command.Parameters[i].ParameterName, Command.Parameters[i].Value));
-                        // The lookup uses the parameter name with its "@" prefix, which a C#
-                        // property name cannot contain, so this write-back only succeeds if the
-                        // object's type reports such a property.
-                        PropertyInfo typePropertyInfo = type.GetProperty(Command.Parameters[i].ParameterName);
+                        // The lookup uses the parameter name without its "@" prefix, matching the
+                        // property names used when the parameters were created.
+                        PropertyInfo typePropertyInfo = type.GetProperty(Command.Parameters[i].ParameterName.TrimStart('@'));
                         if(typePropertyInfo != null)
                         {
                             typePropertyInfo.SetValue(output, Command.Parameters[i].Value, null);
@@ -158,11 +157,11 @@ namespace NorbeVex.WorkFlow
                     PropertyInfo inputProperty = inputType.GetProperty(item.ParameterName);
                     object value = null;
 
-                    // Only pure Input parameters take a value; InputOutput, Output and a missing
-                    // property all send null.
-                    if(item.Direction == ParameterDirection.Input && inputProperty != null)
+                    // Input and InputOutput parameters take the property value, with DBNull for a
+                    // null value; Output and a missing property send null.
+                    if((item.Direction == ParameterDirection.Input || item.Direction == ParameterDirection.InputOutput) && inputProperty != null)
                     {
-                        value = inputProperty.GetValue(input, null);
+                        value = inputProperty.GetValue(input, null) ?? DBNull.Value;
                     }
 
                     var parameter = new SqlParameter("@" + item.ParameterName, value);
