@@ -404,7 +404,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
         /// <param name="value">The value.</param>
         private static void AddParameter(DbCommand command, String paramName, object value)
         {
-            command.Parameters.Add(new SqlParameter(paramName, value));
+            command.Parameters.Add(new SqlParameter(paramName, value ?? System.DBNull.Value));
         }
 
         /// <summary>
