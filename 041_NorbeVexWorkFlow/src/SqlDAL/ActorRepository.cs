@@ -23,9 +23,9 @@ namespace NorbeVex.WorkFlow.SqlDAL
     {
         #region Private Fields
 
-        private static Dictionary<string, Dictionary<string, List<string>>> roleUserList;
+        private static Dictionary<string, Dictionary<string, List<string>>> roleUserList = new Dictionary<string, Dictionary<string, List<string>>>();
 
-        private static Dictionary<string, Dictionary<string, string>> userList;
+        private static Dictionary<string, Dictionary<string, string>> userList = new Dictionary<string, Dictionary<string, string>>();
 
         #endregion
         /// <summary>
@@ -42,7 +42,12 @@ namespace NorbeVex.WorkFlow.SqlDAL
             List<string> userIds = new List<string>();
             // Each tenant's role-to-user map is loaded once and reused by later calls, so later
             // role or membership changes are not picked up by this class.
-            if (roleUserList == null || !roleUserList.ContainsKey(tenantId))
+            bool tenantLoaded;
+            lock (roleUserList)
+            {
+                tenantLoaded = roleUserList.ContainsKey(tenantId);
+            }
+            if (!tenantLoaded)
             {
                 IRoleService roleService = (IRoleService)ServiceLocator.GetServiceImplementation(typeof(IRoleService));
 
@@ -91,7 +96,12 @@ namespace NorbeVex.WorkFlow.SqlDAL
             // Roles not among roleIds are ignored; a requested role absent from the cached tenant
             // map adds nothing. The same user appears more than once if it belongs to several
             // requested roles, or if both role lookups returned it.
-            roleUserList[tenantId].Where(x => roleIds.Contains(x.Key)).ToList().ForEach(x =>
+            Dictionary<string, List<string>> tenantRoleUsers;
+            lock (roleUserList)
+            {
+                tenantRoleUsers = roleUserList[tenantId];
+            }
+            tenantRoleUsers.Where(x => roleIds.Contains(x.Key)).ToList().ForEach(x =>
                 {
                     userIds.AddRange(x.Value);
                 });
@@ -111,7 +121,12 @@ namespace NorbeVex.WorkFlow.SqlDAL
         {
             List<string> userIds = new List<string>();
             // Each tenant's user id to user name map is loaded once and reused by later calls.
-            if (userList == null || !userList.ContainsKey(tenantId))
+            bool tenantLoaded;
+            lock (userList)
+            {
+                tenantLoaded = userList.ContainsKey(tenantId);
+            }
+            if (!tenantLoaded)
             {
                 if (userList == null)
                 {
@@ -135,7 +150,12 @@ namespace NorbeVex.WorkFlow.SqlDAL
             }
             // Matching is by exact user name; several user ids with the same name are all
             // returned, in map order.
-            userList[tenantId].Where(x => userNames.Contains(x.Value)).ToList().ForEach(x =>
+            Dictionary<string, string> tenantUsers;
+            lock (userList)
+            {
+                tenantUsers = userList[tenantId];
+            }
+            tenantUsers.Where(x => userNames.Contains(x.Value)).ToList().ForEach(x =>
                 {
                     userIds.Add(x.Key);
                 });
