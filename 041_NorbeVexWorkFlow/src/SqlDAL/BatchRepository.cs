@@ -366,10 +366,11 @@ namespace NorbeVex.WorkFlow.SqlDAL
                 return;
             }
 
-            // Both lists start empty, so if no instance was created in this batch nothing is
-            // deleted here and every captured actor set is re-inserted.
+            // The delete list starts empty and the add list starts with every captured entry, so
+            // if no instance was created in this batch nothing is deleted here and every captured
+            // actor set is re-inserted.
             List<DynamicTaskActor> deleteDynamicActorDetails = new List<DynamicTaskActor>();
-            List<DynamicTaskActor> addDynamicActorDetails = new List<DynamicTaskActor>();
+            List<DynamicTaskActor> addDynamicActorDetails = dynamicTaskActorDetails;
 
             if (dynamicTaskActorDetails != null && dynamicTaskActorDetails.Count() > 0 && 
                 _workFlowInstanceList != null && _workFlowInstanceList.Count() > 0)
@@ -600,9 +601,12 @@ namespace NorbeVex.WorkFlow.SqlDAL
                 }
                 else
                 {
-                    // This changes the buffered task instance in memory, so CurrentExecutionStatus
-                    // no longer holds the committed value after a revert.
+                    // This swaps the statuses on the buffered task instance in memory, so the
+                    // upsert matches the committed value and CurrentExecutionStatus no longer
+                    // holds it after a revert.
+                    var committedStatus = taskInstance.CurrentExecutionStatus;
                     taskInstance.CurrentExecutionStatus = taskInstance.PreviousExecutionStatus;
+                    taskInstance.PreviousExecutionStatus = committedStatus;
                     editTaskInstance.Add(taskInstance);
                 }
             }
