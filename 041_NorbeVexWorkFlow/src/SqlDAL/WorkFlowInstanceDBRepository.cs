@@ -256,9 +256,9 @@ namespace NorbeVex.WorkFlow.SqlDAL
         /// <param name="connection">The connection.</param>
         private void SaveWorkflowInstanceDetails(WorkflowInstance workflowInstance, SqlConnection connection)
         {
-            // Only WFXmlInput input is persisted. Any other input type, or null input, returns
-            // here, even when WFState is set.
-            if (!(workflowInstance.WorkflowInput is WFXmlInput))
+            // Only WFXmlInput input is persisted; without input, WFState alone is. Any other
+            // input type returns here; a save without input writes NULL to Input.
+            if (!(workflowInstance.WorkflowInput is WFXmlInput) && (workflowInstance.WorkflowInput != null || workflowInstance.WFState == null))
             {
                 return;
             }
