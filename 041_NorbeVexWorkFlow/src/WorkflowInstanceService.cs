@@ -515,10 +515,10 @@ namespace NorbeVex.WorkFlow
             WorkflowTaskActorService wfTaskActorService = new WorkflowTaskActorService(Repository);
             foreach (ManualTaskDefinition taskDefinition in taskDefinitions)
             {
-                // Unlike the lookups by code, this one does not exclude expired tasks. The cast
+                // Like the lookups by code, this one excludes completed and expired tasks. The cast
                 // throws if the matched routed task is not a manual instance.
                 ManualWorkflowTaskInstance taskInstance = (ManualWorkflowTaskInstance)Instance.RoutedTasks.Where(taskInstanceDetail => taskInstanceDetail.Task.TaskDefinition.TaskId == taskDefinition.TaskId &&
-                                                                              !taskInstanceDetail.ExecutionStatus.Contains("Completed")).FirstOrDefault();
+                                                                              !taskInstanceDetail.ExecutionStatus.Contains("Completed") && !taskInstanceDetail.ExecutionStatus.Contains("Expired")).FirstOrDefault();
                 if (taskInstance != null)
                 {
                     // Eligibility here comes from the definition's actor rule for the tenant, not
