@@ -150,7 +150,7 @@ namespace NorbeVex.Template.Helpers
                 // Register Arguments to the evaluator
                 if (args != null && args.Length > 0)
                 {
-                    foreach (var o in args)
+                    foreach (var o in args.Where(x => x != null))
                     {
                         evaluator.RegisterType(o.GetType().Name, o);
                     }
@@ -500,7 +500,7 @@ namespace NorbeVex.Template.Helpers
 
             if (args != null)
             {
-                foreach (var arg in args)
+                foreach (var arg in args.Where(x => x != null))
                 {
                     string name = arg.GetType().Name;
                     lstNames.Add(name);

@@ -46,6 +46,12 @@ namespace NorbeVex.Tests.Template
         }
 
         [Fact]
+        public void IfBlockHoldsWhenAPlaceholderObjectIsMissing()
+        {
+            Assert.Equal("Hello Ada!", TemplateHelper.ProcessTemplate("Hello{{if(Name == \"Ada\")}} Ada{{endif}}!", Fields, null, new object[] { null }, "tenant"));
+        }
+
+        [Fact]
         public void TemplateMethodsCompareAndTestTheirArguments()
         {
             Assert.Equal("True", Fill("{{EQUALS(a, a)}}"));
