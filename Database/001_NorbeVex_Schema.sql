@@ -636,12 +636,12 @@ CREATE TABLE [dbo].[RoleTenant] (
 
 -- Tables of other parts that a tenant's deletion and search reach (only the columns they use).
 CREATE TABLE [dbo].[DataViewFields] (
-    DataViewField_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
+    DataViewField_ID INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
     DataViewField_FieldID NVARCHAR(255) NULL,
-    DataViewField_DataViewID NVARCHAR(255) NULL,
-    DataViewField_TypeID NVARCHAR(255) NULL,
+    DataViewField_DataViewID INT NULL,
+    DataViewField_TypeID INT NULL,
     DataViewField_ExtendedTenantCode UNIQUEIDENTIFIER NULL,
-    DataViewField_GlobalId NVARCHAR(255) NULL,
+    DataViewField_GlobalId INT NULL,
     DataViewField_IsGlobalField BIT NULL,
     DataViewField_IsFixed BIT NULL
 );
@@ -807,7 +807,7 @@ CREATE TABLE [dbo].[EntityFields] (
 
 CREATE TABLE [dbo].[DataViewFieldProperties] (
     FieldProperties_ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY DEFAULT (NEWID()),
-    FieldProperties_FieldID NVARCHAR(255) NULL,
+    FieldProperties_FieldID INT NULL,
     FieldProperties_TenantID UNIQUEIDENTIFIER NULL,
     FieldProperties_FieldName NVARCHAR(255) NULL,
     FieldProperties_Ordinal INT NULL,

@@ -4,12 +4,14 @@ using System.Linq;
 using System.Security.Principal;
 using System.Threading;
 using NorbeVex.DAL.Logger;
+using NorbeVex.DAL.ViewManagement;
 using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.ProductAnalytics;
 using NorbeVex.Model.Logger;
+using NorbeVex.Model.ViewManagement;
 using NorbeVex.ServiceContracts.ProductAnalytics;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.DataManagement;
@@ -188,6 +190,19 @@ namespace NorbeVex.Tests.SqlDAL
             Assert.Equal(2, usage[day.AddHours(10)]);
             Assert.Equal(1, usage[day.AddHours(11).AddMinutes(30)]);
             Assert.Equal(3, usage.Values.Sum());
+        }
+
+        [Fact]
+        public void ADataViewFieldIsStoredWithItsTenantsPropertiesAndReadBackInItsView()
+        {
+            string tenantId = UserIdentity.TenantID, viewId = "Orders" + Guid.NewGuid().ToString("N");
+            var views = DALImplementationFactory.Resolve<IViewMetaDataDAL>();
+            int dataViewId = int.Parse(views.SaveDataView(new DataViewMetaData { DataView = new NorbeVex.Model.ViewManagement.DataView { DataViewID = viewId, MainEntity = "Order", Description = "Orders" }, DataViewName = "Orders", TenantId = tenantId }));
+            views.UpdateDataViewField(new DataViewFieldMetaData { FieldID = "Order_Number", FieldType = FieldType.Number, DisplayName = "Number", IsVisible = true, Ordinal = 2, CreatedBy = UserIdentity.UserId }, tenantId, dataViewId);
+
+            DataViewFieldMetaData field = views.GetDataViewMetaData(tenantId, viewId).AvailableFields["Order_Number"];
+            Assert.Equal(new object[] { "Number", FieldType.Number, true, 2 }, new object[] { field.DisplayName, field.FieldType, field.IsVisible, field.Ordinal });
+            Assert.Equal(field.ID, views.GetDataViewFieldDetails(tenantId, "Order_Number", dataViewId).ID);
         }
 
         /// <summary>Runs a statement on the stand-in with the given values as @p0, @p1, ...</summary>
