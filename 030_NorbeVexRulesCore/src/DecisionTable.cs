@@ -216,8 +216,8 @@ namespace NorbeVex.Rules.Core
                 i = 0;
                 foreach (ColumnBase column in columns)
                 {
-                    // A cell is read before the column type is known, so a row with fewer cells
-                    // than columns throws even when the column would be skipped.
+                    // Dynamic columns hold no cell, so they are skipped before a cell is read.
+                    if (column is IDynamicColumn) continue;
                     cell = row[i];
                     if (column is ConditionColumn)
                     {

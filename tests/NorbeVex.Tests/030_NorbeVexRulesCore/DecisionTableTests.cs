@@ -44,6 +44,18 @@ namespace NorbeVex.Tests.RulesCore
         }
 
         [Fact]
+        public void DynamicLastColumnHoldsNoCell()
+        {
+            var table = Table(typeof(IntValue).AssemblyQualifiedName);
+            table.Columns.Add(new DynamicColumnGrouping { Id = "d1", ColumnCode = "Extra" });
+            var row = table.NewRow();
+            row[0].Value.FromString("18");
+            row[1].Value.FromString("5");
+
+            Assert.Equal("(Age >= 18)", Rule(table.ToRuleObjects(ExecutionMode.ActionMode, new WorkingMemory()), 0).Conditions.Single().ToRuleString().Trim());
+        }
+
+        [Fact]
         public void RangeCellUsesBothConditionTemplates()
         {
             var table = Table(typeof(IntValueRange).AssemblyQualifiedName);
