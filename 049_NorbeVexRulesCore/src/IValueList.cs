@@ -59,11 +59,11 @@ namespace NorbeVex.Rules.Core
             if (ss.Count != 2)
                 return false;
 
-            // Each side is parsed by its own value type. Parse failures inside Start or End are
-            // not reported, and true is still returned.
-            Start.FromString(ss[0].ToString().Trim());
-            End.FromString(ss[1].ToString().Trim());
-            return true;
+            // Each side is parsed by its own value type. A parse failure inside Start or End
+            // makes the whole range report false.
+            bool startOk = Start.FromString(ss[0].ToString().Trim());
+            bool endOk = End.FromString(ss[1].ToString().Trim());
+            return startOk && endOk;
         }
         #endregion
 
