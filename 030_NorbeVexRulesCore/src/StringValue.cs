@@ -12,11 +12,11 @@ namespace NorbeVex.Rules.Core
         }
 
         /// <summary>
-        /// Wraps the value in double quotes for the rule text. Embedded quotes are not escaped.
+        /// Wraps the value in double quotes for the rule text, escaping embedded quotes and backslashes.
         /// </summary>
         public override string ToRuleString()
         {
-            return string.Format("\"{0}\"", Value);
+            return string.Format("\"{0}\"", (Value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\""));
         }
 
         /// <summary>

@@ -567,7 +567,7 @@ namespace NorbeVex.Rules.Core
                 sb.Append(strFirstCondition.Replace("@va", (StartValue).ToString()));
 
             }
-            if (sb.Length > 0)
+            if (sb.Length > 0 && EndValue != -1)
                 sb.Append(" && ");
 
             if (EndValue != -1)
@@ -630,7 +630,7 @@ namespace NorbeVex.Rules.Core
             {
                 sb.Append(strFirstCondition.Replace("@va", StartValue.ToString()));
             }
-            if (sb.Length > 0)
+            if (sb.Length > 0 && EndValue != -1)
                 sb.Append(" && ");
             if (EndValue != -1)
             {
@@ -696,7 +696,7 @@ namespace NorbeVex.Rules.Core
 
         public override string ToRuleString()
         {
-            return string.Format("\"{0}\"", Value);
+            return string.Format("\"{0}\"", (Value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\""));
         }
 
         public override bool FromString(string str)

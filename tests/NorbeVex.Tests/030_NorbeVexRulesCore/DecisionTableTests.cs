@@ -56,6 +56,17 @@ namespace NorbeVex.Tests.RulesCore
         }
 
         [Fact]
+        public void QuoteInAStringCellIsEscapedInTheRuleText()
+        {
+            var table = Table(typeof(StringValue).AssemblyQualifiedName);
+            var row = table.NewRow();
+            row[0].Value.FromString("O\"Brien");
+            row[1].Value.FromString("5");
+
+            Assert.Equal("(Age >= \"O\\\"Brien\")", Rule(table.ToRuleObjects(ExecutionMode.ActionMode, new WorkingMemory()), 0).Conditions.Single().ToRuleString().Trim());
+        }
+
+        [Fact]
         public void RangeCellUsesBothConditionTemplates()
         {
             var table = Table(typeof(IntValueRange).AssemblyQualifiedName);
