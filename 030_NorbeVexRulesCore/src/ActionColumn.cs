@@ -80,7 +80,7 @@ namespace NorbeVex.Rules.Core
             // handle nulls
             if (Action.IsInValid())
                 this.Action = getPredefinedAction(ActionMode);
-            if (ValueDumpModeAction.IsInValid())
+            if (ValueDumpModeAction.IsInValid() && ValueDumpActionMode != ActionMode.UseActionGiven)
                 this.ValueDumpModeAction = getPredefinedAction(ValueDumpActionMode);
 
             // get applicable action

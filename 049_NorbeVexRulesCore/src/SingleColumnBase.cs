@@ -79,7 +79,7 @@ namespace NorbeVex.Rules.Core
             {
                 Action = getPredefinedAction(ActionMode);
             }
-            if (ValueDumpModeAction.IsInValid())
+            if (ValueDumpModeAction.IsInValid() && ValueDumpActionMode != ActionMode.UseActionGiven)
             {
                 ValueDumpModeAction = getPredefinedAction(ValueDumpActionMode);
             }

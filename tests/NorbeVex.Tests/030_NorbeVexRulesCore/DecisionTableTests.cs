@@ -56,6 +56,17 @@ namespace NorbeVex.Tests.RulesCore
         }
 
         [Fact]
+        public void ValueDumpModeWithoutADumpActionUsesTheColumnsAction()
+        {
+            var table = Table(typeof(IntValue).AssemblyQualifiedName);
+            var row = table.NewRow();
+            row[0].Value.FromString("18");
+            row[1].Value.FromString("5");
+
+            Assert.Equal("Discount = 5", Rule(table.ToRuleObjects(ExecutionMode.ValueDumpMode, new WorkingMemory()), 0).ThenActions.Single().ToRuleString().Trim());
+        }
+
+        [Fact]
         public void QuoteInAStringCellIsEscapedInTheRuleText()
         {
             var table = Table(typeof(StringValue).AssemblyQualifiedName);
