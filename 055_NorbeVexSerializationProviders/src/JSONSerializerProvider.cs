@@ -46,9 +46,10 @@ namespace NorbeVex.Serialization.Providers
                 return null;
             }
 
-            // typeName is never read, so the result is never the named type; Json.NET returns a
-            // JObject, JArray or primitive value shaped by the content alone.
-            return JsonConvert.DeserializeObject<object>(content);
+            // typeName is resolved to a type and the content is read as that type; when it cannot be
+            // resolved, Json.NET returns a JObject, JArray or primitive value shaped by the content alone.
+            System.Type targetType = string.IsNullOrEmpty(typeName) ? null : System.Type.GetType(typeName);
+            return JsonConvert.DeserializeObject(content, targetType);
         }
     }
 }
