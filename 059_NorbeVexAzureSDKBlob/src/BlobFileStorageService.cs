@@ -124,7 +124,7 @@ namespace NorbeVex.Azure.SDK.Blob
                         // Only the last URI segment is compared, so a blob stored under a virtual
                         // directory matches by its bare name, and the first match in listing order
                         // wins.
-                        if (logoItem.Uri.Segments[logoItem.Uri.Segments.Length - 1] == fileName)
+                        if (Uri.UnescapeDataString(logoItem.Uri.Segments[logoItem.Uri.Segments.Length - 1]) == fileName)
                         {
                             return logoItem.Uri.ToString();
                         }

@@ -112,7 +112,7 @@ namespace NorbeVex.Services.ViewManagement
                         // ".../mycontainer/a.png" the segment is "a.png". Blobs whose names
                         // contain "/" show up as directory items and never match on their full
                         // name.
-                        if (blob.Uri.Segments[blob.Uri.Segments.Length - 1] == fileName)
+                        if (Uri.UnescapeDataString(blob.Uri.Segments[blob.Uri.Segments.Length - 1]) == fileName)
                         {
                             return blob.Uri.ToString();
                         }

@@ -76,5 +76,15 @@ namespace NorbeVex.Tests.AzureBlob
 
             Assert.Equal(string.Empty, storage.GetFile(string.Empty, "missing.txt"));
         }
+
+        [Fact]
+        public void FileWhoseNameHasASpaceIsFound()
+        {
+            var storage = new BlobFileStorageService { ContainerName = "logos" };
+            string name = "tenant logo " + Guid.NewGuid().ToString("N") + ".txt";
+            storage.StoreFile(string.Empty, name, Encoding.UTF8.GetBytes("tenant logo"));
+
+            Assert.NotEqual(string.Empty, storage.GetFile(string.Empty, name));
+        }
     }
 }
