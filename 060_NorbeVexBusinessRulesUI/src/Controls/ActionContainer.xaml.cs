@@ -21,10 +21,16 @@ namespace NorbeVex.BusinessRules.UI.Controls
 
         /// <summary>
         /// Existing actions are added as editors on every data context change; editors from a
-        /// previous context are not removed first.
+        /// previous context are removed first.
         /// </summary>
         void ActionContainer_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            foreach (var panel in _controls.Values)
+            {
+                wrapPanel.Children.Remove(panel);
+            }
+            _controls.Clear();
+
             if (this.DataContext != null && this.DataContext is ActionContainerViewModel && (this.DataContext as ActionContainerViewModel).Actions != null)
             {
                 foreach (var action in (this.DataContext as ActionContainerViewModel).Actions)
