@@ -41,12 +41,17 @@ namespace NorbeVex.BusinessRules.UI.Controls
         }
 
         /// <summary>
-        /// Builds one row per existing condition. The rows already in the panel are neither cleared
-        /// nor removed, so a second change of DataContext adds rows again. Unregistering before
+        /// Builds one row per existing condition. The rows built for the previous DataContext are
+        /// removed first. Unregistering before
         /// registering keeps a single handler per token.
         /// </summary>
         void ConditionContainer_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            foreach (StackPanel panel in _controls.Values)
+            {
+                this.ContentStackPanel.Children.Remove(panel);
+            }
+            _controls.Clear();
             if (this.DataContext != null && this.DataContext is ConditionContainerViewModel &&
                 (this.DataContext as ConditionContainerViewModel).Conditions != null)
             {
@@ -67,6 +72,12 @@ namespace NorbeVex.BusinessRules.UI.Controls
             {
                 ConditionContainerViewModel conditionContainer =
                     this.DataContext as ConditionContainerViewModel;
+
+                // Runs only when this container built the sender's row.
+                if (conditionContainer == null || !_controls.ContainsKey(item))
+                {
+                    return;
+                }
 
                 // Create new item
                 ConditionModel newItem = conditionContainer.AddNewCondition(item.ConditionModel);
