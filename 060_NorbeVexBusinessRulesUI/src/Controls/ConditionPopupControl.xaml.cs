@@ -72,6 +72,11 @@ namespace NorbeVex.BusinessRules.UI.Controls
             Storyboard.SetTarget(animation, this.popup);
             Storyboard.SetTargetProperty(animation, new PropertyPath("IsOpen"));
             storyboard.Children.Add(animation);
+            storyboard.Completed += (s, args) =>
+            {
+                this.popup.IsOpen = false;
+                storyboard.Stop();
+            };
             storyboard.Begin();
         }
 
