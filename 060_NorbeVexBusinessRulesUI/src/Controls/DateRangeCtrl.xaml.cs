@@ -51,13 +51,13 @@ namespace NorbeVex.BusinessRules.UI.Controls
         }
 
         /// <summary>
-        /// Pickers are enabled when Value is true. A null IsReadOnly, or a null Value, throws here.
+        /// Pickers are enabled when Value is false. A null IsReadOnly, or a null Value, throws here.
         /// </summary>
         private static void OnReadyOnlyPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DateRangeCtrl dateCtrl = (DateRangeCtrl)d;
-            dateCtrl.txtFrom.IsEnabled = (bool)dateCtrl.IsReadOnly.Value;
-            dateCtrl.txtTo.IsEnabled = (bool)dateCtrl.IsReadOnly.Value;
+            dateCtrl.txtFrom.IsEnabled = !(bool)dateCtrl.IsReadOnly.Value;
+            dateCtrl.txtTo.IsEnabled = !(bool)dateCtrl.IsReadOnly.Value;
         }
 
         public DateRangeCtrl()
