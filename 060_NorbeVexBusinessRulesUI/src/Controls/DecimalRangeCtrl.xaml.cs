@@ -26,8 +26,8 @@ namespace NorbeVex.BusinessRules.UI.Controls
         }
 
         /// <summary>
-        /// Only the inputs for the current DisplaySpinBox mode get the new DataContext. If the mode
-        /// is switched later, the other pair keeps its old context until CustomValue changes again.
+        /// Only the inputs for the current DisplaySpinBox mode get the new DataContext. Switching the
+        /// mode later gives the newly visible pair a DataContext from the current CustomValue.
         /// </summary>
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -63,16 +63,16 @@ namespace NorbeVex.BusinessRules.UI.Controls
         }
 
         /// <summary>
-        /// In spin mode Value feeds IsEditable; in text mode the same Value feeds the text boxes'
-        /// IsReadOnly, so true means opposite things in the two modes. A null IsReadOnly throws.
+        /// In spin mode the negated Value feeds IsEditable; in text mode Value feeds the text boxes'
+        /// IsReadOnly, so true means read-only in both modes. A null IsReadOnly throws.
         /// </summary>
         private static void OnReadyOnlyPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DecimalRangeCtrl spinCtrl = (DecimalRangeCtrl)d;
             if (spinCtrl.DisplaySpinBox)
             {
-                spinCtrl.spinFrom.IsEditable = (bool)spinCtrl.IsReadOnly.Value;
-                spinCtrl.spinTo.IsEditable = (bool)spinCtrl.IsReadOnly.Value;
+                spinCtrl.spinFrom.IsEditable = !(bool)spinCtrl.IsReadOnly.Value;
+                spinCtrl.spinTo.IsEditable = !(bool)spinCtrl.IsReadOnly.Value;
             }
             else
             {
@@ -114,6 +114,7 @@ namespace NorbeVex.BusinessRules.UI.Controls
                 dateCtrl.spinBoxStackPanel.Visibility = Visibility.Collapsed;
                 dateCtrl.txtBoxStackPanel.Visibility = Visibility.Visible;
             }
+            OnValueChanged(d, e);
         }
 
         public DecimalRangeCtrl()
