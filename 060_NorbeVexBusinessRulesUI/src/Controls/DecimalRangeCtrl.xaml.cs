@@ -115,6 +115,8 @@ namespace NorbeVex.BusinessRules.UI.Controls
                 dateCtrl.txtBoxStackPanel.Visibility = Visibility.Visible;
             }
             OnValueChanged(d, e);
+            if (dateCtrl.IsReadOnly != null)
+                OnReadyOnlyPropertyChanged(d, e);
         }
 
         public DecimalRangeCtrl()

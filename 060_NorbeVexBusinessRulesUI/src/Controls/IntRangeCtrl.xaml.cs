@@ -66,8 +66,7 @@ namespace NorbeVex.BusinessRules.UI.Controls
         {
             var c = d as IntRangeCtrl;
             // A fresh view model is built on each change and is handed only to the pair of inputs
-            // currently shown, so switching DisplaySpinBox afterwards leaves the other pair
-            // without this value.
+            // currently shown; switching DisplaySpinBox hands the value to the newly shown pair.
             var vm = new IntRangeViewModel(c.CustomValue);
             if (c.DisplaySpinBox)
             {
@@ -130,7 +129,9 @@ namespace NorbeVex.BusinessRules.UI.Controls
                 c.spinBoxStackPanel.Visibility = Visibility.Collapsed;
                 c.txtBoxStackPanel.Visibility = Visibility.Visible;
             }
-
+            OnValueChanged(d, e);
+            if (c.IsReadOnly != null)
+                OnReadyOnlyPropertyChanged(d, e);
         }
     }
 }
