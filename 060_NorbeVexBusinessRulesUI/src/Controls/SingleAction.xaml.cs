@@ -75,7 +75,7 @@ namespace NorbeVex.BusinessRules.UI.Controls
                 control = new ComboBox()
                 {
                     MinWidth=100,
-                    ItemsSource = lookupvar.Keys.Select(e => new ComboBoxItem() { Name = e.Id, Content = e.Name })
+                    ItemsSource = lookupvar.Keys.Select(e => new ComboBoxItem() { Tag = e.Id, Content = e.Name })
                 };
                 ((ComboBox)control).SelectedValuePath = "Content";
                 valueBinding.ConverterParameter = typeof(LookupValue);

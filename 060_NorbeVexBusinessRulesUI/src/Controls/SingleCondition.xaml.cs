@@ -70,7 +70,7 @@ namespace NorbeVex.BusinessRules.UI.Controls
                 control = new ComboBox()
                 {
                     MinWidth=100,
-                    ItemsSource = lookupvar.Keys.Select(e => new ComboBoxItem() { Name = e.Id, Content = e.Name })
+                    ItemsSource = lookupvar.Keys.Select(e => new ComboBoxItem() { Tag = e.Id, Content = e.Name })
                 };
                 ((ComboBox)control).SelectedValuePath = "Content";
                 valueBinding.ConverterParameter = typeof(LookupValue);
@@ -167,6 +167,7 @@ namespace NorbeVex.BusinessRules.UI.Controls
                                 {
                                     datacontext.Value = new IntValue();
                                 }
+                                valueBinding.ConverterParameter = typeof(IntValue);
                                 TextBoxFilterService.SetFilter(control, TextBoxFilterType.PositiveInteger);
                             }
                             control.MinWidth = 120;
