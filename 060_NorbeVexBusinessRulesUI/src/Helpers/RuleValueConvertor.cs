@@ -29,7 +29,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                 DecimalValue decimalValue = value as DecimalValue;
                 return decimalValue == null ? (decimal)0 : decimalValue.Value;
             }
-            else if (targetType == typeof(DateTime))
+            else if (targetType == typeof(DateTime) || targetType == typeof(DateTime?))
             {
                 DateValue dateValue = value as DateValue;
                 // With no date set, the current moment is shown. That value is written back as a
