@@ -143,7 +143,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                     stringTemplate.Append("<ComboBox MinHeight='25' MinWidth='100' VerticalAlignment='Center' HorizontalAlignment='Stretch'")
                                   .Append(" SelectedValue=\"{Binding ")
                                   .Append(columnName)
-                                  .Append(", Mode=TwoWay, Converter={StaticResource rvc}}\" SelectedValuePath='Content'>");
+                                  .Append(", Mode=TwoWay, Converter={StaticResource rvc}}\" SelectedValuePath='Tag'>");
                     stringTemplate.Append("<ComboBox.Items>");
                     if (variable is LookupVariable)
                     {
@@ -151,7 +151,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                         // null, and the loop throws.
                         foreach (var key in ((LookupVariable)variable).Keys as System.Collections.Generic.List<LookupEntry>)
                         {
-                            stringTemplate.Append(string.Format("<ComboBoxItem Name=\"{0}\" Content=\"{1}\" />", key.Id, key.Name));
+                            stringTemplate.Append(string.Format("<ComboBoxItem Tag=\"{0}\" Content=\"{1}\" />", key.Id, key.Name));
                         }
                     }
                     stringTemplate.Append("</ComboBox.Items>");
