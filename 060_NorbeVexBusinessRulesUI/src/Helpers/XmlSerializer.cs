@@ -90,7 +90,7 @@ namespace NorbeVex.BusinessRules.UI.Helpers
                 xwriter.WriteAttributeString("Type", info.PropertyType.ToString());
                 // A null value is written as the literal "x:Null", and Deserialize treats that
                 // exact string as null, so a real value equal to "x:Null" cannot round-trip.
-                xwriter.WriteAttributeString("Value", value != null ? value.ToString() : "x:Null");
+                xwriter.WriteAttributeString("Value", value != null ? Convert.ToString(value, CultureInfo.InvariantCulture) : "x:Null");
                 xwriter.WriteEndElement();
             }
             xwriter.WriteEndElement();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using NorbeVex.BusinessRules.UI.Helpers;
 using NorbeVex.BusinessRules.UI.Models;
@@ -75,6 +76,32 @@ namespace NorbeVex.Tests.BusinessRulesUI
             Assert.False(Validator.TryValidateObject(read.Rows[0], new ValidationContext(read.Rows[0]), results));
             Assert.Equal("Age", results.Single().MemberNames.Single());
             Assert.True(Validator.TryValidateObject(read.Rows[1], new ValidationContext(read.Rows[1]), new List<ValidationResult>()));
+        }
+
+        [Fact]
+        public void RowSavedUnderACommaDecimalCultureLoadsTheSameNumber()
+        {
+            CustomTypeHelper<DTRowData>.ClearProperties();
+            CustomTypeHelper<DTRowData>.AddProperty("Rate", typeof(decimal));
+            var row = new DTRowData();
+            row.SetPropertyValue("Rate", 1.5m);
+            var designed = new DecisionTableRuleData();
+            designed.Columns.Add(new DTColumnDetails { ColumnName = "Rate", ColumnDataType = typeof(decimal) });
+            designed.Rows.Add(row);
+            var culture = CultureInfo.CurrentCulture;
+            string xml;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                xml = XmlSerializer.Serialize(designed);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            CustomTypeHelper<DTRowData>.ClearProperties();
+
+            Assert.Equal(1.5m, XmlSerializer.Deserialize(xml).Rows.Single().GetPropertyValue("Rate"));
         }
 
         [Fact]
