@@ -91,6 +91,7 @@ namespace NorbeVex.BusinessRules.UI.Models
                 this.Model.Variable = value as Variable;
                 RaisePropertyChanged(() => this.Variable);
                 RaisePropertyChanged(() => this.VariableName);
+                RaisePropertyChanged(() => this.ConditionText);
                 // This runs after the variable is stored so that the operator list and the default
                 // lookup value follow the new variable's type.
                 InferOpAndValue();
@@ -193,6 +194,7 @@ namespace NorbeVex.BusinessRules.UI.Models
             {
                 this.Model.Operator = UIUtil.GetRelationalOperatorForDisplayName(value);
                 RaisePropertyChanged(() => this.Operator);
+                RaisePropertyChanged(() => this.ConditionText);
             }
         }
         /// <summary>
@@ -234,6 +236,7 @@ namespace NorbeVex.BusinessRules.UI.Models
                 // the model holds the variable's own lookup key rather than the caller's copy.
                 this.Model.Value = InferAndGetValue(value);
                 RaisePropertyChanged(() => this.Value);
+                RaisePropertyChanged(() => this.ConditionText);
             }
         }
         /// <summary>
@@ -281,6 +284,7 @@ namespace NorbeVex.BusinessRules.UI.Models
             {
                 this.Model.LogicalOperator = value;
                 RaisePropertyChanged(() => this.LogicalOperator);
+                RaisePropertyChanged(() => this.ConditionText);
             }
         }
         /// <summary>
