@@ -142,6 +142,7 @@ namespace NorbeVex.BusinessRules.UI.Models
                 // Picking a variable rebuilds ControlTypes, but SelectedControlType is left as it
                 // was and may no longer be in the list.
                 SetControlTypes(_selectedVariable);
+                if (_selectedVariable is Variable) SetDataType(_selectedControl);
             }
         }
 

@@ -109,6 +109,7 @@ namespace NorbeVex.Tests.BusinessRulesUI
         {
             var column = new DTColumnDetails();
             column.SelectedVariable = new Variable { Name = "Age", Type = VariableType.Int };
+            Assert.Equal(typeof(IntValue), column.ColumnDataType);
             column.SelectedControlType = "Text Box Range";
             column.SelectedColumnType = "Condition";
             var text = new DTColumnDetails();
