@@ -24,7 +24,7 @@ namespace NorbeVex.BusinessRules.UI
             // Null and empty strings both become null. Values that are not strings pass through
             // unchanged.
             var stringValue = value as string;
-            return string.IsNullOrEmpty( stringValue) ? null : value;
+            return (value == null || stringValue == string.Empty) ? null : value;
             
         }
 
