@@ -86,19 +86,19 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
                 newAction = new VariableAssignmentAction();
             else
                 newAction = new GenericAction();
-            // The rule list always grows at its end, while the view inserts before item, so the
-            // orders may diverge.
-            ruleActionList.Add(newAction);
+            // The rule list is updated at the same position as the view so the orders stay aligned.
             var actionModel = new ActionModel(newAction,false);
 
             var i = item != null ? Actions.IndexOf(item) : -1;
             if (i >= 0)
             {
                 Actions.Insert(i, actionModel);
+                ruleActionList.Insert(i, newAction);
             }
             else
             {
                 Actions.Add(actionModel);
+                ruleActionList.Add(newAction);
             }
             return actionModel;
         }
