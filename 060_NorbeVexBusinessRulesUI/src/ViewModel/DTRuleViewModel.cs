@@ -203,6 +203,10 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
                                     callback(false, ex);
                                 }
                             }
+                            else
+                            {
+                                callback(false, ex);
+                            }
                         });
                     else
                         callback(false, null);
@@ -244,8 +248,8 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
         {
             get
             {
-                // The view is built once, over whatever collection ColumnGroups holds at first
-                // access.
+                // The view is built over the collection ColumnGroups holds, and again after
+                // ColumnGroups is replaced.
                 if (this._colgropCollectionView == null)
                 {
                     CollectionViewSource source = new CollectionViewSource();
@@ -263,7 +267,9 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
             set
             {
                 this.columnGroups = value;
+                this._colgropCollectionView = null;
                 this.RaisePropertyChanged(() => this.ColumnGroups);
+                this.RaisePropertyChanged(() => this.ColumnGroupsCollectionView);
             }
         }
 
@@ -655,6 +661,8 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
                          () =>                         
                          {
                              var dtCol = this.CurrentDTColumn;
+                             if (dtCol == null)
+                                 return;
                              // This removes only the row property for the current column. The
                              // column entry itself stays in DTColumns.
                              CustomTypeHelper<DTRowData>.RemoveProperty(dtCol.ColumnName);
@@ -716,8 +724,8 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
         {
             get
             {
-                // The view is built once, over whatever collection DTColumns holds at first
-                // access.
+                // The view is built over the collection DTColumns holds, and again after DTColumns
+                // is replaced.
                 if (this._columnsCollectionView == null)
                 {
                     CollectionViewSource source = new CollectionViewSource();
@@ -746,6 +754,7 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
                 }
 
                 this._dtColumns = value;
+                this._columnsCollectionView = null;
 
                 if (this._dtColumns != null)
                 {
@@ -756,6 +765,7 @@ namespace NorbeVex.BusinessRules.UI.ViewModel
                 }
 
                 this.RaisePropertyChanged(() => this.DTColumns);
+                this.RaisePropertyChanged(() => this.ColumnsCollectionView);
             }
         }
 
