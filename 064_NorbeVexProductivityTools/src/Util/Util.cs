@@ -59,7 +59,7 @@ namespace NorbeVex.Productivity.Tools.Util
                 {
                     return "int";
                 }
-                if (dataType.Equals("float") || dataType.Equals("Double") || dataType.Equals("System.Single") || dataType.Equals("float?") || dataType.Equals("Double?") || dataType.Equals("double?") || dataType.Equals("decimal") || dataType.Equals("Decimal") || dataType.Equals("decimal?") || dataType.Equals("Decimal?"))
+                if (dataType.Equals("float") || dataType.Equals("Double") || dataType.Equals("double") || dataType.Equals("System.Single") || dataType.Equals("float?") || dataType.Equals("Double?") || dataType.Equals("double?") || dataType.Equals("decimal") || dataType.Equals("Decimal") || dataType.Equals("decimal?") || dataType.Equals("Decimal?"))
                 {
                     return "float";
                 }
