@@ -44,7 +44,7 @@ namespace NorbeVexWebClient.Services
                 var authServerUrl = NorbeVex.View.AppSettingHelper.GetAuthServerUri();
                 // Setting Path replaces any path already present in the configured server URI.
                 var providerUri = new UriBuilder(authServerUrl) { Path = "authentication/getproviders" }.Uri;
-                var providerResponce = _client.GetAsync(providerUri.ToString()).Result.EnsureSuccessStatusCode();
+                var providerResponce = _client.GetAsync(providerUri.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 var providers = JsonConvert.DeserializeObject<List<ExpandoObject>>(providerResponce.Content.ReadAsStringAsync().Result);
                 var providerList = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 // A null or empty response yields an empty dictionary, not null.
@@ -64,8 +64,7 @@ namespace NorbeVexWebClient.Services
             }
             catch (HttpRequestException ex)
             {
-                // Only HttpRequestException is caught; a failure that .Result wraps in
-                // AggregateException propagates.
+                // Only HttpRequestException is caught; other failures propagate.
                 NorbeVex.Library.LogService.Write("AuthServer", ex);
             }
             // Null means the request failed, as distinct from an empty result.
@@ -81,7 +80,7 @@ namespace NorbeVexWebClient.Services
                 // a query string.
                 uriBuilder.Path = string.IsNullOrEmpty(providerId) ? "authentication/gettypes/" : string.Format(CultureInfo.InvariantCulture, "authentication/gettypes?providerId={0}", providerId);
                 var providerUri = uriBuilder.Uri;
-                var providerResponce = _client.GetAsync(HttpUtility.UrlDecode(providerUri.ToString())).Result.EnsureSuccessStatusCode();
+                var providerResponce = _client.GetAsync(HttpUtility.UrlDecode(providerUri.ToString())).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 var providers = JsonConvert.DeserializeObject<Dictionary<String, Dictionary<string, string>>>(providerResponce.Content.ReadAsStringAsync().Result);
                 var providerList = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
                 // A null or empty response is returned as deserialized, without the
