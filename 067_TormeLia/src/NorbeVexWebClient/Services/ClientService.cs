@@ -204,10 +204,10 @@ namespace NorbeVexWebClient.Services
             try
             {
                 // Key example: "TenantClientKey_" followed by the tenant GUID in its default
-                // hyphenated form.
-                var cachedResult = CacheManager.GetData(CacheKey + tenantId.ToString());
-                // The key holds only the tenant id, so a cached client is returned whatever
-                // applicationType is asked for.
+                // hyphenated form, "_" and the application type.
+                var cachedResult = CacheManager.GetData(CacheKey + tenantId.ToString() + "_" + applicationType);
+                // The key holds the tenant id and the application type, so a cached client is
+                // returned only for the applicationType it was looked up with.
                 if (cachedResult != null && cachedResult as ClientDetail != null)
                     return cachedResult as ClientDetail;
 
@@ -217,7 +217,7 @@ namespace NorbeVexWebClient.Services
                 if (client == null)
                     return null;
                 // Adding tenant client to cache
-                CacheManager.AddToCache(CacheKey + tenantId.ToString(), client);
+                CacheManager.AddToCache(CacheKey + tenantId.ToString() + "_" + applicationType, client);
                 return client;
             }
             catch (Exception ex)
