@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 
 namespace NorbeVexWebClient.Services
 {
@@ -25,7 +26,8 @@ namespace NorbeVexWebClient.Services
             bldr.Path = "clients/addsubjects";
             var UserProfileUrl = bldr.Uri;
 
-            var requestMessage = new HttpRequestMessage(HttpMethod.Get, UserProfileUrl.ToString());
+            var requestMessage = new HttpRequestMessage(HttpMethod.Post, UserProfileUrl.ToString());
+            requestMessage.Content = new StringContent(JsonConvert.SerializeObject(clientSubjects), Encoding.UTF8, "application/json");
             requestMessage.SetAdminAuthHeadersForClient();
             var response = await _client.SendAsync(requestMessage);
             response.EnsureSuccessStatusCode();
