@@ -104,6 +104,11 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                 {
                     project = ProjectServiceProxy.GetProjectById(projId);
                     startDate = project != null ? project.StartDate : startDate;
+                    if (project == null)
+                    {
+                        ModelState.AddModelError("Error", Resources.ProjectManagementResource.e_ProjectNotFound);
+                        project = new Project();
+                    }
                 }
 
                 TryUpdateModel<Project>(project, "Project", null, new string[] { "ProjectStatus", "CreatedBy" });
@@ -332,7 +337,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                 {
                     project = ProjectServiceProxy.GetProjectById(projId);
                 }
-                TryUpdateModel<Project>(project, "Project");
+                TryUpdateModel<Project>(project, "Project", new string[] { "ProjectStatus", "Comments" });
 
                 if (project.ProjectStatus == ProjectApprovalStatus.Approved.ToString())
                 {
@@ -407,9 +412,12 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                 ExceptionService.HandleException(pmException);
                 ModelState.AddModelError("Error", Resources.ProjectManagementResource.e_AddorUpdateProject);
             }
-            project.ProjectStatus = ProjectApprovalStatus.WaitingForApproval;
-            List<string> approvalPendingProjectIds = GetApprovalPendingProjectIds();
-            ViewBag.CanApprove = approvalPendingProjectIds != null && approvalPendingProjectIds.Contains(project.Id.ToString());
+            if (project != null)
+            {
+                project.ProjectStatus = ProjectApprovalStatus.WaitingForApproval;
+                List<string> approvalPendingProjectIds = GetApprovalPendingProjectIds();
+                ViewBag.CanApprove = approvalPendingProjectIds != null && approvalPendingProjectIds.Contains(project.Id.ToString());
+            }
             return View(project);
         }
 
