@@ -625,6 +625,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                     ModelState.AddModelError("Error", string.Format(Resources.ProjectManagementResource.e_StartDateLessTodayForEdit, startDate.ToShortDateString()));
                 }
                                 
+                if (string.IsNullOrWhiteSpace(projectTask.Identifier) || projectTask.Estimated_StartDate.Date != startDate.Date)
                 ModelState.AddModelError("ProjectTask.StartDate", string.Empty);
             }
 
@@ -864,7 +865,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                                         // The mail goes out only when the employee has an address.
                                         if (!string.IsNullOrWhiteSpace(employeeDetail.EmailId))
                                         {
-                                            ProjectNotificationandEventHelper.SendTaskAssignedNotification(employeeDetail.EmailId, managerDetail.EmailId, ownerDetail.EmailId, TaskView);
+                                            ProjectNotificationandEventHelper.SendTaskAssignedNotification(employeeDetail.EmailId, managerDetail != null ? managerDetail.EmailId : null, ownerDetail != null ? ownerDetail.EmailId : null, TaskView);
                                         }
                                     }
                                 }
@@ -1055,7 +1056,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                                         // The mail goes out only when the manager has an address.
                                         if (!string.IsNullOrWhiteSpace(managerDetail.EmailId))
                                         {
-                                            ProjectNotificationandEventHelper.SendTaskStatusNotification(employeeDetail.EmailId, managerDetail.EmailId, ownerDetail.EmailId, TaskView);
+                                            ProjectNotificationandEventHelper.SendTaskStatusNotification(employeeDetail != null ? employeeDetail.EmailId : null, managerDetail.EmailId, ownerDetail != null ? ownerDetail.EmailId : null, TaskView);
                                         }
                                     }
                                 }
