@@ -1500,7 +1500,7 @@ namespace TormeLia.Controllers
             List<Role> rolelst = new List<Role>();
             try
             {
-                rolelst = RoleProxy.GetTenantRoleDetails(this.TenantId);
+                rolelst = RoleProxy.GetTenantRoleDetails(this.TenantId) ?? new List<Role>();
             }
             catch (DbException dbexp)
             {
@@ -1697,7 +1697,7 @@ namespace TormeLia.Controllers
             List<Role> rolelst = new List<Role>();
             try
             {
-                rolelst = RoleProxy.GetTenantRoleDetails(this.TenantId);
+                rolelst = RoleProxy.GetTenantRoleDetails(this.TenantId) ?? new List<Role>();
             }
             catch (DbException dbexp)
             {

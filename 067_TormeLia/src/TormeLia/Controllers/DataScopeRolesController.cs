@@ -852,7 +852,7 @@ namespace TormeLia.Controllers
                 {
                     var rolePrivilegeForRole = PrivilegeProxy.GetPrivilegesForRoles(TenantId, new[] { roleId });
 
-                    var rolePrivilegeForRolelist = rolePrivilegeForRole.Values.ToList();
+                    var rolePrivilegeForRolelist = rolePrivilegeForRole != null ? rolePrivilegeForRole.Values.ToList() : new List<RolePrivilege>();
 
                     ViewData["RolePrivilegeForRole"] = rolePrivilegeForRolelist;
 
@@ -1386,7 +1386,7 @@ namespace TormeLia.Controllers
 
             try
             {
-                roles = RoleProxy.GetTenantRoleDetails(tenantId);
+                roles = RoleProxy.GetTenantRoleDetails(tenantId) ?? new List<Role>();
 
                 if (roles != null)
                 {
@@ -2259,7 +2259,7 @@ namespace TormeLia.Controllers
 
             try
             {
-                roles = RoleProxy.GetTenantRoleDetails(TenantId);
+                roles = RoleProxy.GetTenantRoleDetails(TenantId) ?? new List<Role>();
             }
             catch (DbException Ex)
             {
@@ -2403,7 +2403,7 @@ namespace TormeLia.Controllers
             List<Role> roles = new List<Role>();
             try
             {
-                roles = RoleProxy.GetTenantRoleDetails(TenantId);
+                roles = RoleProxy.GetTenantRoleDetails(TenantId) ?? new List<Role>();
             }
             catch (DbException Ex)
             {
