@@ -124,7 +124,7 @@ namespace TormeLia.Controllers
                 Dictionary<string, Feature> dictFeature = new Dictionary<string, Feature>();
                 if (!string.IsNullOrEmpty(modID) && modID != "-1")
                 {
-                    dictFeature = dictModuleFeature[modID];
+                    dictFeature = dictModuleFeature.ContainsKey(modID) ? dictModuleFeature[modID] : dictFeature;
                 }
                 else
                 {
@@ -162,7 +162,7 @@ namespace TormeLia.Controllers
         private Dictionary<string, Module> LoadModule()
         {
             List<Module> modules = null;
-            Dictionary<string, Module> dictModule = null;
+            Dictionary<string, Module> dictModule = new Dictionary<string, Module>();
 
             TenantLicense tenantLicense = LicenseProxy.GetTenantLicense(NorbeVex.Library.UserIdentity.TenantID);
             if (tenantLicense != null && tenantLicense.LicenseModuleDetails != null && tenantLicense.LicenseModuleDetails.Count > 0)
@@ -222,7 +222,7 @@ namespace TormeLia.Controllers
         /// <param name="tenantId">The tenant id.</param>
         private Dictionary<string, EntityTenantScope> GetEntityTenantScope(string tenantId)
         {
-            List<EntityMetaData> listMetadata = (List<EntityMetaData>)this.ViewData["DictEntityMetaData"];
+            List<EntityMetaData> listMetadata = (List<EntityMetaData>)this.ViewData["DictEntityMetaData"] ?? new List<EntityMetaData>();
 
             Dictionary<string, EntityTenantScope> dictEntityTenantScope = new Dictionary<string, EntityTenantScope>();
 
@@ -262,6 +262,10 @@ namespace TormeLia.Controllers
         /// <returns></returns>
         public ActionResult PopulateTenant(string tenantId, string selectedTenetIds, string entityId)
         {
+            if (!IsChildTenant(tenantId))
+            {
+                return new EmptyResult();
+            }
             this.ViewData["EntityId"] = entityId;
             string[] splitEntityId = entityId.Split('_');
             this.ViewData["SelectedTenantDetails"] = selectedTenetIds;
