@@ -342,6 +342,8 @@ namespace TormeLia.Controllers
 
                 if (masterDataElement != null) entityName = masterDataElement.EntityName;
                 masterDataEntity = MasterDataServiceProxy.FetchMasterDataDetails(masterDataName, referenceId, entityName);
+                if (masterDataEntity == null)
+                    throw new ArgumentException("No master data found for the given reference id.", "referenceId");
 
                 // To avoid referring the props of parent entity.
                 var tempProperties = new Dictionary<string, object>();
@@ -415,7 +417,7 @@ namespace TormeLia.Controllers
 
                     masterDataEntity.Properties = new Dictionary<string, object>();
                     masterDataEntity.MasterDataName = masterDataName;
-                    if (string.IsNullOrEmpty(formCollection[formModelPrefix + ".All"]))
+                    if (string.IsNullOrEmpty(formCollection[formModelPrefix + ".All"]) || !UserIdentity.IsInRole(PRODUCTROLEID))
                     {
                         masterDataEntity.TenantId = UserIdentity.TenantID;
                     }
