@@ -240,6 +240,7 @@ namespace TormeLia.Controllers
                 }
 
 
+                bool queryInUse = false;
                 foreach (var content in contents)
                 {
                     Dictionary<string, ChartDetails> charts = ChartDetailsProxy.GetChartsBySourceId(content.Value.Id, content.Value.TenantId);
@@ -247,9 +248,16 @@ namespace TormeLia.Controllers
                     if ((charts != null && charts.Count > 0) || (tables != null && tables.Count > 0))
                     {
                         TempData["Error"] = Resources.QueryBuilderResource.e_QueryInUse;
+                        queryInUse = true;
                         continue;
                     }
                     DataSourceProxy.DeleteSource(content.Value.Id, content.Value.TenantId);
+                }
+
+                if (!queryInUse)
+                {
+                    QueryDetailsProxy.DeleteQueryDetails(queryId);
+                    TempData["Success"] = Resources.QueryBuilderResource.s_deleteQuery;
                 }
             }
             catch (QueryBuilderException ex)
@@ -1208,8 +1216,6 @@ namespace TormeLia.Controllers
 
             var rows = dT.Rows.Cast<DataRow>().Select(dr => dr.ItemArray).Cast<dynamic>().ToList();
             ViewData["totalRecords"] = totalRecordCount;
-            int pageEnd = queryBuilderSearchCondition.iDisplayStart.GetValueOrDefault() + queryBuilderSearchCondition.iDisplayLength.GetValueOrDefault();
-            queryBuilderSearchCondition.sEcho = pageEnd > 0 ? totalRecordCount / pageEnd : 0;
             var jsonData = new
             {
                 sEcho = queryBuilderSearchCondition.sEcho,
