@@ -496,7 +496,7 @@ namespace TormeLia.Controllers
             }
             else if (dataSource != null && !string.IsNullOrEmpty(dataSource.SourceContentId) && !string.IsNullOrEmpty(dataSource.SourceTypeId))
             {
-                switch (dataSource.SourceContentId.ToUpperInvariant())
+                switch (dataSource.SourceTypeId.ToUpperInvariant())
                 {
                     case "35782E2D-8FE9-4444-8C8D-D5F77855BE29":
                         {
@@ -1091,6 +1091,7 @@ namespace TormeLia.Controllers
             Document document = new Document();
             if (reportViewModel == null || reportViewModel.ReportObjects == null || reportViewModel.ReportObjects.Count < 1)
             {
+                PdfWriter.GetInstance(document, new FileStream(Server.MapPath("~/" + filename), FileMode.Create));
                 document.Open();
                 document.NewPage();
                 document.Add(new Paragraph(ReportBuilderResource.e_InvalidReportOrObject));
@@ -1112,6 +1113,8 @@ namespace TormeLia.Controllers
             }
             catch (Exception e)
             {
+                filename = "InvalidReport" + DateTime.Now.Ticks + ".pdf";
+                PdfWriter.GetInstance(document, new FileStream(Server.MapPath("~/" + filename), FileMode.Create));
                 document.Open();
                 document.NewPage();
                 document.Add(new Paragraph(e.Message));
@@ -1238,6 +1241,8 @@ namespace TormeLia.Controllers
             }
             catch (Exception e)
             {
+                filename = "InvalidReport" + DateTime.Now.Ticks + ".pdf";
+                PdfWriter.GetInstance(document, new FileStream(Server.MapPath("~/" + filename), FileMode.Create));
                 document.Open();
                 document.NewPage();
                 document.Add(new Paragraph(e.Message));
@@ -1384,8 +1389,6 @@ namespace TormeLia.Controllers
                         }
 
                         int totalCount = QueryDetailsProxy.TotalCount(table.DataSourceValues.SourceContentId, table.TenantId, paramDictionary); 
-
-                        reportBuilderSearchCondition.sEcho = totalCount/(reportBuilderSearchCondition.iDisplayStart.Value + reportBuilderSearchCondition.iDisplayLength.Value);
 
                         var response = new
                         {
