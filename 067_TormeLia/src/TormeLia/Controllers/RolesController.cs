@@ -1437,6 +1437,8 @@ r.RoleId.Equals("GR$Product_Admin", StringComparison.Ordinal));
 RoleProxy.GetGlobalRolesByTenant(this.TenantId);
                 if (allTenantRoles != null && allTenantRoles.Count > 0)
                 {
+                    if (allRoles == null)
+                        allRoles = new List<Role>();
                     allRoles.AddRange(allTenantRoles);
                 }
             }
