@@ -455,6 +455,7 @@ namespace TormeLia.Controllers
             }
         }
 
+        [HttpPost]
         public JsonResult DeleteRuleset(string rulesetCode)
         {
             if (string.IsNullOrEmpty(rulesetCode))
