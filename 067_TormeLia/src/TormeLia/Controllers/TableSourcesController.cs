@@ -102,9 +102,14 @@ namespace TormeLia.Controllers
                 {
                     //Update TableSouce Details
                     tblSource = (TableSource)TableSourceProxy.GetSource(tableSource.Id, UserIdentity.TenantID);
+                    if (tblSource == null)
+                    {
+                        ModelState.AddModelError("Error", Resources.TableSourceResources.e_Invalid_TableSource);
+                        return View();
+                    }
+                    TryUpdateModel(tblSource, null, null, new[] { "Id", "TenantId", "CreatedBy", "CreatedOn", "UpdatedBy", "UpdatedOn" });
                     tblSource.DataSourceValues.UpdatedBy = tblSource.UpdatedBy = UserIdentity.UserId;
                     tblSource.DataSourceValues.UpdatedOn = tblSource.UpdatedOn = DateTime.Now;
-                    TryUpdateModel(tblSource);
                 }
                 if (string.IsNullOrEmpty(tblSource.Id))
                 {
