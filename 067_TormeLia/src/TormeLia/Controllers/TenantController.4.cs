@@ -61,13 +61,13 @@ namespace TormeLia.Controllers
 
                 Guid[] tenantIds = null;
                 // The overdue filter is ignored unless the current tenant passed the type check
-                // above. Only tenants with an overdue above zero are kept.
+                // above. Tenants are kept by whether their overdue is above zero, as requested.
                 if (searchCondition.HasOverdue.HasValue && isIsvOrReseller)
                 {
                     overdues = BillingProxy.GetTenantOverdues(null);
                     if (overdues != null && overdues.Count > 0)
                     {
-                        tenantIds = overdues.Where(t => t.Value > 0).Select(y => y.Key).ToArray();
+                        tenantIds = overdues.Where(t => (t.Value > 0) == searchCondition.HasOverdue.Value).Select(y => y.Key).ToArray();
                     }
 
                     // An early return leaves TotalCount and TenantDetails unset, so the view must
@@ -112,7 +112,7 @@ namespace TormeLia.Controllers
                     }
                 }
 
-                if (searchCondition.HasChildTenants != null)
+                if (searchCondition.HasChildTenants == true)
                 {
                     // The child count lookup is limited to the IDs left by the earlier filters.
                     totalChildTenantCounts = TenantRelationProxy.GetAllChildTenantsCount(tenantIds);
@@ -132,6 +132,7 @@ namespace TormeLia.Controllers
                 // is passed.
                 searchTenantCondition.CreatedYear = searchCondition.IsNew == true ? DateTime.Today.Year : 0;
                 searchTenantCondition.EnableAutoDebit = searchCondition.HasAutoDebit;
+                searchTenantCondition.HasChildTenants = searchCondition.HasChildTenants == false ? false : (bool?)null;
                 // Only approved tenants are listed; waiting and rejected ones are loaded
                 // separately above.
                 searchTenantCondition.ApprovalStatus = new string[] { "Approved" };
