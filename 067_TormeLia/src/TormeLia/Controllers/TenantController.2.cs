@@ -808,6 +808,7 @@ namespace TormeLia.Controllers
                 LoadDataPartitionDetails(tenant.TenantDetails.DataPartitionId, false, null);
             }
 
+            tenantLicense = tenantLicense ?? new TenantLicense();
             LoadLicensepackages(string.Empty, tenantLicense.PackageId);
             LoadTenantLicenseHistory(tenantLicense.TenantId);
 

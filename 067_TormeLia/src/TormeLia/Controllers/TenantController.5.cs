@@ -504,16 +504,17 @@ namespace TormeLia.Controllers
                 ModelState.AddModelError("TenantErrorMessage", Resources.TenantResource.e_UsageLimitExceeded);
             }
 			// Empty address and contact objects let the form render again after a failure.
-			if (tenant.Address == null)
+			if (tenant != null && tenant.Address == null)
 			{
 				tenant.Address = new NorbeVex.Model.TenantManagement.Address();
 			}
 
-			if (tenant.ContactDetail == null)
+			if (tenant != null && tenant.ContactDetail == null)
 			{
 				tenant.ContactDetail = new ContactDetails();
 			}
 
+            tenantLicense = tenantLicense ?? new TenantLicense();
             this.LoadCountry(tenant != null && tenant.Address != null && !string.IsNullOrEmpty(tenant.Address.CountryId) ? tenant.Address.CountryId : null);
             // Packages are listed for the parent when adding and for the tenant itself when
             // editing.
