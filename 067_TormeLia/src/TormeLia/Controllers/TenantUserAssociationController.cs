@@ -134,7 +134,8 @@ namespace TormeLia.Controllers
             catch (Exception)
             {
                 ModelState.AddModelError("TenantErrorMessage", TenantUserAssociationResource.e_RequestSend);
-                return null;
+                RequstedUsersList();
+                return View("OtherTenantUsersList");
             }
         }
 
