@@ -60,10 +60,11 @@ namespace ProjectManagement.Model
         /// <summary>
         /// Gets or sets task group status.
         /// </summary>
+        [DataMember]
         public Boolean TaskGroup_Status
         {
-            // Has no DataMember, so under the DataContract this status is not sent and arrives as
-            // false on the receiving side.
+            // Has a DataMember, so under the DataContract this status is sent and arrives as
+            // set on the receiving side.
             get
             {
                 return taskGroupStatus;

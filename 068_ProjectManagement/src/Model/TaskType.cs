@@ -11,7 +11,7 @@ namespace ProjectManagement.Model
     public class TaskType
     {
         /// <summary>
-        /// Same layout as TaskGroup, but every property here, including the status, is a
+        /// Same layout as TaskGroup: every property here, including the status, is a
         /// DataMember.
         /// </summary>
         private Guid taskTypeId;
@@ -63,7 +63,7 @@ namespace ProjectManagement.Model
         [DataMember]
         public Boolean TaskType_Status
         {
-            // Unlike TaskGroup_Status, this status is serialized, so it keeps its value across a
+            // Like TaskGroup_Status, this status is serialized, so it keeps its value across a
             // service call.
             get
             {
