@@ -207,8 +207,8 @@ namespace ProjectManagement.Services
                 IEmployeeTaskDAL employeeTaskDAL = DALImplementationFactory.Resolve<IEmployeeTaskDAL>();
 
                 // Deletion stops with EmployeeTaskDeletedException when IsTaskRejected returns
-                // true for this task.
-                if (employeeTaskDAL.IsTaskRejected(employeeTaskId))
+                // false for this task.
+                if (!employeeTaskDAL.IsTaskRejected(employeeTaskId))
                 {
                     throw new EmployeeTaskDeletedException("You have only permission for delete task which is rejected by employee");
                 }

@@ -142,10 +142,8 @@ namespace ProjectManagement.SqlDAL
         {
             using (ProjectManagementModelContext context = DbContextHelper.GetContext<EmployeeTask>())
             {
-                // The parameter is named employeeTaskId but is compared with ProjectTaskId, so
-                // this is true when any assignment of that project task has the status text
-                // "Rejected".
-                return context.EmployeeTasksQuery.Where(c => c.ProjectTaskId.Equals(employeeTaskId)).Any(c => c.TaskStatus.Equals("Rejected"));
+                // True when this assignment has the status text "Rejected".
+                return context.EmployeeTasksQuery.Where(c => c.Id.Equals(employeeTaskId)).Any(c => c.TaskStatus.Equals("Rejected"));
             }
         }
 
