@@ -77,7 +77,7 @@ namespace ProjectManagement.Services
 
                 // The creator is skipped because the creator already passes HasAccess. CreatedBy
                 // is a Guid, so it is compared as its string form.
-                if (ProjectManagementSettings.UseUserEntityPermission && !project.ProjectManager.Equals(project.CreatedBy.ToString()))
+                if (retVal != Guid.Empty && ProjectManagementSettings.UseUserEntityPermission && !project.ProjectManager.Equals(project.CreatedBy.ToString()))
                     ProjectHelper.AddProjectPermissionToUser(retVal, project.ProjectManager, true);
 
                 return retVal;
