@@ -481,10 +481,8 @@ namespace ProjectManagement.Services
 
             // The start date must be set. A date before today is accepted only when it equals the
             // date passed in. Example: today is 10 Mar and the stored start is 1 Mar at 00:00.
-            // Keeping 1 Mar passes, but moving it to 2 Mar fails. The comparison uses the full
-            // StartDate against startDate.Date, so a start value carrying a time of day never
-            // matches.
-            if (project.StartDate.Date == DateTime.MinValue.Date || (project.StartDate.Date < DateTime.Now.Date && project.StartDate != startDate.Date))
+            // Keeping 1 Mar passes, but moving it to 2 Mar fails.
+            if (project.StartDate.Date == DateTime.MinValue.Date || (project.StartDate.Date < DateTime.Now.Date && project.StartDate.Date != startDate.Date))
                 throw new ArgumentException("Please select valid start date!");
 
             // The end must be strictly later than the start, and the comparison includes the time

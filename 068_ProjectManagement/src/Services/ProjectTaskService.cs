@@ -428,7 +428,7 @@ namespace ProjectManagement.Services
                 // example, on an update the task's stored start date of an earlier day is still
                 // accepted, so an existing task whose start has passed can be saved unchanged.
                 if (projectTask.Estimated_StartDate.Date != DateTime.MinValue.Date
-                    && (projectTask.Estimated_StartDate.Date >= DateTime.Now.Date || projectTask.Estimated_StartDate == startDate.Date)
+                    && (projectTask.Estimated_StartDate.Date >= DateTime.Now.Date || projectTask.Estimated_StartDate.Date == startDate.Date)
                     && projectTask.Estimated_StartDate.Date >= existingProject.StartDate
                     && projectTask.Estimated_StartDate.Date <= existingProject.EndDate)
                 {

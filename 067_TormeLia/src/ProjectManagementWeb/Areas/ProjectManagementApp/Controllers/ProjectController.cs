@@ -486,7 +486,7 @@ namespace ProjectManagementWeb.Areas.ProjectManagementApp.Controllers
                 }
                 else
                 {
-                    if (project.StartDate != startDate.Date)
+                    if (project.StartDate.Date != startDate.Date)
                         ModelState.AddModelError("Error", string.Format(Resources.ProjectManagementResource.e_StartDateLessTodayForEdit, startDate.ToShortDateString()));
                 }
             }
