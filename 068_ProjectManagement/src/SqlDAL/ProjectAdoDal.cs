@@ -313,6 +313,8 @@ namespace ProjectManagement.SqlDAL
             // The WHERE clause always starts with a status test, so every later filter can begin
             // with AND. A null Status matches both 1 and 0, meaning no status filter.
             sqlStatement.Append((projectSearchCondition.Status != null) ? ((bool)projectSearchCondition.Status ? " P.Project_Status = 1" : " P.Project_Status = 0 ") : "( P.Project_Status = 1 OR P.Project_Status = 0 ) ");
+            sqlStatement.Append(" AND P.TenantId = @tenantId ");
+            DbHelper.AddParameter("@tenantId", NorbeVex.Library.UserIdentity.TenantID, database, command);
 
             if (!string.IsNullOrWhiteSpace(projectSearchCondition.ProjectName))
             {
