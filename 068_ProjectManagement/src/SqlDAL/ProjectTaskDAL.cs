@@ -137,11 +137,11 @@ namespace ProjectManagement.SqlDAL
                 {
                     result = result.Where(c => c.ProjectId.Equals(projectTaskSearchCondition.ProjectId));
                 }
-                // A null or empty id list adds no filter; this list is matched against ProjectId,
-                // not the task Id.
+                // A null or empty id list adds no filter; this list is matched against the task
+                // Id.
                 if (projectTaskSearchCondition.projectTaskIds != null && projectTaskSearchCondition.projectTaskIds.Count > 0)
                 {
-                    result = result.Where(c => projectTaskSearchCondition.projectTaskIds.Contains(c.ProjectId));
+                    result = result.Where(c => projectTaskSearchCondition.projectTaskIds.Contains(c.Id));
                 }
                 
 
