@@ -86,9 +86,9 @@ namespace ProjectManagement.Workflow.Activities
                 projectWorkFlowInput = Inputs[0] as ProjectWorkflowInput;
             }
             List<String> lstResult = new List<string>();
-            // The owner is compared with the creator as a string; a null ProjectOwner throws here,
-            // after the null check on the input itself.
-            if (projectWorkFlowInput == null || projectWorkFlowInput.Project.ProjectOwner.Equals(projectWorkFlowInput.Project.CreatedBy.ToString()))
+            // The owner is compared with the creator as a string; a null ProjectOwner ends the
+            // workflow, as does a null input.
+            if (projectWorkFlowInput == null || projectWorkFlowInput.Project.ProjectOwner == null || projectWorkFlowInput.Project.ProjectOwner.Equals(projectWorkFlowInput.Project.CreatedBy.ToString()))
             {
                 //end the workflow if there is no project owner or project owner is the project creator
                 lstResult.Add("Failure");
