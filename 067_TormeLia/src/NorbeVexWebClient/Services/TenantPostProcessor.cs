@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Globalization;
-using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Web;
 using NorbeVex.AuthServer.Core.Models;
@@ -78,7 +77,7 @@ namespace NorbeVexWebClient.Services
             clientRequest.TenantId = Guid.Parse(referenceId);
             clientRequest.Name = string.Format(CultureInfo.InvariantCulture, "{0} client", tenantDetails.TenantName);
             clientRequest.Description = string.Format(CultureInfo.InvariantCulture, "{0} client", tenantDetails.TenantName);
-            clientRequest.Secret = CreateClientSecret();
+            clientRequest.Secret = new PasswordGenerator().GeneratePassword(32);
             clientRequest.LogoUri = null;
             clientRequest.ApplicationTypes = ApplicationTypes.Web.ToString("F");
             clientRequest.ClientType = ClientTypes.Confidential.ToString("F");
@@ -118,16 +117,6 @@ namespace NorbeVexWebClient.Services
                 ExceptionService.HandleException(ex, "GlobalExceptionLogger");
             }
             return true;
-        }
-
-        private static string CreateClientSecret()
-        {
-            var bytes = new byte[32];
-            using (var rng = RandomNumberGenerator.Create())
-            {
-                rng.GetBytes(bytes);
-            }
-            return Convert.ToBase64String(bytes);
         }
 
         public bool PostProcessorPermanentDelete(string referenceId, object entity, params object[] args)
