@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
-# Starts the authorization server (001_NorbeVexAuthorizationServerContr/site) with serve-site.sh.
+# Starts the authorization server (NorbeVex.AuthorizationServer/site) with serve-site.sh.
 # Port: first argument, else $AUTHSERVER_PORT, else 8081 (the TormeLia web application's AuthServerURI).
 # Logs: /tmp/authserver-*.log
 # The certificate the server signs its tokens with and checks them against (PublicCertificateName and
 # PrivateCertificateName "authserver"): self-signed, made on the first start. The pfx password is the
 # one Database/004_AuthServer_Schema.sql stores, encrypted, as the product setting AuthServerCertificateKey.
-certs="$(dirname "$0")/001_NorbeVexAuthorizationServerContr/site/Certificates"
+certs="$(dirname "$0")/NorbeVex.AuthorizationServer/site/Certificates"
 if [ ! -f "$certs/authserver.pfx" ]; then
   command -v openssl >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq openssl >/dev/null; }
   mkdir -p "$certs"
@@ -15,4 +15,4 @@ if [ ! -f "$certs/authserver.pfx" ]; then
     -passout pass:authserver-signing -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
   rm -f "$certs/authserver.key" "$certs/authserver.pem"
 fi
-exec "$(dirname "$0")/serve-site.sh" authserver 001_NorbeVexAuthorizationServerContr/NorbeVex.AuthorizationServer.csproj 001_NorbeVexAuthorizationServerContr/site "${1:-${AUTHSERVER_PORT:-8081}}" "Authorization server"
+exec "$(dirname "$0")/serve-site.sh" authserver NorbeVex.AuthorizationServer/NorbeVex.AuthorizationServer.csproj NorbeVex.AuthorizationServer/site "${1:-${AUTHSERVER_PORT:-8081}}" "Authorization server"

@@ -1,4 +1,4 @@
 #!/usr/bin/env bash
-# Starts the services application (035_NorbeVexServices/site: the .svc endpoints behind BasicAuthHttpModule)
+# Starts the services application (NorbeVex.Services/site: the .svc endpoints behind BasicAuthHttpModule)
 # with serve-site.sh. Port: first argument, else $SERVICES_PORT, else 8082. Logs: /tmp/services-*.log
-exec "$(dirname "$0")/serve-site.sh" services 035_NorbeVexServices/site/NorbeVex.Services.Site.csproj 035_NorbeVexServices/site "${1:-${SERVICES_PORT:-8082}}" "Services application"
+exec "$(dirname "$0")/serve-site.sh" services NorbeVex.Services/site/NorbeVex.Services.Site.csproj NorbeVex.Services/site "${1:-${SERVICES_PORT:-8082}}" "Services application"
