@@ -1,49 +1,30 @@
 using System;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
-using Microsoft.Practices.EnterpriseLibrary.Common.Configuration.ObjectBuilder;
-using Microsoft.Practices.EnterpriseLibrary.PolicyInjection;
-using Microsoft.Practices.EnterpriseLibrary.PolicyInjection.Configuration;
+using System.Globalization;
+using NorbeVex.Library;
 using Microsoft.Practices.Unity.InterceptionExtension;
 
 namespace NorbeVex.Services
 {
     /// <summary>
-    /// Declares the Attribute used to configuring the Security Call Handler.
+    /// Lets a call through when the current user satisfies the authorization rule that the
+    /// "EntityPermission" section gives the service operation (BLSecurityManager); otherwise the
+    /// call returns an UnauthorizedAccessException without reaching the target.
     /// </summary>
-    [AssemblerAttribute(typeof(SecurityCallHandlerAssembler))]
-    public class SecurityCallHandlerData : CallHandlerData
+    public class SecurityCallHandler : ICallHandler
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="SecurityCallHandlerData"/> class.
-        /// </summary>
-        public SecurityCallHandlerData() { }
-
-    }
-
-    /// <summary>
-    /// This is the Security Call Handler Assembler class.
-    /// </summary>
-    public class SecurityCallHandlerAssembler : IAssembler<ICallHandler, CallHandlerData>
-    {
-
-        /// <summary>
-        /// Assembles Security Call Handler.
-        /// </summary>
-        /// <param name="context">The context.</param>
-        /// <param name="objectConfiguration">The container configuration object.</param>
-        /// <param name="configurationSource">The configuration source.</param>
-        /// <param name="reflectionCache">The reflection cache.</param>
-        /// <returns>Security Call Handler</returns>
-        public ICallHandler Assemble(IBuilderContext context, CallHandlerData objectConfiguration, IConfigurationSource configurationSource, ConfigurationReflectionCache reflectionCache)
+        public IMethodReturn Invoke(IMethodInvocation input, GetNextHandlerDelegate getNext)
         {
-            // The cast throws InvalidCastException if the configuration element is not
-            // SecurityCallHandlerData; the result is never read, so the cast only checks the type.
-            // The handler takes no settings from configuration, so every assembled instance is a
-            // fresh, identical SecurityCallHandler.
-            SecurityCallHandlerData callHandlerData = (SecurityCallHandlerData)objectConfiguration;
-            return new SecurityCallHandler();
-        }
-    }
+            Type invocationType = input.MethodBase.DeclaringType;
+            string invocationName = input.MethodBase.Name;
+            string serviceName = invocationType.IsInterface ? invocationType.FullName : ReflectionHelper.GetInterfaceName(invocationType, invocationName, null);
 
+            if (!BLSecurityManager.CheckPermission(serviceName, invocationName))
+            {
+                return input.CreateExceptionMethodReturn(new UnauthorizedAccessException(string.Format(CultureInfo.InvariantCulture, "You are not authorized to call the service operation {0}/{1}", serviceName, invocationName)));
+            }
+            return getNext()(input, getNext);
+        }
+
+        public int Order { get; set; }
+    }
 }
