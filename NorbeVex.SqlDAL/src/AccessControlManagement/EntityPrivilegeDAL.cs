@@ -95,7 +95,7 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
         /// <returns></returns>
         public Dictionary<string, EntityPrivilege> GetEntityPrivileges(string entityId, string tenantId)
         {
-            Dictionary<string, EntityPrivilege> entityPrices = new Dictionary<string, EntityPrivilege>();
+            Dictionary<string, EntityPrivilege> entityPrivileges = new Dictionary<string, EntityPrivilege>();
             StringBuilder strBldSQL = new StringBuilder();
 
             // Rows with a null tenant are shared by all tenants and are returned together with the
@@ -120,15 +120,15 @@ namespace NorbeVex.SqlDAL.AccessControlManagement
                     // the tenant rule is kept.
                     if (!string.IsNullOrEmpty(entityPrivilege.Id))
                     {
-                        if (!entityPrices.ContainsKey(entityPrivilege.PrivilegeId) || !(reader["EntityPrivileges_TenantId"] is DBNull))
+                        if (!entityPrivileges.ContainsKey(entityPrivilege.PrivilegeId) || !(reader["EntityPrivileges_TenantId"] is DBNull))
                         {
-                            entityPrices[entityPrivilege.PrivilegeId] = entityPrivilege;
+                            entityPrivileges[entityPrivilege.PrivilegeId] = entityPrivilege;
                         }
                     }
                 }
             }
 
-            return entityPrices;
+            return entityPrivileges;
         }
 
         /// <summary>

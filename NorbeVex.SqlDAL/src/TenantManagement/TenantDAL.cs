@@ -98,7 +98,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             using (IDataReader dataReader = db.ExecuteReader(command))
             {
                 string planId = string.Empty;
-                Dictionary<int, int> temp = null;
+                Dictionary<int, int> statusCounts = null;
                 while (dataReader.Read())
                 {
                     int iTenantCount;
@@ -119,13 +119,13 @@ namespace NorbeVex.SqlDAL.TenantManagement
                     }
                     else
                     {
-                        temp = new Dictionary<int, int>();
+                        statusCounts = new Dictionary<int, int>();
                         planId = dataReader["TenantLicense_LicensePackageId"].ToString();
                         iTenantCount = Convert.ToInt32(dataReader["TenantCount"], CultureInfo.InvariantCulture);
                         iStatus = Convert.ToInt16(dataReader["Tenant_Status"], CultureInfo.InvariantCulture);
                         
-                        temp.Add(iStatus, iTenantCount);
-                        tenantCount.Add(planId, temp);
+                        statusCounts.Add(iStatus, iTenantCount);
+                        tenantCount.Add(planId, statusCounts);
 
                     }
                 }
