@@ -23,7 +23,7 @@ namespace NorbeVex.EncryptionProvider.SqlDAL
 
             Database db = CelloDbFactory.CreateDataBase(GetConnectionStringName());
             DbCommand cmd = db.DbProviderFactory.CreateCommand();
-            cmd.CommandText = insert.ToString();
+            cmd.CommandText = insert;
             cmd.CommandType = CommandType.Text;
 
             DbParameter dbPar = db.DbProviderFactory.CreateParameter();
@@ -61,8 +61,7 @@ namespace NorbeVex.EncryptionProvider.SqlDAL
             {
                 if (reader.Read())
                 {
-                    var idOut = reader.GetGuid(0);
-                    return idOut.ToString();
+                    return reader.GetGuid(0).ToString();
                 }
 
                 return string.Empty;
