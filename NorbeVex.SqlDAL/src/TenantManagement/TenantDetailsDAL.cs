@@ -70,7 +70,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             insertQuery.AddNullableParameter("@dataPartitionId", string.IsNullOrEmpty(cde.DataPartitionId) ? null : cde.DataPartitionId);
 
             DBAccess ef = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to insert Tenant detail
+            // Elevates the privilege to insert Tenant detail
             Context.ElevatePrivilege();
             cde.Identifier = ef.InsertAndReturnGUIDWithOutTenantContext(insertQuery, "Tenant_Code");
             Context.ClearPrivilegeElevation();
@@ -88,7 +88,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             query.AddParameter("@tenantCode", dataFetchRequest.Identifier);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
             using (IDataReader dr = dbaccess.ExecuteReaderWithoutTenantContext(query))
             {
@@ -391,7 +391,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
 
             DBAccess dbAccess = new DBAccess(GetConnectionStringName());
 
-            //BUG FIX - To Elevate the privilage to update tenant details
+            // Elevates the privilege to update tenant details
             Context.ElevatePrivilege();
             dbAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
             Context.ClearPrivilegeElevation();
@@ -411,7 +411,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
 
             DBAccess dbAccess = new DBAccess(GetConnectionStringName());
 
-            //BUG FIX - To Elevate the privilage to delete tenant
+            // Elevates the privilege to delete tenant
             Context.ElevatePrivilege();
             dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery);
             Context.ClearPrivilegeElevation();
@@ -433,7 +433,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
 
             DBAccess dbAccess = new DBAccess(GetConnectionStringName());
 
-            //BUG FIX - To Elevate the privilage to deactivate the tenant details
+            // Elevates the privilege to deactivate the tenant details
             Context.ElevatePrivilege();
             dbAccess.ExecuteNonQueryWithOutTenantContext(deleteQuery);
             Context.ClearPrivilegeElevation();
@@ -678,7 +678,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             AddInParameters("@tenantIdItem", tenantIds, fetchQuery);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
             using (IDataReader reader = dbaccess.ExecuteReaderWithoutTenantContext(fetchQuery))
             {
@@ -747,7 +747,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             fetchQuery.FilterCondition = filterCondition;
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
 
             using (IDataReader dr = dbaccess.ExecuteReaderWithoutTenantContext(fetchQuery))
@@ -808,7 +808,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
 
             DBAccess dbAccess = new DBAccess(GetConnectionStringName());
 
-            //BUG FIX - To Elevate the privilage to update approval status
+            // Elevates the privilege to update approval status
             Context.ElevatePrivilege();
             dbAccess.ExecuteNonQueryWithOutTenantContext(updateQuery);
             Context.ClearPrivilegeElevation();
@@ -836,7 +836,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             fetchQuery.AddParameter("@roleId", roleId);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
             using (IDataReader dr = dbaccess.ExecuteReaderWithoutTenantContext(fetchQuery))
             {
@@ -878,7 +878,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             AddInParameters("@roleIdItem", roleIds, fetchQuery);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
             using (IDataReader reader = dbaccess.ExecuteReaderWithoutTenantContext(fetchQuery))
             {
@@ -960,7 +960,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             fetchQuery.AddParameter("@assignedTenantId", roleAssigningTenantId);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
             using (IDataReader dr = dbaccess.ExecuteReaderWithoutTenantContext(fetchQuery))
             {
@@ -996,7 +996,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             fetchQuery.AddParameter("@userRoleId", userRoleId);
 
             DBAccess dbaccess = new DBAccess(GetConnectionStringName());
-            //BUG FIX - To Elevate the privilage to read tenant data
+            // Elevates the privilege to read tenant data
             Context.ElevatePrivilege();
             using (IDataReader dr = dbaccess.ExecuteReaderWithoutTenantContext(fetchQuery))
             {
