@@ -64,19 +64,19 @@ namespace NorbeVex.DAL
         {
             // The creating args gather validation errors from the subscribers that run during
             // RaiseCreatingEvent.
-            DataCreatingArgs dca = new DataCreatingArgs(dataCreateRequest);
+            DataCreatingArgs dataCreatingArgs = new DataCreatingArgs(dataCreateRequest);
 
             // Handlers run before the transaction opens, so rule checks and any pre-processing of
             // the entity happen outside the transaction.
-            RaiseCreatingEvent(dca);
+            RaiseCreatingEvent(dataCreatingArgs);
 
             // validate
-            if (dca.ValidationErrors.Count > 0)
+            if (dataCreatingArgs.ValidationErrors.Count > 0)
             {
                 // All validation errors are reported together in Data under "ValidationErrors",
                 // and nothing is written when any error is present.
                 BusinessRuleException ex = new BusinessRuleException("Error while validating entity! See Data for more details.");
-                ex.Data.Add("ValidationErrors", dca.ValidationErrors);
+                ex.Data.Add("ValidationErrors", dataCreatingArgs.ValidationErrors);
                 throw ex;
             }
 
@@ -87,10 +87,10 @@ namespace NorbeVex.DAL
             {
                 dalID = DoCreate(dataCreateRequest);
 
-                DataCreateArgs dca1 = new DataCreateArgs(dalID, dataCreateRequest);
+                DataCreateArgs dataCreateArgs = new DataCreateArgs(dalID, dataCreateRequest);
                 // The created event runs inside the transaction, so an exception from a handler
                 // undoes the insert.
-                RaiseCreatedEvent(dca1);
+                RaiseCreatedEvent(dataCreateArgs);
 
                 // Without Complete, disposing the scope rolls everything back.
                 ts.Complete();
@@ -111,15 +111,15 @@ namespace NorbeVex.DAL
         {
             // The fetching event gets a null entity because nothing has been read yet. The fetched
             // event gets new args that carry the result.
-            DataFetchArgs dfa = new DataFetchArgs(null, dataFetchRequest);
-            RaiseFetchingEvent(dfa);
+            DataFetchArgs dataFetchArgs = new DataFetchArgs(null, dataFetchRequest);
+            RaiseFetchingEvent(dataFetchArgs);
 
             // Fetch opens no transaction scope, unlike the write methods, so it runs in whatever
             // ambient transaction exists.
             T fetchedEntity = DoFetch(dataFetchRequest);
 
-            dfa = new DataFetchArgs(fetchedEntity, dataFetchRequest);            
-            RaiseFetchedEvent(dfa);
+            dataFetchArgs = new DataFetchArgs(fetchedEntity, dataFetchRequest);            
+            RaiseFetchedEvent(dataFetchArgs);
 
             return fetchedEntity;
         }
@@ -142,14 +142,14 @@ namespace NorbeVex.DAL
             else
                 entName = GetEntityIdentifier();
             
-            DataSearchArgs dsa = new DataSearchArgs(entName, null, dataSearchRequest);
-            RaiseSearchingEvent(dsa);
+            DataSearchArgs dataSearchArgs = new DataSearchArgs(entName, null, dataSearchRequest);
+            RaiseSearchingEvent(dataSearchArgs);
 
             // The request is passed on as is, so DoSearch must handle a null request itself.
             Dictionary<string, T> entities = DoSearch(dataSearchRequest);
 
-            dsa = new DataSearchArgs(entName, entities, dataSearchRequest);
-            RaiseSearchedEvent(dsa);
+            dataSearchArgs = new DataSearchArgs(entName, entities, dataSearchRequest);
+            RaiseSearchedEvent(dataSearchArgs);
             
             return entities;
         }
@@ -163,17 +163,17 @@ namespace NorbeVex.DAL
         /// <param name="dataUpdateRequest">DataUpdateRequest value.</param>
         public void Update(DataUpdateRequest dataUpdateRequest)
         {
-            DataUpdatingArgs dua = new DataUpdatingArgs(dataUpdateRequest);
+            DataUpdatingArgs dataUpdatingArgs = new DataUpdatingArgs(dataUpdateRequest);
 
             // Update handlers validate the entity before the transaction opens, in the same way as
             // Create.
-            RaiseUpdatingEvent(dua);
+            RaiseUpdatingEvent(dataUpdatingArgs);
 
             // validate
-            if (dua.ValidationErrors.Count > 0)
+            if (dataUpdatingArgs.ValidationErrors.Count > 0)
             {
                 BusinessRuleException ex = new BusinessRuleException("Error while validating entity! See Data for more details.");
-                ex.Data.Add("ValidationErrors", dua.ValidationErrors);
+                ex.Data.Add("ValidationErrors", dataUpdatingArgs.ValidationErrors);
                 throw ex;
             }
 
@@ -183,8 +183,8 @@ namespace NorbeVex.DAL
 
                 // The event carries the request's Identifier, and dataUpdateRequest is
                 // dereferenced here without a null check.
-                DataUpdateArgs dua1 = new DataUpdateArgs(dataUpdateRequest.Identifier, dataUpdateRequest);
-                RaiseUpdatedEvent(dua1);
+                DataUpdateArgs dataUpdateArgs = new DataUpdateArgs(dataUpdateRequest.Identifier, dataUpdateRequest);
+                RaiseUpdatedEvent(dataUpdateArgs);
 
                 ts.Complete();
             }
@@ -204,15 +204,15 @@ namespace NorbeVex.DAL
             // handler that throws cancels the delete.
             using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }))
             {
-                DataDeleteArgs dda = new DataDeleteArgs(dataDeleteRequest.Identifier,dataDeleteRequest);
+                DataDeleteArgs dataDeleteArgs = new DataDeleteArgs(dataDeleteRequest.Identifier,dataDeleteRequest);
 
-                RaiseDeletingEvent(dda);
+                RaiseDeletingEvent(dataDeleteArgs);
 
                 DoDelete(dataDeleteRequest);
 
                 // The same args object goes to both the deleting and the deleted events, so any
                 // state a handler puts on it reaches the later handlers.
-                RaiseDeletedEvent(dda);
+                RaiseDeletedEvent(dataDeleteArgs);
 
                 ts.Complete();
             }
@@ -229,15 +229,15 @@ namespace NorbeVex.DAL
         {
             using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted }))
             {
-                DataDeleteArgs dta = new DataDeleteArgs(dataDeleteRequest.Identifier, dataDeleteRequest);
+                DataDeleteArgs dataDeleteArgs = new DataDeleteArgs(dataDeleteRequest.Identifier, dataDeleteRequest);
 
-                RaiseDeletingEvent(dta);
+                RaiseDeletingEvent(dataDeleteArgs);
 
                 // The base DoSoftDelete does nothing, so unless a subclass overrides it, only the
                 // events run and the transaction commits.
                 DoSoftDelete(dataDeleteRequest);
 
-                RaiseDeletedEvent(dta);
+                RaiseDeletedEvent(dataDeleteArgs);
 
                 ts.Complete();
             }
