@@ -1838,9 +1838,9 @@ WHERE TL.TenantLicense_Code IN (SELECT b.LicenseId FROM
             }
 
             dbCmd.Parameters.Add(dbParam);
-            using (IDataReader licensePackageService1 = db.ExecuteReader(dbCmd))
+            using (IDataReader reader = db.ExecuteReader(dbCmd))
             {
-                return !licensePackageService1.Read() ? string.Empty : licensePackageService1.GetGuid(0).ToString();
+                return !reader.Read() ? string.Empty : reader.GetGuid(0).ToString();
             }
         }
 

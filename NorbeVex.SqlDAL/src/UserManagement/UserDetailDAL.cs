@@ -86,11 +86,11 @@ namespace NorbeVex.SqlDAL.UserManagement
                 SelectCondition = sbSelect,
                 FilterCondition = userReq
             };
-            var database1 = new NorbeVex.DAL.DBAccess(GetConnectionStringName());
+            var dbAccess = new NorbeVex.DAL.DBAccess(GetConnectionStringName());
             // Privilege is raised only for the reader call and cleared as soon as the reader is
             // open.
             Context.ElevatePrivilege();
-            using (IDataReader reader = database1.ExecuteReaderWithoutTenantContext(query))
+            using (IDataReader reader = dbAccess.ExecuteReaderWithoutTenantContext(query))
             {
                 Context.ClearPrivilegeElevation();
                 while (reader.Read())
