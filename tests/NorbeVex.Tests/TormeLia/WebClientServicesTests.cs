@@ -15,7 +15,7 @@ using Xunit;
 namespace NorbeVex.Tests.WebClientServices
 {
     /// <summary>
-    /// The web client's sign-in choices (065's AuthenticationService, built once in 067's TormeLia):
+    /// The web client's sign-in choices (AuthenticationService, as the TormeLia assembly holds it):
     /// the authorization server's active providers and their login types, read from the SQL Server
     /// stand-in, for the tenant screens.
     /// </summary>
@@ -101,7 +101,7 @@ namespace NorbeVex.Tests.WebClientServices
 
     /// <summary>
     /// The tenant post-process step that checks a tenant is complete before clients are registered
-    /// for it (065's ClientRegistrationPostProcessor, built once in 067's TormeLia).
+    /// for it (ClientRegistrationPostProcessor, as the TormeLia assembly holds it).
     /// </summary>
     public class ClientRegistrationPostProcessorTests
     {
