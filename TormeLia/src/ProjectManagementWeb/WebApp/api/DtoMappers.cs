@@ -198,8 +198,8 @@ namespace ProjectManagementWeb.WebApp.api
                 created_on = e.CreatedOn,
                 created_by = ToGuidOrEmpty(e.CreatedBy),
                 status = e.Status,
-                priority = (EventPriorityDTO)(int)e.Priority,
-                event_job_execution_status = (EventStatusDTO)(int)e.EventStatus,
+                priority = (EventPriorityDTO)e.Priority,
+                event_job_execution_status = (EventStatusDTO)e.EventStatus,
             };
         }
 
@@ -228,7 +228,7 @@ namespace ProjectManagementWeb.WebApp.api
                 ContextId = dto.context_id,
                 ContextType = dto.context_type,
                 ContextXmlValue = dto.context_xml_value,
-                Priority = (EventPriority)(int)dto.priority,
+                Priority = (EventPriority)dto.priority,
             };
         }
 
