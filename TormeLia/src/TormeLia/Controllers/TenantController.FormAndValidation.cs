@@ -18,9 +18,9 @@ using Resources;
 namespace TormeLia.Controllers
 {
     /// <summary>
-    /// The members the tenant screen's pieces call and none of them holds: the form's lists
-    /// (countries, licence packages, licence history) and its validations. Field keys follow the
-    /// form's "Tenant" and "TenantLicense" prefixes.
+    /// The tenant list action, and the tenant form's binding, lists (countries, licence packages,
+    /// licence history) and validations. Field keys follow the form's "Tenant" and "TenantLicense"
+    /// prefixes.
     /// </summary>
     public partial class TenantController : CelloController
     {
