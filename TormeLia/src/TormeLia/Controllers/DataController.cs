@@ -558,10 +558,10 @@ namespace TormeLia.Controllers
                     ViewBag.EntityPreprocessRules = NorbeVex.Rules.ServiceProxies.RuleSetMetadataProxy.
                         CheckEntityHasRule(entityIds, EntityRuleType.Preprocessor);
                 }
-                Dictionary<string, int> temp = DataManagementProxy.GetExtendedFieldsByTenantId(this.TenantId);
-                if (temp != null && temp.Count() > 0)
+                Dictionary<string, int> extendedFieldCounts = DataManagementProxy.GetExtendedFieldsByTenantId(this.TenantId);
+                if (extendedFieldCounts != null && extendedFieldCounts.Count() > 0)
                 {
-                    foreach (KeyValuePair<string, int> d in temp)
+                    foreach (KeyValuePair<string, int> d in extendedFieldCounts)
                     {
                         if (d.Value > 0)
                         {

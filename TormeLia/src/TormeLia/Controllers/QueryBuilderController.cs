@@ -577,14 +577,14 @@ namespace TormeLia.Controllers
 
 					var deserializer = new JavaScriptSerializer();
 
-					var temp = deserializer.Deserialize<IDictionary<string, object>>(json);
+					var postedValues = deserializer.Deserialize<IDictionary<string, object>>(json);
 
-					if (temp.ContainsKey("QueryRelation.VariableMappings"))
+					if (postedValues.ContainsKey("QueryRelation.VariableMappings"))
 					{
-						if (temp["QueryRelation.VariableMappings"] as IDictionary<string, object> != null)
+						if (postedValues["QueryRelation.VariableMappings"] as IDictionary<string, object> != null)
 						{
 							queryRelation.VariableMappings = new Dictionary<string, string>();
-							foreach (KeyValuePair<string, object> vm in temp["QueryRelation.VariableMappings"] as IDictionary<string, object>)
+							foreach (KeyValuePair<string, object> vm in postedValues["QueryRelation.VariableMappings"] as IDictionary<string, object>)
 							{
 								queryRelation.VariableMappings.Add(vm.Key, vm.Value.ToString());
 							}

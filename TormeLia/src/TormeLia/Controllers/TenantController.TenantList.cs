@@ -146,9 +146,9 @@ namespace TormeLia.Controllers
                 if (tenantDetailsSearchResult == null || tenantDetailsSearchResult.TotalCount == 0)
                     return;
 
-                Dictionary<string, Tenant> temp = tenantDetailsSearchResult.Items;
+                Dictionary<string, Tenant> pageTenants = tenantDetailsSearchResult.Items;
                 this.ViewData["TotalCount"] = tenantDetailsSearchResult.TotalCount;
-                string[] tenantIdsStr = temp.Select(x => x.Key).ToArray();
+                string[] tenantIdsStr = pageTenants.Select(x => x.Key).ToArray();
 
                 Guid[] ids = tenantIdsStr.Select(x => Guid.Parse(x)).ToArray();
 
@@ -204,7 +204,7 @@ namespace TormeLia.Controllers
                     billStats = BillingProxy.GetBillStatistics(new BillStatisticsSearchCondition { TenantIds = ids, FromDate = fromDate, ToDate = toDate });
                 }
 
-                foreach (KeyValuePair<string, Tenant> item in temp)
+                foreach (KeyValuePair<string, Tenant> item in pageTenants)
                 {
                     string id = item.Key;
                     Guid tid = Guid.Parse(id);
