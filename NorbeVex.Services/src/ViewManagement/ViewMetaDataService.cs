@@ -80,10 +80,10 @@ namespace NorbeVex.Services.ViewManagement
                         TransactionScope txScope = new TransactionScope(TransactionScopeOption.Required, new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted });
                         try
                         {
-                            // SaveDataViewFeature is given the DataView returned here rather than
+                            // SaveDataViewFeature is given the data view id returned here rather than
                             // the input object, so the order of these two calls cannot be swapped.
-                            string dataView = tenantAdminDAl.SaveDataView(metaData);
-                            tenantAdminDAl.SaveDataViewFeature(dataView, featureCode);
+                            string dataViewId = tenantAdminDAl.SaveDataView(metaData);
+                            tenantAdminDAl.SaveDataViewFeature(dataViewId, featureCode);
                             txScope.Complete();
                         }
                         finally
