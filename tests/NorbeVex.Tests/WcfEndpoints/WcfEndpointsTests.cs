@@ -8,7 +8,7 @@ using Xunit;
 namespace NorbeVex.Tests.WcfEndpoints
 {
     /// <summary>
-    /// The 034 services as .svc endpoints of the running services application.
+    /// The NorbeVex.ServiceContracts services as .svc endpoints of the running services application.
     /// </summary>
     public class WcfEndpointsTests : IClassFixture<ServicesSite>
     {
