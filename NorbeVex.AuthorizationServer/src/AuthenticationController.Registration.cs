@@ -55,7 +55,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 // The postback is always the Register route, so a redisplayed form posts back
                 // here.
                 registrationInfo.PostbackUrl = Request.GetUrlHelper().Route("Register", new { });
-                IHttpActionResult foo = null;
+                IHttpActionResult validationError = null;
 
                 // Registrations through the Cello or LDAP providers are validated with the flag
                 // set to true, and every other provider with false. A non-null result is an error
@@ -63,13 +63,13 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 if (registrationInfo.ProviderId.EqualsIgnoreCase(AppSettingHelpers.GetValue<string>("CelloAuthProviderId")) ||
                     registrationInfo.ProviderId.EqualsIgnoreCase(AppSettingHelpers.GetValue<string>("LDAPAuthProviderId")))
                 {
-                    foo = ValidateRegistrationParameters(registrationInfo,true);
+                    validationError = ValidateRegistrationParameters(registrationInfo,true);
                 }
                 else
                 {
-                    foo = ValidateRegistrationParameters(registrationInfo,false);
+                    validationError = ValidateRegistrationParameters(registrationInfo,false);
                 }
-                if (foo != null) { return foo; }
+                if (validationError != null) { return validationError; }
 
                 var result = await _userService.Register(registrationInfo);
 
@@ -212,7 +212,7 @@ namespace NorbeVex.AuthorizationServer.Controllers
             // the caller's arguments.
             if (client == null || client.TenantId.IsEmpty() || authTypeClaim == null || authType == null)
             {
-                UserRegistrationInfo registrationInfo1 = new UserRegistrationInfo()
+                UserRegistrationInfo errorRegistrationInfo = new UserRegistrationInfo()
                 {
                     State = _stateTokenGenerator.GenerateToken(),
                     PostbackUrl = Request.GetUrlHelper().Route("Register", new { }),
@@ -226,8 +226,8 @@ namespace NorbeVex.AuthorizationServer.Controllers
                     AuthenticationTypeId = null,
                     AuthenticationType = null,
                 };
-                registrationInfo1.Message = client == null || client.TenantId.IsEmpty() ? AuthenticationResource.msg_ClientInfoMissing : AuthenticationResource.msg_AuthProviderInferenceFailed;
-                return new RegistrationResult(registrationInfo1);
+                errorRegistrationInfo.Message = client == null || client.TenantId.IsEmpty() ? AuthenticationResource.msg_ClientInfoMissing : AuthenticationResource.msg_AuthProviderInferenceFailed;
+                return new RegistrationResult(errorRegistrationInfo);
             }
 
           

@@ -303,8 +303,8 @@ namespace NorbeVex.BusinessRules.UI.Models
                     // Range statements hold at most two comma-separated conditions, e.g. "x >=
                     // @va, x <= @va" gives 2 parts and is valid, while a third comma adds an
                     // error.
-                    var temp = Statement.Split(new[] { ',' });
-                    if (temp.Length > 2)
+                    var conditions = Statement.Split(new[] { ',' });
+                    if (conditions.Length > 2)
                     {
                         AddErrorForProperty("Statement", "Should contain maximum two conditions only!");
                     }

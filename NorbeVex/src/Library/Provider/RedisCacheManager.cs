@@ -67,13 +67,13 @@ namespace NorbeVex.Library.Provider
                     Monitor.Enter(O, ref lockTaken);
                     var local_key = key + _localCacheTimeConstant;
                     DateTime time = DateTime.UtcNow;
-                    string value1 = time.Ticks.ToString();
+                    string timeTicks = time.Ticks.ToString();
                     int expiryTime = Convert.ToInt32(_configuration.LocalCacheTtl ?? "1440");
                     //Storing the time in Memory for quick retrieval for comparing later
-                    MemoryCacheProvider.AddToCache(local_key, value1, new DateTimeOffset(System.DateTime.Now.AddSeconds(expiryTime)));
+                    MemoryCacheProvider.AddToCache(local_key, timeTicks, new DateTimeOffset(System.DateTime.Now.AddSeconds(expiryTime)));
 
                     //Storing the time in Redis for comparing for chnages across server. Time will be updated if any changes to any other instances.
-                    _cache.StringSet(local_key, value1, ts);
+                    _cache.StringSet(local_key, timeTicks, ts);
 
                     //Storing the respective Keys value in Memory. 
                     MemoryCacheProvider.AddToCache(key, value, new DateTimeOffset(System.DateTime.Now.AddSeconds(expiryTime)));
