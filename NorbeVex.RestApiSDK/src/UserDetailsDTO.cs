@@ -13,7 +13,7 @@ namespace NorbeVex.RestApiSDK
     }
 
     // Types of UserDetailsClient. The web application serves no users endpoint, so no member of
-    // these is sent or read yet.
+    // these is sent or read.
 
     public class UserDetailsDTO
     {

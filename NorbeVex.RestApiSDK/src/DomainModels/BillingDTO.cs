@@ -1,7 +1,7 @@
 namespace NorbeVex.RestApiSDK.DomainModels
 {
     // Types of BillingClient. The web application serves no billing endpoint, so no member of
-    // these is sent or read yet.
+    // these is sent or read.
 
     public class InvoiceDTO
     {
