@@ -23,11 +23,10 @@ namespace NorbeVex.Library.Provider
         {
             // The cast assumes the configuration element is AzureCacheManagerData; any other
             // CacheManagerDataBase throws InvalidCastException.
-            var azureCacheManager = (AzureCacheManagerData)objectConfiguration;
+            var azureCacheManagerData = (AzureCacheManagerData)objectConfiguration;
             // A new manager is built on every assembly, so the assembler itself keeps no instance
             // between builds.
-            var obj = new AzureCacheManager(azureCacheManager);
-            return obj;
+            return new AzureCacheManager(azureCacheManagerData);
         }
     }
 }

@@ -209,8 +209,7 @@ namespace NorbeVex.Library.Provider
             // The cast throws InvalidCastException for any configuration that is not a
             // VelocityCacheManagerData.
             var customConfig = (VelocityCacheManagerData)objectConfiguration;
-            var size = new VelocityCacheManager(customConfig);
-            return size;
+            return new VelocityCacheManager(customConfig);
         }
     }
 }
