@@ -1,6 +1,6 @@
 // Stand-in: the directory of requesting (SAML service) providers, of the identity providers they
 // federate, of what each provider can do and of the sign-in contexts stored for them. These belong
-// to an external sign-in federation that the tree holds no store for (no table, no setting), so
+// to an external sign-in federation that the application holds no store for (no table, no setting), so
 // this directory knows none: a company whose RequestingProviderId setting names a provider gets
 // no identity provider from it, and its login page is the company's own.
 using System;
