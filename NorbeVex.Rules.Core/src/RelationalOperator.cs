@@ -100,7 +100,7 @@ namespace NorbeVex.Rules.Core
 		Append,
 
 		/// <summary>
-		/// Text operators the rules designer (060) offers: matches a pattern, doesn't match it, has
+		/// Text operators the rules designer offers: matches a pattern, doesn't match it, has
 		/// no value, is empty
 		/// </summary>
 		Like,
