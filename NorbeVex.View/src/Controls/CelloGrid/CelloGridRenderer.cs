@@ -136,7 +136,7 @@ namespace NorbeVex.View.Controls.CelloGrid
             }
         }
 
-        private void GetFieldIdAndJsonData(CelloGridColumn<T> celloColumn, string fieldId, string content, object obj2)
+        private void GetFieldIdAndJsonData(CelloGridColumn<T> celloColumn, string fieldId, string content, object fieldValue)
         {
             if (celloColumn.IsExtnField)
             {
@@ -149,7 +149,7 @@ namespace NorbeVex.View.Controls.CelloGrid
             this.JsonData.Append((", \"" + fieldId + "\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\""));
             if(_currentRowData != null)
             {
-                _currentRowData.Add(fieldId,obj2);
+                _currentRowData.Add(fieldId,fieldValue);
             }   
         }
 
