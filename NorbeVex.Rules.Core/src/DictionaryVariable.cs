@@ -1,5 +1,4 @@
 using NorbeVex.Rules.Utils;
-using NorbeVex.Rules.Utils;
 
 namespace NorbeVex.Rules.Core
 {
