@@ -148,7 +148,7 @@ namespace NorbeVex.Reporting.DataSources.SqlDAL
             Database db = CelloDbFactory.CreateDataBase(connectionStringName);
             DbCommand command = db.DbProviderFactory.CreateCommand();
 
-            content = contentType == "295CE098-8B9B-454C-B65C-1FEC6F7B69EA" ? Regex.Replace(content, @"^\s*select(\s+distinct)?\b", "SELECT$1 TOP 1 ", RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace) : content;
+            content = contentType == DataSourceConstants.TextQuerySource ? Regex.Replace(content, @"^\s*select(\s+distinct)?\b", "SELECT$1 TOP 1 ", RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace) : content;
             command.CommandText = content;
 
             switch (contentType)
