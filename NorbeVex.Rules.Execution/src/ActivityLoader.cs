@@ -34,8 +34,7 @@ namespace NorbeVex.Rules.Execution
 		/// </summary>
 		public PluginList<IRuleActivity> LoadPlugins() {
 			ActivityConfigFile xmlConfig = new ActivityConfigFile(this.ActivityConfigFile,this.ConfigFolderPath);
-			var list = xmlConfig.GetActivities();
-			return list;
+			return xmlConfig.GetActivities();
 		}	
 	}
 }

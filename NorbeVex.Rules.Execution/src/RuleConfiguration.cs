@@ -183,18 +183,13 @@ namespace NorbeVex.Rules.Execution
         /// </summary>
         public static Dictionary<string, string> GetAllValidationRules()
         {
-            var dictAD = EntityRules.ValidationRules.ToDictionary(x => x.Key, v => v.Value);
-
-
-            return dictAD;
+            return EntityRules.ValidationRules.ToDictionary(x => x.Key, v => v.Value);
 
         }
 
         public static Dictionary<string, string> GetAllPreProcessRules()
         {
-            var dictAD = EntityRules.PreprocessorRules.ToDictionary(x => x.Key, v => v.Value);
-
-            return dictAD;
+            return EntityRules.PreprocessorRules.ToDictionary(x => x.Key, v => v.Value);
 
         }
 

@@ -267,9 +267,7 @@ namespace NorbeVex.ChartBuilder.Services
                 IChartDetailsDAL chartDetailsDAL;
                 chartDetailsDAL = (IChartDetailsDAL)DALImplementationFactory.GetDALImplementation(typeof(IChartDetailsDAL));
 
-                Dictionary<string, string> allChartDetails = chartDetailsDAL.GetAllChartsList(tenantId);
-                
-                return allChartDetails;
+                return chartDetailsDAL.GetAllChartsList(tenantId);
             }
             catch (DbException dbException)
             {

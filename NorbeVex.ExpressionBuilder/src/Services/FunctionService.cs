@@ -19,8 +19,7 @@ namespace NorbeVex.ExpressionBuilder.Services
                 return null;
             }
             var functionWithKeyList = functionNames.Select(fn => new { key = Guid.NewGuid().ToString(), value = ExpressionConfigHelper.GetTypeObject(fn) });
-            var functions = functionWithKeyList.ToDictionary(t => t.key, t => t.value);
-            return functions;
+            return functionWithKeyList.ToDictionary(t => t.key, t => t.value);
         }
 
         public Dictionary<string, IFunction> GetFunctionsByReturnType(SqlDbType returnDataType)

@@ -140,9 +140,7 @@ namespace NorbeVex.PartitionManagement.Services
                 IDataServerDAL dataServerDAL =
                     DALImplementationFactory.Resolve<IDataServerDAL>();
 
-                DataServer dataSever = dataServerDAL.GetDataServerById(dataServerId);
-
-                return dataSever;
+                return dataServerDAL.GetDataServerById(dataServerId);
             }
             catch (DbException dbException)
             {

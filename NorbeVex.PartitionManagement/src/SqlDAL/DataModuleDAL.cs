@@ -30,8 +30,7 @@ namespace NorbeVex.PartitionManagement.SqlDAL
             {
                 // Only modules with Status true are listed. Ids are keys, so a duplicate Id would
                 // make ToDictionary throw.
-                var dataModuleList = context.DataModules.Where(c => c.Status == true).ToDictionary(c => c.Id, c => c);
-                return dataModuleList;
+                return context.DataModules.Where(c => c.Status == true).ToDictionary(c => c.Id, c => c);
             }
         }
 
@@ -41,8 +40,7 @@ namespace NorbeVex.PartitionManagement.SqlDAL
             {
                 // Returns null when no active module has this id, including when it exists with
                 // Status false.
-                DataModule dataModule = context.DataModules.Where(c => c.Status == true && c.Id == dataModuleId).FirstOrDefault();
-                return dataModule;
+                return context.DataModules.Where(c => c.Status == true && c.Id == dataModuleId).FirstOrDefault();
             }
         }
 

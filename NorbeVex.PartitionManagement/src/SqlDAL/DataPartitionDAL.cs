@@ -347,9 +347,7 @@ namespace NorbeVex.PartitionManagement.SqlDAL
                 {
                     string strSQL = "Select Tenant_Code from TenantDetails where Tenant_DataPartitionId=@DataPartitonID and Tenant_Status=1";
 
-                    List<Guid> tenantDatapartitionIds = context.ExecuteStoreQuery<Guid>(strSQL, new SqlParameter("@DataPartitonID", dataPartitionId.ToString())).ToList();
-
-                    return tenantDatapartitionIds;
+                    return context.ExecuteStoreQuery<Guid>(strSQL, new SqlParameter("@DataPartitonID", dataPartitionId.ToString())).ToList();
                 }
 
                 return new List<Guid>();

@@ -44,14 +44,12 @@ namespace NorbeVex.PartitionManagement.SqlDAL
                         dataServerDataList.Add(DecryptDataServer(dataServer));
                     }
 
-                    var dataserverList = dataServerDataList.ToDictionary(c => c.Id, c => c);
-                    return dataserverList;
+                    return dataServerDataList.ToDictionary(c => c.Id, c => c);
                 }
                 else
                 {
                     // With no active rows this returns an empty dictionary.
-                    var dataserverList = dataServerQuery.ToDictionary(c => c.Id, c => c);
-                    return dataserverList;
+                    return dataServerQuery.ToDictionary(c => c.Id, c => c);
                 }
             }
         }

@@ -25,9 +25,7 @@ namespace NorbeVex.Reporting.DataSources.Services
         {
             var queryMetaDataDao = (IQueryMetaDataDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryMetaDataDAL));
 
-            var queryParameters = queryMetaDataDao.DiscoverQueryParameters(query, connectionStringName);
-
-            return queryParameters;
+            return queryMetaDataDao.DiscoverQueryParameters(query, connectionStringName);
         }
 
         /// <summary>
@@ -52,9 +50,7 @@ namespace NorbeVex.Reporting.DataSources.Services
 
             // Null is passed on purpose, so queryParameters is never used for query column
             // metadata.
-            var queryMetaData = queryMetaDataDao.GetColumnMetaDataForQuery(query, connectionStringName, null);
-
-            return queryMetaData;
+            return queryMetaDataDao.GetColumnMetaDataForQuery(query, connectionStringName, null);
         }
 
         /// <summary>
@@ -67,9 +63,7 @@ namespace NorbeVex.Reporting.DataSources.Services
         {
             var queryMetaDataDao = (IQueryMetaDataDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryMetaDataDAL));
 
-            var spParameters = queryMetaDataDao.DiscoverSqlSpParameters(spName, connectionStringName);
-
-            return spParameters;
+            return queryMetaDataDao.DiscoverSqlSpParameters(spName, connectionStringName);
         }
 
         /// <summary>
@@ -82,9 +76,7 @@ namespace NorbeVex.Reporting.DataSources.Services
         public List<string> GetColumnMetaDataForSP(string spName, string connectionStringName, Dictionary<string, string> spParameters = null)
         {
             var queryMetaDataDao = (IQueryMetaDataDAL)DALImplementationFactory.GetDALImplementation(typeof(IQueryMetaDataDAL));
-            var queryMetaData = queryMetaDataDao.GetColumnMetaDataForSp(spName, connectionStringName, spParameters);
-
-            return queryMetaData;
+            return queryMetaDataDao.GetColumnMetaDataForSp(spName, connectionStringName, spParameters);
         }
 
         /// <summary>

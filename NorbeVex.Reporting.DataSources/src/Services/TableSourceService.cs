@@ -585,9 +585,7 @@ namespace NorbeVex.Reporting.DataSources.Services
             {
                 var tableSourceDAL = DALImplementationFactory.GetDALImplementation(typeof(ITableSourceDAL)) as ITableSourceDAL;
 
-                var updateResult = tableSourceDAL.UpdateTableSourceColumns(tableSourceColumns, tenantId);
-
-                return updateResult;
+                return tableSourceDAL.UpdateTableSourceColumns(tableSourceColumns, tenantId);
             }
             catch (DbException ex)
             {
