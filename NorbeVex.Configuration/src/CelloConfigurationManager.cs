@@ -74,12 +74,12 @@ namespace NorbeVex.Configuration
         /// </summary>
         public Dictionary<string, Dictionary<string, Feature>> GetFeatures(string[] moduleIds)
         {
-            var temp = from x in CelloConfigurator.ModuleConfiguration.Features
-                       where moduleIds.Contains(x.Key)
-                       select x.Value;
+            var moduleFeatures = from x in CelloConfigurator.ModuleConfiguration.Features
+                                 where moduleIds.Contains(x.Key)
+                                 select x.Value;
 
             Dictionary<string, Dictionary<string, Feature>> features = new Dictionary<string, Dictionary<string, Feature>>();
-            foreach (var module in temp)
+            foreach (var module in moduleFeatures)
             {
                 foreach (var feature in module.DictFeatures.Values)
                 {
@@ -176,16 +176,16 @@ namespace NorbeVex.Configuration
             // The Any filter only narrows which modules are scanned; the inner Where repeats the
             // same test. Entities of a feature present in several modules are merged and
             // deduplicated. Returns null when nothing matches, never an empty array.
-            var temp = CelloConfigurator.ModuleConfiguration.Features
+            var entities = CelloConfigurator.ModuleConfiguration.Features
                         .Where(m => m.Value.Features
                             .Any(f => featureIds.Contains(f.Key)))
                         .SelectMany(m => m.Value.Features
                             .Where(f => featureIds.Contains(f.Key))
                             .SelectMany(f => f.Value.Item2));
 
-            if (temp != null && temp.Count() > 0)
+            if (entities != null && entities.Count() > 0)
             {
-                return temp.Distinct().ToArray();
+                return entities.Distinct().ToArray();
             }
 
             return null;
@@ -200,13 +200,13 @@ namespace NorbeVex.Configuration
         {
             // A feature id found in several modules contributes each module's entity list; unlike
             // GetEntitiesByFeatures the result is not deduplicated.
-            var temp = CelloConfigurator.ModuleConfiguration.Features
+            var entities = CelloConfigurator.ModuleConfiguration.Features
                 .Where(m => m.Value.Features.ContainsKey(featureId))
                 .SelectMany(m => m.Value.Features[featureId].Item2);
 
-            if (temp != null && temp.Count() > 0)
+            if (entities != null && entities.Count() > 0)
             {
-                return temp.ToArray();
+                return entities.ToArray();
             }
             return null;
         }
@@ -218,13 +218,13 @@ namespace NorbeVex.Configuration
         /// <returns></returns>
         public string[] GetPrivilegesByFeatureId(string featureId)
         {
-            var temp = CelloConfigurator.ModuleConfiguration.Features
+            var privileges = CelloConfigurator.ModuleConfiguration.Features
              .Where(m => m.Value.Features.ContainsKey(featureId))
              .SelectMany(m => m.Value.Features[featureId].Item1.Keys);
 
-            if (temp != null && temp.Count() > 0)
+            if (privileges != null && privileges.Count() > 0)
             {
-                return temp.Distinct().ToArray();
+                return privileges.Distinct().ToArray();
             }
             return null;
         }
@@ -314,12 +314,12 @@ namespace NorbeVex.Configuration
         /// <returns></returns>
         public Dictionary<string, Dictionary<string, Usage>> GetUsages(string[] moduleIds)
         {
-            var temp = from x in CelloConfigurator.ModuleConfiguration.Usages
-                       where moduleIds.Contains(x.Key)
-                       select x;
+            var moduleUsages = from x in CelloConfigurator.ModuleConfiguration.Usages
+                               where moduleIds.Contains(x.Key)
+                               select x;
 
             Dictionary<string, Dictionary<string, Usage>> usages = new Dictionary<string, Dictionary<string, Usage>>();
-            foreach (var moduleUsage in temp)
+            foreach (var moduleUsage in moduleUsages)
             {
                 // Usages maps keyed per module id; two usages in one module with the same
                 // UsageCode would throw ArgumentException.
