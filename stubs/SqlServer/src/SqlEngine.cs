@@ -1102,7 +1102,7 @@ namespace SqlServer
             if (value is bool) return (bool)value ? 1L : 0L;
             if (value is byte || value is short || value is int || value is long || value is ushort || value is uint || value is sbyte) return Convert.ToInt64(value, CultureInfo.InvariantCulture);
             if (value is float || value is double || value is decimal) return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-            if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            if (value is DateTime) return ((DateTime)value).ToString(SqlFunctions.DateFormat, CultureInfo.InvariantCulture);
             if (value is Guid || value is TimeSpan) return value.ToString();
             return value;
         }

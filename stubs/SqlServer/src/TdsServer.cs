@@ -266,7 +266,7 @@ namespace SqlServer
                 DatabaseId = database == "master" ? 1 : 5,
             };
             this.tokens.EnvChange(1, Encoding.Unicode.GetBytes(database), Encoding.Unicode.GetBytes("master"), true);
-            this.tokens.EnvChange(7, new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }, new byte[0], false);
+            this.tokens.EnvChange(7, TokenWriter.Collation, new byte[0], false);
             this.tokens.EnvChange(2, Encoding.Unicode.GetBytes("us_english"), new byte[0], true);
             this.tokens.LoginAck();
             if (requested >= 512 && requested <= 32767)

@@ -12,7 +12,7 @@ namespace SqlServer
 {
     internal sealed class TokenWriter
     {
-        private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        internal static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         private static readonly DateTime Epoch1900 = new DateTime(1900, 1, 1);
         private readonly MemoryStream buffer = new MemoryStream();
         private readonly BinaryWriter w;
@@ -366,7 +366,7 @@ namespace SqlServer
                 case 0xA5:
                     return value as byte[] ?? Encoding.UTF8.GetBytes(System.Convert.ToString(value, inv));
                 default:
-                    if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", inv);
+                    if (value is DateTime) return ((DateTime)value).ToString(SqlFunctions.DateFormat, inv);
                     if (value is bool) return (bool)value ? "1" : "0";
                     if (value is byte[]) return Encoding.UTF8.GetString((byte[])value);
                     return System.Convert.ToString(value, inv);
