@@ -1000,8 +1000,8 @@ namespace SqlServer
                 if (data) Sessions.Count(this.spid, head, count);
                 if (data || rows)
                 {
-                    byte command2 = head == "INSERT" ? (byte)0xC3 : head == "DELETE" ? (byte)0xC4 : head == "UPDATE" ? (byte)0xC5 : (byte)0xC1;
-                    target.Done(command2, count, !this.noCount);
+                    byte doneCommand = head == "INSERT" ? (byte)0xC3 : head == "DELETE" ? (byte)0xC4 : head == "UPDATE" ? (byte)0xC5 : (byte)0xC1;
+                    target.Done(doneCommand, count, !this.noCount);
                 }
             }
         }
