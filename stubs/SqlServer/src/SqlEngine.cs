@@ -113,7 +113,7 @@ namespace SqlServer
                     {
                         try
                         {
-                            engine.Execute(batch, new Dictionary<string, object>(), new NullSink());
+                            engine.Execute(batch, new Dictionary<string, object>(), new LastResultSink());
                         }
                         catch (SqlFault fault)
                         {
@@ -256,7 +256,7 @@ namespace SqlServer
             this.Raw("DROP TABLE IF EXISTS temp.\"" + name + "\"");
             var create = TSql.Tokenize("CREATE TEMP TABLE x " + columns);
             create[3] = new Token(TokenKind.Quoted, name);
-            this.Query(create, new NullSink());
+            this.Query(create, new LastResultSink());
             int count = TSql.SplitCommas(create, 5, create.Count - 1).Count;
             foreach (var row in table.Rows)
             {
@@ -575,7 +575,7 @@ namespace SqlServer
                             this.Raw("DROP TABLE IF EXISTS temp.\"" + item[0].Text + "\"");
                             var create = new List<Token> { new Token(TokenKind.Word, "CREATE"), new Token(TokenKind.Word, "TEMP"), new Token(TokenKind.Word, "TABLE"), new Token(TokenKind.Quoted, item[0].Text) };
                             create.AddRange(item.Skip(2));
-                            this.Query(create, new NullSink());
+                            this.Query(create, new LastResultSink());
                             continue;
                         }
 
@@ -746,7 +746,7 @@ namespace SqlServer
             }
 
             var on = clauses[0].Skip(1).ToList();
-            var rows = new NullSink();
+            var rows = new LastResultSink();
             this.Query(source, rows);
             long affected = 0;
             foreach (var row in rows.Last == null ? new List<object[]>() : rows.Last.Rows)
@@ -812,7 +812,7 @@ namespace SqlServer
                         }
                     }
 
-                    this.Query(statement, new NullSink());
+                    this.Query(statement, new LastResultSink());
                     affected += this.rowCount;
                     break;
                 }
@@ -852,7 +852,7 @@ namespace SqlServer
             }
 
             query.AddRange(t.Skip(from));
-            var collector = new NullSink();
+            var collector = new LastResultSink();
             this.Query(query, collector);
             if (collector.Last != null && collector.Last.Rows.Count > 0)
             {
@@ -873,7 +873,7 @@ namespace SqlServer
         {
             var query = new List<Token> { new Token(TokenKind.Word, "SELECT") };
             query.AddRange(expression);
-            var collector = new NullSink();
+            var collector = new LastResultSink();
             this.Query(query, collector);
             return collector.Last == null || collector.Last.Rows.Count == 0 ? null : ToSqlite(collector.Last.Rows[0][0]);
         }
@@ -917,7 +917,7 @@ namespace SqlServer
             if (outputInto != null)
             {
                 // OUTPUT ... INTO target: the returned rows go into the target instead of to the client.
-                var collector = new NullSink();
+                var collector = new LastResultSink();
                 this.Query(rewritten, collector);
                 foreach (var row in collector.Last == null ? new List<object[]>() : collector.Last.Rows)
                 {
@@ -933,7 +933,7 @@ namespace SqlServer
                     }
 
                     insert.Add(new Token(TokenKind.Op, ")"));
-                    this.Query(insert, new NullSink());
+                    this.Query(insert, new LastResultSink());
                 }
 
                 long affected = collector.Last == null ? 0 : collector.Last.Rows.Count;
@@ -1133,7 +1133,7 @@ namespace SqlServer
 
         #endregion
 
-        private sealed class NullSink : IResultSink
+        private sealed class LastResultSink : IResultSink
         {
             public ResultSet Last;
 
