@@ -224,15 +224,15 @@ namespace NorbeVex.Tests.SqlServer
         {
             // Sign-in compares the stored password with the product's encryption of the one typed,
             // made with the tenant key that TenantCryptKeyDAL reads.
-            string connection = SqlServerStandIn.ConnectionString;
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
             var tenantKey = new NorbeVex.EncryptionProvider.SqlDAL.TenantCryptKeyDAL().GetTenantCryptKey("b590cd25-3093-df11-8deb-001ec9dab123");
             var keyStore = new NorbeVex.Library.Encryption.EncryptionKeyStore();
             string privateKey = NorbeVex.Library.Encryption.TripleDESCryptoService.DecryptValue(keyStore.GetCryptKey(), keyStore.Get3DESSampleVector(), tenantKey.PublicKey);
             string expected = NorbeVex.Library.Encryption.TripleDESCryptoService.EncryptValue(privateKey, keyStore.Get3DESSampleVector(), "Admin@123");
 
-            using (var sql = Open())
+            using (var connection = Open())
             {
-                Assert.Equal(expected, Command(sql, "SELECT Membership_Password FROM Membership WHERE Membership_UserName = @name AND Membership_TenantID = (SELECT Tenant_Code FROM TenantDetails WHERE Tenant_CodeString = @company)", "@name", "admin", "@company", "productadmin").ExecuteScalar());
+                Assert.Equal(expected, Command(connection, "SELECT Membership_Password FROM Membership WHERE Membership_UserName = @name AND Membership_TenantID = (SELECT Tenant_Code FROM TenantDetails WHERE Tenant_CodeString = @company)", "@name", "admin", "@company", "productadmin").ExecuteScalar());
             }
         }
     }
