@@ -1,11 +1,11 @@
 // Stand-in for the outside payment gateways the payment processors send to (PayPal's Adaptive
-// Payments Pay, Preapproval and PreapprovalDetails calls, Authorize.Net's card charge and customer profiles). It
-// listens on 127.0.0.1 and has taken no payment: every payment is answered unpaid (PayPal's
-// name-value answer with a Failure ack, Authorize.Net's delimited answer with response code 2,
-// declined); a preapproval gets its key but is never approved, as no payer approves it here (its details
-// answer it unapproved, with the terms it was asked with); a
-// customer profile it created holds no payment method, as no customer fills its hosted page. It
-// keeps the requests it received.
+// Payments Pay, Preapproval and PreapprovalDetails calls, Authorize.Net's card charge and customer
+// profiles). It listens on 127.0.0.1 and has taken no payment: every payment is answered unpaid
+// (PayPal's name-value answer with a Failure ack, Authorize.Net's delimited answer with response
+// code 2, declined); a preapproval gets its key but is never approved, as no payer approves it here
+// (its details answer it unapproved, with the terms it was asked with); a customer profile it
+// created holds no payment method, as no customer fills its hosted page. It keeps the requests it
+// received.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
