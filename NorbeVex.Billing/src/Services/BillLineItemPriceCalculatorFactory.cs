@@ -19,9 +19,9 @@ namespace NorbeVex.Billing.Services
             // treated as a type name.
             switch (calculationType)
             {
-                case "ThresholdPricing":
+                case BillingConstants.CalculationTypeConstants.ThresholdPricing:
                     return new ThresholdPricingCalculator();
-                case "StepPricing":
+                case BillingConstants.CalculationTypeConstants.StepPricing:
                     return new StepPricingCalculator();
             }
             // Custom calculators are given as "TypeName,AssemblyName"; a comma inside either part

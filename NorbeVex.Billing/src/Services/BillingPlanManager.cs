@@ -285,7 +285,7 @@ namespace NorbeVex.Billing.Services
             Guard.NullOrEmpty("LineItem.PriceTable.CalculationType", lineitem.PriceTable.CalculationType, true);
 
             // Step pricing reads a second meter, so an acted-on variable is required.
-            if (lineitem.PriceTable.CalculationType == "StepPricing")
+            if (lineitem.PriceTable.CalculationType == BillingConstants.CalculationTypeConstants.StepPricing)
                 if (string.IsNullOrEmpty(lineitem.PriceTable.ActedOnMeterVariable))
                     throw new ArgumentException("Acted on usage varaible is required!");
             if (lineitem.PriceTable.PriceSlabs != null)

@@ -551,7 +551,7 @@ namespace NorbeVex.Billing.Services
                     var meteringService = ServiceLocator.Resolve<IMeteringService>();
 
                     // Reset product Admin
-                    meteringService.ResetMeterUsage(ProductAdminConstants.ProductAdminTenantId, new[] { "BillingInvoiceYTD" });
+                    meteringService.ResetMeterUsage(ProductAdminConstants.ProductAdminTenantId, new[] { BillingConstants.UsageCodes.BillingInvoiceYTD });
                     Logger.Trace("Resetting BillingInvoiceYTD for product admin");
 
                     // Mark log file
@@ -579,7 +579,7 @@ namespace NorbeVex.Billing.Services
                     // reset.
                     foreach (var item in childTenants.Items.Where(x => x.Value.Types != null && x.Value.Types.Any(u => u.ID == "af4d738c-6b7c-49b3-afa8-f7840568ba9d")).Select(x => x.Value).ToList())
                     {
-                        meteringService.ResetMeterUsage(item.TenantDetails.TenantCode, new[] { "BillingInvoiceYTD" });
+                        meteringService.ResetMeterUsage(item.TenantDetails.TenantCode, new[] { BillingConstants.UsageCodes.BillingInvoiceYTD });
                         Logger.Trace("Resetting BillingInvoiceYTD for {0}", item.TenantDetails.TenantName);
                     }
                 }

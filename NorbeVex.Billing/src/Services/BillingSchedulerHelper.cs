@@ -806,7 +806,7 @@ namespace NorbeVex.Billing.Services
             {
                 //This notification should be always sent to product admin tenant
                 string notifyTenantId = invoiceDetails.ParentTenantId.ToString();
-                string notificationId = "f04bae41-eaa7-46d8-81d0-9c3a1919e774";
+                string notificationId = BillingConstants.BillGeneratedNotificationId;
 
                 object[] placeHolder = new object[] { tenantInfo, invoiceDetails };
 
@@ -838,7 +838,7 @@ namespace NorbeVex.Billing.Services
                     {
                         return;
                     }
-                    notificationId = "818cedbb-80ba-4154-a045-d40d16ec98ce";
+                    notificationId = BillingConstants.PaymentSuccessNotificationId;
                 }
                 else
                 {
@@ -846,7 +846,7 @@ namespace NorbeVex.Billing.Services
                     {
                         return;
                     }
-                    notificationId = "105f2585-12e9-4b2e-ad9a-7d6b084bd69b";
+                    notificationId = BillingConstants.PaymentFailureNotificationId;
                 }
 
                 string tenantId = invoiceDetails.TenantId.ToString();
@@ -854,7 +854,7 @@ namespace NorbeVex.Billing.Services
                 Tenant productAdmin = ServiceLocator.Resolve<ITenantService>().GetTenantDetailsByTenantId(productAdminTenantId);
 
                 //The notification to be sent
-                if (notificationId == "105f2585-12e9-4b2e-ad9a-7d6b084bd69b" && paymentAudit.Attempt > 1)
+                if (notificationId == BillingConstants.PaymentFailureNotificationId && paymentAudit.Attempt > 1)
                 {
                     string paymentFailedNotification = "Payment Failure Notification " + paymentAudit.Attempt;
                     NorbeVex.Notification.Model.NotificationDetails notificationDetails = NotificationManagerDetails.GetNotificationDetailsByName(paymentFailedNotification, productAdminTenantId);
@@ -1075,10 +1075,10 @@ namespace NorbeVex.Billing.Services
                 }
 
                 //Year to date sales
-                meteringService.IncrementMeterUsage(tenantId, "BillingInvoiceYTD", invoiceDetails.Amount, meterDate);
+                meteringService.IncrementMeterUsage(tenantId, BillingConstants.UsageCodes.BillingInvoiceYTD, invoiceDetails.Amount, meterDate);
 
                 //Sales
-                meteringService.IncrementMeterUsage(tenantId, "BillingInvoiceAmount", invoiceDetails.Amount, meterDate);
+                meteringService.IncrementMeterUsage(tenantId, BillingConstants.UsageCodes.BillingInvoiceAmount, invoiceDetails.Amount, meterDate);
             }
             catch (Exception ex)
             {
