@@ -524,7 +524,7 @@ namespace NorbeVex.Billing.SqlDAL
                         // Month key built from the grouped year and month. Only the first row seen
                         // for a tenant sets InvoiceDate. With Year DESC, Month ASC ordering, that
                         // is the earliest month of the latest year.
-                        var month1 = DateTime.ParseExact(month + "/01/" + year, "M/dd/yyyy", CultureInfo.InvariantCulture);
+                        var monthStart = DateTime.ParseExact(month + "/01/" + year, "M/dd/yyyy", CultureInfo.InvariantCulture);
                         // Taxes are kept per tenant and tax name across all months in range. A
                         // name met again in a later month has its amount added to the earlier
                         // total, not stored apart.
@@ -533,7 +533,7 @@ namespace NorbeVex.Billing.SqlDAL
                             taxReports.Add(tenantId, new TaxReport()
                             {
                                 TenantId = tenantId,
-                                InvoiceDate = month1,
+                                InvoiceDate = monthStart,
                                 Taxes = new Dictionary<string, double>() { { taxName, taxAmount } }
                             });
                         }

@@ -241,8 +241,8 @@ namespace NorbeVex.EventScheduler.SqlDAL
                 // connection string rather than a shared loop variable.
                 var task = Task.Factory.StartNew((indx) =>
                 {
-                    int var = (int)indx;
-                    return RunSearchQuery(searchCondition, connectionStrings[var]);
+                    int index = (int)indx;
+                    return RunSearchQuery(searchCondition, connectionStrings[index]);
                 }, i);
 
                 tasks.Add(task);

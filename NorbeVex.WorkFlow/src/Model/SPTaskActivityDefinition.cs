@@ -81,9 +81,9 @@ namespace NorbeVex.WorkFlow.Model
 
             // SpDefinition must be set before this call, or it throws NullReferenceException; its
             // XML is nested as raw inner XML, not escaped text.
-            var tmp = doc.CreateElement("SpDefinition");
-            tmp.InnerXml = SpDefinition.SerailizeToXML();
-            root.AppendChild(tmp);
+            var spDefinitionElement = doc.CreateElement("SpDefinition");
+            spDefinitionElement.InnerXml = SpDefinition.SerailizeToXML();
+            root.AppendChild(spDefinitionElement);
 
             return doc.InnerXml;
         }

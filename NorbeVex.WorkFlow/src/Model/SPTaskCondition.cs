@@ -80,10 +80,10 @@ namespace NorbeVex.WorkFlow.Model
             var root = doc.CreateElement("SPTaskCondition");
             doc.AppendChild(root);
 
-            var tmp = doc.CreateElement("SpDefinition");
+            var spDefinitionElement = doc.CreateElement("SpDefinition");
             // Throws NullReferenceException if SpDefinition has been set to null.
-            tmp.InnerXml = SpDefinition.SerailizeToXML();
-            root.AppendChild(tmp);
+            spDefinitionElement.InnerXml = SpDefinition.SerailizeToXML();
+            root.AppendChild(spDefinitionElement);
 
             return doc.InnerXml;
         }
