@@ -618,7 +618,7 @@ namespace NorbeVex.Billing.Services
 
                 foreach (var tenantTaxRate in rate)
                 {
-                    double amount = (lineItemsAmount) * ((double)tenantTaxRate.Percentage / 100);
+                    double amount = (lineItemsAmount) * (tenantTaxRate.Percentage / 100);
 
                     InvoiceLineItem invoiceLineItem = new InvoiceLineItem
                     {
