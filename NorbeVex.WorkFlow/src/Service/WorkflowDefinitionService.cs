@@ -68,7 +68,7 @@ namespace NorbeVex.WorkFlow.Service
 
             try
             {
-                string parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, "749ed883-579f-e111-98c8-000000000000");
+                string parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, WorkflowConstants.ModuleConfigurationId);
 
                 WorkflowDefinition workflowDefinition = WorkflowDefinitionCacheService.GetFromCache(workflowId, parentTenantId, filterId);
 
@@ -134,7 +134,7 @@ namespace NorbeVex.WorkFlow.Service
 
             try
             {
-                string parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, "749ed883-579f-e111-98c8-000000000000");
+                string parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, WorkflowConstants.ModuleConfigurationId);
 
                 IWorkFlowDefinitionDAL workflowDefinitionDAL = DALImplementationFactory.GetDALImplementation(typeof(IWorkFlowDefinitionDAL)) as IWorkFlowDefinitionDAL;
 

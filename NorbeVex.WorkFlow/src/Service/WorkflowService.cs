@@ -34,7 +34,7 @@ namespace NorbeVex.WorkFlow.Service
                 // When the tenant is null or empty, the empty string is used as the configuration
                 // tenant. Cache and database lookups then run under that empty key and never call
                 // the tenant service.
-                var parentTenantId = string.IsNullOrEmpty(tenantId)?string.Empty:ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, "749ed883-579f-e111-98c8-000000000000");
+                var parentTenantId = string.IsNullOrEmpty(tenantId)?string.Empty:ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, WorkflowConstants.ModuleConfigurationId);
 
                 // The cache key is made of the workflow id, the configuration tenant and the
                 // filter. Here the filter is always empty, so these entries are kept apart from
@@ -64,7 +64,7 @@ namespace NorbeVex.WorkFlow.Service
             {
                 // Unlike the two-argument overload, this one does not check for an empty tenant.
                 // The tenant id is always passed to the tenant service.
-                var parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, "749ed883-579f-e111-98c8-000000000000");
+                var parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, WorkflowConstants.ModuleConfigurationId);
 
                 // Entries are keyed per filter, so each filter value caches its own copy of the
                 // same workflow.
@@ -97,7 +97,7 @@ namespace NorbeVex.WorkFlow.Service
             try
             {
                 // Name lookups skip the cache entirely. Each call reaches the database.
-                var parentTenantId = string.IsNullOrEmpty(tenantId)? string.Empty:ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, "749ed883-579f-e111-98c8-000000000000");
+                var parentTenantId = string.IsNullOrEmpty(tenantId)? string.Empty:ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, WorkflowConstants.ModuleConfigurationId);
 
                 WorkflowModel workflow = null;
                 if (workflow == null)
@@ -124,7 +124,7 @@ namespace NorbeVex.WorkFlow.Service
             {
                 // Definitions are listed under the configuration tenant, not the caller's tenant.
                 // Child tenants therefore see the workflows that belong to that parent.
-                var parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, "749ed883-579f-e111-98c8-000000000000");
+                var parentTenantId = ServiceLocator.Resolve<ITenantAccessService>().GetParentTenantForConfigurationSettings(tenantId, WorkflowConstants.ModuleConfigurationId);
 
                 return ((IWorkflowDAL)DALImplementationFactory.GetDALImplementation(typeof(IWorkflowDAL))).GetWorkflows(parentTenantId);
             }

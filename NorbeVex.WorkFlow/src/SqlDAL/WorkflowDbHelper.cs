@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using NorbeVex.WorkFlow.ServiceContracts;
 
 namespace NorbeVex.WorkFlow.SqlDAL
 {
@@ -13,7 +14,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
     {
         internal static void Execute(string query, Action<SqlCommand> addParameters, Action<IDataReader> readRow)
         {
-            using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["WorkFlowConnectionString"].ToString()))
+            using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings[WorkflowConstants.ConnectionString].ToString()))
             using (SqlCommand cmd = new SqlCommand(query, connection))
             {
                 addParameters(cmd);
