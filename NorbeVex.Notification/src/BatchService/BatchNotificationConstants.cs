@@ -1,8 +1,8 @@
 namespace NorbeVex.Notification.BatchService
 {
     /// <summary>
-    /// Default values and AppSettings key names for the batch service; EmailQueueService uses the
-    /// same literal values.
+    /// Default values and AppSettings key names for the batch service; the email, FTP and system
+    /// notification queue services take their default values from here.
     /// </summary>
     public static class BatchNotificationConstants
     {

@@ -38,12 +38,12 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
         /// Email count taken from the queue per dispatch call; an AppSettings value that is not an
         /// integer throws from the type initializer, so the whole class becomes unusable.
         /// </summary>
-        private static int emailProcessBlockSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["BatchSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["BatchSize"], CultureInfo.InvariantCulture) : 1000;
+        private static int emailProcessBlockSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["BatchSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["BatchSize"], CultureInfo.InvariantCulture) : BatchNotificationConstants.DefaultBatchSize;
         /// <summary>
         /// Timer period in milliseconds; the same value plus 3000 is the sleep between dispatch
         /// rounds, so with 36000 a round starts at most every 39 seconds.
         /// </summary>
-        private static long fillEmailQueueInterval = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["FillQueueTime"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["FillQueueTime"], CultureInfo.InvariantCulture) : 36000;
+        private static long fillEmailQueueInterval = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["FillQueueTime"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["FillQueueTime"], CultureInfo.InvariantCulture) : BatchNotificationConstants.DefaultFillQueueTime;
         private static long updateDispatchStatusInterval = 120000;//2 minutes 
         /// <summary>
         /// Shared by the fill timer thread and the dispatch workers; every read-modify of its
@@ -373,7 +373,7 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
         {
             // Number of concurrent DispatchEmail calls per round, so one round can take up to
             // poolSize times BatchSize emails, for example 3 x 1000 = 3000.
-            int poolSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"], CultureInfo.InvariantCulture) : 3;
+            int poolSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"], CultureInfo.InvariantCulture) : BatchNotificationConstants.DefaultParallelThreadSize;
             while (true)
             {
                 if (EmailQueue.Count > 0)

@@ -50,12 +50,12 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
         /// <summary>
         /// FTP details process block size
         /// </summary>
-        private static int ftpProcessBlockSize = !String.IsNullOrEmpty(ConfigurationManager.AppSettings["BatchSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["BatchSize"], CultureInfo.InvariantCulture) : 1000;
+        private static int ftpProcessBlockSize = !String.IsNullOrEmpty(ConfigurationManager.AppSettings["BatchSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["BatchSize"], CultureInfo.InvariantCulture) : BatchNotificationConstants.DefaultBatchSize;
 
         /// <summary>
         /// Ftp queue check interval
         /// </summary>
-        private static long ftpQueueCheckInterval = !String.IsNullOrEmpty(ConfigurationManager.AppSettings["FillQueueTime"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["FillQueueTime"], CultureInfo.InvariantCulture) : 36000;
+        private static long ftpQueueCheckInterval = !String.IsNullOrEmpty(ConfigurationManager.AppSettings["FillQueueTime"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["FillQueueTime"], CultureInfo.InvariantCulture) : BatchNotificationConstants.DefaultFillQueueTime;
 
         /// <summary>
         /// Dispatch Status interval
@@ -536,7 +536,7 @@ namespace NorbeVex.Notification.BatchService.BatchFtpDetails
         private static void ParallelDispatchFtpDetails()
         {
             //Create threads & dispatch FTP details
-            int parallelThreadSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"], CultureInfo.InvariantCulture) : 3;
+            int parallelThreadSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"], CultureInfo.InvariantCulture) : BatchNotificationConstants.DefaultParallelThreadSize;
 
             while (true)
             {

@@ -31,14 +31,14 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
         /// </summary>
         private static readonly int systemNotificationProcessBlockSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["BatchSize"])
                                                                     ? Convert.ToInt32(ConfigurationManager.AppSettings["BatchSize"], CultureInfo.InvariantCulture)
-                                                                    : 1000;
+                                                                    : BatchNotificationConstants.DefaultBatchSize;
         /// <summary>
         /// Timer period in milliseconds (36000 by default) for refilling the queue. The same value
         /// also drives the dispatcher's sleep.
         /// </summary>
         private static readonly long fillSystemNotificationQueueInterval = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["FillQueueTime"])
                                                                     ? Convert.ToInt32(ConfigurationManager.AppSettings["FillQueueTime"], CultureInfo.InvariantCulture)
-                                                                    : 36000;
+                                                                    : BatchNotificationConstants.DefaultFillQueueTime;
         /// <summary>
         /// Fixed 120000 ms (two minutes) between checks for batches that can be closed.
         /// </summary>
@@ -353,7 +353,7 @@ namespace NorbeVex.Notification.BatchService.BatchSystemNotificationDetails
 
             int systemNotificationProcessThreadSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"])
                                                      ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"], CultureInfo.InvariantCulture)
-                                                     : 3;
+                                                     : BatchNotificationConstants.DefaultParallelThreadSize;
 
             while (true)
             {
