@@ -26,7 +26,7 @@ namespace NorbeVex.WorkFlow.Service
         /// </summary>
         private static int workFlowProcessBlockSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["WorkFlowTrackingBlockSize"])
                                                     ? Convert.ToInt32(ConfigurationManager.AppSettings["WorkFlowTrackingBlockSize"])
-                                                    : 500;
+                                                    : WorkFlowTrackingConstants.DefaultWorkFlowTrackingBlockSize;
 
         /// <summary>
         /// Gets or sets UserId.
@@ -110,7 +110,7 @@ namespace NorbeVex.WorkFlow.Service
                 }
                 var maxProcessThreads = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"])
                                   ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"])
-                                  : 3;
+                                  : WorkFlowTrackingConstants.DefaultParallelThreadSize;
                 var wfTrackDetailsWf = GetTrackDetails(trackingId.ToString());
                 // Fetches only Queued rows carrying this cycle's trackingId, in blocks of
                 // workFlowProcessBlockSize. The loop ends only when none are left, so every path

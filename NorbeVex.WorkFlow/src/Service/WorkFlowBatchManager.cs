@@ -9,6 +9,7 @@ using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
 using NorbeVex.WorkFlow.DAL;
 using NorbeVex.WorkFlow.Model;
+using NorbeVex.WorkFlow.ServiceContracts;
 
 namespace NorbeVex.WorkFlow.Service
 {
@@ -24,11 +25,11 @@ namespace NorbeVex.WorkFlow.Service
         /// Each setting falls back to its default only when missing or empty; a non-numeric value
         /// throws in the static initializer and the class becomes unusable.
         /// </summary>
-        static int workFlowProcessBlockSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["WorkFlowProcessBlockSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["WorkFlowProcessBlockSize"]) : 5000;
+        static int workFlowProcessBlockSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["WorkFlowProcessBlockSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["WorkFlowProcessBlockSize"]) : BatchWorkFlowConstants.DefaultWFProcessBlockSize;
 
-        static long fillWorkFlowQueueInterval = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["FillWorkFlowTime"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["FillWorkFlowTime"]) : 12000;
+        static long fillWorkFlowQueueInterval = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["FillWorkFlowTime"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["FillWorkFlowTime"]) : BatchWorkFlowConstants.DefaultWFQueueFillTime;
 
-        static int maxParallelThreadSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"]) : 3;
+        static int maxParallelThreadSize = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["ParallelThreadSize"]) ? Convert.ToInt32(ConfigurationManager.AppSettings["ParallelThreadSize"]) : BatchWorkFlowConstants.DefaultParallelThreadSize;
 
         static Timer fillWorkFlowQueueTimer = null;
 

@@ -9,6 +9,7 @@ using NorbeVex.Library;
 using NorbeVex.Library.Helpers;
 using NorbeVex.WorkFlow.DAL;
 using NorbeVex.WorkFlow.Model;
+using NorbeVex.WorkFlow.ServiceContracts;
 using System.Globalization;
 
 namespace NorbeVex.WorkFlow.SqlDAL
@@ -45,7 +46,7 @@ namespace NorbeVex.WorkFlow.SqlDAL
         // Private prop to hold the batch size
         private readonly Int32 _batchSize = !String.IsNullOrEmpty(ConfigurationManager.AppSettings["BatchSize"])
                                                 ? Convert.ToInt32(ConfigurationManager.AppSettings["BatchSize"])
-                                                : 10000;
+                                                : BatchWorkFlowConstants.DefaultBulkCopyBatchSize;
 
         // Private prop to hold the bulk copy time out
         private readonly Int32 _bulkCopyTimeOut = !String.IsNullOrEmpty(ConfigurationManager.AppSettings["BulkCopyTimeOut"])
