@@ -88,7 +88,7 @@ namespace NorbeVex.Notification.SqlDAL
             if (string.IsNullOrEmpty(localeId))
             {
                 //// If no locale information available - use locale id = 'a1d85bdf-986a-427d-961f-6ff7df839c53'
-                localeId = "a1d85bdf-986a-427d-961f-6ff7df839c53";
+                localeId = NotificationDalConstants.DefaultLocaleId;
             }
 
             string fetchTemplateQuery = " select T.Template_Id, T.Template_TenantId, T.Template_Name, T.Template_Description, ";
@@ -139,7 +139,7 @@ namespace NorbeVex.Notification.SqlDAL
             if (string.IsNullOrEmpty(localeId))
             {
                 //// If no locale information available - use locale id = 'a1d85bdf-986a-427d-961f-6ff7df839c53'
-                localeId = "a1d85bdf-986a-427d-961f-6ff7df839c53";
+                localeId = NotificationDalConstants.DefaultLocaleId;
             }
 
             string fetchTemplateQuery = " select T.Template_Id, T.Template_TenantId, T.Template_Name, T.Template_Description, ";
