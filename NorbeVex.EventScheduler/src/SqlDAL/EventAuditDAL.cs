@@ -484,7 +484,7 @@ namespace NorbeVex.EventScheduler.SqlDAL
             }
             else
             {
-                sortBy = "EventAudit_CreatedOn";
+                sortBy = EventSortStringConstants.EventAuditCreatedOn;
             }
 
             // Any direction other than the exact string "ASC" becomes DESC, so only these two
