@@ -74,8 +74,7 @@ namespace NorbeVex.Billing.Model
 
             // A new connection is returned on each call, and the caller is responsible for
             // disposing it.
-            var sqlConnection = new System.Data.Entity.Core.EntityClient.EntityConnection(builder.ConnectionString);
-            return sqlConnection;
+            return new System.Data.Entity.Core.EntityClient.EntityConnection(builder.ConnectionString);
         }
 
         internal static System.Data.Entity.Core.EntityClient.EntityConnection GetPaymentModelConnectionObject()
@@ -87,8 +86,7 @@ namespace NorbeVex.Billing.Model
             builder.Provider = dbInfo.ProviderName;
             builder.ProviderConnectionString = dbInfo.ConnectionString;
 
-            var sqlConnection = new System.Data.Entity.Core.EntityClient.EntityConnection(builder.ConnectionString);
-            return sqlConnection;
+            return new System.Data.Entity.Core.EntityClient.EntityConnection(builder.ConnectionString);
         }
     }
 }

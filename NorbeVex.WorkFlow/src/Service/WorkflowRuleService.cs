@@ -33,8 +33,7 @@ namespace NorbeVex.WorkFlow.Service
             {
                 // Any input that is not XML, including null, goes to the code-condition rule.
                 DefaultWFCodeConditionRule rule = new DefaultWFCodeConditionRule(sandBox, ruleSetCode, workflowInput);
-                string result = rule.Execute();
-                return result;
+                return rule.Execute();
             }
         }
     }
