@@ -56,7 +56,7 @@ namespace NorbeVex.WorkFlow.ServiceProxies
 
     /// <summary>
     /// Starts a tenant registration workflow: the tenant's workflow of the given name, as an
-    /// instance mapped to mapId, created by the initiating user. The tree's workflow input carries
+    /// instance mapped to mapId, created by the initiating user. The workflow input carries
     /// the tenant only; the task actors come from the workflow's definition.
     /// </summary>
     public class WorkflowProxy
