@@ -496,7 +496,7 @@ namespace NorbeVex.Services.UserManagement
             if (string.Equals(ConfigurationManager.AppSettings[MembershipConstants.ForgotPasswordModeKey], MembershipConstants.ForgotPasswordModeValueSend, StringComparison.OrdinalIgnoreCase))
             {
                 MembershipDetails membership = MembershipDAL.GetMembershipDetails(new DataSearchRequest(new UserDetailsSearchCondition { MembershipId = userDetails.User.MembershipId }, tenantId));
-                userDetails.MembershipDetails.Password = ServiceLocator.Resolve<IPasswordEncrptionService>().DecryptPassword(tenantId, membership.Password);
+                userDetails.MembershipDetails.Password = membership.Password;
             }
             else
             {
@@ -771,13 +771,13 @@ namespace NorbeVex.Services.UserManagement
         }
 
         /// <summary>
-        /// Stores a generated password for the user and returns it.
+        /// Stores a generated password for the user and returns it as stored, encrypted: the mails decrypt it.
         /// </summary>
         private static string SetNewPassword(UserDetails userDetails)
         {
             string tenantId = userDetails.User.TenantId;
-            string password = new PasswordGenerator().GeneratePassword();
-            MembershipDAL.ResetPassword(new[] { userDetails.User.UserId }, Encrypt(tenantId, password), tenantId);
+            string password = Encrypt(tenantId, new PasswordGenerator().GeneratePassword());
+            MembershipDAL.ResetPassword(new[] { userDetails.User.UserId }, password, tenantId);
             MembershipCacheService.RemoveMembershipById(userDetails.User.MembershipId);
             return password;
         }
