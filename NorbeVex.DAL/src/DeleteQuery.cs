@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using NorbeVex.Library;
 using NorbeVex.Library.DataAccessLayer;
 
@@ -117,9 +118,10 @@ namespace NorbeVex.DAL
                     throw new DBAccessException(string.Format("TenantId is already there in query."));
                 }
 
-                // When Condition contains ")", the whole Condition (up to any ";") is wrapped in
-                // parentheses and the clause follows it, so it restricts every group.
-                if (Condition.ToString().Contains(")"))
+                // When Condition contains ")" or an OR, the whole Condition (up to any ";") is
+                // wrapped in parentheses and the clause follows it, so it restricts every group
+                // and every OR term.
+                if (Condition.ToString().Contains(")") || Regex.IsMatch(Condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
                 {
                     int end = Condition.ToString().Contains(";") ? Condition.ToString().LastIndexOf(";") : Condition.Length;
                     Condition.Insert(end, ") and TenantId = @tenantId").Insert(0, "(");

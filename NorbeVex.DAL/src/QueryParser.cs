@@ -228,19 +228,21 @@ namespace NorbeVex.DAL
             }
 
             // Any "where" in the text, including one in a subquery, leads to an "and" condition
-            // instead of a new where clause.
+            // instead of a new where clause. What follows the first "where" is wrapped in
+            // parentheses, so the condition restricts every OR term of the existing clause.
             if (query.ToString().ToLowerInvariant().Contains("where"))
             {
+                query = query.Insert(query.ToString().ToLowerInvariant().IndexOf("where") + 5, " (");
 
                 if (query.ToString().Contains(";"))
                 {
                     // With a ";" the condition is inserted before the last semicolon so it stays
                     // inside the statement.
-                    query = query.Insert(query.ToString().LastIndexOf(";"), " and TenantId = @tenantId");
+                    query = query.Insert(query.ToString().LastIndexOf(";"), ") and TenantId = @tenantId");
                 }
                 else
                 {
-                    query = query.Append(" and TenantId = @tenantId");
+                    query = query.Append(") and TenantId = @tenantId");
                 }
             }
             else

@@ -34,14 +34,21 @@ namespace NorbeVex.Tests.DAL
         [Fact]
         public void TenantConditionJoinsAnExistingWhereBeforeTheLastSemicolon()
         {
-            Assert.Equal("select * from Role where Role_Status = 1 and TenantId = @tenantId;",
+            Assert.Equal("select * from Role where ( Role_Status = 1) and TenantId = @tenantId;",
                 QueryParser.AddTenantConditionToQuery(new StringBuilder("select * from Role where Role_Status = 1;")));
             Assert.Equal("select * from Role where TenantId = @tenantId",
                 QueryParser.AddTenantConditionToQuery(new StringBuilder("select * from Role")));
         }
+
+        [Fact]
+        public void TenantConditionRestrictsEveryOrTermOfAnExistingWhere()
+        {
+            Assert.Equal("delete from Role Where ( Role_Status = 0 or Role_Status = 2) and TenantId = @tenantId",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("delete from Role Where Role_Status = 0 or Role_Status = 2")));
+        }
     }
 
-    /// <summary>The tenant clause that UpdateQuery and DeleteQuery add to a condition holding parentheses.</summary>
+    /// <summary>The tenant clause that UpdateQuery and DeleteQuery add to a condition holding parentheses or an OR.</summary>
     public class TransactionalQueryTests
     {
         [Fact]
@@ -52,6 +59,9 @@ namespace NorbeVex.Tests.DAL
 
             var delete = new DeleteQuery("LibraryTestDb") { Query = new StringBuilder("delete from Orders"), Condition = new StringBuilder("Orders_Id in (@a, @b)") };
             Assert.Equal("delete from Orders where (Orders_Id in (@a, @b)) and TenantId = @tenantId", delete.ToString("t1"));
+
+            var either = new DeleteQuery("LibraryTestDb") { Query = new StringBuilder("delete from Orders"), Condition = new StringBuilder("Orders_Status = 1 OR Orders_Status = 2") };
+            Assert.Equal("delete from Orders where (Orders_Status = 1 OR Orders_Status = 2) and TenantId = @tenantId", either.ToString("t1"));
         }
     }
 
