@@ -274,9 +274,10 @@ namespace NorbeVex.Library
             return Privileges.Contains(privilegeName);
         }
         /// <summary>
-        /// Counts held privileges that match any requested one. A duplicate in the request can make
-        /// the count fall short, and an empty request returns true. For example, holding {A, B} and
-        /// requesting {a, b} gives a count of 2, which equals 2, so the result is true.
+        /// Counts requested privileges that match any held one, so a case-insensitive duplicate
+        /// in the held list cannot stand in for a missing one; an empty request returns true. For
+        /// example, holding {A, B} and requesting {a, b} gives a count of 2, which equals 2, so
+        /// the result is true.
         /// </summary>
         public bool HasAllPrivileges(string[] privileges)
         {
@@ -286,14 +287,14 @@ namespace NorbeVex.Library
             // matched.
             if (Privileges != null && privileges != null && Privileges.Length >= privileges.Length)
             {
-                foreach (var item in Privileges)
+                foreach (var p in privileges)
                 {
-                    foreach (var p in privileges)
+                    foreach (var item in Privileges)
                     {
                         if (p.Equals(item, StringComparison.OrdinalIgnoreCase))
                         {
                             count++;
-                            // Counts each held privilege at most once.
+                            // Counts each requested privilege at most once.
                             break;
                         }
                     }
