@@ -450,11 +450,12 @@ namespace NorbeVex.SqlDAL.UserManagement
                 {
                     reader.Close();
                 }
+
+                // Privilege is cleared after the reader is closed, in finally, so the elevation
+                // ends even when reading throws.
+                Context.ClearPrivilegeElevation();
             }
 
-            // Privilege is cleared only after the reader is closed; if reading throws, this line
-            // is skipped and the elevation stays in place.
-            Context.ClearPrivilegeElevation();
             return userIdsPerTenants;
         }
 
