@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Data.SqlClient;
 using NorbeVex.Library;
+using NorbeVex.ServiceProxies.TenantManagement;
 using System.Net.Http;
  
 public static class TenantContext
@@ -10,7 +11,10 @@ public static class TenantContext
     public static string GetTenantId(string entityId)
     {
         string tenantId = GetCookieValueAt(entityId, 1);
-        if (!string.IsNullOrEmpty(tenantId))
+        // The cookie comes from the client: it names a tenant only when that tenant is a child
+        // of the signed-in user's tenant; any other id falls back to the user's own tenant.
+        if (!string.IsNullOrEmpty(tenantId) && !string.IsNullOrEmpty(UserIdentity.TenantID)
+            && TenantRelationProxy.GetAllChildTenants(UserIdentity.TenantID).ContainsKey(tenantId))
             return tenantId;
         else
             return UserIdentity.TenantID;
