@@ -1102,7 +1102,7 @@ namespace TormeLia.Controllers
             bool err = false;
             try
             {
-                filename = Regex.Replace(reportViewModel.Name, @"[\s*]", "_") + DateTime.Now.Ticks + ".pdf";
+                filename = Regex.Replace(reportViewModel.Name, @"[\s*" + Regex.Escape(new string(Path.GetInvalidFileNameChars())) + "]", "_") + DateTime.Now.Ticks + ".pdf";
                 PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(Server.MapPath("~/" + filename), FileMode.Create));
                 writer.ViewerPreferences = PdfWriter.PageModeUseOutlines;
 
@@ -1229,7 +1229,7 @@ namespace TormeLia.Controllers
             {
                 report = ReportProxy.GetReport(reportId, TenantId);
 
-                filename = report.Name.Replace(" ", "_") + DateTime.Now.Ticks + ".pdf";
+                filename = Regex.Replace(report.Name.Replace(" ", "_"), "[" + Regex.Escape(new string(Path.GetInvalidFileNameChars())) + "]", "_") + DateTime.Now.Ticks + ".pdf";
 
                 PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(Server.MapPath("~/" + filename), FileMode.Create));
                 writer.ViewerPreferences = PdfWriter.PageModeUseOutlines;
