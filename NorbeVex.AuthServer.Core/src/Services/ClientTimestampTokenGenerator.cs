@@ -3,6 +3,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
+using System.Web.Security;
 using NorbeVex.AuthServer.Core.Contracts;
 using System.Globalization;
 using NorbeVex.AuthServer.Core.Ancilliary;
@@ -12,14 +13,16 @@ namespace NorbeVex.AuthServer.Core.Services
 {
     /// <summary>
     /// Client based state token generator which verifies an incoming token against the client
-    /// which initiated the request. This is simple non binary token based on the client identifier
-    /// and a timestamp. Consuming clients will have to store each state token and ensure that the client
+    /// which initiated the request. The token holds the client identifier and a timestamp, protected
+    /// (encrypted and signed) with the machine key, so only this server can issue one that IsValid accepts.
+    /// Consuming clients will have to store each state token and ensure that the client
     /// identifier is matching on the authorization callback
     /// </summary>
     public class ClientTimestampTokenGenerator : IStateTokenGenerator
     {
         private const char _delimiter = ':';
         private static int _tokenLifetimeInSeconds;
+        private const string TokenPurpose = "NorbeVex.AuthServer.Core.Services.ClientTimestampTokenGenerator";
 
         /// <summary>
         /// Gets or sets the client id.
@@ -48,10 +51,9 @@ namespace NorbeVex.AuthServer.Core.Services
                 throw new ArgumentNullException("ClientId", AuthServerResourceManager.GetResourceString("Exception_ClientIdentifierInvalid"));
             }
 
-            int hashCode = Math.Abs(ClientId.GetHashCode());
             long expiryTicks = DateTime.UtcNow.AddSeconds(_tokenLifetimeInSeconds).Ticks;
-            string stateToken = Base64Url.Encode(Encoding.UTF8.GetBytes(
-                string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", expiryTicks.ToString(), _delimiter, hashCode)));
+            string stateToken = Base64Url.Encode(MachineKey.Protect(Encoding.UTF8.GetBytes(
+                string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", expiryTicks.ToString(), _delimiter, ClientId)), TokenPurpose));
             return HttpUtility.HtmlEncode(stateToken);
         }
 
@@ -69,11 +71,11 @@ namespace NorbeVex.AuthServer.Core.Services
             try
             {
                 token = System.Web.HttpUtility.HtmlDecode(token);
-                string decodedString = Encoding.UTF8.GetString(NorbeVex.AuthServer.Core.Ancilliary.Base64Url.Decode(token));
+                string decodedString = Encoding.UTF8.GetString(MachineKey.Unprotect(NorbeVex.AuthServer.Core.Ancilliary.Base64Url.Decode(token), TokenPurpose));
                 if (!decodedString.Contains(_delimiter)) { return false; }
                 string[] parts = decodedString.Split(_delimiter);
-                var clientHash = parts[1];
-                if (!Math.Abs(ClientId.GetHashCode()).ToString(CultureInfo.InvariantCulture).EqualsIgnoreCase(clientHash))
+                var tokenClientId = parts[1];
+                if (!ClientId.EqualsIgnoreCase(tokenClientId))
                 {
                     return false;
                 }
