@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Web;
+using System.Web.Security;
 using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.AuthServer.Core.Contracts;
 
@@ -9,6 +10,10 @@ namespace NorbeVex.AuthServer.Core.Services
     public class TimestampStateTokenGenerator : IStateTokenGenerator
     {
         public static int _tokenLifetimeInSeconds;
+
+        // The end time is protected (encrypted and signed) with the machine key for this purpose, so
+        // only this server can issue a token that IsValid accepts.
+        private const string TokenPurpose = "NorbeVex.AuthServer.Core.Services.TimestampStateTokenGenerator";
 
         public TimestampStateTokenGenerator()
         {
@@ -19,7 +24,7 @@ namespace NorbeVex.AuthServer.Core.Services
         {
             var endTimeInTicks = DateTime.UtcNow.AddSeconds(_tokenLifetimeInSeconds).Ticks;
             var tokenComponent = Encoding.UTF8.GetBytes(endTimeInTicks.ToString());
-            var token = Base64Url.Encode(tokenComponent);
+            var token = Base64Url.Encode(MachineKey.Protect(tokenComponent, TokenPurpose));
             return HttpUtility.HtmlEncode(token);
         }
 
@@ -33,7 +38,7 @@ namespace NorbeVex.AuthServer.Core.Services
             try
             {
                 token = HttpUtility.HtmlDecode(token);
-                var base64bytes = Base64Url.Decode(token);
+                var base64bytes = MachineKey.Unprotect(Base64Url.Decode(token), TokenPurpose);
                 long ticks = 0;
                 if(!long.TryParse(Encoding.UTF8.GetString(base64bytes), out ticks))
                     return false;

@@ -5,8 +5,11 @@ using System.IO;
 using System.Security.Claims;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
+using System.Text;
+using NorbeVex.AuthServer.Core.Ancilliary;
 using NorbeVex.AuthServer.Core.Models.Clients;
 using NorbeVex.AuthServer.Core.ServiceContracts;
+using NorbeVex.AuthServer.Core.Services;
 using NorbeVex.AuthServer.Core.Services.Tokens;
 using Xunit;
 
@@ -15,7 +18,7 @@ namespace NorbeVex.Tests.AuthServerCore
     /// <summary>
     /// The token rules of the token manager: a token is good for the client it was issued to
     /// (audience "client id~client type~application types"), from this server's issuer, signed with
-    /// its certificate, and within its lifetime.
+    /// its certificate, and within its lifetime; and the login forms' state tokens.
     /// </summary>
     [Collection("AuthServer")]
     public class JwtTokenManagerTests
@@ -78,6 +81,19 @@ namespace NorbeVex.Tests.AuthServerCore
 
             Assert.Throws<SecurityTokenValidationException>(() => _manager.ValidateToken(forged, client.Id.ToString()));
             Assert.Null(_manager.ValidateToken(string.Empty, client.Id.ToString()));
+        }
+
+        [Fact]
+        public void AStateTokenIsGoodOnlyAsTheServerIssuedIt()
+        {
+            var expiry = DateTime.UtcNow.AddMinutes(5).Ticks.ToString();
+            var timestamp = new TimestampStateTokenGenerator();
+            var client = new ClientTimestampTokenGenerator { ClientId = "app" };
+
+            Assert.True(timestamp.IsValid(timestamp.GenerateToken()));
+            Assert.True(client.IsValid(client.GenerateToken()));
+            Assert.False(timestamp.IsValid(Base64Url.Encode(Encoding.UTF8.GetBytes(expiry))));
+            Assert.False(client.IsValid(Base64Url.Encode(Encoding.UTF8.GetBytes(expiry + ":" + Math.Abs("app".GetHashCode())))));
         }
     }
 }
