@@ -202,9 +202,14 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			}
 
 			var autoRedirecturi = AppSettingHelpers.GetValue<bool>("LogOffAutoRedirectionEnabled");
-			if (autoRedirecturi == true)
+			// Only an address on the origin of one of the client's registered redirect addresses is
+			// redirected to; any other gets the signed-out page.
+			var client = _clientService.GetAsync(client_id).Result;
+			Uri target;
+			if (autoRedirecturi == true && client != null && !string.IsNullOrEmpty(client.RedirectUris) && Uri.TryCreate(redirecturi, UriKind.Absolute, out target)
+				&& AuthServer.Core.Factories.JsonSerializerFactory.DeserializeFromString<List<string>>(client.RedirectUris).Any(uri => ClientRedirectUriValidator.IsUriMatch(target, new Uri(uri))))
 			{
-				redirecturi = string.Format(CultureInfo.InvariantCulture, "{0}&status=logoutsuccess", redirecturi);
+				redirecturi = string.Format(CultureInfo.InvariantCulture, "{0}{1}status=logoutsuccess", redirecturi, redirecturi.Contains("?") ? "&" : "?");
 				return Redirect(redirecturi);
 			}
 			else

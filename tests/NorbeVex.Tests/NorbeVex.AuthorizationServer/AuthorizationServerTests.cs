@@ -131,6 +131,19 @@ namespace NorbeVex.Tests.AuthorizationServer
             Assert.Equal(HttpStatusCode.Unauthorized, client.GetAsync("api/userinfo?client_id=" + id).Result.StatusCode);
         }
 
+        [Fact]
+        public void Logout_returns_with_its_status_only_to_an_address_of_the_client()
+        {
+            var id = AddClient("http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N") + "/Account/AuthorizationCallBack");
+
+            var back = client.GetAsync("api/Authentication/LogOut?client_id=" + id + "&redirectUri=" + Uri.EscapeDataString("http://127.0.0.1:18080/")).Result;
+            Assert.Equal("http://127.0.0.1:18080/?status=logoutsuccess", back.Headers.Location.ToString());
+
+            var other = client.GetAsync("api/Authentication/LogOut?client_id=" + id + "&redirectUri=" + Uri.EscapeDataString("http://127.0.0.1:18090/")).Result;
+            Assert.Null(other.Headers.Location);
+            Assert.Contains("Signed out", other.Content.ReadAsStringAsync().Result);
+        }
+
         private HttpResponseMessage UserInfo(string clientId, string token)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, "api/userinfo?client_id=" + clientId);
