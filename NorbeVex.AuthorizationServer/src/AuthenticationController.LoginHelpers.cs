@@ -287,9 +287,9 @@ namespace NorbeVex.AuthorizationServer.Controllers
                 registrationInfo.Password = registrationInfo.ConfirmPassword = AppSettingHelpers.GetValue<string>("DefaultUserPassword");
             }
 
-            // This block repeats the condition above. The rules check here applies only to
-            // external providers, after the default password has been assigned.
-            if (!string.IsNullOrEmpty(registrationInfo.ProviderId) && !registrationInfo.ProviderId.EqualsIgnoreCase(AppSettingHelpers.GetValue<string>("CelloAuthProviderId")))
+            // The rules check applies to every provider: to the password the user chose for the
+            // built-in provider, and to the default password assigned above for the others.
+            if (!string.IsNullOrEmpty(registrationInfo.ProviderId))
             {
                 if (string.IsNullOrEmpty(registrationInfo.Password) || !passwordRulesService.ValidatePassword(registrationInfo.Password).IsPasswordValid)
                 {
