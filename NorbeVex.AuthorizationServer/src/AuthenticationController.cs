@@ -118,6 +118,12 @@ namespace NorbeVex.AuthorizationServer.Controllers
 			authNContext.AuthenticationClaim = new MetaDataAttribute() { Id = Guid.NewGuid().ToString(), UserId = loginViewModel.UserName, Value = ConfigurationManager.AppSettings["AuthTypeId"], Title = "AuthNContext" };
 			try
 			{
+				// The user is signed in only after the security question and answer prove who it is
+				// (the same check sets the new password); SignInAndRedirect takes the subject from here.
+				var verified = await _userService.ChangePasswordWithSecurityCheck(loginViewModel);
+				if (verified.IsError)
+					return await ErrorLoginViewResult(loginViewModel.CompanyCode, loginViewModel.ClientId, verified.ErrorMessage);
+				authNContext.AuthenticationClaim.DataCollection.Add(CelloClaimTypes.Subject, verified.Subject);
 				foreach (var authctxdatum in GetCommonRequestingContextClaims())
 					authNContext.AuthenticationClaim.DataCollection.Add(authctxdatum.Key, authctxdatum.Value);
 				return await SignInAndRedirect(authNContext, authenticationMethod, idProvider, authNContext.ProviderId, authNContext.ClientId);

@@ -132,6 +132,14 @@ namespace NorbeVex.Tests.AuthorizationServer
         }
 
         [Fact]
+        public void A_password_reset_is_refused_without_its_security_question_instead_of_signing_in()
+        {
+            var reset = client.PostAsync("Authentication/ForgotPassword", Form("UserName=admin&SecurityAnswer=blue")).Result;
+
+            Assert.Contains("User authentication information is invalid.", reset.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
         public void Logout_returns_with_its_status_only_to_an_address_of_the_client()
         {
             var id = AddClient("http://127.0.0.1:18080/" + Guid.NewGuid().ToString("N") + "/Account/AuthorizationCallBack");
