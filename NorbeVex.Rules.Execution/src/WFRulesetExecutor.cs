@@ -10,8 +10,8 @@ using NorbeVex.Library;
 namespace NorbeVex.Rules.Execution
 {
     /// <summary>
-    /// Converts each ruleset of a flow into a workflow RuleSet once per tenant, caches it and runs
-    /// it against the context's working memory.
+    /// Converts each ruleset of a flow into a workflow RuleSet once per tenant (one with a decision
+    /// table on every run), caches it and runs it against the context's working memory.
     /// </summary>
     public class WFRulesetExecutor : IRulesetExecutor
     {
@@ -35,8 +35,9 @@ namespace NorbeVex.Rules.Execution
                     WFRuleConverterService converter = new WFRuleConverterService(context.Log);
                     wfRuleSet = converter.GetExecutionModel(context, (RulesetBase)ruleFlowItem.Ruleset);
                     // Empty conversions are not cached, so a ruleset with no rules is converted
-                    // again on every run.
-                    if (wfRuleSet != null && wfRuleSet.Rules.Count > 0)
+                    // again on every run. Nor are decision tables, whose rows expand by the run's
+                    // execution mode and working memory.
+                    if (wfRuleSet != null && wfRuleSet.Rules.Count > 0 && !((RulesetBase)ruleFlowItem.Ruleset).Exists(r => r is IDecisionTableRule))
                     {
                         AddRuleSetToCache(context.Sandbox.TenantId, RuleSetCode, wfRuleSet);
                         context.Log.VerboseTrace(string.Format("Added Ruleset [{0}] to cache!", RuleSetCode));
@@ -90,7 +91,7 @@ namespace NorbeVex.Rules.Execution
                 // only if rule set null
                 WFRuleConverterService converter = new WFRuleConverterService(context.Log);
                 rs = converter.GetExecutionModel(context, rsBase);
-                if (rs != null && rs.Rules.Count > 0)
+                if (rs != null && rs.Rules.Count > 0 && !rsBase.Exists(r => r is IDecisionTableRule))
                 {
                     AddRuleSetToCache(context.Sandbox.TenantId, rsBase.Identifier.Code, rs);
                     context.Log.VerboseTrace(string.Format("Added Ruleset [{0}] to cache!", rsBase.Identifier.Code));
