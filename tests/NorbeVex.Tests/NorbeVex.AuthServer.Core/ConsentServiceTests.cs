@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using NorbeVex.AuthServer.Core.Models.Clients;
 using NorbeVex.AuthServer.Core.Models.Consents;
+using NorbeVex.AuthServer.Core.Models.Context;
 using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.Services;
 using NorbeVex.AuthServer.Core.SqlDAL;
@@ -69,6 +71,17 @@ namespace NorbeVex.Tests.AuthServerCore
             client.AllowRememberConsent = true;
             await Service().UpdateAsync(client, User(user), new[] { "email" });
             Assert.False(await Service().RequiresConsentAsync(client, tenant, User(user), new[] { "openid", "api", "email" }));
+        }
+
+        [Fact]
+        public async Task TheConsentStoreOpensAsATypedContextByItsConnectionName()
+        {
+            var user = await Consent(AuthServerFixture.AddClient(), "openid");
+
+            using (var ctx = AuthServerDbContext.GetContext<ConsentManagementEntities>("ConsentManagementEntities"))
+            {
+                Assert.True(ctx.SubjectDetails.Any(s => s.UserId == user));
+            }
         }
 
         [Fact]

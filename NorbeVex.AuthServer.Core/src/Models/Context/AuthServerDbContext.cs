@@ -8,16 +8,15 @@ namespace NorbeVex.AuthServer.Core.Models.Context
         public AuthServerDbContext(string connectionStringName) : base(connectionStringName) { }
 
         /// <summary>
-        /// Builds a plain DbContext from a stored connection string with lazy loading and proxies
-        /// off. T must be DbContext itself, since any subtype makes the cast throw
-        /// InvalidCastException.
+        /// Builds a context of type T (DbContext or a subtype taking a connection string) from a
+        /// stored connection string with lazy loading and proxies off.
         /// </summary>
         public static T GetContext<T>(string connectionStringName) where T : DbContext
         {
-            var context =  new DbContext(DbMetaData.GetConnectionString(connectionStringName).ConnectionString);
+            var context = (T)System.Activator.CreateInstance(typeof(T), DbMetaData.GetConnectionString(connectionStringName).ConnectionString);
             context.Configuration.LazyLoadingEnabled = false;
             context.Configuration.ProxyCreationEnabled = false;
-            return (T)(object)context;
+            return context;
         }
     }
 }
