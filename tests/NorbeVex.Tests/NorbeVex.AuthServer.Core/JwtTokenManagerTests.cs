@@ -7,9 +7,14 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using System.Text;
 using NorbeVex.AuthServer.Core.Ancilliary;
+using NorbeVex.AuthServer.Core.Contracts.Metadata;
+using NorbeVex.AuthServer.Core.DAL;
+using NorbeVex.AuthServer.Core.Models;
+using NorbeVex.AuthServer.Core.Models.Metadata;
 using NorbeVex.AuthServer.Core.Models.Clients;
 using NorbeVex.AuthServer.Core.ServiceContracts;
 using NorbeVex.AuthServer.Core.Services;
+using NorbeVex.AuthServer.Core.Services.Metadata;
 using NorbeVex.AuthServer.Core.Services.Tokens;
 using Xunit;
 
@@ -81,6 +86,23 @@ namespace NorbeVex.Tests.AuthServerCore
 
             Assert.Throws<SecurityTokenValidationException>(() => _manager.ValidateToken(forged, client.Id.ToString()));
             Assert.Null(_manager.ValidateToken(string.Empty, client.Id.ToString()));
+        }
+
+        [Fact]
+        public void StoredIssuerKeysPastTheirExpiryAreFetchedAgainFromTheirAddress()
+        {
+            // A certificate valid from 1 to 2 January 2020 only.
+            var expired = new X509Certificate2(Convert.FromBase64String("MIIBCDCBr6ADAgECAgEBMAoGCCqGSM49BAMCMA4xDDAKBgNVBAMMA29sZDAeFw0yMDAxMDEwMDAwMDBaFw0yMDAxMDIwMDAwMDBaMA4xDDAKBgNVBAMMA29sZDBZMBMGByqGSM49AgEGCCqGSM49AwEHA0IABPUCiewL+Vv64S7EsddytBWGWUBSj6I3fla0+IBD2p+SPn2IugkuKdheqwimOHz55+LGJYzLzXa1COtnrLLEjRUwCgYIKoZIzj0EAwIDSAAwRQIgcoGLHnzlUjVgxPNKgU/koMN50SxWDkJrFelssh1h8wcCIQDll6pQXeqiB+AJ+c/grFInj6m95GypvRT18ILmLHK0Yg=="));
+            var dal = Fake<IFederationMetadataDAL>.With(new Dictionary<string, Func<object[], object>>
+            {
+                { "Get", a => new FedMetaData { Id = "1", TenantId = "t", Issuer = "old", MetadataUrl = "u", RequiresRefresh = true, Tokens = new List<X509SecurityToken> { new X509SecurityToken(expired) } } }
+            });
+            var retriever = Fake<IFedMetadataRetreiver>.With(new Dictionary<string, Func<object[], object>>
+            {
+                { "GetSigningKeys", a => new IssuerSigningKeys { Issuer = "new", Tokens = new List<X509SecurityToken> { new X509SecurityToken(Signing) } } }
+            });
+
+            Assert.Equal("new", new FederationMetadataService(dal, retriever).Get(new FedMetadataSearchCondition { CompanyCode = AuthServerFixture.CompanyCode }).Issuer);
         }
 
         [Fact]

@@ -147,10 +147,6 @@ namespace NorbeVex.AuthServer.Core.Services.Metadata
             // Computed again from the tokens rather than trusted from the store.
             fedMetaData.MinExpiryDate = fedMetaData.Tokens.Min(x => x.Certificate.NotAfter);
 
-            // This throws when any certificate has expired, so the refresh branch below is reached
-            // only when the validation and refresh checks allow it.
-            ValidateCertificateStatus(fedMetaData.Tokens);
-
             if (fedMetaData.RequiresRefresh && fedMetaData.MinExpiryDate < DateTime.UtcNow)
             {
                 // The delete and the save of the refreshed keys run in one transaction, so a
@@ -174,6 +170,9 @@ namespace NorbeVex.AuthServer.Core.Services.Metadata
                     return fedMetaData;
                 }
             }
+
+            // Keys not refreshed above must all be valid now; refreshed keys are checked by Save.
+            ValidateCertificateStatus(fedMetaData.Tokens);
 
             return fedMetaData;
         }
