@@ -11,8 +11,8 @@ namespace NorbeVex.ServiceContracts.Encryption
         /// </summary>
         /// <param name="tenantId">Tenant ID for encryption</param>
         /// <param name="data">Data to be encrypted</param>
-        /// <returns>Success Status</returns>
-        bool EncryptData(string tenantId, string data);
+        /// <returns>Encrypted Data</returns>
+        string EncryptData(string tenantId, string data);
 
         /// <summary>
         /// Decrypts the data with the tenant specific key

@@ -31,15 +31,13 @@ namespace NorbeVex.Services.Encryption
         /// <param name="tenantId">The tenant id.</param>
         /// <param name="data">The data.</param>
         /// <returns></returns>
-        public bool EncryptData(string tenantId, string data)
+        public string EncryptData(string tenantId, string data)
         {
             // The AES key is looked up per call from the tenant's record. Two tenants never share
             // an encrypter instance.
             var key = GetEncryptionKey(tenantId);
             var encrypter = new RijndaelEnhanced(key);
-            encrypter.Encrypt(data);
-
-            return true;
+            return encrypter.Encrypt(data);
         }
 
         /// <summary>
