@@ -7,8 +7,9 @@ namespace NorbeVex.Library.Utilities
     /// </summary>
     public static class TripleDESEncryption
     {
-        private static byte[] iv = new byte[] { 8, 2, 7, 4, 5, 6, 3, 1 };
-        private const string DefaultSalt = "REPLACE_WITH_24CHAR_KEY!";
+        // The vector and the default key are the configured encryption key store's, not constants in the code.
+        private static byte[] iv { get { return EncryptionKeyStoreHelper.Get3DESSampleVector(); } }
+        private static string DefaultSalt { get { return EncryptionKeyStoreHelper.GetCryptKey(); } }
 
         /// <summary>
         /// Encrypts the specified source. Uses default salt/key.

@@ -31,6 +31,14 @@ namespace NorbeVex.Tests.Library
         }
 
         [Fact]
+        public void TripleDesEncryptionWithoutASaltTakesTheKeyStoresKeyAndVector()
+        {
+            string cipher = TripleDESEncryption.Encrypt("value");
+
+            Assert.Equal("value", TripleDESCryptoService.DecryptValue(EncryptionKeyStoreHelper.GetCryptKey(), EncryptionKeyStoreHelper.Get3DESSampleVector(), cipher));
+        }
+
+        [Fact]
         public void EncryptionUtilityUsesTheSaltAsKeyAndADefaultWithoutOne()
         {
             string salted = EncryptionUtility.Encrypt("value", Key);
