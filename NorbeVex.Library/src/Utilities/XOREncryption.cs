@@ -1,10 +1,11 @@
 using System;
 using System.Text;
+using System.Web.Security;
 
 namespace NorbeVex.Library.Utilities
 {
     /// <summary>
-    /// Simple XOR cryptography 
+    /// Simple XOR cryptography, protected (encrypted and signed) with the machine key
     /// </summary>
     public static class XOREncryption
     {
@@ -12,6 +13,8 @@ namespace NorbeVex.Library.Utilities
         /// XOR Crypto Key.
         /// </summary>
         private const char XORKey = '$';
+
+        private const string Purpose = "NorbeVex.Library.Utilities.XOREncryption";
 
         /// <summary>
         /// Encrypt user string value with xor encryption.
@@ -23,7 +26,7 @@ namespace NorbeVex.Library.Utilities
             StringBuilder str = new StringBuilder();
             for (int n = 0; n < value.Length; n++)
                 str.Append((char)(value[n] ^ XORKey));
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(str.ToString()));
+            return Convert.ToBase64String(MachineKey.Protect(Encoding.UTF8.GetBytes(str.ToString()), Purpose));
         }
 
         /// <summary>
@@ -33,7 +36,7 @@ namespace NorbeVex.Library.Utilities
         /// <returns>Decrypted string from user encrypted value.</returns>
         public static string Decrypt(string value)
         {
-            string decodedValue = Encoding.UTF8.GetString(Convert.FromBase64String(value));
+            string decodedValue = Encoding.UTF8.GetString(MachineKey.Unprotect(Convert.FromBase64String(value), Purpose));
             StringBuilder str = new StringBuilder();
             for (int n = 0; n < decodedValue.Length; n++)
                 str.Append((char)(decodedValue[n] ^ XORKey));

@@ -1,4 +1,6 @@
+using System;
 using System.Security.Cryptography;
+using System.Text;
 using NorbeVex.Library.Encryption;
 using NorbeVex.Library.Utilities;
 using Xunit;
@@ -36,6 +38,13 @@ namespace NorbeVex.Tests.Library
             string cipher = TripleDESEncryption.Encrypt("value");
 
             Assert.Equal("value", TripleDESCryptoService.DecryptValue(EncryptionKeyStoreHelper.GetCryptKey(), EncryptionKeyStoreHelper.Get3DESSampleVector(), cipher));
+        }
+
+        [Fact]
+        public void XorEncryptionDecryptsOnlyWhatItEncrypted()
+        {
+            Assert.Equal("42", XOREncryption.Decrypt(XOREncryption.Encrypt("42")));
+            Assert.ThrowsAny<Exception>(() => XOREncryption.Decrypt(Convert.ToBase64String(Encoding.UTF8.GetBytes("\u0010\u0016"))));
         }
 
         [Fact]
