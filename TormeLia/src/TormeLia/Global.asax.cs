@@ -1,5 +1,7 @@
 using System.Data.Entity.Infrastructure.Interception;
+using System.Security.Claims;
 using System.Web;
+using System.Web.Helpers;
 using System.Web.Http;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -40,6 +42,9 @@ namespace TormeLia
             area.RegisterArea(areaContext);
             GlobalConfiguration.Configure(WebApiConfig.Register);
             FilterConfig.RegisterGlobalFilters(GlobalFilters.Filters);
+            // The sign-in identity carries the user's name identifier, but not the identity provider
+            // claim that anti-forgery tokens ask for besides it by default.
+            AntiForgeryConfig.UniqueClaimTypeIdentifier = ClaimTypes.NameIdentifier;
             RouteConfig.RegisterRoutes(RouteTable.Routes);
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new MultiTenantViewEngine());

@@ -37,6 +37,20 @@ namespace NorbeVex.Tests.TormeLia
         }
 
         /// <summary>
+        /// A delete answers its screen's form (POST), which goes to sign-in as every screen does, and
+        /// no link or image (GET): that finds no action.
+        /// </summary>
+        [Fact]
+        public void Deletes_answer_a_post_only()
+        {
+            foreach (var path in new[] { "TableSources/DeleteSource?sourceId=s1" })
+            {
+                Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(path).Result.StatusCode);
+                Assert.Equal("/Account/Logon", client.PostAsync(path, new StringContent("")).Result.Headers.Location.AbsolutePath);
+            }
+        }
+
+        /// <summary>
         /// The sign-in form's post reaches its action (no module of the site asks for Basic
         /// credentials) and ends at the licence refusal.
         /// </summary>

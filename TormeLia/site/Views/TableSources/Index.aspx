@@ -8,7 +8,7 @@
     <% foreach (var source in Model) { %>
     <tr><td><%: source.Name %></td>
       <td><a href="<%= Url.Action("ManageTableSources", new { sourceId = source.Identifier }) %>">Edit</a></td>
-      <td><a href="<%= Url.Action("DeleteSource", new { sourceId = source.Identifier }) %>">Delete</a></td></tr>
+      <td><form method="post" action="<%= Url.Action("DeleteSource", new { sourceId = source.Identifier }) %>"><%= Html.AntiForgeryToken() %><input type="submit" value="Delete" /></form></td></tr>
     <% } %>
   </table>
 </asp:Content>

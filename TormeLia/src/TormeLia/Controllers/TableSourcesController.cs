@@ -261,6 +261,8 @@ namespace TormeLia.Controllers
             return View();
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteSource(string sourceId)
         {
             try
