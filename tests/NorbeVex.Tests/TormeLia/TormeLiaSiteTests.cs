@@ -43,7 +43,7 @@ namespace NorbeVex.Tests.TormeLia
         [Fact]
         public void Deletes_answer_a_post_only()
         {
-            foreach (var path in new[] { "TableSources/DeleteSource?sourceId=s1" })
+            foreach (var path in new[] { "TableSources/DeleteSource?sourceId=s1", "DataScopeRoles/DeactivateRole?roleId=r1" })
             {
                 Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(path).Result.StatusCode);
                 Assert.Equal("/Account/Logon", client.PostAsync(path, new StringContent("")).Result.Headers.Location.AbsolutePath);

@@ -8,7 +8,7 @@
          var value = values.Values.FirstOrDefault(v => v.DynamicVariableId == variable.DynamicVariableId); %>
     <tr><td><%: variable.Name %></td>
       <td><form method="post" action="<%= Url.Action("SaveDataScopeValue", "DataScopeRoles") %>">
-        <%= Html.Hidden("dynamicDatascopeValueId", value != null ? value.DynamicDatascopeValueId : "") %><%= Html.Hidden("dynamicVariableId", variable.DynamicVariableId) %><%= Html.Hidden("rolePrivilegeId", ViewData["RolePrivilegeId"]) %>
+        <%= Html.AntiForgeryToken() %><%= Html.Hidden("dynamicDatascopeValueId", value != null ? value.DynamicDatascopeValueId : "") %><%= Html.Hidden("dynamicVariableId", variable.DynamicVariableId) %><%= Html.Hidden("rolePrivilegeId", ViewData["RolePrivilegeId"]) %>
         <%= Html.TextBox("value", value != null ? value.Value : "") %> <input type="submit" value="Save" /></form></td></tr>
     <% } %>
   </table>

@@ -8,7 +8,7 @@
     <% foreach (var field in ViewData["DicEntityFieldMetaData"] as IEnumerable<NorbeVex.Model.DataManagement.EntityFieldMetaData> ?? new NorbeVex.Model.DataManagement.EntityFieldMetaData[0]) { %>
     <tr><td><%: field.Name %></td><td><%: field.TypeID %></td>
       <td><a href="<%= Url.Action("ManageField", "DataScopeRoles", new { fieldId = field.EntityFieldIdentifier, entityId = field.EntityId }) %>">Edit</a>
-          <a href="<%= Url.Action("DeleteEntityField", "DataScopeRoles", new { fieldId = field.EntityFieldIdentifier, entityId = field.EntityId }) %>">Delete</a></td></tr>
+          <form method="post" action="<%= Url.Action("DeleteEntityField", "DataScopeRoles", new { fieldId = field.EntityFieldIdentifier, entityId = field.EntityId }) %>"><%= Html.AntiForgeryToken() %><input type="submit" value="Delete" /></form></td></tr>
     <% } %>
   </table>
 </asp:Content>

@@ -10,7 +10,7 @@
     <td><a href="<%= Url.Action("RoleUpdate", new { roleId = role.RoleId }) %>">Edit</a>
         <a href="<%= Url.Action("RolePrivilegeList", new { strRoleId = role.RoleId, roleName = role.RoleName }) %>">Privileges</a>
         <a href="<%= Url.Action("ManagePrivilege", new { roleId = role.RoleId }) %>">Manage privileges</a>
-        <% if (role.Status != false) { %><a href="<%= Url.Action("DeactivateRole", new { roleId = role.RoleId }) %>">Deactivate</a>
+        <% if (role.Status != false) { %><form method="post" action="<%= Url.Action("DeactivateRole", new { roleId = role.RoleId }) %>"><%= Html.AntiForgeryToken() %><input type="submit" value="Deactivate" /></form>
         <% } else if ((string)ViewContext.RouteData.Values["controller"] == "Roles") { %><a href="<%= Url.Action("ActivateRole", new { roleId = role.RoleId }) %>">Activate</a><% } %></td></tr>
   <% } %>
 </table>

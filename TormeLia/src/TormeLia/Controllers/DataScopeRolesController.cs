@@ -286,6 +286,8 @@ namespace TormeLia.Controllers
         /// <param name="roleId">Role Id</param>
         /// </summary>
         /// <returns> Department Role(RoleId,RoleName)</returns>
+        [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateAntiForgeryToken]
         public ActionResult DeactivateRole(string roleId)
         {
             try
@@ -619,6 +621,8 @@ namespace TormeLia.Controllers
         /// <param name="roleId">Role Id</param>
         /// <param name="roleName">Role name</param>
         /// <returns>Modules with their DataScopes</returns>
+        [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateAntiForgeryToken]
         public ActionResult UpdateRolePrivilege(string rolePrivilegeId, string dataScopeId, string roleId, string roleName)
         {
             try
@@ -688,6 +692,8 @@ namespace TormeLia.Controllers
         /// <param name="rolePrivilegeId">Role Privilege Id</param>
         /// <param name="roleName">Role name</param>
         /// <returns>Modules with their DataScopes</returns>
+        [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteRolePrivilege(string roleId, string rolePrivilegeId, string roleName)
         {
             try
@@ -1591,6 +1597,8 @@ namespace TormeLia.Controllers
             return View();
         }
 
+        [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateAntiForgeryToken]
         public JsonResult SaveDataScopeValue(string dynamicDatascopeValueId, string dynamicVariableId, string rolePrivilegeId, string value)
         {
             string strMessage = Resources.RolesResource.e_SaveDatascopeValue;
@@ -2043,6 +2051,8 @@ namespace TormeLia.Controllers
         /// <param name="fieldId">The fieldId </param>
         /// <param name="entityId">The entityId</param>
         /// <returns>Field List</returns>
+        [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteEntityField(string fieldId, string entityId)
         {
             try
