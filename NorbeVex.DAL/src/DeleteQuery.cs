@@ -118,24 +118,27 @@ namespace NorbeVex.DAL
                     throw new DBAccessException(string.Format("TenantId is already there in query."));
                 }
 
+                // A copy is edited, so the caller's Condition stays as it was and a second call
+                // builds the same text.
+                StringBuilder condition = new StringBuilder(Condition.ToString());
                 // When Condition contains ")" or an OR, the whole Condition (up to any ";") is
                 // wrapped in parentheses and the clause follows it, so it restricts every group
                 // and every OR term.
-                if (Condition.ToString().Contains(")") || Regex.IsMatch(Condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
+                if (condition.ToString().Contains(")") || Regex.IsMatch(condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
                 {
-                    int end = Condition.ToString().Contains(";") ? Condition.ToString().LastIndexOf(";") : Condition.Length;
-                    Condition.Insert(end, ") and TenantId = @tenantId").Insert(0, "(");
+                    int end = condition.ToString().Contains(";") ? condition.ToString().LastIndexOf(";") : condition.Length;
+                    condition.Insert(end, ") and TenantId = @tenantId").Insert(0, "(");
                 }
-                else if (Condition.ToString().Contains(";"))
+                else if (condition.ToString().Contains(";"))
                 {
-                    Condition.Insert(Condition.ToString().LastIndexOf(";"), " and TenantId = @tenantId");
+                    condition.Insert(condition.ToString().LastIndexOf(";"), " and TenantId = @tenantId");
                 }
                 else
                 {
-                    Condition.Append(" and TenantId = @tenantId");
+                    condition.Append(" and TenantId = @tenantId");
                 }
 
-                return Query + " where " + Condition;
+                return Query + " where " + condition;
             }
             else if (QueryWithCondition != null)
             {

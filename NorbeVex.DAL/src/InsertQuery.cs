@@ -139,49 +139,51 @@ namespace NorbeVex.DAL
                 }
 
                 StringBuilder query = new StringBuilder();
+                StringBuilder columns = new StringBuilder(Columns.ToString());
+                StringBuilder values = new StringBuilder(Values.ToString());
                 
-                if (Columns.ToString().Contains(")"))
+                if (columns.ToString().Contains(")"))
                 {
-                    // Columns and Values are edited in place before the last ")". The caller's
-                    // builders keep the added tenant column afterwards.
-                    Columns.Insert(Columns.ToString().LastIndexOf(")"), ",TenantId");
+                    // Copies of Columns and Values are edited before the last ")". The caller's
+                    // builders stay as they were, so a second call builds the same text.
+                    columns.Insert(columns.ToString().LastIndexOf(")"), ",TenantId");
                 }
                 else
                 {
                     // With no ")", the lists are later wrapped in parentheses. "empName" becomes
                     // "(empName,TenantId)".
-                    Columns.Append(",TenantId");
+                    columns.Append(",TenantId");
                 }
                 
-                if (Values.ToString().Contains(")"))
+                if (values.ToString().Contains(")"))
                 {
-                    Values.Insert(Values.ToString().LastIndexOf(")"), ",@tenantId");
+                    values.Insert(values.ToString().LastIndexOf(")"), ",@tenantId");
                 }
                 else
                 {
-                    Values.Append(",@tenantId");
+                    values.Append(",@tenantId");
                 }
 
                 // The inserted column is always named "TenantId", even when TenantColumn was set
                 // to another name.
                 query.Append("Insert into " + PrimaryTableName);
                 
-                if (Columns.ToString().Contains(")"))
+                if (columns.ToString().Contains(")"))
                 {
-                    query.Append(Columns);
+                    query.Append(columns);
                 }
                 else
                 {
-                    query.Append("(" + Columns + ")");
+                    query.Append("(" + columns + ")");
                 }
 
-                if (Values.ToString().Contains(")"))
+                if (values.ToString().Contains(")"))
                 {
-                    query.Append(" Values " + Values);
+                    query.Append(" Values " + values);
                 }
                 else
                 {
-                    query.Append(" Values (" + Values + ")");
+                    query.Append(" Values (" + values + ")");
                 }
 
                 return query.ToString();

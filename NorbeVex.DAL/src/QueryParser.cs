@@ -227,6 +227,9 @@ namespace NorbeVex.DAL
                 throw new ArgumentException("Query is null or empty.");
             }
 
+            // The text is copied, so the caller's builder stays as it was.
+            query = new StringBuilder(query.ToString());
+
             // Any "where" in the text, including one in a subquery, leads to an "and" condition
             // instead of a new where clause. What follows the first "where" is wrapped in
             // parentheses, so the condition restricts every OR term of the existing clause.

@@ -125,25 +125,28 @@ namespace NorbeVex.DAL
                     throw new DBAccessException(string.Format("TenantId is already there in query."));
                 }
 
+                // A copy is edited, so the caller's Condition stays as it was and a second call
+                // builds the same text.
+                StringBuilder condition = new StringBuilder(Condition.ToString());
                 // When Condition contains ")" or an OR, the whole Condition (up to any ";") is
                 // wrapped in parentheses and the tenant clause follows it, so it restricts every
                 // group and every OR term.
-                if (Condition.ToString().Contains(")") || Regex.IsMatch(Condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
+                if (condition.ToString().Contains(")") || Regex.IsMatch(condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
                 {
-                    int end = Condition.ToString().Contains(";") ? Condition.ToString().IndexOf(";") : Condition.Length;
-                    Condition.Insert(end, ") and TenantId = @tenantId");
-                    Condition.Insert(0, "(");
+                    int end = condition.ToString().Contains(";") ? condition.ToString().IndexOf(";") : condition.Length;
+                    condition.Insert(end, ") and TenantId = @tenantId");
+                    condition.Insert(0, "(");
                 }
-                else if (Condition.ToString().Contains(";"))
+                else if (condition.ToString().Contains(";"))
                 {
-                    Condition.Insert(Condition.ToString().IndexOf(";"), " and TenantId = @tenantId");
+                    condition.Insert(condition.ToString().IndexOf(";"), " and TenantId = @tenantId");
                 }
                 else
                 {
-                    Condition.Append(" and TenantId = @tenantId");
+                    condition.Append(" and TenantId = @tenantId");
                 }
 
-                return Query + " where " + Condition;
+                return Query + " where " + condition;
             }
             else if (QueryWithCondition != null)
             {

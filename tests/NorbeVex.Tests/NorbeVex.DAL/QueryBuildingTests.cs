@@ -63,6 +63,20 @@ namespace NorbeVex.Tests.DAL
             var either = new DeleteQuery("LibraryTestDb") { Query = new StringBuilder("delete from Orders"), Condition = new StringBuilder("Orders_Status = 1 OR Orders_Status = 2") };
             Assert.Equal("delete from Orders where (Orders_Status = 1 OR Orders_Status = 2) and TenantId = @tenantId", either.ToString("t1"));
         }
+
+        [Fact]
+        public void TenantTextLeavesTheCallersBuildersAsTheyWere()
+        {
+            var insert = new InsertQuery("LibraryTestDb") { PrimaryTableName = "Orders", Columns = new StringBuilder("(Orders_Id)"), Values = new StringBuilder("(@id)") };
+            insert.ToString("t1");
+            Assert.Equal("Insert into Orders(Orders_Id,TenantId) Values (@id,@tenantId)", insert.ToString("t1"));
+            Assert.Equal("(Orders_Id)", insert.Columns.ToString());
+
+            var update = new UpdateQuery("LibraryTestDb") { QueryWithCondition = new StringBuilder("update Orders set Orders_Status = 0 where Orders_Id = @id") };
+            Assert.Equal(update.ToString("t1"), update.ToString("t1"));
+            var delete = new DeleteQuery("LibraryTestDb") { Query = new StringBuilder("delete from Orders"), Condition = new StringBuilder("Orders_Id = @id") };
+            Assert.Equal(delete.ToString("t1"), delete.ToString("t1"));
+        }
     }
 
     /// <summary>The select text FetchQuery builds from data scopes, tenant scopes and the caller's filter.</summary>
