@@ -92,7 +92,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<T>(Type t, object instance)
         {
             var name = string.Empty;
-            GetContainer(null, out name).RegisterInstance(t, instance);
+            GetContainer(UserIdentity.TenantID, out name).RegisterInstance(t, instance);
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // When name is empty and lifetimeManager is null, no branch matches and nothing is
             // registered.
@@ -217,7 +217,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType<TFrom, TTo>(string name, LifetimeManager lifetimeManager = null) where TTo : TFrom
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // As in the non-generic overload, a call with neither a name nor a lifetime manager
             // registers nothing.
@@ -244,7 +244,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType<T>(string name = null, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // Every combination of name and lifetime manager registers the type.
             container.RegisterType<T>(name, lifetimeManager);
@@ -259,7 +259,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type t, string name = null, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // Every combination of name and lifetime manager registers the type.
             container.RegisterType(t, name, lifetimeManager);
@@ -275,7 +275,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance(Type t, object instance, string name = null, LifetimeManager lifetime = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // With an empty name and a non-null lifetime, no branch matches and the instance is
             // not registered.
             if (string.IsNullOrEmpty(name) && lifetime == null)
@@ -302,7 +302,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<TInterface>(TInterface instance, string name = null, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // All four combinations of name and lifetime manager are covered here, so every call
             // registers the instance.

@@ -116,7 +116,7 @@ namespace NorbeVex.Library.Containers
             where TTo : Type, TFrom
         {
             var name = string.Empty;
-            // Unlike the other registration methods, this one targets the current tenant's
+            // Like the other registration methods, this one targets the current tenant's
             // container through UserIdentity.TenantID.
             GetContainer(Library.UserIdentity.TenantID, out name).RegisterType(interfaceType, implementation, new InjectionMember[0]);
         }
@@ -181,10 +181,9 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            // Registration goes to the container for a null tenant, while resolution uses the
-            // current tenant. When neither a name nor a lifetime manager is given, nothing is
-            // registered.
-            var container = GetContainer(null, out containerName);
+            // Registration goes to the current tenant's container, the one resolution uses.
+            // When neither a name nor a lifetime manager is given, nothing is registered.
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
@@ -210,7 +209,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType<TFrom, TTo>(string name, LifetimeManager lifetimeManager = null) where TTo : TFrom
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
@@ -235,7 +234,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType<T>(string name, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // Registration happens only when a name is supplied.
             if (!string.IsNullOrEmpty(name))
@@ -253,7 +252,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type t, string name, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // A call without a name or a lifetime manager registers nothing.
             if (string.IsNullOrEmpty(name) && lifetimeManager != null)
@@ -276,7 +275,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance(Type t, object instance, string name = null, LifetimeManager lifetime = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // With an empty name and a non-null lifetime, no branch matches and nothing is
             // registered.
             if (string.IsNullOrEmpty(name) && lifetime == null)
@@ -303,7 +302,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<TInterface>(string name, TInterface instance, LifetimeManager lifetimeManager = null)
         {
             var containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             if (string.IsNullOrEmpty(name) && lifetimeManager == null)
             {

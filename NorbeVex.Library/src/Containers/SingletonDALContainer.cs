@@ -147,7 +147,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<T>(Type t, object instance)
         {
             string containerName = string.Empty;
-            IUnityContainer container = GetContainer(null, out containerName);
+            IUnityContainer container = GetContainer(UserIdentity.TenantID, out containerName);
             container.RegisterInstance(t, instance);
         }
 
@@ -161,7 +161,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type from, Type to, string name = null, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // Every combination of name and lifetime manager maps to the matching Unity overload.
             // An empty name counts as no name.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
@@ -193,7 +193,7 @@ namespace NorbeVex.Library.Containers
             where TTo : TFrom
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // An empty name is treated like null, so the type is registered unnamed.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
@@ -222,7 +222,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType<T>(string name, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // Every combination of name and lifetime manager registers the type.
             container.RegisterType<T>(name, lifetimeManager);
         }
@@ -236,7 +236,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type t, string name = null, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // Every combination of name and lifetime manager registers the type.
             container.RegisterType(t, name, lifetimeManager);
         }
@@ -251,7 +251,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance(Type t, object instance, string name = null, LifetimeManager lifetime = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // A lifetime manager without a name matches no branch, and the call does nothing.
             if (string.IsNullOrEmpty(name) && lifetime == null)
             {
@@ -277,7 +277,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<TInterface>(TInterface instance, string name = null, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // All four combinations of name and lifetime manager are covered, so this overload
             // always registers.
             if (string.IsNullOrEmpty(name) && lifetimeManager == null)
@@ -342,8 +342,7 @@ namespace NorbeVex.Library.Containers
         /// <returns>Dal Implementation</returns>
         public object GetDALImplementation(Type interfaceType, string registrationName = null)
         {
-            // Lookups use the current user's tenant, but most registrations above use a null
-            // tenant. A tenant with its own config container does not see those.
+            // Lookups use the current user's tenant, as the registrations above do.
             Guard.Null("interfaceType", interfaceType);
 
             object retVal = null;

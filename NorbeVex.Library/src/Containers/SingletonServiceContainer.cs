@@ -149,8 +149,7 @@ namespace NorbeVex.Library.Containers
         /// </returns>
         public static object GetGenericServiceImplementation<T>(Type interfaceType, string registrationName = null)
         {
-            // Service lookups use the current tenant. Most registrations in this class use a null
-            // tenant.
+            // Service lookups use the current tenant, as the registrations in this class do.
             Guard.Null("interfaceType", interfaceType);
 
             object retVal = null;
@@ -264,7 +263,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<T>(Type t, object instance)
         {
             string containerName = string.Empty;
-            IUnityContainer container = GetContainer(null, out containerName);
+            IUnityContainer container = GetContainer(UserIdentity.TenantID, out containerName);
             container.RegisterInstance(t, instance);
         }
 
@@ -308,7 +307,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // With neither a name nor a lifetime manager, nothing is registered, unlike the DAL
             // container.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
@@ -336,7 +335,7 @@ namespace NorbeVex.Library.Containers
             where TTo : TFrom
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // With neither a name nor a lifetime manager, the call does nothing.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
@@ -361,7 +360,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType<T>(string name, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // Registers only when a name is given.
             if (!string.IsNullOrEmpty(name))
             {
@@ -378,7 +377,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterType(Type t, string name, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // Without a name or a lifetime manager nothing is registered.
             if (string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
@@ -400,7 +399,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance(Type t, object instance, string name = null, LifetimeManager lifetime = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // A lifetime manager without a name matches no branch, and the call does nothing.
             if (string.IsNullOrEmpty(name) && lifetime == null)
             {
@@ -426,7 +425,7 @@ namespace NorbeVex.Library.Containers
         public void RegisterInstance<TInterface>(string name, TInterface instance, LifetimeManager lifetimeManager = null)
         {
             string containerName = string.Empty;
-            var container = GetContainer(null, out containerName);
+            var container = GetContainer(UserIdentity.TenantID, out containerName);
             // All four combinations of name and lifetime manager are covered.
             if (string.IsNullOrEmpty(name) && lifetimeManager == null)
             {

@@ -1,6 +1,10 @@
+using System;
+using System.Security.Principal;
+using System.Threading;
 using NorbeVex.AuthServer.Core.Contracts;
 using NorbeVex.AuthServer.Core.Services.Serializers;
 using NorbeVex.Library;
+using NorbeVex.Library.Containers;
 using Xunit;
 
 namespace NorbeVex.Tests.Library
@@ -15,6 +19,26 @@ namespace NorbeVex.Tests.Library
             ServiceLocator.RegisterInstance(typeof(ISerializer), serializer, "JsonStringSerializer");
 
             Assert.Same(serializer, ServiceLocator.Resolve<ISerializer>("JsonStringSerializer"));
+        }
+
+        [Fact]
+        public void ATenantWithAContainerOfItsOwnResolvesWhatItRegisters()
+        {
+            IPrincipal principal = Thread.CurrentPrincipal;
+            Thread.CurrentPrincipal = new GenericPrincipal(new SignalRIdentity("a0000000-0000-0000-0000-000000000016", Guid.NewGuid().ToString(), "admin"), new string[0]);
+            try
+            {
+                var container = new ServiceContainer();
+                container.RegisterType(typeof(ISerializer), typeof(JsonStringSerializer), "TenantSerializer");
+                Assert.IsType<JsonStringSerializer>(container.Resolve<ISerializer>("TenantSerializer"));
+
+                ServiceLocator.RegisterType(typeof(ISerializer), typeof(JsonStringSerializer), "TenantSerializer");
+                Assert.IsType<JsonStringSerializer>(ServiceLocator.Resolve<ISerializer>("TenantSerializer"));
+            }
+            finally
+            {
+                Thread.CurrentPrincipal = principal;
+            }
         }
     }
 }
