@@ -1,12 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Data.Entity.Infrastructure.Interception;
+using System.Data.SqlClient;
 using NorbeVex.Library;
+using NorbeVex.Model;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.GlobalVariables;
 using NorbeVex.Services.AccessControlManagement;
 using NorbeVex.Services.EntityFrameWork.Interceptors;
+using NorbeVex.ServiceContracts.AccessControlManagement;
+using NorbeVex.ServiceContracts.DataManagement;
+using NorbeVex.ServiceContracts.EntityFrameWork.Interceptors;
 using NorbeVex.ServiceContracts.GlobalVariableManagement;
+using NorbeVex.Tests.ServiceProxies;
 using Xunit;
 
 namespace NorbeVex.Tests.Services
@@ -93,6 +100,20 @@ namespace NorbeVex.Tests.Services
             string query = new SqlServerQueryParser().TransformQuery("SELECT [E].[Id] FROM [dbo].[Orders] AS [E] WHERE [E].[Status] = 1",
                 null, new EntityMetaData { SchemaTableName = "Orders", TenantIdColumnName = "TenantId" }, false, true);
             Assert.Contains("WHERE [E].[Status] = 1 AND [E].[TenantId]='tenant-1'", query);
+        }
+
+        [Fact]
+        public void AnEntitysScalarQueryWithoutADataScopeGetsTheUsersTenant()
+        {
+            // The user holds the view privilege, but the access control service gives no data scope.
+            SignIn("View_Orders");
+            new RecordingService<IAccessControlService>();
+            new RecordingService<IDataManagementService>().Results["GetEntityMetaData"] = new EntityMetaData { SchemaTableName = "Orders", TenantIdColumnName = "TenantId" };
+            ServiceLocator.RegisterInstance(typeof(IQueryParserService), new SqlServerQueryParser(), "IQueryParserService");
+            var command = new SqlCommand("SELECT COUNT(1) FROM [dbo].[Orders] AS [E] WHERE [E].[Status] = 1");
+            var context = new DbCommandInterceptionContext<object>().WithDbContext(new CelloDbContext(new SqlConnection(), "View_Orders", "Orders", false, true, false));
+            new DataSecurityInterceptor().ScalarExecuting(command, context);
+            Assert.Contains("AND [E].[TenantId]='tenant-1'", command.CommandText);
         }
     }
 }

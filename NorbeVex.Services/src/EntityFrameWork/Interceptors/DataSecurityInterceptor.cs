@@ -295,13 +295,8 @@ namespace NorbeVex.Services.EntityFrameWork.Interceptors
 	        }
 
 	        string dataScopeQuery = GetDataScopeQueryForEntityOperation(celloContext, command.CommandText, entityMetadata, EntityOperation.View);
-            // Unlike readers, scalar commands get no tenant filter at all when there is no data
-            // scope.
-            if (string.IsNullOrEmpty(dataScopeQuery))
-            {
-                return;
-            }
-
+            // As for readers, this runs even when dataScopeQuery is null, so tenant isolation
+            // still applies to scalar commands without a data scope.
 	        string commandText = ServiceLocator.Resolve<IQueryParserService>().TransformQuery(command.CommandText, dataScopeQuery, entityMetadata, celloContext.ApplyTenantScope, celloContext.AutoTenantIsolation);
 
 	        command.CommandText = commandText;
