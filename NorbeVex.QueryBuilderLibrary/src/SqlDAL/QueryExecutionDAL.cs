@@ -163,9 +163,8 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
         {
             try
             {
-                // Report counts wrap the whole select as a derived table, so grouping and
-                // pagination limit what is counted; other types count straight over the join
-                // clause with no select list.
+                // Report counts wrap the whole select as a derived table, so grouping limits what
+                // is counted; other types count straight over the join clause with no select list.
                 StringBuilder selectQuery = queryType.Equals(QueryTypes.ReportQuery)
                                                 ? new StringBuilder("SELECT count(*) from ( ")
                                                 : new StringBuilder("SELECT COUNT(*) ");
@@ -191,10 +190,10 @@ namespace NorbeVex.QueryBuilderLibrary.SqlDAL
                     filterQuery.Append(query.GroupClauseQuery);
                 }
 
-                // For report queries the count includes the pagination filter, so it matches the
-                // rows of the current page window rather than always every record.
+                // For report queries the derived table is closed without the page window, so the
+                // count covers every record rather than only the rows of the current page.
                 filterQuery.Append(queryType.Equals(QueryTypes.ReportQuery)
-                       ? query.PaginationFilterClauseQuery
+                       ? " ) as ResultTable "
                        : string.Empty);
 
 

@@ -8,6 +8,7 @@ using NorbeVex.QueryBuilderLibrary.Model;
 using NorbeVex.QueryBuilderLibrary.ServiceContracts;
 using NorbeVex.QueryBuilderLibrary.ServiceProxies;
 using NorbeVex.QueryBuilderLibrary.Services;
+using NorbeVex.QueryBuilderLibrary.SqlDAL;
 using NorbeVex.ServiceContracts.AccessControlManagement;
 using NorbeVex.ServiceContracts.DataManagement;
 using NorbeVex.ServiceContracts.LicenseManagement;
@@ -138,6 +139,21 @@ namespace NorbeVex.Tests.QueryBuilderLibrary
             string sql = new QueryDetailsService().GetDataScopeSQLQuery(QueryDetailsProxy.SaveQuery(scope));
 
             Assert.Equal("Scope " + tenantId, SqlServerStandIn.Scalar(sql));
+        }
+
+        [Fact]
+        public void AReportQuerysTotalCountCountsEveryPageNotOnlyTheCurrentOne()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            QueryDetailsProxy.SaveQuery(Definition("First", tenantId));
+            QueryDetailsProxy.SaveQuery(Definition("Second", tenantId));
+            var firstPage = new FormedQuery
+            {
+                SelectClauseQuery = "SELECT ROW_NUMBER() over(ORDER BY Query_Name) as RowNumber, Query_Name ", JoinClauseQuery = "FROM dbo.Query ",
+                FilterClauseQuery = "Query_TenantId = '" + tenantId + "' ", GroupClauseQuery = " ", PaginationFilterClauseQuery = " ) as ResultTable WHERE RowNumber >=1 and RowNumber <=1 "
+            };
+            Assert.Equal(2, new QueryExecutionDAL().TotalCount(firstPage, "NorbeVexConnectionString", null, null));
         }
 
         [Fact]
