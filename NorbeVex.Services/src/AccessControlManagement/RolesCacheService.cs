@@ -156,12 +156,12 @@ namespace NorbeVex.Services.AccessControlManagement
 
             foreach (var role in globalRoles)
             {
-                // A role already in the list is not re-cached here, so its "Role_" entry keeps its
-                // older contents.
+                // Every role is re-cached, as for tenant roles, so a "Role_" entry removed while
+                // its id stayed listed comes back; the id is added to the list only once.
+                var tempRole = CloneRole(role);
+                CelloCacheManager.AddToCacheWithAutoRefresh("Role_" + role.RoleId, tempRole);
                 if (!roleIds.Contains(role.RoleId))
                 {
-                    var tempRole = CloneRole(role);
-                    CelloCacheManager.AddToCacheWithAutoRefresh("Role_" + role.RoleId, tempRole);
                     roleIds.Add(role.RoleId);
                 }
             }

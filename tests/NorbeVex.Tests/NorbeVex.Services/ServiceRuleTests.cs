@@ -14,6 +14,7 @@ using NorbeVex.ServiceContracts.DataManagement;
 using NorbeVex.ServiceContracts.EntityFrameWork.Interceptors;
 using NorbeVex.ServiceContracts.GlobalVariableManagement;
 using NorbeVex.Tests.ServiceProxies;
+using NorbeVex.Tests.SqlServer;
 using Xunit;
 
 namespace NorbeVex.Tests.Services
@@ -114,6 +115,19 @@ namespace NorbeVex.Tests.Services
             var context = new DbCommandInterceptionContext<object>().WithDbContext(new CelloDbContext(new SqlConnection(), "View_Orders", "Orders", false, true, false));
             new DataSecurityInterceptor().ScalarExecuting(command, context);
             Assert.Contains("AND [E].[TenantId]='tenant-1'", command.CommandText);
+        }
+
+        [Fact]
+        public void AGlobalRoleDroppedFromTheCacheIsCachedAgainOnTheNextRead()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            new RecordingService<IAccessControlService>().Results["CheckPrivilege"] = true;
+            var roles = new RoleService();
+            roles.GetAllGlobalRoleDetails();
+            // As DeleteRole does: the role's entry goes, its id stays in the global list.
+            CelloCacheManager.RemoveFromCache("Role_GR$Tenant_Admin");
+            roles.GetAllGlobalRoleDetails();
+            Assert.NotNull(CelloCacheManager.GetData("Role_GR$Tenant_Admin"));
         }
     }
 }
