@@ -68,8 +68,8 @@ namespace NorbeVex.Services.AccessControlManagement
             // If role is Global role, add Role in Global Role collections else add it in Tenant roles
             if (string.IsNullOrEmpty(role.TenantId))
             {
-                // These helpers clone and store the role again under the same key, so the entry
-                // written above is overwritten with an equal copy.
+                // These helpers may clone and store the role again under the same key, so the
+                // entry written above is overwritten with an equal copy.
                 AddRoleToGlobalRoleCache(role);
             }
             else
@@ -177,9 +177,11 @@ namespace NorbeVex.Services.AccessControlManagement
         internal static void AddRoleToGlobalRoleCache(Role role)
         {
             var roleIds = CelloCacheManager.GetData("GlobalRoles") as List<string>;
+            // With no id list cached, a list of this one role would pass for all global roles, so
+            // the next list read is left to load the whole list.
             if (roleIds == null)
             {
-                roleIds = new List<string>();
+                return;
             }
             // The role body is written only for a new id; an existing global role's cached copy is
             // left as it was.
@@ -271,9 +273,10 @@ namespace NorbeVex.Services.AccessControlManagement
             CelloCacheManager.AddToCacheWithAutoRefresh("Role_" + role.RoleId, tempRole);
             var key = ("TenantRole_" + tenantId).ToUpperInvariant();
             var roleIds = CelloCacheManager.GetData(key) as List<string>;
+            // As for global roles, a missing id list is not started with this one role.
             if (roleIds == null)
             {
-                roleIds = new List<string>();
+                return;
             }
             if (!roleIds.Contains(role.RoleId))
             {

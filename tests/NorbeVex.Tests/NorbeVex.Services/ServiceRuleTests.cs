@@ -129,5 +129,17 @@ namespace NorbeVex.Tests.Services
             roles.GetAllGlobalRoleDetails();
             Assert.NotNull(CelloCacheManager.GetData("Role_GR$Tenant_Admin"));
         }
+
+        [Fact]
+        public void ReadingOneGlobalRoleLeavesTheGlobalRoleListWhole()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            new RecordingService<IAccessControlService>().Results["CheckPrivilege"] = true;
+            var roles = new RoleService();
+            CelloCacheManager.RemoveFromCache("GlobalRoles");
+            CelloCacheManager.RemoveFromCache("Role_GR$Tenant_Admin");
+            roles.GetRoleDetailsByRoleId("GR$Tenant_Admin");
+            Assert.Contains(roles.GetAllGlobalRoleDetails(), r => r.RoleId == "GR$Product_Admin");
+        }
     }
 }
