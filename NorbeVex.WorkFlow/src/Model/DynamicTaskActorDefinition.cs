@@ -44,9 +44,10 @@ namespace NorbeVex.WorkFlow.Model
             ele = xdoc.CreateElement("Inputs");
             if (this.Inputs != null && this.Inputs.Count > 0)
             {
-                // Each input is written through its ToString. After a load the inputs come back as
-                // strings, not their original types.
-                ele.InnerText = string.Join(",", this.Inputs);
+                // Each input is written through its ToString, in an Input element of its own so a
+                // comma stays inside it. After a load the inputs come back as strings, not their
+                // original types.
+                this.Inputs.ForEach(input => ele.AppendChild(xdoc.CreateElement("Input")).InnerText = Convert.ToString(input));
             }
             tadefEle.AppendChild(ele);
 
@@ -74,7 +75,12 @@ namespace NorbeVex.WorkFlow.Model
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(xml);
             XmlNode node = doc.SelectSingleNode("/DynamicTaskActorDefinition/Inputs");
-            if (!string.IsNullOrEmpty(node.InnerText))
+            if (node.SelectNodes("Input").Count > 0)
+            {
+                this.Inputs.AddRange(node.SelectNodes("Input").Cast<XmlNode>().Select(input => input.InnerText));
+            }
+            // Definitions stored before inputs had elements of their own hold them comma-joined.
+            else if (!string.IsNullOrEmpty(node.InnerText))
             {
                 this.Inputs.AddRange(node.InnerText.Split(',').ToList());
             }

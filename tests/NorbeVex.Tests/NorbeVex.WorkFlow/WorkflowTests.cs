@@ -252,6 +252,18 @@ namespace NorbeVex.Tests.WorkFlow
         }
 
         [Fact]
+        public void AStoredActorInputWithACommaLoadsAsOneInput()
+        {
+            string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Actors " + Guid.NewGuid(), Description = "Order actors" });
+            var definition = new WorkflowDefinition { WfId = new Guid(wfId), Version = 1, CreatedBy = "wf-user" };
+            definition.WorkflowItemDefinitions.Add(new ManualTaskDefinition { TaskCode = "Review", TaskName = "Review", ActorDefinition = new DynamicTaskActorDefinition { Inputs = { "Smith, John", "Sales" } } });
+            new WorkflowDefinitionService().SaveWorkflowDefinition(definition);
+
+            var review = new WorkflowDefinitionService().GetWorkflowDefinitionUnCached(definition.DefinitionId.ToString()).WorkflowItemDefinitions.OfType<ManualTaskDefinition>().Single();
+            Assert.Equal(new object[] { "Smith, John", "Sales" }, ((DynamicTaskActorDefinition)review.ActorDefinition).Inputs);
+        }
+
+        [Fact]
         public void TheEngineRefusesWhatItCannotRun()
         {
             string wfId = new WorkflowService().SaveWorkflow(new WorkflowModel { Name = "Bare " + Guid.NewGuid(), Description = "no definition" });
