@@ -233,7 +233,7 @@ namespace NorbeVex.Configuration
                                 string name = usageNode.SelectSingleNode("Name").InnerText;
                                 string typecode = usageNode.SelectSingleNode("TypeCode").InnerText;
                                 string typename = usageNode.SelectSingleNode("TypeName").InnerText;
-                                Double threshold = Convert.ToDouble(usageNode.SelectSingleNode("Threshold").InnerText);
+                                Double threshold = Convert.ToDouble(usageNode.SelectSingleNode("Threshold").InnerText, CultureInfo.InvariantCulture);
                                 Boolean canGenerateInvoice = false;
                                 // CanGenerateInvoice is optional and defaults to false; when
                                 // present Convert.ToBoolean accepts only "True" or "False",
@@ -328,9 +328,9 @@ namespace NorbeVex.Configuration
                 subElem.InnerText = usage.UsageTypeName;
                 elem.AppendChild(subElem);
                 subElem = doc.CreateElement("Threshold");
-                // Threshold.ToString uses the current culture, matching ReadFromXml only when both
-                // run under the same culture; e.g. 2.5 becomes "2,5" in a comma-decimal culture.
-                subElem.InnerText = usage.Threshold.ToString();
+                // Threshold is written in the invariant culture, the form ReadFromXml reads, so 2.5
+                // stays "2.5" whatever the current culture.
+                subElem.InnerText = usage.Threshold.ToString(CultureInfo.InvariantCulture);
                 elem.AppendChild(subElem);
                 subElem = doc.CreateElement("CanGenerateInvoice");
                 // bool.ToString yields "True" or "False", which Convert.ToBoolean reads back.

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using NorbeVex.Configuration;
 using Xunit;
@@ -43,6 +45,23 @@ namespace NorbeVex.Tests.Configuration
             string xml = DataViews.Replace("PickupListId='OrderStatus'", "PickupListId='OrderStatus' IsHidden='True' DefaultValue='Open' IsMultiLine='True'");
             XElement status = XElement.Parse(new DataViewConfigExpression().ReadFromXml(xml).GenerateConfigXml()).Descendants("Field").Last();
             Assert.Equal(new[] { "True", "Open", "True" }, new[] { "IsHidden", "DefaultValue", "IsMultiLine" }.Select(a => (string)status.Attribute(a)));
+        }
+
+        [Fact]
+        public void AModuleUsageThresholdReadsAndWritesTheSameUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string xml = new ModuleConfig().ReadFromXml("<ModuleConfiguration><Modules><Module Code='Orders' Name='Orders'><Usages><Usage Code='Storage'>" +
+                    "<Name>Storage</Name><TypeCode>GB</TypeCode><TypeName>Size</TypeName><Threshold>2.5</Threshold></Usage></Usages></Module></Modules></ModuleConfiguration>").GenerateConfigXml();
+                Assert.Equal("2.5", (string)XElement.Parse(xml).Descendants("Threshold").Single());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
