@@ -265,13 +265,14 @@ namespace NorbeVex.BusinessRules.UI.Views
             if (dtGrid.IsValid)
             {
                 // Column display order is copied from the grid into each header's DTColumnDetails
-                // before saving, so the order the user dragged is the one that is persisted.
+                // before saving, so the order the user dragged is the one that is persisted. The
+                // grid is read here, on the UI thread; only the save runs on the pool thread.
+                for (int i = 0; i < dtGrid.Columns.Count; i++)
+                {
+                    ((DTColumnDetails)dtGrid.Columns[i].Header).DisplayIndex = dtGrid.Columns[i].DisplayIndex;
+                }
                 ThreadPool.QueueUserWorkItem((state) =>
                 {
-                    for (int i = 0; i < dtGrid.Columns.Count; i++)
-                    {
-                        ((DTColumnDetails)dtGrid.Columns[i].Header).DisplayIndex = dtGrid.Columns[i].DisplayIndex;
-                    }
                     vm.SaveCommand.Execute(null); // Invoke the SaveCommand of ViewModel.
                 });
             }
