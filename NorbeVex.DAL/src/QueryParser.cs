@@ -230,12 +230,14 @@ namespace NorbeVex.DAL
             // The text is copied, so the caller's builder stays as it was.
             query = new StringBuilder(query.ToString());
 
-            // Any "where" in the text, including one in a subquery, leads to an "and" condition
-            // instead of a new where clause. What follows the first "where" is wrapped in
-            // parentheses, so the condition restricts every OR term of the existing clause.
-            if (query.ToString().ToLowerInvariant().Contains("where"))
+            // The outer where is the first whole word "where" outside parentheses; one in a
+            // subquery or in a longer name does not count. With one, what follows it is wrapped in
+            // parentheses and an "and" condition added, so the condition restricts every OR term
+            // of the existing clause; without one a new where clause is added.
+            Match where = Regex.Matches(query.ToString(), @"\bwhere\b", RegexOptions.IgnoreCase).Cast<Match>().FirstOrDefault(m => query.ToString(0, m.Index).Count(c => c == '(') == query.ToString(0, m.Index).Count(c => c == ')'));
+            if (where != null)
             {
-                query = query.Insert(query.ToString().ToLowerInvariant().IndexOf("where") + 5, " (");
+                query = query.Insert(where.Index + 5, " (");
 
                 if (query.ToString().Contains(";"))
                 {

@@ -46,6 +46,13 @@ namespace NorbeVex.Tests.DAL
             Assert.Equal("delete from Role Where ( Role_Status = 0 or Role_Status = 2) and TenantId = @tenantId",
                 QueryParser.AddTenantConditionToQuery(new StringBuilder("delete from Role Where Role_Status = 0 or Role_Status = 2")));
         }
+
+        [Fact]
+        public void TenantConditionGoesOnTheOuterWhereNotOnASubquerys()
+        {
+            Assert.Equal("update Role set Role_Users = (select count(*) from UserRole where UserRole_RoleId = @id) where ( Role_Id = @id) and TenantId = @tenantId",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("update Role set Role_Users = (select count(*) from UserRole where UserRole_RoleId = @id) where Role_Id = @id")));
+        }
     }
 
     /// <summary>The tenant clause that UpdateQuery and DeleteQuery add to a condition holding parentheses or an OR.</summary>
