@@ -127,15 +127,15 @@ namespace NorbeVex.DAL
                 if (condition.ToString().Contains(")") || Regex.IsMatch(condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
                 {
                     int end = condition.ToString().Contains(";") ? condition.ToString().LastIndexOf(";") : condition.Length;
-                    condition.Insert(end, ") and TenantId = @tenantId").Insert(0, "(");
+                    condition.Insert(end, ") and " + TenantColumn + " = @tenantId").Insert(0, "(");
                 }
                 else if (condition.ToString().Contains(";"))
                 {
-                    condition.Insert(condition.ToString().LastIndexOf(";"), " and TenantId = @tenantId");
+                    condition.Insert(condition.ToString().LastIndexOf(";"), " and " + TenantColumn + " = @tenantId");
                 }
                 else
                 {
-                    condition.Append(" and TenantId = @tenantId");
+                    condition.Append(" and " + TenantColumn + " = @tenantId");
                 }
 
                 return Query + " where " + condition;
@@ -149,7 +149,7 @@ namespace NorbeVex.DAL
 
                 // The legacy combined form is passed to QueryParser, which adds the tenant
                 // condition.
-                return QueryParser.AddTenantConditionToQuery(QueryWithCondition);
+                return QueryParser.AddTenantConditionToQuery(QueryWithCondition, TenantColumn);
             }
             else
             {

@@ -146,13 +146,13 @@ namespace NorbeVex.DAL
                 {
                     // Copies of Columns and Values are edited before the last ")". The caller's
                     // builders stay as they were, so a second call builds the same text.
-                    columns.Insert(columns.ToString().LastIndexOf(")"), ",TenantId");
+                    columns.Insert(columns.ToString().LastIndexOf(")"), "," + TenantColumn);
                 }
                 else
                 {
                     // With no ")", the lists are later wrapped in parentheses. "empName" becomes
                     // "(empName,TenantId)".
-                    columns.Append(",TenantId");
+                    columns.Append("," + TenantColumn);
                 }
                 
                 if (values.ToString().Contains(")"))
@@ -164,8 +164,7 @@ namespace NorbeVex.DAL
                     values.Append(",@tenantId");
                 }
 
-                // The inserted column is always named "TenantId", even when TenantColumn was set
-                // to another name.
+                // The inserted column is TenantColumn, the one the check above looks for.
                 query.Append("Insert into " + PrimaryTableName);
                 
                 if (columns.ToString().Contains(")"))
@@ -197,7 +196,7 @@ namespace NorbeVex.DAL
 
                 // The legacy single-string form is rewritten by QueryParser to carry the tenant
                 // context.
-                return QueryParser.InsertQueryWithTenantContext(QueryWithCondition.ToString());
+                return QueryParser.InsertQueryWithTenantContext(QueryWithCondition.ToString(), TenantColumn);
 
             }
             else

@@ -158,7 +158,7 @@ namespace NorbeVex.DAL
         /// </summary>
         /// <param name="query">he query.</param>
         /// <returns>InstanceId appended query</returns>
-        public static string InsertQueryWithTenantContext(string query)
+        public static string InsertQueryWithTenantContext(string query, string tenantColumn = "TenantId")
         {
             if (string.IsNullOrEmpty(query))
             {
@@ -197,15 +197,15 @@ namespace NorbeVex.DAL
                     if (query.Substring(0, m2.Index).Contains(")"))
                     {
                         i = query.Substring(0, m2.Index).LastIndexOf(")");
-                        query = query.Insert(i, " ,TenantId");
+                        query = query.Insert(i, " ," + tenantColumn);
                     }
                 }
                 else
                 {
                     // Without OUTPUT, the last ")" before VALUES closes the column list that
-                    // receives TenantId.
+                    // receives the tenant column.
                     i = query.Substring(0, m.Index).LastIndexOf(")");
-                    query = query.Insert(i, " ,TenantId");
+                    query = query.Insert(i, " ," + tenantColumn);
                 }
             }
             else
@@ -220,7 +220,7 @@ namespace NorbeVex.DAL
         /// </summary>
         /// <param name="query">The query.</param>
         /// <returns>tenant id extended appended query</returns>
-        public static string AddTenantConditionToQuery(StringBuilder query)
+        public static string AddTenantConditionToQuery(StringBuilder query, string tenantColumn = "TenantId")
         {
             if (query == null)
             {
@@ -243,16 +243,16 @@ namespace NorbeVex.DAL
                 {
                     // With a ";" the condition is inserted before the last semicolon so it stays
                     // inside the statement.
-                    query = query.Insert(query.ToString().LastIndexOf(";"), ") and TenantId = @tenantId");
+                    query = query.Insert(query.ToString().LastIndexOf(";"), ") and " + tenantColumn + " = @tenantId");
                 }
                 else
                 {
-                    query = query.Append(") and TenantId = @tenantId");
+                    query = query.Append(") and " + tenantColumn + " = @tenantId");
                 }
             }
             else
             {
-                query = query.Append(" where TenantId = @tenantId");
+                query = query.Append(" where " + tenantColumn + " = @tenantId");
             }
 
             return query.ToString();

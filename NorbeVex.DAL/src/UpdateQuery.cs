@@ -134,16 +134,16 @@ namespace NorbeVex.DAL
                 if (condition.ToString().Contains(")") || Regex.IsMatch(condition.ToString(), @"\bor\b", RegexOptions.IgnoreCase))
                 {
                     int end = condition.ToString().Contains(";") ? condition.ToString().IndexOf(";") : condition.Length;
-                    condition.Insert(end, ") and TenantId = @tenantId");
+                    condition.Insert(end, ") and " + TenantColumn + " = @tenantId");
                     condition.Insert(0, "(");
                 }
                 else if (condition.ToString().Contains(";"))
                 {
-                    condition.Insert(condition.ToString().IndexOf(";"), " and TenantId = @tenantId");
+                    condition.Insert(condition.ToString().IndexOf(";"), " and " + TenantColumn + " = @tenantId");
                 }
                 else
                 {
-                    condition.Append(" and TenantId = @tenantId");
+                    condition.Append(" and " + TenantColumn + " = @tenantId");
                 }
 
                 return Query + " where " + condition;
@@ -157,7 +157,7 @@ namespace NorbeVex.DAL
 
                 // The legacy combined form is passed to QueryParser, which adds the tenant
                 // condition.
-                return QueryParser.AddTenantConditionToQuery(QueryWithCondition);
+                return QueryParser.AddTenantConditionToQuery(QueryWithCondition, TenantColumn);
 
             }
             else

@@ -84,6 +84,13 @@ namespace NorbeVex.Tests.DAL
             var delete = new DeleteQuery("LibraryTestDb") { Query = new StringBuilder("delete from Orders"), Condition = new StringBuilder("Orders_Id = @id") };
             Assert.Equal(delete.ToString("t1"), delete.ToString("t1"));
         }
+
+        [Fact]
+        public void InsertWritesTheTenantColumnItWasGiven()
+        {
+            var insert = new InsertQuery("LibraryTestDb") { PrimaryTableName = "Orders", TenantColumn = "Orders_TenantId", Columns = new StringBuilder("(Orders_Id)"), Values = new StringBuilder("(@id)") };
+            Assert.Equal("Insert into Orders(Orders_Id,Orders_TenantId) Values (@id,@tenantId)", insert.ToString("t1"));
+        }
     }
 
     /// <summary>The select text FetchQuery builds from data scopes, tenant scopes and the caller's filter.</summary>
