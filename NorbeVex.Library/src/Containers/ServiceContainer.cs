@@ -182,7 +182,7 @@ namespace NorbeVex.Library.Containers
         {
             var containerName = string.Empty;
             // Registration goes to the current tenant's container, the one resolution uses.
-            // When neither a name nor a lifetime manager is given, nothing is registered.
+            // When neither a name nor a lifetime manager is given, the mapping is registered unnamed.
             var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
@@ -196,6 +196,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType(from, to, name, lifetimeManager);
+            }
+            else
+            {
+                container.RegisterType(from, to, new InjectionMember[0]);
             }
         }
 
@@ -222,6 +226,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType<TFrom, TTo>(name, lifetimeManager);
+            }
+            else
+            {
+                container.RegisterType<TFrom, TTo>();
             }
         }
 

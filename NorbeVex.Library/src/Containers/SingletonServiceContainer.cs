@@ -308,8 +308,8 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(UserIdentity.TenantID, out containerName);
-            // With neither a name nor a lifetime manager, nothing is registered, unlike the DAL
-            // container.
+            // With neither a name nor a lifetime manager, the mapping is registered unnamed, as in
+            // the DAL container.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
                 container.RegisterType(from, to, name);
@@ -321,6 +321,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType(from, to, name, lifetimeManager);
+            }
+            else
+            {
+                container.RegisterType(from, to);
             }
         }
 
@@ -336,7 +340,7 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(UserIdentity.TenantID, out containerName);
-            // With neither a name nor a lifetime manager, the call does nothing.
+            // With neither a name nor a lifetime manager, the mapping is registered unnamed.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
                 container.RegisterType<TFrom, TTo>(name);
@@ -348,6 +352,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType<TFrom, TTo>(name, lifetimeManager);
+            }
+            else
+            {
+                container.RegisterType<TFrom, TTo>();
             }
         }
 

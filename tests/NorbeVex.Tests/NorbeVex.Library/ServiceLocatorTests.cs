@@ -1,6 +1,7 @@
 using System;
 using System.Security.Principal;
 using System.Threading;
+using Microsoft.Practices.Unity;
 using NorbeVex.AuthServer.Core.Contracts;
 using NorbeVex.AuthServer.Core.Services.Serializers;
 using NorbeVex.Library;
@@ -39,6 +40,14 @@ namespace NorbeVex.Tests.Library
             {
                 Thread.CurrentPrincipal = principal;
             }
+        }
+
+        [Fact]
+        public void AMappingWithNeitherNameNorLifetimeIsRegistered()
+        {
+            var container = new ServiceContainer();
+            container.RegisterType(typeof(ISerializer), typeof(JsonStringSerializer), null);
+            Assert.True(container.GetContainer(UserIdentity.TenantID).IsRegistered(typeof(ISerializer)));
         }
     }
 }
