@@ -17,7 +17,7 @@ namespace NorbeVex.Library.Containers
         private static UnityConfigurationSection section = (UnityConfigurationSection)ConfigurationManager.GetSection("unity");
 
         //dictionery for DI containers
-        private static Dictionary<string, IUnityContainer> containers = new Dictionary<string, IUnityContainer>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<string, IUnityContainer> containers = new System.Collections.Concurrent.ConcurrentDictionary<string, IUnityContainer>();
 
         /// <summary>
         /// dal Assembly Name

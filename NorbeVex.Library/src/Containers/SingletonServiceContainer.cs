@@ -18,7 +18,7 @@ namespace NorbeVex.Library.Containers
         private static UnityConfigurationSection section = (UnityConfigurationSection)ConfigurationManager.GetSection("unity");
 
         //dictionary for unity containers
-        private static Dictionary<string, IUnityContainer> containers = new Dictionary<string, IUnityContainer>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<string, IUnityContainer> containers = new System.Collections.Concurrent.ConcurrentDictionary<string, IUnityContainer>();
 
         //generic method for service implementation
         private static MethodInfo genericServiceImplMethod = typeof(SingletonServiceContainer).GetMethod("GetGenericServiceImplementation", BindingFlags.Static | BindingFlags.Public);
