@@ -23,6 +23,7 @@ using Microsoft.Owin.Security.Cookies;
 using Owin;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Claims;
@@ -147,7 +148,10 @@ namespace NorbeVex.AuthorizationServer.Controllers
 
             if (!context.IsError)
             {
-                // On success the user is signed in at once and no view model is built.
+                // On success the user is signed in at once and no view model is built; the sign-in
+                // takes the user's tenant (for its lockout checks) from the company code here.
+                context.AuthenticationClaim = new MetaDataAttribute() { Id = Guid.NewGuid().ToString(), UserId = loginViewModel.UserName, Value = ConfigurationManager.AppSettings["AuthTypeId"], Title = "AuthNContext" };
+                context.AuthenticationClaim.DataCollection.Add(CelloClaimTypes.Tenant + CelloClaimTypes.Code, loginViewModel.CompanyCode);
                 return
                     await
                         SignInAndRedirect(context, "CelloOpenId", "CelloOpenId", loginViewModel.AuthenticationTypeId,

@@ -375,6 +375,9 @@ namespace NorbeVex.AuthorizationServer.Controllers
 						UserAuthenticationStatus = loginViewModel.Status
 					};
 
+					// The sign-in takes the user's tenant (for its lockout checks) from the company code here.
+					authNContext.AuthenticationClaim = new MetaDataAttribute() { Id = Guid.NewGuid().ToString(), UserId = loginViewModel.UserName, Value = ConfigurationManager.AppSettings["AuthTypeId"], Title = "AuthNContext" };
+					authNContext.AuthenticationClaim.DataCollection.Add(CelloClaimTypes.Tenant + CelloClaimTypes.Code, loginViewModel.CompanyCode);
 					authNContext.UserAuthenticationStatus = status != UserStatus.Undefined ? status : result.UserAuthenticationStatus;
 					if (result.CelloAuthorizeRequest != null)
 					{
