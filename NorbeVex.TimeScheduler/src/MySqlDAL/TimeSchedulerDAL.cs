@@ -42,19 +42,18 @@ namespace NorbeVex.TimeScheduler.MySqlDAL
         }
 
         /// <summary>
-        /// Overwrites job, schedule, reference name, start time, updater and status by id. The end
-        /// time and the creation fields are never changed here. If the id matches no row, nothing
-        /// happens and no error is raised.
+        /// Overwrites job, schedule, reference name, start and end time, updater and status by id.
+        /// The creation fields are never changed here. If the id matches no row, nothing happens
+        /// and no error is raised.
         /// </summary>
         public void UpdateTimeSchedule(TimeSchedule timeSchedule)
         {
             if (timeSchedule == null) throw new ArgumentNullException("timeSchedule", "timeSchedule should not be null!");
             if (string.IsNullOrEmpty(timeSchedule.TimeScheduleId)) throw new ArgumentException("timeSchedule.TimeScheduleId should not be null or empty!");
             if (string.IsNullOrEmpty(timeSchedule.JobId)) throw new ArgumentException("timeSchedule.JobId should not be null or empty!");
-            // There is no TimeSchedule_EndDateTime assignment, so @endDateTime is bound but
-            // ignored and the stored end time stays as it was.
             string sqlCmd = " UPDATE TimeSchedules SET TimeSchedule_jobId=@jobId , TimeSchedule_ScheduleId=@scheduleId , " +
                             "TimeSchedule_JobReferenceName=@jobReferenceName , TimeSchedule_StartDateTime=@startDateTime , " +
+                            "TimeSchedule_EndDateTime=@endDateTime , " +
                             "TimeSchedule_UpdatedBy=@updatedBy , TimeSchedule_UpdatedOn=@updatedOn , TimeSchedule_Status=@status " +
                             "WHERE TimeSchedule_Id=@id";
             Database database = CelloDbFactory.CreateDataBase(GetConnectionStringName());

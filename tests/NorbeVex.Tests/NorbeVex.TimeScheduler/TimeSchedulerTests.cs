@@ -96,6 +96,20 @@ namespace NorbeVex.Tests.TimeScheduler
         }
 
         [Fact]
+        public void MySqlDalUpdateStoresTheNewEndTime()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            var dal = new NorbeVex.TimeScheduler.MySqlDAL.TimeSchedulerDAL();
+            var schedule = new TimeSchedule { JobId = Guid.NewGuid().ToString(), JobReferenceName = "Monthly", StartDateTime = new DateTime(2030, 1, 1), EndDateTime = new DateTime(2030, 1, 31) };
+            dal.CreateTimeSchedule(schedule);
+
+            schedule.EndDateTime = new DateTime(2030, 6, 30);
+            dal.UpdateTimeSchedule(schedule);
+
+            Assert.Equal(new DateTime(2030, 6, 30), dal.SearchTimeSchedule(new TimeScheduleSearchCondition { TimeScheduleId = schedule.TimeScheduleId })[schedule.TimeScheduleId].EndDateTime);
+        }
+
+        [Fact]
         public void JobNotStoredIsRefusedBeforeAnythingIsScheduled()
         {
             Assert.NotNull(SqlServerStandIn.ConnectionString);
