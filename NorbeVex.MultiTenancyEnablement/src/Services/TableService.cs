@@ -158,6 +158,11 @@ namespace NorbeVex.MultiTenancyEnablement.Services
                 sqlQueryStr.Add("Use [" + EscapeIdentifier(connBuilder.InitialCatalog) + "]");
                 sqlQueryStr.Add("BEGIN TRAN DBMigrationTran");
 
+                // @@error holds only the last statement's result, so each batch below first checks
+                // the one before it: on an error the migration is rolled back and NOEXEC keeps the
+                // later batches from running outside the transaction.
+                const string onError = "IF @@error <> 0 BEGIN ROLLBACK TRAN DBMigrationTran SET NOEXEC ON END";
+
                 // fnGetTenant returns CONTEXT_INFO when set, otherwise the text after the first
                 // "_" in APP_NAME(); e.g. application name "App_42" yields "42".
                 const string funStr = @"IF object_id(N'fnGetTenant', N'FN') IS NOT NULL
@@ -214,6 +219,7 @@ GO
 
                         // The new column's default fills the tenant for inserts made through the
                         // view without listing TenantId.
+                        sqlQueryStr.Add(onError);
                         sqlQueryStr.Add("ALTER TABLE " + tableName);
                         sqlQueryStr.Add("ADD " + tenantColumnName + " uniqueidentifier DEFAULT dbo.fnGetTenant()");
                         sqlQueryStr.Add("GO");
@@ -223,13 +229,16 @@ GO
                         sqlQueryStr.Add("/* UPDATE  " + tableName + " set " + tenantColumnName + "=dbo.fnGetTenant()");
                         sqlQueryStr.Add("ALTER TABLE " + tableName + " ALTER COLUMN " + tenantColumnName + " uniqueidentifier NOT NULL ");
                         sqlQueryStr.Add("GO */");
+                        sqlQueryStr.Add(onError);
                         sqlQueryStr.Add("CREATE NONCLUSTERED INDEX [IX_" + EscapeIdentifier(table.Name) + "_" + tenantColumnName + "] ON " + tableName + "(" + tenantColumnName + ")");
                         sqlQueryStr.Add("GO");
                         // Renaming frees the original name so the view can take it and existing
                         // queries read the filtered view instead of the table.
+                        sqlQueryStr.Add(onError);
                         sqlQueryStr.Add("EXEC sp_rename '" + EscapeLiteral(tableName) + "', '" + EscapeLiteral(tableNameWithPrefix) + "';");
                         sqlQueryStr.Add("GO");
                         
+                        sqlQueryStr.Add(onError);
                         sqlQueryStr.Add("IF OBJECT_ID ('" + EscapeLiteral(tableName) + "', 'V') IS NOT NULL");
                         sqlQueryStr.Add(" DROP VIEW " + tableName + " ;");
                         sqlQueryStr.Add("GO");
@@ -241,10 +250,12 @@ GO
                         sqlQueryStr.Add("GO");
                     }
                 }
-                // This check sees only the last statement of the final batch, and the commit is
+                // This check sees the last batch (a view's failed drop shows as its create failing);
+                // NOEXEC is then switched off, so the session runs statements again. The commit is
                 // left commented out, so the transaction stays open until someone ends it.
                 sqlQueryStr.Add("IF @@error <> 0");
                 sqlQueryStr.Add("ROLLBACK TRAN DBMigrationTran");
+                sqlQueryStr.Add("SET NOEXEC OFF");
                 sqlQueryStr.Add("--COMMIT TRAN DBMigrationTran");
                 sqlQueryStr.Add("GO");
                 return sqlQueryStr;
