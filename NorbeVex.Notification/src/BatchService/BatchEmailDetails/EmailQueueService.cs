@@ -249,6 +249,14 @@ namespace NorbeVex.Notification.BatchService.BatchEmailDetails
                 // handles it per worker in ParallelDispatchEmailDetails.
                 throw new BatchManagerException("Exception while dispatching email details", dbException);
             }
+            catch (Exception)
+            {
+                // The emails still InProgress go back to Open, so the next fill queues them again;
+                // the others keep the status their send gave them.
+                emailDetailsList.FindAll(mail => mail.EmailStatus == EmailStatus.InProgress).ForEach(mail => mail.EmailStatus = EmailStatus.Open);
+                UpdateEmailStatus(emailDetailsList);
+                throw;
+            }
         }
 
         /// <summary>
