@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Data.Entity;
 using System.Data.Entity.Infrastructure.Interception;
+using System.Runtime.Remoting.Messaging;
 using System.Data.SqlClient;
 using NorbeVex.Library;
 using NorbeVex.Model;
+using NorbeVex.Model.AccessControlManagement;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.Model.GlobalVariables;
 using NorbeVex.Services.AccessControlManagement;
@@ -15,6 +18,8 @@ using NorbeVex.ServiceContracts.EntityFrameWork.Interceptors;
 using NorbeVex.ServiceContracts.GlobalVariableManagement;
 using NorbeVex.Tests.ServiceProxies;
 using NorbeVex.Tests.SqlServer;
+using ProjectManagement.Model;
+using ProjectManagement.SqlDAL;
 using Xunit;
 
 namespace NorbeVex.Tests.Services
@@ -38,6 +43,20 @@ namespace NorbeVex.Tests.Services
     public class EmptyVariable : IGlobalVariableProvider
     {
         public object GetGlobalVariableValue() { return string.Empty; }
+    }
+
+    /// <summary>An access control service whose every privilege on an entity has the one data scope given.</summary>
+    public class DataScopeService : RecordingService<IAccessControlService>
+    {
+        private readonly string selectList;
+
+        public DataScopeService(string selectList) { this.selectList = selectList; }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            return new ReturnMessage(null, new object[] { call.Args[0], call.Args[1], new DataScope { Filter = new Filter { SelectList = selectList } }, new EntityBasedDataScope { BridgeFilter = new Filter() } }, 4, call.LogicalCallContext, call);
+        }
     }
 
     public class ServiceRuleTests
@@ -140,6 +159,40 @@ namespace NorbeVex.Tests.Services
             CelloCacheManager.RemoveFromCache("Role_GR$Tenant_Admin");
             roles.GetRoleDetailsByRoleId("GR$Tenant_Admin");
             Assert.Contains(roles.GetAllGlobalRoleDetails(), r => r.RoleId == "GR$Product_Admin");
+        }
+
+        [Fact]
+        public void AnEditSavedUnderADataScopeIsCheckedFirstAndStored()
+        {
+            // The tests' configuration runs the scope query first (PreExecuteDataScopeQuery); the save runs in a transaction.
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            Guid tenant = Guid.NewGuid();
+            Thread.CurrentPrincipal = new System.Security.Principal.GenericPrincipal(new SignalRIdentity(tenant.ToString(), tenant.ToString(), "anna"), new string[0]);
+            var project = new Project { Id = Guid.NewGuid(), TenantId = tenant, ProjectName = "Harbour", StartDate = DateTime.Today, EndDate = DateTime.Today, CreatedBy = tenant, CreatedOn = DateTime.Now };
+            using (var context = DbContextHelper.GetContext<Project>())
+            {
+                context.Projects.Add(project);
+                context.SaveChanges();
+            }
+            new DataScopeService("select p.Id from Project p where p.TenantId = '" + tenant + "'");
+            new RecordingService<IDataManagementService>().Results["GetEntityMetaData"] = new EntityMetaData { SchemaTableName = "dbo.Project", PrimaryKeyName = "Id", TenantIdColumnName = "TenantId" };
+            var interceptor = new DataSecurityInterceptor();
+            DbInterception.Add(interceptor);
+            try
+            {
+                using (var context = DbContextHelper.GetContext<Project>("Project", "Edit_Project"))
+                {
+                    project.Identifier = project.Id.ToString();
+                    project.ProjectName = "Quay";
+                    context.Entry(project).State = EntityState.Modified;
+                    context.SaveChanges();
+                }
+            }
+            finally
+            {
+                DbInterception.Remove(interceptor);
+            }
+            Assert.Equal("Quay", SqlServerStandIn.Scalar("select ProjectName from Project where Id = @p", project.Id.ToString()));
         }
     }
 }

@@ -119,7 +119,7 @@ namespace NorbeVex.Services.EntityFrameWork.Interceptors
             {
                 // The scope query is run first as its own command. The row passes only when the
                 // query returns exactly the same identifier string.
-                dataScopeForNonQuery += $" and [{(string.IsNullOrEmpty(tableAliasName) ? entityMetadata.PrimaryKeyName : $"{tableAliasName}.{entityMetadata.PrimaryKeyName}")}] = @dataScopeIdentifier";
+                dataScopeForNonQuery += $" and {(string.IsNullOrEmpty(tableAliasName) ? $"[{entityMetadata.PrimaryKeyName}]" : $"{tableAliasName}.[{entityMetadata.PrimaryKeyName}]")} = @dataScopeIdentifier";
                 var selIdentifierCommand = new SqlCommand(dataScopeForNonQuery, command.Connection as SqlConnection, command.Transaction as SqlTransaction);
                 selIdentifierCommand.Parameters.AddWithValue("@dataScopeIdentifier", identifier);
                 object result = selIdentifierCommand.ExecuteScalar();
