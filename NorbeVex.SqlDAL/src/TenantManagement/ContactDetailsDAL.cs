@@ -213,7 +213,7 @@ namespace NorbeVex.SqlDAL.TenantManagement
             ContactDetails details = dataUpdateRequest.Entity as ContactDetails;
 
             StringBuilder builder = new StringBuilder();
-            builder.Append("UPDATE Contact SET Contact_FirstName = @firstname,Contact_LastName = @lastname,Contact_Email = @email,Contact_Phone =@phone,Contact_Fax = @fax,Contact_UpdatedBy =@updatedBy,Contact_UpdatedOn = @updatedOn ");
+            builder.Append("UPDATE Contact SET Contact_FirstName = @firstname,Contact_LastName = @lastname,Contact_Email = @email,Contact_Phone =@phone,Contact_Fax = @fax,Contact_UpdatedBy =@updatedBy,Contact_UpdatedOn = @updatedOn,Contact_Status = @status ");
             UpdateQuery query = new UpdateQuery(GetConnectionStringName());
             query.Query = builder;
             // The row is matched on ContactId, not Identifier. DoCreate sets only Identifier, and
