@@ -610,8 +610,8 @@ namespace NorbeVex.SqlDAL.UserManagement
                 {
                     filter.Append(" or ");
                 }
-                // The clause compares Membership_UserName against the entry's EmailId.
-                filter.Append(" ( Membership_UserName = '" + EscapeSqlValue(membership.EmailId) + "' and Membership_ID != '" + EscapeSqlValue(membership.MembershipId) + "' )");
+                // The clause compares Membership_UserName against the entry's UserName.
+                filter.Append(" ( Membership_UserName = '" + EscapeSqlValue(membership.UserName) + "' and Membership_ID != '" + EscapeSqlValue(membership.MembershipId) + "' )");
             }
             // The OR clauses are wrapped in parentheses so that the tenant filter applies to all
             // of them.
