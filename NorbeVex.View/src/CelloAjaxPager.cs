@@ -378,8 +378,10 @@ namespace NorbeVex.View
                     windowStart = sCount - windowSize;
                 }
 
-                start = windowStart;
-                end = windowEnd;
+                // A window that stops within 3 pages of either end is carried to that end, as no
+                // first pages or last pages with an ellipsis stand for the pages in between.
+                start = windowStart > 3 ? windowStart : 1;
+                end = windowEnd < sCount - 3 ? windowEnd : sCount;
             }
 
             // Pages 1 and 2 and an ellipsis appear only when the window starts after page 3.

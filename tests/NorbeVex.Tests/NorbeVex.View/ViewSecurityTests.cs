@@ -171,6 +171,32 @@ namespace NorbeVex.Tests.View
         }
 
         [Fact]
+        public void PagerNearTheEndOfTwelvePagesStillListsPageOne()
+        {
+            var routes = new System.Web.Routing.RouteCollection();
+            routes.MapRoute("Default", "{controller}/{action}");
+            var route = new System.Web.Routing.RouteData(routes[0], new MvcRouteHandler());
+            route.Values["controller"] = "Tenant";
+            route.Values["action"] = "Index";
+            var http = new HttpContextWrapper(new HttpContext(new HttpRequest("", "http://localhost/Tenant/Index", ""), new HttpResponse(System.IO.TextWriter.Null)));
+            // The new HttpContext hands the configuration to System.Web; the test's own is put back.
+            NorbeVex.Tests.DataBackup.ExeConfiguration.Restore();
+            var context = new ControllerContext(http, route, new PagedController());
+            context.Controller.ValueProvider = new RouteDataValueProvider(context);
+            var output = new System.IO.StringWriter();
+            var viewContext = new ViewContext(context, new WebFormView(context, "~/Index.aspx"), new ViewDataDictionary(), new TempDataDictionary(), output);
+
+            // 120 rows at 10 a page make 12 pages; page 8 is near their end.
+            new AjaxHelper(viewContext, new ViewPage(), routes).Pager(new System.Web.Mvc.Ajax.AjaxOptions(), 10, 8, 120);
+
+            Assert.Contains(">1</a></li>", output.ToString());
+        }
+
+        private sealed class PagedController : Controller
+        {
+        }
+
+        [Fact]
         public void AnExtendedDateOutsideItsConfiguredRangeIsRefused()
         {
             string format = NorbeVex.Library.Helpers.DateTimeHelper.GetDateFormat();
