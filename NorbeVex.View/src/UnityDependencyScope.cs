@@ -76,10 +76,14 @@ namespace NorbeVex.View
         /// </summary>
         public void Dispose()
         {
-            // Releases the child container and the shared resolver. The fields are then null, so a
-            // second Dispose or a later lookup throws NullReferenceException.
+            // Releases the container; the fallback resolver, which every scope shares, is released
+            // only by the root resolver. The fields are then null, so a second Dispose or a later
+            // lookup throws NullReferenceException.
             container.Dispose();
-            resolver.Dispose();
+            if (this is IDependencyResolver)
+            {
+                resolver.Dispose();
+            }
             resolver = null;
             container = null;
         }

@@ -197,6 +197,17 @@ namespace NorbeVex.Tests.View
         }
 
         [Fact]
+        public void AnEndedRequestScopeLeavesTheFallbackResolverInService()
+        {
+            var fallbackContainer = new Microsoft.Practices.Unity.UnityContainer().RegisterInstance(typeof(IFormatProvider), null, System.Globalization.CultureInfo.InvariantCulture, null);
+            var resolver = new UnityResolver(new Microsoft.Practices.Unity.UnityContainer(), new UnityResolver(fallbackContainer, new System.Web.Http.HttpConfiguration().DependencyResolver));
+
+            resolver.BeginScope().Dispose();
+
+            Assert.Same(System.Globalization.CultureInfo.InvariantCulture, resolver.GetService(typeof(IFormatProvider)));
+        }
+
+        [Fact]
         public void AnExtendedDateOutsideItsConfiguredRangeIsRefused()
         {
             string format = NorbeVex.Library.Helpers.DateTimeHelper.GetDateFormat();
