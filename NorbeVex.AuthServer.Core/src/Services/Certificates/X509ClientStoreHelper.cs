@@ -18,9 +18,10 @@ namespace NorbeVex.AuthServer.Core.Services.Certificates
         static string X509StoreLocation = System.Configuration.ConfigurationManager.AppSettings["StoreLocation"] ?? "LocalMachine";
 
         /// <summary>
-        /// Constant to store the find value for the certificate search
+        /// Constant to store the find value for the client certificate search (ClientCertificateValue;
+        /// the server certificate's value where no client certificate is configured)
         /// </summary>
-        static string CertificateFindValue = System.Configuration.ConfigurationManager.AppSettings["ServerCertificateValue"] ?? "8CBE424591F9B12ED22E23B1CA5956F082EBBB4D";
+        static string CertificateFindValue = System.Configuration.ConfigurationManager.AppSettings["ClientCertificateValue"] ?? System.Configuration.ConfigurationManager.AppSettings["ServerCertificateValue"] ?? "8CBE424591F9B12ED22E23B1CA5956F082EBBB4D";
         static string CertificateFindType = System.Configuration.ConfigurationManager.AppSettings["CertificateFindType"] ?? X509FindType.FindByThumbprint.ToString("F");
         /// <summary>
         /// The cache is static and shared across instances, so the certificate is read from the
