@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Net.Http;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading.Tasks;
 using NorbeVex.Library;
 using NorbeVex.Model.TenantManagement;
 using NorbeVex.ServiceContracts.TenantManagement;
@@ -163,6 +166,20 @@ namespace NorbeVex.Tests.WebClientServices
 
             new ThrowingService<ITenantService>(new InvalidOperationException("down"));
             Assert.Throws<InvalidOperationException>(() => new ClientRegistrationPostProcessor().Execute("acme"));
+        }
+    }
+
+    /// <summary>
+    /// The web client's call that registers consent subjects with the authorization server
+    /// (ConsentsService), while that server is down (App.config's AuthServerURI).
+    /// </summary>
+    public class ConsentsServiceTests
+    {
+        [Fact]
+        public async Task AFailedCallReachesTheCaller()
+        {
+            Assert.True(NorbeVex.Tests.DataBackup.ExeConfiguration.Restore());
+            await Assert.ThrowsAsync<HttpRequestException>(() => ConsentsService.AddSubjects(new List<object>()));
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace NorbeVexWebClient.Services
 {
@@ -20,7 +21,7 @@ namespace NorbeVexWebClient.Services
                 _client = new HttpClient(new WebRequestHandler { ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) => true });
         }
 
-        public static async void AddSubjects(List<object> clientSubjects)
+        public static async Task AddSubjects(List<object> clientSubjects)
         {
             UriBuilder bldr = new UriBuilder(AppSettingHelper.GetAuthServerUri());
             bldr.Path = "clients/addsubjects";
