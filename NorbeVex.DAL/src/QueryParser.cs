@@ -165,14 +165,13 @@ namespace NorbeVex.DAL
                 throw new ArgumentException("Query is null or empty.");
             }
 
-            query = query.ToUpperInvariant();
             // Spaces next to parentheses are removed so the last ")" sits right after the column
-            // or value list.
-            query = query.Replace(" (", "(");
-            query = query.Replace(") ", ")");
+            // or value list; quoted literals are left as they are.
+            query = Regex.Replace(query, @"'[^']*'| \(|\) ", match => match.Value.StartsWith("'") ? match.Value : match.Value.Trim());
 
 
-            Regex reg = new Regex(@"VALUES");
+            // Keywords are matched in any case; the text, and so its literal values, keep theirs.
+            Regex reg = new Regex(@"VALUES", RegexOptions.IgnoreCase);
             Match m = reg.Match(query);
 
             if (m.Success)
@@ -188,7 +187,7 @@ namespace NorbeVex.DAL
                     
                 }
 
-                Regex reg2 = new Regex(@"OUTPUT");
+                Regex reg2 = new Regex(@"OUTPUT", RegexOptions.IgnoreCase);
                 Match m2 = reg2.Match(query);
                 if (m2.Success)
                 {

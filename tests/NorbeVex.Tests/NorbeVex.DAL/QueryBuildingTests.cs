@@ -11,16 +11,16 @@ namespace NorbeVex.Tests.DAL
     public class QueryParserTests
     {
         [Fact]
-        public void InsertGetsTheTenantColumnAndParameter()
+        public void InsertGetsTheTenantColumnAndParameterAndKeepsItsText()
         {
-            Assert.Equal("INSERT INTO ROLE(ROLE_ID,ROLE_NAME ,TenantId)VALUES(@ID,@NAME ,@tenantId)",
-                QueryParser.InsertQueryWithTenantContext("insert into Role (Role_Id,Role_Name) values (@id,@name)"));
+            Assert.Equal("insert into Role(Role_Id,Role_Name ,TenantId)values(@id,'Sales (EMEA) lead' ,@tenantId)",
+                QueryParser.InsertQueryWithTenantContext("insert into Role (Role_Id,Role_Name) values (@id,'Sales (EMEA) lead')"));
         }
 
         [Fact]
         public void InsertWithOutputGetsTheTenantColumnBeforeOutput()
         {
-            Assert.Equal("INSERT INTO ROLE(ROLE_NAME ,TenantId)OUTPUT INSERTED.ROLE_ID VALUES(@NAME ,@tenantId)",
+            Assert.Equal("insert into Role(Role_Name ,TenantId)output inserted.Role_Id values(@name ,@tenantId)",
                 QueryParser.InsertQueryWithTenantContext("insert into Role (Role_Name) output inserted.Role_Id values (@name)"));
         }
 
