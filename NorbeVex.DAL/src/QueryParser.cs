@@ -202,9 +202,12 @@ namespace NorbeVex.DAL
                 else
                 {
                     // Without OUTPUT, the last ")" before VALUES closes the column list that
-                    // receives the tenant column.
-                    i = query.Substring(0, m.Index).LastIndexOf(")");
-                    query = query.Insert(i, " ," + tenantColumn);
+                    // receives the tenant column; with no column list only the value is added.
+                    if (query.Substring(0, m.Index).Contains(")"))
+                    {
+                        i = query.Substring(0, m.Index).LastIndexOf(")");
+                        query = query.Insert(i, " ," + tenantColumn);
+                    }
                 }
             }
             else

@@ -25,6 +25,13 @@ namespace NorbeVex.Tests.DAL
         }
 
         [Fact]
+        public void InsertWithoutAColumnListGetsTheTenantParameter()
+        {
+            Assert.Equal("insert into Role values(@id,@name ,@tenantId)",
+                QueryParser.InsertQueryWithTenantContext("insert into Role values (@id,@name)"));
+        }
+
+        [Fact]
         public void InsertWithoutValuesIsRefused()
         {
             Assert.Throws<DBAccessException>(() => QueryParser.InsertQueryWithTenantContext("insert into Role select * from OtherRole"));
