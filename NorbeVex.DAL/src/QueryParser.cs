@@ -237,11 +237,18 @@ namespace NorbeVex.DAL
             // parentheses and an "and" condition added, so the condition restricts every OR term
             // of the existing clause; without one a new where clause is added.
             Match where = Regex.Matches(query.ToString(), @"\bwhere\b", RegexOptions.IgnoreCase).Cast<Match>().FirstOrDefault(m => query.ToString(0, m.Index).Count(c => c == '(') == query.ToString(0, m.Index).Count(c => c == ')'));
+            // A group by, order by or option clause outside parentheses (after the where, if any)
+            // ends the condition, so the tenant condition goes before it.
+            Match clause = Regex.Matches(query.ToString(), @"\s*(?<!\[)\b(group\s+by|order\s+by|option)\b", RegexOptions.IgnoreCase).Cast<Match>().FirstOrDefault(m => (where == null || m.Index > where.Index) && query.ToString(0, m.Index).Count(c => c == '(') == query.ToString(0, m.Index).Count(c => c == ')'));
             if (where != null)
             {
                 query = query.Insert(where.Index + 5, " (");
 
-                if (query.ToString().Contains(";"))
+                if (clause != null)
+                {
+                    query = query.Insert(clause.Index + 2, ") and " + tenantColumn + " = @tenantId");
+                }
+                else if (query.ToString().Contains(";"))
                 {
                     // With a ";" the condition is inserted before the last semicolon so it stays
                     // inside the statement.
@@ -254,7 +261,9 @@ namespace NorbeVex.DAL
             }
             else
             {
-                query = query.Append(" where " + tenantColumn + " = @tenantId");
+                // The new where clause goes before such a clause or the last ";" as well.
+                int end = clause != null ? clause.Index : query.ToString().Contains(";") ? query.ToString().LastIndexOf(";") : query.Length;
+                query = query.Insert(end, " where " + tenantColumn + " = @tenantId");
             }
 
             return query.ToString();

@@ -48,6 +48,17 @@ namespace NorbeVex.Tests.DAL
         }
 
         [Fact]
+        public void TenantConditionGoesBeforeAnOrderOrGroupByAndBeforeTheSemicolon()
+        {
+            Assert.Equal("select * from Role where ( Role_Status = 1) and TenantId = @tenantId order by Role_Name",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("select * from Role where Role_Status = 1 order by Role_Name")));
+            Assert.Equal("select Role_Status, count(*) from Role where TenantId = @tenantId group by Role_Status",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("select Role_Status, count(*) from Role group by Role_Status")));
+            Assert.Equal("delete from Role where TenantId = @tenantId;",
+                QueryParser.AddTenantConditionToQuery(new StringBuilder("delete from Role;")));
+        }
+
+        [Fact]
         public void TenantConditionRestrictsEveryOrTermOfAnExistingWhere()
         {
             Assert.Equal("delete from Role Where ( Role_Status = 0 or Role_Status = 2) and TenantId = @tenantId",
