@@ -343,9 +343,9 @@ namespace NorbeVex.SqlDAL
             string columnName = entityFieldMetaData.entityExtnColumnDetails.ColumnName;
             int leafStart = query.Length;
             var fieldCondition = condition.LHSOperand as FieldCondition;
-            // Multiple values are comma separated, so a single text value that contains a comma is
-            // split and checked as several values.
-            string[] fieldValues = condition.RHSOperand.Value.Split(',');
+            // Only In and Between take several comma separated values; any other operator takes the
+            // value whole, so a text value that contains a comma stays one literal.
+            string[] fieldValues = condition.Operator == ExtendedFieldsOperators.In || condition.Operator == ExtendedFieldsOperators.BetweenInclusive ? condition.RHSOperand.Value.Split(',') : new[] { condition.RHSOperand.Value };
             for (int idx = 0; idx < fieldValues.Length; idx++)
             {
                 if (!ExtendedFieldHelper.IsValidFieldValue(entityFieldMetaData, fieldValues[idx]))

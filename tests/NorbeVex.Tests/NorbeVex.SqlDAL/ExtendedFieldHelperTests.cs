@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
 using NorbeVex.Model.DataManagement;
 using NorbeVex.SqlDAL;
 using Xunit;
 
 namespace NorbeVex.Tests.SqlDAL
 {
-    /// <summary>The conversions and checks of extended field values by the field's type id.</summary>
+    /// <summary>The conversions and checks of extended field values by the field's type id, and their place in a search.</summary>
     public class ExtendedFieldHelperTests
     {
         [Fact]
@@ -45,6 +48,21 @@ namespace NorbeVex.Tests.SqlDAL
             Assert.False(ExtendedFieldHelper.IsValidFieldValue(new EntityFieldMetaData { TypeID = DataFieldType.Int }, "12.5"));
             Assert.False(ExtendedFieldHelper.IsValidFieldValue(new EntityFieldMetaData { TypeID = DataFieldType.Boolean }, "yes"));
             Assert.True(ExtendedFieldHelper.IsValidFieldValue(new EntityFieldMetaData { TypeID = DataFieldType.Float }, "12.5"));
+        }
+
+        [Fact]
+        public void ATextValueWithACommaIsSearchedAsOneLiteral()
+        {
+            var fields = new Dictionary<string, EntityFieldMetaData> { { "1", new EntityFieldMetaData { Name = "City", TypeID = DataFieldType.Varchar, entityExtnColumnDetails = new EntityExtendedColumnDetails { ColumnName = "Col1" } } } };
+            MethodInfo formQuery = typeof(ExtendedFieldsSearchService).GetMethod("FormQuery", BindingFlags.NonPublic | BindingFlags.Static);
+            Func<ExtendedFieldsOperators, string> search = op =>
+            {
+                var query = new StringBuilder();
+                formQuery.Invoke(null, new object[] { query, fields, new Condition { LHSOperand = new FieldCondition { Value = "City", DataType = ExtendedFieldDataType.Varchar }, RHSOperand = new ValueCondition { Value = "Paris, TX" }, Operator = op } });
+                return query.ToString();
+            };
+            Assert.Equal(" Col1 = 'Paris, TX' ", search(ExtendedFieldsOperators.Equals));
+            Assert.Equal(" Col1 LIKE '%Paris, TX%' ", search(ExtendedFieldsOperators.Like));
         }
     }
 }
