@@ -285,7 +285,7 @@ namespace ProjectManagement.Services
         public Dictionary<string, ProjectTask> GetProjectTaskByEmployee(string employeeId, Guid projectId)
         {
             // Tasks are found through the employee's task assignments in the current tenant, and
-            // projectId does not filter the result.
+            // only the tasks of the given project are kept.
             Guard.NullOrEmpty("EmployeeId", employeeId);
             Guard.NullGuid("projectId", projectId);
             if (!AccessControlProxy.CheckTenantAccessPrivilege(UserIdentity.UserId, "Search_ProjectTask", UserIdentity.TenantID))
@@ -308,7 +308,7 @@ namespace ProjectManagement.Services
 
                     // Distinct compares ProjectTask references, so two separate objects with the
                     // same Id would make ToDictionary throw on the duplicate key.
-                    Dictionary<string, ProjectTask> projectTask = employeetasks.Values.Select(c => c.ProjectTask).Distinct().ToDictionary(c => c.Id.ToString(), c => c);
+                    Dictionary<string, ProjectTask> projectTask = employeetasks.Values.Where(c => c.ProjectTask.ProjectId == projectId).Select(c => c.ProjectTask).Distinct().ToDictionary(c => c.Id.ToString(), c => c);
                 return projectTask;
 
                 }
