@@ -23,9 +23,6 @@ namespace NorbeVex.TimeScheduler
 
             // add job listener
             sched.AddJobListener(new QuartzJobListener());
-
-            // add global job listener
-            sched.AddGlobalJobListener(new QuartzJobListener());
         }
 
         public void Start()

@@ -7,6 +7,7 @@ using NorbeVex.EventScheduler.Model;
 using NorbeVex.EventScheduler.Services;
 using NorbeVex.Library;
 using NorbeVex.Tests.SqlServer;
+using NorbeVex.TimeScheduler;
 using NorbeVex.TimeScheduler.Model;
 using NorbeVex.TimeScheduler.Services;
 using Quartz;
@@ -50,8 +51,9 @@ namespace NorbeVex.Tests.TimeScheduler
             string jobId = new SchedulerService().AddJob(new Job { Name = "Counting", JobType = typeof(CountingJob).FullName + ", NorbeVex.Tests.dll", CreatedBy = userId, Status = true });
             var parameters = new List<JobParameter> { new JobParameter { Key = "Batch", Value = 7 } };
 
-            // The host's start: the process's scheduler started (its plug-ins come from the quartz section).
+            // The host's start: the process's scheduler with the audit plug-in its quartz section names, started.
             IScheduler scheduler = new StdSchedulerFactory().GetScheduler();
+            new QuartzSchedulerPlugin().Initialize("auditListener", scheduler);
             scheduler.Start();
             string timeScheduleId = new TimeSchedulerService().AddTimeScheduleToQuartz(
                 new TimeSchedule { JobId = jobId, JobReferenceName = "Counting" + jobId, StartDateTime = DateTime.UtcNow.AddMilliseconds(300) },
@@ -75,7 +77,9 @@ namespace NorbeVex.Tests.TimeScheduler
                     audits = Convert.ToInt32(command.ExecuteScalar());
                 }
 
-                Assert.Equal(1, audits);
+                // A second listener of the job would audit the run again right after the first.
+                Thread.Sleep(500);
+                Assert.Equal(1, Convert.ToInt32(command.ExecuteScalar()));
             }
         }
 
