@@ -472,11 +472,11 @@ namespace NorbeVex.ChartBuilder.Services
                 }
             }
             // This block adds values only and deletes nothing first. It runs only when
-            // OtherProperties is non-empty, and it takes the non-Chart entries from
-            // ChartsProperties.
+            // OtherProperties is non-empty, and it adds the non-Chart entries from
+            // ChartsProperties and the values of every section in OtherProperties.
             if (chartDetails.OtherProperties != null && chartDetails.OtherProperties.Count > 0)
             {
-                var otherProps = chartDetails.ChartsProperties.Where(op => !op.Value.Sections.SectionId.Equals(ChartSectionConstants.Chart, StringComparison.OrdinalIgnoreCase)).ToDictionary(t => t.Key, t => t.Value);
+                var otherProps = chartDetails.ChartsProperties.Where(op => !op.Value.Sections.SectionId.Equals(ChartSectionConstants.Chart, StringComparison.OrdinalIgnoreCase)).Concat(chartDetails.OtherProperties.Values.SelectMany(op => op)).ToList();
                 if (otherProps.Count > 0)
                 {
                     foreach (var props in otherProps)

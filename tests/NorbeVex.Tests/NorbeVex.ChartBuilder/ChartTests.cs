@@ -108,6 +108,49 @@ namespace NorbeVex.Tests.ChartBuilder
         }
 
         [Fact]
+        public void AnEditedChartKeepsItsPropertyValuesOfEverySection()
+        {
+            Assert.NotNull(SqlServerStandIn.ConnectionString);
+            string tenantId = Guid.NewGuid().ToString();
+            SignIn(tenantId, ChartPrivilegeConstants.AddChart, ChartPrivilegeConstants.ViewChart, ChartPrivilegeConstants.EditChart);
+            var charts = new ChartDetailsService();
+            var properties = new ChartPropertiesService();
+            charts.SaveQueryAsChart(SaveQuery(tenantId), "Orders", "{\"seriesDefaults\":{\"type\":\"pie\"}}", tenantId, "user-1");
+            string chartId = charts.AddChartDetails(new ChartDetails
+            {
+                ChartName = "Sales", ChartType = "line", ChartSourceId = new DataSourceService().GetAllSources(tenantId).Values.Single().Id, TenantId = tenantId, AddedBy = "user-1", AddedOn = DateTime.Now, Status = true,
+                ChartsAxisFields = new Dictionary<string, ChartAxisFields> { { "x", new ChartAxisFields { AxisName = "X", FieldName = "Month", Status = true, AddedOn = DateTime.Now } } }
+            });
+            // The colour of the chart and of its legend: a value in the Chart section and one in another.
+            foreach (string section in new[] { ChartSectionConstants.Chart, ChartSectionConstants.Legend })
+            {
+                properties.MapPropertyToSection(new ChartSectionProperties { Properties = new ChartProperty { PropertyId = "06297f81-510f-e111-b266-b8ac6f2d3722" }, Section = new ChartSections { SectionId = section }, TenantId = tenantId, AddedOn = DateTime.Now, Status = true });
+            }
+
+            foreach (ChartSectionProperties mapping in properties.GetChartSectionProperties(tenantId).Values)
+            {
+                properties.AddChartPropertyValues(new ChartPropertyValues { ChartId = chartId, TenantId = tenantId, SectionPropertyId = mapping.SectionPropertyId, PropertyValue = mapping.Section.SectionName, AddedOn = DateTime.Now, Status = true });
+            }
+
+            ChartDetails chart = charts.GetChartDetails(chartId, tenantId);
+            // An edit stamps what it saves; the property values are saved anew.
+            chart.ChartName = "Monthly sales";
+            chart.UpdatedOn = chart.ChartsAxisFields["X"].UpdatedOn = DateTime.Now;
+            foreach (ChartPropertyValues value in chart.ChartsProperties.Values.Concat(chart.OtherProperties.Values.SelectMany(section => section.Values)))
+            {
+                value.AddedOn = DateTime.Now;
+                value.Status = true;
+            }
+
+            charts.UpdateChartDetails(chart);
+
+            chart = charts.GetChartDetails(chartId, tenantId);
+            Assert.Equal("Monthly sales", chart.ChartName);
+            Assert.Equal("Chart", chart.ChartsProperties.Values.Single().PropertyValue);
+            Assert.Equal("Legend", chart.OtherProperties[ChartSectionConstants.Legend].Values.Single().PropertyValue);
+        }
+
+        [Fact]
         public void AChartPropertyAndASectionAreAddedUnderTheIdsTheyAreReadBackBy()
         {
             Assert.NotNull(SqlServerStandIn.ConnectionString);
