@@ -760,7 +760,7 @@ namespace NorbeVex.Notification.NotificationManager
         }
 
         /// <summary>
-        /// Only Email and Ftp destinations are decrypted. Every other type is returned unchanged.
+        /// Only Email, Ftp and Sftp destinations are decrypted. Every other type is returned unchanged.
         /// The instance passed in is changed in place and returned, not copied.
         /// </summary>
         private static INotificationDestination GetNotificationDestinationWithDecryptedPassword(IPasswordEncrptionService passwordEncrptionService, INotificationDestination notificationDestination)
@@ -779,6 +779,7 @@ namespace NorbeVex.Notification.NotificationManager
 
                     return emailDestination;
                 case NotificationDestinationType.Ftp:
+                case NotificationDestinationType.Sftp:
                     var ftpDestination = (FtpDestination)notificationDestination;
 
                     ftpDestination.Password = passwordEncrptionService.DecryptPassword(string.Empty, ftpDestination.Password);

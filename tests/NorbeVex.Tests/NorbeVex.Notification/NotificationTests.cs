@@ -285,6 +285,11 @@ namespace NorbeVex.Tests.Notification
 
             Assert.Throws<NotificationException>(() => NotificationManagerDetails.ProcessAndSendNotification(Guid.NewGuid().ToString(), this.tenant, (NotificationPlaceholder)null, destination));
             Assert.Single(NotificationAuditManager.SearchNotificationAuditDetails(new NotificationAuditSearchCondition { TenantId = this.tenant }).Result);
+
+            destination.IsSecured = true;
+            destination.TrackId = "order-10";
+            Assert.Throws<NotificationException>(() => NotificationManagerDetails.ProcessAndSendNotification(details.NotificationId, this.tenant, (NotificationPlaceholder)null, destination));
+            Assert.Equal("secret", ((FtpDestination)NotificationAuditManager.SearchNotificationAuditDetails(new NotificationAuditSearchCondition { TenantId = this.tenant, TrackId = "order-10" }).Result.Single().NotificationDestination).Password);
         }
 
         public class Invitee
