@@ -478,7 +478,7 @@ namespace NorbeVex.Notification.NotificationManager
             IBatchNotificationContent notificationContents = null;
 
             NotificationContentType contentType = notificationContent.ContentType;
-            // Only Text and SystemNotification are expanded; any other content type returns null.
+            // Only Text, SystemNotification and File are expanded; any other content type returns null.
             if (contentType.Equals(NotificationContentType.Text))
             {
                 notificationContents = new BatchTextMessageContent();
@@ -529,6 +529,27 @@ namespace NorbeVex.Notification.NotificationManager
                     }
 
                     notificationContents.Template = systemNotificationContent.Template;
+                }
+            }
+            else if (contentType.Equals(NotificationContentType.File))
+            {
+                notificationContents = new BatchFileContent();
+                notificationContents.NotificationContent = new List<INotificationContent>();
+
+                FileContent fileContent = notificationContent as FileContent;
+
+                if (fileContent != null)
+                {
+                    foreach (NotificationPlaceholder placeHolder in placeHolders)
+                    {
+                        FileContent file = new FileContent();
+                        file.FilePath = fileContent.FilePath;
+                        file.FileName = fileContent.FileName;
+                        file.FileType = fileContent.FileType;
+                        file.Placeholder = placeHolder;
+                        file.LocaleId = fileContent.LocaleId;
+                        notificationContents.NotificationContent.Add(file);
+                    }
                 }
             }
 

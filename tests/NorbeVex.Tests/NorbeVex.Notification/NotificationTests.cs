@@ -146,7 +146,7 @@ namespace NorbeVex.Tests.Notification
         }
 
         [Fact]
-        public void FileIsUploadedToTheFtpServerOfItsNotification()
+        public void FileIsUploadedToTheFtpServerOfItsNotificationAndQueuedForEachServerOfABatch()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -179,6 +179,15 @@ namespace NorbeVex.Tests.Notification
                 Assert.Equal("invoices/invoice-7.txt", file.Item1.TrimStart('/'));
                 Assert.Equal("Invoice 7: 20 EUR", file.Item2);
                 Assert.Contains("uploader", ftp.Users);
+
+                // The same file stored as a batch notification: one copy is queued for each server of the batch.
+                var batch = new NotificationDetails { NotificationName = details.NotificationName + " Batch", TenantId = this.tenant, CreatedBy = this.user, NotificationContent = new BatchFileContent { CreatedBy = this.user }, NotificationDestination = new BatchFtpDestination { CreatedBy = this.user } };
+                NotificationConfigurationManager.ConfigureNotificationMaster(batch);
+                NotificationConfigurationManager.ConfigureFtpDetails(batch, new FtpDetails { FtpAddress = "ftp://127.0.0.1:" + ftp.Port, FtpUserName = "uploader", FtpPassword = "secret", FilePath = folder, FileName = "invoice-7.txt", CreatedBy = this.user });
+                string batchAddress = "ftp://127.0.0.1:" + ftp.Port + "/" + Guid.NewGuid().ToString("N");
+                NotificationManagerDetails.ProcessAndSendBatchNotification(batch.NotificationId, this.tenant, new List<NotificationPlaceholder> { new NotificationPlaceholder() },
+                    new BatchFtpDestination { CreatedBy = this.user, NotificationDestinations = new List<INotificationDestination> { new FtpDestination { FtpAddress = batchAddress, UserName = "batcher", Password = "secret" } } });
+                Assert.Equal("invoice-7.txt", SqlServerStandIn.Scalar("SELECT FtpDetails_FileName FROM FtpDetails WHERE FtpDetails_FtpAddress = @p", batchAddress));
             }
         }
 
