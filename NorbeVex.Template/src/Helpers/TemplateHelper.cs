@@ -50,7 +50,7 @@ namespace NorbeVex.Template.Helpers
 
         private static Regex IfBlockRegex = new Regex(IfBlockPattern, RegexOptions.IgnorePatternWhitespace | RegexOptions.IgnoreCase);
 
-        private static string[] CustomMethods = new string[] { "IF", "EQUALS", "RULE", "ISNULLOREMPTY", "TODAY", "ENCRYPT", "DECRYPT" };
+        private static string[] CustomMethods = new string[] { "IF", "EQUALS", "RULE", "ISNULLOREMPTY", "TODAY", "DATEFORMAT", "ENCRYPT", "DECRYPT" };
 
         /// <summary>
         /// Process the template placeholders

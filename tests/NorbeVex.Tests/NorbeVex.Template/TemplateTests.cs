@@ -58,6 +58,7 @@ namespace NorbeVex.Tests.Template
             Assert.Equal("False", Fill("{{Equals(a, b)}}"));
             Assert.Equal("True", Fill("{{ISNULLOREMPTY('')}}"));
             Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), Fill("{{TODAY(yyyy-MM-dd)}}"));
+            Assert.Equal("05.03.2024", Fill("{{DateFormat(2024-03-05, dd.MM.yyyy)}}"));
         }
 
         [Fact]
