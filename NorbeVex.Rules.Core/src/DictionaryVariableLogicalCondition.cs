@@ -62,10 +62,11 @@ namespace NorbeVex.Rules.Core
             }
             else
             {
+                // The rule script writes not-equal as "!=", not as the display symbol "≠".
                 condition = string.Format("{0}[\"{1}\"] {2} {3}",
                                 this.Variable.Name,
                                 DictionaryKey.Id,
-                                UIUtil.GetRuleOperatorForRelationalOperator(ComparisonOperator),
+                                ComparisonOperator == RelationalOperator.NotEqualTo ? "!=" : UIUtil.GetRuleOperatorForRelationalOperator(ComparisonOperator),
                                 Value.ToRuleString());
             }
             return condition;

@@ -163,7 +163,8 @@ namespace NorbeVex.Rules.Core
                 output = HandleInOperators(output);
             }
             else
-                output = string.Format(@"{0}[""{1}""] {2} {3}", Variable.Name, DictionaryKey.Id, UIUtil.GetRuleOperatorForRelationalOperator(ComparisonOperator), Value.ToRuleString());
+                // The rule script writes not-equal as "!=", not as the display symbol "≠".
+                output = string.Format(@"{0}[""{1}""] {2} {3}", Variable.Name, DictionaryKey.Id, ComparisonOperator == RelationalOperator.NotEqualTo ? "!=" : UIUtil.GetRuleOperatorForRelationalOperator(ComparisonOperator), Value.ToRuleString());
             return output;
         }
 

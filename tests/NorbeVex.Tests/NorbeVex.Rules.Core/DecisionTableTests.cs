@@ -1,5 +1,6 @@
 using System.Linq;
 using NorbeVex.Rules.Core;
+using NorbeVex.Rules.Utils;
 using Xunit;
 
 namespace NorbeVex.Tests.RulesCore
@@ -75,6 +76,20 @@ namespace NorbeVex.Tests.RulesCore
             row[1].Value.FromString("5");
 
             Assert.Equal("(Age >= \"O\\\"Brien\")", Rule(table.ToRuleObjects(ExecutionMode.ActionMode, new WorkingMemory()), 0).Conditions.Single().ToRuleString().Trim());
+        }
+
+        [Fact]
+        public void DictionaryNotEqualConditionWritesTheScriptOperator()
+        {
+            var condition = new DictionaryVariableLogicalCondition
+            {
+                Variable = new StringDictionaryVariable { Name = "Grades" },
+                DictionaryKey = new LookupEntry { Id = "k1", Code = "Math" },
+                ComparisonOperator = RelationalOperator.NotEqualTo,
+                Value = new StringValue { Value = "A" }
+            };
+
+            Assert.Equal("Grades[\"k1\"] != \"A\"", condition.ToRuleString());
         }
 
         [Fact]
