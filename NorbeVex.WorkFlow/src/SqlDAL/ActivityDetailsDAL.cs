@@ -89,12 +89,14 @@ namespace NorbeVex.WorkFlow.SqlDAL
             try
             {
                 // Uses the same workflow and tenant scoping as the lookup by activity id, keyed
-                // instead by type name and assembly name.
+                // instead by type name and assembly name. Several rows can match, so the
+                // workflow's own row comes first, then the tenant's, and shared rows last.
                 string sqlCmd = "SELECT * FROM Activities WHERE TypeName=@typeName AND AssemblyName=@assemblyName AND Status=1"
                     + (String.IsNullOrEmpty(workflowId) ? " AND WorkflowId is NULL"
                     : " AND (WorkflowId is NULL OR WorkflowId=@workflowId)")
                     + " AND (TenantId is NULL " 
-                    + (String.IsNullOrEmpty(tenantId) ? " )" : " OR TenantId = @tenantId)");
+                    + (String.IsNullOrEmpty(tenantId) ? " )" : " OR TenantId = @tenantId)")
+                    + " ORDER BY WorkflowId DESC, TenantId DESC";
 
                 connection = new SqlConnection(GetConnectionString());
                 SqlCommand command = new SqlCommand(sqlCmd, connection);

@@ -234,6 +234,18 @@ namespace NorbeVex.Tests.WorkFlow
         }
 
         [Fact]
+        public void AnActivityFoundByTypeIsTheTenantsOwnBeforeTheSharedOne()
+        {
+            var service = new ActivityService();
+            var shared = new ActivityDetails { Name = "Ship", TypeName = "Ship" + Guid.NewGuid(), AssemblyName = "NorbeVex.WorkFlow", CreatedBy = "wf-user" };
+            service.CreateActivity(shared);
+            var own = new ActivityDetails { WorkflowId = Guid.NewGuid(), TenantId = tenantId, Name = "Ship", TypeName = shared.TypeName, AssemblyName = "NorbeVex.WorkFlow", CreatedBy = "wf-user" };
+            service.CreateActivity(own);
+
+            Assert.Equal(own.Id, service.GetActivity(own.WorkflowId.ToString(), own.TypeName, own.AssemblyName).Id);
+        }
+
+        [Fact]
         public void ADesignWhoseConnectedStepWasDeletedIsStillSaved()
         {
             SignIn("Add_WorkflowDesign", "Edit_WorkflowDesign");
