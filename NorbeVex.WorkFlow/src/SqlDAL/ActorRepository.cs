@@ -41,11 +41,12 @@ namespace NorbeVex.WorkFlow.SqlDAL
         {
             List<string> userIds = new List<string>();
             // Each tenant's role-to-user map is loaded once and reused by later calls, so later
-            // role or membership changes are not picked up by this class.
+            // role or membership changes are not picked up by this class. A requested role that
+            // the map lacks loads the map again with that role.
             bool tenantLoaded;
             lock (roleUserList)
             {
-                tenantLoaded = roleUserList.ContainsKey(tenantId);
+                tenantLoaded = roleUserList.ContainsKey(tenantId) && roleIds.All(roleUserList[tenantId].ContainsKey);
             }
             if (!tenantLoaded)
             {
@@ -82,20 +83,25 @@ namespace NorbeVex.WorkFlow.SqlDAL
                             roleUsers.Add(roleId, roleUserIds.ToList());
                         }
                     }
+                    else if (!roleUsers.ContainsKey(roleId))
+                    {
+                        // A role without users is still listed, so it is not loaded again.
+                        roleUsers.Add(roleId, new List<string>());
+                    }
                 }
                 lock (roleUserList)
                 {
-                    // Another call may have filled this tenant between the check above and the
-                    // lock; its entry is kept and this call's result is discarded.
-                    if (!roleUserList.ContainsKey(tenantId))
+                    // Roles the tenant's cached map holds that this call did not load (asked for
+                    // earlier, or added by another call meanwhile) are kept in the new map.
+                    if (roleUserList.ContainsKey(tenantId))
                     {
-                        roleUserList.Add(tenantId, roleUsers);
+                        roleUserList[tenantId].Where(x => !roleUsers.ContainsKey(x.Key)).ToList().ForEach(x => roleUsers.Add(x.Key, x.Value));
                     }
+                    roleUserList[tenantId] = roleUsers;
                 }
             }
-            // Roles not among roleIds are ignored; a requested role absent from the cached tenant
-            // map adds nothing. The same user appears more than once if it belongs to several
-            // requested roles, or if both role lookups returned it.
+            // Roles not among roleIds are ignored. The same user appears more than once if it
+            // belongs to several requested roles, or if both role lookups returned it.
             Dictionary<string, List<string>> tenantRoleUsers;
             lock (roleUserList)
             {

@@ -9,12 +9,15 @@ using NorbeVex.EventScheduler.Services;
 using NorbeVex.Library;
 using NorbeVex.Library.Expressions;
 using NorbeVex.Rules.Core;
+using NorbeVex.ServiceContracts.AccessControlManagement;
+using NorbeVex.Tests.ServiceProxies;
 using NorbeVex.Tests.SqlServer;
 using NorbeVex.WorkFlow;
 using NorbeVex.WorkFlow.Activities;
 using NorbeVex.WorkFlow.Model;
 using NorbeVex.WorkFlow.Service;
 using NorbeVex.WorkFlow.ServiceContracts;
+using NorbeVex.WorkFlow.SqlDAL;
 using Xunit;
 
 namespace NorbeVex.Tests.WorkFlow
@@ -243,6 +246,27 @@ namespace NorbeVex.Tests.WorkFlow
             service.CreateActivity(own);
 
             Assert.Equal(own.Id, service.GetActivity(own.WorkflowId.ToString(), own.TypeName, own.AssemblyName).Id);
+        }
+
+        [Fact]
+        public void ARoleFirstAskedForInALaterCallStillGetsItsUsers()
+        {
+            object roleService = ServiceLocator.GetServiceImplementation(typeof(IRoleService));
+            var roles = new RecordingService<IRoleService>();
+            try
+            {
+                roles.Results["GetUsersInRole"] = new[] { "u1" };
+                var actors = new ActorRepository();
+                foreach (string role in new[] { "Reviewer", "Approver" })
+                {
+                    roles.Results["GetUsersInRoleByTenantStratification"] = new Dictionary<string, List<string>>();
+                    Assert.Equal(new[] { "u1" }, actors.GetUserIdsForRoles(tenantId, new[] { role }));
+                }
+            }
+            finally
+            {
+                ServiceLocator.RegisterInstance(typeof(IRoleService), roleService, typeof(IRoleService).Name);
+            }
         }
 
         [Fact]
