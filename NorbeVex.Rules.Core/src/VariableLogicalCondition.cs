@@ -328,7 +328,8 @@ namespace NorbeVex.Rules.Core
                 StringSet strset = new StringSet(join);
                 foreach (var val in values.Split(','))
                 {
-                    strset.Add(Variable.Name + op + "\"" + val + "\"");
+                    // Quotes and backslashes in an item are escaped, as StringValue.ToRuleString does.
+                    strset.Add(Variable.Name + op + "\"" + val.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
                 }
 
                 conditionRuleString = strset.ToString();

@@ -350,7 +350,8 @@ namespace NorbeVex.Rules.Core
                 StringSet ruleStr = new StringSet(logicalOp);
                 foreach (string str in strvalue.Split(','))
                 {
-                    ruleStr.Add(Variable.Name + textReplacable + "\"" + str + "\"");
+                    // Quotes and backslashes in an item are escaped, as StringValue.ToRuleString does.
+                    ruleStr.Add(Variable.Name + textReplacable + "\"" + str.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
                 }
                 conditionRuleString = ruleStr.ToString();
             }

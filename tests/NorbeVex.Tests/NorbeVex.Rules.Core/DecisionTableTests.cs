@@ -79,6 +79,14 @@ namespace NorbeVex.Tests.RulesCore
         }
 
         [Fact]
+        public void QuoteInAStringValueUnderInIsEscapedInTheRuleText()
+        {
+            var condition = new VariableLogicalCondition { Variable = new Variable { Name = "Name" }, ComparisonOperator = RelationalOperator.In, Value = new StringValue { Value = "O\"Brien" } };
+
+            Assert.Equal("Name = \"O\\\"Brien\"", condition.ToRuleString());
+        }
+
+        [Fact]
         public void DictionaryNotEqualConditionWritesTheScriptOperator()
         {
             var condition = new DictionaryVariableLogicalCondition
