@@ -137,9 +137,10 @@ namespace NorbeVex.Library.Containers
             // used when resolving.
             var container = this.GetContainer(UserIdentity.TenantID, out name);
 
-            // This check only looks for a default (unnamed) registration of the interface. The
-            // resolve below asks for a named one when a name is given or registered.
-            if (container.IsRegistered(interfaceType))
+            // This check looks for a default (unnamed) registration of the interface, or one under
+            // the name asked for (no name: the interface name). The resolve below asks for a named
+            // one when a name is given or registered.
+            if (container.IsRegistered(interfaceType) || container.IsRegistered(interfaceType, string.IsNullOrEmpty(registrationName) ? interfaceType.Name : registrationName))
             {
                 // Without a given name, the interface name is used only when a registration under
                 // that name exists; otherwise the unnamed registration is resolved.

@@ -350,14 +350,14 @@ namespace NorbeVex.Library.Containers
             var container = GetContainer(UserIdentity.TenantID, out containerName);
 
 
-            //Check whether type has already been registered
-            if (container.IsRegistered(interfaceType, interfaceType.Name))
+            //Check whether type has already been registered, under the interface name or under
+            //the name asked for (no name: the unnamed registration)
+            if (container.IsRegistered(interfaceType, interfaceType.Name) || container.IsRegistered(interfaceType, registrationName))
             {
-                if (string.IsNullOrEmpty(registrationName))
+                if (string.IsNullOrEmpty(registrationName) && container.IsRegistered(interfaceType, interfaceType.Name))
                 {
-                    // When no name is given, the interface name is used, so the registration
-                    // checked above is the one resolved. The unnamed Resolve below can only run
-                    // when a caller passes an empty name.
+                    // When no name is given, the interface name is used if a registration under
+                    // that name exists; otherwise the unnamed registration is resolved.
                     registrationName = interfaceType.Name;
                 }
 

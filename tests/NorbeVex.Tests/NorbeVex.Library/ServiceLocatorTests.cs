@@ -49,5 +49,18 @@ namespace NorbeVex.Tests.Library
             container.RegisterType(typeof(ISerializer), typeof(JsonStringSerializer), null);
             Assert.True(container.GetContainer(UserIdentity.TenantID).IsRegistered(typeof(ISerializer)));
         }
+
+        [Fact]
+        public void TheDalContainerResolvesAMappingUnderItsOwnNameOrNoName()
+        {
+            foreach (IDALContainer container in new IDALContainer[] { new DALContainer(), new SingletonDALContainer() })
+            {
+                container.RegisterType(typeof(ISerializer), typeof(JsonStringSerializer), "DalSerializer");
+                Assert.IsType<JsonStringSerializer>(container.Resolve<ISerializer>("DalSerializer"));
+            }
+
+            new SingletonDALContainer().RegisterType(typeof(ISerializer), typeof(BinarySerializer));
+            Assert.IsType<BinarySerializer>(new SingletonDALContainer().Resolve<ISerializer>());
+        }
     }
 }
