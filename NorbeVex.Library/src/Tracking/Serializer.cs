@@ -33,11 +33,19 @@ namespace NorbeVex.Library.Tracking
                 throw new ArgumentException(string.Format("Change is null."), "changes");
             }
 
+            // The history is marked with the change of the object as a whole, the change set's
+            // entry under the delta's type name; without one it marks no change.
+            ChangeStatus changeAction = ChangeStatus.None;
+            if (changes.Delta != null && changes.ChangeSet != null)
+            {
+                changes.ChangeSet.TryGetValue(changes.Delta.GetType().FullName, out changeAction);
+            }
+
             History history = new History
             {
                 SnapShot = ConvertXmlFromObject(changes.Current, null, 1),
                 Changes = ConvertXmlFromObject(changes.Delta, changes.ChangeSet, 0),
-                ChangeAction=ChangeStatus.Deleted
+                ChangeAction=changeAction
             };
             return history;
         }

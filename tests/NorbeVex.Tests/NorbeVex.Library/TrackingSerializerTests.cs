@@ -102,6 +102,17 @@ namespace NorbeVex.Tests.Library
         }
 
         [Fact]
+        public void HistoryIsMarkedWithTheChangeOfTheWholeObject()
+        {
+            var customer = new TrackedCustomer { Name = "Ann" };
+            var adapter = new TrackingAdapter();
+            adapter.TrackChanges(customer);
+            customer.Name = "Bea";
+
+            Assert.Equal(ChangeStatus.Changed, new Serializer().Serialize(adapter.GetChanges(customer)).ChangeAction);
+        }
+
+        [Fact]
         public void NoChangesCannotBeSerialized()
         {
             Assert.Throws<System.ArgumentException>(() => new Serializer().Serialize(null));
