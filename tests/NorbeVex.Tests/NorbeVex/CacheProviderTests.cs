@@ -34,5 +34,11 @@ namespace NorbeVex.Tests.CacheProviders
             Assert.False(cache.ContainsKey("key", "region-a"));
             Assert.True(cache.ContainsKey("key", "region-b"));
         }
+
+        [Fact]
+        public void AnAbsentKeyReadsAsTheDefaultOfAValueType()
+        {
+            Assert.Equal(0, new InMemoryCacheManager().GetData<int>("absent-key", "region-a"));
+        }
     }
 }

@@ -172,7 +172,7 @@ namespace NorbeVex.Runtime.Caching.CacheManagers
             if (cache.Contains(key))
                 result = cache.Get(key);
 
-            return (T)result;
+            return result == null ? default(T) : (T)result;
         }
 
         /// <summary>
