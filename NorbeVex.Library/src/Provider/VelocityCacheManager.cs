@@ -83,9 +83,9 @@ namespace NorbeVex.Library.Provider
 
         public int Count
         {
-            // This counts only the region named by DefaultRegionName. It enumerates every object
-            // in that region, so the cost grows with the region's size.
-            get { return _realCache.GetObjectsInRegion(DefaultRegionName).Count(); }
+            // This counts the system regions, where items added without a region are kept. It
+            // enumerates every object in them, so the cost grows with the cache's size.
+            get { return _realCache.GetSystemRegions().Sum(region => _realCache.GetObjectsInRegion(region).Count()); }
         }
 
         public void Flush()
