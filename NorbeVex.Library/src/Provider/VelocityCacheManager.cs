@@ -90,8 +90,12 @@ namespace NorbeVex.Library.Provider
 
         public void Flush()
         {
-            // Like Count, this clears only the DefaultRegionName region.
-            this._realCache.ClearRegion(DefaultRegionName);
+            // Like Count, this clears the system regions, where items added without a region are
+            // kept.
+            foreach (string region in this._realCache.GetSystemRegions())
+            {
+                this._realCache.ClearRegion(region);
+            }
         }
 
         public object GetData(string key)
