@@ -192,8 +192,7 @@ namespace NorbeVex.Library.Containers
             var containerName = string.Empty;
             var container = GetContainer(UserIdentity.TenantID, out containerName);
 
-            // When name is empty and lifetimeManager is null, no branch matches and nothing is
-            // registered.
+            // When name is empty and lifetimeManager is null, the mapping is registered unnamed.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
                 container.RegisterType(from, to, name, new InjectionMember[0]);
@@ -205,6 +204,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType(from, to, name, lifetimeManager);
+            }
+            else
+            {
+                container.RegisterType(from, to, new InjectionMember[0]);
             }
         }
 
@@ -221,7 +224,7 @@ namespace NorbeVex.Library.Containers
             var container = GetContainer(UserIdentity.TenantID, out containerName);
 
             // As in the non-generic overload, a call with neither a name nor a lifetime manager
-            // registers nothing.
+            // registers the mapping unnamed.
             if (!string.IsNullOrEmpty(name) && lifetimeManager == null)
             {
                 container.RegisterType<TFrom, TTo>(name);
@@ -233,6 +236,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetimeManager != null)
             {
                 container.RegisterType<TFrom, TTo>(name, lifetimeManager);
+            }
+            else
+            {
+                container.RegisterType<TFrom, TTo>();
             }
         }
 

@@ -48,6 +48,10 @@ namespace NorbeVex.Tests.Library
             var container = new ServiceContainer();
             container.RegisterType(typeof(ISerializer), typeof(JsonStringSerializer), null);
             Assert.True(container.GetContainer(UserIdentity.TenantID).IsRegistered(typeof(ISerializer)));
+
+            var dal = new DALContainer();
+            dal.RegisterType<ISerializer, JsonStringSerializer>(null);
+            Assert.True(dal.GetContainer(UserIdentity.TenantID).IsRegistered(typeof(ISerializer)));
         }
 
         [Fact]
