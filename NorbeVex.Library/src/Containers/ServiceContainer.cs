@@ -284,8 +284,8 @@ namespace NorbeVex.Library.Containers
         {
             var containerName = string.Empty;
             var container = GetContainer(UserIdentity.TenantID, out containerName);
-            // With an empty name and a non-null lifetime, no branch matches and nothing is
-            // registered.
+            // With an empty name and a non-null lifetime, the instance is registered unnamed with
+            // that lifetime.
             if (string.IsNullOrEmpty(name) && lifetime == null)
             {
                 container.RegisterInstance(t, instance);
@@ -297,6 +297,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetime != null)
             {
                 container.RegisterInstance(t, name, instance, lifetime);
+            }
+            else if (string.IsNullOrEmpty(name) && lifetime != null)
+            {
+                container.RegisterInstance(t, null, instance, lifetime);
             }
         }
 

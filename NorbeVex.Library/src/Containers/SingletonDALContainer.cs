@@ -252,7 +252,7 @@ namespace NorbeVex.Library.Containers
         {
             string containerName = string.Empty;
             var container = GetContainer(UserIdentity.TenantID, out containerName);
-            // A lifetime manager without a name matches no branch, and the call does nothing.
+            // A lifetime manager without a name registers the instance unnamed with that lifetime.
             if (string.IsNullOrEmpty(name) && lifetime == null)
             {
                 container.RegisterInstance(t, instance);
@@ -264,6 +264,10 @@ namespace NorbeVex.Library.Containers
             else if (!string.IsNullOrEmpty(name) && lifetime != null)
             {
                 container.RegisterInstance(t, name, instance, lifetime);
+            }
+            else if (string.IsNullOrEmpty(name) && lifetime != null)
+            {
+                container.RegisterInstance(t, null, instance, lifetime);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Security.Principal;
 using System.Threading;
 using Microsoft.Practices.Unity;
@@ -52,6 +53,18 @@ namespace NorbeVex.Tests.Library
             var dal = new DALContainer();
             dal.RegisterType<ISerializer, JsonStringSerializer>(null);
             Assert.True(dal.GetContainer(UserIdentity.TenantID).IsRegistered(typeof(ISerializer)));
+        }
+
+        [Fact]
+        public void AnInstanceWithALifetimeButNoNameIsRegistered()
+        {
+            var services = new ServiceContainer();
+            services.RegisterInstance(typeof(IFormatProvider), CultureInfo.InvariantCulture, null, new ContainerControlledLifetimeManager());
+            Assert.Same(CultureInfo.InvariantCulture, services.GetContainer(UserIdentity.TenantID).Resolve(typeof(IFormatProvider)));
+
+            var dal = new SingletonDALContainer();
+            dal.RegisterInstance(typeof(IFormatProvider), CultureInfo.InvariantCulture, null, new ContainerControlledLifetimeManager());
+            Assert.Same(CultureInfo.InvariantCulture, dal.Resolve(typeof(IFormatProvider)));
         }
 
         [Fact]
